@@ -1,0 +1,9 @@
+namespace Taldarix.Common.Configuration;
+
+public enum SettingLoadOutcome
+{
+    Success,
+    UnrecognizedSetting,
+    InvalidSettingValue,
+    OtherError
+}

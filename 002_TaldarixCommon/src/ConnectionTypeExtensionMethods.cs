@@ -1,0 +1,24 @@
+using Taldarix.Common.Interfaces;
+
+namespace Taldarix.Common
+{
+    /// <summary>
+    /// Class that provides helper extension methods to the ConnectionType enumeration class.
+    /// </summary>
+    public static class ConnectionTypeExtensionMethods
+    {
+        /// <summary>
+        /// Gets whether the instrument is using serial communication
+        /// </summary>
+        /// <param name="connection">A <see cref="ConnectionType"/></param>
+        /// <returns></returns>
+        public static bool IsSerial(this ConnectionType connection) => InstrumentConfiguration.Instrument_ConnectionType == ConnectionType.Serial;
+
+        /// <summary>
+        /// Gets whether the instrument is using an ethernet connection
+        /// </summary>
+        /// <param name="connection">A <see cref="ConnectionType"/></param>
+        /// <returns></returns>
+        public static bool IsEthernet(this ConnectionType connection) => InstrumentConfiguration.Instrument_ConnectionType == ConnectionType.Ethernet;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Taldarix.Common
+{
+    public enum DiagnosticInfoVersion
+    {
+        SonoLab10
+    }
+}

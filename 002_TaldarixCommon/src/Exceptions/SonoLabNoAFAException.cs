@@ -1,0 +1,11 @@
+using System;
+
+namespace Taldarix.Common.Exceptions
+{
+    public class SonoLabNoAFAException : Exception
+    {
+        public SonoLabNoAFAException()
+        {
+        }
+    }
+}

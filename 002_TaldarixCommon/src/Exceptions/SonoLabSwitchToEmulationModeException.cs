@@ -1,0 +1,9 @@
+namespace Taldarix.Common.Exceptions
+{
+    public class SonoLabSwitchToEmulationModeException : SonoLabException
+    {
+        public SonoLabSwitchToEmulationModeException() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Taldarix.Common
+{
+    public enum ExportResult
+    {
+        Success,
+        Incomplete,
+        NotEnoughRoom,
+        CopyFailure
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+
+namespace Taldarix.Common.Helpers
+{
+    public static class LongExtensionMethods
+    {
+        public static String FormatBytes(this Int64 numBytes)
+        {
+            string[] sizeSuffixes = { "B", "KB", "MB", "GB", "TB" };
+            int i;
+            double dblSAnsBytes = numBytes;
+            for (i = 0; i < sizeSuffixes.Length && numBytes >= 1024; i++, numBytes /= 1024)
+            {
+                dblSAnsBytes = numBytes / 1024.0;
+            }
+
+            if (i == 0)
+                return string.Format("{0:D} {1}", Convert.ToInt32(dblSAnsBytes), sizeSuffixes[i]);
+            else
+                return string.Format("{0:F1} {1}", dblSAnsBytes, sizeSuffixes[i]);
+
+        }
+    }
+}

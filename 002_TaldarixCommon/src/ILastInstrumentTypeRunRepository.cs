@@ -1,0 +1,10 @@
+using Taldarix.Common.Interfaces;
+
+namespace Taldarix.Common
+{
+    public interface ILastInstrumentTypeRunRepository
+    {
+        InstrumentType GetLastInstrumentTypeRun();
+        void SetLastInstrumentTypeRun(InstrumentType instrumentType);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Taldarix.Common
+{
+    public interface IPromptMessage
+    {
+        string PromptMessage { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Taldarix.Common.Instrumentation
+{
+    public enum PendingWaitState
+    {
+        Waiting,
+        Executing,
+        Done
+    }
+}

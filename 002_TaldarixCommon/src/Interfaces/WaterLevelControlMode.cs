@@ -1,0 +1,7 @@
+namespace Taldarix.Common.Interfaces;
+
+public enum WaterLevelControlMode
+{
+    AdjustLevel = 0,
+    Drain = 2,
+}

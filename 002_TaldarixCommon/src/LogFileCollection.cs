@@ -1,0 +1,10 @@
+namespace Taldarix.Common
+{
+    public enum LogFileCollection
+    {
+        None,
+        All,
+        LastWeek,
+        LastMonth
+    }
+}

@@ -1,0 +1,22 @@
+namespace Taldarix.Common
+{
+    public enum MotionErrorType
+    {
+        None,
+        FailedToConnect,
+        CommandFailure,
+        FailedToHome,
+        HomeInProgress,
+        FailedToLoadArray,
+        FailedToLoadVariable,
+        UserTerminated,
+        TargetBeyondSoftLimit,
+        InterlockFailure,
+        EncoderDifferencesIgnored,
+        MotionFault,
+        LightCurtainBreach,
+        DoorOrCoverOpened,
+        WaitForMotionToStartTimeout,
+        WaitForMotionToCompleteTimeout
+    }
+}

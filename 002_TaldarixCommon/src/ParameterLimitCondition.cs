@@ -1,0 +1,9 @@
+namespace Taldarix.Common
+{
+    public enum ParameterLimitCondition
+    {
+        Unknown,
+        T2Transducer,
+        T3Transducer
+    }
+}

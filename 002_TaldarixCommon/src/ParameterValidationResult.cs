@@ -1,0 +1,8 @@
+namespace Taldarix.Common
+{
+    public enum ParameterValidationResult
+    {
+        Success,
+        Failure
+    }
+}

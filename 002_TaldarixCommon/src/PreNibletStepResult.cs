@@ -1,0 +1,16 @@
+namespace Taldarix.Common
+{
+    public enum PreNibletStepResult
+    {
+        Success,
+        NotApplicable,
+        LightCurtainBreached,
+        DoorOrCoverOpened,
+        MethodPausedAndResumedAfterBreachOrOpen,
+        ManualFillPerformed,
+        WaterTooLowToMoveToFirstPosition,
+        AutoFillFailed,
+        RetryingAutoFill,
+        CriticalError
+    }
+}

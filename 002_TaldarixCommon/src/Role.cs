@@ -1,0 +1,11 @@
+namespace Taldarix.Common
+{
+    public enum Role
+    {
+        Taldarix,
+        Administrator,
+        Editor,
+        Invalid,
+        Operator
+    }
+}

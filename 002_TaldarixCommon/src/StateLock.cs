@@ -1,0 +1,8 @@
+using Taldarix.Common.Interfaces;
+
+namespace Taldarix.Common
+{
+    public class StateLock : ThreadsafeBase, IStateLock
+    {
+    }
+}

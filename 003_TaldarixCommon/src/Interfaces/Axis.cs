@@ -1,0 +1,10 @@
+namespace Taldarix.Common.Interfaces
+{
+    public enum Axis
+    {
+        A,
+        B,
+        C,
+        D
+    }
+}

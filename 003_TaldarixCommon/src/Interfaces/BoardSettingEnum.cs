@@ -1,0 +1,33 @@
+namespace Taldarix.Common.Interfaces 
+{
+    public enum BoardSettingEnum
+    {
+        InstrumentModel,
+        InstrumentSN,
+        DegasPumpSN,
+        ControllerBoardSN,
+        CenterPosition,
+        LoadPosition,
+        TransducerSN,
+        TransducerCenterFrequency,
+        TransducerImpedance,
+        TransducerAcousticEfficiency,
+        CalibrationImpedance,
+        FreqHoppingExcursion,
+        FreqHoppingPeriod,
+        IntensityScaleGain,
+        IntensityScaleOffset,
+        VoltageAdjustDacGain,
+        VoltageAdjustDacOffset,
+        ISquaredADCGain,
+        ISquaredADCOffset,
+        VoltageAdjustAdcGain,
+        VoltageAdjustAdcOffset,
+        RfPowerADCGain,
+        RfPowerADCOffset,
+        FreqHoppingMultiStepped,
+        PowerBoardSN,
+        InputPowerAdcGain,
+        InputPowerAdcOffset
+    }
+}

@@ -1,0 +1,4 @@
+namespace Taldarix.Common.Interfaces
+{
+    public delegate void CheckUsageDelegate(string consumableId, HolderPosition tagPosition);
+}

@@ -1,0 +1,7 @@
+namespace Taldarix.Common.Interfaces
+{
+    public enum ConsumableBasedMethodSelection
+    {
+        Optional, AlwaysOn, AlwaysOff
+    }
+}

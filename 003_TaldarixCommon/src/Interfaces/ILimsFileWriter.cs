@@ -1,0 +1,8 @@
+namespace Taldarix.Common.Interfaces
+{
+    public interface ILimsFileWriter
+    {
+        void Enable();
+        void Disable();
+    }
+}

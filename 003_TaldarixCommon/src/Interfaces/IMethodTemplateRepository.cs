@@ -1,0 +1,11 @@
+namespace Taldarix.Common.Interfaces
+{
+    public interface IMethodTemplateRepository : IMethodRepository, IExists
+    {
+        #region Methods
+
+        void EnsureTemplateFiles();
+
+        #endregion
+    }
+}

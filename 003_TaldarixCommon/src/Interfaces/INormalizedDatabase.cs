@@ -1,0 +1,8 @@
+namespace Taldarix.Common.Interfaces
+{
+    public interface INormalizedDatabase
+    {
+        string TableName   { get; }
+        string PrimaryKey  { get; }
+    }
+}

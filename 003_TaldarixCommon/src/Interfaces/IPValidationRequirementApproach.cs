@@ -1,0 +1,9 @@
+namespace Taldarix.Common.Interfaces
+{
+    public enum IPValidationRequirementApproach
+    {
+        Holder = 0,
+        PartNumberList = 1,
+        None = 2,
+    }
+}

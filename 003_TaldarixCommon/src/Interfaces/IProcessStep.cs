@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Taldarix.Common.Interfaces
+{
+    public interface IProcessStep : ICompositeStep, IStep
+    {
+        List<HolderInfo> SampleLocations { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Taldarix.Common.Interfaces
+{
+    public interface IRFIDScansFileWriter
+    {
+        void Enable();
+        void Disable();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Taldarix.Common.Interfaces
+{
+    public interface IRepeatStep : ICompositeStep, IStep
+    {
+        int Repeats { get; }
+    }
+}

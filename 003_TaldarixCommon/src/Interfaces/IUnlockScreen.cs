@@ -1,0 +1,9 @@
+namespace Taldarix.Common.Interfaces
+{
+	public interface IUnlockScreen
+	{
+		UnlockScreenState State { get; }
+		void PerformShutdown ();
+		void UnlockApplication ();
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Taldarix.Common.Interfaces
+{
+	public interface IWaterLevelStabilizationManager
+	{
+		TimeSpan WaterStabilizationTimeRemaining { get; }
+
+		void StartCountdown();
+	}
+}

@@ -1,0 +1,41 @@
+using Taldarix.Common.Interfaces;
+
+namespace Taldarix.Common.Interfaces
+{
+    public static class MoveResultExtensionMethods
+    {
+        public static bool StillMoving(this MoveResult result)
+        {
+            return result == MoveResult.MoveInProgress;
+        }
+
+        public static bool CompletedWithoutFailure(this MoveResult result)
+        {
+            switch (result)
+            {
+                case MoveResult.MoveComplete:
+                case MoveResult.MoveNotRequired:
+                    return true;
+
+                default:
+                    return false;
+            }
+        }
+
+        public static bool Failed(this MoveResult result)
+        {
+            switch (result)
+            {
+                case MoveResult.InvalidRequest:
+                case MoveResult.UserAborted:
+                case MoveResult.DeviceFault:
+                case MoveResult.MoveTimeout:
+                case MoveResult.Unknown:
+                    return true;
+
+                default:
+                    return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Taldarix.Common
+{
+    public enum PlateSource
+    {
+        Taldarix,
+        Other,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Taldarix.Common
+{
+    public enum StartupWaterBehaviorOption
+    {
+        FillUponStartup,
+        ControlTemperature,
+        AskUser
+    }
+}

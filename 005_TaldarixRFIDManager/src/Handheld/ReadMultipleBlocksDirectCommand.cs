@@ -1,0 +1,85 @@
+namespace Taldarix.RFIDManager.Handheld
+{
+  using System;
+  using System.Reflection;
+  using System.Threading;
+  using System.Threading.Tasks;
+  using Common;
+  using Common.Interfaces;
+
+  public class ReadMultipleBlocksDirectCommand : ProMagDirectCommandBase
+  {
+    public ReadMultipleBlocksDirectCommand(uint numBlocksToRead = NUM_BLOCKS_IN_TALDARIX_TAG) :
+      base()
+    {
+      _commandName = "ReadMultipleBlocksDirectCommand";
+      _commandCategory = 3; // ISO-15693 category
+      _commandID = 3;
+      LogAtInfoLevel = false;
+    }
+
+    protected override byte[] CreateCommandBytes()
+    {
+      byte[] buffer = new byte[NUMBER_OF_BYTES_TO_SEND];
+
+      buffer[0] = (byte)HEADER;
+      buffer[1] = 0x00;
+      buffer[2] = LENGTH_OF_PAYLOAD;
+      buffer[3] = 0x03;
+      buffer[4] = 0x03;
+      buffer[5] = START_AT_BLOCK_ZERO;
+      buffer[6] = NUM_BLOCKS_IN_TALDARIX_TAG;
+      buffer[7] = CalculateChecksum(buffer);
+      return buffer;
+    }
+
+    public override async Task<HandheldSendOutcome> SendCommand(CancellationToken token)
+    {
+      _logger.Debug("=== Reading tag data on handheld RFID");
+
+      // send the packet down
+      try
+      {
+        await base.SendCommand(token);
+
+        if (_sendResult == HandheldSendOutcome.Success)
+        {
+          var tagDataBytes = new byte[PayloadLength];
+          for(var index = 0; index < PayloadLength; index++)
+          {
+            tagDataBytes[index] = _rxBuffer[6 + index];
+          }
+
+          var tag = (RFIDTagData)PACKET_FUNCTIONS.ByteArrayToStructure(tagDataBytes, typeof(RFIDTagData)); 
+          TagData = tag;
+        }
+        else
+        {
+          _logger.Info("Read tag data on handheld RFID failed");
+        }
+
+        return _sendResult;
+      }
+      catch (Exception e)
+      {
+        _logger.Warn($"Exception sending {MethodBase.GetCurrentMethod()!.Name}", e);
+        return HandheldSendOutcome.Unknown_Error;
+      }
+    }
+
+    public RFIDTagData TagData
+    {
+      get { return _tagData; }
+      set
+      {
+        _tagData = value;
+      }
+    }
+
+    private const int NUM_BLOCKS_IN_TALDARIX_TAG = 20;
+    private const int NUMBER_OF_BYTES_TO_SEND = 8; // entire packet, including header checksum, etc.
+    private const byte LENGTH_OF_PAYLOAD = 4; // from this packet; everything after length byte, including checksum!
+    private const byte START_AT_BLOCK_ZERO = 0;
+    private RFIDTagData _tagData;
+  }
+}

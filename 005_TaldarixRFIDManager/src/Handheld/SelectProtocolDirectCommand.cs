@@ -1,0 +1,57 @@
+namespace Taldarix.RFIDManager.Handheld
+{
+  using System;
+  using System.Reflection;
+  using System.Threading;
+  using System.Threading.Tasks;
+  using Common;
+  using Common.Interfaces;
+
+  public class SelectProtocolDirectCommand : ProMagDirectCommandBase
+  {
+    public SelectProtocolDirectCommand() :
+      base()
+    {
+      _commandName = "SelectProtocolDirectCommand";
+      _commandCategory = 0;
+      _commandID = 0;
+      LogIfReplyToDifferentCommand = false;
+    }
+
+    protected override byte[] CreateCommandBytes()
+    {
+      byte[] buffer = new byte[NUMBER_OF_BYTES_TO_SEND];
+
+      buffer[0] = (byte)HEADER;
+      buffer[1] = 0x00;
+      buffer[2] = LENGTH_OF_PAYLOAD;
+      buffer[3] = 0x00;
+      buffer[4] = 0x00;
+      buffer[5] = USE_ISO15693_PROTOCOL;
+      buffer[6] = CalculateChecksum(buffer);
+      return buffer;
+    }
+
+    public override async Task<HandheldSendOutcome> SendCommand(CancellationToken token)
+    {
+      _logger.Debug("=== Selecting ISO-15693 protocol");
+
+      // send the packet down
+      try
+      {
+        await base.SendCommand(token);
+
+        return _sendResult;
+      }
+      catch (Exception e)
+      {
+        _logger.Warn($"Exception sending {MethodBase.GetCurrentMethod()!.Name}", e);
+        return HandheldSendOutcome.Unknown_Error;
+      }
+    }
+
+    private const int NUMBER_OF_BYTES_TO_SEND = 7; // entire packet, including header checksum, etc.
+    private const byte USE_ISO15693_PROTOCOL = 2;
+    private const byte LENGTH_OF_PAYLOAD = 3; // from this packet; everything after length byte, including checksum!
+  }
+}

@@ -1,0 +1,8 @@
+namespace Taldarix.RFIDManager
+{
+    public interface ITcpDeviceComm: IDeviceComm
+    {
+        bool IsConnected { get; }
+        void ResetBitConverterBox();
+    }
+}

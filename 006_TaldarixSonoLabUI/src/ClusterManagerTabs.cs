@@ -1,0 +1,11 @@
+namespace Taldarix.SonoLab.UI
+{
+    public enum ClusterManagerTabs
+    {
+        Cluster,
+        Test,
+        Schedule,
+        History,
+        Admin
+    }
+}

@@ -1,0 +1,518 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+using Taldarix.Common;
+using Taldarix.Common.Events;
+using Taldarix.Common.Interfaces;
+using Prism.Commands;
+using Prism.Regions;
+using Prism.Events;
+using System.Collections.ObjectModel;
+using System.Windows.Data;
+
+namespace Taldarix.SonoLab.UI.ViewModels
+{
+    public class FirmwareTerminalViewModel : ViewModelBase
+    {
+        #region Private fields
+        // Keep the length of this number fairly small since we will build a string by appending to the end of this list.
+        // We don't want this to get really big; when it reaches this size, then we want to start removing the messages at the top that are the oldest.
+        private const int MAX_MESSAGES_TO_DISPLAY = 100;
+
+        private bool _acousticConnectionStatus;
+        private ObservableCollection<string> _terminalMessages = new ObservableCollection<string>();
+        private string _messageText = string.Empty;
+        private IInstrumentStatus _instrumentStatus;
+        private IInstrument220 _instrument;
+        private Dictionary<ControlCommands, string> _commonCommands = new Dictionary<ControlCommands, string>();
+        private ObservableCollection<CommandInfo> _commandInfo = new ObservableCollection<CommandInfo>();
+        #endregion
+        #region Bitmask-related extracted fields
+
+        private bool _isDTROn = false;
+        private bool _isSupplyValveOn = false;
+        private bool _isWasteValveOn = false;
+        private bool _isBypassValveOn = false;
+        private bool _isUVOn = false;
+        private bool _isSupplyReservoirEmpty = false;
+        private bool _isWasteReservoirFull = false;
+        private bool _isUVIntensityLow = false;
+        private bool _isWaterPressureTooHigh = false;
+        private bool _isWaterPressureTooLow = false;
+        private bool _isHumidityHigh = false;
+        private bool _isCabinetTempHigh = false;
+        private bool _isCabinetTempLow = false;
+        private bool _isFlowRateLow = false;
+        private bool _isBathLow = false;
+        private bool _isBathHigh = false;
+        private bool _isWaterWorksShutDown = false;
+        private bool _isWaterWorksDisabledByDTR = false;
+        private bool _isPumpStarved = false;
+        private bool _hasWaterWorksOverflow = false;
+        private bool _hasDoorOrCoverOpenFault = false;
+        private bool _hasWaterTank1Fault_Error = false;
+        private bool _hasWaterTank2Fault_Error = false;
+        private bool _isDegasPumpOff = false;
+        private bool _isWaterLevelLow = false;
+        private bool _isStopSwitchPressed = false;
+        private bool _areMotorsDisabled = false;
+        private bool _hasPowerBoardError = false;
+        private bool _isWaterTempLow = false;
+        private bool _isWaterTempHigh = false;
+        private bool _isWaterNotDegassed = false;
+        private bool _isWaterLevelHigh = false;
+        private bool _isPowerBoardDisabledByDTR = false;
+        private bool _hasInterlockFault = false;
+        private bool _hasPowerBoardCommError = false;
+        private bool _isTempUnregulated = false;
+        private bool _hasTempControlFault = false;
+        private bool _usingTempDefaultSetpoint = false;
+        #endregion
+        #region Constructor
+        public FirmwareTerminalViewModel(IInstrumentStatus instrumentStatus, IInstrument220 instrument)
+        {
+            _instrumentStatus = instrumentStatus;
+            _instrument = instrument;
+			
+            _eventAggregator.GetEvent<StatusDTREnabledChanged>().Subscribe(acousticsOn => this.HandleDtrEnabledChanged(acousticsOn), ThreadOption.UIThread);
+
+            SendMessageCommand = new DelegateCommand(Exec_SendMessageCommand, Can_SendMessageCommand);
+            QueryStatusCommand = new DelegateCommand(Exec_QueryStatusCommand, Can_QueryStatusCommand);
+            ClearTerminalCommand = new DelegateCommand(Exec_ClearTerminalCommand);
+			CopyToClipboardCommand = new DelegateCommand(Exec_CopyToClipboardCommand);
+            ToggleDTRCommand = new DelegateCommand<bool?>(Exec_ToggleDTRCommand);
+            FillInMessageCommand = new DelegateCommand<MenuItem>(Exec_FillInMessageCommand);
+            InitCommandList();
+
+			CommandsViewSource = new CollectionViewSource { Source = _commandInfo };
+			MessagesViewSource = new CollectionViewSource { Source = _terminalMessages };
+        }
+		#endregion
+		private void InitCommandList()
+        {
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetStatusWord, "GA", "retrieve instrument status word"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetBoardError, "GE", "retrieve internal board error flags"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetErrorCode, "GR", "retrieve RF board error code"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetInternalErrorString, "GS", "retrieve RF board error string"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetCabinetHumidityReading, "HH", "retrieve cabinet humidity"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetWaterLevelReading, "HM", "retrieve current water level"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetWaterPressureReading, "HR", "retrieve current water pressure"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.VerifyValve1State, "HS", "queries valve 1 state"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetCabinetTempReading, "HT", "retrieve cabinet temperature"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.VerifyValve2State, "HW", "queries valve 2 state"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetStatusCode, "IA", "retrieve instrument status flags"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetInstrumentError, "IE", "retrieve instrument error number"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetDoorLockState, "LD", "queries door lock status"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetValve2Counts, "NW", "queries valve 2 count"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetCurrentBathTemperature, "RB", "retrieve current bath temperature"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetCurrentWatts, "RW", "retrieves average incident power from the power board, in watts."));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetCyclesPerBurstSetting, "SWC", "retrieve current cycles-per-burst setting"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetDutyFactorSetting, "SWD", "retrieve current duty factor setting"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetTreatmentIntensity, "SWI", "retrieve current treatment intensity"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetPeakIncidentPowerSetting, "SWP", "retrieve current peak incident power setting"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetTempSetPointFromChiller, "TCG", "queries temperature setpoint from chiller"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetChillerMaxTemp, "TCH", "retrieves current maximum temperature"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetChillerRemotePowerState, "TCK", "queries chiller's remote-control state"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetChillerMinTemp, "TCN", "retrieves current minimum temperature"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetChillerStatus, "TCQ", "retrieves current chiller fault / on-off status"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetTempSetPointFromFirmware, "TCS", "queries temperature setpoint from firmware"));
+        }
+
+        private void HandleDtrEnabledChanged(bool acousticsOn)
+        {
+            IsDTROn = acousticsOn;
+        }
+
+        #region Commands
+        private void Exec_CopyToClipboardCommand()
+        {
+            var sb = new StringBuilder();
+            foreach (var msg in _terminalMessages)
+            {
+                sb.AppendLine(msg);
+            }
+            Clipboard.SetText(sb.ToString());
+        }
+
+        private void Exec_ClearTerminalCommand()
+        {
+            _terminalMessages.Clear();
+        }
+
+        private void Exec_ToggleDTRCommand(bool? toggleOn)
+        {
+            if (!toggleOn.HasValue) return;
+
+            try
+            {
+                _instrument.AllowAcoustics(toggleOn.Value);
+            }
+            catch (Exception ex)
+            {
+                AddMessageToTerminal(ex.ToString());
+            }
+        }
+
+        private void Exec_SendMessageCommand()
+        {
+            AddMessageToTerminal(MessageText);
+            try
+            {
+                string reply = _instrument.SendDirectMessage(MessageText);
+                MessageText = string.Empty;
+                AddMessageToTerminal(" => " + reply);
+            }
+            catch (Exception ex)
+            {
+                AddMessageToTerminal(ex.ToString());
+            }
+        }
+        private bool Can_SendMessageCommand()
+        {
+            var hasMessage = MessageText.Trim().Length > 0;
+			var can = _instrumentStatus.AcousticsConnected && hasMessage;
+            return can;
+        }
+
+        private void Exec_FillInMessageCommand(MenuItem m)
+        {
+            if (m != null)
+            {
+				var commandInfo = (CommandInfo)m.DataContext;
+				MessageText = commandInfo.TextToInsert;
+            }
+        }
+        #endregion
+
+        public string MessageText
+        {
+            get { return _messageText; }
+            set
+            {
+                if (string.Compare(_messageText, value) != 0)
+                {
+                    SetProperty(ref _messageText, value);
+                }
+
+                SendMessageCommand.RaiseCanExecuteChanged();
+            }
+        }
+
+        private void Exec_QueryStatusCommand()
+        {
+            AddMessageToTerminal("IA");
+            try
+            {
+                Instrument220StatusFlags response = _instrument.GetStatusCode();
+				AddMessageToTerminal(" => " + response.StatusCodeAsBits());
+                UpdateInstrumentStatusUI(response);
+            }
+            catch (Exception ex)
+            {
+                AddMessageToTerminal(ex.ToString());
+            }
+        }
+
+        private void UpdateInstrumentStatusUI(Instrument220StatusFlags flags)
+        {
+            IsSupplyValveOn = flags.HasFlag(Instrument220StatusFlags.SUPPLY_VALVE1_ON);
+            IsWasteValveOn = flags.HasFlag(Instrument220StatusFlags.WASTE_VALVE1_ON);
+            IsBypassValveOn = flags.HasFlag(Instrument220StatusFlags.BYPASS_VALVE2_ON);
+            IsUVOn = flags.HasFlag(Instrument220StatusFlags.UV_REPORTED_ON);
+            IsSupplyReservoirEmpty = flags.HasFlag(Instrument220StatusFlags.SUPPLY_RESERVOIR_EMPTY);
+            IsWasteReservoirFull = flags.HasFlag(Instrument220StatusFlags.WASTE_RESERVOIR_FULL);
+            IsUVIntensityLow = flags.HasFlag(Instrument220StatusFlags.UV_INTENSITY_LOW);
+            IsWaterPressureTooHigh = flags.HasFlag(Instrument220StatusFlags.WATER_PRES_TOO_HIGH);
+            IsWaterPressureTooLow = flags.HasFlag(Instrument220StatusFlags.WATER_PRES_TOO_LOW);
+            IsHumidityHigh = flags.HasFlag(Instrument220StatusFlags.HUMIDITY_HIGH);
+            IsCabinetTempHigh = flags.HasFlag(Instrument220StatusFlags.CABINET_TEMP_HIGH);
+            IsCabinetTempLow = flags.HasFlag(Instrument220StatusFlags.CABINET_TEMP_LOW);
+            IsFlowRateLow = flags.HasFlag(Instrument220StatusFlags.FLOWRATE_LOW);
+            IsBathLow = flags.HasFlag(Instrument220StatusFlags.BATH_LOW);
+            IsBathHigh = flags.HasFlag(Instrument220StatusFlags.BATH_HIGH);
+            IsWaterWorksShutDown = flags.HasFlag(Instrument220StatusFlags.WATER_WORKS_SHUT_DOWN);
+            IsWaterWorksDisabledByDTR = flags.HasFlag(Instrument220StatusFlags.WATER_WORKS_DISABLED);
+            IsPumpStarved = flags.HasFlag(Instrument220StatusFlags.PUMP_STARVED);
+            HasWaterWorksOverflow = flags.HasFlag(Instrument220StatusFlags.WATER_WORKS_OVERFLOW);
+            HasDoorOrCoverOpenFault = flags.HasFlag(Instrument220StatusFlags.COVER_OPEN_ERROR);
+            HasWaterTank1Fault_Error = flags.HasFlag(Instrument220StatusFlags.WATER_TANK1_FAULT);
+            HasWaterTank2Fault_Error = flags.HasFlag(Instrument220StatusFlags.WATER_TANK2_FAULT);
+            IsDegasPumpOff = flags.HasFlag(Instrument220StatusFlags.DEGAS_PUMP_OFF);
+            IsWaterLevelLow = flags.HasFlag(Instrument220StatusFlags.WATER_LEVEL_LOW);
+            IsStopSwitchPressed = flags.HasFlag(Instrument220StatusFlags.STOP_SWITCH);
+            AreMotorsDisabled = flags.HasFlag(Instrument220StatusFlags.MOTORS_DISABLED);
+            HasPowerBoardError = flags.HasFlag(Instrument220StatusFlags.POWER_BOARD_ERROR);
+            IsWaterTempLow = flags.HasFlag(Instrument220StatusFlags.WATER_TEMP_LOW);
+            IsWaterTempHigh = flags.HasFlag(Instrument220StatusFlags.WATER_TEMP_HIGH);
+            IsWaterNotDegassed = flags.HasFlag(Instrument220StatusFlags.WATER_NOT_DEGASSED);
+            IsWaterLevelHigh = flags.HasFlag(Instrument220StatusFlags.WATER_LEVEL_HIGH);
+            IsPowerBoardDisabledByDTR = flags.HasFlag(Instrument220StatusFlags.POWER_BOARD_DISABLED);
+            HasInterlockFault = flags.HasFlag(Instrument220StatusFlags.INTERLOCK_FAULT);
+            IsPowerBoardCommError = flags.HasFlag(Instrument220StatusFlags.POWER_BOARD_COMM_ERROR);
+            IsTempUnregulated = flags.HasFlag(Instrument220StatusFlags.TEMP_UNREGULATED);
+            HasTempControlFault = flags.HasFlag(Instrument220StatusFlags.TEMP_CONTROL_FAULT);
+            UsingTempDefaultSetpoint = flags.HasFlag(Instrument220StatusFlags.TEMP_SETPOINT_ERROR);
+        }
+
+        #region Bit interpretation properties
+        public bool IsDTROn
+        {
+            get { return _isDTROn; }
+            set { SetProperty(ref _isDTROn, value); }
+        }
+        public bool IsSupplyValveOn
+        {
+            get { return _isSupplyValveOn; }
+            set { SetProperty(ref _isSupplyValveOn, value); }
+        }
+        public bool IsWasteValveOn
+        {
+            get { return _isWasteValveOn; }
+            set { SetProperty(ref _isWasteValveOn, value); }
+        }
+        public bool IsBypassValveOn
+        {
+            get { return _isBypassValveOn; }
+            set { SetProperty(ref _isBypassValveOn, value); }
+        }
+        public bool IsUVOn
+        {
+            get { return _isUVOn; }
+            set { SetProperty(ref _isUVOn, value); }
+        }
+        public bool IsSupplyReservoirEmpty
+        {
+            get { return _isSupplyReservoirEmpty; }
+            set { SetProperty(ref _isSupplyReservoirEmpty, value); }
+        }
+        public bool IsWasteReservoirFull
+        {
+            get { return _isWasteReservoirFull; }
+            set { SetProperty(ref _isWasteReservoirFull, value); }
+        }
+        public bool IsUVIntensityLow
+        {
+            get { return _isUVIntensityLow; }
+            set { SetProperty(ref _isUVIntensityLow, value); }
+        }
+        public bool IsWaterPressureTooHigh
+        {
+            get { return _isWaterPressureTooHigh; }
+            set { SetProperty(ref _isWaterPressureTooHigh, value); }
+        }
+        public bool IsWaterPressureTooLow
+        {
+            get { return _isWaterPressureTooLow; }
+            set { SetProperty(ref _isWaterPressureTooLow, value); }
+        }
+        public bool IsHumidityHigh
+        {
+            get { return _isHumidityHigh; }
+            set { SetProperty(ref _isHumidityHigh, value); }
+        }
+        public bool IsCabinetTempHigh
+        {
+            get { return _isCabinetTempHigh; }
+            set { SetProperty(ref _isCabinetTempHigh, value); }
+        }
+        public bool IsCabinetTempLow
+        {
+            get { return _isCabinetTempLow; }
+            set { SetProperty(ref _isCabinetTempLow, value); }
+        }
+        public bool IsFlowRateLow
+        {
+            get { return _isFlowRateLow; }
+            set { SetProperty(ref _isFlowRateLow, value); }
+        }
+        public bool IsBathLow
+        {
+            get { return _isBathLow; }
+            set { SetProperty(ref _isBathLow, value); }
+        }
+        public bool IsBathHigh
+        {
+            get { return _isBathHigh; }
+            set { SetProperty(ref _isBathHigh, value); }
+        }
+        public bool IsWaterWorksShutDown
+        {
+            get { return _isWaterWorksShutDown; }
+            set { SetProperty(ref _isWaterWorksShutDown, value); }
+        }
+        public bool IsWaterWorksDisabledByDTR
+        {
+            get { return _isWaterWorksDisabledByDTR; }
+            set { SetProperty(ref _isWaterWorksDisabledByDTR, value); }
+        }
+        public bool IsPumpStarved
+        {
+            get { return _isPumpStarved; }
+            set { SetProperty(ref _isPumpStarved, value); }
+        }
+        public bool HasWaterWorksOverflow
+        {
+            get { return _hasWaterWorksOverflow; }
+            set { SetProperty(ref _hasWaterWorksOverflow, value); }
+        }
+        public bool HasDoorOrCoverOpenFault
+        {
+            get { return _hasDoorOrCoverOpenFault; }
+            set { SetProperty(ref _hasDoorOrCoverOpenFault, value); }
+        }
+        public bool HasWaterTank1Fault_Error
+        {
+            get { return _hasWaterTank1Fault_Error; }
+            set { SetProperty(ref _hasWaterTank1Fault_Error, value); }
+        }
+        public bool HasWaterTank2Fault_Error
+        {
+            get { return _hasWaterTank2Fault_Error; }
+            set { SetProperty(ref _hasWaterTank2Fault_Error, value); }
+        }
+        public bool IsDegasPumpOff
+        {
+            get { return _isDegasPumpOff; }
+            set { SetProperty(ref _isDegasPumpOff, value); }
+        }
+        public bool IsWaterLevelLow
+        {
+            get { return _isWaterLevelLow; }
+            set { SetProperty(ref _isWaterLevelLow, value); }
+        }
+        public bool IsStopSwitchPressed
+        {
+            get { return _isStopSwitchPressed; }
+            set { SetProperty(ref _isStopSwitchPressed, value); }
+        }
+        public bool AreMotorsDisabled
+        {
+            get { return _areMotorsDisabled; }
+            set { SetProperty(ref _areMotorsDisabled, value); }
+        }
+        public bool HasPowerBoardError
+        {
+            get { return _hasPowerBoardError; }
+            set { SetProperty(ref _hasPowerBoardError, value); }
+        }
+        public bool IsWaterTempLow
+        {
+            get { return _isWaterTempLow; }
+            set { SetProperty(ref _isWaterTempLow, value); }
+        }
+        public bool IsWaterTempHigh
+        {
+            get { return _isWaterTempHigh; }
+            set { SetProperty(ref _isWaterTempHigh, value); }
+        }
+        public bool IsWaterNotDegassed
+        {
+            get { return _isWaterNotDegassed; }
+            set { SetProperty(ref _isWaterNotDegassed, value); }
+        }
+        public bool IsWaterLevelHigh
+        {
+            get { return _isWaterLevelHigh; }
+            set { SetProperty(ref _isWaterLevelHigh, value); }
+        }
+        public bool IsPowerBoardDisabledByDTR
+        {
+            get { return _isPowerBoardDisabledByDTR; }
+            set { SetProperty(ref _isPowerBoardDisabledByDTR, value); }
+        }
+        public bool HasInterlockFault
+        {
+            get { return _hasInterlockFault; }
+            set { SetProperty(ref _hasInterlockFault, value); }
+        }
+        public bool IsPowerBoardCommError
+        {
+            get { return _hasPowerBoardCommError; }
+            set { SetProperty(ref _hasPowerBoardCommError, value); }
+        }
+        public bool IsTempUnregulated
+        {
+            get { return _isTempUnregulated; }
+            set { SetProperty(ref _isTempUnregulated, value); }
+        }
+        public bool HasTempControlFault
+        {
+            get { return _hasTempControlFault; }
+            set { SetProperty(ref _hasTempControlFault, value); }
+        }
+        public bool UsingTempDefaultSetpoint
+        {
+            get { return _usingTempDefaultSetpoint; }
+            set { SetProperty(ref _usingTempDefaultSetpoint, value); }
+        }
+        #endregion
+
+        private bool Can_QueryStatusCommand()
+        {
+			return this._instrumentStatus.AcousticsConnected;
+        }
+
+        private void AddMessageToTerminal(string message)
+        {
+            _terminalMessages.Add(message);
+
+            // Remove the oldest message to keep the size down on the observable collection.
+            while (_terminalMessages.Count > MAX_MESSAGES_TO_DISPLAY)
+            {
+                _terminalMessages.RemoveAt(0);
+            }
+            RaisePropertyChanged("TerminalMessages");
+        }
+
+        public bool ShowTimestamps { get; set; }
+
+        public DelegateCommand QueryStatusCommand { get; }
+        public DelegateCommand ClearTerminalCommand { get; }
+        public DelegateCommand CopyToClipboardCommand { get; }
+        public DelegateCommand SendMessageCommand { get; }
+        public DelegateCommand<bool?> ToggleDTRCommand { get; }
+        public DelegateCommand<MenuItem> FillInMessageCommand { get; }
+		public ObservableCollection<string> TerminalMessages
+		{
+			get { return _terminalMessages; }
+        }
+        public ObservableCollection<CommandInfo> CommandList
+        {
+            get { return _commandInfo; }
+        }
+		public CollectionViewSource MessagesViewSource { get; set; }
+		public CollectionViewSource CommandsViewSource { get; set; }
+
+
+        public bool AcousticConnectionStatus
+        {
+            get { return _acousticConnectionStatus; }
+            set
+            {
+                SetProperty(ref _acousticConnectionStatus, value);
+                SendMessageCommand.RaiseCanExecuteChanged();
+                QueryStatusCommand.RaiseCanExecuteChanged();
+            }
+        }
+
+
+        private SubscriptionToken _statusAcousticsConnectedChanged;
+
+		public void ActivateTab()
+		{
+			// Subscribe to changes in the instrument status so that we can enable/disable the UI appropriately.
+			AcousticConnectionStatus = _instrumentStatus.AcousticsConnected;
+			_statusAcousticsConnectedChanged = _eventAggregator.GetEvent<StatusAcousticsConnectedChanged>().Subscribe( connection => AcousticConnectionStatus = connection, ThreadOption.UIThread, true);
+			SendMessageCommand.RaiseCanExecuteChanged();
+			QueryStatusCommand.RaiseCanExecuteChanged();
+		}
+
+		public void DeactivateTab()
+		{
+            _eventAggregator.GetEvent<StatusAcousticsConnectedChanged>().Unsubscribe(_statusAcousticsConnectedChanged);
+		}
+	}
+}

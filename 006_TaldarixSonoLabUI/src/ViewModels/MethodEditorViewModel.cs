@@ -1,0 +1,11 @@
+using Prism.Commands;
+using Prism.Interactivity.InteractionRequest;
+using MethodEditor;
+using Taldarix.Common;
+using Taldarix.Common.Exceptions;
+using Taldarix.Common.Events;
+using Taldarix.Common.Interfaces;
+
+namespace Taldarix.SonoLab.UI.ViewModels
+{
+}

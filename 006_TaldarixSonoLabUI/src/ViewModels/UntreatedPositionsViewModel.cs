@@ -1,0 +1,228 @@
+using Taldarix.Common;
+using Taldarix.Common.Exceptions;
+using Taldarix.Common.Interfaces;
+using Taldarix.SonoLab.MethodManager;
+using Prism.Commands;
+using System;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+using WillNotRunReason = Taldarix.SonoLab.MethodManager.MethodWillNotRunReason;
+
+namespace Taldarix.SonoLab.UI.ViewModels
+{
+    public class UntreatedPositionsViewModel : DialogViewModelBase
+    {
+        public enum UserReviewChoice
+        {
+            ReviewInProgress = -1,
+            ContinueWithUntreatedPositions,
+            EditPositionRestrictions,
+            RescanTags
+        }
+
+        private const string NO_METHOD_SELECTED_WARNING = "No method selected.";
+
+        private const string ILLEGAL_POSITION_RESTRICTION_SYNTAX_WARNING = "Positions-to-treat has syntax error.";
+        private const string POSITION_RESTRICTIONS_OUT_OF_RANGE_WARNING = "Positions-to-treat contain positions out of range for the given plate and method.";
+        private const string ALL_POSITIONS_ELIMINATED_BY_RESTRICTIONS_WARNING = "Positions-to-treat have eliminated all method positions.";
+        private const string ALL_POSITIONS_ELIMINATED_BY_SKIPPED_TAGS_WARNING = "Skipped RFIDs have eliminated all method positions.";
+        private const string ALL_POSITIONS_ELIMINATED_BY_COMBO_WARNING = "Positions-to-treat and skipped RFIDs have eliminated all method positions.";
+        private const string ALL_SCAN_STEPS_ELIMINATED_WARNING = "Method will not run: skipped RFIDs have eliminated all scan steps.";
+
+        private const string METHOD_WILL_NOT_RUN_TITLE = "Method Will Not Run";
+        private const string SOME_POSITIONS_UNTREATED_TITLE = "Some Positions Will Not Be Treated";
+
+        private readonly ILogger _logger = LoggerManager.GetLogger();
+        private IInstrumentStatus _instrumentStatus;
+        private ICurrentMethodManager _currentMethodManager;
+        private IPositionsManager _positionsManager;
+        private IMethodParser _methodParser;
+        private IMethodWillRunChecker _methodWillRunChecker;
+        private string _positionRestrictions;
+        private MethodWillNotRunReason _methodWillNotRunReason = WillNotRunReason.Error; 
+
+
+        public UntreatedPositionsViewModel(IInstrumentStatus instrumentStatus,
+            ICurrentMethodManager currentMethodManager,
+            IPositionsManager positionsManager,
+            IMethodParser methodParser,
+            IMethodWillRunChecker methodWillRunChecker,
+            string positionRestrictions,
+            bool tagsWereSkipped)
+        {
+            _instrumentStatus = instrumentStatus;
+            _currentMethodManager = currentMethodManager;
+            _positionsManager = positionsManager;
+            _methodParser = methodParser;
+            _methodWillRunChecker = methodWillRunChecker;
+            _positionRestrictions = positionRestrictions;
+
+            ExceptionHandler.ExecuteAndLogException(() =>
+            {
+                CheckIfMethodWillNotRun();
+
+                TagsWereSkipped = tagsWereSkipped ? Visibility.Visible : Visibility.Collapsed;
+                ReviewResult = UserReviewChoice.ReviewInProgress;
+
+                CloseCommand = new DelegateCommand(Exec_Close);
+                EditPositionRestrictionsCommand = new DelegateCommand(Exec_EditPositionRestrictionsCommand, () => _instrumentStatus.CurrentMethodState.IsntExecuting());
+                RescanTagsCommand = new DelegateCommand(Exec_RescanTagsCommand, () => _instrumentStatus.CurrentMethodState.IsntExecuting());
+
+                _eventAggregator.GetEvent<Events.MethodStateChanged>().Subscribe(HandleMethodStateChanged);
+                _eventAggregator.GetEvent<Events.PositionRestrictionsChanged>().Subscribe(HandlePositionRestrictionsChanged);
+
+                UpdateUI();
+            }, _logger);
+        }
+
+        private void CheckIfMethodWillNotRun()
+        {
+            _methodWillNotRunReason = _methodWillRunChecker.CheckIfMethodWillRun();
+        }
+
+        private void HandlePositionRestrictionsChanged(string newRestrictions)
+        {
+            _methodWillNotRunReason = WillNotRunReason.Error;
+
+            CheckIfMethodWillNotRun();
+            UpdateUI();
+        }
+
+
+        private void HandleMethodStateChanged(MethodState c)
+        {
+            _methodWillNotRunReason = WillNotRunReason.Error;
+
+            CheckIfMethodWillNotRun();
+            UpdateUI();
+        }
+
+        protected override void UpdateUI()
+        {
+            RaisePropertyChanged("DialogTitle");
+            RaisePropertyChanged("PositionsToTreat");
+            RaisePropertyChanged("SkippedTags");
+            RaisePropertyChanged("TagsWereSkipped");
+            RaisePropertyChanged("HasPositionRestrictions");
+            RaisePropertyChanged("MethodWillNotRunVisible");
+            RaisePropertyChanged("MethodWillNotRunReason");
+            EditPositionRestrictionsCommand.RaiseCanExecuteChanged();
+            RescanTagsCommand.RaiseCanExecuteChanged();
+        }
+
+        public bool MethodWillNotRunVisible =>(_currentMethodManager.CurrentMethod == null) ||
+                                                _methodWillNotRunReason switch
+                                                {
+                                                    WillNotRunReason.None => false,
+                                                    WillNotRunReason.SkippedTagsMethodError => false,
+                                                    _ => true
+                                                };
+
+        public string MethodWillNotRunReason => _currentMethodManager.CurrentMethod == null
+            ? NO_METHOD_SELECTED_WARNING
+            : _methodWillNotRunReason switch
+            {
+                WillNotRunReason.PositionRestrictionsMethodError => ILLEGAL_POSITION_RESTRICTION_SYNTAX_WARNING,
+                WillNotRunReason.PositionRestrictionsOutOfRange => POSITION_RESTRICTIONS_OUT_OF_RANGE_WARNING,
+                WillNotRunReason.PositionRestrictionsEliminateAllMethodPositions => ALL_POSITIONS_ELIMINATED_BY_RESTRICTIONS_WARNING,
+                WillNotRunReason.SkippedTagsEliminateAllMethodPositions => ALL_POSITIONS_ELIMINATED_BY_SKIPPED_TAGS_WARNING,
+                WillNotRunReason.BothRestrictionsEliminateAllMethodPositions => ALL_POSITIONS_ELIMINATED_BY_COMBO_WARNING,
+                WillNotRunReason.SkippedTagsMethodWithAllVibrateSteps => ALL_SCAN_STEPS_ELIMINATED_WARNING,
+                WillNotRunReason.SkippedTagsOtherMethodError => _methodWillRunChecker.LastParseCodeDescription,
+                _ => string.Empty
+            };
+
+        public Visibility HasPositionsRestrictions => string.IsNullOrEmpty(_positionRestrictions) ? Visibility.Collapsed : Visibility.Visible;
+
+        public string PositionsToTreat => "Positions to Treat: " + _positionRestrictions;
+
+        public string DialogTitle => _currentMethodManager.CurrentMethod == null
+            ? METHOD_WILL_NOT_RUN_TITLE   
+            : 
+          _methodWillNotRunReason switch
+          {
+              WillNotRunReason.Error => SOME_POSITIONS_UNTREATED_TITLE,
+              WillNotRunReason.PositionRestrictionsMethodError => METHOD_WILL_NOT_RUN_TITLE,
+              WillNotRunReason.PositionRestrictionsOutOfRange => METHOD_WILL_NOT_RUN_TITLE,
+              WillNotRunReason.PositionRestrictionsEliminateAllMethodPositions => METHOD_WILL_NOT_RUN_TITLE,
+              WillNotRunReason.SkippedTagsEliminateAllMethodPositions => METHOD_WILL_NOT_RUN_TITLE,
+              WillNotRunReason.BothRestrictionsEliminateAllMethodPositions => METHOD_WILL_NOT_RUN_TITLE,
+              WillNotRunReason.SkippedTagsMethodWithAllVibrateSteps => METHOD_WILL_NOT_RUN_TITLE,
+              WillNotRunReason.SkippedTagsOtherMethodError => METHOD_WILL_NOT_RUN_TITLE,
+              _ =>  SOME_POSITIONS_UNTREATED_TITLE
+          };
+
+
+        private RFIDScanLevel GetScanLevel()
+        {
+            var scanLevel = RFIDScanLevel.None;
+            var plate = (Plate)_currentMethodManager.CurrentHolder;
+            if (plate != null && plate.RequiresIPValidation)
+                scanLevel = plate.RFIDScanLevel;
+            return scanLevel;
+        }
+
+        public Visibility TagsWereSkipped { get; private set; }
+
+        public string SkippedTags
+        {
+            get
+            {
+                var scanLevel = GetScanLevel();
+
+                var sb = new StringBuilder("Positions Skipped: ");
+                foreach (HolderPosition p in _positionsManager.GetSkippedTags())
+                {
+                    switch (scanLevel)
+                    {
+                        case RFIDScanLevel.WellIP:
+                            sb.Append(string.Format("{0} ", p));
+                            break;
+                        case RFIDScanLevel.PlateIP:
+                            sb.Append(string.Format("{0} ", p.GetColumnNumber()));
+                            break;
+                        case RFIDScanLevel.TubeID:
+                            sb.Append(string.Format("{0} ", p));
+                            break;
+                        case RFIDScanLevel.None:
+                            break;
+                        default:
+                            break;
+                    }
+                }
+
+                return sb.ToString().TrimEnd(new char[] { });
+            }
+        }
+
+        public UserReviewChoice ReviewResult { get; private set; }
+
+        public DelegateCommand CloseCommand { get; private set; }
+
+        private void Exec_Close()
+        {
+            ReviewResult = UserReviewChoice.ContinueWithUntreatedPositions;
+            DialogResult = true;
+            RequestClose();
+        }
+
+        public DelegateCommand EditPositionRestrictionsCommand { get; private set; }
+
+        private void Exec_EditPositionRestrictionsCommand()
+        {
+            ReviewResult = UserReviewChoice.EditPositionRestrictions;
+            DialogResult = true;
+            RequestClose();
+        }
+
+        public DelegateCommand RescanTagsCommand { get; private set; }
+
+        private void Exec_RescanTagsCommand()
+        {
+            ReviewResult = UserReviewChoice.RescanTags;
+            DialogResult = true;
+            RequestClose();
+        }
+    }
+}

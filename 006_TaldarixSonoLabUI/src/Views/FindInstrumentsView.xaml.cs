@@ -1,0 +1,40 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using Taldarix.SonoLab.UI.ViewModels;
+
+namespace Taldarix.SonoLab.UI.Views
+{
+    /// <summary>
+    /// Interaction logic for FindInstrumentsView.xaml
+    /// </summary>
+    public partial class FindInstrumentsView : UserControl
+    {
+        private FindInstrumentsViewModel _viewModel;
+
+        public FindInstrumentsView()
+        {
+            InitializeComponent();
+
+            this.DataContextChanged += ClusterSettings_DataContextChanged;
+        }
+
+        private void OnControlLoaded(object sender, RoutedEventArgs e)
+        {
+            if (!System.ComponentModel.DesignerProperties.GetIsInDesignMode(this))
+            {
+                this.Dispatcher.BeginInvoke((System.Action)(() => ((FindInstrumentsViewModel)this.DataContext).PopulateDiscoveredInstruments()), System.Windows.Threading.DispatcherPriority.ContextIdle, null);
+            }
+        }
+
+        private void ClusterSettings_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            _viewModel = DataContext as FindInstrumentsViewModel;
+        }
+
+        private void DataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            _viewModel.SelectionChanged();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Taldarix.MotionController
+{
+  public enum ConversionType
+  {
+      Distance,
+      Speed,
+      AccelOrDecel,
+  }
+}

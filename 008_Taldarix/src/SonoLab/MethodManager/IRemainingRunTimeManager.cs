@@ -1,0 +1,11 @@
+namespace Taldarix.SonoLab.MethodManager
+{
+    public interface IRemainingRunTimeManager
+    {  
+        long RemainingRunTime { get; }
+
+        void Enable();
+
+        void Disable();
+    }
+}

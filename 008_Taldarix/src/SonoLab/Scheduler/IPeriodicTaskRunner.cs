@@ -1,0 +1,7 @@
+namespace Taldarix.SonoLab.Scheduler
+{
+    public interface IPeriodicTaskRunner
+    {
+        void Run(bool run);
+    }
+}

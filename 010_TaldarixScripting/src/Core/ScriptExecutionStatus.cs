@@ -1,0 +1,12 @@
+namespace Taldarix.Scripting.Core
+{
+	public enum ScriptExecutionStatus
+	{
+		Unknown,
+		Executing,
+		Failed,
+		Succeeded,
+		Aborted,
+		SystemExit
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Taldarix.SonoLab.APIClient
+{
+    public class ReplyEventArgs : EventArgs
+    {
+        public Request Request { get; private set; }
+        public Reply Reply { get; private set; }
+        public ReplyEventArgs(Request req, Reply rep)
+        {
+            Request = req;
+            Reply = rep;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Taldarix.SonoLab.APIClient
+{
+    public enum RetryLevel
+    {
+        Low = 1,
+        High = 2
+    }
+}

@@ -1,0 +1,12 @@
+namespace Taldarix.SonoLab.APIClient
+{
+    public enum WaterState
+    {
+        Off,
+        AdjustingWaterLevel,
+        Circulating,
+        Draining,
+        Error,
+        WaitingForManualFill
+    };
+}
