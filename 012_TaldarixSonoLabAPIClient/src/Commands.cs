@@ -153,7 +153,7 @@ namespace Taldarix.SonoLab.APIClient {
         /// </summary>
         /// <returns>The reply from the resume method request</returns>
         public static Reply ResumeMethod() {
-            return Command.BasicRequest(RequestType.ResumeMethod);
+            return Command.BasicRequest(RequestType.ResumeMethods);
         }
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace Taldarix.SonoLab.APIClient {
         /// </summary>
         /// <returns>The reply from the pause method request</returns>
         public static Reply PauseMethod() {
-            return Command.BasicRequest(RequestType.PauseMethod);
+            return Command.BasicRequest(RequestType.PauseMethods);
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace Taldarix.SonoLab.APIClient {
         /// </summary>
         /// <returns>The reply from the abort method request</returns>
         public static Reply AbortMethod() {
-            return Command.BasicRequest(RequestType.AbortMethod);
+            return Command.BasicRequest(RequestType.AbortMethods);
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace Taldarix.SonoLab.APIClient {
         /// </summary>
         /// <returns>The reply from the move load request</returns>
         public static Reply MoveLoad() {
-            return Command.BasicRequest(RequestType.MoveLoad);
+            return Command.BasicRequest(RequestType.MoveToLoadPosition);
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace Taldarix.SonoLab.APIClient {
         /// </summary>
         /// <returns>The reply from the move center request</returns>
         public static Reply MoveCenter() {
-            return Command.BasicRequest(RequestType.MoveCenter);
+            return Command.BasicRequest(RequestType.MoveToRestPosition);
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace Taldarix.SonoLab.APIClient {
         /// </summary>
         /// <returns>The reply from the move service request</returns>
         public static Reply MoveService() {
-            return Command.BasicRequest(RequestType.MoveService);
+            return Command.BasicRequest(RequestType.MoveToServicePosition);
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace Taldarix.SonoLab.APIClient {
         /// </summary>
         /// <returns>The reply from the move start request</returns>
         public static Reply MoveStart() {
-            return Command.BasicRequest(RequestType.MoveStart);
+            return Command.BasicRequest(RequestType.MoveToProcessPosition);
         }
 
         /// <summary>
@@ -223,7 +223,7 @@ namespace Taldarix.SonoLab.APIClient {
         /// </summary>
         /// <returns>The reply from the move RFID scan request</returns>
         public static Reply MoveRFIDScan() {
-            return Command.BasicRequest(RequestType.MoveRFIDScan);
+            return Command.BasicRequest(RequestType.MoveToCarouselPosition);
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace Taldarix.SonoLab.APIClient {
         /// </summary>
         /// <returns>The reply from the circulate water request</returns>
         public static Reply CirculateWater() {
-            return Command.BasicRequest(RequestType.CirculateWater);
+            return Command.BasicRequest(RequestType.CirculateBath);
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace Taldarix.SonoLab.APIClient {
         /// </summary>
         /// <returns>The reply from the drain water request</returns>
         public static Reply DrainWater() {
-            return Command.BasicRequest(RequestType.DrainWater);
+            return Command.BasicRequest(RequestType.DrainBath);
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace Taldarix.SonoLab.APIClient {
         /// <param name="isEnabled">Whether the autofill should be enabled</param>
         /// <returns>The reply from the autofill control request</returns>
         public static Reply AutoFillEnabled(bool isEnabled) {
-            return Command.ParameterizedRequest(RequestType.AutoFillEnabled, ArgHelper.Arg(isEnabled));
+            return Command.ParameterizedRequest(RequestType.SetAutoFillEnable, ArgHelper.Arg(isEnabled));
         }
 
         /// <summary>
@@ -283,7 +283,7 @@ namespace Taldarix.SonoLab.APIClient {
         /// <param name="isEnabled">Whether the scheduled sample processing should be enabled</param>
         /// <returns>The reply from the scheduled samples control request</returns>
         public static Reply ScheduleEnabled(bool isEnabled) {
-            return Command.ParameterizedRequest(RequestType.ScheduleEnabled, ArgHelper.Arg(isEnabled));
+            return Command.ParameterizedRequest(RequestType.SetScheduleEnable, ArgHelper.Arg(isEnabled));
         }
 
         /// <summary>
@@ -305,7 +305,7 @@ namespace Taldarix.SonoLab.APIClient {
         /// <param name="isOpen">Whether the downholder should be open or close</param>
         /// <returns>The reply from the downholder request</returns>
         public static Reply DownholderControl(bool isOpen) {
-            return Command.ParameterizedRequest(RequestType.Downholder, ArgHelper.Arg(isOpen));
+            return Command.ParameterizedRequest(RequestType.DownholderControl, ArgHelper.Arg(isOpen));
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-namespace Taldarix.SonoLab.APIClient
+namespace Taldarix.SonoLab.APIClient.Interfaces
 {
     public class DeviceStatus
     {
@@ -35,6 +35,12 @@ namespace Taldarix.SonoLab.APIClient
         public string RFIDLotNumber { get; set; }
         public int DegasTimeRemaining { get; set; }
         public float TemperatureSetpoint { get; set; }
+        public MoveResult LastMoveResult { get; set; }
+        public WaterAdjustResult LastWaterAdjustResult { get; set; }
+        public string Messages { get; set; }
+        public string ActivityType { get; set; }
+        public string ActivityState { get; set; }
+        public string ActivityOrigin { get; set; }
 
         public string MethodStateText => MethodState.ToString();
         public string WaterStateText => WaterState.ToString();

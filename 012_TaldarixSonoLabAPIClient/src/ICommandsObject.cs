@@ -1,9 +1,15 @@
-namespace Taldarix.SonoLab.APIClient
+using System;
+
+namespace Taldarix.SonoLab.APIClient.Interfaces
 {
     public interface ICommandsObject
     {
         string IPAddress { get; set; }
         ushort Port { get; set; }
+        bool MultipleRequestsPerConnection { get; set; }
+
+        event EventHandler<RequestEventArgs> BeforeRequest;
+        event EventHandler<ReplyEventArgs> AfterReply;
 
         Reply AbortMethod();
         Reply Connect();
@@ -37,5 +43,8 @@ namespace Taldarix.SonoLab.APIClient
         Reply DownholderControl(bool isOpen);
         Reply GetDownholderIsOpen();
         Reply GetDownholderIsPlatePresent();
+        Reply WaitUntilMethodIsDone(Action waitFunction = null, bool returnIfPaused = false);
+        Reply WaitUntilWaterAdjustIsDone(Action waitFunction = null);
+        Reply WaitUntilMoveIsDone(Action waitFunction = null);
     }
 }

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace Taldarix.SonoLab.APIClient
+namespace Taldarix.SonoLab.APIClient.Interfaces
 {
     public enum MethodState
     {
@@ -47,6 +47,17 @@ namespace Taldarix.SonoLab.APIClient
         [Description("Cancelled")]
         Cancelled,
         [Description("Unknown")]
-        Unknown
+        Unknown,
+        // Names the server maps its own method states to (008 DeviceStatusManager); same values as above
+        [Description("Idle")]
+        IDLE = Idle,
+        [Description("Idle")]
+        READY = Idle,
+        [Description("Paused")]
+        STOPPED = Paused,
+        [Description("Pause Requested")]
+        Pausing = PauseRequested,
+        [Description("Pause Requested")]
+        DelayedPauseRequested = PauseRequested
     }
 }

@@ -1,4 +1,4 @@
-namespace Taldarix.SonoLab.APIClient
+namespace Taldarix.SonoLab.APIClient.Interfaces
 {
     public class Reply
     {

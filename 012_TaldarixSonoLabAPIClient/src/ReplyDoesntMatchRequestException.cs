@@ -1,4 +1,5 @@
 using System;
+using Taldarix.SonoLab.APIClient.Interfaces;
 
 namespace Taldarix.SonoLab.APIClient
 {

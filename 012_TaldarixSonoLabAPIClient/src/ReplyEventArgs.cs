@@ -1,6 +1,6 @@
 using System;
 
-namespace Taldarix.SonoLab.APIClient
+namespace Taldarix.SonoLab.APIClient.Interfaces
 {
     public class ReplyEventArgs : EventArgs
     {

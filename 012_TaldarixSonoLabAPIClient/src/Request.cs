@@ -1,6 +1,6 @@
 using System;
 
-namespace Taldarix.SonoLab.APIClient
+namespace Taldarix.SonoLab.APIClient.Interfaces
 {
     public class Request
     {
@@ -26,7 +26,7 @@ namespace Taldarix.SonoLab.APIClient
             RequestType result;
             if (!Enum.TryParse(RequestType, out result))
             {
-                result = APIClient.RequestType.Invalid;
+                result = Interfaces.RequestType.Invalid;
             }
 
             return result;

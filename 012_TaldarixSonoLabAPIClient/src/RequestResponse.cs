@@ -71,7 +71,7 @@ namespace Taldarix.SonoLab.APIClient {
             // If our message contains multiple messages then split it up and return the 
             // first message and save the rest for the next read
             string messageString;
-            int endIdx = tempString.IndexOf(_endOfMessageString);
+            int endIdx = tempString.IndexOf(_endOfMessageString, StringComparison.Ordinal);
             if (endIdx == -1)
             {
                 // none or 1 messages read

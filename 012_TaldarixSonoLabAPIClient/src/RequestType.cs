@@ -1,4 +1,4 @@
-namespace Taldarix.SonoLab.APIClient
+namespace Taldarix.SonoLab.APIClient.Interfaces
 {
     public enum RequestType
     {
@@ -14,25 +14,28 @@ namespace Taldarix.SonoLab.APIClient
         GetDeviceStatus = 7,
         LoadMethod = 8,
         RunMethod = 9,
-        ResumeMethod = 10,
-        PauseMethod = 11,
-        AbortMethod = 12,
+        ResumeMethods = 10,
+        PauseMethods = 11,
+        AbortMethods = 12,
         MoveHome = 13,
-        MoveLoad = 14,
-        MoveCenter = 15,
-        MoveService = 16,
-        MoveStart = 17,
-        MoveRFIDScan = 18,
+        MoveToLoadPosition = 14,
+        MoveToRestPosition = 15,
+        MoveToServicePosition = 16,
+        MoveToProcessPosition = 17,
+        MoveToCarouselPosition = 18,
         AdjustWaterLevel = 19,
         StopWater = 20,
         CoverControl = 21,
-        CirculateWater = 22,
-        DrainWater = 23,
-        AutoFillEnabled = 24,
-        ScheduleEnabled = 25,
+        CirculateBath = 22,
+        DrainBath = 23,
+        SetAutoFillEnable = 24,
+        SetScheduleEnable = 25,
         Execute = 26,
         DownholderControl = 27,
         GetDownholderIsOpen = 28,
-        GetDownholderIsPlatePresent = 29
+        GetDownholderIsPlatePresent = 29,
+        // Names the server uses for the two values above that are not request names
+        unknown = Invalid,
+        Undefined = Unknown
     }
 }

@@ -2,6 +2,7 @@ namespace Taldarix.SonoLab.APIClient
 {
     public enum RetryLevel
     {
+        None = 0,
         Low = 1,
         High = 2
     }

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace Taldarix.SonoLab.APIClient
+namespace Taldarix.SonoLab.APIClient.Interfaces
 {
     public enum StatusCode
     {
@@ -137,6 +137,133 @@ namespace Taldarix.SonoLab.APIClient
         [Description("Cannot run method: User needs to manually scan tags with handheld RFID")]
         MethodRequiresHandheldRFIDScanning = 164,
         [Description("Invalid positions-to-treat: All positions have been eliminated")]
-        AllPositionsEliminatedByRestrictions = 165
+        AllPositionsEliminatedByRestrictions = 165,
+        [Description("Cannot run method: water level sensor is not working")]
+        ReplyError_BadLevelSensorOnProcessStart = 166,
+        [Description("Request not allowed in the current state")]
+        ReplyError_BadRequestState = 167,
+        [Description("Method state cannot be changed now")]
+        ReplyError_CantChangeMethodState = 168,
+        [Description("No holder selected")]
+        ReplyError_NoHolderSelected = 169,
+        [Description("Failed to update the schedule or settings")]
+        ReplyError_ScheduleUpdateError = 170,
+        [Description("User authorization failure")]
+        UserAuthorizationFailure = 171,
+        [Description("Plate is not fully scanned")]
+        IncompleteScan = 172,
+        [Description("Operator tags are missing")]
+        MissingOperatorTags = 173,
+        [Description("Niclet is broken")]
+        NicletIsBroken = 174,
+        [Description("Niclets expected")]
+        NicletsExpected = 175,
+        [Description("Soft wells are empty")]
+        EmptySoftWells = 176,
+        [Description("Success, but some data is corrupt")]
+        APIWarning_OkayButDataCorrupt = 1,
+
+        // Names the server (008 APIServer) uses for the codes above; same values, so the client reads them
+        [Description("Success")]
+        Ok = Success,
+        [Description("Incorrect command arguments: expected boolean")]
+        InvalidNumArgBoolean = IncorrectCommandArgumentsExpectedBool,
+        [Description("Wrong number of command arguments: expected single string")]
+        InvalidNumArgString = IncorrectCommandArgsExpectedSingleString,
+        [Description("Incorrect command arguments: string must not be empty")]
+        EmptyStringNotAllowed = IncorrectCommandArgumentsStringIsEmpty,
+        [Description("Invalid positions-to-treat syntax")]
+        InvalidPositionSyntax = IllegalPositionRestrictionsSyntax,
+        [Description("Invalid positions-to-treat syntax")]
+        HolderPositionParse = IllegalPositionRestrictionsSyntax,
+        [Description("Invalid positions-to-treat: position(s) out of range")]
+        HolderPositionInMethod = PositionOutOfRange,
+        HolderPositionRegionSupported = IncorrectCommandArgumentsForMethodWithScanSteps,
+        HolderPositionSingleValue = IncorrectCommandArgumentsForMethodWithoutScanSteps,
+        HolderPositionInvalid = IncorrectCommandArgumentsForPointTransducerMethod,
+        [Description("Unsupported Request Received")]
+        ReplyError_BadRequestSyntax = UnsupportedRequestReceived,
+        [Description("Invalid arguments")]
+        ReplyError_InvalidRequestArgumentCount = InvalidArguments,
+        [Description("Invalid Request Received")]
+        ReplyError_IllegalCommandFormat = InvalidRequest,
+        [Description("Cover not supported")]
+        ReplyError_UnsupportedCommand = CoverNotSupported,
+        [Description("API is not connected. Please send Connect command first")]
+        ReplyError_InstrumentNotInRemoteMode = ApiNotConnected,
+        [Description("Failed to change DegasPumpControl state")]
+        ReplyError_DegasPumpError = FailureToControlDegasPump,
+        [Description("Failed to change LightControl state")]
+        ReplyError_LightControlError = FailureToControlLight,
+        [Description("Cannot perform action: Method is running")]
+        ReplyError_SetMethodWhenMethodRunning = MethodIsAlreadyRunning,
+        [Description("Failure to run method")]
+        ReplyError_CouldNotRunMethod = FailureToRunMethod,
+        [Description("Failure to pause method")]
+        ReplyError_PauseMethodError = FailureToPauseMethod,
+        [Description("Failure to resume method")]
+        ReplyError_ResumeMethodError = FailureToResumeMethod,
+        [Description("Failure to abort method")]
+        ReplyError_AbortMethodError = FailureToAbortMethod,
+        [Description("Method is not in a Paused state. Please Pause method first")]
+        ReplyError_ResumeNotPaused = MethodIsNotPaused,
+        [Description("Failure to load method")]
+        ReplyError_MethodDoesNotMatchConfiguration = FailureToLoadMethod,
+        [Description("Failure to move to Home position")]
+        ReplyError_MoveHomeError = FailureToMoveHome,
+        [Description("Instrument is not connected")]
+        ReplyError_NoApiConnection = InstrumentNotConnected,
+        [Description("Instrument is not Homed")]
+        ReplyError_NotHomed = InstrumentNotHomed,
+        [Description("Failure to set OverrideDegas")]
+        ReplyError_OverrideDegasError = FailureToSetOverrideDegas,
+        [Description("Failure to set OverrideTemp")]
+        ReplyError_OverrideTempError = FailureToSetOverrideTemp,
+        [Description("Failure to control cover")]
+        ReplyError_CoverControlError = FailureToCoverControl,
+        [Description("Failure to get list of methods")]
+        ReplyError_GetMethodsError = FailureToGetMethodsList,
+        [Description("Cannot load Method. Method not found")]
+        ReplyError_MethodDoesNotExist = MethodNotFound,
+        [Description("Request unavailable because instrument is in motion")]
+        ReplyError_InMotion = InstrumentInMotion,
+        [Description("Failure to move to specified position")]
+        ReplyError_InstrumentLocationError = FailureToMoveToPosition,
+        [Description("Request unavailable because method is running")]
+        ReplyError_ActivityInProgress = RequestUnavailableWhileRunningMethod,
+        [Description("Unsupported instrument location")]
+        ReplyError_UnsupportedInstrumentLocation = UnsupportedInstrumentLocation,
+        [Description("No AFA treatment found")]
+        ReplyError_MethodCantRunNoAFA = NoAFAFound,
+        [Description("No method selected")]
+        ReplyError_NoMethodSelected = NoMethodSelected,
+        [Description("Failure while processing request")]
+        ReplyError_ServerFault = FailureProcessingRequest,
+        [Description("An critical system failure occurred.  See SonoLab error message.")]
+        ReplyError_CriticalErrorPresent = CriticalError,
+        [Description("Cannot perform action: Still processing previous water adjustment")]
+        ReplyError_InWaterLevelChange = WaterAdjustmentInProgress,
+        [Description("Cannot perform water adjustment.\nCheck waste and supply reservoirs")]
+        ReplyError_ReservoirEmpty = WaterAdjustmentProhibited,
+        [Description("Cannot perform water drain.\nWaste reservoir is full")]
+        ReplyError_ReservoirFull = WaterDrainProhibited,
+        [Description("Method requires RFID validation but RFID is not supported on this instrument")]
+        ReplyError_ActivateHandheldReaderInvalid = RFIDNotSupported,
+        [Description("Cannot run method: method is invalid")]
+        ReplyError_MethodIsNotValid = MethodNotValid,
+        [Description("User needs to manually fill water bath to continue")]
+        ReplyError_NeedsFill = ManualFillRequired,
+        [Description("No downholder is connected")]
+        ReplyError_NotSupportedOnThisInstrument = DownholderNotFound,
+        [Description("Operation unsupported on this instrument")]
+        ReplyError_UnsupportedInstrumentFunction = UnsupportedInstrumentOperation,
+        [Description("Operation unsupported on this instrument")]
+        ReplyError_UnsupportedInstrumentFeature = UnsupportedInstrumentOperation,
+        [Description("Operation unsupported on this instrument")]
+        ReplyError_CirculateNotSupported = UnsupportedInstrumentOperation,
+        [Description("Barcoding is enabled; method must be run from instrument")]
+        ReplyError_ReaderInUse = CannotRunMethodViaAPIBarcodingEnabled,
+        [Description("Cannot run method: User needs to manually scan tags with handheld RFID")]
+        ReplyError_HandheldNeededButNotActive = MethodRequiresHandheldRFIDScanning
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
+using Taldarix.SonoLab.APIClient.Interfaces;
 
 namespace Taldarix.SonoLab.APIClient
 {

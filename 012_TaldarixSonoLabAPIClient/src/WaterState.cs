@@ -1,4 +1,4 @@
-namespace Taldarix.SonoLab.APIClient
+namespace Taldarix.SonoLab.APIClient.Interfaces
 {
     public enum WaterState
     {
@@ -7,6 +7,13 @@ namespace Taldarix.SonoLab.APIClient
         Circulating,
         Draining,
         Error,
-        WaitingForManualFill
+        WaitingForManualFill,
+        // Names the server (008 DeviceStatusManager) reports the water flow state with
+        UNAVAILABLE,
+        UNKNOWN,
+        ADJUSTING = AdjustingWaterLevel,
+        SATISFIED = Circulating,
+        ERROR = Error,
+        MANUAL_WATER_FILL = WaitingForManualFill
     };
 }

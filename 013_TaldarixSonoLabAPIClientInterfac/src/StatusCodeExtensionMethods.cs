@@ -1,4 +1,3 @@
-using Taldarix.SonoLab.ServiceInterface.Responses;
 
 namespace Taldarix.SonoLab.APIClient.Interfaces
 {
