@@ -11,7 +11,7 @@ namespace Taldarix.RFIDManager
     public partial class ABxProtocolSerial : AbxProtocolBase, IAbxProtocolIO
     {
         #region fields
-        private InstrumentCommSerial _instrumentComm = new InstrumentCommSerial();
+        private InstrumentComm _instrumentComm = new InstrumentComm();
         private bool _portInitialized = false;
         private bool _portOpen = false;
 
@@ -139,8 +139,8 @@ namespace Taldarix.RFIDManager
                     {
                         throw new SonoLabRFIDException($"Failed to {operation}")
                         {
-                            RFIDCommError = CommError.DataTransferError,
-                            RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnectedError
+                            RFIDCommError = CommError.ReceiveError,
+                            RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnected
                         };
                     }
             }
@@ -307,8 +307,8 @@ namespace Taldarix.RFIDManager
             {
                 throw new SonoLabRFIDException("Failed to read tag ID")
                 {
-                    RFIDCommError = CommError.DataTransferError,
-                    RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnectedError
+                    RFIDCommError = CommError.ReceiveError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnected
                 };
             }
 
@@ -389,8 +389,8 @@ namespace Taldarix.RFIDManager
             {
                 throw new SonoLabRFIDException("Failed to read tag ID: " + AbxProtocolUtils.AbxError(readResponse[5]))
                 {
-                    RFIDCommError = CommError.ScannerError,
-                    RFIDError = SonoLabRFIDException.RFIDErrorType.CommFailed
+                    RFIDCommError = CommError.ReplyError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure
                 };
             }
 
@@ -399,8 +399,8 @@ namespace Taldarix.RFIDManager
             {
                 throw new SonoLabRFIDException($"Timed out while trying to read RFID tag ID: {readResponse.Length} total bytes read.")
                 {
-                    RFIDCommError = CommError.DataTransferTimeout,
-                    RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnectedError
+                    RFIDCommError = CommError.Timeout,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnected
                 };
             }
 
@@ -409,8 +409,8 @@ namespace Taldarix.RFIDManager
             {
                 throw new SonoLabRFIDException("Failed to read tag ID")
                 {
-                    RFIDCommError = CommError.DataTransferError,
-                    RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnectedError
+                    RFIDCommError = CommError.ReceiveError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnected
                 };
             }
 
@@ -469,8 +469,8 @@ namespace Taldarix.RFIDManager
                 {
                     throw new SonoLabRFIDException("Failed to write tag Info")
                     {
-                        RFIDCommError = CommError.DataTransferError,
-                        RFIDError = SonoLabRFIDException.RFIDErrorType.WriteFailed
+                        RFIDCommError = CommError.ReceiveError,
+                        RFIDError = SonoLabRFIDException.RFIDErrorType.WriteFailure
                     };
                 }
 

@@ -82,7 +82,7 @@ namespace Taldarix.RFIDManager
                         _logger.Info($"Valid RFID Controller serial number, but emulating all-zeros failure: {_numBadSerialNumbersEmulated}");
                         ScannerValidSerialNumber = false;
                         throw new SonoLabRFIDException("Valid RFID Controller serial number, but emulating all-zeros failure",
-                            SonoLabRFIDException.RFIDErrorType.ControllerInfoHasZeroSerialNumber, CommError.NoError);
+                            SonoLabRFIDException.RFIDErrorType.AllZerosSerialNumber, CommError.None);
                     }
                 }
                 else
@@ -94,7 +94,7 @@ namespace Taldarix.RFIDManager
                 if (infoCmd.MessageResult == AbxMessageResult.ReplyHasUnexpectedLength)
                     throw new SonoLabRFIDException(
                         $"Invalid number of bytes returned for RFID controller info: expected {infoCmd.GetSizeOfExpectedResponse()}, got {infoCmd.MessageReply.Length}.",
-                        SonoLabRFIDException.RFIDErrorType.UnexpectedNumberOfBytesReturned, CommError.NoError);
+                        SonoLabRFIDException.RFIDErrorType.InvalidNumberOfBytes, CommError.None);
             }
             catch (Exception e) when (ExceptionHelpers.IsExceptionOrAggregateExceptionOfType<TimeoutException>(e))
             {

@@ -64,6 +64,25 @@ namespace Taldarix.RFIDManager
             return connected;
         }
 
+        /// <summary>
+        /// Connects to the Bit Converter at RFID_IP_Address:RFID_IP_Port, first dropping any existing connection if asked
+        /// </summary>
+        public async Task<bool> Connect(bool dropExistingConnectionFirst)
+        {
+            if (dropExistingConnectionFirst)
+                DropExistingConnection();
+
+            try
+            {
+                _hostIsDown = !await ConnectWithoutReadback();
+            }
+            catch (TimeoutException)
+            {
+                _hostIsDown = true;
+            }
+            return !_hostIsDown;
+        }
+
         private void DropExistingConnection()
         {
             _logger.Info("Dropping existing connection to RFID");
@@ -114,8 +133,8 @@ namespace Taldarix.RFIDManager
                 default:
                     throw new SonoLabRFIDException($"Failed to {operation}: {cmd.MessageResult}")
                     {
-                        RFIDCommError = CommError.RFID_Did_Not_Get_Response,
-                        RFIDError = SonoLabRFIDException.RFIDErrorType.GeneralRFIDError
+                        RFIDCommError = CommError.ReceiveError,
+                        RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure
                     };
             }
         }
@@ -144,8 +163,8 @@ namespace Taldarix.RFIDManager
                 default:
                     throw new SonoLabRFIDException("Failed to read reset controller")
                     {
-                        RFIDCommError = CommError.RFID_Did_Not_Get_Response,
-                        RFIDError = SonoLabRFIDException.RFIDErrorType.GeneralRFIDError
+                        RFIDCommError = CommError.ReceiveError,
+                        RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure
                     };
             }
         }
@@ -159,7 +178,7 @@ namespace Taldarix.RFIDManager
             bool timeoutError = false; 
 
             byte[] readResponse = null;
-            byte[] readCmd = AbxProtocolUtils.CreateCmdPacket(AbxProtocolUtils.READ_PACKET_SIZE, AbxProtocolUtils.READ_CMD, isRequest: true, doChecksum: true).ToArray();
+            byte[] readCmd = AbxProtocolUtils.CreateCmdPacket(AbxProtocolUtils.READ_PACKET_SIZE, AbxProtocolUtils.READ_CMD, readWriteCmd: true, timeout: true).ToArray();
 
             try
             {
@@ -175,8 +194,8 @@ namespace Taldarix.RFIDManager
                 {
                     throw new SonoLabRFIDException("Timed out while trying to read RFID tag.")
                     {
-                        RFIDCommError = CommError.RFID_Read_Response_Timeout,
-                        RFIDError = SonoLabRFIDException.RFIDErrorType.GeneralRFIDError
+                        RFIDCommError = CommError.Timeout,
+                        RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure
                     };
                 }
 
@@ -208,8 +227,8 @@ namespace Taldarix.RFIDManager
             {
                 throw new SonoLabRFIDException("Failed to read tag ID")
                 {
-                    RFIDCommError = CommError.RFID_Did_Not_Get_Response,
-                    RFIDError = SonoLabRFIDException.RFIDErrorType.GeneralRFIDError
+                    RFIDCommError = CommError.ReceiveError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure
                 };
             }
 
@@ -217,8 +236,8 @@ namespace Taldarix.RFIDManager
             {
                 throw new SonoLabRFIDException("Timed out while trying to read tag ID")
                 {
-                    RFIDCommError = CommError.RFID_Read_Response_Timeout,
-                    RFIDError = SonoLabRFIDException.RFIDErrorType.GeneralRFIDError
+                    RFIDCommError = CommError.Timeout,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure
                 };
             }
 
@@ -226,8 +245,8 @@ namespace Taldarix.RFIDManager
             {
                 throw new SonoLabRFIDException("Abx protocol error while reading tag ID: " + AbxProtocolUtils.AbxError(readResponse[5]))
                 {
-                    RFIDCommError = CommError.RFID_Did_Not_Get_Response,
-                    RFIDError = SonoLabRFIDException.RFIDErrorType.GeneralRFIDError
+                    RFIDCommError = CommError.ReceiveError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure
                 };
             }
 
@@ -265,12 +284,41 @@ namespace Taldarix.RFIDManager
                 _logger.Warn(msg);
                 throw new SonoLabRFIDException($"Failed to read tag ID:{Environment.NewLine}{msg}")
                 {
-                    RFIDCommError = CommError.RFID_Did_Not_Get_Response,
-                    RFIDError = SonoLabRFIDException.RFIDErrorType.GeneralRFIDError
+                    RFIDCommError = CommError.ReceiveError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure
                 };
             }
 
             return tag;
+        }
+
+        public override async Task<string> ReadTagIDAsync()
+        {
+            byte[] readCmd = AbxProtocolUtils.CreateCmdPacket(AbxProtocolUtils.READ_ID_PACKET_SIZE, AbxProtocolUtils.READ_ID_CMD, readWriteCmd: false, timeout: true).ToArray();
+
+            _tcpComm.Write(readCmd);
+            Thread.Sleep(WAIT_BETWEEN_XMIT_AND_READ);
+            byte[] readResponse = await _tcpComm.ReadAsync(0, IsCompleteResponseForTagIdRead);
+
+            if (AbxProtocolUtils.IsResponseScannerError(readResponse))
+            {
+                throw new SonoLabRFIDException("Abx protocol error while reading tag ID: " + AbxProtocolUtils.AbxError(readResponse[AbxProtocolUtils.ERROR_CODE_BYTE]))
+                {
+                    RFIDCommError = CommError.ReplyError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure
+                };
+            }
+
+            if (readResponse.Length != AbxProtocolUtils.READ_ID_RESPONSE_SIZE)
+            {
+                throw new SonoLabRFIDException($"Insufficient bytes returned for tag ID: expected {AbxProtocolUtils.READ_ID_RESPONSE_SIZE}, received {readResponse.Length}")
+                {
+                    RFIDCommError = CommError.ReceiveError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.InvalidNumberOfBytes
+                };
+            }
+
+            return Convert.ToBase64String(readResponse, AbxProtocolUtils.HEADER_SIZE, AbxProtocolUtils.TAG_ID_DATA_SIZE);
         }
 
         public override async Task WriteTagAsync(RFIDTagData tag, string tagID)
@@ -278,12 +326,12 @@ namespace Taldarix.RFIDManager
             byte[] tagData =
                 AbxProtocolUtils.PopulateTagChecksum(tag, tagID);
 
-            // isRequest: true means we are sending a request to the RFID; false means we are parsing an existing response to the request
+            // readWriteCmd: true adds the start address and block size of the tag data
             byte[] writeCmd =
                 AbxProtocolUtils.CreateCmdPacket(AbxProtocolUtils.WRITE_PACKET_SIZE,
                     AbxProtocolUtils.WRITE_CMD,
-                    isRequest: true,
-                    doChecksum: true,
+                    readWriteCmd: true,
+                    timeout: true,
                     cmdData: tagData).ToArray();
 
             _tcpComm.Write(writeCmd);
@@ -293,8 +341,8 @@ namespace Taldarix.RFIDManager
             {
                 SonoLabRFIDException rfidException = new SonoLabRFIDException("Failed to write tag Info")
                 {
-                    RFIDCommError = CommError.RFID_Did_Not_Get_Response,
-                    RFIDError = SonoLabRFIDException.RFIDErrorType.UnableToWriteToRFIDTag
+                    RFIDCommError = CommError.ReceiveError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.WriteFailure
                 };
 
                 throw rfidException; 

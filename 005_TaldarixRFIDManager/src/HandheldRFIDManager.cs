@@ -249,34 +249,34 @@ namespace Taldarix.RFIDManager
    
    var scanResult = await HandheldRFID.ScanTag(token, logAtInfoLevel);
 
-   if (scanResult.Outcome == ScanOutcome.CANCELLED || token.IsCancellationRequested)
+   if (scanResult.Outcome == ScanOutcome.Cancelled || token.IsCancellationRequested)
    {
      _logger.Info("ScanTag: CANCELLED_SCAN");
      return CANCELLED_SCAN;
    }
-   else if (scanResult.Outcome == ScanOutcome.NOT_CONNECTED)
+   else if (scanResult.Outcome == ScanOutcome.NotConnected)
    {
     UsingHandheld = false;
     HandheldRFID_Detected = false;
     return NOT_CONNECTED;
    }
-   else if (scanResult.Outcome == ScanOutcome.TAG_CORRUPT_CRYPTO)
+   else if (scanResult.Outcome == ScanOutcome.InvalidCryptoHash)
    {
-    _systemFailuresInfo.AddRFIDError(SystemFailureErrorCodes.TAG_CORRUPT_CRYPTO, "The cryptohash on the tag was not valid");
+    _systemFailuresInfo.AddRFIDError(SystemFailureErrorCodes.RFID_BadCryptoHash, "The cryptohash on the tag was not valid");
     return scanResult;
    }
-   else if (scanResult.Outcome != ScanOutcome.OK
-            && scanResult.Outcome != ScanOutcome.USAGE_LIMIT_EXCEEDED
-            && scanResult.Outcome != ScanOutcome.PLATE_EXPIRED
-            && scanResult.Outcome != ScanOutcome.NO_BARCODE)
+   else if (scanResult.Outcome != ScanOutcome.Success
+            && scanResult.Outcome != ScanOutcome.UsageLimitExceeded
+            && scanResult.Outcome != ScanOutcome.PlateExpired
+            && scanResult.Outcome != ScanOutcome.PlateNotProgrammed)
    {
     return FAILED_SCAN;
    }
    
    await HandheldRFID.TrySoundBeeper(1);
    
-   if (scanResult.Outcome == ScanOutcome.NO_BARCODE)
-    return new RFIDScanResult(HandheldRFID.CurrentTag, ScanOutcome.NO_BARCODE);
+   if (scanResult.Outcome == ScanOutcome.PlateNotProgrammed)
+    return new RFIDScanResult(HandheldRFID.CurrentTag, ScanOutcome.PlateNotProgrammed);
    
    try
    {
@@ -284,12 +284,12 @@ namespace Taldarix.RFIDManager
    }
    catch (SonoLabConsumableUsageLimitExceeded e)
    {
-    return new RFIDScanResult(scanResult.Tag, ScanOutcome.USAGE_LIMIT_EXCEEDED, e.Message);
+    return new RFIDScanResult(scanResult.Tag, ScanOutcome.UsageLimitExceeded, e.Message);
    }
    catch (Exception e)
    {
     _logger.Warn("Exception handling RFIDTagScanned event", e);
-    return new RFIDScanResult(HandheldRFID.CurrentTag, ScanOutcome.FAILED);
+    return new RFIDScanResult(HandheldRFID.CurrentTag, ScanOutcome.ScanFailure);
    }
    
    var delayBetweenScans = (_handheldDevice is IHandheldRFID_Emulator) ? InstrumentConfiguration.Taldarix_DelayBetweenEmulatedHandheldScans : InstrumentConfiguration.Taldarix_DelayBetweenHandheldScans;
@@ -300,11 +300,11 @@ namespace Taldarix.RFIDManager
    if (HandheldRFID.CurrentTag.IsProgrammed())
    {
     if (HandheldRFID.CurrentTag.IsPlateExpired())
-     return new RFIDScanResult(HandheldRFID.CurrentTag, ScanOutcome.PLATE_EXPIRED);
+     return new RFIDScanResult(HandheldRFID.CurrentTag, ScanOutcome.PlateExpired);
     else
-     return new RFIDScanResult(HandheldRFID.CurrentTag, ScanOutcome.OK);
+     return new RFIDScanResult(HandheldRFID.CurrentTag, ScanOutcome.Success);
    }
-   return new RFIDScanResult(HandheldRFID.CurrentTag, ScanOutcome.NO_BARCODE);
+   return new RFIDScanResult(HandheldRFID.CurrentTag, ScanOutcome.PlateNotProgrammed);
   }
   
   public bool IsSupported
@@ -544,7 +544,7 @@ namespace Taldarix.RFIDManager
   private readonly BoolWriteThroughCache _isSupportedCache;
   private readonly BoolWriteThroughCache _useHandheldCache;
   
-  private IHandheldDiscoveryResult _handheldDiscoveryResult = new HandheldDiscoveryResult(HandheldDiscoveryOutcome.NA, string.Empty);
+  private IHandheldDiscoveryResult _handheldDiscoveryResult = new HandheldDiscoveryResult(HandheldDiscoveryOutcome.Undetermined, string.Empty);
   public IHandheldDiscoveryResult LastHandheldDiscoveryResult
   {
    get => _handheldDiscoveryResult;
@@ -556,9 +556,9 @@ namespace Taldarix.RFIDManager
 
   public bool LastCommandSucceeded => _handheldDevice != null && _handheldDevice.LastCommandSucceeded;
   
-  private static readonly RFIDScanResult FAILED_SCAN = new RFIDScanResult(null, ScanOutcome.FAILED);
-  private static readonly RFIDScanResult CANCELLED_SCAN = new RFIDScanResult(null, ScanOutcome.CANCELLED);
-  private static readonly RFIDScanResult NOT_CONNECTED = new RFIDScanResult(null, ScanOutcome.NOT_CONNECTED);
+  private static readonly RFIDScanResult FAILED_SCAN = new RFIDScanResult(null, ScanOutcome.ScanFailure);
+  private static readonly RFIDScanResult CANCELLED_SCAN = new RFIDScanResult(null, ScanOutcome.Cancelled);
+  private static readonly RFIDScanResult NOT_CONNECTED = new RFIDScanResult(null, ScanOutcome.NotConnected);
 
   private static readonly ILogger _logger = LoggerManager.GetLogger();
  }

@@ -255,9 +255,9 @@ namespace Taldarix.RFIDManager
             {
                 allBytesRead = readSoFar.ToArray();
                 if (allBytesRead.Length != 0)
-                    throw new SonoLabRFIDException("Timeout while reading from RFID. Some bytes read before timeout: " + allBytesRead.ByteArrayToHexString(), SonoLabRFIDException.RFIDErrorType.RFIDError_FailedToReadHardware, CommError.CommError_Timeout);
+                    throw new SonoLabRFIDException("Timeout while reading from RFID. Some bytes read before timeout: " + allBytesRead.ByteArrayToHexString(), SonoLabRFIDException.RFIDErrorType.PartialRead, CommError.Timeout);
                 else
-                    throw new SonoLabRFIDException("Timeout while reading from RFID. No bytes read before timeout", SonoLabRFIDException.RFIDErrorType.RFIDError_ReceivedNoData, CommError.CommError_Timeout);
+                    throw new SonoLabRFIDException("Timeout while reading from RFID. No bytes read before timeout", SonoLabRFIDException.RFIDErrorType.ReadFailure, CommError.Timeout);
             }
         }
 

@@ -249,7 +249,7 @@ namespace Taldarix.RFIDManager
             {
                 _logger.Info("No serial ports detected - no handheld discovered");
                 LastPortUsed = string.Empty;
-                return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.NoCommPortsPresent, LastPortUsed);
+                return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.NoPortsDetected, LastPortUsed);
             }
 
             string portToTest = (string.IsNullOrEmpty(port) ? LastPortUsed : port);
@@ -259,7 +259,7 @@ namespace Taldarix.RFIDManager
             {
                 _logger.Info($"HandheldRFID_SerialPort setting not present in database");
                 Connected = false;
-                return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.NoHandheldFound, portToTest);
+                return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.NoDeviceDetected, portToTest);
             }
 
             // Does the HandheldRFID_SerialPort setting in the database list an
@@ -269,7 +269,7 @@ namespace Taldarix.RFIDManager
                 _logger.Info($"HandheldRFID_SerialPort setting in database specifies an invalid port: {portToTest}");
                 LastPortUsed = string.Empty;
                 Connected = false;
-                return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.NoHandheldFound, portToTest);
+                return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.InvalidPortSpecified, portToTest);
             }
 
             // Does the HandheldRFID_SerialPort setting in the database list a port which is
@@ -303,7 +303,7 @@ namespace Taldarix.RFIDManager
                         Connected = true;
                         LastPortUsed = portToTest;
                         IsInitializing = false;
-                        return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.HandheldFound, LastPortUsed);
+                        return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.Connected, LastPortUsed);
                     }
 
                     // Didn't get anywhere with it...
@@ -323,7 +323,7 @@ namespace Taldarix.RFIDManager
                 _eventAggregator.GetEvent<HandheldRFIDInitializing>().Publish(DONE_INITIALIZING);
             }
 
-            return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.DiscoveryFailed, port);
+            return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.NoDeviceDetected, port);
         }
 
 
@@ -349,7 +349,7 @@ namespace Taldarix.RFIDManager
             {
                 _logger.Info("No serial ports detected - no handheld discovered");
                 LastCommandSucceeded = false;
-                return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.NoCommPortsPresent, string.Empty);
+                return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.NoPortsDetected, string.Empty);
             }
 
 
@@ -428,7 +428,7 @@ namespace Taldarix.RFIDManager
                             IsInitializing = false;
                             _eventAggregator.GetEvent<HandheldRFIDInitializing>().Publish(DONE_INITIALIZING);
                         });
-                        return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.HandheldFound, LastPortUsed);
+                        return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.Connected, LastPortUsed);
                     }
 
                     // Nope, didn't find it...so release this least-desirable possibility...
@@ -477,7 +477,7 @@ namespace Taldarix.RFIDManager
                                 $"{Environment.NewLine}{ex.ToString()}", ex);
                         }
 
-                        return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.HandheldFound, LastPortUsed);
+                        return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.Connected, LastPortUsed);
                     }
 
                     // Failed, track the number of times attempts today...
@@ -496,7 +496,7 @@ namespace Taldarix.RFIDManager
             }
 
             _logger.Info("...DiscoverHandheldRFID() failed to find handheld RFID scanner");
-            return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.DiscoveryFailed, string.Empty);
+            return new HandheldDiscoveryResult(HandheldDiscoveryOutcome.NoDeviceDetected, string.Empty);
         }
 
 
@@ -696,14 +696,14 @@ namespace Taldarix.RFIDManager
                         _logger.Info("Handheld firmware version retrieved: " + FirmwareVersion);
                         return true;
 
-                    case HandheldSendOutcome.ResponseIncomplete:
+                    case HandheldSendOutcome.PartialResult:
                     {
                         _logger.Info("Received an incomplete response for request for firmware version.");
                         break;
                     }
 
-                    case HandheldSendOutcome.CommandTimeout:
-                    case HandheldSendOutcome.CommandSuccessResponseError:
+                    case HandheldSendOutcome.Timeout:
+                    case HandheldSendOutcome.Failure:
                     {
                         LastCommandSucceeded = false;
                         if (_serialPort != null)
@@ -756,19 +756,19 @@ namespace Taldarix.RFIDManager
                         return true;
                     }
                     
-                    case HandheldSendOutcome.ResponseIncomplete:
+                    case HandheldSendOutcome.PartialResult:
                     {
                         _logger.Info("Received an incomplete response for request to select protocol.");
                         break;
                     }
-                    case HandheldSendOutcome.ResponseMeaningless:
+                    case HandheldSendOutcome.InvalidData:
                     {
                         _logger.Info("Replies not recognizable as a valid handheld response.");
                         Connected = false;
                         break;
                     }
 
-                    case HandheldSendOutcome.CommandTimeout:
+                    case HandheldSendOutcome.Timeout:
                     {
                         if (_serialPort != null)
                         {
@@ -813,13 +813,13 @@ namespace Taldarix.RFIDManager
                         return true;
                     }
 
-                    case HandheldSendOutcome.ResponseIncomplete:
+                    case HandheldSendOutcome.PartialResult:
                     {
                         _logger.Info("Received an incomplete response for request for handheld machine ID.");
                         break;
                     }
 
-                    case HandheldSendOutcome.CommandTimeout:
+                    case HandheldSendOutcome.Timeout:
                     {
                         if (_serialPort != null)
                         {
@@ -861,14 +861,14 @@ namespace Taldarix.RFIDManager
                         return true;
                     }
 
-                    case HandheldSendOutcome.ResponseIncomplete:
+                    case HandheldSendOutcome.PartialResult:
                     {
                         string disablingOrEnabling = (doPoll ? "enabling" : "disabling");
                         _logger.Info($"Received an incomplete response while {disablingOrEnabling} auto-polling.");
                         break;
                     }
 
-                    case HandheldSendOutcome.CommandTimeout:
+                    case HandheldSendOutcome.Timeout:
                     {
                         if (_serialPort != null)
                         {
@@ -924,12 +924,12 @@ namespace Taldarix.RFIDManager
                         _logger.Info($"Handheld read UID: {CurrentTagID}\tresult = {outcome}");
                         break;
                     }
-                    case HandheldSendOutcome.ResponseIncomplete:
+                    case HandheldSendOutcome.PartialResult:
                     {
                         _logger.Info("Received an incomplete response for request for UID.");
                         break;
                     }
-                    case HandheldSendOutcome.CommandTimeout:
+                    case HandheldSendOutcome.Timeout:
                     {
                         if (_serialPort != null)
                         {
@@ -939,7 +939,7 @@ namespace Taldarix.RFIDManager
                         break;
                     }
 
-                    case HandheldSendOutcome.COMPortNoLongerPresent:
+                    case HandheldSendOutcome.NoComPort:
                     {
                         if (_serialPort != null)
                         {
@@ -961,7 +961,7 @@ namespace Taldarix.RFIDManager
                     $"{Environment.NewLine}{ex}", ex);
             }
 
-            return HandheldSendOutcome.Undefined;
+            return HandheldSendOutcome.Failure;
         }
 
 
@@ -997,12 +997,12 @@ namespace Taldarix.RFIDManager
                         _logger.Debug($"Handheld read tag data: {CurrentTagID}\tresult={outcome}");
                         return HandheldSendOutcome.Success;
                     }
-                    case HandheldSendOutcome.ResponseIncomplete:
+                    case HandheldSendOutcome.PartialResult:
                     {
                         _logger.Info("Received an incomplete response for request for tag data.");
                         break;
                     }
-                    case HandheldSendOutcome.CommandTimeout:
+                    case HandheldSendOutcome.Timeout:
                     {
                         if (_serialPort != null)
                         {
@@ -1022,7 +1022,7 @@ namespace Taldarix.RFIDManager
                     $"{Environment.NewLine}{ex}", ex);
             }
 
-            return HandheldSendOutcome.Undefined;
+            return HandheldSendOutcome.Failure;
         }
 
 
@@ -1043,12 +1043,12 @@ namespace Taldarix.RFIDManager
                         _logger.Info($"Handheld beeper sounded {numBeeps} time(s).");
                         return true;
                     }
-                    case HandheldSendOutcome.ResponseIncomplete:
+                    case HandheldSendOutcome.PartialResult:
                     {
                         _logger.Info("Received an incomplete response whiile trying to sound handheld RFID device beeper.");
                         break;
                     }
-                    case HandheldSendOutcome.CommandTimeout:
+                    case HandheldSendOutcome.Timeout:
                     {
                         if (_serialPort != null)
                         {
@@ -1091,33 +1091,33 @@ namespace Taldarix.RFIDManager
                     return new RFIDScanResult(null, ScanOutcome.Cancelled, "");
                 }
 
-                if (readIdResult == HandheldSendOutcome.CommandTimeout ||
-                    readIdResult == HandheldSendOutcome.COMPortNoLongerPresent ||
-                    readIdResult == HandheldSendOutcome.COMPortUnavailable)
+                if (readIdResult == HandheldSendOutcome.Timeout ||
+                    readIdResult == HandheldSendOutcome.NoComPort ||
+                    readIdResult == HandheldSendOutcome.NoComPort)
                 {
                     // Should help the chamber monitor self-heal...we need this, at least one
                     // other app needs it too?  Didn't always reconnect otherwise...
                     Connected = false;
 
-                    return new RFIDScanResult(null, ScanOutcome.TagIDNotRead, "");
+                    return new RFIDScanResult(null, ScanOutcome.NotConnected, "");
                 }
 
                 if (readIdResult != HandheldSendOutcome.Success)        // Some exception or abort condition...
-                    return new RFIDScanResult(null, ScanOutcome.TagDataNotReadOtherReason, "");
+                    return new RFIDScanResult(null, ScanOutcome.ScanFailure, "");
 
 
                 _logger.Info("ScanTag: ID read, now trying for the tag...");
                 HandheldSendOutcome readTagResult = await TryReadTagData(token, logAtInfoLevel);
 
                 if (token.IsCancellationRequested) return new RFIDScanResult(null, ScanOutcome.Cancelled, "");
-                if (readTagResult == HandheldSendOutcome.CommandTimeout)
+                if (readTagResult == HandheldSendOutcome.Timeout)
                 {
-                    return new RFIDScanResult(null, ScanOutcome.TagIDNotRead, "");
+                    return new RFIDScanResult(null, ScanOutcome.NotConnected, "");
                 }
 
 
                 if (readTagResult != HandheldSendOutcome.Success)       // Some exception or abort condition...
-                    return new RFIDScanResult(null, ScanOutcome.TagDataNotReadOtherReason, "");
+                    return new RFIDScanResult(null, ScanOutcome.ScanFailure, "");
 
                 _logger.Info("ScanTag: tag data read...");
 
@@ -1126,21 +1126,21 @@ namespace Taldarix.RFIDManager
 
                 if (CurrentTag.IsProgrammed()) {
                     if (CurrentTag.IsPlateExpired()) {
-                        return new RFIDScanResult(CurrentTag, ScanOutcome.TagExpired);
+                        return new RFIDScanResult(CurrentTag, ScanOutcome.PlateExpired);
                     } else if (CurrentTag.IsDataValid()) {
-                        return new RFIDScanResult(CurrentTag, ScanOutcome.TagSuccess);
+                        return new RFIDScanResult(CurrentTag, ScanOutcome.Success);
                     } else {
-                        return new RFIDScanResult(null, ScanOutcome.BadData);
+                        return new RFIDScanResult(null, ScanOutcome.InvalidCryptoHash);
                     }
                 } else {
-                    return new RFIDScanResult(null, ScanOutcome.TagBlank);
+                    return new RFIDScanResult(null, ScanOutcome.PlateNotProgrammed);
                 }
             }
             catch (Exception ex)
             {
                 _logger.Error($"Exception while trying to read tag and ID with handheld RFID:" +
                     $"{Environment.NewLine}{ex}", ex);
-                return new RFIDScanResult(null, ScanOutcome.TagDataNotReadOtherReason);
+                return new RFIDScanResult(null, ScanOutcome.ScanFailure);
             }
         }
 

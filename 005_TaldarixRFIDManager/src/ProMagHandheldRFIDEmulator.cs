@@ -12,7 +12,7 @@ namespace Taldarix.RFIDManager
     public class ProMagHandheldRFIDEmulator : IHandheldRFID_Emulator
     {
         static bool IGNORED_PARAM = true;
-        static RFIDScanResult FAILED_SCAN = new RFIDScanResult(null, ScanOutcome.Failed);
+        static RFIDScanResult FAILED_SCAN = new RFIDScanResult(null, ScanOutcome.ScanFailure);
         static readonly ILogger _logger = LoggerManager.GetLogger();
 
         const int MIN_EMULATED_TAG_ID = 1048576;  // x100000
@@ -45,7 +45,7 @@ namespace Taldarix.RFIDManager
 
             _eventAggregator.GetEvent<HandheldRFIDCommandResultEvent>().Publish(true);
 
-            IHandheldDiscoveryResult discoveryResult = new HandheldDiscoveryResult(HandheldDiscoveryOutcome.Success, this.ConnectingTo);
+            IHandheldDiscoveryResult discoveryResult = new HandheldDiscoveryResult(HandheldDiscoveryOutcome.Connected, this.ConnectingTo);
 
             return Task.FromResult(discoveryResult);
         }
@@ -145,7 +145,7 @@ namespace Taldarix.RFIDManager
 
                 this.CurrentTag.TagID = CurrentTagID;  // The x001 card knows how to set its own ID in TryReadTagID()
                 
-                return new RFIDScanResult(this.CurrentTag, ScanOutcome.Programmed);
+                return new RFIDScanResult(this.CurrentTag, ScanOutcome.Success);
             }
             catch(Exception ex)
             {
@@ -218,7 +218,7 @@ namespace Taldarix.RFIDManager
         public Task<IHandheldDiscoveryResult> TestForHandheldRFID(string port)
         {
             Discovered = true;
-            return Task.FromResult((IHandheldDiscoveryResult)new HandheldDiscoveryResult(HandheldDiscoveryOutcome.Success, port));
+            return Task.FromResult((IHandheldDiscoveryResult)new HandheldDiscoveryResult(HandheldDiscoveryOutcome.Connected, port));
         }
         #endregion
     }

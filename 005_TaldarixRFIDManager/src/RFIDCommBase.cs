@@ -36,7 +36,7 @@ namespace Taldarix.RFIDManager
         {
           abxProtocol.ReadControllerInfo();
         }
-        catch (SonoLabRFIDException e) when (e.RFIDError == SonoLabRFIDException.RFIDErrorType.RFIDScanner)
+        catch (SonoLabRFIDException e) when (e.RFIDError == SonoLabRFIDException.RFIDErrorType.AllZerosSerialNumber)
         {
           // just ignore; we'll try to reset the scanner below
         }
@@ -46,12 +46,12 @@ namespace Taldarix.RFIDManager
       if (!abxProtocol.ScannerValidSerialNumber)
       {
         if (!TryResetController())
-          throw new SonoLabRFIDException("RFID Controller is in an invalid state", SonoLabRFIDException.RFIDErrorType.RFIDScanner, CommError.NoError);
+          throw new SonoLabRFIDException("RFID Controller is in an invalid state", SonoLabRFIDException.RFIDErrorType.AllZerosSerialNumber, CommError.None);
         try
         {
           abxProtocol.ReadControllerInfo();
         }
-        catch (SonoLabRFIDException e) when (e.RFIDError == SonoLabRFIDException.RFIDErrorType.RFIDScanner)
+        catch (SonoLabRFIDException e) when (e.RFIDError == SonoLabRFIDException.RFIDErrorType.AllZerosSerialNumber)
         {
           // just ignore and we'll throw in the code below
         }
@@ -59,7 +59,7 @@ namespace Taldarix.RFIDManager
         if (!abxProtocol.ScannerValidSerialNumber)
         {
           _logger.Info("RFID Controller still reports blank serial number after reset");
-          throw new SonoLabRFIDException("RFID Controller reports blank serial number", SonoLabRFIDException.RFIDErrorType.RFIDScanner, CommError.NoError);
+          throw new SonoLabRFIDException("RFID Controller reports blank serial number", SonoLabRFIDException.RFIDErrorType.AllZerosSerialNumber, CommError.None);
         }
       }
     }
@@ -83,35 +83,35 @@ namespace Taldarix.RFIDManager
 
       switch (rfidEx.RFIDError)
       {
-        case SonoLabRFIDException.RFIDErrorType.TagNotDetectedOrMovedTooSoon:
-          scanError = SystemFailureErrorCodes.RFID_Scan_Failed;
-          scanOutcome = ScanOutcome.TagNotDetected;
+        case SonoLabRFIDException.RFIDErrorType.TagNotFound:
+          scanError = SystemFailureErrorCodes.RFID_ScanFailure;
+          scanOutcome = ScanOutcome.TagNotFound;
           break;
 
-        case SonoLabRFIDException.RFIDErrorType.RFIDScanner:
-          scanError = SystemFailureErrorCodes.RFID_Controller_Invalid_State;
-          scanOutcome = ScanOutcome.ControllerInvalidState;
+        case SonoLabRFIDException.RFIDErrorType.AllZerosSerialNumber:
+          scanError = SystemFailureErrorCodes.RFID_InvalidState;
+          scanOutcome = ScanOutcome.InvalidState;
           break;
 
         case SonoLabRFIDException.RFIDErrorType.CantScanRadioOn:
-          scanError = SystemFailureErrorCodes.RFID_Radio_Is_On;
-          scanOutcome = ScanOutcome.RadioOn;
+          scanError = SystemFailureErrorCodes.RFID_InvalidState;
+          scanOutcome = ScanOutcome.InvalidState;
           break;
 
-        case SonoLabRFIDException.RFIDErrorType.CantScanTagWrite:
-          scanError = SystemFailureErrorCodes.Invalid_Tag_Write;
-          scanOutcome = ScanOutcome.InvalidWriteVerification;
+        case SonoLabRFIDException.RFIDErrorType.WriteFailure:
+          scanError = SystemFailureErrorCodes.RFID_DataInvalid;
+          scanOutcome = ScanOutcome.ScanFailure;
           break;
         
-        case SonoLabRFIDException.RFIDErrorType.Communication:
-          scanOutcome = ScanOutcome.CommunicationError;
-          scanError = rfidEx.RFIDCommError == CommError.NotConnected ?
-                      SystemFailureErrorCodes.RFID_Scan_Failed : SystemFailureErrorCodes.RFID_Communication_Error;
+        case SonoLabRFIDException.RFIDErrorType.NotConnected:
+          scanOutcome = ScanOutcome.NotConnected;
+          scanError = rfidEx.RFIDCommError == CommError.ConnectionError ?
+                      SystemFailureErrorCodes.RFID_ScanFailure : SystemFailureErrorCodes.RFID_NotConnected;
           break;
 
         default:
-          scanError = SystemFailureErrorCodes.RFID_Communication_Error;
-          scanOutcome = ScanOutcome.CommunicationError;
+          scanError = SystemFailureErrorCodes.RFID_NotConnected;
+          scanOutcome = ScanOutcome.ScanFailure;
           break;
       }
 

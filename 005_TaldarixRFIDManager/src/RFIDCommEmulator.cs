@@ -192,17 +192,17 @@ namespace Taldarix.RFIDManager
             try
             {
                 if (_emulateBadInfoReply)
-                    throw new SonoLabRFIDException("Invalid number of bytes received", SonoLabRFIDException.RFIDErrorType.InvalidResponse, CommError.NoError);
+                    throw new SonoLabRFIDException("Invalid number of bytes received", SonoLabRFIDException.RFIDErrorType.InvalidNumberOfBytes, CommError.None);
 
                 if (_numEmulatedBadSerialNumbers < Taldarix.Common.InstrumentConfiguration.Taldarix_RFID_EmulatedBadSerialNumbers)
                 {
                     _numEmulatedBadSerialNumbers++;
-                    throw new SonoLabRFIDException($"Valid RFID Controller serial number, but emulating all-zeros failure: {_numEmulatedBadSerialNumbers}", SonoLabRFIDException.RFIDErrorType.ScanTagBadSerialNumber, CommError.NoError);
+                    throw new SonoLabRFIDException($"Valid RFID Controller serial number, but emulating all-zeros failure: {_numEmulatedBadSerialNumbers}", SonoLabRFIDException.RFIDErrorType.AllZerosSerialNumber, CommError.None);
                 }
 
                 CurrentTagID = GetEmulatedTagID();              // always generated
                 GetEmulatedTagData(CurrentTag);
-                return new RFIDScanResult(CurrentTag, ScanOutcome.OkMatch, "");
+                return new RFIDScanResult(CurrentTag, ScanOutcome.Success, "");
             }
             catch (Exception e)
             {
@@ -227,44 +227,44 @@ namespace Taldarix.RFIDManager
             ScanOutcome outcome;
             switch (rfidEx.RFIDError)
             {
-                case SonoLabRFIDException.RFIDErrorType.ScanTagTimeout:
+                case SonoLabRFIDException.RFIDErrorType.TagNotFound:
                     {
-                        errorID = SystemFailureErrorCodes.RFIDScanFailedTimeout;
-                        outcome = ScanOutcome.TimeOut;
+                        errorID = SystemFailureErrorCodes.RFID_TagNotFound;
+                        outcome = ScanOutcome.TagNotFound;
                         CurrentTag = null;
                         break;
                     }
-                case SonoLabRFIDException.RFIDErrorType.ScanTagBadSerialNumber:
+                case SonoLabRFIDException.RFIDErrorType.AllZerosSerialNumber:
                     {
-                        errorID = SystemFailureErrorCodes.RFIDScanFailedSerialNumber;
-                        outcome = ScanOutcome.ScannerProgrammingError;
+                        errorID = SystemFailureErrorCodes.RFID_InvalidState;
+                        outcome = ScanOutcome.InvalidState;
                         break;
                     }
-                case SonoLabRFIDException.RFIDErrorType.InvalidResponse:
+                case SonoLabRFIDException.RFIDErrorType.InvalidNumberOfBytes:
                     {
-                        errorID = SystemFailureErrorCodes.RFIDScanFailedInvalidResponse;
-                        outcome = ScanOutcome.InvalidResponse;
+                        errorID = SystemFailureErrorCodes.RFID_DataInvalid;
+                        outcome = ScanOutcome.InvalidNumberOfBytes;
                         break;
                     }
-                case SonoLabRFIDException.RFIDErrorType.CommFailed:
+                case SonoLabRFIDException.RFIDErrorType.ReadFailure:
                     {
-                        errorID = SystemFailureErrorCodes.RFIDScanFailedTagIDOnly;
-                        outcome = ScanOutcome.TagIDOnly;
+                        errorID = SystemFailureErrorCodes.RFID_ScanFailure;
+                        outcome = ScanOutcome.ScanFailure;
                         CurrentTag = null;
                         break;
                     }
-                case SonoLabRFIDException.RFIDErrorType.NotConnectedError:
+                case SonoLabRFIDException.RFIDErrorType.NotConnected:
                     {
-                        errorID = SystemFailureErrorCodes.RFIDScanFailedBadTagID;
-                        outcome = ScanOutcome.NoTagIDMatch;
+                        errorID = SystemFailureErrorCodes.RFID_TagNotFound;
+                        outcome = ScanOutcome.TagNotFound;
                         CurrentTag = null;
                         break;
                     }
                 default:
                     {
                         // Default to no tag ID match
-                        errorID = SystemFailureErrorCodes.RFIDScanFailedBadTagID;
-                        outcome = ScanOutcome.NoTagIDMatch;
+                        errorID = SystemFailureErrorCodes.RFID_TagNotFound;
+                        outcome = ScanOutcome.TagNotFound;
                         CurrentTag = null;
                         break;
                     }

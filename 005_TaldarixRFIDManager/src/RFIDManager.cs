@@ -31,7 +31,7 @@ namespace Taldarix.RFIDManager
             catch (SonoLabException slEx)
             {                
                 _logger.Warn("Exception while trying to scan tag", slEx);
-                return new RFIDScanResult(tag, ScanOutcome.Failed);                
+                return new RFIDScanResult(tag, ScanOutcome.ScanFailure);                
             }
                         
             scanOutcome = result.Outcome;
@@ -42,7 +42,7 @@ namespace Taldarix.RFIDManager
 
             if (!result.Tag.IsProgrammed())
             {
-                scanOutcome = ScanOutcome.NotProgrammed;
+                scanOutcome = ScanOutcome.PlateNotProgrammed;
             }            
 
             _logger.Info("Scan tag returned a result of " + scanOutcome.ToDescription());

@@ -55,8 +55,8 @@ namespace Taldarix.RFIDManager
             _logger.Error("DiscoverRFIDProgrammer: No RFID Scanner was found");
             throw new SonoLabRFIDException("No RFID Scanner was found")
             {
-                RFIDCommError = CommError.CommError_NotConnected,
-                RFIDError = RFIDErrorType.RFIDError_FailedToOpenComPort
+                RFIDCommError = CommError.ConnectionError,
+                RFIDError = RFIDErrorType.FailedToConnect
             };
         }
 
@@ -150,8 +150,8 @@ namespace Taldarix.RFIDManager
                     _logger.Error("ScanTag: No RFID Scanner was found on " + ValidatedCommPort);
                     throw new SonoLabRFIDException("Not connected to RFID Scanner")
                     {
-                        RFIDCommError = CommError.CommError_SerialPortNull,
-                        RFIDError = RFIDErrorType.RFIDError_NoProcessor
+                        RFIDCommError = CommError.ConnectionError,
+                        RFIDError = RFIDErrorType.NotConnected
                     };
                 }
             });
@@ -184,9 +184,9 @@ namespace Taldarix.RFIDManager
                 LogCurrentTag(rfidTag);
 
                 if (rfidTag.IsProgrammed())
-                    return new RFIDScanResult(rfidTag, ScanOutcome.Programmed);
+                    return new RFIDScanResult(rfidTag, ScanOutcome.Success);
 
-                return new RFIDScanResult(rfidTag, ScanOutcome.NotProgrammed);
+                return new RFIDScanResult(rfidTag, ScanOutcome.PlateNotProgrammed);
             }
             catch (Exception ex)
             {
@@ -212,8 +212,8 @@ namespace Taldarix.RFIDManager
                 _logger.Error("ProgramTag: No RFID Processor was found");
                 SonoLabRFIDException ex = new SonoLabRFIDException("Not connected to RFID Scanner")
                 {
-                    RFIDCommError = CommError.CommError_SerialPortNull,
-                    RFIDError = RFIDErrorType.RFIDError_NoProcessor
+                    RFIDCommError = CommError.ConnectionError,
+                    RFIDError = RFIDErrorType.NotConnected
                 };
                 throw ex;
             }

@@ -264,7 +264,7 @@ namespace Taldarix.RFIDManager
                 throw new InvalidOperationException("Trying to read from NULL or not-connected stream ");
 
             if (!_stream.CanRead)
-                throw new SonoLabRFIDException("Unable to read from RFID stream", SonoLabRFIDException.RFIDErrorType.BadStreamState);
+                throw new SonoLabRFIDException("Unable to read from RFID stream", SonoLabRFIDException.RFIDErrorType.ReadFailure);
 
             // Start With the Default Size
             Byte[] data = new Byte[_bufferSize];           

@@ -21,7 +21,8 @@ namespace Taldarix.Common.Exceptions
             InvalidNumberOfBytes = 8,
             AllZerosSerialNumber = 9,
             NoTagsScanned = 10,
-            InvalidData = 11
+            InvalidData = 11,
+            CantScanRadioOn = 12
         }
 
         private RFIDErrorType _rfidError;

@@ -21,7 +21,7 @@ namespace Taldarix.RFIDManager.Handheld
     protected override byte[] CreateCommandBytes()
     {
       byte[] buffer = new byte[6];
-      buffer[0] = (byte)HEADER;
+      buffer[0] = (byte)START_OF_FRAME;
       return buffer;
     }
 
@@ -38,7 +38,7 @@ namespace Taldarix.RFIDManager.Handheld
       catch (Exception e)
       {
         _logger.Warn($"Exception sending {MethodBase.GetCurrentMethod()!.Name}", e);
-        return HandheldSendOutcome.Unknown_Error;
+        return HandheldSendOutcome.Failure;
       }
     }
 

@@ -67,7 +67,7 @@ namespace Taldarix.RFIDManager.Handheld
         protected static byte[] _txBuffer = null;
         protected static byte[] _rxBuffer = null;
         protected static ManualResetEvent _responseReceived = new ManualResetEvent(false);
-        protected static HandheldSendOutcome _sendResult = HandheldSendOutcome.BeingSentUnchecked;
+        protected static HandheldSendOutcome _sendResult = HandheldSendOutcome.WaitingForResponse;
         protected static string _commandName = "Unknown command";
         protected static int _commandCategory = -1;
         protected static int _commandID = -1;
@@ -80,7 +80,7 @@ namespace Taldarix.RFIDManager.Handheld
             _cancellationToken = token;
             _responseReceived.Reset();
             _rxBuffer = null;
-            _sendResult = HandheldSendOutcome.BeingSentUnchecked;
+            _sendResult = HandheldSendOutcome.WaitingForResponse;
 
             try
             {
@@ -89,7 +89,7 @@ namespace Taldarix.RFIDManager.Handheld
                 if (!PortStillExists())
                 {
                     _logger.Warn($"Port { _port.PortName } no longer detected in system; probably disconnected");
-                    _sendResult = HandheldSendOutcome.HandheldAppearsGone;
+                    _sendResult = HandheldSendOutcome.NoComPort;
                     return _sendResult;
                 }
 
@@ -100,7 +100,7 @@ namespace Taldarix.RFIDManager.Handheld
 
                 bool writeOK = Write();
                 if (!writeOK && !_port.IsOpen)
-                    return (_sendResult = HandheldSendOutcome.HandheldTimeout);
+                    return (_sendResult = HandheldSendOutcome.Timeout);
 
                 // based on testing, always send back a response true even if no reply was sent
                 bool responseReceived = await WaitForResponse();
@@ -110,25 +110,25 @@ namespace Taldarix.RFIDManager.Handheld
             catch (System.IO.IOException ioex) when (ioex.HResult == -2146232800)
             {
                 _logger.Warn("IOException while sending command to handheld", ioex);
-                _sendResult = HandheldSendOutcome.HandheldAppearsGone;
+                _sendResult = HandheldSendOutcome.NoComPort;
                 return _sendResult;
             }
             catch (UnauthorizedAccessException uaex)
             {
                 _logger.Warn("Handheld COM port no longer accessible", uaex);
-                _sendResult = HandheldSendOutcome.HandheldAppearsGone;
+                _sendResult = HandheldSendOutcome.NoComPort;
                 return _sendResult;
             }
-            catch (SonoLabRFIDException rex) when (rex.RFIDError == SonoLabRFIDException.RFIDErrorType.InvalidHandheldReply)
+            catch (SonoLabRFIDException rex) when (rex.RFIDError == SonoLabRFIDException.RFIDErrorType.InvalidData)
             {
                 _logger.Warn("Reply is invalid for the RFID handheld", rex);
-                _sendResult = HandheldSendOutcome.HandheldReplyInvalid;
+                _sendResult = HandheldSendOutcome.InvalidData;
                 return _sendResult;
             }
             catch (Exception ex)
             {
                 _logger.Warn("Exception while sending command to handheld", ex);
-                _sendResult = HandheldSendOutcome.ExceptionException;
+                _sendResult = HandheldSendOutcome.Failure;
                 return _sendResult;
             }
             finally
@@ -400,35 +400,35 @@ namespace Taldarix.RFIDManager.Handheld
                 {
                     if (_rxBuffer == null || _rxBuffer.Length == 0)
                     {
-                        _sendResult = HandheldSendOutcome.EmptyReply;
+                        _sendResult = HandheldSendOutcome.NoResponse;
                     }
                     else if (_rxBuffer.Length != TotalMessageLengthExpected)
                     {
-                        _sendResult = HandheldSendOutcome.ReplyLengthUnexpected;
+                        _sendResult = HandheldSendOutcome.PartialResult;
                         _logger.Warn($"{ _commandName }: only { _rxBuffer.Length } bytes received, expected { TotalMessageLengthExpected }");
                     }
                     else if (_rxBuffer[RESPONSE_IX] == RESPONSE_SUCCESS)
                     {
-                        _sendResult = HandheldSendOutcome.CommandSucceeded;
+                        _sendResult = HandheldSendOutcome.Success;
                     }
                     else if (_rxBuffer[RESPONSE_IX] == NO_RESPONSE_ERROR)
                     {
                         _logger.Warn("Received NO_RESPONSE response from handheld");
-                        _sendResult = HandheldSendOutcome.HandheldNotfound;
+                        _sendResult = HandheldSendOutcome.NoData;
                     }
                     else if (_rxBuffer[RESPONSE_IX] == RESPONSE_LRC_ERROR)
                     {
-                        _sendResult = HandheldSendOutcome.BadLRC;
+                        _sendResult = HandheldSendOutcome.ChecksumFailure;
                     }
                     else
                     {
-                        _sendResult = HandheldSendOutcome.ExceptionException;
+                        _sendResult = HandheldSendOutcome.Failure;
                         Log(_commandName + ": command failed (" + ResponseFlagToStr(_rxBuffer[RESPONSE_IX]) + ")");
                     }
                 }
                 else
                 {
-                    _sendResult = HandheldSendOutcome.HandheldTimeout;
+                    _sendResult = HandheldSendOutcome.Timeout;
                 }
             }
             catch (IndexOutOfRangeException iex)
