@@ -6,9 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-namespace Taldarix.Common;
-
-public static class Events
+namespace Taldarix.Common.Events
 {
     public class StatusAcousticsConnectedChanged : PubSubEvent<bool> { }
     public class RetryingAcousticConnection : PubSubEvent { }
@@ -224,9 +222,12 @@ public static class Events
     }
     public class MethodOrPlateDefFilesChanged : PubSubEvent<List<FileChangeEventArg>> { }
     public enum FileChangeType { None, Created, Deleted, Changed, Renamed }
+    public static class FileChangeTypeExtensionMethods
+    {
     public static bool IsModified(this FileChangeType fileChangeType)
     {
         return fileChangeType == FileChangeType.Changed || fileChangeType == FileChangeType.Deleted || fileChangeType == FileChangeType.Renamed;
+    }
     }
     public class ActivityStateChanged : PubSubEvent<ActivityState> { }
 
@@ -266,6 +267,8 @@ public static class Events
     public class ConsumableUsageLimitsEnabledChanged : PubSubEvent<bool> { }
 }
 
+namespace Taldarix.Common
+{
 public class CheckPlateSoftwareVersionArg
 {
     public bool CheckPlateSoftwareVersion { get; set; } = false;
@@ -286,4 +289,5 @@ public class NonUIShowDialogArg
 {
     public IDialogViewModel ViewModel { get; set; }
     public bool? Result { get; set; } = true;
+}
 }
