@@ -4,8 +4,6 @@ using System.Linq;
 using Taldarix.Common.Configuration;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
-using Taldarix.Common.WellPlateRatioCalibration;
-using Taldarix.Common.Interfaces.DryRun;
 
 namespace Taldarix.Common
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Taldarix.Common.MotionGeneral;
 
 namespace Taldarix.Common
 {

@@ -4,7 +4,6 @@ using Prism.Mvvm;
 using Taldarix.Common;
 using Taldarix.Common.Events;
 using Taldarix.Common.Helpers;
-using Taldarix.Common.StateMachine;
 using System;
 using Taldarix.Common.Interfaces;
 

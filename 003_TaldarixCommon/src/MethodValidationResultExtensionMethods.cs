@@ -1,3 +1,5 @@
+using Taldarix.Common.Interfaces;
+
 namespace Taldarix.Common
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using Taldarix.Common.Interfaces;
-using Taldarix.Common.Logging;
 using Prism.Events;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@
  * Retryer.DoWithRetries under the label "DeleteFile". Two File objects are equal when their paths
  * match ignoring case.
  */
-using Taldarix.Common.Utils;
 using System;
 using System.IO;
 

@@ -1,4 +1,3 @@
-using Taldarix.SonoLab.MethodLibrary;
 
 namespace Taldarix.Common.Interfaces
 {
