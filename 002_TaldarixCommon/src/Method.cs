@@ -236,7 +236,7 @@ namespace Taldarix.Common
 
         public IEnumerable<HolderPosition> GetExpandedPositions()
         {
-            if (Holder is Plate && InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Rounded &&
+            if (Holder is Plate && InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line &&
                 ((Plate)Holder).RFIDScanLevel == RFIDScanLevel.ValidateColumn)
             {
                 var positions = new List<HolderPosition>();

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Taldarix.SonoLab.APIClient.Interfaces.Instrument;
-using SonoLabIntegrationClient.Interfaces;
 
 namespace Taldarix.Common.Interfaces
 {

@@ -17,7 +17,7 @@ namespace Taldarix.Common.Interfaces
         {
             bool isShuttingdown = false;
 
-            if (result.Result == InitInstrumentResultType.InitFailure)
+            if (result.Result == InitInstrumentResultType.AcousticInitCommunicationFailure)
             {
                 result.Message = "Unable to connect with instrument.\n\nAcoustics system not responding.\n\nPlease check power and connections and try again.";
                 result.MessageTitle = "Cannot Connect to Instrument";

@@ -272,7 +272,7 @@ namespace Taldarix.SonoLab.MethodManager
         {
             switch(InstrumentConfiguration.Instrument_TransducerShape)
             {
-                case TransducerShape.SingleColumn:
+                case TransducerShape.Line:
                     return Enumerable.Range(1, DEFAULT_NUMBER_OF_COLUMNS)
                                      .Select(columnNumber => new ConsumableUsageCount
                                      {
@@ -282,7 +282,7 @@ namespace Taldarix.SonoLab.MethodManager
                                          HolderPosition = HolderPositionHelper.ColumnNumberToHolderPosition(columnNumber),
                                      });
 
-                case TransducerShape.Array:
+                case TransducerShape.Point:
                     return Enumerable.Range(1, DEFAULT_NUMBER_OF_COLUMNS)
                                      .SelectMany(colNumber => Enumerable.Range(1, DEFAULT_NUMBER_OF_ROWS)
                                         .Select(rowNumber => new ConsumableUsageCount

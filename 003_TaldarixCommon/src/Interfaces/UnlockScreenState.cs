@@ -1,0 +1,10 @@
+namespace Taldarix.Common.Interfaces
+{
+    public enum UnlockScreenState
+    {
+        Displayed,
+        Unlock,
+        Cancel,
+        Shutdown,
+    }
+}
