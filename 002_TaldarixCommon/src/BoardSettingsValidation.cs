@@ -290,7 +290,7 @@ namespace Taldarix.Common
         }
 
 
-        private void LogMessage(string logMsg, LogAction logAction = LogAction.Warning)
+        private void LogMessage(string logMsg, LogAction logAction = LogAction.Warn)
         {
             if (null == _boardSettingsLog)
             {

@@ -25,7 +25,7 @@ namespace Taldarix.Common
             get
             {
                 //if PowerDisplayOptionSupported = false then the user should not be able to change the power display so return the default
-                return InstrumentConfiguration.UI_PowerDisplayOptionSupported == false ? PowerDisplay.AttenuatedPower : _currentPowerDisplay;
+                return InstrumentConfiguration.UI_PowerDisplayOptionSupported == false ? PowerDisplay.MeasuredPower : _currentPowerDisplay;
             }
             set
             {
@@ -52,7 +52,7 @@ namespace Taldarix.Common
 
         public float ConvertMeasuredPowerToCurrentPowerDisplay(float measuredPower, float acousticEfficiency)
         {
-            var useEfficiency = CurrentPowerDisplay == PowerDisplay.AttenuatedPower ? 1 : acousticEfficiency;
+            var useEfficiency = CurrentPowerDisplay == PowerDisplay.MeasuredPower ? 1 : acousticEfficiency;
 
             return measuredPower / useEfficiency;
         }

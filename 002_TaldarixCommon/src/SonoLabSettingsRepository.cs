@@ -15,7 +15,7 @@ namespace Taldarix.Common
         private const bool DEFAULT_LOGIN_REQUIRED = false;
         private const bool DEFAULT_SONOLAB_ENABLED = false;
         private const bool DEFAULT_MOVE_TO_LOAD_AT_METHOD_END = false;
-        private const PowerDisplay DEFAULT_POWER_DISPLAY = PowerDisplay.PeakPower;
+        private const PowerDisplay DEFAULT_POWER_DISPLAY = PowerDisplay.MeasuredPower;
 
         // THE CACHING FIELDS ~n
         private readonly BoolWriteThroughCache _loginRequiredCache;

@@ -7,7 +7,7 @@ namespace Taldarix.Common
     public static class UnityContainerExtensionMethods
     {
         public static IUnityContainer RegisterTypeIfNotAlreadyRegistered<InterfaceType, InstanceType>(
-            this IUnityContainer container, ContainerTypeLifetime lifetime = ContainerTypeLifetime.Singleton) where InstanceType : InterfaceType
+            this IUnityContainer container, ContainerTypeLifetime lifetime = ContainerTypeLifetime.ContainerControlled) where InstanceType : InterfaceType
         {
             if (UnityContainerExtensions.IsRegistered<InterfaceType>(container) == false)
             {

@@ -19,6 +19,8 @@ namespace Taldarix.Common
         [Description("3.1")]
 		WCS3_1,
 		[Description("Internal 1.0")]
-		INTERNAL1_0
+		INTERNAL1_0,
+		[Description("Temperature only")]
+		TemperatureOnly
     }
 }
