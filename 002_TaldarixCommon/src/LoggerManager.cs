@@ -157,7 +157,7 @@ namespace Taldarix.Common
             foreach (var log in loggers)
             {
                 count++;
-                var logger = hier.GetLogger(log.Name, hier.LoggerFactory) as Logger;
+                var logger = hier.GetLogger(log.Name, hier.LoggerFactory) as log4net.Repository.Hierarchy.Logger;
 
                 var appenders = logger.Appenders.ToArray().ToList();
 

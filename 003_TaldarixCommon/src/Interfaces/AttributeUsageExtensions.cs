@@ -49,7 +49,7 @@ namespace Taldarix.Common.Interfaces
     [AttributeUsage(AttributeTargets.Property)]
     public class MeaningfulDefaultAttribute : Attribute
     {
-        public MeaningfulDefaultAttribute(bool hasMeaningfulDefault)
+        public MeaningfulDefaultAttribute(bool hasMeaningfulDefault = true)
         {
             HasMeaningfulDefault = hasMeaningfulDefault;
         }
