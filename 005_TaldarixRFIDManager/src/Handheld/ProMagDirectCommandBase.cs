@@ -203,25 +203,25 @@ namespace Taldarix.RFIDManager.Handheld
             if (_cancellationToken.IsCancellationRequested)
             {
                 _logger.Info("CheckOnBytesReceived: _cancellationToken.IsCancellationRequested");
-                return ParseReplyResult.CommandCancelledOnHandheld;
+                return ParseReplyResult.ReadCancelled;
             }
             if (rxBytes == null)
-                return ParseReplyResult.IncompleteReplyReceived;
+                return ParseReplyResult.ReplyPartiallyReceived;
 
             int firstSofPos = rxBytes.FirstIndexOf(START_OF_FRAME);
 
             if (firstSofPos == -1)
             {
                 _logger.Warn($"CheckOnBytesReceived: Bytes received from handheld do not contain a START-OF-FRAME byte: {rxBytes.ByteArrayToHexString()}");
-                return ParseReplyResult.NoStartOfFrameByteReceived;
+                return ParseReplyResult.DiscardAllBytesRead;
             }
             if (rxBytes.Length < NUM_PAYLOAD_OVERHEAD_BYTES)
-                return ParseReplyResult.IncompleteReplyReceived;
+                return ParseReplyResult.ReplyPartiallyReceived;
             else if (rxBytes[START_OF_FRAME_IX] == START_OF_FRAME)
             {
                 int packetLengthExpected = (rxBytes[LENGTH_HIGH_IX] * 256 + rxBytes[LENGTH_LOW_IX]) + NUM_PAYLOAD_OVERHEAD_BYTES + 1/*LRC*/;
                 _logger.Info($"CheckOnBytesReceived: {rxBytes.Length} bytes read, need at least {packetLengthExpected}: {rxBytes.ByteArrayToHexString()}");
-                return rxBytes.Length < packetLengthExpected ? ParseReplyResult.IncompleteReplyReceived : ParseReplyResult.ReplyReceived;
+                return rxBytes.Length < packetLengthExpected ? ParseReplyResult.ReplyPartiallyReceived : ParseReplyResult.WellFormedReply;
             }
             else
             {
@@ -237,7 +237,7 @@ namespace Taldarix.RFIDManager.Handheld
                     }
                 }
                
-                return ParseReplyResult.ReplyInvalid;
+                return ParseReplyResult.InvalidReply;
             }
         }
 
