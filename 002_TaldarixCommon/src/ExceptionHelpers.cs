@@ -5,7 +5,7 @@ namespace Taldarix.Common
 {
     public static class ExceptionHelpers
     {
-        public static bool IsExceptionOrAggregateExceptionOfType<T>(Exception ex)
+        public static bool IsExceptionOrAggregateExceptionOfType<T>(this Exception ex)
         {
             if (ex is T)
             {

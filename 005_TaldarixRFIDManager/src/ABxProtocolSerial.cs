@@ -3,6 +3,7 @@ using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.RFIDManager.ABx_Protocol;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using static Taldarix.Common.ByteArrayExtensionMethods;
 
@@ -291,7 +292,7 @@ namespace Taldarix.RFIDManager
                     }
 
                     _logger.Warn("Response for tag from scanner has truncated header.");
-                    _logger.Warn(ByteArrayToHexString(readResponse, true, readResponse.Length));
+                    _logger.Warn(readResponse.ByteArrayToHexString(true, readResponse.Length));
                 }
                 catch
                 {
@@ -323,7 +324,7 @@ namespace Taldarix.RFIDManager
             else
             {
                 // Something still went wrong
-                _logger.Warn($"Unexpected response length in RFID read tag: {readResponse.Length} bytes\t{ByteArrayToHexString(readResponse, true, readResponse.Length)}");
+                _logger.Warn($"Unexpected response length in RFID read tag: {readResponse.Length} bytes\t{readResponse.ByteArrayToHexString(true, readResponse.Length)}");
             }
 
             // Convert and return
@@ -378,7 +379,7 @@ namespace Taldarix.RFIDManager
                 else if (readResponse.Length > 0)
                 {
                     _logger.Warn($"Response for tagID from scanner has truncated header.");
-                    _logger.Warn(ByteArrayToHexString(readResponse, true, readResponse.Length));
+                    _logger.Warn(readResponse.ByteArrayToHexString(true, readResponse.Length));
                 }
 
                 // Readd another retry
@@ -423,7 +424,7 @@ namespace Taldarix.RFIDManager
             else
             {
                 // Something still went wrong
-                _logger.Warn($"Unexpected response length in RFID read tag ID: {readResponse.Length} bytes\t{ByteArrayToHexString(readResponse, true, readResponse.Length)}");
+                _logger.Warn($"Unexpected response length in RFID read tag ID: {readResponse.Length} bytes\t{readResponse.ByteArrayToHexString(true, readResponse.Length)}");
             }
 
             // Return the Base64 encoded string
@@ -464,7 +465,7 @@ namespace Taldarix.RFIDManager
 
                 writeResponse = await _instrumentComm.ReadAsync(AbxProtocolUtils.WRITE_RESPONSE_SIZE,
                     IsCompleteResponseForTagDataWrite);
-                _logger.Info($"writeResponse={ByteArrayToHexString(writeResponse)}");
+                _logger.Info($"writeResponse={writeResponse.ByteArrayToHexString()}");
                 if (writeResponse.Length == AbxProtocolUtils.ERROR_RESPONSE_SIZE)
                 {
                     throw new SonoLabRFIDException("Failed to write tag Info")

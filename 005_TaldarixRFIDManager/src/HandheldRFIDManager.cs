@@ -41,10 +41,10 @@ namespace Taldarix.RFIDManager
    _eventAggregator.GetEvent<HandheldRFIDCommandResultEvent>().Subscribe(HandleCommandResult);
    _eventAggregator.GetEvent<HandheldScanningStateChanged>().Subscribe(HandleScanningStateChanged);
 
-   _isSupportedCache = new BoolWriteThroughCache(_keyValueRepository, DatabaseKey.IsSupported);
-   _useHandheldCache = new BoolWriteThroughCache(_keyValueRepository, DatabaseKey.UsingHandheld);
-   _capturedHandheldCache = new StringWriteThroughCache(_keyValueRepository, DatabaseKey.ClusterManagerUsingHandheldRFID);
-   _lastPortUsedCache = new StringWriteThroughCache(keyValueRepository, DatabaseKey.LastPortUsed);
+   _isSupportedCache = new BoolWriteThroughCache(_keyValueRepository, DatabaseKey.HandheldRFIDIsSupported);
+   _useHandheldCache = new BoolWriteThroughCache(_keyValueRepository, DatabaseKey.UseHandheldRFID);
+   _capturedHandheldCache = new StringWriteThroughCache(_keyValueRepository, DatabaseKey.CapturedHandheldRFID);
+   _lastPortUsedCache = new StringWriteThroughCache(keyValueRepository, DatabaseKey.HandheldRFID_SerialPort);
    
    LastPortUsed = _lastPortUsedCache.Value ?? string.Empty;
 
@@ -163,7 +163,7 @@ namespace Taldarix.RFIDManager
 
    // If there is a capture in place by a different cluster (not this one), unable to perform.
    if (!HandheldRFID_Available)
-    return CaptureReleaseOutcome.HandheldNotAvailable;
+    return CaptureReleaseOutcome.NotAvailable;
       
    // This test for the device ensure that this system claims its captured the device so long as it's available
    if (String.IsNullOrEmpty(ValidatedCommPort))
@@ -180,11 +180,11 @@ namespace Taldarix.RFIDManager
           
      // If we were unable to test for the device, return that we could not acquire the handheld
      if (String.IsNullOrEmpty(ValidatedCommPort))
-      return CaptureReleaseOutcome.CouldNotAcquireHandheld;
+      return CaptureReleaseOutcome.FailedToCapture;
     }
     catch(Exception)
     {
-     return CaptureReleaseOutcome.CouldNotAcquireHandheld;
+     return CaptureReleaseOutcome.FailedToCapture;
     }
     
    }
@@ -195,7 +195,7 @@ namespace Taldarix.RFIDManager
     {
      ValidatedCommPort = String.Empty;
      HandheldRFID_Detected = false;
-     return CaptureReleaseOutcome.CouldNotAcquireHandheld;
+     return CaptureReleaseOutcome.FailedToCapture;
     }
    }
 
@@ -446,8 +446,8 @@ namespace Taldarix.RFIDManager
    {
     switch (arg.DatabaseKey)
     {
-     case DatabaseKey.IsSupported:
-     case DatabaseKey.UsingHandheld:
+     case DatabaseKey.HandheldRFIDIsSupported:
+     case DatabaseKey.UseHandheldRFID:
        arg.ClusterInstrumentName = InstrumentConfiguration.ClusterInstrumentName;
        break;
     }

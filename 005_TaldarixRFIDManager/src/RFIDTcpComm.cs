@@ -107,9 +107,9 @@ namespace Taldarix.RFIDManager
                 await TestConnection("ScanTag");
 
                 CheckForValidControllerInfo(_abxProtocol);
-                if (_instrumentStatus.SubState != InstrumentSubState.VerifyingEmulatedTag)
+                if (_instrumentStatus.SubState != InstrumentSubState.RFIDBypassTest)
                 {
-                    _instrumentStatus.SubState = InstrumentSubState.ScanningRFID;
+                    _instrumentStatus.SubState = InstrumentSubState.AttemptingRFIDScan;
                 }
 
                 IRFIDTag rfidTag = await ReadTagIDAndData(_abxProtocol);
