@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Taldarix.SonoLab.MethodManager;
 
 namespace Taldarix.Common.Interfaces
 {

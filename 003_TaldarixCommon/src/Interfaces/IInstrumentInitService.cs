@@ -1,0 +1,9 @@
+namespace Taldarix.Common.Interfaces
+{
+    /// <summary>
+    /// The service that initializes the instrument at start (the SonoLab application).
+    /// </summary>
+    public interface IInstrumentInitService
+    {
+    }
+}
