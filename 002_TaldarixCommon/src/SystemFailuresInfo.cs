@@ -84,15 +84,15 @@ namespace Taldarix.Common
 
             switch (waterLevelControlFlags)
             {
-                case ControlWaterLevelFlags.InternalError: return SystemFailureErrorCodes.HardwareInternalError;
-                case ControlWaterLevelFlags.WaterLevelControlBadMode: return SystemFailureErrorCodes.WaterInternalError;
-                case ControlWaterLevelFlags.WaterLevelControlInhibited: return SystemFailureErrorCodes.WaterLevelControlInhibited;
-                case ControlWaterLevelFlags.InconsistentValveState: return SystemFailureErrorCodes.WaterInconsistentValveState;
-                case ControlWaterLevelFlags.WaterLevelTargetTimeout: return SystemFailureErrorCodes.WaterLevelTargetTimeout;
-                case ControlWaterLevelFlags.WaterLevelChangeTimeout: return SystemFailureErrorCodes.WaterLevelChangeTimeout;
-                case ControlWaterLevelFlags.ChillerInFault: return SystemFailureErrorCodes.WaterChillerInFault;
-                case ControlWaterLevelFlags.ChillerTimeout: return SystemFailureErrorCodes.WaterChillerTimeout;
-                default: return SystemFailureErrorCodes.CannotSendWaterAdjust;
+                case ControlWaterLevelFlags.InternalError: return SystemFailureErrorCodes.WaterControl230_InternalError;
+                case ControlWaterLevelFlags.WaterLevelControlBadMode: return SystemFailureErrorCodes.WaterControl230_WaterLevelControlBadMode;
+                case ControlWaterLevelFlags.WaterLevelControlInhibited: return SystemFailureErrorCodes.WaterControl230_WaterLevelControlInhibited;
+                case ControlWaterLevelFlags.InconsistentValveState: return SystemFailureErrorCodes.WaterControl230_InconsistentValveState;
+                case ControlWaterLevelFlags.WaterLevelTargetTimeout: return SystemFailureErrorCodes.WaterControl230_WaterLevelTargetTimeout;
+                case ControlWaterLevelFlags.WaterLevelChangeTimeout: return SystemFailureErrorCodes.WaterControl230_WaterLevelChangeTimeout;
+                case ControlWaterLevelFlags.ChillerInFault: return SystemFailureErrorCodes.WaterControl230_ChillerInFault;
+                case ControlWaterLevelFlags.ChillerTimeout: return SystemFailureErrorCodes.WaterControl230_ChillerTimeout;
+                default: return SystemFailureErrorCodes.WaterControl230_Unspecified;
             }
         }
 
@@ -109,11 +109,11 @@ namespace Taldarix.Common
 
             switch (systemFailureErrorCode)
             {
-                case SystemFailureErrorCodes.RunTreatmentParametersOutOfRange:
+                case SystemFailureErrorCodes.Treatment230_ArgParamOutOfRange:
                     failureMessage += CheckForTreatmentParameterErrors(acoustics230Errors);
                     errors = failureMessage.Replace("\n", "\t");
                     break;
-                case SystemFailureErrorCodes.AcousticsCoverOpenOrOverheat:
+                case SystemFailureErrorCodes.Treatment230_AcousticsInhibited:
                     CheckForAcousticsInhibitedErrors(acoustics230Errors, ref errors, ref failureMessage);
                     break;
                 case SystemFailureErrorCodes.HardwareWatchDogError:
@@ -131,15 +131,15 @@ namespace Taldarix.Common
                     }
 
                     break;
-                case SystemFailureErrorCodes.RunTreatmentVadjMeasuredVoltageBad:
+                case SystemFailureErrorCodes.Treatment230_VadjMeasuredVoltageBad:
                     failureMessage = GetErrorCodeDescription(systemFailureErrorCode).Replace("|", Environment.NewLine);
                     errors = errors.Replace("|", Environment.NewLine);
                     break;
-                case SystemFailureErrorCodes.RunTreatmentPowerMeasuredWattsBad:
+                case SystemFailureErrorCodes.Treatment230_PowerMeasuredWattsBad:
                     failureMessage = GetErrorCodeDescription(systemFailureErrorCode).Replace("|", Environment.NewLine);
                     errors = errors.Replace("|", Environment.NewLine);
                     break;
-                case SystemFailureErrorCodes.RunTreatmentPermanentlyOff:
+                case SystemFailureErrorCodes.Treatment230_TreatmentOnPermanentlyOff:
                     failureMessage = GetErrorCodeDescription(systemFailureErrorCode).Replace("|", Environment.NewLine);
                     errors = errors.Replace("|", Environment.NewLine);
                     break;
@@ -161,24 +161,24 @@ namespace Taldarix.Common
 
             switch (runTreatmentFlags)
             {
-                case RunTreatmentFlags.InternalError: return SystemFailureErrorCodes.HardwareInternalError;
-                case RunTreatmentFlags.DurationTooLong: return SystemFailureErrorCodes.RunTreatmentDurationTooLong;
-                case RunTreatmentFlags.BurstSyncFailed: return SystemFailureErrorCodes.RunTreatmentBurstSyncFailed;
-                case RunTreatmentFlags.FreqHoppingExcursionLimit: return SystemFailureErrorCodes.RunTreatmentFreqHoppingExcursionLimitExceeded;
-                case RunTreatmentFlags.PeakPowerLimitExceeded: return SystemFailureErrorCodes.RunTreatmentPeakPowerLimitExceeded;
-                case RunTreatmentFlags.AveragePowerLimitExceeded: return SystemFailureErrorCodes.RunTreatmentAveragePowerLimitExceeded;
-                case RunTreatmentFlags.AveragePowerBelowMinimum: return SystemFailureErrorCodes.RunTreatmentAveragePowerBelowMinimum;
-                case RunTreatmentFlags.RfWatchdogFailedToClear: return SystemFailureErrorCodes.RunTreatmentRfWatchdogFailedToClear;
-                case RunTreatmentFlags.ArgParamOutOfRange: return SystemFailureErrorCodes.RunTreatmentParametersOutOfRange;
-                case RunTreatmentFlags.AcousticsInhibited: return SystemFailureErrorCodes.AcousticsCoverOpenOrOverheat;
+                case RunTreatmentFlags.InternalError: return SystemFailureErrorCodes.Treatment230_InternalError;
+                case RunTreatmentFlags.DurationTooLong: return SystemFailureErrorCodes.Treatment230_DurationTooLong;
+                case RunTreatmentFlags.BurstSyncFailed: return SystemFailureErrorCodes.Treatment230_BurstSyncFailed;
+                case RunTreatmentFlags.FreqHoppingExcursionLimit: return SystemFailureErrorCodes.Treatment230_FreqHoppingExcursionLimit;
+                case RunTreatmentFlags.PeakPowerLimitExceeded: return SystemFailureErrorCodes.Treatment230_PeakPowerLimitExceeded;
+                case RunTreatmentFlags.AveragePowerLimitExceeded: return SystemFailureErrorCodes.Treatment230_AveragePowerLimitExceeded;
+                case RunTreatmentFlags.AveragePowerBelowMinimum: return SystemFailureErrorCodes.Treatment230_AveragePowerBelowMinimum;
+                case RunTreatmentFlags.RfWatchdogFailedToClear: return SystemFailureErrorCodes.Treatment230_RfWatchdogFailedToClear;
+                case RunTreatmentFlags.ArgParamOutOfRange: return SystemFailureErrorCodes.Treatment230_ArgParamOutOfRange;
+                case RunTreatmentFlags.AcousticsInhibited: return SystemFailureErrorCodes.Treatment230_AcousticsInhibited;
                 case RunTreatmentFlags.RfWatchdogError: return SystemFailureErrorCodes.HardwareWatchDogError;
                 case RunTreatmentFlags.AcousticsWatchdogError: return SystemFailureErrorCodes.HardwareWatchDogError;
-                case RunTreatmentFlags.FullPeriodCyclesOutOfRange: return SystemFailureErrorCodes.RunTreatmentFullPeriodCyclesOutOfRange;
-                case RunTreatmentFlags.VadjMeasuredVoltageBad: return SystemFailureErrorCodes.RunTreatmentVadjMeasuredVoltageBad;
-                case RunTreatmentFlags.PowerMeasuredWattsBad: return SystemFailureErrorCodes.RunTreatmentPowerMeasuredWattsBad;
-                case RunTreatmentFlags.TreatmentOnPermanentlyOff: return SystemFailureErrorCodes.RunTreatmentPermanentlyOff;
+                case RunTreatmentFlags.FullPeriodCyclesOutOfRange: return SystemFailureErrorCodes.Treatment230_FullPeriodCyclesOutOfRange;
+                case RunTreatmentFlags.VadjMeasuredVoltageBad: return SystemFailureErrorCodes.Treatment230_VadjMeasuredVoltageBad;
+                case RunTreatmentFlags.PowerMeasuredWattsBad: return SystemFailureErrorCodes.Treatment230_PowerMeasuredWattsBad;
+                case RunTreatmentFlags.TreatmentOnPermanentlyOff: return SystemFailureErrorCodes.Treatment230_TreatmentOnPermanentlyOff;
 
-                default: return SystemFailureErrorCodes.RunTreatmentFailure;
+                default: return SystemFailureErrorCodes.Treatment230_Unspecified;
             }
         }
 
@@ -494,7 +494,7 @@ namespace Taldarix.Common
                         description = errorCodeDescription;
                         break;
                     }
-                case SystemFailureErrorCodes.RfidDataError:
+                case SystemFailureErrorCodes.RFID_DataInvalid:
                     {
                         systemFailureType = SystemFailureType.RFIDDataErrorFromAdapter;
                         errorCodeDescription = exceptionMessage;

@@ -94,5 +94,56 @@ namespace Taldarix.Common
         Motion_TargetBeyondSoftLimit = 709,
         Motion_FailedToReachDestination = 710,
         Motion_EncoderDifferencesIgnored = 711, // using this error for newer models where we ignore large error differences
+
+        // Application and acoustic board errors - 8XX
+        ApplicationUnexpectedError = 801,
+        NoUpdatesAvailable = 802,
+        SetDebugLevelFailed = 803,
+        CannotSendParams = 804,
+        HardwareWatchDogError = 805,
+
+        // Chiller errors - 9XX
+        Polled230ChillerStatus = 901,
+        ChillerTimeout = 902,
+        ChillerInFault = 903,
+        ChillerInWarning = 904,
+        ChillerCommunicationsFailure = 905,
+        ChillerNotResponding = 906,
+        ChillerInvalidResponse = 907,
+        Packet220IDInvalid = 908,
+        Packet220Invalid = 909,
+
+        // Motion controller and tube loader errors - 10XX
+        MotionFirmwareError = 1001,
+        MotionUnexpectedError = 1002,
+        MotionTimeout = 1003,
+        MotionReset = 1004,
+        MotionInternalReset = 1005,
+        MotionFailureCheckLog = 1006,
+        YouNeedToHomeTubeLoader = 1007,
+        TubeLoaderBusy = 1008,
+        TubeLoaderUnhomeable = 1009,
+        TubeLoaderResultError = 1010,
+
+        // RFID reader errors - 11XX
+        RfidInternalError = 1101,
+        RfidPortCannotOpen = 1102,
+        RfidErrorSendingAddCommand = 1103,
+        RfidTagAddFailed = 1104,
+        RfidErrorGettingStatus = 1105,
+        RfidErrorGettingOSVersion = 1106,
+        RfidBadOSVersion = 1107,
+        RfidTextWriteFailed = 1108,
+        RfidTextReadFailed = 1109,
+        RfidTextReadTimeout = 1110,
+        RfidTextWriteTimeout = 1111,
+
+        // 220 water system and barcode errors - 12XX
+        WaterSupplyEmpty = 1201,
+        WasteTankFull = 1202,
+        CFSwitchTrippedUnexpected = 1203,
+        CFSwitchFailedToTrip = 1204,
+        TwoWayValveFailedOpen = 1205,
+        BarcodeError = 1206,
     }
 }

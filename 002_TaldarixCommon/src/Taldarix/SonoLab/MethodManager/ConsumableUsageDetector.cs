@@ -117,7 +117,7 @@ namespace Taldarix.SonoLab.MethodManager
                 // Don't continue, throw an exception about the usage limit being exceeded
                 var exc = new SonoLabConsumableUsageLimitExceeded(exceededPositions);
 
-                _systemFailuresInfo.AddRFIDError(SystemFailureErrorCodes.Senapps_50_TransducerUsageCountExceeded,
+                _systemFailuresInfo.AddRFIDError(SystemFailureErrorCodes.RFID_UsageLimitExeeded,
                                                  exc.Message);
 
                 throw exc;
