@@ -240,7 +240,7 @@ namespace Taldarix.Common
                             var right_rounded = NumberHelpers.RoundToSignificantDigits(right, significantDigits);
 
                             // Log the Gain and Offset values
-                            var severity = left_rounded == right_rounded ? LogAction.Info : LogAction.Warning;
+                            var severity = left_rounded == right_rounded ? LogAction.Info : LogAction.Warn;
                             LogMessage($"CompareSetting({parmName}): value from file = {left_rounded:F10}\tvalue from instrument = {right_rounded:F10}", severity);
 
                             var f = $"F{significantDigits}";
@@ -250,7 +250,7 @@ namespace Taldarix.Common
 
                             isEqual = (String.Compare(left_rounded_s, right_rounded_s) == 0);
                             string isEqual_str = isEqual ? "equal" : "not equal";
-                            var isEqual_severity = isEqual ? LogAction.Info : LogAction.Warning;
+                            var isEqual_severity = isEqual ? LogAction.Info : LogAction.Warn;
                             LogMessage("CompareSetting(" + parmName + "): " + left_rounded_s + " and " + right_rounded_s + " are " + isEqual_str, isEqual_severity);
                         }
                     }
@@ -398,7 +398,7 @@ namespace Taldarix.Common
         {
             if (!ValidSerialNumber(_instrument.InstrumentSerialNumber))
             {
-                LogMessage("Skipped backing up board settings for new instrument Model=[" + _instrument.InstrumentModel + "] SN=[" + _instrument.InstrumentSerialNumber + "] because the serial number is not valid.", LogAction.Warning);
+                LogMessage("Skipped backing up board settings for new instrument Model=[" + _instrument.InstrumentModel + "] SN=[" + _instrument.InstrumentSerialNumber + "] because the serial number is not valid.", LogAction.Warn);
                 return;
             }
 

@@ -25,7 +25,7 @@ namespace Taldarix.Common
             lock (_lock)
             {
                 _eventAggregator = eventAggregator;
-                CurrentActivity  = new Activity(ActivityType.NotSpecified, ActivityOrigin.NotSpecified, _eventAggregator);
+                CurrentActivity  = new Activity(ActivityType.None, ActivityOrigin.None, _eventAggregator);
                 CurrentActivity.State = ActivityState.Completed;
 
             }

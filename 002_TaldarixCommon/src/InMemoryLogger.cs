@@ -143,7 +143,7 @@ namespace Taldarix.Common
 		{
 			if (IsWarnEnabled)
 			{
-				Log(LogAction.Warning, message);
+				Log(LogAction.Warn, message);
 			}
 		}
 

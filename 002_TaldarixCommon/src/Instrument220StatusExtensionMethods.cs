@@ -116,17 +116,17 @@ namespace Taldarix.Common
                 statusString.AppendLine("\tDoorOrCoverOpenFault");
             }
 
-            if (flags.HasFlag(Instrument220StatusFlags.WaterTank1Fault))
+            if (flags.HasFlag(Instrument220StatusFlags.waterTank1Fault_Error))
             {
                 statusString.AppendLine("\twaterTank1Fault_Error");
             }
 
-            if (flags.HasFlag(Instrument220StatusFlags.DegasPumpIsOff))
+            if (flags.HasFlag(Instrument220StatusFlags.degasPumpIsOff))
             {
                 statusString.AppendLine("\tdegasPumpIsOff");
             }
 
-            if (flags.HasFlag(Instrument220StatusFlags.WaterLevelLow))
+            if (flags.HasFlag(Instrument220StatusFlags.waterLevelLow))
             {
                 statusString.AppendLine("\twaterLevelLow");
             }
@@ -146,22 +146,22 @@ namespace Taldarix.Common
                 statusString.AppendLine("\tPowerBoardError");
             }
 
-            if (flags.HasFlag(Instrument220StatusFlags.WaterTempLow))
+            if (flags.HasFlag(Instrument220StatusFlags.waterTempLow))
             {
                 statusString.AppendLine("\twaterTempLow");
             }
 
-            if (flags.HasFlag(Instrument220StatusFlags.WaterTempHigh))
+            if (flags.HasFlag(Instrument220StatusFlags.waterTempHigh))
             {
                 statusString.AppendLine("\twaterTempHigh");
             }
 
-            if (flags.HasFlag(Instrument220StatusFlags.WaterNotDegassed))
+            if (flags.HasFlag(Instrument220StatusFlags.waterNotDegassed))
             {
                 statusString.AppendLine("\twaterNotDegassed");
             }
 
-            if (flags.HasFlag(Instrument220StatusFlags.WaterLevelHigh))
+            if (flags.HasFlag(Instrument220StatusFlags.waterLevelHigh))
             {
                 statusString.AppendLine("\twaterLevelHigh");
             }
@@ -171,7 +171,7 @@ namespace Taldarix.Common
                 statusString.AppendLine("\tPowerBoardDisabledByDTR");
             }
 
-            if (flags.HasFlag(Instrument220StatusFlags.InterlockError))
+            if (flags.HasFlag(Instrument220StatusFlags.interlockFault))
             {
                 statusString.AppendLine("\tinterlockFault");
             }
@@ -181,7 +181,7 @@ namespace Taldarix.Common
                 statusString.AppendLine("\tPowerBoardCommError");
             }
 
-            if (flags.HasFlag(Instrument220StatusFlags.TempUnregulated))
+            if (flags.HasFlag(Instrument220StatusFlags.tempUnregulated))
             {
                 statusString.AppendLine("\ttempUnregulated");
             }
@@ -191,7 +191,7 @@ namespace Taldarix.Common
                 statusString.AppendLine("\tTempControlFault");
             }
 
-            if (flags.HasFlag(Instrument220StatusFlags.DefaultSetpointUsed))
+            if (flags.HasFlag(Instrument220StatusFlags.tempDefaultSetpoint))
             {
                 statusString.AppendLine("\ttempDefaultSetpoint");
             }

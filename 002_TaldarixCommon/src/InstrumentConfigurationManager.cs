@@ -417,7 +417,7 @@ namespace Taldarix.Common
 
         private static ConfigSettingSource GetConfigSettingSource(ICustomConfigFile configFile, string settingName)
         {
-            return configFile.GetSetting(settingName) == null ? ConfigSettingSource.Default : ConfigSettingSource.ConfigFile;
+            return configFile.GetSetting(settingName) == null ? ConfigSettingSource.Code : ConfigSettingSource.ConfigFile;
         }
 
         // Get the names and values out of the configuration so you can store the bools and apply the different sets of

@@ -37,7 +37,7 @@ namespace Taldarix.Common
 
 			switch (okWarningError)
 			{
-				case OkWarningError.Ok:
+				case OkWarningError.OK:
 					return (Style)values[1];	// OkStyle
 
 				case OkWarningError.Warning:

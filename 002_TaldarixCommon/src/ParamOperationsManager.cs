@@ -452,9 +452,8 @@ namespace Taldarix.Common
         {
             switch(finalMethodState)
             {
-                case MethodState.Finished:
                 case MethodState.Aborted:
-                case MethodState.Errored:
+                case MethodState.Failed:
                 case MethodState.Completed:
                     StartOperation(ParameterOperationContext.MethodEnd);
                     break;

@@ -11,6 +11,10 @@ namespace Taldarix.Common
         WaterTooLowToMoveToFirstPosition,
         AutoFillFailed,
         RetryingAutoFill,
-        CriticalError
+        CriticalError,
+        RetryingWaterLevel,
+        RetryingDegas,
+        RetryingTemperature,
+        RetryingHoming,
     }
 }

@@ -41,7 +41,7 @@ namespace Taldarix.Common
             _remindToArchiveEveryCache = new IntWriteThroughCache(_keyValueRepository, DatabaseKey.RemindToArchiveEvery);
             _nextReminderDueDateCache = new DateTimeWriteThroughCache(_keyValueRepository, DatabaseKey.NextArchiveReminderDueDate);
             _sonoLabEnabledCache = new BoolWriteThroughCache(_keyValueRepository, DatabaseKey.SonoLabEnabled);
-            _startupWaterBehaviorWriteThroughCache = new EnumWriteThroughCache<StartupWaterBehaviorOption>(_keyValueRepository, DatabaseKey.StartupWaterBehavior, StartupWaterBehaviorOption.Recirculate);
+            _startupWaterBehaviorWriteThroughCache = new EnumWriteThroughCache<StartupWaterBehaviorOption>(_keyValueRepository, DatabaseKey.StartupWaterBehavior, StartupWaterBehaviorOption.ControlTemperature);
             _moveToLoadAtMethodEndCache = new BoolWriteThroughCache(_keyValueRepository, DatabaseKey.MoveToLoadAtMethodEnd);
             _powerDisplayCache = new EnumWriteThroughCache<PowerDisplay>(_keyValueRepository, DatabaseKey.PowerDisplay, DEFAULT_POWER_DISPLAY);
         }

@@ -28,7 +28,7 @@ namespace Taldarix.Common
 		private ParameterLimit _minParameterLimit;
 		private ParameterLimit _maxParameterLimit;
 		private KeyboardKind _keyboard = KeyboardKind.None;
-		private ParameterType _type = ParameterType.None;
+		private ParameterType _type = ParameterType.Undefined;
 
 		private const string INTEGER_PROMPT = "Enter an integer";
 		private const string DECIMAL_PROMPT = "Enter a number";
@@ -67,29 +67,29 @@ namespace Taldarix.Common
 				if (Min != null || Max != null)
 				{
 					StringBuilder hint = new StringBuilder();
-					if (Type == ParameterType.Double) hint.Append(DECIMAL_PROMPT);
-					else if (Type == ParameterType.Int) hint.Append(INTEGER_PROMPT);
+					if (Type == ParameterType.Decimal) hint.Append(DECIMAL_PROMPT);
+					else if (Type == ParameterType.Integer) hint.Append(INTEGER_PROMPT);
 
 					if (Max == null)
 					{
-						string min = Type == ParameterType.Double
+						string min = Type == ParameterType.Decimal
 								? string.Format("{0:N1}", Convert.ToSingle(Min))
 								: string.Format("{0:N0}", Convert.ToInt32(Min));
 						hint.AppendFormat(GREATER_THAN, min);
 					}
 					else if (Min == null)
 					{
-						string max = Type == ParameterType.Double
+						string max = Type == ParameterType.Decimal
 								? string.Format("{0:N1}", Convert.ToSingle(Max))
 								: string.Format("{0:N0}", Convert.ToInt32(Max));
 						hint.AppendFormat(LESS_THAN, max);
 					}
 					else
 					{
-						string min = Type == ParameterType.Double
+						string min = Type == ParameterType.Decimal
 								? string.Format("{0:N1}", Convert.ToSingle(Min))
 								: string.Format("{0:N0}", Convert.ToInt32(Min));
-						string max = Type == ParameterType.Double
+						string max = Type == ParameterType.Decimal
 								? string.Format("{0:N1}", Convert.ToSingle(Max))
 								: string.Format("{0:N0}", Convert.ToInt32(Max));
 						hint.AppendFormat(BETWEEN_RANGE, min, max);
@@ -120,7 +120,7 @@ namespace Taldarix.Common
 			get => _type;
 			set
 			{
-				if (_type != ParameterType.None)
+				if (_type != ParameterType.Undefined)
 					throw new SonoLabException("Cannot redefine Type property");
 				_type = value;
 			}
@@ -151,7 +151,7 @@ namespace Taldarix.Common
 			set
 			{
 				_min = value;
-				if (Type == ParameterType.Double)
+				if (Type == ParameterType.Decimal)
 				{
 					_minParameterLimit = new ParameterLimitParser().Parse((string)value);
 				}
@@ -169,7 +169,7 @@ namespace Taldarix.Common
 			set
 			{
 				_max = value;
-				if (Type == ParameterType.Double)
+				if (Type == ParameterType.Decimal)
 				{
 					_maxParameterLimit = new ParameterLimitParser().Parse((string)value);
 				}

@@ -21,7 +21,7 @@ namespace Taldarix.Common
 
 		Queue<float> _waterLevelsWindow = new Queue<float>();
 		Queue<DateTime> _badWaterLevelWindows = new Queue<DateTime>();
-		MethodState _methodState = MethodState.Stopped;
+		MethodState _methodState = MethodState.Idle;
 		WaterFlowState _waterFlowState = WaterFlowState.NotUpdated;
 		bool _criticalError = false;
 		bool _collectingWaterLevels = false;

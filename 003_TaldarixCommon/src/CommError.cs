@@ -20,5 +20,7 @@ namespace Taldarix.Common
         CommandRefused,
         ParameterNotAccepted,
         ReplyError,
+        NotConnected,
+        NotConnectedNoRetry,
     };
 }

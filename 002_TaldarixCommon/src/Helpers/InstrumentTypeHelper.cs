@@ -95,7 +95,7 @@ namespace Taldarix.Common.Helpers
             InstrumentFamily parsedInstrumentType;
             if (!Enum.TryParse(instrumentFamilyString, out parsedInstrumentType))
             {
-                return InstrumentFamily.UNKNOWN;
+                return InstrumentFamily.INVALID;
             }
             return parsedInstrumentType;
         }

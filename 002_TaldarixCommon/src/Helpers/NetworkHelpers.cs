@@ -151,7 +151,7 @@ namespace Taldarix.Common.Helpers
             {
                 foreach (var msg in messages)
                 {
-                    _logger.Log(msg.IsWarning ? LogAction.Warning : LogAction.Info, msg.Text);
+                    _logger.Log(msg.IsWarning ? LogAction.Warn : LogAction.Info, msg.Text);
                 }
             }
         }

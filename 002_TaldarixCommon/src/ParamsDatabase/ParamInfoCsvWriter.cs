@@ -36,7 +36,7 @@ namespace Taldarix.Common.ParamsDatabase
                 {
                     sw.WriteLine(COLUMN_HEADERS);
                 }
-            }, _logger, "Exception while creating CSV file " + _currCsvFile, LogAction.Warning);
+            }, _logger, "Exception while creating CSV file " + _currCsvFile, LogAction.Warn);
         }
 
         public void WriteNextParameter(int guix, bool collectAtStart, bool collectForMethods, string paramName)
@@ -49,7 +49,7 @@ namespace Taldarix.Common.ParamsDatabase
                     string forMethods = collectForMethods ? paramName : "-";
                     sw.WriteLine(guix + ", " + atStart + ", " + forMethods);
                 }
-            }, _logger, "Exception while writing to CSV file " + _currCsvFile, LogAction.Warning);
+            }, _logger, "Exception while writing to CSV file " + _currCsvFile, LogAction.Warn);
         }
         #endregion
 

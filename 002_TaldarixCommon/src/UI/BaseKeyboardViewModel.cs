@@ -284,7 +284,7 @@ namespace Taldarix.Common.UI
                     result = ParameterValidation.Validate(_nameOfAssociatedTag, currText);
                 }
                 // Any result other than OK counts as an error and disables Done.
-                HasErrors = (result != ParameterValidationResult.OK);
+                HasErrors = (result != ParameterValidationResult.Success);
             }
         }
 

@@ -73,7 +73,7 @@ namespace Taldarix.Common.UI
             }
             catch (Exception ex)
             {
-                ExceptionHandler.LogAndDisplayException(ex, _logger, "Exception while invoking command to prepare for editing", LogAction.ERROR);
+                ExceptionHandler.LogAndDisplayException(ex, _logger, "Exception while invoking command to prepare for editing", LogAction.Error);
             }
         }
     }

@@ -27,7 +27,15 @@ namespace Taldarix.Common.Interfaces
         EnterStandby,
         MoveAbsolute,
         MoveRelative,
-        Jog
+        Jog,
+        StartFill,
+        UserAbort,
+        MoveTo,
+        Dither,
+        PrimeStart,
+        MoveToNeutral,
+        ResetMotion,
+        CenterPartAdjust,
     }
 
 }

@@ -54,6 +54,7 @@ namespace Taldarix.Common.Interfaces
         /// A Taldarix software to backup and restore SonoLab's database and settings
         /// </summary>
         [Description("SonoLab Backup and Restore")]
-        BackupAndRestore
+        BackupAndRestore,
+        MachineManager,
     }
 }

@@ -516,7 +516,8 @@ namespace Taldarix.Common.Interfaces
 		R230,
 		ML230,
 		LE_E220P,
-		None 		// used for M230-series, for which no plate is needed
+		None, 		// used for M230-series, for which no plate is needed
+		PCA,
 	}
 
 	public enum LogAction
