@@ -107,18 +107,18 @@ namespace Taldarix.Common
         {
             instrument.Add(AddBoardSetting(BoardSettingEnum.IntensityScaleGain, $"{_instrument.IntensityScaleGain}"));
             instrument.Add(AddBoardSetting(BoardSettingEnum.IntensityScaleOffset, $"{_instrument.IntensityScaleOffset}"));
-            instrument.Add(AddBoardSetting(BoardSettingEnum.VoltageAdjustDACGain, $"{_instrument.VoltageAdjustDacGain}"));
-            instrument.Add(AddBoardSetting(BoardSettingEnum.VoltageAdjustDACOffset, $"{_instrument.VoltageAdjustDacOffset}"));
+            instrument.Add(AddBoardSetting(BoardSettingEnum.VoltageAdjustDacGain, $"{_instrument.VoltageAdjustDacGain}"));
+            instrument.Add(AddBoardSetting(BoardSettingEnum.VoltageAdjustDacOffset, $"{_instrument.VoltageAdjustDacOffset}"));
             instrument.Add(AddBoardSetting(BoardSettingEnum.ISquaredADCGain, $"{_instrument.ISquaredADCGain}"));
             instrument.Add(AddBoardSetting(BoardSettingEnum.ISquaredADCOffset, $"{_instrument.ISquaredADCOffset}"));
-            instrument.Add(AddBoardSetting(BoardSettingEnum.VoltageAdjustADCGain, $"{_instrument.VoltageAdjustAdcGain}"));
-            instrument.Add(AddBoardSetting(BoardSettingEnum.VoltageAdjustADCOffset, $"{_instrument.VoltageAdjustAdcOffset}"));
-            instrument.Add(AddBoardSetting(BoardSettingEnum.RFPowerADCGain, $"{_instrument.RfPowerADCGain}"));
-            instrument.Add(AddBoardSetting(BoardSettingEnum.RFPowerADCOffset, $"{_instrument.RfPowerADCOffset}"));
+            instrument.Add(AddBoardSetting(BoardSettingEnum.VoltageAdjustAdcGain, $"{_instrument.VoltageAdjustAdcGain}"));
+            instrument.Add(AddBoardSetting(BoardSettingEnum.VoltageAdjustAdcOffset, $"{_instrument.VoltageAdjustAdcOffset}"));
+            instrument.Add(AddBoardSetting(BoardSettingEnum.RfPowerADCGain, $"{_instrument.RfPowerADCGain}"));
+            instrument.Add(AddBoardSetting(BoardSettingEnum.RfPowerADCOffset, $"{_instrument.RfPowerADCOffset}"));
             if (InstrumentConfiguration.Instrument.Is220Type())
             {
-                instrument.Add(AddBoardSetting(BoardSettingEnum.InputPowerADCGain, $"{_instrument.InputPowerAdcGain}"));
-                instrument.Add(AddBoardSetting(BoardSettingEnum.InputPowerADCOffset, $"{_instrument.InputPowerAdcOffset}"));
+                instrument.Add(AddBoardSetting(BoardSettingEnum.InputPowerAdcGain, $"{_instrument.InputPowerAdcGain}"));
+                instrument.Add(AddBoardSetting(BoardSettingEnum.InputPowerAdcOffset, $"{_instrument.InputPowerAdcOffset}"));
             }
         }
 
@@ -128,7 +128,7 @@ namespace Taldarix.Common
                 new XElement(INSTRUMENT_ELEMENT_NAME,
                     new XAttribute(BoardSettingEnum.InstrumentModel.ToString(), model),
                     new XAttribute(BoardSettingEnum.InstrumentSN.ToString(), serialNumber));
-            element.Add(AddBoardSetting(BoardSettingEnum.ControllerSN, _instrument.ControllerSerialNumber));
+            element.Add(AddBoardSetting(BoardSettingEnum.ControllerBoardSN, _instrument.ControllerSerialNumber));
             element.Add(AddBoardSetting(BoardSettingEnum.DegasPumpSN, _instrument.DegasPumpSerialNumber));
             element.Add(AddBoardSetting(BoardSettingEnum.CenterPosition, $"{_instrument.CenterPosition:G9}", true));
             element.Add(AddBoardSetting(BoardSettingEnum.CenterPosition, $"{_instrument.CenterPosition:G9}"));
@@ -444,7 +444,7 @@ namespace Taldarix.Common
                 _boardSettings.InstrumentSN = instrumentSN;
 
                 _boardSettings.DegasPumpSN = GetSettingValue(instrumentInFile, BoardSettingEnum.DegasPumpSN);
-                _boardSettings.ControllerBoardSN = GetSettingValue(instrumentInFile, BoardSettingEnum.ControllerSN);
+                _boardSettings.ControllerBoardSN = GetSettingValue(instrumentInFile, BoardSettingEnum.ControllerBoardSN);
 
                 if (InstrumentConfiguration.Instrument.GetMotionSystem().IsMotionSupported())
                 {
@@ -618,11 +618,11 @@ namespace Taldarix.Common
                 out float intensityScaleOffset);
             _boardSettings.IntensityScaleOffset = intensityScaleOffset;
 
-            Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.VoltageAdjustDACGain),
+            Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.VoltageAdjustDacGain),
                 out float voltageAdjustDacGain);
             _boardSettings.VoltageAdjustDacGain = voltageAdjustDacGain;
 
-            Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.VoltageAdjustDACOffset),
+            Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.VoltageAdjustDacOffset),
                 out float voltageAdjustDacOffset);
             _boardSettings.VoltageAdjustDacOffset = voltageAdjustDacOffset;
 
@@ -634,29 +634,29 @@ namespace Taldarix.Common
                 out float isSquaredAdcOffset);
             _boardSettings.ISquaredADCOffset = isSquaredAdcOffset;
 
-            Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.VoltageAdjustADCGain),
+            Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.VoltageAdjustAdcGain),
                 out float voltageAdjustAdcGain);
             _boardSettings.VoltageAdjustAdcGain = voltageAdjustAdcGain;
 
-            Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.VoltageAdjustADCOffset),
+            Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.VoltageAdjustAdcOffset),
                 out float voltageAdjustAdcOffset);
             _boardSettings.VoltageAdjustAdcOffset = voltageAdjustAdcOffset;
 
-            Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.RFPowerADCGain),
+            Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.RfPowerADCGain),
                 out float rfPowerAdcGain);
             _boardSettings.RfPowerADCGain = rfPowerAdcGain;
 
-            Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.RFPowerADCOffset),
+            Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.RfPowerADCOffset),
                 out float rfPowerAdcOffset);
             _boardSettings.RfPowerADCOffset = rfPowerAdcOffset;
 
             if (InstrumentConfiguration.Instrument.Is220Type())
             {
-                Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.InputPowerADCGain),
+                Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.InputPowerAdcGain),
                     out float inputPowerAdcGain);
                 _boardSettings.InputPowerAdcGain = inputPowerAdcGain;
 
-                Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.InputPowerADCOffset),
+                Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.InputPowerAdcOffset),
                     out float inputPowerAdcOffset);
                 _boardSettings.InputPowerAdcOffset = inputPowerAdcOffset;
             }

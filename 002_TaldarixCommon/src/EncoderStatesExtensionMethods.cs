@@ -24,20 +24,20 @@ namespace Taldarix.Common
                 // If an axis has active encoders installed and on, then see if it is in range.
                 // If an axis does not have active encoders installed or has them off, then in-range is defaulted to true
                 case InstrumentConfigurationConstants.X_AXIS:
-                    inRange = states.HasFlag(EncoderStates.XEncoderInstalledAndActive | EncoderStates.XEncoderInRange) ||
-                        !states.HasFlag(EncoderStates.XEncoderInstalledAndActive);
+                    inRange = states.HasFlag(EncoderStates.AxisAOutOfTolerance | EncoderStates.AxisANotInUse) ||
+                        !states.HasFlag(EncoderStates.AxisAOutOfTolerance);
                     break;
                 case InstrumentConfigurationConstants.Y_AXIS:
-                    inRange = states.HasFlag(EncoderStates.YEncoderInstalledAndActive | EncoderStates.YEncoderInRange) ||
-                        !states.HasFlag(EncoderStates.YEncoderInstalledAndActive);
+                    inRange = states.HasFlag(EncoderStates.AxisBOutOfTolerance | EncoderStates.AxisBNotInUse) ||
+                        !states.HasFlag(EncoderStates.AxisBOutOfTolerance);
                     break;
                 case InstrumentConfigurationConstants.Z_AXIS:
-                    inRange = states.HasFlag(EncoderStates.ZEncoderInstalledAndActive | EncoderStates.ZEncoderInRange) ||
-                        !states.HasFlag(EncoderStates.ZEncoderInstalledAndActive);
+                    inRange = states.HasFlag(EncoderStates.AxisCOutOfTolerance | EncoderStates.AxisCNotInUse) ||
+                        !states.HasFlag(EncoderStates.AxisCOutOfTolerance);
                     break;
                 case InstrumentConfigurationConstants.FOURTH_AXIS:
-                    inRange = states.HasFlag(EncoderStates.FourthEncoderInstalledAndActive | EncoderStates.FourthEncoderInRange) ||
-                        !states.HasFlag(EncoderStates.FourthEncoderInstalledAndActive);
+                    inRange = states.HasFlag(EncoderStates.AxisDOutOfTolerance | EncoderStates.AxisDNotInUse) ||
+                        !states.HasFlag(EncoderStates.AxisDOutOfTolerance);
                     break;
             }
             return inRange;
@@ -51,19 +51,19 @@ namespace Taldarix.Common
         public static string GetAxesInTolerance(this EncoderStates states)
         {
             var stringBuilder = new StringBuilder();
-            if (states.HasFlag(EncoderStates.XEncoderInstalledAndActive | EncoderStates.XEncoderInRange))
+            if (states.HasFlag(EncoderStates.AxisAOutOfTolerance | EncoderStates.AxisANotInUse))
             {
                 stringBuilder.Append(InstrumentConfiguration.Motion_FirstAxisName + " ");
             }
-            if (states.HasFlag(EncoderStates.YEncoderInstalledAndActive | EncoderStates.YEncoderInRange))
+            if (states.HasFlag(EncoderStates.AxisBOutOfTolerance | EncoderStates.AxisBNotInUse))
             {
                 stringBuilder.Append(InstrumentConfiguration.Motion_SecondAxisName + " ");
             }
-            if (states.HasFlag(EncoderStates.ZEncoderInstalledAndActive | EncoderStates.ZEncoderInRange))
+            if (states.HasFlag(EncoderStates.AxisCOutOfTolerance | EncoderStates.AxisCNotInUse))
             {
                 stringBuilder.Append(InstrumentConfiguration.Motion_ThirdAxisName + " ");
             }
-            if (states.HasFlag(EncoderStates.FourthEncoderInstalledAndActive | EncoderStates.FourthEncoderInRange))
+            if (states.HasFlag(EncoderStates.AxisDOutOfTolerance | EncoderStates.AxisDNotInUse))
             {
                 stringBuilder.Append(InstrumentConfiguration.Motion_FourthAxisName + " ");
             }
@@ -78,23 +78,23 @@ namespace Taldarix.Common
         public static string GetAxesOutOfTolerance(this EncoderStates states)
         {
             var stringBuilder = new StringBuilder();
-            if (!states.HasFlag(EncoderStates.XEncoderInstalledAndActive | EncoderStates.XEncoderInRange)
-                && states.HasFlag(EncoderStates.XEncoderInstalledAndActive))
+            if (!states.HasFlag(EncoderStates.AxisAOutOfTolerance | EncoderStates.AxisANotInUse)
+                && states.HasFlag(EncoderStates.AxisAOutOfTolerance))
             {
                 stringBuilder.Append(InstrumentConfiguration.Motion_FirstAxisName + " ");
             }
-            if (!states.HasFlag(EncoderStates.YEncoderInstalledAndActive | EncoderStates.YEncoderInRange)
-                && states.HasFlag(EncoderStates.YEncoderInstalledAndActive))
+            if (!states.HasFlag(EncoderStates.AxisBOutOfTolerance | EncoderStates.AxisBNotInUse)
+                && states.HasFlag(EncoderStates.AxisBOutOfTolerance))
             {
                 stringBuilder.Append(InstrumentConfiguration.Motion_SecondAxisName + " ");
             }
-            if (!states.HasFlag(EncoderStates.ZEncoderInstalledAndActive | EncoderStates.ZEncoderInRange)
-                && states.HasFlag(EncoderStates.ZEncoderInstalledAndActive))
+            if (!states.HasFlag(EncoderStates.AxisCOutOfTolerance | EncoderStates.AxisCNotInUse)
+                && states.HasFlag(EncoderStates.AxisCOutOfTolerance))
             {
                 stringBuilder.Append(InstrumentConfiguration.Motion_ThirdAxisName + " ");
             }
-            if (!states.HasFlag(EncoderStates.FourthEncoderInstalledAndActive | EncoderStates.FourthEncoderInRange)
-                && states.HasFlag(EncoderStates.FourthEncoderInstalledAndActive))
+            if (!states.HasFlag(EncoderStates.AxisDOutOfTolerance | EncoderStates.AxisDNotInUse)
+                && states.HasFlag(EncoderStates.AxisDOutOfTolerance))
             {
                 stringBuilder.Append(InstrumentConfiguration.Motion_FourthAxisName + " ");
             }
@@ -109,23 +109,23 @@ namespace Taldarix.Common
         public static string GetAxesNotInUse(this EncoderStates states)
         {
             var stringBuilder = new StringBuilder();
-            if (!states.HasFlag(EncoderStates.XEncoderInstalledAndActive | EncoderStates.XEncoderInRange)
-                && states.HasFlag(EncoderStates.XEncoderInRange))
+            if (!states.HasFlag(EncoderStates.AxisAOutOfTolerance | EncoderStates.AxisANotInUse)
+                && states.HasFlag(EncoderStates.AxisANotInUse))
             {
                 stringBuilder.Append(InstrumentConfiguration.Motion_FirstAxisName + " ");
             }
-            if (!states.HasFlag(EncoderStates.YEncoderInstalledAndActive | EncoderStates.YEncoderInRange)
-                && states.HasFlag(EncoderStates.YEncoderInRange))
+            if (!states.HasFlag(EncoderStates.AxisBOutOfTolerance | EncoderStates.AxisBNotInUse)
+                && states.HasFlag(EncoderStates.AxisBNotInUse))
             {
                 stringBuilder.Append(InstrumentConfiguration.Motion_SecondAxisName + " ");
             }
-            if (!states.HasFlag(EncoderStates.ZEncoderInstalledAndActive | EncoderStates.ZEncoderInRange)
-                && states.HasFlag(EncoderStates.ZEncoderInRange))
+            if (!states.HasFlag(EncoderStates.AxisCOutOfTolerance | EncoderStates.AxisCNotInUse)
+                && states.HasFlag(EncoderStates.AxisCNotInUse))
             {
                 stringBuilder.Append(InstrumentConfiguration.Motion_ThirdAxisName + " ");
             }
-            if (!states.HasFlag(EncoderStates.FourthEncoderInstalledAndActive | EncoderStates.FourthEncoderInRange)
-                && states.HasFlag(EncoderStates.FourthEncoderInRange))
+            if (!states.HasFlag(EncoderStates.AxisDOutOfTolerance | EncoderStates.AxisDNotInUse)
+                && states.HasFlag(EncoderStates.AxisDNotInUse))
             {
                 stringBuilder.Append(InstrumentConfiguration.Motion_FourthAxisName + " ");
             }
@@ -139,14 +139,14 @@ namespace Taldarix.Common
         /// <returns></returns>
         public static bool HasAxisOutOfTolerance(this EncoderStates states)
         {
-            var outOfTolerance = !states.HasFlag(EncoderStates.XEncoderInstalledAndActive | EncoderStates.XEncoderInRange)
-                && states.HasFlag(EncoderStates.XEncoderInstalledAndActive);
-            outOfTolerance = outOfTolerance || !states.HasFlag(EncoderStates.YEncoderInstalledAndActive | EncoderStates.YEncoderInRange)
-                && states.HasFlag(EncoderStates.YEncoderInstalledAndActive);
-            outOfTolerance = outOfTolerance || !states.HasFlag(EncoderStates.ZEncoderInstalledAndActive | EncoderStates.ZEncoderInRange)
-                && states.HasFlag(EncoderStates.ZEncoderInstalledAndActive);
-            outOfTolerance = outOfTolerance || !states.HasFlag(EncoderStates.FourthEncoderInstalledAndActive | EncoderStates.FourthEncoderInRange)
-                && states.HasFlag(EncoderStates.FourthEncoderInstalledAndActive);
+            var outOfTolerance = !states.HasFlag(EncoderStates.AxisAOutOfTolerance | EncoderStates.AxisANotInUse)
+                && states.HasFlag(EncoderStates.AxisAOutOfTolerance);
+            outOfTolerance = outOfTolerance || !states.HasFlag(EncoderStates.AxisBOutOfTolerance | EncoderStates.AxisBNotInUse)
+                && states.HasFlag(EncoderStates.AxisBOutOfTolerance);
+            outOfTolerance = outOfTolerance || !states.HasFlag(EncoderStates.AxisCOutOfTolerance | EncoderStates.AxisCNotInUse)
+                && states.HasFlag(EncoderStates.AxisCOutOfTolerance);
+            outOfTolerance = outOfTolerance || !states.HasFlag(EncoderStates.AxisDOutOfTolerance | EncoderStates.AxisDNotInUse)
+                && states.HasFlag(EncoderStates.AxisDOutOfTolerance);
             return outOfTolerance;
         }
 
@@ -158,12 +158,12 @@ namespace Taldarix.Common
         public static bool FlagsAreValid(this EncoderStates states)
         {
             bool configuredMatchesActive = false;
-            if (states.HasFlag(EncoderStates.XEncoderInstalledAndActive) || states.HasFlag(EncoderStates.XEncoderInRange))
-                if (states.HasFlag(EncoderStates.YEncoderInstalledAndActive) || states.HasFlag(EncoderStates.YEncoderInRange))
-                    if (states.HasFlag(EncoderStates.ZEncoderInstalledAndActive) || states.HasFlag(EncoderStates.ZEncoderInRange))
+            if (states.HasFlag(EncoderStates.AxisAOutOfTolerance) || states.HasFlag(EncoderStates.AxisANotInUse))
+                if (states.HasFlag(EncoderStates.AxisBOutOfTolerance) || states.HasFlag(EncoderStates.AxisBNotInUse))
+                    if (states.HasFlag(EncoderStates.AxisCOutOfTolerance) || states.HasFlag(EncoderStates.AxisCNotInUse))
                     {
                         configuredMatchesActive =
-                            (states.HasFlag(EncoderStates.FourthEncoderInstalledAndActive) || states.HasFlag(EncoderStates.FourthEncoderInRange));
+                            (states.HasFlag(EncoderStates.AxisDOutOfTolerance) || states.HasFlag(EncoderStates.AxisDNotInUse));
                     }
 
             if (configuredMatchesActive == false)

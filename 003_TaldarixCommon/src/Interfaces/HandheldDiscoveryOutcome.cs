@@ -38,6 +38,7 @@ namespace Taldarix.Common.Interfaces
         /// <summary>
         /// A port was specified but no handheld could be detected
         /// </summary>
-        NoDeviceDetected
+        NoDeviceDetected,
+        NotTried,
     }
 }

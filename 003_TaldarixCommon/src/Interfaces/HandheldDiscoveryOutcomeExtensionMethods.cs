@@ -11,7 +11,7 @@ namespace Taldarix.Common.Interfaces
         {
             switch (outcome)
             {
-                case HandheldDiscoveryOutcome.Unknown:
+                case HandheldDiscoveryOutcome.Undetermined:
                 case HandheldDiscoveryOutcome.NotTried:
                 case HandheldDiscoveryOutcome.NoDeviceDetected:
                     return true;
@@ -37,8 +37,8 @@ namespace Taldarix.Common.Interfaces
         {
             switch (outcome)
             {
-                case HandheldDiscoveryOutcome.FailedToOpenDevicePort:
-                case HandheldDiscoveryOutcome.NotDevicePort:
+                case HandheldDiscoveryOutcome.PortInUse:
+                case HandheldDiscoveryOutcome.InvalidPortSpecified:
                     return true;
 
                 default:

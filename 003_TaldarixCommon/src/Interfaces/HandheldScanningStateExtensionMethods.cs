@@ -6,8 +6,7 @@ namespace Taldarix.Common.Interfaces
         {
             switch (state)
             {
-                case HandheldScanningState.TagScanInProgress:
-                case HandheldScanningState.TagScanStarting:
+                case HandheldScanningState.ScanningTags:
                     return true;
 
                 default:
