@@ -68,5 +68,37 @@ namespace Taldarix.Common
                     return false;
             }
         }
+
+        /// <summary>
+        /// Gets a value indicating whether the plate of a method can be loaded.
+        /// </summary>
+        public static bool IsLoadablePlate(this MethodValidationResult validationResult)
+        {
+            switch (validationResult)
+            {
+                case MethodValidationResult.PlateFileNotSpecified:
+                case MethodValidationResult.WrongPlateSoftwareVersion:
+                    return false;
+                default:
+                    return true;
+            }
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether a method with this validation result can be opened in the method editor.
+        /// </summary>
+        public static bool IsEditable(this MethodValidationResult validationResult)
+        {
+            switch (validationResult)
+            {
+                case MethodValidationResult.NoError:
+                case MethodValidationResult.MethodRequiresHandheldRFID:
+                case MethodValidationResult.BadMethodParameters:
+                case MethodValidationResult.WrongMethodSoftwareVersion:
+                    return true;
+                default:
+                    return false;
+            }
+        }
     }
 }

@@ -213,6 +213,8 @@ namespace Taldarix.Common.Interfaces
         EncoderDifferencesIgnored,
         [Description("Activity aborted")]
         ActivityAborted,
+        MoveTimeout,
+        Unknown,
     }
 
     public enum RFIDScanLevel

@@ -13,7 +13,7 @@ namespace Taldarix.Common.Interfaces
         {
             switch (result)
             {
-                case MoveResult.MoveComplete:
+                case MoveResult.MoveSucceeded:
                 case MoveResult.MoveNotRequired:
                     return true;
 
@@ -26,9 +26,9 @@ namespace Taldarix.Common.Interfaces
         {
             switch (result)
             {
-                case MoveResult.InvalidRequest:
-                case MoveResult.UserAborted:
-                case MoveResult.DeviceFault:
+                case MoveResult.MoveNotStarted:
+                case MoveResult.MoveStoppedManually:
+                case MoveResult.OtherMoveFailure:
                 case MoveResult.MoveTimeout:
                 case MoveResult.Unknown:
                     return true;
