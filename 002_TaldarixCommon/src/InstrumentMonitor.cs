@@ -69,8 +69,8 @@ namespace Taldarix.Common
         private void CollectWaterLevel()
         {
             // don't track level unless water flow is in specific modes
-            if (_instrumentStatus.WaterFlowStatus == WaterFlowState.Supply_Tank ||
-                _instrumentStatus.WaterFlowStatus == WaterFlowState.Re_Circulating)
+            if (_instrumentStatus.WaterFlowStatus == WaterFlowState.Filling ||
+                _instrumentStatus.WaterFlowStatus == WaterFlowState.Circulating)
             {
                 // With acoustics disconnected in these modes, the window is neither cleared nor
                 // extended, so older samples stay until the flow state changes.

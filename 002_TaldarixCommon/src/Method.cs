@@ -237,7 +237,7 @@ namespace Taldarix.Common
         public IEnumerable<HolderPosition> GetExpandedPositions()
         {
             if (Holder is Plate && InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line &&
-                ((Plate)Holder).RFIDScanLevel == RFIDScanLevel.ValidateColumn)
+                ((Plate)Holder).RFIDScanLevel == RFIDScanLevel.Column)
             {
                 var positions = new List<HolderPosition>();
                 var rows = ((Plate)Holder).EffectiveNumberOfRows;

@@ -22,7 +22,7 @@ namespace Taldarix.Common
 		Queue<float> _waterLevelsWindow = new Queue<float>();
 		Queue<DateTime> _badWaterLevelWindows = new Queue<DateTime>();
 		MethodState _methodState = MethodState.Idle;
-		WaterFlowState _waterFlowState = WaterFlowState.NotUpdated;
+		WaterFlowState _waterFlowState = WaterFlowState.Unknown;
 		bool _criticalError = false;
 		bool _collectingWaterLevels = false;
 		const int NUMBER_OF_LEVEL_SAMPLES = 15;
@@ -172,7 +172,7 @@ namespace Taldarix.Common
 				_logger.Info("Stopping water level logging: Method is running");
 				return false;
 			}
-			else if (_waterFlowState != WaterFlowState.FlowIsGood)
+			else if (_waterFlowState != WaterFlowState.Off)
 			{
 				_logger.Info($"Stopping water level logging: water flow state = {_instrumentStatus.WaterFlowStatus}, water samples cleared");
 				_waterLevelsWindow.Clear();

@@ -222,7 +222,9 @@ namespace Taldarix.Common.Interfaces
         None,
         Single,
         Column,
-        Position
+        Position,
+        PlateRFIDStandardPlusCBMS,
+        PlateRFIDAdvancedPlusCBMS,
     }
 
     public enum MethodState

@@ -180,7 +180,7 @@ namespace Taldarix.SonoLab.MethodManager
                 case RFIDScanLevel.Column:
                     return position1.GetColumnNumber() == position2.GetColumnNumber();
 
-                case RFIDScanLevel.Row:
+                case RFIDScanLevel.Position:
                     return position1 == position2;
 
                 default:
