@@ -79,13 +79,13 @@ namespace Taldarix.Common
         {
             switch (InstrumentConfiguration.Motion_System)
             {
-                case MotionSystem.Linear_cX:
+                case MotionSystem.X_Y_Z_XPrime:
                 {
                     bool coverMoveRequired = Math.Abs(currentPosition[InstrumentConfiguration.Motion_CoverAxis] - target[InstrumentConfiguration.Motion_CoverAxis]) > PositionEpsilon;
                     return coverMoveRequired;
                 }
-                case MotionSystem.Linear_XYZ:
-                case MotionSystem.Delta:
+                case MotionSystem.YDither_Z:
+                case MotionSystem.X_Y_Z_ZPrime:
                 {
                     return false;                    
                 }
@@ -109,12 +109,12 @@ namespace Taldarix.Common
         {
             switch (InstrumentConfiguration.Motion_System)
             {
-                case MotionSystem.Linear_cX:
-                case MotionSystem.Linear_XYZ:
+                case MotionSystem.X_Y_Z_XPrime:
+                case MotionSystem.YDither_Z:
                 {
                     return false;
                 }
-                case MotionSystem.Delta:
+                case MotionSystem.X_Y_Z_ZPrime:
                 {
                     bool transducerMoveRequired = Math.Abs(currentPosition[InstrumentConfiguration.Motion_TransducerAxis] - target[InstrumentConfiguration.Motion_TransducerAxis]) > PositionEpsilon;
                     return transducerMoveRequired;
@@ -182,7 +182,7 @@ namespace Taldarix.Common
         {
             switch (InstrumentConfiguration.Motion_System)
             {
-                case MotionSystem.Linear_XYZ:
+                case MotionSystem.YDither_Z:
                 {
                     bool xyzMoveRequired =
                         Math.Abs(currentPosition[InstrumentConfiguration.Motion_XAxis] - target[InstrumentConfiguration.Motion_XAxis])
@@ -194,7 +194,7 @@ namespace Taldarix.Common
 
                     return xyzMoveRequired;
                 }
-                case MotionSystem.Linear_cX:
+                case MotionSystem.X_Y_Z_XPrime:
                 {
                     bool fourthAxisMoveRequired = moveFourthAxis
                         ? (Math.Abs(currentPosition[InstrumentConfiguration.Motion_CoverAxis] - target[InstrumentConfiguration.Motion_CoverAxis])
@@ -212,7 +212,7 @@ namespace Taldarix.Common
 
                     return coverMoveRequired;
                 }
-                case MotionSystem.Delta:
+                case MotionSystem.X_Y_Z_ZPrime:
                 {
                     bool fourthAxisMoveRequired = moveFourthAxis
                         ? (Math.Abs(currentPosition[InstrumentConfiguration.Motion_TransducerAxis] - target[InstrumentConfiguration.Motion_TransducerAxis])

@@ -19,7 +19,7 @@ namespace Taldarix.Common
             InstrumentConfiguration.Instrument_TankWidthInMm = 254d;
             InstrumentConfiguration.Instrument_TankLengthInMm = 254d;
             InstrumentConfiguration.Instrument_PlateDefinitionRequiresValidSignature = true;
-            InstrumentConfiguration.IPValidationRequirementApproach = IPValidationRequirementApproach.DoesNotHaveIP;
+            InstrumentConfiguration.IPValidationRequirementApproach = IPValidationRequirementApproach.None;
             InstrumentConfiguration.Motion_ForwardLimits = new List<double>() { 102.5, 102.5, 0.5, 110.5 };
             InstrumentConfiguration.Motion_ServicePosition = new Coordinate(0, 0, 0, 110.0);
 

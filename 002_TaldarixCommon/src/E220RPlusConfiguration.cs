@@ -11,7 +11,7 @@ namespace Taldarix.Common
         public static void SetInstrumentOverrides()
         {
             E220PlusConfiguration.SetInstrumentOverrides();
-            InstrumentConfiguration.Instrument = InstrumentType.E220RP;
+            InstrumentConfiguration.Instrument = InstrumentType.E220PR;
         }
     }
 }

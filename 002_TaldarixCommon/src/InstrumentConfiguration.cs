@@ -1714,11 +1714,11 @@ namespace Taldarix.Common
 
 			Cluster_MaxNumberOfInstruments = 4;
 
-            Instrument = InstrumentType.BENCH;
+            Instrument = InstrumentType.None;
 			
 			Instrument_MinFirmwareVersion = "-1";
 
-			IPValidationRequirementApproach = IPValidationRequirementApproach.HolderRequiresValidation;
+			IPValidationRequirementApproach = IPValidationRequirementApproach.Holder;
 			MethodCreationAndEditingSupported = true;
 			HasMultipleColumns = true;
 			Instrument_FixedTransducer = true;
@@ -1729,7 +1729,7 @@ namespace Taldarix.Common
 			Instrument_TankWidthInMm = 0;
 			Instrument_TankLengthInMm = 0;
 
-			EmulatedInstrument = InstrumentType.BENCH;
+			EmulatedInstrument = InstrumentType.None;
 			EmulatedInstrumentSN = "";
 			EmulatedUndefinedInstrument = false;
 			Instrument_AllowAlphaNumericSN = false;

@@ -62,7 +62,7 @@ namespace Taldarix.Common
         {
             switch(instrumentType)
             {
-                case InstrumentType.Undefined :
+                case InstrumentType.INVALID :
                     break;
                 case InstrumentType.R230 :
                     R230Configuration.SetInstrumentOverrides();
@@ -73,10 +73,10 @@ namespace Taldarix.Common
                 case InstrumentType.ML230:
                     ML230Configuration.SetInstrumentOverrides();
                     break;
-                case InstrumentType.LE220Plus:
+                case InstrumentType.LE220P:
                     LE220PlusConfiguration.SetInstrumentOverrides();
                     break;
-                case InstrumentType.LE220RPlus:
+                case InstrumentType.LE220PR:
                     LE220RPlusConfiguration.SetInstrumentOverrides();
                     break;
                 case InstrumentType.LE220PRSC:
@@ -86,13 +86,13 @@ namespace Taldarix.Common
                     LE220PRSCConfiguration.SetInstrumentOverrides();
                     InstrumentConfiguration.Instrument = InstrumentType.LE220PRSC_CT;
                     break;
-                case InstrumentType.E220Plus:
+                case InstrumentType.E220P:
                     E220PlusConfiguration.SetInstrumentOverrides();
                     break;
-                case InstrumentType.E220RPlus:
+                case InstrumentType.E220PR:
                     E220RPlusConfiguration.SetInstrumentOverrides();
                     break;
-                case InstrumentType.LE220PForSL8x:
+                case InstrumentType.LE220PforSL8x:
                     LE220PForSL8xConfiguration.SetInstrumentOverrides();
                     break;
                 case InstrumentType.E220X:

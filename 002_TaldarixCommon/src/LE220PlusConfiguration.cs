@@ -19,7 +19,7 @@ namespace Taldarix.Common
 
             InstrumentConfiguration.Instrument_MinFirmwareVersion = "10378";
 
-            InstrumentConfiguration.IPValidationRequirementApproach = IPValidationRequirementApproach.NotRequired;
+            InstrumentConfiguration.IPValidationRequirementApproach = IPValidationRequirementApproach.None;
 
             InstrumentConfiguration.Instrument_FixedTransducer = false;
 

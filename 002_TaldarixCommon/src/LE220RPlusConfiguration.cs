@@ -14,7 +14,7 @@ namespace Taldarix.Common
             LE220PlusConfiguration.SetInstrumentOverrides();
 
             // Instrument identifier
-            InstrumentConfiguration.Instrument = InstrumentType.LE220RPlus;
+            InstrumentConfiguration.Instrument = InstrumentType.LE220PR;
             InstrumentConfiguration.Instrument_ScanUsesMotionForTiming = true;
             InstrumentConfiguration.Instrument_TankWidthInMm = 254;
             InstrumentConfiguration.Instrument_TankLengthInMm = 254;

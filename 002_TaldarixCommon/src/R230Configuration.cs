@@ -18,7 +18,7 @@ namespace Taldarix.Common
             InstrumentConfiguration.Instrument_MinFirmwareVersion = "9761"; //Specifies the minimum hardware version required to use this software
 
             //Specifies which method the instrument uses to determine version compatibility
-            InstrumentConfiguration.IPValidationRequirementApproach = IPValidationRequirementApproach.VariableSizedCollection_LimitedType;
+            InstrumentConfiguration.IPValidationRequirementApproach = IPValidationRequirementApproach.PartNumberList;
 
             InstrumentConfiguration.MethodCreationAndEditingSupported = true; //Specifies if the software supports creating/editing methods
             InstrumentConfiguration.HasMultipleColumns = true; //Specifies if the instrument has multiple columns

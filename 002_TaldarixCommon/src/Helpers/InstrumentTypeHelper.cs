@@ -19,10 +19,10 @@ namespace Taldarix.Common.Helpers
             {
                 //Models that are expected to be returned by the instrument
                 case "LE220P":
-                    return InstrumentType.LE220PS;
+                    return InstrumentType.LE220P;
                 case "LE220PR":
                 case "LE220RP":
-                    return InstrumentType.LE220PRS;
+                    return InstrumentType.LE220PR;
                 case "LE220PRSC":
                 case "LE220RSC":
                     return InstrumentType.LE220PRSC;
@@ -30,10 +30,10 @@ namespace Taldarix.Common.Helpers
                 case "LE220RSCO":
                     return InstrumentType.LE220PRSCO;
                 case "E220P":
-                    return InstrumentType.E220;
+                    return InstrumentType.E220P;
                 case "E220PR":
                 case "E220RP":
-                    return InstrumentType.E220RP;
+                    return InstrumentType.E220PR;
                 case "E220X":
                     return InstrumentType.E220X;
                 case "R230":
@@ -47,17 +47,17 @@ namespace Taldarix.Common.Helpers
 
                 //Special Cases
                 case "": //Support Legacy 230s with no listed model number
-                    if (InstrumentConfiguration.Instrument.Is230Type()) return InstrumentType.R220X;
-                    return InstrumentType.NONE;
+                    if (InstrumentConfiguration.Instrument.Is230Type()) return InstrumentType.UNKNOWN230;
+                    return InstrumentType.None;
                 case "UNKNOWN": //Support Legacy 220s with no listed model number
-                    if (InstrumentConfiguration.Instrument.Is220Type()) return InstrumentType.R220;
-                    return InstrumentType.NONE;
+                    if (InstrumentConfiguration.Instrument.Is220Type()) return InstrumentType.UNKNOWN220;
+                    return InstrumentType.None;
 
                 default:
                     //model numbers with an unknown suffix but a known prefix are valid, neeed to publish a new list of suffixes.
                     if (model.Contains('O') && model.StartsWith("LE220PRSC")) return InstrumentType.LE220PRSCO;
                     _logger.Warn("InstrumentModelToType: undefined instrument: " + model);
-                    return InstrumentType.NONE;
+                    return InstrumentType.None;
             }
         }
 
@@ -70,20 +70,20 @@ namespace Taldarix.Common.Helpers
                 case "LE220PR":
                 case "LE220PRSC":
                 case "LE220PRSCO":
-                    return MotionSystem.LE220;
+                    return MotionSystem.X_Y_Z_ZPrime;
                 case "R230":
                 case "R230X":
-                    return MotionSystem.R230;
+                    return MotionSystem.X_Y_Z_XPrime;
                 case "ML230":
-                    return MotionSystem.ML230;
+                    return MotionSystem.YDither_Z;
                 case "M230":
-                    return MotionSystem.M230;
+                    return MotionSystem.None;
             }
 
             //handle special cases where model number is not exactly as expected
-            if (model.ToUpper().StartsWith("E220")) return MotionSystem.LE220;
-            if (model.ToUpper().StartsWith("LE220")) return MotionSystem.LE220;
-            if (model.ToUpper().StartsWith("ML230")) return MotionSystem.ML230;
+            if (model.ToUpper().StartsWith("E220")) return MotionSystem.X_Y_Z_ZPrime;
+            if (model.ToUpper().StartsWith("LE220")) return MotionSystem.X_Y_Z_ZPrime;
+            if (model.ToUpper().StartsWith("ML230")) return MotionSystem.YDither_Z;
 
 
             throw new Exception("InstrumentModelToMotionSystem: unexpected instrument model: " + model);
@@ -131,14 +131,14 @@ namespace Taldarix.Common.Helpers
         public static IEnumerable<InstrumentType> GetAllValidInstrumentTypes()
         {
             return ((InstrumentType[])(Enum.GetValues(typeof(InstrumentType)))).Where(
-                it => (it != InstrumentType.NONE && it != InstrumentType.INVALID)); //Remove the NONE option
+                it => (it != InstrumentType.None && it != InstrumentType.INVALID)); //Remove the NONE option
         }
 
         public static IEnumerable<InstrumentType> GetAllSupportedInstruments()
         {
             return GetAllValidInstrumentTypes().Where(it=>IsSupportedInstrument(it)
-                                                        && it!=InstrumentType.R220 
-                                                        && it!= InstrumentType.R220X);
+                                                        && it!=InstrumentType.UNKNOWN220 
+                                                        && it!= InstrumentType.UNKNOWN230);
         }
 
         public static IEnumerable<InstrumentType> GetAllInstrumentsInFamilyList(IEnumerable<InstrumentFamily> instrumentFamilies)

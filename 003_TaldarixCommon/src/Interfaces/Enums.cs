@@ -511,7 +511,15 @@ namespace Taldarix.Common.Interfaces
 		[InstrumentPlateFamily(InstrumentPlateFamily.None)]
 		M230,
 		[Description("Use for non-instrument-specific apps like Backup and Restore")]
-		None  // used for instrument models not needing an RFID
+		None,  // used for instrument models not needing an RFID
+		[Description("LE220Rsc-CT")]
+		[ElectronicsType(ElectronicsType.Electronics220)]
+		[TransducerShape(TransducerShape.Line)]
+		[MotionSystem(MotionSystem.X_Y_Z_ZPrime)]
+		[WaterControlScheme(WaterControlScheme.WCS2_0)]
+		[InstrumentFamily(InstrumentFamily.LE220P)]
+		[InstrumentPlateFamily(InstrumentPlateFamily.LE_E220P)]
+		LE220PRSC_CT
 	}
 
 	public enum InstrumentPlateFamily

@@ -5,5 +5,8 @@ namespace Taldarix.Common.Interfaces
         Holder = 0,
         PartNumberList = 1,
         None = 2,
+        AutoSampleSubnet = 3,
+        InstrumentIP = 4,
+        Error = 5,
     }
 }
