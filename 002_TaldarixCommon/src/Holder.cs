@@ -94,8 +94,8 @@ namespace Taldarix.Common
 
         public Holder()
         {
-            BarcodeScanLevel = BarcodeScanLevel.Strict;
-            RFIDScanLevel = RFIDScanLevel.Strict;
+            BarcodeScanLevel = BarcodeScanLevel.Position;
+            RFIDScanLevel = RFIDScanLevel.Position;
 
             EnforceMaxAIP = true;
             EnforceMaxPIP = true;

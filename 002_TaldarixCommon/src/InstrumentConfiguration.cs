@@ -1159,7 +1159,7 @@ namespace Taldarix.Common
 		[DisplayableByDefault]
 		[MeaningfulDefault]
 		[Editable(false)]
-		public static HolderType HolderType { get; private set; } = HolderType.PLATE;
+		public static HolderType HolderType { get; private set; } = HolderType.Plate;
 
 
 		private static bool _user_EmulationMode;

@@ -124,7 +124,7 @@ namespace Taldarix.Common
             HolderName = "Taldarix Holder";
             ConsumableName = "Taldarix Consumable";
 
-            InstrumentPlateFamily = InstrumentPlateFamily.ProfilerPlus;
+            InstrumentPlateFamily = InstrumentPlateFamily.Unknown;
 
             EnforceMax_A_DitherDistance = true;
             EnforceMax_B_DitherDistance = true;

@@ -58,7 +58,7 @@ namespace Taldarix.Common
             BDitherRadius = Convert.ToSingle(TagLookup.Singleton.GetDefault(this, "BDitherRadius"));
             DitherSpeed = Convert.ToSingle(TagLookup.Singleton.GetDefault(this, "DitherSpeed"));
 
-            ScanDirection = ScanDirection.Leftwards;
+            ScanDirection = ScanDirection.Forward;
         }
 
         public ScanStep(float pip, uint dutyFactor, uint cycles, float speed, float bDitherRadius, float ditherSpeed, HolderPosition start, HolderPosition end)
