@@ -27,5 +27,47 @@ namespace Taldarix.Common.Interfaces
         {
             return methodState == MethodState.Paused;
         }
+
+        public static bool CanBePaused(this MethodState methodState)
+        {
+            return
+                methodState == MethodState.Starting ||
+                methodState == MethodState.Running ||
+                methodState == MethodState.WaitingForWaterDegas ||
+                methodState == MethodState.WaitingForWaterLevel ||
+                methodState == MethodState.WaitingForWaterTemperature ||
+                methodState == MethodState.Paused ||
+                methodState == MethodState.PauseRequested;
+        }
+
+        public static bool CanResume(this MethodState methodState)
+        {
+            return methodState == MethodState.Paused;
+        }
+
+        public static bool CanBeAborted(this MethodState methodState)
+        {
+            return
+                methodState == MethodState.Starting ||
+                methodState == MethodState.Running ||
+                methodState == MethodState.WaitingForPeriodicFill ||
+                methodState == MethodState.WaitingForWaterDegas ||
+                methodState == MethodState.WaitingForWaterLevel ||
+                methodState == MethodState.WaitingForWaterStabilization ||
+                methodState == MethodState.WaitingForWaterTemperature ||
+                methodState == MethodState.Paused;
+        }
+
+        public static bool IsWaiting(this MethodState methodState)
+        {
+            return
+                methodState == MethodState.WaitingForManualFill ||
+                methodState == MethodState.WaitingForMethodSelection ||
+                methodState == MethodState.WaitingForPeriodicFill ||
+                methodState == MethodState.WaitingForWaterDegas ||
+                methodState == MethodState.WaitingForWaterLevel ||
+                methodState == MethodState.WaitingForWaterStabilization ||
+                methodState == MethodState.WaitingForWaterTemperature;
+        }
     }
 }
