@@ -13,6 +13,9 @@ namespace Taldarix.Common.Interfaces
             Barcode = barcode;
         }
 
+        public HolderInfo(HolderColumnPosition columnPosition, string barcode)
+            : this(columnPosition.ToHolderPosition(), barcode) { }
+
         public HolderPosition Position { get; set; }
 
         public string Barcode { get; set; }
