@@ -33,6 +33,7 @@ namespace Taldarix.Common
         public Boolean IsWarnEnabled => _log4netLog.IsWarnEnabled;
         public Boolean IsErrorEnabled => _log4netLog.IsErrorEnabled;
         public Boolean IsFatalEnabled => _log4netLog.IsFatalEnabled;
+        public bool IsWriteLineEnabled { get; set; }
 
         public void Debug(object message) => _log4netLog.Debug(message);
         public void Info(object message) => _log4netLog.Info(message);
@@ -44,11 +45,11 @@ namespace Taldarix.Common
         /// These overloads route through Log so the extra exception text is added; the one-argument
         /// forms above skip it.
         /// </summary>
-        public void Debug(object message, Exception ex) => Log(LogAction.DEBUG, message, ex);
-        public void Info(object message, Exception ex) => Log(LogAction.INFO, message, ex);
-        public void Warn(object message, Exception ex) => Log(LogAction.WARN, message, ex);
-        public void Error(object message, Exception ex) => Log(LogAction.ERROR, message, ex);
-        public void Fatal(object message, Exception ex) => Log(LogAction.FATAL, message, ex);
+        public void Debug(object message, Exception ex) => Log(LogAction.Debug, message, ex);
+        public void Info(object message, Exception ex) => Log(LogAction.Info, message, ex);
+        public void Warn(object message, Exception ex) => Log(LogAction.Warn, message, ex);
+        public void Error(object message, Exception ex) => Log(LogAction.Error, message, ex);
+        public void Fatal(object message, Exception ex) => Log(LogAction.Fatal, message, ex);
 
         public void DebugFormat(string format, params object[] args) => _log4netLog.DebugFormat(format, args);
         public void InfoFormat(string format, params object[] args) => _log4netLog.InfoFormat(format, args);
@@ -60,7 +61,7 @@ namespace Taldarix.Common
         /// msg must not be null, since ToString is called on it. A LogAction outside the five cases
         /// writes nothing.
         /// </summary>
-        public void Log(LogAction logAction, object msg, Exception ex = null)
+        public void Log(LogAction logAction, object msg, Exception ex = null, bool logStackTrace = false)
         {
             string logString = msg.ToString();
             if (ex != null)
@@ -68,27 +69,28 @@ namespace Taldarix.Common
                 // The exception is described in the text and is also still passed to log4net as
                 // the exception argument.
                 logString += ExceptionHandler.CreateExceptionPropertyMessage(ex, true);
+                if (logStackTrace) logString += ex.StackTrace;
             }
 
             switch (logAction)
             {
-                case LogAction.DEBUG:
+                case LogAction.Debug:
                     _log4netLog.Debug(logString, ex);
                     break;
 
-                case LogAction.INFO:
+                case LogAction.Info:
                     _log4netLog.Info(logString, ex);
                     break;
 
-                case LogAction.WARN:
+                case LogAction.Warn:
                     _log4netLog.Warn(logString, ex);
                     break;
 
-                case LogAction.ERROR:
+                case LogAction.Error:
                     _log4netLog.Error(logString, ex);
                     break;
 
-                case LogAction.FATAL:
+                case LogAction.Fatal:
                     _log4netLog.Fatal(logString, ex);
                     break;
             }

@@ -1,5 +1,4 @@
 using Prism.Events;
-using Prism.Ioc;
 using Prism.Mvvm;
 using Taldarix.Common;
 using Taldarix.Common.Events;

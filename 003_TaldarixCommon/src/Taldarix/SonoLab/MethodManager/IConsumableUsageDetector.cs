@@ -13,6 +13,6 @@ namespace Taldarix.SonoLab.MethodManager
 
         void MethodStarted();
 
-        void RFIDTagScanned(IRFIDTag rfidTag);
+        void RFIDTagScanned(string consumableId, HolderPosition tagPosition);
     }
 }
