@@ -1,5 +1,4 @@
 using System;
-using Unity.Interception.ContainerIntegration;
 using Unity.Interception.PolicyInjection.Pipeline;
 using Unity.Interception.PolicyInjection.Policies;
 using Unity;
