@@ -38,7 +38,7 @@ namespace Taldarix.Common
 
             var newCommand = new DelegateCommand(
                     () => ExceptionHandler.ExecuteAndLogException(executeAction, logger),
-                    () => ExceptionHandler.ExecuteAndLogException(canExecuteFunction, logger, returnDefaultValueOnException: canExecuteDefaultIfException));
+                    () => ExceptionHandler.ExecuteAndLogException(canExecuteFunction, logger, resultIfException: canExecuteDefaultIfException));
 
             return newCommand;
         }
@@ -83,7 +83,7 @@ namespace Taldarix.Common
 
             var newCommand = new DelegateCommand(
                     () => ExceptionHandler.ExecuteLogAndDisplayException(executeAction, logger),
-                    () => ExceptionHandler.ExecuteLogAndDisplayException(canExecuteFunction, logger, returnDefaultValueOnException: canExecuteDefaultIfException));
+                    () => ExceptionHandler.ExecuteLogAndDisplayException(canExecuteFunction, logger, resultIfException: canExecuteDefaultIfException));
 
             return newCommand;
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using File = System.IO.File;
 using System.Linq;
 using System.Management;
 using System.Net.NetworkInformation;
@@ -303,7 +304,7 @@ namespace Taldarix.Common
                         return;
                     collected++;
                     FireStageChanged(DiagnosticCollectionStage.Collecting_HistoryFiles, $"{collected:N0}/{historyFolderList.Count:N0}");
-                    var dateStr = HistoryFolder.GetDateStrFromFolderName(folder.Name);
+                    var dateStr = folder.Name.Substring(folder.Name.Length - ALL_HISTORY_FOLDERS_SUFFIX.Length + 1, 10); // MM_dd_yyyy of the folder's timestamp
                     var searchMask = "*" + dateStr + "*";
                     FileInfo[] historyFiles = folder.GetFiles(searchMask);
                     if (historyFiles.Length > 0)
@@ -399,7 +400,7 @@ namespace Taldarix.Common
                 }
 
                 IMethod method;
-                _methodRepository.GetMethod(methodToCollect, out method, allowCreateNew: false);
+                _methodRepository.GetMethod(methodToCollect, out method);
                 if (method == null)
                 {
                     _logger.Warn("Unable to load method " + methodToCollect + " to discover associated plate");
@@ -522,7 +523,7 @@ namespace Taldarix.Common
             {
                 if (CancelCollection)
                     return;
-                bool isDiagnosticData = CustomAttributeHelpers.GetCustomAttribute<DatabaseKey, DiagnosticDataAttribute>(key)?.IsDiagnosticData ?? false;
+                bool isDiagnosticData = key.GetAttribute<DiagnosticDataAttribute>()?.IsDiagnosticData ?? false;
 
                 if (isDiagnosticData)
                 {

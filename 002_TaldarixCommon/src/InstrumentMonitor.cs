@@ -121,8 +121,8 @@ namespace Taldarix.Common
             _eventAggregator = eventAggregator;
             _stateLock = stateLock;
 
-            _monitorTimer = new ThreadTimer(RunMonitor, InstrumentConfiguration.Instrument_MonitorTimerInterval,
-                InstrumentConfiguration.Instrument_MonitorTimerInterval, "Instrument Monitor Thread");
+            _monitorTimer = new ThreadTimer(RunMonitor, InstrumentConfiguration.Instrument_WaterMonitorTimerInterval,
+                InstrumentConfiguration.Instrument_WaterMonitorTimerInterval, "Instrument Monitor Thread");
 
             _eventAggregator.GetEvent<Events.StatusWaterTemperatureChanged>().Subscribe((x) => HandleWaterTemperatureChanged(x), ThreadOption.UIThread);
             _eventAggregator.GetEvent<Events.StatusWaterLevelChanged>().Subscribe((x) => HandleWaterLevelChanged(x), ThreadOption.UIThread);

@@ -1,6 +1,7 @@
 using Taldarix.Common.FileSystem;
 using System;
 using System.IO;
+using File = System.IO.File;
 using System.Reflection;
 
 namespace Taldarix.Common

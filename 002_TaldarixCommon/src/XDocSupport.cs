@@ -78,7 +78,7 @@ namespace Taldarix.Common
 
         // Get the local value of the attribute at the given tag name
         // ThrowIfMissing controls the behaviour if the Name is not found
-        public static string GetAttributeLocalValue(XElement xElement, string tagName, bool throwIfMissing = true)
+        public static string GetAttributeLocalValue(this XElement xElement, string tagName, bool throwIfMissing = true)
         {
             string value = null;
             var el = xElement.Attributes().Where(attr => attr.Name.LocalName == tagName).FirstOrDefault();

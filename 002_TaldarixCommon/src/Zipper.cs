@@ -52,10 +52,10 @@ namespace Taldarix.Common
 			EnsureArchive();
 
 			Retryer.DoWithRetries("CreateEntry", () => _archive.CreateEntry(entryName), 
-				retries: 5, 
-				delayBeforeRetryMs: 50, 
-				retryIncrementalSeconds: 1, 
-				retryExceptionPredicate: ex => ex is UnauthorizedAccessException == false); // DO NOT retry if UnauthorizedAccessException
+				maxNumberOfAttempts: 5, 
+				waitTime: 50, 
+				waitTimeIncreaseFactor: 1, 
+				retryPredicate: ex => ex is UnauthorizedAccessException == false); // DO NOT retry if UnauthorizedAccessException
 		}
 
 		public void Dispose()
@@ -94,10 +94,10 @@ namespace Taldarix.Common
 
 				Retryer.DoWithRetries("Open zip file", 
 					() =>									_archive = ZipFile.Open(_zipFileName, ZipArchiveMode.Update),
-					retries:									5, 
-					delayBeforeRetryMs:							50, 
-					retryIncrementalSeconds:					1, 
-					retryExceptionPredicate: ex => ex is UnauthorizedAccessException == false); // DO NOT retry if UnauthorizedAccessException
+					maxNumberOfAttempts:									5, 
+					waitTime:							50, 
+					waitTimeIncreaseFactor:					1, 
+					retryPredicate: ex => ex is UnauthorizedAccessException == false); // DO NOT retry if UnauthorizedAccessException
 
 				string msg = $"Opened zip file {_zipFileName} elapsed={sw.Elapsed}";
 				Debug.WriteLine(msg);
