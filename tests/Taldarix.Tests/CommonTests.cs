@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using log4net;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Layout;
+using Prism.Events;
+using Taldarix.Common;
+using Taldarix.Common.Configuration;
+using Taldarix.Common.Database;
+using Taldarix.Common.FileSystem;
+using Taldarix.Common.Interfaces;
+using Xunit;
+using File = System.IO.File;
+
+namespace Taldarix.Tests
+{
+    // One class, so its tests run one after another: they share InstrumentConfiguration, SonoLabDatabase and the current folder.
+    public class CommonTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateTempSubdirectory("CommonTests").FullName;
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void ConfigFileSettingsAreAppliedAndBadOnesReported()
+        {
+            string path = Path.Combine(_folder, "SonoLab.config");
+            File.WriteAllText(path, @"<?xml version=""1.0"" encoding=""utf-8"" ?>
+<configuration>
+    <appSettings>
+        <add key=""Application_Beep"" value=""true"" />
+        <add key=""Motion_LoadPosition"" value=""1.5, -2, 35"" />
+        <add key=""Reconnect_Max_WaitTime"" value=""soon"" />
+        <add key=""No_Such_Setting"" value=""1"" />
+    </appSettings>
+</configuration>");
+            InstrumentConfiguration.Application_Beep = false;
+
+            // LoadSettings is what ConfigurationOverrides runs on each config file; its caller also shows the results in a WPF dialog
+            var loadSettings = typeof(ConfigurationOverrides).GetMethod("LoadSettings", BindingFlags.NonPublic | BindingFlags.Static);
+            var results = (List<SettingLoadResult>)loadSettings.Invoke(null, new object[] { CustomConfigFile.CreateCustomConfigFile(path) });
+
+            Assert.True(InstrumentConfiguration.Application_Beep);
+            Assert.True(ConfigurationOverrides.IsOverridden(() => InstrumentConfiguration.Application_Beep));
+            Assert.Equal(new[] { 1.5, -2, 35 }, InstrumentConfiguration.Motion_LoadPosition.ToList());
+            Assert.Equal(2, results.Count);
+            Assert.Contains(results, r => r.Outcome == SettingLoadOutcome.InvalidSettingValue && r.SettingName == "Reconnect_Max_WaitTime" && r.SettingValue == "soon");
+            Assert.Contains(results, r => r.Outcome == SettingLoadOutcome.UnrecognizedSetting && r.SettingName == "No_Such_Setting");
+        }
+
+        [Fact]
+        public void KeyValueStoreKeepsValuesInItsSQLiteFile()
+        {
+            SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
+            var startTime = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Local);
+            var writer = new KeyValueRepository();
+            writer.SetValue(DatabaseKey.LastSonoLabStartTime, startTime);
+            writer.SetValue(DatabaseKey.BoardSettingsFailures, new Dictionary<string, List<int>> { ["Gain"] = new List<int> { 1, 2 } });
+            writer.SetValue(DatabaseKey.ExportFilePath, "old");
+            writer.SetValue(DatabaseKey.ExportFilePath, "new");
+
+            var reader = new KeyValueRepository();
+            Assert.Equal(startTime, reader.GetDateTimeValue(DatabaseKey.LastSonoLabStartTime));
+            Assert.Equal(new List<int> { 1, 2 }, reader.GetObjectValue<Dictionary<string, List<int>>>(DatabaseKey.BoardSettingsFailures, out bool found)["Gain"]);
+            Assert.True(found);
+            Assert.Equal("new", reader.GetValue(DatabaseKey.ExportFilePath));
+            Assert.Null(reader.GetIntValue(DatabaseKey.RemindToArchiveEvery));
+            Assert.True(reader.DeleteKey(DatabaseKey.ExportFilePath));
+            Assert.False(new KeyValueRepository().KeyExists(DatabaseKey.ExportFilePath));
+        }
+
+        [Fact]
+        public void KeyValueStoreKeepsEachClusterInstrumentsValuesApart()
+        {
+            SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
+            var common = new KeyValueRepository();
+            var first = new KeyValueRepository();
+            first.GetInstrumentName += key => "First";
+            common.SetValue(DatabaseKey.ScheduleIsEnabled, false);
+            first.SetValue(DatabaseKey.ScheduleIsEnabled, true);
+
+            Assert.Equal(1, common.RenameInstrument("First", "Second"));
+            var second = new KeyValueRepository();
+            second.GetInstrumentName += key => "Second";
+            Assert.True(second.GetBoolValue(DatabaseKey.ScheduleIsEnabled));
+            Assert.False(first.KeyExists(DatabaseKey.ScheduleIsEnabled));
+            Assert.False(common.GetBoolValue(DatabaseKey.ScheduleIsEnabled));
+            Assert.Equal(1, common.DeleteInstrument("Second"));
+            Assert.False(second.KeyExists(DatabaseKey.ScheduleIsEnabled));
+        }
+
+        // The acoustic board: answers each parameter number it is asked for
+        public interface IFakeInstrument230 : IInstrument, IInstrument230 { }
+
+        public class FakeInstrument230 : DispatchProxy
+        {
+            protected override object Invoke(System.Reflection.MethodInfo method, object[] args)
+            {
+                switch (method.Name)
+                {
+                    case "get_LargestGUIx": return 3;
+                    case "SendDirectMessage": return "value" + args[0];
+                    default: return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+                }
+            }
+        }
+
+        [Fact]
+        public void ParametersDatabaseRecordsSessionsOperationsAndParameterValues()
+        {
+            string currentDirectory = Directory.GetCurrentDirectory();
+            // The SonoLab 10 folder is relative here (no CommonDocuments folder on Linux): the database lands in the test's folder
+            Directory.SetCurrentDirectory(_folder);
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Standards.Instance.SonoLab10Directory + "\\" + ParametersDatabase.DEFAULT_DATABASE_FILENAME));
+                InstrumentConfiguration.Instrument = InstrumentType.R230;
+                InstrumentConfiguration.Taldarix_EmulateAcousticController = false;
+                var instrumentStatus = new InstrumentStatus(new EventAggregator(), new StateLock()) { AcousticsConnected = true };
+                var manager = new ParamOperationsManager(new EventAggregator(), DispatchProxy.Create<IFakeInstrument230, FakeInstrument230>(), instrumentStatus);
+
+                int session = manager.AddNewSession();
+                manager.UpdateInstrumentSerialNumber("SN7");
+                manager.StartOperation(ParameterOperationContext.OnDemand, "by test");
+
+                Assert.Equal(session, manager.Get_PK_CurrentSession());
+                Assert.Equal("SN7", manager.GetInstrumentSerialNumber());
+                var records = manager.GetParamsForLatestSession("SN7").OrderBy(r => r.ParamGUIx).ToList();
+                Assert.Equal(new[] { "value0", "value1", "value2" }, records.Select(r => r.ParamValue));
+                Assert.All(records, r => Assert.Equal(("SN7", "On-Demand", "by test"), (r.SerialNumber, r.Context, r.Note)));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(currentDirectory);
+            }
+        }
+
+        [Fact]
+        public void FileLoggerWritesALine()
+        {
+            string logFile = Path.Combine(_folder, "SonoLab.log");
+            var appender = new FileAppender { File = logFile, Layout = new PatternLayout("%level %message%newline"), ImmediateFlush = true };
+            appender.ActivateOptions();
+            BasicConfigurator.Configure(LogManager.GetRepository(typeof(FileLogger).Assembly), appender);
+            try
+            {
+                new FileLogger("CommonTests").Warn("water level checked");
+
+                string text = "";
+                for (int i = 0; i < 50 && !text.Contains("water level checked"); i++)
+                {
+                    Thread.Sleep(100);
+                    using (var stream = new FileStream(logFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                        text = new StreamReader(stream).ReadToEnd();
+                }
+                Assert.Matches(@"WARN Thread:\[.*\] - water level checked", text);
+            }
+            finally
+            {
+                LogManager.GetRepository(typeof(FileLogger).Assembly).ResetConfiguration();
+                appender.Close();
+            }
+        }
+
+        [Fact]
+        public void FolderZipsAndUnzipsWithItsContents()
+        {
+            string source = Path.Combine(_folder, "Methods");
+            Directory.CreateDirectory(source);
+            File.WriteAllText(Path.Combine(source, "Prime.mthd"), "<Method />");
+            File.WriteAllBytes(Path.Combine(source, "Plate.plt"), new byte[] { 0, 1, 2, 255 });
+            string zipPath = Path.Combine(_folder, "Backup.zip");
+
+            new ZipFolder(zipPath, false).CopyHere(new IFolder[] { new Folder(source, false, "Methods") });
+
+            var zippedFolder = new ZipFolder(zipPath, false).GetDescendantFolder("Methods");
+            Assert.Equal(new[] { "Methods" }, new ZipFolder(zipPath, false).GetChildFolderNames());
+            string restored = Path.Combine(_folder, "Restored");
+            Directory.CreateDirectory(restored);
+            new Folder(restored, false, "Restored").CopyHere(zippedFolder.GetChildFiles());
+
+            Assert.Equal(new[] { "Plate.plt", "Prime.mthd" }, Directory.GetFiles(restored).Select(Path.GetFileName).OrderBy(name => name));
+            Assert.All(new Folder(source, false, "Methods").GetChildFiles(), file =>
+                Assert.True(file.HasSameContent(new Taldarix.Common.FileSystem.File(Path.Combine(restored, file.Filename)))));
+        }
+    }
+}
