@@ -3,7 +3,6 @@ using Prism.Mvvm;
 using Taldarix.Common;
 using Taldarix.Common.Events;
 using Taldarix.Common.Helpers;
-using Taldarix.Common.StateMachine;
 using System;
 using Taldarix.Common.Interfaces;
 
