@@ -86,14 +86,14 @@ namespace Taldarix.Common
             bool valid;
             switch (tag.Type)
             {
-                case ParameterType.Int:
+                case ParameterType.Integer:
                     int? intMax = customMax.HasValue ? (int?)tag.GetLowestIntMaxLimit((int)customMax.Value) : tag.GetIntMaxLimit();
                     valid = int.TryParse(text, out int intValue)
                             && (!tag.GetIntMinLimit().HasValue || intValue >= tag.GetIntMinLimit().Value)
                             && (!intMax.HasValue || intValue <= intMax.Value);
                     break;
 
-                case ParameterType.Double:
+                case ParameterType.Decimal:
                     float? floatMax = customMax.HasValue ? tag.GetLowestFloatMaxLimit(customMax.Value) : tag.GetFloatMaxLimit();
                     valid = float.TryParse(text, out float floatValue)
                             && (!tag.GetFloatMinLimit().HasValue || floatValue >= tag.GetFloatMinLimit().Value)
