@@ -28,7 +28,8 @@ namespace Taldarix.Common
 
         private void Set<TEvent, T>(ref T field, T value) where TEvent : PubSubEvent<T>, new()
         {
-            if (EqualityComparer<T>.Default.Equals(field, value)) return;
+            // Coordinate.Equals throws for null, so null is compared here
+            if (field == null ? value == null : value != null && field.Equals(value)) return;
             field = value;
             _eventAggregator.GetEvent<TEvent>().Publish(value);
         }
