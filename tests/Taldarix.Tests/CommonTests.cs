@@ -171,6 +171,26 @@ namespace Taldarix.Tests
         }
 
         [Fact]
+        public void CoordinatesAndHolderPositionsParse()
+        {
+            InstrumentConfiguration.Motion_NumberOfAxes = 3;
+            Assert.Equal(new[] { 1.5, -2, 35 }, new Coordinate(" 1.5, -2,35 ").ToList());
+            Assert.True(Coordinate.TryParse("0, 2.25, 3", out Coordinate coordinate));
+            Assert.Equal("0.0, 2.25, 3.0", coordinate.ToString());
+            Assert.False(Coordinate.TryParse("1, 2, 3, 4", out _));   // more values than axes
+            Assert.False(Coordinate.TryParse("1, x", out _));
+            Assert.False(Coordinate.IsValidCoordinateString("1, 2, 3, 4"));
+
+            Assert.True(HolderPositionHelper.TryParseHolderPosition("C4", out HolderPosition position));
+            Assert.Equal(HolderPosition.C4, position);
+            Assert.Equal(HolderPosition.C4, HolderPositionHelper.ColumnAndRowNumbersToHolderPosition(4, 3));
+            Assert.Equal(HolderPosition.H12, HolderPositionHelper.StringToHolderPosition("H12"));
+            Assert.False(HolderPositionHelper.TryParseHolderPosition("4C", out _));
+            Assert.False(HolderPositionHelper.TryParseHolderPosition("All", out _));
+            Assert.Throws<ArgumentException>(() => HolderPositionHelper.StringToHolderPosition("Z99"));
+        }
+
+        [Fact]
         public void FolderZipsAndUnzipsWithItsContents()
         {
             string source = Path.Combine(_folder, "Methods");
