@@ -171,6 +171,28 @@ namespace Taldarix.Tests
         }
 
         [Fact]
+        public void InstrumentStatusPublishesChanges()
+        {
+            var eventAggregator = new EventAggregator();
+            var connected = new List<bool>();
+            var positions = new List<ICoordinate>();
+            eventAggregator.GetEvent<Taldarix.Common.Events.StatusAcousticsConnectedChanged>().Subscribe(connected.Add);
+            eventAggregator.GetEvent<Taldarix.Common.Events.StatusPositionChanged>().Subscribe(positions.Add);
+            var status = new InstrumentStatus(eventAggregator, new StateLock());
+
+            status.AcousticsConnected = true;
+            status.AcousticsConnected = true;
+            status.AcousticsConnected = false;
+            status.Position = new Coordinate(1, 2);
+            status.Position = new Coordinate(1, 2);
+            status.Position = null;
+
+            Assert.Equal(new[] { true, false }, connected);
+            Assert.Equal(2, positions.Count);
+            Assert.Null(positions[1]);
+        }
+
+        [Fact]
         public void CoordinatesAndHolderPositionsParse()
         {
             InstrumentConfiguration.Motion_NumberOfAxes = 3;
