@@ -64,7 +64,7 @@ namespace Taldarix.Common
         /// </summary>
         public static ParameterValidationResult ValidateMinTemp(float minRunningTemp, float tempSetpoint)
         {
-            return minRunningTemp <= tempSetpoint ? ParameterValidationResult.OK : ParameterValidationResult.BadParameterValue;
+            return minRunningTemp <= tempSetpoint ? ParameterValidationResult.Success : ParameterValidationResult.Failure;
         }
 
         /// <summary>
@@ -72,16 +72,16 @@ namespace Taldarix.Common
         /// </summary>
         public static ParameterValidationResult ValidateMaxTemp(float maxRunningTemp, float tempSetpoint)
         {
-            return maxRunningTemp >= tempSetpoint ? ParameterValidationResult.OK : ParameterValidationResult.BadParameterValue;
+            return maxRunningTemp >= tempSetpoint ? ParameterValidationResult.Success : ParameterValidationResult.Failure;
         }
 
         private static ParameterValidationResult Validate(ITagInformation tag, object value, float? customMax)
         {
-            if (tag == null || !tag.Validate) return ParameterValidationResult.OK;
+            if (tag == null || !tag.Validate) return ParameterValidationResult.Success;
 
             string text = value?.ToString().Trim() ?? string.Empty;
             if (text.Length == 0)
-                return tag.IsOptional ? ParameterValidationResult.OK : ParameterValidationResult.BadParameterValue;
+                return tag.IsOptional ? ParameterValidationResult.Success : ParameterValidationResult.Failure;
 
             bool valid;
             switch (tag.Type)
@@ -106,7 +106,7 @@ namespace Taldarix.Common
                     break;
             }
 
-            return valid ? ParameterValidationResult.OK : ParameterValidationResult.BadParameterValue;
+            return valid ? ParameterValidationResult.Success : ParameterValidationResult.Failure;
         }
     }
 }
