@@ -43,10 +43,12 @@ namespace Taldarix.Common.Interfaces
             => instrumentType.GetInstrumentFamily() != InstrumentFamily.INVALID;
 
         /// <summary>
-        /// Methods and plates of one instrument family run on every instrument of that family.
+        /// Methods and plates of one instrument family run on every instrument of that family; a type of no
+        /// (valid) family is only in its own.
         /// </summary>
         public static bool IsInSameFamily(this InstrumentType instrumentType, InstrumentType other)
-            => instrumentType.IsValidInstrument() && instrumentType.GetInstrumentFamily() == other.GetInstrumentFamily();
+            => instrumentType == other
+               || (instrumentType.IsValidInstrument() && instrumentType.GetInstrumentFamily() == other.GetInstrumentFamily());
 
         public static bool UsesPlates(this InstrumentType instrumentType)
         {
