@@ -213,6 +213,8 @@ namespace Taldarix.Common.Interfaces
         EncoderDifferencesIgnored,
         [Description("Activity aborted")]
         ActivityAborted,
+        MoveTimeout,
+        Unknown,
     }
 
     public enum RFIDScanLevel
@@ -220,7 +222,9 @@ namespace Taldarix.Common.Interfaces
         None,
         Single,
         Column,
-        Position
+        Position,
+        PlateRFIDStandardPlusCBMS,
+        PlateRFIDAdvancedPlusCBMS,
     }
 
     public enum MethodState
@@ -507,7 +511,15 @@ namespace Taldarix.Common.Interfaces
 		[InstrumentPlateFamily(InstrumentPlateFamily.None)]
 		M230,
 		[Description("Use for non-instrument-specific apps like Backup and Restore")]
-		None  // used for instrument models not needing an RFID
+		None,  // used for instrument models not needing an RFID
+		[Description("LE220Rsc-CT")]
+		[ElectronicsType(ElectronicsType.Electronics220)]
+		[TransducerShape(TransducerShape.Line)]
+		[MotionSystem(MotionSystem.X_Y_Z_ZPrime)]
+		[WaterControlScheme(WaterControlScheme.WCS2_0)]
+		[InstrumentFamily(InstrumentFamily.LE220P)]
+		[InstrumentPlateFamily(InstrumentPlateFamily.LE_E220P)]
+		LE220PRSC_CT
 	}
 
 	public enum InstrumentPlateFamily
@@ -516,7 +528,8 @@ namespace Taldarix.Common.Interfaces
 		R230,
 		ML230,
 		LE_E220P,
-		None 		// used for M230-series, for which no plate is needed
+		None, 		// used for M230-series, for which no plate is needed
+		PCA,
 	}
 
 	public enum LogAction
