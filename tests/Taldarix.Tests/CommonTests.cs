@@ -199,15 +199,15 @@ namespace Taldarix.Tests
             TagLookup.Singleton.LoadParametersFile();
             var plate = new Plate { MaxPIP = 100, EnforceMaxPIP = true, Max_B_DitherDistance = 2, EnforceMax_B_DitherDistance = true };
 
-            Assert.Equal(ParameterValidationResult.OK, ParameterValidation.Validate("AFA.DF", "10"));
-            Assert.Equal(ParameterValidationResult.BadParameterValue, ParameterValidation.Validate("AFA.DF", "60"));
-            Assert.Equal(ParameterValidationResult.BadParameterValue, ParameterValidation.Validate("AFA.CPB", "200.5"));
-            Assert.Equal(ParameterValidationResult.BadParameterValue, ParameterValidation.Validate("Plate.PlateName", ""));
-            Assert.Equal(ParameterValidationResult.OK, ParameterValidation.ValidatePIP(plate, "90", "AFA.PIP"));
-            Assert.Equal(ParameterValidationResult.BadParameterValue, ParameterValidation.ValidatePIP(plate, "150", "AFA.PIP"));
-            Assert.Equal(ParameterValidationResult.BadParameterValue, ParameterValidation.ValidateDither(plate, "3", "Scan.BDitherRadius"));
-            Assert.Equal(ParameterValidationResult.OK, ParameterValidation.ValidateDither(plate, "3", "Process.ADither"));
-            Assert.Equal(ParameterValidationResult.BadParameterValue, ParameterValidation.ValidateMinTemp(21, 20));
+            Assert.Equal(ParameterValidationResult.Success, ParameterValidation.Validate("AFA.DF", "10"));
+            Assert.Equal(ParameterValidationResult.Failure, ParameterValidation.Validate("AFA.DF", "60"));
+            Assert.Equal(ParameterValidationResult.Failure, ParameterValidation.Validate("AFA.CPB", "200.5"));
+            Assert.Equal(ParameterValidationResult.Failure, ParameterValidation.Validate("Plate.PlateName", ""));
+            Assert.Equal(ParameterValidationResult.Success, ParameterValidation.ValidatePIP(plate, "90", "AFA.PIP"));
+            Assert.Equal(ParameterValidationResult.Failure, ParameterValidation.ValidatePIP(plate, "150", "AFA.PIP"));
+            Assert.Equal(ParameterValidationResult.Failure, ParameterValidation.ValidateDither(plate, "3", "Scan.BDitherRadius"));
+            Assert.Equal(ParameterValidationResult.Success, ParameterValidation.ValidateDither(plate, "3", "Process.ADither"));
+            Assert.Equal(ParameterValidationResult.Failure, ParameterValidation.ValidateMinTemp(21, 20));
         }
 
         [Fact]
