@@ -41,6 +41,7 @@ namespace Taldarix.Common.UI
             _keyboardDialogSingleton = this;
             InitializeComponent();
             MouseDown += Window_MouseDown;
+            txtBeingEdited.SizeChanged += (sender, e) => (DataContext as AlphaKeyboardViewModel)?.OnResizeAction?.Invoke(e);
         }
 
         public static void CloseKeyboard()
