@@ -236,8 +236,8 @@ namespace Taldarix.Common
 
         public IEnumerable<HolderPosition> GetExpandedPositions()
         {
-            if (Holder is Plate && InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Rounded &&
-                ((Plate)Holder).RFIDScanLevel == RFIDScanLevel.ValidateColumn)
+            if (Holder is Plate && InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line &&
+                ((Plate)Holder).RFIDScanLevel == RFIDScanLevel.Column)
             {
                 var positions = new List<HolderPosition>();
                 var rows = ((Plate)Holder).EffectiveNumberOfRows;

@@ -1,10 +1,8 @@
 using Prism.Events;
-using Prism.Ioc;
 using Prism.Mvvm;
 using Taldarix.Common;
 using Taldarix.Common.Events;
 using Taldarix.Common.Helpers;
-using Taldarix.Common.StateMachine;
 using System;
 using Taldarix.Common.Interfaces;
 

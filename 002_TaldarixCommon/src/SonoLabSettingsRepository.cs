@@ -15,7 +15,7 @@ namespace Taldarix.Common
         private const bool DEFAULT_LOGIN_REQUIRED = false;
         private const bool DEFAULT_SONOLAB_ENABLED = false;
         private const bool DEFAULT_MOVE_TO_LOAD_AT_METHOD_END = false;
-        private const PowerDisplay DEFAULT_POWER_DISPLAY = PowerDisplay.PeakPower;
+        private const PowerDisplay DEFAULT_POWER_DISPLAY = PowerDisplay.MeasuredPower;
 
         // THE CACHING FIELDS ~n
         private readonly BoolWriteThroughCache _loginRequiredCache;
@@ -41,7 +41,7 @@ namespace Taldarix.Common
             _remindToArchiveEveryCache = new IntWriteThroughCache(_keyValueRepository, DatabaseKey.RemindToArchiveEvery);
             _nextReminderDueDateCache = new DateTimeWriteThroughCache(_keyValueRepository, DatabaseKey.NextArchiveReminderDueDate);
             _sonoLabEnabledCache = new BoolWriteThroughCache(_keyValueRepository, DatabaseKey.SonoLabEnabled);
-            _startupWaterBehaviorWriteThroughCache = new EnumWriteThroughCache<StartupWaterBehaviorOption>(_keyValueRepository, DatabaseKey.StartupWaterBehavior, StartupWaterBehaviorOption.Recirculate);
+            _startupWaterBehaviorWriteThroughCache = new EnumWriteThroughCache<StartupWaterBehaviorOption>(_keyValueRepository, DatabaseKey.StartupWaterBehavior, StartupWaterBehaviorOption.ControlTemperature);
             _moveToLoadAtMethodEndCache = new BoolWriteThroughCache(_keyValueRepository, DatabaseKey.MoveToLoadAtMethodEnd);
             _powerDisplayCache = new EnumWriteThroughCache<PowerDisplay>(_keyValueRepository, DatabaseKey.PowerDisplay, DEFAULT_POWER_DISPLAY);
         }
