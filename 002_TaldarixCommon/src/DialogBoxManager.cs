@@ -14,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
+using Unity;
 
 namespace Taldarix.Common
 {

@@ -98,7 +98,7 @@ namespace Taldarix.Common
         {
             var tagName = TagLookup.GetTagName(this, propertyName);
             var result = ComputeParameterValidation(tagName, value);
-            ValidationError = result != ParameterValidationResult.OK;
+            ValidationError = result != ParameterValidationResult.Success;
             return result;
         }
 
