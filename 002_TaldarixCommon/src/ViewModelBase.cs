@@ -2,11 +2,16 @@
  * Base of the application's view models. Change notification comes from BindableBase, and the
  * shared event aggregator is resolved from the Unity container. IsBusy and DoBusy mark long work
  * and refresh the commands through UpdateUI. Properties tagged with [Parameter] are validated and
- * formatted through their tag's rules, which a view model can override per tag. When a touchable
+ * formatted through their tag's rules, which a view model can override per tag; a property that
+ * fails keeps an error (INotifyDataErrorInfo, so bound boxes show it) until a later value of it
+ * passes, and HasErrors tells whether any property still fails. When a touchable
  * box gains focus, PrepareForEditing shows the tag's prompt and, on touch screens, opens the
  * on-screen keyboard that fits the box.
  */
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows;
@@ -18,7 +23,7 @@ using Taldarix.Common.UI;
 
 namespace Taldarix.Common
 {
-    public abstract class ViewModelBase : BindableBase
+    public abstract class ViewModelBase : BindableBase, INotifyDataErrorInfo
     {
         protected IEventAggregator _eventAggregator;
 
@@ -51,6 +56,25 @@ namespace Taldarix.Common
         {
             get => _validationError;
             set => SetProperty(ref _validationError, value);
+        }
+
+        private readonly Dictionary<string, string> _errors = new Dictionary<string, string>();
+
+        public event EventHandler<DataErrorsChangedEventArgs> ErrorsChanged;
+
+        public bool HasErrors
+        {
+            get
+            {
+                lock (_errors)
+                    return _errors.Count > 0;
+            }
+        }
+
+        public IEnumerable GetErrors(string propertyName)
+        {
+            lock (_errors)
+                return propertyName != null && _errors.TryGetValue(propertyName, out var error) ? new[] { error } : new string[0];
         }
 
         private string _promptMessage;
@@ -92,13 +116,34 @@ namespace Taldarix.Common
 
         /// <summary>
         /// Validates a value for the [Parameter] tag of the named property and records the outcome
-        /// in ValidationError.
+        /// in ValidationError and in the property's error, whose text is the tag's prompt.
         /// </summary>
         public ParameterValidationResult ValidateParameter(object value, [CallerMemberName] string propertyName = null)
         {
             var tagName = TagLookup.GetTagName(this, propertyName);
             var result = ComputeParameterValidation(tagName, value);
             ValidationError = result != ParameterValidationResult.Success;
+
+            bool changed;
+            lock (_errors)
+            {
+                if (ValidationError)
+                {
+                    var tag = tagName == null ? null : TagLookup.Singleton.GetTag(tagName);
+                    var message = tag == null ? "Invalid value" : ComputePromptMessage(tag);
+                    changed = !_errors.TryGetValue(propertyName, out var oldMessage) || oldMessage != message;
+                    _errors[propertyName] = message;
+                }
+                else
+                {
+                    changed = _errors.Remove(propertyName);
+                }
+            }
+            if (changed)
+            {
+                ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(propertyName));
+                RaisePropertyChanged(nameof(HasErrors));
+            }
             return result;
         }
 
