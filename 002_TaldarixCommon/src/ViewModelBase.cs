@@ -52,29 +52,24 @@ namespace Taldarix.Common
         }
 
         private bool _validationError;
-        public bool ValidationError
+        public virtual bool ValidationError
         {
             get => _validationError;
             set => SetProperty(ref _validationError, value);
         }
 
-        private readonly Dictionary<string, string> _errors = new Dictionary<string, string>();
+        /// <summary>
+        /// The error text of each property whose last validated value failed, by property name.
+        /// </summary>
+        protected readonly Dictionary<string, string> _validationErrors = new Dictionary<string, string>();
 
         public event EventHandler<DataErrorsChangedEventArgs> ErrorsChanged;
 
-        public bool HasErrors
-        {
-            get
-            {
-                lock (_errors)
-                    return _errors.Count > 0;
-            }
-        }
+        public bool HasErrors => _validationErrors.Count > 0;
 
         public IEnumerable GetErrors(string propertyName)
         {
-            lock (_errors)
-                return propertyName != null && _errors.TryGetValue(propertyName, out var error) ? new[] { error } : new string[0];
+            return propertyName != null && _validationErrors.TryGetValue(propertyName, out var error) ? new[] { error } : new string[0];
         }
 
         private string _promptMessage;
@@ -122,28 +117,27 @@ namespace Taldarix.Common
         {
             var tagName = TagLookup.GetTagName(this, propertyName);
             var result = ComputeParameterValidation(tagName, value);
-            ValidationError = result != ParameterValidationResult.Success;
+            var failed = result != ParameterValidationResult.Success;
 
             bool changed;
-            lock (_errors)
+            if (failed)
             {
-                if (ValidationError)
-                {
-                    var tag = tagName == null ? null : TagLookup.Singleton.GetTag(tagName);
-                    var message = tag == null ? "Invalid value" : ComputePromptMessage(tag);
-                    changed = !_errors.TryGetValue(propertyName, out var oldMessage) || oldMessage != message;
-                    _errors[propertyName] = message;
-                }
-                else
-                {
-                    changed = _errors.Remove(propertyName);
-                }
+                var tag = tagName == null ? null : TagLookup.Singleton.GetTag(tagName);
+                var message = tag == null ? "Invalid value" : ComputePromptMessage(tag);
+                changed = !_validationErrors.TryGetValue(propertyName, out var oldMessage) || oldMessage != message;
+                _validationErrors[propertyName] = message;
+            }
+            else
+            {
+                changed = _validationErrors.Remove(propertyName);
             }
             if (changed)
             {
                 ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(propertyName));
                 RaisePropertyChanged(nameof(HasErrors));
             }
+
+            ValidationError = failed;
             return result;
         }
 
