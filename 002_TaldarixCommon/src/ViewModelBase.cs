@@ -141,8 +141,13 @@ namespace Taldarix.Common
             return result;
         }
 
+        /// <summary>
+        /// A value without a tag has no rules to break.
+        /// </summary>
         public virtual ParameterValidationResult ComputeParameterValidation(string tagName, object value)
         {
+            if (tagName == null)
+                return ParameterValidationResult.Success;
             return ParameterValidation.Validate(tagName, value);
         }
 
