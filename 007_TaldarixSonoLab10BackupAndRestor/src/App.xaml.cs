@@ -47,7 +47,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
                 base.OnStartup(e);
 
                 //identify this application type before anything else is configured
-                InstrumentConfiguration.ApplicationType = ApplicationType.Backup;
+                InstrumentConfiguration.ApplicationType = ApplicationType.BackupAndRestore;
                 LoggerManager.Configure(null, null);
                 _logger.Info("===== SonoLab 10 Backup and Restore application startup - logging has been configured. Version: " + Standards.Instance.ApplicationVersionFull);
 

@@ -63,7 +63,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
             backupSuccessful = CopyFilesAndDisplayErrorIfFailure(destinationFolder, files);
 
             var folders = Directory.EnumerateDirectories(sourceFolder)
-                .Select(path => new Common.FileSystem.Folder(path))
+                .Select(path => new Common.FileSystem.Folder(path, false))
                 .ToList();
             backupSuccessful = CopyFoldersAndDisplayErrorIfFailure(destinationFolder, folders);
 

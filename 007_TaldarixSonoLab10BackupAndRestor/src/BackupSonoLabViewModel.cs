@@ -74,7 +74,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
 
         private void CloseDialog()
         {
-            UILogger.LogCommand(UICommand.CancelBackupSonoLab);
+            UILogger.LogCommand(UICommand.BackupAndRestore_BackupSonoLab_Close);
             Cancel();
         }
 
@@ -98,7 +98,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
 
         private void Backup()
         {
-            UILogger.LogCommand(UICommand.ConfirmBackupSonoLab);
+            UILogger.LogCommand(UICommand.BackupAndRestore_BackupSonoLab_Backup);
 
             Task.Run(() =>
             {
@@ -129,7 +129,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
         {
             BackupFilename = $"SonoLab_Backup_{DateTime.Now:MM_dd_yyyy-hh-mm-ss}.zip";
             var myDocumentsFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            SetDestinationFolder(new Folder(myDocumentsFolderPath));
+            SetDestinationFolder(new Folder(myDocumentsFolderPath, false));
 
             var numberOfFiles = Directory.GetFiles(Standards.Instance.SonoLab10Directory, "*", SearchOption.AllDirectories).Count();
             var numberOfSubFolders = Directory.GetDirectories(Standards.Instance.SonoLab10Directory, "*", SearchOption.AllDirectories).Count();
@@ -174,7 +174,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
                 } while (File.Exists(destinationZipFilepath));
             }
 
-            return new ZipFolder(destinationZipFilepath);
+            return new ZipFolder(destinationZipFilepath, false);
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
 
         private void RestoreSonoLab()
         {
-            UILogger.LogCommand(UICommand.RestoreSonoLab);
+            UILogger.LogCommand(UICommand.BackupAndRestore_Restore);
 
             //show a confirmation dialog to make sure the user wants to proceed
             var result = StaticDialogBoxManager.ShowMessage(
@@ -73,7 +73,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
 
         private void BackupSonoLab()
         {
-            UILogger.LogCommand(UICommand.BackupSonoLab);
+            UILogger.LogCommand(UICommand.BackupAndRestore_Backup);
 
             if (!Directory.Exists(Standards.Instance.SonoLab10Directory))
             {

@@ -91,7 +91,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
 
         private void CloseDialog()
         {
-            UILogger.LogCommand(UICommand.CancelRestoreSonoLab);
+            UILogger.LogCommand(UICommand.BackupAndRestore_RestoreSonoLab_Close);
             Cancel();
         }
 
@@ -110,7 +110,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
 
         private void Restore()
         {
-            UILogger.LogCommand(UICommand.ConfirmRestoreSonoLab);
+            UILogger.LogCommand(UICommand.BackupAndRestore_RestoreSonoLab_Restore);
 
             Task.Run(() =>
             {
