@@ -23,5 +23,14 @@ namespace Taldarix.Common
         {
             return source.Skip(Math.Max(0, source.Count() - N));
         }
+
+        /// <summary>
+        /// Adds the items to the collection one by one (an ObservableCollection raises a change for each).
+        /// </summary>
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+                collection.Add(item);
+        }
     }
 }
