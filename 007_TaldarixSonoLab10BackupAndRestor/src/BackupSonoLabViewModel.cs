@@ -171,7 +171,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
                     destinationZipFilename = FileSystemHelpers.EnsureExtension(FileSystemHelpers.RemoveExtension(sanitizedFilename, "zip") + numAsString, "zip");
                     destinationZipFilepath = Path.Combine(DestinationFolder.Path, destinationZipFilename);
                     ++numOfAttempts;
-                } while (File.Exists(destinationZipFilepath));
+                } while (System.IO.File.Exists(destinationZipFilepath));
             }
 
             return new ZipFolder(destinationZipFilepath, false);
