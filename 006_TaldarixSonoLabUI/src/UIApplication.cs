@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using Taldarix.SonoLab.Service;
 using System.Threading;
-using Taldarix.SonoLab.EncoderAlignment.ViewModels;
 using Prism.Events;
 using Unity;
 

@@ -33,7 +33,6 @@ namespace Taldarix.SonoLab.UI
             _container.RegisterType<ScheduleViewModel, ScheduleViewModel>(new ContainerControlledLifetimeManager());
             _container.RegisterType<UnlockScreenDialogViewModel, UnlockScreenDialogViewModel>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IArchiveReminderViewModel, ArchiveReminderViewModel>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<IDialogViewModel, DialogViewModelBase>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IHandheldRFIDViewModel, HandheldRFIDViewModel>(new ContainerControlledLifetimeManager());
 
             _container.RegisterType<MethodViewModel, MethodViewModel>(new ContainerControlledLifetimeManager());

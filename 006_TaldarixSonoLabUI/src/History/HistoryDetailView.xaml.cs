@@ -94,7 +94,7 @@ namespace Taldarix.SonoLab.UI.History
             {
                 // Only whole-method entries reset the scroll position; selecting a single step
                 // leaves it where it is.
-                if (selectedItem.MethodStep is Method)
+                if (selectedItem.MethodStep is Common.Method)
                 {
                     if (lbStepVMs != null)
                     {

@@ -6,7 +6,6 @@ namespace Taldarix.SonoLab.UI.History
     using Common.Helpers;
     using Common.History;
     using Common.Interfaces;
-    using Core.Common.History;
     using SonoLab.History;
     using PlateDiagram;
     using Prism.Commands;

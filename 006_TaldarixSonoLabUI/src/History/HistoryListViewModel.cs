@@ -11,7 +11,6 @@ using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Events;
 using Taldarix.SonoLab.Cluster;
-using Taldarix.SonoLab.Interfaces;
 using Taldarix.SonoLab.History;
 using Taldarix.SonoLab.UI.ViewModels;
 using Unity;

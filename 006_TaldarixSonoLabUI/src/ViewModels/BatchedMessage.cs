@@ -1,7 +1,5 @@
 using Taldarix.Common;
-using Taldarix.Common.DeviceControllers;
 using Taldarix.Common.Interfaces;
-using Taldarix.SonoLab.UI.Interfaces;
 using Prism.Commands;
 using Prism.Events;
 

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using Taldarix.Common;
+using Events = Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.Cluster;

@@ -8,7 +8,6 @@ using Taldarix.Common;
 using Taldarix.Common.Events;
 using Taldarix.Common.Interfaces;
 using Prism.Commands;
-using Prism.Regions;
 using Prism.Events;
 using System.Collections.ObjectModel;
 using System.Windows.Data;

@@ -13,7 +13,6 @@ using Taldarix.Common;
 using Taldarix.Common.Interfaces;
  
 using Taldarix.Common.Events;
-using Taldarix.Common.Views;
 
 namespace Taldarix.SonoLab.UI.ViewModels
 {

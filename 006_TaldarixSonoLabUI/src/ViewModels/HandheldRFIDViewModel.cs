@@ -14,8 +14,6 @@ using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.Cluster;
 using Taldarix.SonoLab.MethodManager;
-using Taldarix.SonoLab.ScriptSupport;
-using Taldarix.SonoLab.UI.Interfaces;
 using Taldarix.SonoLab.UI.Method;
 using Prism.Commands;
 using Prism.Events;

@@ -1,7 +1,6 @@
 using System;
 using Taldarix.Common;
 using Taldarix.Common.Interfaces;
-using Taldarix.Common.Views;
 using Ookii.Dialogs.Wpf;
 using Prism.Commands;
 using Taldarix.Common.Events;

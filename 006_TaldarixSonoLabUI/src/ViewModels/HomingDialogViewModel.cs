@@ -1,5 +1,4 @@
 using Prism.Commands;
-using Prism.Interactivity.InteractionRequest;
 using System;
 using System.Windows.Controls;
 using Taldarix.Common;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Prism.Commands;
 using Prism.Events;
-using Prism.Regions;
 using Taldarix.Common;
 using Taldarix.Common.Interfaces;
 using Taldarix.Common.Events;

@@ -56,9 +56,4 @@ namespace Taldarix.SonoLab.UI.ViewModels
         ReleaseHH,
         UnavailableHH
     }
-
-    /// <summary>
-    ///     Event to signify a change in a setting has occured
-    /// </summary>
-    public delegate void SettingEditedEvent(object sender, EventArgs e);
 }

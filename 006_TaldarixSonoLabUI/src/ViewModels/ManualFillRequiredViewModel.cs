@@ -2,7 +2,6 @@ using Taldarix.Common;
 using System;
 using OxyPlot.Series;
 using System.Windows;
-using SonoLabIntegrationClient.Interfaces;
 using Prism.Commands;
 using Prism.Events;
 using Taldarix.Common.Events;

@@ -1,6 +1,4 @@
 using Prism.Commands;
-using Prism.Interactivity.InteractionRequest;
-using MethodEditor;
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Events;

@@ -3,7 +3,6 @@ using Taldarix.Common;
 using Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
-using Taldarix.Common.Oem;
 using Taldarix.SonoLab.APIClient.Interfaces;
 using Taldarix.SonoLab.APIServer;
 

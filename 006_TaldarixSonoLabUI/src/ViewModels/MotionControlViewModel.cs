@@ -1,5 +1,6 @@
 using Taldarix;
 using Taldarix.Common;
+using Events = Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Prism.Commands;

@@ -1,5 +1,4 @@
 using Taldarix.Common;
-using Taldarix.Common.Controls;
 using Taldarix.Common.Database;
 using Taldarix.Common.Events;
 using Taldarix.Common.Interfaces;

@@ -3,7 +3,6 @@ using Taldarix.Common.Exceptions;
 using Taldarix.Common.FileSystem;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.Cluster;
-using Taldarix.SonoLab.Cluster.API;
 using Prism.Commands;
 using System;
 using System.Collections.Generic;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using Taldarix.Common;
+using Events = Taldarix.Common.Events;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.Cluster;
 using Prism.Commands;

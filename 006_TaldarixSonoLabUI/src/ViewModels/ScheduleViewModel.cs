@@ -4,7 +4,7 @@ using Taldarix.Common.Events;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.Cluster;
 using Taldarix.SonoLab.Scheduler;
-using MethodEditorGUI.Events;
+using static MethodEditorGUI.Events;
 using Prism.Commands;
 using System;
 using System.Collections.Generic;

@@ -9,12 +9,9 @@
 using System;
 using Taldarix.Common;
 using Taldarix.Common.Events;
-using Taldarix.Common.Instruments;
 using Taldarix.Common.Interfaces;
-using Taldarix.SonoLab.Interactions;
 using Prism.Commands;
 using Prism.Events;
-using Prism.Interactivity.InteractionRequest;
 
 namespace Taldarix.SonoLab.UI.ViewModels
 {

@@ -162,7 +162,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                             {
                                 lock (_lockObject)
                                 {
-                                    var method = (Method)iMethod;
+                                    var method = (Common.Method)iMethod;
 
                                     ClearStepViewModels();
 
@@ -184,7 +184,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             _stepToViewModels.Clear();
         }
 
-        private void CreateStepViewModels(Method method)
+        private void CreateStepViewModels(Common.Method method)
         {
             var createdStepsViewModels = method.MethodSteps.Select(s => CreateViewModelHierarchy(s));
             StepViewModels.AddRange(createdStepsViewModels);

@@ -11,7 +11,6 @@ using Taldarix.Common.Interfaces;
 
 using Prism.Commands;
 using Prism.Events;
-using Prism.Interactivity.InteractionRequest;
 
 namespace Taldarix.SonoLab.UI.ViewModels
 {

@@ -1,4 +1,5 @@
 using Taldarix.Common;
+using Events = Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.MethodManager;

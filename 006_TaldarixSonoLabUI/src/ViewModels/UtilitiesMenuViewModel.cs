@@ -11,8 +11,6 @@ using Taldarix.Common;
 using Taldarix.Common.Events;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.UI.Utilities.ImportExportFiles;
-using Taldarix.SonoLabCore;
-using Taldarix.SonoLabCore.Params;
 using Prism.Commands;
 using Prism.Events;
 using System.Threading.Tasks;

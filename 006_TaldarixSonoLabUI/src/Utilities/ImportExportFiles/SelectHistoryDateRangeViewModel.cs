@@ -14,7 +14,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Data;
 using System.Diagnostics;
 using Taldarix.Common.Interfaces;
-using Taldarix.SonoLab.Instrument;
 
 namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
 {
