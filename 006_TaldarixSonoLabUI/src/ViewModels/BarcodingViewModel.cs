@@ -377,7 +377,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             10000);
         }
 
-        private void HandleMethodStateChanged(MethodState methodState)
+        private void HandleMethodStateChanged(Common.Interfaces.MethodState methodState)
         {
             if (methodState.IsntExecuting())
             {

@@ -86,7 +86,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         };
 
 
-        private void LogMessage(string logMsg, LogAction logAction = LogAction.StoreAndDisplay)
+        private void LogMessage(string logMsg, LogAction logAction = LogAction.Info)
         {
             if (_terminalLog == null)
                 _terminalLog = LoggerManager.GetLogger(TERMINAL_LOGGER);

@@ -151,7 +151,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             RaisePropertyChanged("RetryOrCaptureOrReleaseButtonLabel");
         }
 
-        void HandleMethodStateChanged(MethodState state)
+        void HandleMethodStateChanged(Common.Interfaces.MethodState state)
         {
             _methodIsRunning = state.IsExecuting();
 
