@@ -77,8 +77,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return iSquaredAdcVoltageGain;
@@ -152,8 +152,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return sensorHumidityPolyCoeff3;
@@ -227,8 +227,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return sensorHumidityPolyCoeff2;
@@ -302,8 +302,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return sensorHumidityPolyCoeff1;
@@ -377,8 +377,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return sensorHumidityPolyCoeff0;
@@ -452,8 +452,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return sensorPressureVoltsFull;
@@ -527,8 +527,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return sensorPressureVoltsZero;
@@ -602,8 +602,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return sensorPressureMeasMaxPsi;
@@ -677,8 +677,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return sensorPressureMeasMinPsi;
@@ -752,8 +752,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return sensorWaterLevelVoltsFull;
@@ -827,8 +827,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return sensorWaterLevelVoltsZero;
@@ -902,8 +902,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return sensorWaterLevelMeasMaxMm;
@@ -977,8 +977,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return sensorWaterLevelMeasMinMm;
@@ -1052,8 +1052,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return thrmWaterTempSteinhartHartA;
@@ -1127,8 +1127,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return thrmWaterTempSteinhartHartB;
@@ -1202,8 +1202,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return thrmWaterTempSteinhartHartC;
@@ -1277,8 +1277,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(message, ex)
                 {
-                    AcousticControllerException = AcousticExceptionType.AcousticControllerParsingException,
-                    AcousticCommError = CommError.AcousticCommParsingException,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
+                    AcousticCommError = CommError.InvalidReply,
                 };
             }
             return thrmAmbientTempSteinhartHartA;

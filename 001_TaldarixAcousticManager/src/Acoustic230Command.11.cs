@@ -1,5 +1,4 @@
  using System;
-using System.Net.Sockets;
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
@@ -58,8 +57,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -115,8 +114,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -172,8 +171,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -229,8 +228,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -286,8 +285,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -343,8 +342,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -400,8 +399,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -457,8 +456,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -514,8 +513,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -571,8 +570,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -628,8 +627,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -685,8 +684,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -742,8 +741,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -799,8 +798,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -856,8 +855,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;
@@ -915,8 +914,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.ProtocolError,
-                    AcousticControllerException = AcousticExceptionType.InvalidResponse,
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
             return reply;

@@ -46,8 +46,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -98,8 +98,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -150,8 +150,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -208,8 +208,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -245,8 +245,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -303,8 +303,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -361,8 +361,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -417,8 +417,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -469,8 +469,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -525,8 +525,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -573,8 +573,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -621,8 +621,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -679,8 +679,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -735,8 +735,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -787,8 +787,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -845,8 +845,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -901,8 +901,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -953,8 +953,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             
@@ -1009,8 +1009,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.CommError_Parameter,
-                    AcousticControllerException = AcousticExceptionType.ParameterValueRange
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
             

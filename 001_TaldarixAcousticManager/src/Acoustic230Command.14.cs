@@ -68,8 +68,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -116,8 +116,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -164,8 +164,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -205,8 +205,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -246,8 +246,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -294,8 +294,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -341,8 +341,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -389,8 +389,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -436,8 +436,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -487,8 +487,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -534,8 +534,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -581,8 +581,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -625,8 +625,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -671,8 +671,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -717,8 +717,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -763,8 +763,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;
@@ -802,8 +802,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidResultRead, 
-                    AcousticControllerException = AcousticExceptionType.InternalError 
+                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
             return result;

@@ -49,8 +49,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -97,8 +97,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -145,8 +145,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -193,8 +193,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -247,8 +247,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -301,8 +301,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -355,8 +355,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -409,8 +409,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -457,8 +457,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -506,8 +506,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -554,8 +554,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -602,8 +602,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -650,8 +650,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -698,8 +698,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -746,8 +746,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -795,8 +795,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -849,8 +849,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;
@@ -903,8 +903,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.ReceiveReplyError,
-                    AcousticControllerException = AcousticExceptionType.e_ACDynamicRangeErr
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return nodeData;

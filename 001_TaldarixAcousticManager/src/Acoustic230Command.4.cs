@@ -31,8 +31,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -80,8 +80,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -129,8 +129,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -178,8 +178,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -225,8 +225,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -274,8 +274,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -322,8 +322,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -369,8 +369,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -417,8 +417,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -465,8 +465,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -513,8 +513,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -560,8 +560,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -609,8 +609,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -658,8 +658,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -706,8 +706,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -754,8 +754,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -803,8 +803,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;
@@ -852,8 +852,8 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.ReplyDataCorrupted,
-					AcousticControllerException = AcousticExceptionType.IncorrectCommand
+					AcousticCommError = CommError.InvalidReply,
+					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
 			return rc;

@@ -57,8 +57,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -100,8 +100,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -143,8 +143,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -180,8 +180,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -217,8 +217,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -254,8 +254,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -291,8 +291,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -334,8 +334,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -377,8 +377,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -414,8 +414,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -453,8 +453,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -492,8 +492,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -531,8 +531,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -576,8 +576,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -638,8 +638,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -695,8 +695,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -763,8 +763,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -825,8 +825,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -894,8 +894,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -965,8 +965,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -1038,8 +1038,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -1111,8 +1111,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 
@@ -1180,8 +1180,8 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.ObjectBuilderError,
-                    AcousticControllerException = AcousticExceptionType.TALDARIX_SONOLAB_ERR_PARSE_AWG50_COMMAND
+                    AcousticCommError = CommError.InvalidReply,
+                    AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
 

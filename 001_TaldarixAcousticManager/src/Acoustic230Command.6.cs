@@ -1,10 +1,7 @@
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
-using Prism.Events;
 using System;
-using System.IO.Ports;
-using Taldarix.Common.EventsAggregation;
 
 namespace Taldarix.AcousticManager
 {
@@ -31,7 +28,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -78,7 +75,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -125,7 +122,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -172,7 +169,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -208,7 +205,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -233,7 +230,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -258,7 +255,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -283,7 +280,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -308,7 +305,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -337,7 +334,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -366,7 +363,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -395,7 +392,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -424,7 +421,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -453,7 +450,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -482,7 +479,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -511,7 +508,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -540,7 +537,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -565,7 +562,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -594,7 +591,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -623,7 +620,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -652,7 +649,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -681,7 +678,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -710,7 +707,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -739,7 +736,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -768,7 +765,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -797,7 +794,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -826,7 +823,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidData, AcousticControllerException = AcousticExceptionType.ParseResponseError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}

@@ -28,9 +28,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -55,9 +55,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -82,9 +82,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -109,9 +109,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -136,9 +136,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -163,9 +163,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -190,9 +190,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -217,9 +217,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -243,9 +243,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -269,9 +269,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -295,9 +295,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -322,9 +322,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -349,9 +349,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -375,9 +375,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -401,9 +401,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -427,9 +427,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -453,9 +453,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -479,9 +479,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -505,9 +505,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -531,9 +531,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -574,9 +574,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -608,9 +608,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -642,9 +642,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -676,9 +676,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -710,9 +710,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -744,9 +744,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -778,9 +778,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;
@@ -812,9 +812,9 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.ParsingError,
+					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
-					    .UnexpectedAcousticControllerCommunicationError
+					    .InstrumentReplyFormatError
 				};
 			}
 			return rtn;

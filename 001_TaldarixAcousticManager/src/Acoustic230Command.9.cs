@@ -28,7 +28,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -36,7 +36,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetValveCountBypass(uint value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "148" + Acoustic230CommInterface.DELIM + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "148" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             if (UInt32.Parse(resultStr) != value)
@@ -73,7 +73,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -81,7 +81,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetModelNumberThermoelectric(string value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "174" + Acoustic230CommInterface.DELIM + value.ToString(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "174" + "\t" + value.ToString(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             if (InstrumentConfiguration.Taldarix_DebugInstrumentSetCommands)
@@ -111,7 +111,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -119,7 +119,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetSerialNumberThermoelectric(string value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "175" + Acoustic230CommInterface.DELIM + value.ToString(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "175" + "\t" + value.ToString(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             if (InstrumentConfiguration.Taldarix_DebugInstrumentSetCommands)
@@ -149,7 +149,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -157,7 +157,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetInstallDateThermoelectric(string value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "176" + Acoustic230CommInterface.DELIM + value.ToString(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "176" + "\t" + value.ToString(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             if (InstrumentConfiguration.Taldarix_DebugInstrumentSetCommands)
@@ -187,7 +187,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -195,7 +195,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetChillerPumpSerialNumber(string value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "144" + Acoustic230CommInterface.DELIM + value.ToString(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "144" + "\t" + value.ToString(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             if (InstrumentConfiguration.Taldarix_DebugInstrumentSetCommands)
@@ -225,7 +225,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -252,7 +252,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -279,7 +279,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -306,7 +306,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -333,7 +333,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -360,7 +360,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -368,7 +368,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetTransducerCenterFrequency(float value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "49" + Acoustic230CommInterface.DELIM + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "49" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             var resultVal = Math.Round(float.Parse(resultStr), 2);
@@ -410,7 +410,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -418,7 +418,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVadjDacCountsToAdcVoltsGain(float value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "276" + Acoustic230CommInterface.DELIM + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "276" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             var resultVal = Math.Round(float.Parse(resultStr), 2);
@@ -460,7 +460,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -468,7 +468,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVadjDacCountsToAdcVoltsOffset(float value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "277" + Acoustic230CommInterface.DELIM + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "277" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             var resultVal = Math.Round(float.Parse(resultStr), 2);
@@ -510,7 +510,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -518,7 +518,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetPowerSupplyMaximumAvailablePower(float value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "230" + Acoustic230CommInterface.DELIM + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "230" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             var resultVal = Math.Round(float.Parse(resultStr), 2);
@@ -560,7 +560,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -568,7 +568,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetMinimumUsableAveragePower(float value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "264" + Acoustic230CommInterface.DELIM + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "264" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             var resultVal = Math.Round(float.Parse(resultStr), 2);
@@ -610,7 +610,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -618,7 +618,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVadjAdcVoltageOffset(float value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "186" + Acoustic230CommInterface.DELIM + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "186" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             var resultVal = Math.Round(float.Parse(resultStr), 2);
@@ -660,7 +660,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -668,7 +668,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVadjAdcVoltageGain(float value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "187" + Acoustic230CommInterface.DELIM + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "187" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             var resultVal = Math.Round(float.Parse(resultStr), 2);
@@ -710,7 +710,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -718,7 +718,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetRfPowerAdcVoltageOffset(float value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "188" + Acoustic230CommInterface.DELIM + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "188" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             var resultVal = Math.Round(float.Parse(resultStr), 2);
@@ -760,7 +760,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -768,7 +768,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetRfPowerAdcVoltageGain(float value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "189" + Acoustic230CommInterface.DELIM + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "189" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             var resultVal = Math.Round(float.Parse(resultStr), 2);
@@ -810,7 +810,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -818,7 +818,7 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetISquaredAdcVoltageOffset(float value)
         {
-            var acousticCommand = "SET" + Acoustic230CommInterface.DELIM + "0" + Acoustic230CommInterface.DELIM + "190" + Acoustic230CommInterface.DELIM + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "190" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
             var resultVal = Math.Round(float.Parse(resultStr), 2);
@@ -860,7 +860,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.DATA_ERROR, AcousticControllerException = AcousticExceptionType.EXC_OTHER };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
