@@ -194,11 +194,11 @@ namespace Taldarix.AcousticManager
         /*
          * PERSISTENCE
          */
-        public virtual void SetInvalidatePersistence(bool value)
+        public virtual void SetInvalidatePersistence(uint value)
         {
             string cmd = "SET\t0\t3\t" + value.ToString().ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            bool recvValue = result == "1";
+            uint recvValue = uint.Parse(result);
             if (recvValue != value)
             {
                 _logger.Warn($"SET: value of  InvalidatePersistence={value} was rejected by the controller and stayed as result={result}");
@@ -210,9 +210,9 @@ namespace Taldarix.AcousticManager
             }
         }
 
-        public virtual bool GetInvalidatePersistence()
+        public virtual uint GetInvalidatePersistence()
         {
-            bool result = false;
+            uint result = 0;
             string cmd = string.Format("GET\t0\t{0}", 3);
             try
             {
@@ -221,7 +221,7 @@ namespace Taldarix.AcousticManager
                 {
                     _logger.Info(string.Format("GET InvalidatePersistence: [{0}] cmd={1}, result={2}", 3, cmd, str));
                 }
-                result = str != "0";
+                result = uint.Parse(str);
             }
             catch (SonoLabAcousticException)
             {

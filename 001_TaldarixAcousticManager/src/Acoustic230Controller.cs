@@ -633,8 +633,8 @@ namespace Taldarix.AcousticManager
                 //Retry the connect to command channel 3x (15 sec interval) - if fail fire event and try again forever
                 Retryer.DoWithRetries("_acoustic230Comm.Connect", () =>
                 {
-                    _acoustic230Comm.Connect(InstrumentConfiguration.Comm_IP_Address,
-                                             InstrumentConfiguration.Comm_Port,
+                    _acoustic230Comm.Connect(InstrumentConfiguration.Acoustic_IP_Address,
+                                             InstrumentConfiguration.Acoustic_Port,
                                              ACOUSTIC230_TIMEOUT,
                                              "Command Channel");
                 }, 3, 15*1000, 1, ex =>
@@ -651,15 +651,15 @@ namespace Taldarix.AcousticManager
 
                 //Connect to the task event channel
                 Retryer.DoWithRetries("_acoustic230TaskEventComm.Connect", () =>
-                        _acoustic230TaskEventComm.Connect(InstrumentConfiguration.Comm_IP_Address,
-                                                                InstrumentConfiguration.Comm_Port,
+                        _acoustic230TaskEventComm.Connect(InstrumentConfiguration.Acoustic_IP_Address,
+                                                                InstrumentConfiguration.Acoustic_Port,
                                                                 ACOUSTIC230_TASK_TIMEOUT,
                                                                 "Task Event Channel"), 3, 2000, 1, null, null);
 
                 //Connect to the parameter event channel
                 Retryer.DoWithRetries("_acoustic230ParmEventComm.Connect", () =>
-                        _acoustic230ParmEventComm.Connect(InstrumentConfiguration.Comm_IP_Address,
-                                                                InstrumentConfiguration.Comm_Port,
+                        _acoustic230ParmEventComm.Connect(InstrumentConfiguration.Acoustic_IP_Address,
+                                                                InstrumentConfiguration.Acoustic_Port,
                                                                 ACOUSTIC230_TIMEOUT,
                                                                 "Property Update Channel"), 3, 2000, 1, null, null);
 

@@ -8,7 +8,6 @@ using Taldarix.Common;
 using Taldarix.Common.Interfaces;
 using Taldarix.Common.Events;
 using Taldarix.Common.Helpers;
-using Taldarix.SonoLab.MethodManager;
 
 namespace Taldarix.AcousticManager
 {
@@ -144,7 +143,7 @@ namespace Taldarix.AcousticManager
 
         private void HandleEndNiblet(INiblet niblet)
         {
-            if (niblet is AFANiblet && _treatmentRunning)
+            if (niblet.Step is IAFAStep && _treatmentRunning)
             {
                 StopTreatment();
             }
@@ -218,6 +217,11 @@ namespace Taldarix.AcousticManager
         {
             const string sccsRev = "99999";
             return sccsRev;
+        }
+
+        public override string GetRealTimeClock()
+        {
+            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         }
 
         /// <summary>

@@ -201,7 +201,7 @@ namespace Taldarix.AcousticManager
                     {
                         // With a nonzero ReadTimeout the wait is bounded at twice that value, e.g.
                         // 500 ms gives 1000 ms.
-                        bytesRead = await Task.WaitForIntTask(ReadTimeout * 2);
+                        bytesRead = await Task.WaitForIntTask<int>(ReadTimeout * 2);
                     }
 
                     // A zero-byte read means the peer closed the stream; throwing routes it to the
