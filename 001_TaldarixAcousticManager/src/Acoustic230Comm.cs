@@ -66,7 +66,7 @@ namespace Taldarix.AcousticManager
                 if (resultBytes.Length == 0)
                 {
                     excMsg = "SendReceiveCommand: Not connected to instrument.";
-                    throw new SonoLabAcousticException(excMsg, AcousticExceptionType.NotConnected, CommError.Communication);
+                    throw new SonoLabAcousticException(excMsg, AcousticExceptionType.NotConnected) { AcousticCommError = CommError.ConnectionError };
                 }
                 response = Encoding.ASCII.GetString(resultBytes);
                 returnVal = ExtractValueFromResult(response);
@@ -83,20 +83,20 @@ namespace Taldarix.AcousticManager
                         case Acoustic230Comm.BAD_GUIX:
                         case Acoustic230Comm.UNKNOWN_GUIX:
                             excMsg = "SendReceiveCommand: invalid guix in command " + cmd;
-                            instrumentAcousticExceptionType = AcousticExceptionType.InstrumentBadGuix;
+                            instrumentAcousticExceptionType = AcousticExceptionType.InvalidGuixInCommand;
                             break;
                         case Acoustic230Comm.VALUE_OUT_OF_RANGE:
                             excMsg = "SendReceiveCommand: out of range value in command " + cmd;
-                            instrumentAcousticExceptionType = AcousticExceptionType.InstrumentValueOutOfRange;
+                            instrumentAcousticExceptionType = AcousticExceptionType.ValueOutOfRange;
                             break;
                         case Acoustic230Comm.NO_PERMISSION:
                             excMsg = "SendReceiveCommand: no permission to change parameter " + cmd;
-                            instrumentAcousticExceptionType = AcousticExceptionType.InstrumentNoPermission;
+                            instrumentAcousticExceptionType = AcousticExceptionType.NoPermission;
 					        break;
 						
 						default:
                             excMsg = "SendReceiveCommand: Instrument cannot execute [" + cmd + "], responded with " + response;
-                            instrumentAcousticExceptionType = AcousticExceptionType.InstrumentUnprocessableCommand;
+                            instrumentAcousticExceptionType = AcousticExceptionType.CommandFailure;
                             break;
                     }
                 }
@@ -111,18 +111,18 @@ namespace Taldarix.AcousticManager
                             excMsg = "\n" + excMsg;
                         }
                         excMsg = excMsg + "SendReceiveCommand: Sent command [" + sentParmID + "] but Instrument responded to " + receivedParmID + " command. cmd: " + cmd + ", response: " + response;
-                        instrumentAcousticExceptionType = AcousticExceptionType.STLCommunicationOutOfSync;
+                        instrumentAcousticExceptionType = AcousticExceptionType.CommandMismatch;
                     }
                 }
             }
             catch (Exception e)
             {
                 excMsg = "SendReceiveCommand: Not connected to instrument.";
-                throw new SonoLabAcousticException(excMsg, e) {AcousticCommError = CommError.Communication, AcousticControllerException = AcousticExceptionType.NotConnected};
+                throw new SonoLabAcousticException(excMsg, e) {AcousticCommError = CommError.ConnectionError, AcousticControllerException = AcousticExceptionType.NotConnected};
             }
             if (!String.IsNullOrEmpty(excMsg))
             {
-                throw new SonoLabAcousticException(excMsg) { AcousticControllerException = instrumentAcousticExceptionType== AcousticExceptionType.None?AcousticExceptionType.UndeterminedException:instrumentAcousticExceptionType };
+                throw new SonoLabAcousticException(excMsg) { AcousticControllerException = instrumentAcousticExceptionType== AcousticExceptionType.None?AcousticExceptionType.CommandFailure:instrumentAcousticExceptionType };
             }
 		    return returnVal;
         }
@@ -225,7 +225,7 @@ namespace Taldarix.AcousticManager
             {
                 string excMsg = "Disconnect: Failed to disconnect from Instrument";
                 _logger.Error(excMsg, e);
-                throw new SonoLabAcousticException(excMsg) { AcousticCommError = CommError.Communication, AcousticControllerException = AcousticExceptionType.NotConnected };
+                throw new SonoLabAcousticException(excMsg) { AcousticCommError = CommError.ConnectionError, AcousticControllerException = AcousticExceptionType.NotConnected };
             }
         }
 
@@ -257,7 +257,7 @@ namespace Taldarix.AcousticManager
             }
             catch (Exception e)
             {
-                throw new SonoLabAcousticException("SendCommand: Not connected to instrument.", e) { AcousticCommError = CommError.Communication, AcousticControllerException = AcousticExceptionType.NotConnected };
+                throw new SonoLabAcousticException("SendCommand: Not connected to instrument.", e) { AcousticCommError = CommError.ConnectionError, AcousticControllerException = AcousticExceptionType.NotConnected };
             }
         }
     }

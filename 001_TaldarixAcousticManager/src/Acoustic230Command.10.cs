@@ -78,7 +78,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return iSquaredAdcVoltageGain;
@@ -153,7 +153,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return sensorHumidityPolyCoeff3;
@@ -228,7 +228,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return sensorHumidityPolyCoeff2;
@@ -303,7 +303,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return sensorHumidityPolyCoeff1;
@@ -378,7 +378,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return sensorHumidityPolyCoeff0;
@@ -453,7 +453,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return sensorPressureVoltsFull;
@@ -528,7 +528,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return sensorPressureVoltsZero;
@@ -603,7 +603,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return sensorPressureMeasMaxPsi;
@@ -678,7 +678,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return sensorPressureMeasMinPsi;
@@ -753,7 +753,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return sensorWaterLevelVoltsFull;
@@ -828,7 +828,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return sensorWaterLevelVoltsZero;
@@ -903,7 +903,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return sensorWaterLevelMeasMaxMm;
@@ -978,7 +978,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return sensorWaterLevelMeasMinMm;
@@ -1053,7 +1053,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return thrmWaterTempSteinhartHartA;
@@ -1128,7 +1128,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return thrmWaterTempSteinhartHartB;
@@ -1203,7 +1203,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return thrmWaterTempSteinhartHartC;
@@ -1278,7 +1278,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(message, ex)
                 {
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                 };
             }
             return thrmAmbientTempSteinhartHartA;

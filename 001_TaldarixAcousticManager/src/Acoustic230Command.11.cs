@@ -57,7 +57,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -114,7 +114,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -171,7 +171,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -228,7 +228,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -285,7 +285,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -342,7 +342,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -399,7 +399,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -456,7 +456,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -513,7 +513,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -570,7 +570,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -627,7 +627,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -684,7 +684,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -741,7 +741,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -798,7 +798,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -855,7 +855,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }
@@ -914,7 +914,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(msg, ex);
                 throw new SonoLabAcousticException(msg, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError,
                 };
             }

@@ -50,7 +50,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return minimumWaterPressure;
@@ -116,7 +116,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return maximumWaterPressure;
@@ -183,7 +183,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return minWaterLevel;
@@ -249,7 +249,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return maxWaterLevel;
@@ -310,7 +310,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return maxWaterLevelConsecCount;
@@ -378,7 +378,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return minWaterTemperature;
@@ -443,7 +443,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return maxWaterTemperature;
@@ -510,7 +510,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return minUvLampCurrent;
@@ -577,7 +577,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return vadjErrorDeviationPctMax;
@@ -643,7 +643,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return vadjErrorDeviationAbsMin;
@@ -702,7 +702,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return vadjErrorConsecAllowPreErr;
@@ -769,7 +769,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return pwrErrorDeviationPctMax;
@@ -835,7 +835,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return pwrErrorDeviationAbsMin;
@@ -894,7 +894,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return pwrErrorConsecAllowPreErr;
@@ -962,7 +962,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return pumpSpeedErrMax1;
@@ -1029,7 +1029,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return pumpSpeedErrMax1;
@@ -1096,7 +1096,7 @@ namespace Taldarix.AcousticManager
             {
                 const string errMessage = "Error parsing reply from board";
                 _logger.Error(errMessage, ex);
-                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return methodWaterTempErrLimitLow;

@@ -46,7 +46,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -98,7 +98,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -150,7 +150,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -208,7 +208,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -245,7 +245,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -303,7 +303,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -361,7 +361,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -417,7 +417,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -469,7 +469,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -525,7 +525,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -573,7 +573,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -621,7 +621,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -679,7 +679,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -735,7 +735,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -787,7 +787,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -845,7 +845,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -901,7 +901,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -953,7 +953,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }
@@ -1009,7 +1009,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(sErr, ex)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };             
             }

@@ -68,7 +68,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -116,7 +116,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -164,7 +164,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -205,7 +205,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -246,7 +246,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -294,7 +294,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -341,7 +341,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -389,7 +389,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -436,7 +436,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -487,7 +487,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -534,7 +534,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -581,7 +581,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -625,7 +625,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -671,7 +671,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -717,7 +717,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -763,7 +763,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }
@@ -802,7 +802,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(message, ex);
                 throw new SonoLabAcousticException(message, ex) 
                 { 
-                    AcousticCommError = CommError.InvalidReply, 
+                    AcousticCommError = CommError.ReplyError, 
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError 
                 };
             }

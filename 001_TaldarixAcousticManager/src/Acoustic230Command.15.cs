@@ -33,7 +33,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -77,7 +77,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -121,7 +121,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -165,7 +165,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -193,7 +193,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -237,7 +237,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -282,7 +282,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -326,7 +326,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -370,7 +370,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -414,7 +414,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -448,7 +448,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -477,7 +477,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -511,7 +511,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -540,7 +540,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -569,7 +569,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -598,7 +598,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -626,7 +626,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -670,7 +670,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -714,7 +714,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -758,7 +758,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -787,7 +787,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -816,7 +816,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -845,7 +845,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -873,7 +873,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -901,7 +901,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -929,7 +929,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -958,7 +958,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1007,7 +1007,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1056,7 +1056,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1105,7 +1105,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1154,7 +1154,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1203,7 +1203,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1247,7 +1247,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1296,7 +1296,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1345,7 +1345,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1394,7 +1394,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1438,7 +1438,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1482,7 +1482,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1526,7 +1526,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1575,7 +1575,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1619,7 +1619,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1668,7 +1668,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1717,7 +1717,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1766,7 +1766,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1815,7 +1815,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1864,7 +1864,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1913,7 +1913,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -1962,7 +1962,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2011,7 +2011,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2060,7 +2060,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2109,7 +2109,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2158,7 +2158,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2207,7 +2207,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2256,7 +2256,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2305,7 +2305,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2354,7 +2354,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2403,7 +2403,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2452,7 +2452,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2501,7 +2501,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2550,7 +2550,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2599,7 +2599,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2643,7 +2643,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2687,7 +2687,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2731,7 +2731,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2780,7 +2780,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2829,7 +2829,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2878,7 +2878,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2927,7 +2927,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -2971,7 +2971,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -3015,7 +3015,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -3059,7 +3059,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -3120,7 +3120,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -3169,7 +3169,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -3214,7 +3214,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -3259,7 +3259,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -3304,7 +3304,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -3353,7 +3353,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -3398,7 +3398,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -3443,7 +3443,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -3471,7 +3471,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -3515,7 +3515,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;

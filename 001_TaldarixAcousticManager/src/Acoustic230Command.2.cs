@@ -49,7 +49,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -97,7 +97,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -145,7 +145,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -193,7 +193,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -247,7 +247,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -301,7 +301,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -355,7 +355,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -409,7 +409,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -457,7 +457,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -506,7 +506,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -554,7 +554,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -602,7 +602,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -650,7 +650,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -698,7 +698,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -746,7 +746,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -795,7 +795,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -849,7 +849,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -903,7 +903,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errStr, fe);
                 throw new SonoLabAcousticException(errStr, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }

@@ -51,7 +51,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -99,7 +99,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -147,7 +147,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -195,7 +195,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -243,7 +243,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -291,7 +291,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -339,7 +339,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -387,7 +387,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -435,7 +435,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -478,7 +478,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -521,7 +521,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -564,7 +564,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -607,7 +607,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -650,7 +650,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -693,7 +693,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -736,7 +736,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}
@@ -779,7 +779,7 @@ namespace Taldarix.AcousticManager
 			{
 				const string msg = "Error parsing reply from board";
 				_logger.Error(msg, ex);
-				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+				throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 			}
 			return retValue;
 		}

@@ -31,7 +31,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -80,7 +80,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -129,7 +129,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -178,7 +178,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -225,7 +225,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -274,7 +274,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -322,7 +322,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -369,7 +369,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -417,7 +417,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -465,7 +465,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -513,7 +513,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -560,7 +560,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -609,7 +609,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -658,7 +658,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -706,7 +706,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -754,7 +754,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -803,7 +803,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}
@@ -852,7 +852,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, ex);
 				throw new SonoLabAcousticException(msg, ex)
 				{
-					AcousticCommError = CommError.InvalidReply,
+					AcousticCommError = CommError.ReplyError,
 					AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
 				};
 			}

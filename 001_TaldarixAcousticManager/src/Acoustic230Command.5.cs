@@ -57,7 +57,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -100,7 +100,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -143,7 +143,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -180,7 +180,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -217,7 +217,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -254,7 +254,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -291,7 +291,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -334,7 +334,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -377,7 +377,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -414,7 +414,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -453,7 +453,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -492,7 +492,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -531,7 +531,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -576,7 +576,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -638,7 +638,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -695,7 +695,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -763,7 +763,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -825,7 +825,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -894,7 +894,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -965,7 +965,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -1038,7 +1038,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -1111,7 +1111,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
@@ -1180,7 +1180,7 @@ namespace Taldarix.AcousticManager
 
                 throw new SonoLabAcousticException(strErr, fi)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }

@@ -28,7 +28,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -75,7 +75,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -122,7 +122,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -169,7 +169,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -205,7 +205,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -230,7 +230,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -255,7 +255,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -280,7 +280,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -305,7 +305,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -334,7 +334,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -363,7 +363,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -392,7 +392,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -421,7 +421,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -450,7 +450,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -479,7 +479,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -508,7 +508,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -537,7 +537,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -562,7 +562,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
         }
         return result;
 	}
@@ -591,7 +591,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -620,7 +620,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -649,7 +649,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -678,7 +678,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -707,7 +707,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -736,7 +736,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -765,7 +765,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -794,7 +794,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}
@@ -823,7 +823,7 @@ namespace Taldarix.AcousticManager
 		{
 			string msg = "Error parsing reply from board";
 			_logger.Error(msg, ex);
-			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+			throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
 		}
         return result;
 	}

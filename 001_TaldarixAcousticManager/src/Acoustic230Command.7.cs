@@ -28,7 +28,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -55,7 +55,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -82,7 +82,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -109,7 +109,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -136,7 +136,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -163,7 +163,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -190,7 +190,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -217,7 +217,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -243,7 +243,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -269,7 +269,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -295,7 +295,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -322,7 +322,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -349,7 +349,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -375,7 +375,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -401,7 +401,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -427,7 +427,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -453,7 +453,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -479,7 +479,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -505,7 +505,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -531,7 +531,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -574,7 +574,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -608,7 +608,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -642,7 +642,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -676,7 +676,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -710,7 +710,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -744,7 +744,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -778,7 +778,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};
@@ -812,7 +812,7 @@ namespace Taldarix.AcousticManager
 				_logger.Error(msg, fe);
 				throw new Taldarix.Common.Exceptions.SonoLabAcousticException(msg, fe)
 				{
-					AcousticCommError = Taldarix.Common.CommError.InvalidReply,
+					AcousticCommError = Taldarix.Common.CommError.ReplyError,
 					AcousticControllerException = Taldarix.Common.AcousticExceptionType
 					    .InstrumentReplyFormatError
 				};

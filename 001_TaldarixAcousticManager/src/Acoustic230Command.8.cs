@@ -43,7 +43,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -85,7 +85,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -127,7 +127,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -174,7 +174,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -216,7 +216,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -258,7 +258,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -300,7 +300,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -347,7 +347,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -389,7 +389,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -431,7 +431,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -473,7 +473,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -520,7 +520,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -562,7 +562,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -604,7 +604,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -646,7 +646,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -693,7 +693,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -735,7 +735,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -777,7 +777,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -824,7 +824,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -866,7 +866,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;
@@ -913,7 +913,7 @@ namespace Taldarix.AcousticManager
                 string errorMessage = "Error parsing reply from board";
                 _logger.Error(errorMessage, ex);
                 throw new SonoLabAcousticException(errorMessage, ex)
-                        { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                        { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return result;

@@ -28,7 +28,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -73,7 +73,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -111,7 +111,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -149,7 +149,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -187,7 +187,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -225,7 +225,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -252,7 +252,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -279,7 +279,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -306,7 +306,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -333,7 +333,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -360,7 +360,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnStr;
@@ -410,7 +410,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -460,7 +460,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -510,7 +510,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -560,7 +560,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -610,7 +610,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -660,7 +660,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -710,7 +710,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -760,7 +760,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -810,7 +810,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;
@@ -860,7 +860,7 @@ namespace Taldarix.AcousticManager
             {
                 const string msg = "Error parsing reply from board";
                 _logger.Error(msg, ex);
-                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
+                throw new SonoLabAcousticException(msg, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
             return returnVal;

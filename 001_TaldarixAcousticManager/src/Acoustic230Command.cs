@@ -35,7 +35,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -63,7 +63,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -91,7 +91,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -119,7 +119,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -147,7 +147,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -185,7 +185,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -233,7 +233,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -277,7 +277,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -325,7 +325,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -358,7 +358,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -387,7 +387,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -415,7 +415,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -443,7 +443,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -472,7 +472,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -501,7 +501,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -535,7 +535,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -580,7 +580,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -609,7 +609,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -651,7 +651,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -680,7 +680,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -724,7 +724,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -752,7 +752,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -796,7 +796,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -829,7 +829,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -858,7 +858,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -887,7 +887,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;
@@ -934,7 +934,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errorMessage, e);
                 throw new SonoLabAcousticException(errorMessage, e)
                 {
-                    AcousticCommError = CommError.InvalidReply, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
+                    AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }
             return result;

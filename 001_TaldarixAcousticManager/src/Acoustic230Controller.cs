@@ -129,19 +129,19 @@ namespace Taldarix.AcousticManager
                     return InstrumentTaskStatus.Paused;
                
                 case 'e'://treatment /activE/
-                    return InstrumentTaskStatus.Active;
+                    return InstrumentTaskStatus.Running;
 
                 case 'i'://treatment/initalized/
-                    return InstrumentTaskStatus.Initializing;
+                    return InstrumentTaskStatus.Idle;
 
                 case 'p'://treatment/stoPped/
-                    return InstrumentTaskStatus.Stopped;
+                    return InstrumentTaskStatus.Ending;
 
                 case 'r'://treatment/completeD/
-                    return InstrumentTaskStatus.Completed;
+                    return InstrumentTaskStatus.Idle;
 
                 case 'u'://treatment /resUmed/
-                    return InstrumentTaskStatus.Resumed;
+                    return InstrumentTaskStatus.Resuming;
                     
                 default :
                     return InstrumentTaskStatus.Unknown;
@@ -159,12 +159,12 @@ namespace Taldarix.AcousticManager
             const int TASK_RESULT_CHAR_INDEX = 2;
             switch (taskEvent[TASK_RESULT_CHAR_INDEX])
             {
-                case 'v': return InstrumentTaskResult.Aborted;    // abort/caborted
+                case 'v': return InstrumentTaskResult.Abort;    // abort/caborted
                 case 's': return InstrumentTaskResult.Suspect;    // suspect/cuspect/csuspect
-                case 'e': return InstrumentTaskResult.Error;      // error
-                case 'a': return InstrumentTaskResult.Failed;     // failed
-                case 'r': return InstrumentTaskResult.Ok;         // ok
-                case 'p': return InstrumentTaskResult.Rejected;   // /rejected
+                case 'e': return InstrumentTaskResult.OpError;      // error
+                case 'a': return InstrumentTaskResult.OpError;     // failed
+                case 'r': return InstrumentTaskResult.Success;         // ok
+                case 'p': return InstrumentTaskResult.PreConditionsError;   // /rejected
                 case 'o': return InstrumentTaskResult.Timeout;    // timeout
 
                 case 't':
@@ -277,26 +277,26 @@ namespace Taldarix.AcousticManager
             Acoustic230Status statFlags = (Acoustic230Status)statusWord;
 
             if (statFlags.HasFlag(Acoustic230Status.AcousticsOn)) sb.Append("\tACOUSTICS_ON");
-            if (statFlags.HasFlag(Acoustic230Status.MotionInProgress)) sb.Append("\tMOTION_IN_PROGRESS");
-            if (statFlags.HasFlag(Acoustic230Status.MethodInProgress)) sb.Append("\tMETHOD_IN_PROGRESS");
+            if (statFlags.HasFlag(Acoustic230Status.MotionInProgress_NotImplemented)) sb.Append("\tMOTION_IN_PROGRESS");
+            if (statFlags.HasFlag(Acoustic230Status.MethodInProgress_NotImplemented)) sb.Append("\tMETHOD_IN_PROGRESS");
             if (statFlags.HasFlag(Acoustic230Status.Pump1On)) sb.Append("\tPUMP_1_ON");
             if (statFlags.HasFlag(Acoustic230Status.Pump2On)) sb.Append("\tPUMP_2_ON");
             if (statFlags.HasFlag(Acoustic230Status.SupplyValveOpen)) sb.Append("\tSUPPLY_VALVE_OPEN");
             if (statFlags.HasFlag(Acoustic230Status.WasteValveOpen)) sb.Append("\tWASTE_VALVE_OPEN");
             if (statFlags.HasFlag(Acoustic230Status.BypassValveOpen)) sb.Append("\tBYPASS_VALVE_OPEN");
             if (statFlags.HasFlag(Acoustic230Status.TankLightOn)) sb.Append("\tTANK_LIGHT_ON");
-            if (statFlags.HasFlag(Acoustic230Status.UvControlOn)) sb.Append("\tUV_CONTROL_ON");
-            if (statFlags.HasFlag(Acoustic230Status.HwTemperatureControl)) sb.Append("\tHW_TEMPERATURE_CONTROL");
+            if (statFlags.HasFlag(Acoustic230Status.UVControlOn)) sb.Append("\tUV_CONTROL_ON");
+            if (statFlags.HasFlag(Acoustic230Status.HWTemperatureControl_NotImplemented)) sb.Append("\tHW_TEMPERATURE_CONTROL");
             if (statFlags.HasFlag(Acoustic230Status.ConnectedToChiller)) sb.Append("\tCONNECTED_TO_CHILLER");
-            if (statFlags.HasFlag(Acoustic230Status.TruPowerTestIp)) sb.Append("\tTRUPOWER_TEST_IP");
-            if (statFlags.HasFlag(Acoustic230Status.ValveCheckRoutineIp)) sb.Append("\tVALVE_CHECK_ROUTINE_IP");
-            if (statFlags.HasFlag(Acoustic230Status.WaterLevelSensorRtnIp)) sb.Append("\tWATER_LEVEL_SENSOR_ROUTINE_IP");
-            if (statFlags.HasFlag(Acoustic230Status.BthCleaningIp)) sb.Append("\tBATH_CLEANING_IP");
-            if (statFlags.HasFlag(Acoustic230Status.MaintDue)) sb.Append("\tMAINTENANCE_DUE");
-            if (statFlags.HasFlag(Acoustic230Status.UvDetect)) sb.Append("\tUV_DETECT");
-            if (statFlags.HasFlag(Acoustic230Status.UvModDutyOn)) sb.Append("\tUV_MOD_DUTY_ON");
+            if (statFlags.HasFlag(Acoustic230Status.TruPowerTestIP_NotImplemented)) sb.Append("\tTRUPOWER_TEST_IP");
+            if (statFlags.HasFlag(Acoustic230Status.ValveCheckRoutineIP_NotImplemented)) sb.Append("\tVALVE_CHECK_ROUTINE_IP");
+            if (statFlags.HasFlag(Acoustic230Status.WaterLevelSensorRoutineIP_NotImplemented)) sb.Append("\tWATER_LEVEL_SENSOR_ROUTINE_IP");
+            if (statFlags.HasFlag(Acoustic230Status.BathCleaningIP_NotImplemented)) sb.Append("\tBATH_CLEANING_IP");
+            if (statFlags.HasFlag(Acoustic230Status.MaintenanceDue_NotImplemented)) sb.Append("\tMAINTENANCE_DUE");
+            if (statFlags.HasFlag(Acoustic230Status.UVDetect)) sb.Append("\tUV_DETECT");
+            if (statFlags.HasFlag(Acoustic230Status.UVModDutyOn)) sb.Append("\tUV_MOD_DUTY_ON");
             if (statFlags.HasFlag(Acoustic230Status.ExpInterrupt)) sb.Append("\tEXP_INTERRUPT");
-            if (statFlags.HasFlag(Acoustic230Status.ChillerTempCtrlOn)) sb.Append("\tCHILLER_TEMP_CTRL_ON");
+            if (statFlags.HasFlag(Acoustic230Status.ChillerTempControlOn)) sb.Append("\tCHILLER_TEMP_CTRL_ON");
             if (statFlags.HasFlag(Acoustic230Status.ChillerPumpOn)) sb.Append("\tCHILLER_PUMP_ON");
 
             return sb.ToString();
@@ -309,33 +309,33 @@ namespace Taldarix.AcousticManager
 
             Acoustic230Errors errsFlags = (Acoustic230Errors)errWord;
 
-            if (errsFlags.HasFlag(Acoustic230Errors.DoorOpenFault)) sb.Append("\tDOOR_OPEN_FAULT");
+            if (errsFlags.HasFlag(Acoustic230Errors.DoorOrCoverOpenFault)) sb.Append("\tDOOR_OPEN_FAULT");
             if (errsFlags.HasFlag(Acoustic230Errors.WaterTank1Fault)) sb.Append("\tWATER_TANK1_FAULT  (Revolution - Door Open)");
             if (errsFlags.HasFlag(Acoustic230Errors.WaterTank2Fault)) sb.Append("\tWATER_TANK2_FAULT (Revolution - Door Closed )");
-            if (errsFlags.HasFlag(Acoustic230Errors.LowWaterLevel)) sb.Append("\tLOW_WATER_LEVEL_LEGACY"); // apparently not used (Revolution - E-stop, door latch open or interlock broken)
+            if (errsFlags.HasFlag(Acoustic230Errors.LowWaterLevelLegacy)) sb.Append("\tLOW_WATER_LEVEL_LEGACY"); // apparently not used (Revolution - E-stop, door latch open or interlock broken)
             if (errsFlags.HasFlag(Acoustic230Errors.StopSwitchPressed)) sb.Append("\tSTOP_SWITCH_PRESSED");
             if (errsFlags.HasFlag(Acoustic230Errors.MotorsDisabled)) sb.Append("\tMOTORS_DISABLED");
-            if (errsFlags.HasFlag(Acoustic230Errors.WaterTempTooLow)) sb.Append("\tWATER_TEMP_TOO_LOW");
-            if (errsFlags.HasFlag(Acoustic230Errors.WaterTempTooHigh)) sb.Append("\tWATER_TEMP_TOO_HIGH");
-            if (errsFlags.HasFlag(Acoustic230Errors.HostCommLost)) sb.Append("\tHOST_COMM_LOST");
-            if (errsFlags.HasFlag(Acoustic230Errors.WaterNotDegassed)) sb.Append("\tWATER_NOT_DEGASSED");
-            if (errsFlags.HasFlag(Acoustic230Errors.CommError)) sb.Append("\tCOMM_ERROR");
+            if (errsFlags.HasFlag(Acoustic230Errors.MethodWaterTempTooLow)) sb.Append("\tWATER_TEMP_TOO_LOW");
+            if (errsFlags.HasFlag(Acoustic230Errors.MethodWaterTempTooHigh)) sb.Append("\tWATER_TEMP_TOO_HIGH");
+            if (errsFlags.HasFlag(Acoustic230Errors.HostCommLost_NotImplemented)) sb.Append("\tHOST_COMM_LOST");
+            if (errsFlags.HasFlag(Acoustic230Errors.WaterNotDegassed_NotImplemented)) sb.Append("\tWATER_NOT_DEGASSED");
+            if (errsFlags.HasFlag(Acoustic230Errors.TETempFault)) sb.Append("\tCOMM_ERROR");
             if (errsFlags.HasFlag(Acoustic230Errors.TempControlUnregulated)) sb.Append("\tTEMP_CONTROL_UNREGULATED");
-            if (errsFlags.HasFlag(Acoustic230Errors.TemperatureControlFault)) sb.Append("\tTEMP_CONTROL_FAULT");
-            if (errsFlags.HasFlag(Acoustic230Errors.TemperatureDefaultSetpoint)) sb.Append("\tTEMP_DEFAULT_SETPOINT");
-            if (errsFlags.HasFlag(Acoustic230Errors.OverTempU39Hbridge)) sb.Append("\tOVERTEMP_U39_HBRIDGE");
-            if (errsFlags.HasFlag(Acoustic230Errors.OverTempU40Vadj)) sb.Append("\tOVERTEMP_U40_VADJ");
+            if (errsFlags.HasFlag(Acoustic230Errors.TempControlFault)) sb.Append("\tTEMP_CONTROL_FAULT");
+            if (errsFlags.HasFlag(Acoustic230Errors.TempDefaultSetpoint)) sb.Append("\tTEMP_DEFAULT_SETPOINT");
+            if (errsFlags.HasFlag(Acoustic230Errors.OvertempU39Hbridge)) sb.Append("\tOVERTEMP_U39_HBRIDGE");
+            if (errsFlags.HasFlag(Acoustic230Errors.OvertempU40Vadj)) sb.Append("\tOVERTEMP_U40_VADJ");
             if (errsFlags.HasFlag(Acoustic230Errors.FanFail)) sb.Append("\tFAN_FAIL");
-            if (errsFlags.HasFlag(Acoustic230Errors.WatchDogErrorSlow)) sb.Append("\tWATCHDOG_ERROR_SLOW");
-            if (errsFlags.HasFlag(Acoustic230Errors.WatchDogErrorFast)) sb.Append("\tWATCHDOG_ERROR_FAST");
-            if (errsFlags.HasFlag(Acoustic230Errors.InvalidVcoFrequency)) sb.Append("\tINVALID_VCO_FREQUENCY");
+            if (errsFlags.HasFlag(Acoustic230Errors.WatchdogErrorSlow_DEPRECATED)) sb.Append("\tWATCHDOG_ERROR_SLOW");
+            if (errsFlags.HasFlag(Acoustic230Errors.WatchdogErrorFast_DEPRECATED)) sb.Append("\tWATCHDOG_ERROR_FAST");
+            if (errsFlags.HasFlag(Acoustic230Errors.InvalidVcoFrequency_NotImplemented)) sb.Append("\tINVALID_VCO_FREQUENCY");
             if (errsFlags.HasFlag(Acoustic230Errors.FrequencyTooLow)) sb.Append("\tFREQUENCY_TOO_LOW");
             if (errsFlags.HasFlag(Acoustic230Errors.FrequencyTooHigh)) sb.Append("\tFREQUENCY_TOO_HIGH");
             if (errsFlags.HasFlag(Acoustic230Errors.DutyFactorTooLow)) sb.Append("\tDUTY_FACTOR_TOO_LOW");
             if (errsFlags.HasFlag(Acoustic230Errors.DutyFactorTooHigh)) sb.Append("\tDUTY_FACTOR_TOO_HIGH");
             if (errsFlags.HasFlag(Acoustic230Errors.CyclesPerBurstTooLow)) sb.Append("\tCYCLES_PER_BURST_TOO_LOW");
             if (errsFlags.HasFlag(Acoustic230Errors.CyclesPerBurstTooHigh)) sb.Append("\tCYCLES_PER_BURST_TOO_HIGH");
-            if (errsFlags.HasFlag(Acoustic230Errors.ErrorInVoltage)) sb.Append("\tERROR_IN_VOLTAGE");
+            if (errsFlags.HasFlag(Acoustic230Errors.ZeroAdjustDacCalPwdUpTestWarn)) sb.Append("\tERROR_IN_VOLTAGE");
             if (errsFlags.HasFlag(Acoustic230Errors.PipTooHigh)) sb.Append("\tPIP_TOO_HIGH");
             if (errsFlags.HasFlag(Acoustic230Errors.ResSupplyEmpty)) sb.Append("\tRES_SUPPLY_EMPTY");
             if (errsFlags.HasFlag(Acoustic230Errors.ResWasteFull)) sb.Append("\tRES_WASTE_FULL");
@@ -343,32 +343,32 @@ namespace Taldarix.AcousticManager
             if (errsFlags.HasFlag(Acoustic230Errors.PressureTooHigh)) sb.Append("\tPRESSURE_TOO_HIGH");
             if (errsFlags.HasFlag(Acoustic230Errors.PressureTooLow)) sb.Append("\tPRESSURE_TOO_LOW");
             if (errsFlags.HasFlag(Acoustic230Errors.HumidityTooHigh)) sb.Append("\tHUMIDITY_TOO_HIGH");
-            if (errsFlags.HasFlag(Acoustic230Errors.CabTempTooHigh)) sb.Append("\tCAB_TEMP_TOO_HIGH");
+            if (errsFlags.HasFlag(Acoustic230Errors.CabTempTooHigh_NotImplemented)) sb.Append("\tCAB_TEMP_TOO_HIGH");
             if (errsFlags.HasFlag(Acoustic230Errors.ExtChillerError)) sb.Append("\tEXT_CHILLER_ERROR");
-            if (errsFlags.HasFlag(Acoustic230Errors.WaterLevelLowFault)) sb.Append("\tA_BATHLEVEL_LOW_FAULT");
-            if (errsFlags.HasFlag(Acoustic230Errors.WaterLevelHighFault)) sb.Append("\tA_BATHLEVEL_HIGH_FAULT");
-            if (errsFlags.HasFlag(Acoustic230Errors.WaterWorksOverflow)) sb.Append("\tWATER_WORKS_OVERFLOW");
+            if (errsFlags.HasFlag(Acoustic230Errors.AWaterlevelLowFault)) sb.Append("\tA_BATHLEVEL_LOW_FAULT");
+            if (errsFlags.HasFlag(Acoustic230Errors.AWaterlevelHighFault)) sb.Append("\tA_BATHLEVEL_HIGH_FAULT");
+            if (errsFlags.HasFlag(Acoustic230Errors.WaterWorksOverflow_NotImplemented)) sb.Append("\tWATER_WORKS_OVERFLOW");
             if (errsFlags.HasFlag(Acoustic230Errors.WaterAdjustTimeout)) sb.Append("\tWATER_ADJUST_TIMEOUT");
-            if (errsFlags.HasFlag(Acoustic230Errors.MotionHomingFailed)) sb.Append("\tMOTION HOMING_FAILED");
-            if (errsFlags.HasFlag(Acoustic230Errors.MotionFault)) sb.Append("\tMOTION_FAULT");
-            if (errsFlags.HasFlag(Acoustic230Errors.TruPowerCalFail)) sb.Append("\tTRU_POWER_CAL_FAIL");
-            if (errsFlags.HasFlag(Acoustic230Errors.MotionLimitTripped)) sb.Append("\tMOTION_LIMIT_TRIPPED");
+            if (errsFlags.HasFlag(Acoustic230Errors.Available1)) sb.Append("\tMOTION HOMING_FAILED");
+            if (errsFlags.HasFlag(Acoustic230Errors.MotionFault_NotImplemented)) sb.Append("\tMOTION_FAULT");
+            if (errsFlags.HasFlag(Acoustic230Errors.Available2)) sb.Append("\tTRU_POWER_CAL_FAIL");
+            if (errsFlags.HasFlag(Acoustic230Errors.Available3)) sb.Append("\tMOTION_LIMIT_TRIPPED");
             if (errsFlags.HasFlag(Acoustic230Errors.McuTemperatureTooHigh)) sb.Append("\tMCU TEMPERATURE TOO HIGH");
             if (errsFlags.HasFlag(Acoustic230Errors.BatteryVoltageLow)) sb.Append("\tBATTERY VOLTAGE LOW");
             if (errsFlags.HasFlag(Acoustic230Errors.PowerSupplyMeasError)) sb.Append("\tPOWER_SUPPLY_MEAS_ERROR");
-            if (errsFlags.HasFlag(Acoustic230Errors.WaterTank3Fault)) sb.Append("\tWATER_TANK3_FAULT");
-            if (errsFlags.HasFlag(Acoustic230Errors.EStop)) sb.Append("\tE-STOP?");
-            if (errsFlags.HasFlag(Acoustic230Errors.FlashWriteError)) sb.Append("\tFLASH_WRITE_ERROR");
+            if (errsFlags.HasFlag(Acoustic230Errors.WaterTank3Fault_NotImplemented)) sb.Append("\tWATER_TANK3_FAULT");
+            if (errsFlags.HasFlag(Acoustic230Errors.EStop_NotImplemented)) sb.Append("\tE-STOP?");
+            if (errsFlags.HasFlag(Acoustic230Errors.FlashWriteError_NotImplemented)) sb.Append("\tFLASH_WRITE_ERROR");
             if (errsFlags.HasFlag(Acoustic230Errors.ValveLeakError)) sb.Append("\tVALVE_LEAK_ERROR");
-            if (errsFlags.HasFlag(Acoustic230Errors.ConsumableRejected)) sb.Append("\tCONSUMABLE_REJECTED");
+            if (errsFlags.HasFlag(Acoustic230Errors.ConsumableRejected_NotImplemented)) sb.Append("\tCONSUMABLE_REJECTED");
             if (errsFlags.HasFlag(Acoustic230Errors.ExpFault)) sb.Append("\tEXP_FAULT");
-            if (errsFlags.HasFlag(Acoustic230Errors.WaterLevelNotAtSetpoint)) sb.Append("\tA_BATHLEVEL_NOT_AT_SETPOINT");
-            if (errsFlags.HasFlag(Acoustic230Errors.MeasuredPowerError)) sb.Append("\tMEASURED_POWER_ERROR");
+            if (errsFlags.HasFlag(Acoustic230Errors.ABathlevelNotAtSetpoint)) sb.Append("\tA_BATHLEVEL_NOT_AT_SETPOINT");
+            if (errsFlags.HasFlag(Acoustic230Errors.WdFastSlowPwrUpTestFailed)) sb.Append("\tMEASURED_POWER_ERROR");
             if (errsFlags.HasFlag(Acoustic230Errors.Pump2SpeedError)) sb.Append("\tPUMP_2_SPEED_ERROR");
             if (errsFlags.HasFlag(Acoustic230Errors.Pump1SpeedError)) sb.Append("\tPUMP_1_SPEED_ERROR");
-            if (errsFlags.HasFlag(Acoustic230Errors.WatchdogError)) sb.Append("\tWATCHDOG_ERROR");
+            if (errsFlags.HasFlag(Acoustic230Errors.WatchdogError_DEPRECATED)) sb.Append("\tWATCHDOG_ERROR");
             if (errsFlags.HasFlag(Acoustic230Errors.SpareSensor)) sb.Append("\tSPARE_SENSOR");
-            if (errsFlags.HasFlag(Acoustic230Errors.WatchdogInitCheckFailed)) sb.Append("\tWATCHDOG_PWR_UP_TST_FAILED");
+            if (errsFlags.HasFlag(Acoustic230Errors.WatchdogPowerUpTestFailed)) sb.Append("\tWATCHDOG_PWR_UP_TST_FAILED");
 
             return sb.ToString();
         }
@@ -493,20 +493,20 @@ namespace Taldarix.AcousticManager
             _instrumentStatus.WasteValveOpen = boardstatus.HasFlag(Acoustic230Status.WasteValveOpen);
             _instrumentStatus.BypassValveOpen = boardstatus.HasFlag(Acoustic230Status.BypassValveOpen);
             _instrumentStatus.LightOn = boardstatus.HasFlag(Acoustic230Status.TankLightOn);
-            _instrumentStatus.UVLightOn = boardstatus.HasFlag(Acoustic230Status.UvControlOn);
-            _instrumentStatus.HWTemperatureControl = boardstatus.HasFlag(Acoustic230Status.HwTemperatureControl);
+            _instrumentStatus.UVLightOn = boardstatus.HasFlag(Acoustic230Status.UVControlOn);
+            _instrumentStatus.HWTemperatureControl = boardstatus.HasFlag(Acoustic230Status.HWTemperatureControl_NotImplemented);
             switch (InstrumentConfiguration.Water_ControlScheme)
             {
-                    case WaterControlScheme.LFTC:
+                    case WaterControlScheme.INTERNAL1_0:
                         _instrumentStatus.DegasPumpOn = boardstatus.HasFlag(Acoustic230Status.Pump1On);
                         _instrumentStatus.CirculationPumpOn = boardstatus.HasFlag(Acoustic230Status.Pump2On);
                         break;
-                    case WaterControlScheme.Legacy:
+                    case WaterControlScheme.WCS3_0:
                         _instrumentStatus.DegasPumpOn = boardstatus.HasFlag(Acoustic230Status.Pump1On);
                         _instrumentStatus.CirculationPumpOn = boardstatus.HasFlag(Acoustic230Status.ChillerPumpOn);
                         break;
-                    case WaterControlScheme.RevolutionMasteringOvertop:
-                    case WaterControlScheme.RevolutionMasteringNoOvertop:
+                    case WaterControlScheme.WCS3_1:
+                    case WaterControlScheme.WCS3_05:
                         _instrumentStatus.DegasPumpOn = boardstatus.HasFlag(Acoustic230Status.Pump1On);
                         _instrumentStatus.CirculationPumpOn = boardstatus.HasFlag(Acoustic230Status.Pump1On);
                         break;
@@ -517,7 +517,7 @@ namespace Taldarix.AcousticManager
             bool connectedToChillerDebounced = _chillerConnectedCircuitBreaker.UpdateSuccess(currentConnectedToChillerStatus);
             _instrumentStatus.ConnectedToChiller = currentConnectedToChillerStatus && connectedToChillerDebounced;
 
-            _instrumentStatus.ChillerTempControlOn = boardstatus.HasFlag(Acoustic230Status.ChillerTempCtrlOn);
+            _instrumentStatus.ChillerTempControlOn = boardstatus.HasFlag(Acoustic230Status.ChillerTempControlOn);
         }
 
         private void ParseErrorWord(string errors)
@@ -541,22 +541,22 @@ namespace Taldarix.AcousticManager
             Acoustic230Errors errorstatus = (Acoustic230Errors)errors;
 
             //The instrument just reports the door being open as an error, the door open warning will be produced
-            _instrumentStatus.DoorOrCoverOpen = errorstatus.HasFlag(Acoustic230Errors.DoorOpenFault); 
+            _instrumentStatus.DoorOrCoverOpen = errorstatus.HasFlag(Acoustic230Errors.DoorOrCoverOpenFault); 
             if (_instrumentStatus.DoorOrCoverOpen)
             {
                 _logger.Info("Instrument error word reports that the cover/door is open");
             }
             _instrumentStatus.WaterTank1Fault = errorstatus.HasFlag(Acoustic230Errors.WaterTank1Fault);
             _instrumentStatus.StopSwitchPressed = errorstatus.HasFlag(Acoustic230Errors.StopSwitchPressed);
-            _instrumentStatus.MethodWaterTempTooLow = errorstatus.HasFlag(Acoustic230Errors.WaterTempTooLow);
-            _instrumentStatus.MethodWaterTempTooHigh = errorstatus.HasFlag(Acoustic230Errors.WaterTempTooHigh);
-            _instrumentStatus.TemperatureControlFault = errorstatus.HasFlag(Acoustic230Errors.TemperatureControlFault);
+            _instrumentStatus.MethodWaterTempTooLow = errorstatus.HasFlag(Acoustic230Errors.MethodWaterTempTooLow);
+            _instrumentStatus.MethodWaterTempTooHigh = errorstatus.HasFlag(Acoustic230Errors.MethodWaterTempTooHigh);
+            _instrumentStatus.TemperatureControlFault = errorstatus.HasFlag(Acoustic230Errors.TempControlFault);
             _instrumentStatus.UvDetectFault = errorstatus.HasFlag(Acoustic230Errors.UvDetectFault);
             _instrumentStatus.WaterPressureTooHigh = errorstatus.HasFlag(Acoustic230Errors.PressureTooHigh);
             _instrumentStatus.WaterPressureTooLow = errorstatus.HasFlag(Acoustic230Errors.PressureTooLow);
             _instrumentStatus.HumidityTooHigh = errorstatus.HasFlag(Acoustic230Errors.HumidityTooHigh);
-            _instrumentStatus.WaterLevelTooLow = errorstatus.HasFlag(Acoustic230Errors.WaterLevelLowFault);
-            _instrumentStatus.WaterLevelTooHigh = errorstatus.HasFlag(Acoustic230Errors.WaterLevelHighFault);
+            _instrumentStatus.WaterLevelTooLow = errorstatus.HasFlag(Acoustic230Errors.AWaterlevelLowFault);
+            _instrumentStatus.WaterLevelTooHigh = errorstatus.HasFlag(Acoustic230Errors.AWaterlevelHighFault);
             _instrumentStatus.SupplyReservoirEmpty = errorstatus.HasFlag(Acoustic230Errors.ResSupplyEmpty);
             _instrumentStatus.WasteReservoirFull = errorstatus.HasFlag(Acoustic230Errors.ResWasteFull);
             _instrumentStatus.ExtChillerError = errorstatus.HasFlag(Acoustic230Errors.ExtChillerError);
@@ -677,8 +677,8 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errormsg, ex);
                 throw new SonoLabAcousticException(errormsg, ex)
                 {
-                    AcousticCommError = CommError.HardwareUnavailable,
-                    AcousticControllerException = AcousticExceptionType.InstrumentUnavailable
+                    AcousticCommError = CommError.ConnectionError,
+                    AcousticControllerException = AcousticExceptionType.FailedToConnect
                 };
             }
         }
@@ -769,14 +769,14 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errMsg, ex);
                 throw new SonoLabAcousticException(errMsg)
                 {
-                    AcousticCommError = CommError.HardwareCommunication,
-                    AcousticControllerException = AcousticExceptionType.InstrumentCommunicationFault
+                    AcousticCommError = CommError.CommandError,
+                    AcousticControllerException = AcousticExceptionType.TreatmentFailedToSetParameters
                 };
             }
             //upon a treatment start set the result back to InProgress, so that any DoTreatment exceptions will keep the result as is
-            _instrumentStatus.TreatmentTaskResult = InstrumentTaskResult.InProgress;
-            _logger.Info("AcousticController230->DoTreatment: Sending SetRunTreatment= " + TaskCommand.Start.ToDescription());
-            SetRunTreatment(TaskCommand.Start.ToDescription());
+            _instrumentStatus.TreatmentTaskResult = InstrumentTaskResult.Active;
+            _logger.Info("AcousticController230->DoTreatment: Sending SetRunTreatment= " + TaskCommand.Run.ToDescription());
+            SetRunTreatment(TaskCommand.Run.ToDescription());
         }
 
         public virtual void StopTreatment()
@@ -805,8 +805,8 @@ namespace Taldarix.AcousticManager
 
         public void StartWaterLevelControl()
         {
-            _instrumentStatus.WaterLevelTask.Result = InstrumentTaskResult.InProgress;
-            SetControlWaterLevel(TaskCommand.Start.ToDescription());
+            _instrumentStatus.WaterLevelTask.Result = InstrumentTaskResult.Active;
+            SetControlWaterLevel(TaskCommand.Run.ToDescription());
         }
         public void AbortWaterLevelControl()
         {
@@ -1086,7 +1086,7 @@ namespace Taldarix.AcousticManager
                 _logger.Error(errMsg, fe);
                 throw new SonoLabAcousticException(errMsg, fe)
                 {
-                    AcousticCommError = CommError.InvalidReply,
+                    AcousticCommError = CommError.ReplyError,
                     AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError
                 };
             }

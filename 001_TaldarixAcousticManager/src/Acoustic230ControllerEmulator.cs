@@ -241,14 +241,14 @@ namespace Taldarix.AcousticManager
             
             switch (InstrumentConfiguration.Water_ControlScheme)
             {
-                case WaterControlScheme.SADA:
+                case WaterControlScheme.INTERNAL1_0:
                     _instrumentStatus.CirculationPumpOn = GetTurnOnPump2();
                     break;
-                case WaterControlScheme.ONDECK:
+                case WaterControlScheme.WCS3_0:
                     _instrumentStatus.CirculationPumpOn = GetChillerPumpOn();
                     break;
-                case WaterControlScheme.ONDECK_WAARE:
-                case WaterControlScheme.ONDECK_WAARE_MT:
+                case WaterControlScheme.WCS3_1:
+                case WaterControlScheme.WCS3_05:
                     _instrumentStatus.CirculationPumpOn = GetTurnOnPump1();
                     break;
             }
@@ -303,7 +303,7 @@ namespace Taldarix.AcousticManager
 
         public override uint GetChillerStatusWord()
         {
-            uint statusWord = Convert.ToUInt32(Acoustics230ChillerStatus.Overtemp);
+            uint statusWord = Convert.ToUInt32(Acoustics230ChillerStatus.TemperatureHigh);
             return statusWord;
         }
         
@@ -422,7 +422,7 @@ namespace Taldarix.AcousticManager
                 _instrumentStatus.AcousticsOn = true;
                 Thread.Sleep(300);
 
-                _instrumentStatus.TreatmentTaskResult = InstrumentTaskResult.InProgress;
+                _instrumentStatus.TreatmentTaskResult = InstrumentTaskResult.Active;
 
                 while (_treatmentRunning && watch.ElapsedMilliseconds < treatmentDuration * SECONDS_TO_MILLISECONDS)
                 {
@@ -430,14 +430,14 @@ namespace Taldarix.AcousticManager
                 }
                 watch.Stop();
                 _instrumentStatus.AcousticsOn = false;
-                _instrumentStatus.TreatmentTaskResult = InstrumentTaskResult.Completed;
+                _instrumentStatus.TreatmentTaskResult = InstrumentTaskResult.Success;
             }, _logger);
         }
 
         public override void StopTreatment()
         {
             _treatmentRunning = false;
-            _instrumentStatus.TreatmentTaskResult = InstrumentTaskResult.Completed;
+            _instrumentStatus.TreatmentTaskResult = InstrumentTaskResult.Success;
         }
 
         public override void SetRunTreatment(string value)
@@ -1271,14 +1271,14 @@ namespace Taldarix.AcousticManager
                     if (_abortWaterTask)
                     {
                         _logger.Info($"Acoustic Controller Emulator Water control: {s} was aborted");
-                        _instrumentStatus.WaterLevelTask.Result = InstrumentTaskResult.Aborted;
-                        _instrumentStatus.WaterLevelTask.Status = InstrumentTaskStatus.Inactive;
+                        _instrumentStatus.WaterLevelTask.Result = InstrumentTaskResult.Abort;
+                        _instrumentStatus.WaterLevelTask.Status = InstrumentTaskStatus.Idle;
                     }
                     else
                     {
                         _logger.Info($"Acoustic Controller Emulator Water control: {s} completed");
-                        _instrumentStatus.WaterLevelTask = new WaterTask(InstrumentTaskResult.Completed, 
-                            InstrumentTaskStatus.Inactive);
+                        _instrumentStatus.WaterLevelTask = new WaterTask(InstrumentTaskResult.Success, 
+                            InstrumentTaskStatus.Idle);
                     }
                     _logger.Info($"Acoustic Controller Emulator Water control: Done with {s}");
                 }
@@ -1319,14 +1319,14 @@ namespace Taldarix.AcousticManager
         public override void SetControlWaterLevel(string value)
         {
             _controlWaterLevel = value;
-            if (_controlWaterLevel == TaskCommand.Start.ToDescription())
+            if (_controlWaterLevel == TaskCommand.Run.ToDescription())
             {
                 lock (_abortTaskLock)
                 {
                     _abortWaterTask = false;
                 }
-                _instrumentStatus.WaterLevelTask = new WaterTask(InstrumentTaskResult.InProgress,
-                    InstrumentTaskStatus.Active);
+                _instrumentStatus.WaterLevelTask = new WaterTask(InstrumentTaskResult.Active,
+                    InstrumentTaskStatus.Running);
             }
             if (_controlWaterLevel == TaskCommand.Abort.ToDescription())
             {
@@ -1334,8 +1334,8 @@ namespace Taldarix.AcousticManager
                 {
                     _abortWaterTask = true;
                 }
-                _instrumentStatus.WaterLevelTask = new WaterTask(InstrumentTaskResult.Aborted,
-                    InstrumentTaskStatus.Inactive);
+                _instrumentStatus.WaterLevelTask = new WaterTask(InstrumentTaskResult.Abort,
+                    InstrumentTaskStatus.Idle);
             }
         }
 
@@ -1497,14 +1497,14 @@ namespace Taldarix.AcousticManager
 
         public override uint GetWaterSystemPumpCirc()
         {
-            var pumpConfiguration = Acoustic230Pumps.None;
+            var pumpConfiguration = Acoustic230Pumps.Unknown;
             switch (InstrumentConfiguration.Instrument)
             {
-                case InstrumentType.ME220:
-                case InstrumentType.ME620:
+                case InstrumentType.R230:
+                case InstrumentType.R230X:
                     pumpConfiguration = Acoustic230Pumps.Pump1;
                     break;
-                case InstrumentType.LE220:
+                case InstrumentType.ML230:
                     pumpConfiguration = Acoustic230Pumps.Pump2;
                     break;
             }
