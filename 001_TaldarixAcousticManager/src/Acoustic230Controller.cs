@@ -91,12 +91,12 @@ namespace Taldarix.AcousticManager
                 Acoustic230Commands cmd = (Acoustic230Commands)cmdTask;
                 switch (cmd)
                 {
-                    case  Acoustic230Commands.RunTreatment :
+                    case  Acoustic230Commands.RT :
                         _logger.Info("HandleTaskEventReceived(" + data + "): Treatment Task Status=" + Enum.GetName(typeof(InstrumentTaskStatus), taskStatus) +
                                     " Result=" + Enum.GetName(typeof(InstrumentTaskResult), taskResult));
                         _instrumentStatus.TreatmentTaskResult = taskResult;
                         break;
-                    case  Acoustic230Commands.ControlWaterLevel :
+                    case  Acoustic230Commands.CWL :
                         _logger.Info("HandleTaskEventReceived(" + data + "): Water Level Task Status=" + Enum.GetName(typeof(InstrumentTaskStatus), taskStatus) +
                                      " Result=" + Enum.GetName(typeof(InstrumentTaskResult), taskResult));
                         WaterTask waterTask = new WaterTask(taskResult, taskStatus);
@@ -416,39 +416,39 @@ namespace Taldarix.AcousticManager
                         
                         switch ((Acoustic230Commands) cmdInt)
                         {
-                            case Acoustic230Commands.PowerLevel:
+                            case Acoustic230Commands.RW:
                                 //Set the Instrument Status Power Level
                                 _instrumentStatus.CurrentPower = float.Parse(parmValue);
                                 break;
-                            case Acoustic230Commands.Humidity:
+                            case Acoustic230Commands.RH:
                                 // Set the Instrument Status Humidity Value
                                 _instrumentStatus.CurrentHumidity = float.Parse(parmValue);
                                 break;
-                            case Acoustic230Commands.WaterPressure:
+                            case Acoustic230Commands.PR:
                                 //Set the Instrument Status Water Pressure
                                 _instrumentStatus.CurrentWaterPressure = float.Parse(parmValue);
                                 break;
-                            case Acoustic230Commands.WaterLevel:
+                            case Acoustic230Commands.HM:
                                 //Set the Instrument Status Water Level
                                 _instrumentStatus.CurrentWaterLevel = float.Parse(parmValue);
                                 break;
-                            case Acoustic230Commands.WaterTemperature:
+                            case Acoustic230Commands.RB:
                                 // Set the Instrument Status Water Temperature
                                 _instrumentStatus.CurrentWaterTemp = float.Parse(parmValue);
                                 break;
-                            case Acoustic230Commands.StatusWord:
+                            case Acoustic230Commands.STAT:
                                 //Parse out the status values and set them in the instrument status
                                 ParseStatusWord(parmValue);
                                 break;
-                            case Acoustic230Commands.ErrorWord:
+                            case Acoustic230Commands.ERR:
                                 //Parse out the error values and set them in the instrument status
                                 ParseErrorWord(parmValue);
                                 break;
-                            case Acoustic230Commands.ChillerStatusWord:
+                            case Acoustic230Commands.CSW:
                                 //Parse out the chiller status values and set them in the instrument status
                                 ParseChillerStatusWord(parmValue);
                                 break;
-                            case Acoustic230Commands.ChillerFaultsWord:
+                            case Acoustic230Commands.CFW:
                                 //Parse out the chiller fault values and set them in the instrument status
                                     ParseChillerFaultsWord(parmValue);
                                     break;
@@ -978,7 +978,7 @@ namespace Taldarix.AcousticManager
             string requestValue = value;
 
             // Handle Boolean commands
-            if (cmd.ToCatagory().ToLower() == "bool")
+            if (cmd.ToCategory().ToLower() == "bool")
             {
                 requestValue = (value == "1" ? "true" : "false");
             }
@@ -1007,7 +1007,7 @@ namespace Taldarix.AcousticManager
                 {
                     //validate the response (value should be same as what we set)
                     string valueToCheck;
-                    switch (cmd.ToCatagory())
+                    switch (cmd.ToCategory())
                     {
                         case "bool":
                             //return value true and false are expected as 1 and 0, so convert back

@@ -193,7 +193,7 @@ namespace Taldarix.AcousticManager
             Acoustic230Commands command = (Acoustic230Commands)Convert.ToInt32(parmGuix);
 
             string myval = value;
-            if (command.ToCatagory().ToLower() == "bool")
+            if (command.ToCategory().ToLower() == "bool")
             {
                 myval = (value == "1") ? "true" : "false";
             }
