@@ -30,6 +30,9 @@ namespace Taldarix.AcousticManager
 
         public event EventHandler<String> EventReceived;
         public event EventHandler RemoteDisconnect;
+        public event EventHandler ConnectionLost;
+
+        public int LargestGuix => Enum.GetValues(typeof(Acoustic230Commands)).Cast<int>().Max();
 
         private bool TestForMalformedCommandOrNoConnection(Exception exc)
         {
@@ -154,6 +157,7 @@ namespace Taldarix.AcousticManager
             _logger.Warn("HandleRemoteDisconnect: TcpReceiver signaled that remote connection disconnected");
             _connected = false;
             RemoteDisconnect?.Invoke(this, EventArgs.Empty);
+            ConnectionLost?.Invoke(this, EventArgs.Empty);
         }
 
         //Methodes

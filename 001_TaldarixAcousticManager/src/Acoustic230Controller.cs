@@ -805,7 +805,7 @@ namespace Taldarix.AcousticManager
 
         public void StartWaterLevelControl()
         {
-            _instrumentStatus.WaterLevelTask.Result = InstrumentTaskResult.Active;
+            _instrumentStatus.WaterLevelTask = new WaterTask(InstrumentTaskResult.Active, _instrumentStatus.WaterLevelTask.Status);
             SetControlWaterLevel(TaskCommand.Run.ToDescription());
         }
         public void AbortWaterLevelControl()

@@ -1271,8 +1271,8 @@ namespace Taldarix.AcousticManager
                     if (_abortWaterTask)
                     {
                         _logger.Info($"Acoustic Controller Emulator Water control: {s} was aborted");
-                        _instrumentStatus.WaterLevelTask.Result = InstrumentTaskResult.Abort;
-                        _instrumentStatus.WaterLevelTask.Status = InstrumentTaskStatus.Idle;
+                        _instrumentStatus.WaterLevelTask = new WaterTask(InstrumentTaskResult.Abort,
+                            InstrumentTaskStatus.Idle);
                     }
                     else
                     {

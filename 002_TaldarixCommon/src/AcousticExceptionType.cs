@@ -117,6 +117,9 @@ namespace Taldarix.Common
         StartTreatmentCommandFailed_PowerBoardError,
 
         [Description("Cannot turn on circulation pump")]
-        CannotTurnOnCirculationPump
+        CannotTurnOnCirculationPump,
+
+        [Description("Reply from instrument could not be parsed")]
+        InstrumentReplyFormatError
     };
 }

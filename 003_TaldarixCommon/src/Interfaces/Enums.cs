@@ -60,7 +60,9 @@ namespace Taldarix.Common.Interfaces
 		[Description("p")]
 		PreConditionsError,  
 		[Description("o")]
-		OpError
+		OpError,
+		Suspect,
+		Timeout
 	}
   
 
