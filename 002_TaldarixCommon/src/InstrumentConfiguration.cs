@@ -118,6 +118,7 @@ namespace Taldarix.Common
 				_instrumentType = value;
 				Motion_System = _instrumentType.GetMotionSystem();
 				Instrument_TransducerShape = _instrumentType.GetTransducerShape();
+				Water_ControlScheme = _instrumentType.GetWaterControlScheme();
 			}
 		}
 
@@ -150,6 +151,11 @@ namespace Taldarix.Common
 		[MeaningfulDefault]
 		[RequiresRestart]
 		public static float EmulatedAcousticEfficiency { get; set; }
+
+		[Description("Identifies the water control scheme (pumps, valves, chiller) of this instrument; set from the instrument type.")]
+		[DisplayableByDefault]
+		[MeaningfulDefault]
+		public static WaterControlScheme Water_ControlScheme { get; set; }
 
 		/// <summary>
 		/// Indicates the maximum water level (in mm) allowed without causing an error while running a method.
