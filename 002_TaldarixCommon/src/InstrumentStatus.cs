@@ -73,10 +73,11 @@ namespace Taldarix.Common
         private bool _isDTREnabled;
         public bool IsDTREnabled { get => _isDTREnabled; set => Set<StatusDTREnabledChanged, bool>(ref _isDTREnabled, value); }
         public DateTime AcousticsOnChangedTime { get; set; }
+        public bool ParameterUpdatesStopped { get; set; }
 
         private InstrumentTaskResult _treatmentTaskResult;
         public InstrumentTaskResult TreatmentTaskResult { get => _treatmentTaskResult; set => Set<StatusTreatmentResultChanged, InstrumentTaskResult>(ref _treatmentTaskResult, value); }
-        private WaterTask _waterLevelTask;
+        private WaterTask _waterLevelTask = new WaterTask(InstrumentTaskResult.Unknown, InstrumentTaskStatus.Unknown);
         public WaterTask WaterLevelTask { get => _waterLevelTask; set => Set<StatusWaterLevelTaskChanged, WaterTask>(ref _waterLevelTask, value); }
         private WaterFlowState _waterFlowStatus;
         public WaterFlowState WaterFlowStatus { get => _waterFlowStatus; set => Set<StatusWaterFlowStateChanged, WaterFlowState>(ref _waterFlowStatus, value); }

@@ -27,6 +27,7 @@ namespace Taldarix.Common.Interfaces
         bool IsDTREnabled { get; set; }
 
         DateTime AcousticsOnChangedTime { get; set; }
+        bool ParameterUpdatesStopped { get; set; }
 
         #endregion Boards Connected?
 
