@@ -1013,8 +1013,8 @@ namespace Taldarix.AcousticManager
                             //return value true and false are expected as 1 and 0, so convert back
                             valueToCheck = result == "1" ? "true" : valueToCheck = "false";
                             break;
-                        case "UInt64":
-                        case "UInt32":
+                        case "ulong":
+                        case "uint":
                         case "int":
                             valueToCheck = result; //direct string comparison, the acoustic controller must send them back exactly as entered or it's wrong
                             if (result != requestValue)
