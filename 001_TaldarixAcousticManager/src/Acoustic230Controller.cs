@@ -683,6 +683,36 @@ namespace Taldarix.AcousticManager
             }
         }
 
+        /// <summary>
+        /// Connects the command channel alone (the cluster manager's checks of a board), to ipAddress or else the
+        /// configured address; singleAttempt tries once, for an address that may hold no controller.
+        /// </summary>
+        public virtual void ConnectToController(bool commandChannelOnly, string ipAddress = null, bool singleAttempt = false)
+        {
+            if (!commandChannelOnly)
+            {
+                ConnectToController();
+                return;
+            }
+            Retryer.DoWithRetries("_acoustic230Comm.Connect", () =>
+                    _acoustic230Comm.Connect(ipAddress ?? InstrumentConfiguration.Acoustic_IP_Address,
+                                             InstrumentConfiguration.Acoustic_Port,
+                                             ACOUSTIC230_TIMEOUT,
+                                             "Command Channel"), singleAttempt ? 1 : 3, 2000, 1, null, null);
+            Connected = true;
+        }
+
+        public virtual void Disconnect(bool commandChannelOnly)
+        {
+            if (!commandChannelOnly)
+            {
+                Disconnect();
+                return;
+            }
+            _acoustic230Comm.Disconnect();
+            Connected = false;
+        }
+
         public virtual void Disconnect()
         {
             _logger.Info("Disconnecting from acoustic controller");

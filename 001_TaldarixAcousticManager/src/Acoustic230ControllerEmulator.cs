@@ -398,6 +398,11 @@ namespace Taldarix.AcousticManager
             Connected = true;
         }
 
+        public override void ConnectToController(bool commandChannelOnly, string ipAddress = null, bool singleAttempt = false)
+        {
+            Connected = true;
+        }
+
         public override void Disconnect()
         {
             // shutdown timers

@@ -12,6 +12,10 @@ namespace Taldarix.Common.Interfaces
 
         void Disconnect();
 
+        void ConnectToController(bool commandChannelOnly, string ipAddress = null, bool singleAttempt = false);
+
+        void Disconnect(bool commandChannelOnly);
+
         void StopParameterUpdates();
 
         void RestartParameterUpdates();
