@@ -116,6 +116,8 @@ namespace Taldarix.Tests
 
             board.SendEvent("EVT\t0:00:00:01.00\t43\t25.50");
             WaitFor(() => status.CurrentWaterTemp == 25.5f);
+            board.SendEvent("EVT\t0:00:00:01.10\t94\t1");
+            WaitFor(() => status.AcousticsOn);
 
             controller.DoTreatment(10f, 100, 5f, 2f);
             Assert.Equal("r", board.Values["22"]);
