@@ -69,7 +69,7 @@ namespace Taldarix.Scripting
 			}
 			catch
 			{
-				DialogBoxManager.ShowMessage(string.Format("ExcelHelper.SetCellDoubleFromString - invalid double: {0}", value), "", MessageBoxButton.OK, MessageBoxImage.Hand);
+				StaticDialogBoxManager.ShowMessage(string.Format("ExcelHelper.SetCellDoubleFromString - invalid double: {0}", value), "", MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace Taldarix.Scripting
 			}
 			catch (Exception e)
 			{
-				DialogBoxManager.ShowMessage("Invalid file name: " + fileName + "\n" + e.Message, "", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+				StaticDialogBoxManager.ShowMessage("Invalid file name: " + fileName + "\n" + e.Message, "", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 			}
 		}
 	}

@@ -18,7 +18,7 @@ namespace Taldarix.Scripting
 			// Do some validation of the ranges
 			if (startRow < 1 || rows < 1 || startCol < 1 || cols < 1)
 			{
-				DialogBoxManager.ShowMessage("XlRange arg error", "Row or column argument < 1", MessageBoxButton.OK, MessageBoxImage.Hand);
+				StaticDialogBoxManager.ShowMessage("XlRange arg error", "Row or column argument < 1", MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
 
 			if (startRow < 1) _logger.Error("Invalid argument: startRow = " + startRow);

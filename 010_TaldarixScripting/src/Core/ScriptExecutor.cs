@@ -450,7 +450,7 @@ namespace Taldarix.Scripting.Core
                         case Taldarix.SonoLab.APIClient.LogType.Error:
                             _logger.Error(msg, ex);
                             break;
-                        case Taldarix.SonoLab.APIClient.LogType.Warning:
+                        case Taldarix.SonoLab.APIClient.LogType.Warn:
                             _logger.Warn(msg, ex);
                             break;
                         case Taldarix.SonoLab.APIClient.LogType.Info:

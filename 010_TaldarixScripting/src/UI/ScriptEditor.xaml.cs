@@ -5,7 +5,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Taldarix.Common;
-using Taldarix.Scripting.ViewModel;
 using Prism.Events;
 
 namespace Taldarix.Scripting.UI

@@ -339,7 +339,7 @@ namespace Taldarix.Scripting.UI
 				if (scriptView == null)
 					return;
 
-				UILogger.LogValue(UICommand.RunScript, scriptView.FullPath);
+				UILogger.LogValue(UICommand.Scripting_RunScript, scriptView.FullPath);
 
 				Task.Run(() =>
 				{
