@@ -69,8 +69,8 @@ namespace Taldarix.Common
         private void CollectWaterLevel()
         {
             // don't track level unless water flow is in specific modes
-            if (_instrumentStatus.WaterFlowStatus == WaterFlowState.Supply_Tank ||
-                _instrumentStatus.WaterFlowStatus == WaterFlowState.Re_Circulating)
+            if (_instrumentStatus.WaterFlowStatus == WaterFlowState.Filling ||
+                _instrumentStatus.WaterFlowStatus == WaterFlowState.Circulating)
             {
                 // With acoustics disconnected in these modes, the window is neither cleared nor
                 // extended, so older samples stay until the flow state changes.
@@ -121,8 +121,8 @@ namespace Taldarix.Common
             _eventAggregator = eventAggregator;
             _stateLock = stateLock;
 
-            _monitorTimer = new ThreadTimer(RunMonitor, InstrumentConfiguration.Instrument_MonitorTimerInterval,
-                InstrumentConfiguration.Instrument_MonitorTimerInterval, "Instrument Monitor Thread");
+            _monitorTimer = new ThreadTimer(RunMonitor, InstrumentConfiguration.Instrument_WaterMonitorTimerInterval,
+                InstrumentConfiguration.Instrument_WaterMonitorTimerInterval, "Instrument Monitor Thread");
 
             _eventAggregator.GetEvent<Events.StatusWaterTemperatureChanged>().Subscribe((x) => HandleWaterTemperatureChanged(x), ThreadOption.UIThread);
             _eventAggregator.GetEvent<Events.StatusWaterLevelChanged>().Subscribe((x) => HandleWaterLevelChanged(x), ThreadOption.UIThread);
