@@ -50,8 +50,8 @@ namespace Taldarix.Scripting.Core
         private ScriptSource _scriptSource;
         private string _scriptFilePath;
         /// <summary>
-        /// Static, so the API events are hooked only once per process, by the first executor
-        /// constructed.
+        /// Static, so the API client's log event is hooked only once per process, by the first
+        /// executor constructed.
         /// </summary>
         private static bool _subscribedToCommandEvents;
         private ICommandsObject _commandsObject;
@@ -436,10 +436,9 @@ namespace Taldarix.Scripting.Core
 
         private void SubscribeToAPIEvents()
         {
+            _commandsObject.BeforeRequest += Command_BeforeRequest;
             if (!_subscribedToCommandEvents)
             {
-                _commandsObject.BeforeRequest += Command_BeforeRequest;
-
                 // Forwards API client log entries to this component's logger by level. Each entry
                 // also checks for abort with the default 20 ms pause, so a script busy in API
                 // calls stops at its next logged message.
