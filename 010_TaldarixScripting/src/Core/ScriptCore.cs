@@ -1,5 +1,4 @@
 using Taldarix.Common;
-using Taldarix.Common.Instruments;
 using Taldarix.Common.Interfaces;
 using Taldarix.Scripting.Core;
 using Prism.Events;
@@ -11,7 +10,6 @@ using System.Timers;
 using System.Windows;
 using Microsoft.Scripting.Hosting;
 using IronPython.Hosting;
-using Taldarix.Common.API;
 
 
 namespace Taldarix.Scripting.Core
