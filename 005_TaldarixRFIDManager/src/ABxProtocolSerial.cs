@@ -3,6 +3,7 @@ using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.RFIDManager.ABx_Protocol;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using static Taldarix.Common.ByteArrayExtensionMethods;
 
@@ -11,7 +12,7 @@ namespace Taldarix.RFIDManager
     public partial class ABxProtocolSerial : AbxProtocolBase, IAbxProtocolIO
     {
         #region fields
-        private InstrumentCommSerial _instrumentComm = new InstrumentCommSerial();
+        private InstrumentComm _instrumentComm = new InstrumentComm();
         private bool _portInitialized = false;
         private bool _portOpen = false;
 
@@ -139,8 +140,8 @@ namespace Taldarix.RFIDManager
                     {
                         throw new SonoLabRFIDException($"Failed to {operation}")
                         {
-                            RFIDCommError = CommError.DataTransferError,
-                            RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnectedError
+                            RFIDCommError = CommError.ReceiveError,
+                            RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnected
                         };
                     }
             }
@@ -291,7 +292,7 @@ namespace Taldarix.RFIDManager
                     }
 
                     _logger.Warn("Response for tag from scanner has truncated header.");
-                    _logger.Warn(ByteArrayToHexString(readResponse, true, readResponse.Length));
+                    _logger.Warn(readResponse.ByteArrayToHexString(true, readResponse.Length));
                 }
                 catch
                 {
@@ -307,8 +308,8 @@ namespace Taldarix.RFIDManager
             {
                 throw new SonoLabRFIDException("Failed to read tag ID")
                 {
-                    RFIDCommError = CommError.DataTransferError,
-                    RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnectedError
+                    RFIDCommError = CommError.ReceiveError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnected
                 };
             }
 
@@ -323,7 +324,7 @@ namespace Taldarix.RFIDManager
             else
             {
                 // Something still went wrong
-                _logger.Warn($"Unexpected response length in RFID read tag: {readResponse.Length} bytes\t{ByteArrayToHexString(readResponse, true, readResponse.Length)}");
+                _logger.Warn($"Unexpected response length in RFID read tag: {readResponse.Length} bytes\t{readResponse.ByteArrayToHexString(true, readResponse.Length)}");
             }
 
             // Convert and return
@@ -378,7 +379,7 @@ namespace Taldarix.RFIDManager
                 else if (readResponse.Length > 0)
                 {
                     _logger.Warn($"Response for tagID from scanner has truncated header.");
-                    _logger.Warn(ByteArrayToHexString(readResponse, true, readResponse.Length));
+                    _logger.Warn(readResponse.ByteArrayToHexString(true, readResponse.Length));
                 }
 
                 // Readd another retry
@@ -389,8 +390,8 @@ namespace Taldarix.RFIDManager
             {
                 throw new SonoLabRFIDException("Failed to read tag ID: " + AbxProtocolUtils.AbxError(readResponse[5]))
                 {
-                    RFIDCommError = CommError.ScannerError,
-                    RFIDError = SonoLabRFIDException.RFIDErrorType.CommFailed
+                    RFIDCommError = CommError.ReplyError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure
                 };
             }
 
@@ -399,8 +400,8 @@ namespace Taldarix.RFIDManager
             {
                 throw new SonoLabRFIDException($"Timed out while trying to read RFID tag ID: {readResponse.Length} total bytes read.")
                 {
-                    RFIDCommError = CommError.DataTransferTimeout,
-                    RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnectedError
+                    RFIDCommError = CommError.Timeout,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnected
                 };
             }
 
@@ -409,8 +410,8 @@ namespace Taldarix.RFIDManager
             {
                 throw new SonoLabRFIDException("Failed to read tag ID")
                 {
-                    RFIDCommError = CommError.DataTransferError,
-                    RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnectedError
+                    RFIDCommError = CommError.ReceiveError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.NotConnected
                 };
             }
 
@@ -423,7 +424,7 @@ namespace Taldarix.RFIDManager
             else
             {
                 // Something still went wrong
-                _logger.Warn($"Unexpected response length in RFID read tag ID: {readResponse.Length} bytes\t{ByteArrayToHexString(readResponse, true, readResponse.Length)}");
+                _logger.Warn($"Unexpected response length in RFID read tag ID: {readResponse.Length} bytes\t{readResponse.ByteArrayToHexString(true, readResponse.Length)}");
             }
 
             // Return the Base64 encoded string
@@ -464,13 +465,13 @@ namespace Taldarix.RFIDManager
 
                 writeResponse = await _instrumentComm.ReadAsync(AbxProtocolUtils.WRITE_RESPONSE_SIZE,
                     IsCompleteResponseForTagDataWrite);
-                _logger.Info($"writeResponse={ByteArrayToHexString(writeResponse)}");
+                _logger.Info($"writeResponse={writeResponse.ByteArrayToHexString()}");
                 if (writeResponse.Length == AbxProtocolUtils.ERROR_RESPONSE_SIZE)
                 {
                     throw new SonoLabRFIDException("Failed to write tag Info")
                     {
-                        RFIDCommError = CommError.DataTransferError,
-                        RFIDError = SonoLabRFIDException.RFIDErrorType.WriteFailed
+                        RFIDCommError = CommError.ReceiveError,
+                        RFIDError = SonoLabRFIDException.RFIDErrorType.WriteFailure
                     };
                 }
 
