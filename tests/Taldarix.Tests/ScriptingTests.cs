@@ -34,6 +34,9 @@ namespace Taldarix.Tests
         public void Dispose()
         {
             ScriptExecutor.ClearAbort();
+            // the logger creates its files in order on its own thread: the last one there means none is pending
+            string logFile = ScriptLogger.Instance.LogFilePath ?? "";
+            SpinWait.SpinUntil(() => !logFile.StartsWith(_folder) || File.Exists(logFile), 5000);
             Directory.Delete(_folder, true);
         }
 
