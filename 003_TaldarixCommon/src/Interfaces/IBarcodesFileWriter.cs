@@ -1,0 +1,8 @@
+namespace Taldarix.Common.Interfaces
+{
+    public interface IBarcodesFileWriter
+    {
+        void Enable();
+        void Disable();
+    }
+}

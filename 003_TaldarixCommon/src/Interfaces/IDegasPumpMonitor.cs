@@ -1,0 +1,7 @@
+namespace Taldarix.Common.Interfaces
+{
+    public interface IDegasPumpMonitor
+    {
+        bool IsDegasPumpOutOfBath();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Taldarix.Common.Interfaces
+{
+    public interface IDegasTimeManager
+    {
+        TimeSpan DegasTimeRemaining { get; }
+    }
+}

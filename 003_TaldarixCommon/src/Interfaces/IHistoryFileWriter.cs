@@ -1,0 +1,8 @@
+namespace Taldarix.Common.Interfaces
+{
+    public interface IHistoryFileWriter
+    {
+        void Enable();
+        void Disable();
+    }
+}

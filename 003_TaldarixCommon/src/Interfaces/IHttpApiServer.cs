@@ -1,0 +1,9 @@
+namespace Taldarix.Common.Interfaces
+{
+    public interface IHttpApiServer
+    {
+        bool IsRunning { get; }
+        void Start();
+        void Stop();
+    }
+}
