@@ -1,7 +1,7 @@
 using System.ComponentModel;
-using Taldarix.SonoLab;
+using Taldarix.Common.Interfaces;
 
-namespace Taldarix.Common.Interfaces
+namespace Taldarix.SonoLab
 {
     /// <summary>
     /// The overall status of the system, computed from the instrument status, as the status icons show it.
