@@ -133,7 +133,7 @@ namespace Taldarix.SonoLab.APIServer
 
         deviceStatus.InMotion = _inMotion || _motionController.IsInMotion();
         deviceStatus.CanMove = !deviceStatus.InMotion && _instrumentStatus.CurrentMethodState.IsntExecuting();
-        deviceStatus.LastMoveResult = _instrument.LastMoveResult;
+        deviceStatus.LastMoveResult = ToAPIMoveResult(_instrument.LastMoveResult);
 
         deviceStatus.CurrentBathTemp = _instrumentStatus.CurrentWaterTemp;
         deviceStatus.CurrentPower = _powerDisplayManager.CurrentPower;
@@ -155,7 +155,7 @@ namespace Taldarix.SonoLab.APIServer
 
         deviceStatus.WaterLevelOk = !_instrumentStatus.WaterLevelTooHigh && !_instrumentStatus.WaterLevelTooLow && !_instrumentStatus.WaterAdjustTimeout;
         deviceStatus.WaterState = _waterState;
-        deviceStatus.LastWaterAdjustResult = _instrument.LastWaterAdjustResult;
+        deviceStatus.LastWaterAdjustResult = (APIClient.Interfaces.WaterAdjustResult)Enum.Parse(typeof(APIClient.Interfaces.WaterAdjustResult), _instrument.LastWaterAdjustResult.ToString());
 
         deviceStatus.DegasTimeRemaining = (int)_degasManager.DegasTimeRemaining.TotalSeconds;
 
@@ -175,9 +175,9 @@ namespace Taldarix.SonoLab.APIServer
           _treatmentPowerOutOfRangeMsg = string.Empty;
         }
         
-        deviceStatus.ActivityType = CurrentActivityManager.CurrentActivity.Type;
-        deviceStatus.ActivityState = CurrentActivityManager.CurrentActivity.State;
-        deviceStatus.ActivityOrigin = CurrentActivityManager.CurrentActivity.Origin;
+        deviceStatus.ActivityType = CurrentActivityManager.CurrentActivity.Type.ToString();
+        deviceStatus.ActivityState = CurrentActivityManager.CurrentActivity.State.ToString();
+        deviceStatus.ActivityOrigin = CurrentActivityManager.CurrentActivity.Origin.ToString();
 
         return deviceStatus;
         }, nameof(DeviceStatusManager) + ".GetDeviceStatus", _logger, maxAllowedMilliseconds: 10000);
@@ -253,6 +253,31 @@ namespace Taldarix.SonoLab.APIServer
       }
 
       return convertedMethodState;
+    }
+
+    private static APIClient.Interfaces.MoveResult ToAPIMoveResult(Common.Interfaces.MoveResult moveResult)
+    {
+      switch (moveResult)
+      {
+        case Common.Interfaces.MoveResult.MoveSucceeded:
+        case Common.Interfaces.MoveResult.EncoderDifferencesIgnored:
+          return APIClient.Interfaces.MoveResult.MoveCompleted;
+        case Common.Interfaces.MoveResult.MoveNotStarted:
+        case Common.Interfaces.MoveResult.CannotMoveToStartNotEnoughWater:
+          return APIClient.Interfaces.MoveResult.MoveBlocked;
+        case Common.Interfaces.MoveResult.MoveStoppedByLimit:
+          return APIClient.Interfaces.MoveResult.TargetNotReachable;
+        case Common.Interfaces.MoveResult.LightCurtainBreachStoppedMove:
+        case Common.Interfaces.MoveResult.CoverOrDoorOpenedStoppedMove:
+        case Common.Interfaces.MoveResult.MoveStoppedManually:
+        case Common.Interfaces.MoveResult.ActivityAborted:
+          return APIClient.Interfaces.MoveResult.EmergencyStop;
+        case Common.Interfaces.MoveResult.OtherMoveFailure:
+          return APIClient.Interfaces.MoveResult.ActuatorFailure;
+        default:
+          // None, MoveInProgress, MoveNotRequired: the same name in both
+          return (APIClient.Interfaces.MoveResult)Enum.Parse(typeof(APIClient.Interfaces.MoveResult), moveResult.ToString());
+      }
     }
 
     public void RunMotionAction(Action action)

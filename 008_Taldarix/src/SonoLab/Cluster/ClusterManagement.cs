@@ -1184,13 +1184,13 @@ namespace Taldarix.SonoLab.Cluster
 
                 // Create connection to instrument at API port
                 commandsObject.Port = (ushort)Convert.ToSingle(clusterInstrument.API_Port);
-                Reply checkIfInstrumentExists = commandsObject.BasicRequest(RequestType.ReqNop);
-                bool foundInstrument = (checkIfInstrumentExists != null && checkIfInstrumentExists.RequestResult == true && checkIfInstrumentExists.StatusCode == StatusCode.OK);
+                Reply checkIfInstrumentExists = commandsObject.BasicRequest(RequestType.Connect);
+                bool foundInstrument = (checkIfInstrumentExists != null && checkIfInstrumentExists.RequestResult == true && checkIfInstrumentExists.StatusCode == StatusCode.Ok);
 
                 if (foundInstrument)
                 {
                     commandsObject.Execute(string.Format("{0}", ExecuteCommand.ScheduleUpdateNotification), null);
-                    commandsObject.BasicRequest(RequestType.ReqDisconnect);
+                    commandsObject.BasicRequest(RequestType.Disconnect);
                 }
             }
         }
@@ -1212,13 +1212,13 @@ namespace Taldarix.SonoLab.Cluster
 
                 // Create connection to instrument at API port
                 commandsObject.Port = (ushort)Convert.ToSingle(clusterInstrument.API_Port);
-                Reply checkIfInstrumentExists = commandsObject.BasicRequest(RequestType.ReqNop);
-                bool foundInstrument = (checkIfInstrumentExists != null && checkIfInstrumentExists.RequestResult == true && checkIfInstrumentExists.StatusCode == StatusCode.OK);
+                Reply checkIfInstrumentExists = commandsObject.BasicRequest(RequestType.Connect);
+                bool foundInstrument = (checkIfInstrumentExists != null && checkIfInstrumentExists.RequestResult == true && checkIfInstrumentExists.StatusCode == StatusCode.Ok);
 
                 if (foundInstrument)
                 {
                     commandsObject.Execute(string.Format("{0}", ExecuteCommand.ToggleHandheldCapture), isCaptured.ToString());
-                    commandsObject.BasicRequest(RequestType.ReqDisconnect);
+                    commandsObject.BasicRequest(RequestType.Disconnect);
                 }
                 System.Diagnostics.Trace.WriteLine(string.Format("Updating {0} took {1} milliseconds", instrumentName, DateTime.Now.Subtract(startTime).TotalMilliseconds));
             }
@@ -1249,14 +1249,14 @@ namespace Taldarix.SonoLab.Cluster
             commandsObject.IPAddress = _remoteApi.DiscoverRemoteAPI_IPAddress();
             commandsObject.Port = (ushort)Convert.ToSingle(clusterInstrument.API_Port);
             commandsObject.RetryLevel = RetryLevel.None;
-            Reply checkIfInstrumentExists = commandsObject.BasicRequest(RequestType.ReqNop);
+            Reply checkIfInstrumentExists = commandsObject.BasicRequest(RequestType.Connect);
             bool foundInstrument = (checkIfInstrumentExists != null 
                                     && checkIfInstrumentExists.RequestResult == true
-                                    && checkIfInstrumentExists.StatusCode == StatusCode.OK);
+                                    && checkIfInstrumentExists.StatusCode == StatusCode.Ok);
 
             if (foundInstrument)
             {
-                commandsObject.BasicRequest(RequestType.ReqDisconnect);
+                commandsObject.BasicRequest(RequestType.Disconnect);
             }
             return foundInstrument;
         }

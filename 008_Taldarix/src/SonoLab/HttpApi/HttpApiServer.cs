@@ -172,7 +172,7 @@ namespace Taldarix.SonoLab.HttpApi
 
         private string HandleGetRequest(HttpListenerRequest request)
         {
-            var requests = GetRequests(request);
+            var requests = GetRequests(request.QueryString);
             var valueDictionary = ExecuteRequests(requests);
             var responseString = FormatResponse(valueDictionary);
 
@@ -185,12 +185,12 @@ namespace Taldarix.SonoLab.HttpApi
             return responseString;
         }
 
-        private List<Request> GetRequests(HttpListenerRequest request)
+        private List<Request> GetRequests(System.Collections.Specialized.NameValueCollection queryString)
         {
             var requests = new List<Request>();
 
             // Collect all the requests that we need to process
-            var query = request.QueryString[QUERYSTRING_QUERY_KEY];
+            var query = queryString[QUERYSTRING_QUERY_KEY];
             if (!String.IsNullOrEmpty(query))
             {
                 string[] propertyParts = query.Split(',');
@@ -200,7 +200,7 @@ namespace Taldarix.SonoLab.HttpApi
                     .Select(part => new Query(part)));
             }
 
-            var methodText = request.QueryString[QUERYSTRING_METHOD_KEY];
+            var methodText = queryString[QUERYSTRING_METHOD_KEY];
             if (!String.IsNullOrEmpty(methodText))
             {
                 string[] methodParts = methodText.Split(')');
