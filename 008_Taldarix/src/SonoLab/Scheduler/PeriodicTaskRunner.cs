@@ -11,6 +11,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using Activity = Taldarix.Common.Activity;
 
 namespace Taldarix.SonoLab.Scheduler
 {
@@ -327,7 +328,7 @@ namespace Taldarix.SonoLab.Scheduler
                 BeginActivity(ActivityType.MethodPreparation, () =>
                 {
                     _logger.Info("Applying Schedule Ready setting: PrepareWaterControl");
-                    _instrument.PrepareWaterControl(degasFirst: false);
+                    _instrument.PrepareWaterControl(controlTemperature: true);
                 });
 
                 if (ExitIfInterrupted(actionName))
@@ -465,7 +466,7 @@ namespace Taldarix.SonoLab.Scheduler
                 BeginActivity(ActivityType.Periodic, () =>
                 {
                     _logger.Info("Periodic Fill: PrepareWaterControl");
-                    _instrument.PrepareWaterControl(degasFirst: true);
+                    _instrument.PrepareWaterControl(controlTemperature: false);
                 });
 
                 if (ExitIfInterrupted(actionName))
