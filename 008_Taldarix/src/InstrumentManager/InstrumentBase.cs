@@ -17,6 +17,9 @@ using Taldarix.Common.Interfaces;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Helpers;
 using Taldarix.SonoLab.APIClient.Interfaces;
+using MethodState = Taldarix.Common.Interfaces.MethodState;
+using MoveResult = Taldarix.Common.Interfaces.MoveResult;
+using WaterAdjustResult = Taldarix.Common.Interfaces.WaterAdjustResult;
 using Taldarix.SonoLab.MethodManager;
 
 namespace Taldarix.InstrumentManager
@@ -653,7 +656,7 @@ namespace Taldarix.InstrumentManager
       _logger.Info("MoveTo RFIDScan completed");
 
       // checks if the motion controller sent the MOTION_MOTION_COMPLETE
-      return LastMoveResult == MoveResult.MotionComplete;
+      return LastMoveResult == MoveResult.MoveSucceeded;
     }
 
     public ICoordinate GetNetRFIDScanPosition()
@@ -977,7 +980,7 @@ namespace Taldarix.InstrumentManager
       {
         case MoveResult.LCBreachRejectRetryToLoad:     // means that a Motion_RETRY_TO_LOAD is not attempted following LC breach
         case MoveResult.LCBreachAcceptRetryToLoad:
-        case MoveResult.UserStopped:
+        case MoveResult.MoveStoppedManually:
         case MoveResult.LCBreachDuringAccelerationRejectRetryToLoad:
           return false;
       }
@@ -1445,7 +1448,7 @@ namespace Taldarix.InstrumentManager
         {
           if (_instrumentStatus.MoveToLoadAtMethodEnd)
           {
-            if (finalState == MethodState.Success)
+            if (finalState == MethodState.Completed)
             {
               MoveTo(InstrumentLocation.Load);
             }

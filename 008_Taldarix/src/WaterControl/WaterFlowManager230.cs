@@ -6,6 +6,7 @@ using Taldarix.Common.Interfaces;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Events;
 using Taldarix.SonoLab.APIClient.Interfaces;
+using WaterAdjustResult = Taldarix.Common.Interfaces.WaterAdjustResult;
 
 using Prism.Events;
 using System.Threading;

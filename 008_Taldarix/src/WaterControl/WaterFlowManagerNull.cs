@@ -2,6 +2,7 @@ using Taldarix.Common;
 using System;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.APIClient.Interfaces;
+using WaterAdjustResult = Taldarix.Common.Interfaces.WaterAdjustResult;
 
 namespace Taldarix.WaterControl
 {

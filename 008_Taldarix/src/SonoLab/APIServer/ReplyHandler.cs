@@ -3,6 +3,7 @@ using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.APIClient.Interfaces;
+using MoveResult = Taldarix.Common.Interfaces.MoveResult;
 
 namespace Taldarix.SonoLab.APIServer
 {
@@ -41,7 +42,7 @@ namespace Taldarix.SonoLab.APIServer
             return CreateReply(Request, statusCode, message, args);
         }
 
-        public Reply CreateMotionErrorReply(StatusCode statusCode, string message = null, string[] args = null, MoveResult moveResult = MoveResult.Faulted)
+        public Reply CreateMotionErrorReply(StatusCode statusCode, string message = null, string[] args = null, MoveResult moveResult = MoveResult.OtherMoveFailure)
         {
             _motionController.LastMoveResult = moveResult;
             return CreateErrorReply(statusCode, message, args);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using Prism.Events;
 using Taldarix.Common;
-using Taldarix.Common.Collections;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.Common.Events;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Prism.Events;
 using Taldarix.Common;
-using Taldarix.Common.Collections;
 using Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 using Taldarix.Common;
-using Taldarix.Common.FileFormatting;
 using Taldarix.Common.Interfaces;
-using Taldarix.Common.Measurements;
 
 namespace Taldarix.SonoLab.History
 {

@@ -12,7 +12,6 @@ using Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.History;
 using Taldarix.Common.Interfaces;
-using LoggerWrapper = Taldarix.Common.LoggerWrapper;
 using Math = System.Math;
 using Taldarix.Common.Helpers;
 using System.Xml.Serialization;

@@ -2,7 +2,6 @@ using System;
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
-using LoggerWrapper = Taldarix.Common.LoggerWrapper;
 
 namespace Taldarix.SonoLab.History
 {

@@ -1,7 +1,6 @@
 using Taldarix.Common;
 using Taldarix.Common.History;
 using Taldarix.Common.Interfaces;
-using Taldarix.SonoLab.Injection;
 using System;
 using System.Collections.Generic;
 using System.Linq;

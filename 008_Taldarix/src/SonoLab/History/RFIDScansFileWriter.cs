@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using Prism.Events;
 using Taldarix.Common;
-using Taldarix.Common.Collections;
-using Taldarix.Common.DeveloperFacilities;
 using Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;

@@ -5,7 +5,6 @@ using Taldarix.Common;
 using Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
-using Taldarix.Common.Positions;
 using Taldarix.SonoLab.APIServer;
 using Taldarix.SonoLab.APIClient.Interfaces;
 using System.Linq;

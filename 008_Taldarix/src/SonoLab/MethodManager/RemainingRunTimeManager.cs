@@ -4,7 +4,6 @@ using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Prism.Events;
-using Prism.Ioc;
 using ILogger = Taldarix.Common.Interfaces.ILogger;
 using Timer = System.Threading.Timer;
 

@@ -4,9 +4,10 @@ using Prism.Events;
 using Taldarix.Common;
 using Taldarix.Common.Interfaces;
 using System.Diagnostics;
-using Taldarix.Common.Controllers;
 using Taldarix.Common.Helpers;
 using Taldarix.SonoLab.APIClient.Interfaces;
+using MethodState = Taldarix.Common.Interfaces.MethodState;
+using WaterAdjustResult = Taldarix.Common.Interfaces.WaterAdjustResult;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Events;
 
