@@ -117,6 +117,10 @@ namespace Taldarix.Common
         StartTreatmentCommandFailed_PowerBoardError,
 
         [Description("Cannot turn on circulation pump")]
-        CannotTurnOnCirculationPump
+        CannotTurnOnCirculationPump,
+        [Description("Control voltage output disabled")]
+        ControlVoltageOutputDisabled,
+        [Description("A method has started")]
+        MethodStarted
     };
 }

@@ -90,5 +90,9 @@ public enum DatabaseKey
 
     LastInstrumentTypeRun, //Used to support the forced presentation of a method after switching between two instrument geometries
 
-    PowerDisplay
+    PowerDisplay,
+
+    SonoLabDeletedSessions,
+
+    SonoLabPlateHistory
 }

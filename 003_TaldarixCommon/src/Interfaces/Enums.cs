@@ -213,6 +213,9 @@ namespace Taldarix.Common.Interfaces
         EncoderDifferencesIgnored,
         [Description("Activity aborted")]
         ActivityAborted,
+        LCBreachRejectRetryToLoad,
+        LCBreachAcceptRetryToLoad,
+        LCBreachDuringAccelerationRejectRetryToLoad,
     }
 
     public enum RFIDScanLevel
@@ -537,7 +540,14 @@ namespace Taldarix.Common.Interfaces
 		X_Y_Z_XPrime, // aka 3-axis, 3 stage
 		X_Y_Z_ZPrime, // aka 4-axis, 4 stage
 		None,  // used for M230 etc. series
-		Unknown
+		Unknown,
+		X_Y,
+		X_Y_F,
+		Y_Z,
+		XYZTheta,
+		AdvancedADCOther,
+		DirectPositioningOneSample,
+		TransducerOnlySystem
 	}
 
 	public enum ParameterOperationContext

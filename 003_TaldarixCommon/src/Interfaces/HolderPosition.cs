@@ -48,5 +48,6 @@ namespace Taldarix.Common.Interfaces
         DegasPosition,
         UNKNOWN,
         P12_B1,
+        High,
     }
 }

@@ -319,7 +319,7 @@ namespace Taldarix.InstrumentManager
       {
         throw new SonoLabAcousticException("Instrument type is not valid")
         {
-          AcousticControllerException = AcousticExceptionType.UnknownInstrumentModel
+          AcousticControllerException = AcousticExceptionType.InvalidInstrument
         };
       }
 
@@ -344,7 +344,6 @@ namespace Taldarix.InstrumentManager
         switch (modelConfig)
         {
           case InstrumentType.ML230:
-          case InstrumentType.ML320:
           case InstrumentType.R230:
             break;
 
@@ -407,7 +406,7 @@ namespace Taldarix.InstrumentManager
       RFIDSerialNumber = string.Empty;
 
 
-      ScanOutcome scanOutcome = ScanOutcome.TagSuccessfullyRead;
+      ScanOutcome scanOutcome = ScanOutcome.Success;
       SystemFailureErrorCodes specificFailureCode = SystemFailureErrorCodes.None;
       string failureReasonText = string.Empty;
 
@@ -431,12 +430,12 @@ namespace Taldarix.InstrumentManager
 
           if (isBypassTest)
           {
-            _instrumentStatus.SubState = InstrumentSubState.RFIDBypass;
+            _instrumentStatus.SubState = InstrumentSubState.RFIDBypassTest;
           }
           else
           {
             _logger.Info($"Attempt {tries} to ScanRFIDTag");
-            _instrumentStatus.SubState = InstrumentSubState.RFIDScanning;
+            _instrumentStatus.SubState = InstrumentSubState.AttemptingRFIDScan;
           }
 
           try
@@ -449,15 +448,15 @@ namespace Taldarix.InstrumentManager
             RFIDScanResult scanResult = (RFIDScanResult)scanTask.Result;
             scanOutcome = scanResult.Outcome;
 
-            if (scanOutcome == ScanOutcome.RFIDIsNotCommunicating)
+            if (scanOutcome == ScanOutcome.NotConnected)
             {
               _logger.Info("RFID controller is not connected. No additional attempts will be made to read the tag.");
               break;
             }
-            else if (scanOutcome == ScanOutcome.ControllerIsInvalid)
+            else if (scanOutcome == ScanOutcome.InvalidState)
             {
               _logger.Info("RFID controller contains all-zeros serial number. No additional attempts will be made to read the tag.");
-              specificFailureCode = SystemFailureErrorCodes.SNALLZeroes;
+              specificFailureCode = SystemFailureErrorCodes.RFID_DataInvalid;
               failureReasonText = "The RFID controller contains an all-zeros serial number";
               break;
             }
@@ -485,34 +484,34 @@ namespace Taldarix.InstrumentManager
           }
           catch (AggregateException aEx) when (aEx.InnerException is SonoLabRFIDException exception)
           {
-            if (exception.RFIDError == SonoLabRFIDException.RFIDErrorType.RFIDCryptoError)
+            if (exception.RFIDError == SonoLabRFIDException.RFIDErrorType.InvalidData)
             {
-              scanOutcome = ScanOutcome.ControllerIsInvalid;
-              specificFailureCode = SystemFailureErrorCodes.SNALLZeroes;
+              scanOutcome = ScanOutcome.InvalidState;
+              specificFailureCode = SystemFailureErrorCodes.RFID_DataInvalid;
               failureReasonText = "The cryptohash on the tag does not match the contents of the tag fields";
             }
-            else if (exception.RFIDError == SonoLabRFIDException.RFIDErrorType.RFIDTagInvalidReadSize)
+            else if (exception.RFIDError == SonoLabRFIDException.RFIDErrorType.PartialRead)
             {
-              scanOutcome = ScanOutcome.CannotReadTag;
-              specificFailureCode = SystemFailureErrorCodes.RFIDReadError;
+              scanOutcome = ScanOutcome.ScanFailure;
+              specificFailureCode = SystemFailureErrorCodes.RFID_ScanFailure;
               failureReasonText = "The tag data could not be properly parsed because the data sizes were not as expected";
             }
-            else if (exception.RFIDError == SonoLabRFIDException.RFIDErrorType.NumBytesReadNotEqualToExpected)
+            else if (exception.RFIDError == SonoLabRFIDException.RFIDErrorType.InvalidNumberOfBytes)
             {
-              scanOutcome = ScanOutcome.CannotReadTag;
-              specificFailureCode = SystemFailureErrorCodes.RFIDReadError;
+              scanOutcome = ScanOutcome.ScanFailure;
+              specificFailureCode = SystemFailureErrorCodes.RFID_ScanFailure;
               failureReasonText = "Only some of the tag data bytes were read";
             }
-            else if (exception.RFIDError == SonoLabRFIDException.RFIDErrorType.RFIDCommunicationError && exception.RFIDCommError == CommError.RFIDControllerNotConnected)
+            else if (exception.RFIDError == SonoLabRFIDException.RFIDErrorType.ReadFailure && exception.RFIDCommError == CommError.NotConnected)
             {
-              scanOutcome = ScanOutcome.RFIDIsNotCommunicating;
-              specificFailureCode = SystemFailureErrorCodes.SNRFIDCommFail;
+              scanOutcome = ScanOutcome.NotConnected;
+              specificFailureCode = SystemFailureErrorCodes.RFID_NotConnected;
               failureReasonText = "RFID device is not communicating";
             }
             else
             {
-              scanOutcome = ScanOutcome.RfidOtherError;
-              specificFailureCode = SystemFailureErrorCodes.HPLCLostContact;
+              scanOutcome = ScanOutcome.ScanFailure;
+              specificFailureCode = SystemFailureErrorCodes.RFID_NotConnected;
             }
             tag = null;     // emulates what might happen if instrument doesn't fail
             failureReasonText = $"{exception.Message}{Environment.NewLine}RFIDError: {exception.RFIDError}{Environment.NewLine}RFIDCommError: {exception.RFIDCommError}";
@@ -543,7 +542,7 @@ namespace Taldarix.InstrumentManager
             }
           }
         }
-        else if (!isBypassTest && scanOutcome != ScanOutcome.RFIDIsNotCommunicating)
+        else if (!isBypassTest && scanOutcome != ScanOutcome.NotConnected)
         {
           if (isScanFakeFailure)
           {
@@ -568,8 +567,8 @@ namespace Taldarix.InstrumentManager
           }
         }
 
-      } while (!tagFound && !isBypassTest && scanOutcome != ScanOutcome.RFIDIsNotCommunicating);
-      // end of: do {...} while (!tagFound && !isBypassTest && scanOutcome != ScanOutcome.RFIDIsNotCommunicating);
+      } while (!tagFound && !isBypassTest && scanOutcome != ScanOutcome.NotConnected);
+      // end of: do {...} while (!tagFound && !isBypassTest && scanOutcome != ScanOutcome.NotConnected);
 
 
       if (tagFound)
@@ -577,32 +576,32 @@ namespace Taldarix.InstrumentManager
 
         if (handlingPause)
         {
-          specificFailureCode = SystemFailureErrorCodes.RFIDAfterDoorOpened;
+          specificFailureCode = SystemFailureErrorCodes.RFID_DoorCover_Opened;
           failureReasonText = InstrumentConfiguration.Instrument_Cover.IsDoor() ? "Light curtain was breached following RFID scan." : "Cover was opened following RFID scan.";
-          scanOutcome = ScanOutcome.ScanInterruptedByDoorOrLightCurtainInterlock;
+          scanOutcome = ScanOutcome.CoverOpenOrLightCurtainBreach;
         }
         else if (validateTag)
         {
           if (!tag.IsProgrammed())
           {
-            specificFailureCode = SystemFailureErrorCodes.SNHashVoid;
-            scanOutcome = ScanOutcome.TagDataNotProgrammed;
+            specificFailureCode = SystemFailureErrorCodes.RFID_NotProgrammed;
+            scanOutcome = ScanOutcome.PlateNotProgrammed;
           }
           else if (!tag.IsDataValid())
           {
-            specificFailureCode = SystemFailureErrorCodes.SNHashInvalid;
+            specificFailureCode = SystemFailureErrorCodes.RFID_BadCryptoHash;
             failureReasonText = "The cryptohash on the tag was not valid";
-            scanOutcome = ScanOutcome.CryptoHashDataMismatch;
+            scanOutcome = ScanOutcome.InvalidCryptoHash;
           }
           else if (validatePartNumber && !tag.IsPartNumberValid(partNumber))
           {
-            specificFailureCode = SystemFailureErrorCodes.ParamIDMismatch;
+            specificFailureCode = SystemFailureErrorCodes.RFID_PlateDoesNotMatch;
             failureReasonText = $"[{partNumber}]";
-            scanOutcome = ScanOutcome.TagPlateMismatch;
+            scanOutcome = ScanOutcome.PartNumberMismatch;
           }
           else if (tag.IsPlateExpired())
           {
-            specificFailureCode = SystemFailureErrorCodes.PlateExpired;
+            specificFailureCode = SystemFailureErrorCodes.RFID_PlateExpired;
             scanOutcome = ScanOutcome.PlateExpired;
           }
           else
@@ -610,7 +609,7 @@ namespace Taldarix.InstrumentManager
             RFIDLotNumber = tag.LotNumber;
             RFIDSerialNumber = tag.SerialNumber;
             _logger.Info("RFID Tag read and validated: lot number='" + RFIDLotNumber + "'\tserial number='" + RFIDSerialNumber + "'");
-            return new RFIDScanResult(tag, ScanOutcome.TagSuccessfullyRead, string.Empty);
+            return new RFIDScanResult(tag, ScanOutcome.Success, string.Empty);
           }
         }
         else
@@ -618,7 +617,7 @@ namespace Taldarix.InstrumentManager
           RFIDLotNumber = tag.LotNumber;
           RFIDSerialNumber = tag.SerialNumber;
           _logger.Info("RFID Tag read: lot number='" + RFIDLotNumber + "'\tserial number='" + RFIDSerialNumber + "'");
-          return new RFIDScanResult(tag, ScanOutcome.TagSuccessfullyRead, string.Empty);
+          return new RFIDScanResult(tag, ScanOutcome.Success, string.Empty);
         } // else of: if (validateTag) {...}
       } // if (tagFound)
 
@@ -627,11 +626,11 @@ namespace Taldarix.InstrumentManager
         if (isBypassTest)  // bypass the scan
         {
           _systemFailuresInfo.RemoveLastFailure();
-          scanOutcome = ScanOutcome.RFIDBypassSuccess;
+          scanOutcome = ScanOutcome.BypassTest;
         }
         else if (isScanFakeFailure)
         {
-          scanOutcome = ScanOutcome.TagFakeNeverRead;
+          scanOutcome = ScanOutcome.TagNotFound;
         }
       }
 
@@ -647,12 +646,12 @@ namespace Taldarix.InstrumentManager
     public bool MoveToRFIDAndWait(string handlePausingRFIDName = "<none>", Action handlePausingRFID = null)
     {
       _logger.Info("Initiating MoveTo RFIDScan...");
-      _instrumentStatus.SubState = InstrumentSubState.RFIDPositioning;
+      _instrumentStatus.SubState = InstrumentSubState.MoveToRFIDStarted;
       MoveTo(InstrumentLocation.RFIDScan, handlePausingRFIDName, handlePausingRFID);
 
       _logger.Info("...MoveTo RFIDScan initiated, waiting for it to complete...");
       WaitTillNotMoving(handlePausingRFIDName, handlePausingRFID);
-      _instrumentStatus.SubState = InstrumentSubState.RFIDPositioned;
+      _instrumentStatus.SubState = InstrumentSubState.MoveToRFIDCompleted;
       _logger.Info("MoveTo RFIDScan completed");
 
       // checks if the motion controller sent the MOTION_MOTION_COMPLETE
@@ -823,7 +822,7 @@ namespace Taldarix.InstrumentManager
                                           );
             if (result == MessageBoxResult.Cancel)
             {
-              UILogger.LogCommand(UICommand.EstablishHomeDialogCancel);
+              UILogger.LogCommand(UICommand.CancelHome);
               return; // Cancel Homing
             }
           }
@@ -859,8 +858,8 @@ namespace Taldarix.InstrumentManager
           // Not an error if we hit a SW or hard limit yet still end up in homed state
           // IF we are ON PLUS and the cover is NOT REMOTE OPENABLE, and the cover is OPEN
           // IF THIS IS THE CASE WE WANT TO RAISE A DIALOG EXPLAINING WHAT HAPPENED
-          if ((ex.MotionControllerError == MotionErrorType.SoftLimitCrossed
-              || ex.MotionControllerError == MotionErrorType.HardLimitCrossed)
+          if ((ex.MotionControllerError == MotionErrorType.TargetBeyondSoftLimit
+              || ex.MotionControllerError == MotionErrorType.InterlockFailure)
             && !InstrumentConfiguration.Instrument_Cover.IsRemoteOpenable()
             && _instrumentStatus.DoorOrCoverOpen)
           {
@@ -905,10 +904,10 @@ namespace Taldarix.InstrumentManager
           SetMotionSpeed(MotionSpeed.Fast);
           break;
         case 2: // Home Slow Speed
-          SetMotionSpeed(MotionSpeed.HomeSlow);
+          SetMotionSpeed(MotionSpeed.Slow);
           break;
         case 3: // 1/8 of home slow speed
-          SetMotionSpeed(MotionSpeed.HomeSlowest);
+          SetMotionSpeed(MotionSpeed.Slowest);
           break;
         default:
           SetMotionSpeed(MotionSpeed.Normal);
@@ -927,10 +926,10 @@ namespace Taldarix.InstrumentManager
         case MotionSpeed.Fast: // 2x the running speed
           speeds = InstrumentConfiguration.Motion_MovementSpeeds.Select((d) => d * 2.0).ToList();
           break;
-        case MotionSpeed.HomeSlow: // Home Slow Speed
+        case MotionSpeed.Slow: // Home Slow Speed
           speeds = InstrumentConfiguration.Motion_HomeSlowSpeed;
           break;
-        case MotionSpeed.HomeSlowest: // 1/8 of home slow speed
+        case MotionSpeed.Slowest: // 1/8 of home slow speed
           speeds = InstrumentConfiguration.Motion_HomeSlowestSpeed;
           break;
         default:
@@ -945,7 +944,7 @@ namespace Taldarix.InstrumentManager
       bool retry = false;
       if (ex is SonoLabMotionException motionException)
       {
-        retry = motionException.MotionControllerError != MotionErrorType.TargetBeyondSoftLimits;
+        retry = motionException.MotionControllerError != MotionErrorType.TargetBeyondSoftLimit;
       }
 
       if (!retry)
@@ -970,7 +969,7 @@ namespace Taldarix.InstrumentManager
       else
       {
         SonoLabMotionException motionException = ex as SonoLabMotionException;
-        return (motionException == null) ? true : motionException.MotionControllerError != MotionErrorType.StopCommunication;
+        return (motionException == null) ? true : motionException.MotionControllerError != MotionErrorType.FailedToConnect;
       }
     }
 
@@ -998,8 +997,8 @@ namespace Taldarix.InstrumentManager
       {
         SonoLabMotionException motionException = ex as SonoLabMotionException;
         return (motionException == null) ? true :
-          (motionException.MotionControllerError != MotionErrorType.StopCommunication
-            & motionException.MotionControllerError != MotionErrorType.MotionLightCurtainOpenedWhileDecelerating);
+          (motionException.MotionControllerError != MotionErrorType.FailedToConnect
+            & motionException.MotionControllerError != MotionErrorType.LightCurtainBreach);
       }
     }
 
@@ -1064,7 +1063,7 @@ namespace Taldarix.InstrumentManager
 
         // we need to clear Light Curtain so that the user can move to load
         throw new SonoLabMotionException("Light curtain breached while trying to perform SingleAxisAbsoluteMove",
-                                        MotionErrorType.MotionLightCurtainOpenedWhileDecelerating);
+                                        MotionErrorType.LightCurtainBreach);
       }
     }
 
@@ -1086,7 +1085,7 @@ namespace Taldarix.InstrumentManager
 
         // we need to clear Light Curtain so that the user can move to load
         throw new SonoLabMotionException("Light curtain breached while trying to perform SingleAxisAbsoluteMove",
-                                        MotionErrorType.MotionLightCurtainOpenedWhileDecelerating);
+                                        MotionErrorType.LightCurtainBreach);
       }
     }
 
@@ -1105,11 +1104,11 @@ namespace Taldarix.InstrumentManager
         {
           _motion.WaitTillNotMoving(stopHandler, longTimeout);
         }
-        catch (SonoLabMotionException mEx) when (mEx.MotionControllerError == MotionErrorType.MotionLightCurtainOpenedWhileDecelerating)
+        catch (SonoLabMotionException mEx) when (mEx.MotionControllerError == MotionErrorType.LightCurtainBreach)
         {
           invokeStopHandler = stopHandler != null;
         }
-        catch (SonoLabMotionException mEx) when (mEx.MotionControllerError == MotionErrorType.LoadPosUNPluggingFailure)
+        catch (SonoLabMotionException mEx) when (mEx.MotionControllerError == MotionErrorType.MotionFault)
         {
           // if the downholder failures happen, we don't want to wait for door recovery because we've already planned the path to recovery here:
           throw;
@@ -1317,7 +1316,7 @@ namespace Taldarix.InstrumentManager
       _logger.Info($"RetryAlways_StopDitherIfTimeout exception", ex);
       bool watchdog;
       SonoLabMotionException motionEx = ex as SonoLabMotionException;
-      watchdog = motionEx != null && motionEx.MotionControllerError == MotionErrorType.HardwareWatchdogTimeout;
+      watchdog = motionEx != null && motionEx.MotionControllerError == MotionErrorType.MotionFault;
       if (watchdog)
       {
         try
@@ -1480,7 +1479,7 @@ namespace Taldarix.InstrumentManager
         RestoreFrequencyHoppingParameters();
         
         // Exceptions indicate water circulation errors that the user must correct
-        if (_instrumentStatus.WaterFlowStatus != WaterFlowState.On)
+        if (_instrumentStatus.WaterFlowStatus != WaterFlowState.Circulating)
         {
           TryCirculateWater();
         }

@@ -25,7 +25,7 @@ namespace Taldarix.MotionController
 
         public List<double> ForwardSoftLimits { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
 
-        public MoveResult LastMoveResult { get => MoveResult.NotYetMoved; set => throw new NotImplementedException(); }
+        public MoveResult LastMoveResult { get => MoveResult.None; set => throw new NotImplementedException(); }
 
         public bool WaitingForMoveComplete => throw new NotImplementedException();
 

@@ -117,7 +117,7 @@ namespace Taldarix.MotionController
 
                             // Make sure target is within Z limits
                             if (otherAxesCommandList[0] > upperC || otherAxesCommandList[0] < lowerC)
-                                throw new SonoLabMotionException("Target is beyond maximum Z range", MotionErrorType.CONVERSION);
+                                throw new SonoLabMotionException("Target is beyond maximum Z range", MotionErrorType.CommandFailure);
                         }
 
 

@@ -70,7 +70,7 @@ namespace Taldarix.SonoLab
 
             _container.RegisterType<IPowerDisplayManager, PowerDisplayManager>(new ContainerControlledLifetimeManager());
 
-            if (InstrumentConfiguration.Motion_System == MotionSystem.NoMotion)
+            if (InstrumentConfiguration.Motion_System == MotionSystem.None)
             {
                 _logger.Info("Using MotionControllerNull");
                 _container.RegisterType<IMotionController, MotionControllerNull>(new ContainerControlledLifetimeManager());

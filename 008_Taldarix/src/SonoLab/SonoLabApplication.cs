@@ -330,7 +330,7 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
                     {
                         _logger.Info("SonoLab not enabled: Enabling SonoLab");
                         _sonoLabSettingsRepository.SonoLabEnabled = true;
-                        UILogger.LogValue(UICommand.SonoLabEnabled, true);
+                        UILogger.LogValue(UICommand.ManField_IsSonoLabEnabled, true);
                         ShowSplashScreen(); //don't close it
                         return false;
                     }
@@ -476,9 +476,9 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
         public virtual void Preinitialize()
         {
             _container = UnityContainerSingleton.Instance;
-            _container.RegisterTypeIfNotAlreadyRegistered<IEventAggregator, EventAggregator>(ContainerTypeLifetime.Singleton);
+            _container.RegisterTypeIfNotAlreadyRegistered<IEventAggregator, EventAggregator>(ContainerTypeLifetime.ContainerControlled);
             _eventAggregator = _container.Resolve<IEventAggregator>();
-            _container.RegisterTypeIfNotAlreadyRegistered<IDialogBoxManager, DialogBoxManager>(ContainerTypeLifetime.Singleton);
+            _container.RegisterTypeIfNotAlreadyRegistered<IDialogBoxManager, DialogBoxManager>(ContainerTypeLifetime.ContainerControlled);
             _container.RegisterTypeIfNotAlreadyRegistered<IXDocument, XDocumentWrapper>();
         }
 
@@ -554,7 +554,7 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
             #endregion
             _consumableUsageRepository.Initialize();
             InitializeHistory();
-            if (_initResult.Result == InitInstrumentResultType.Unknown)
+            if (_initResult.Result == InitInstrumentResultType.NoInitPerformed)
             {
                 _initResult = await InitInstrument();
             }
@@ -626,7 +626,7 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
                 }
 
                 bool restartInEmulationMode = false;
-                var msgIcon = _initResult.Result == InitInstrumentResultType.SoftwareUpdateRequired ? MessageBoxImage.Question : MessageBoxImage.Hand;
+                var msgIcon = _initResult.Result == InitInstrumentResultType.ReInitRequired ? MessageBoxImage.Question : MessageBoxImage.Hand;
 
                 _initResult.CalculateResultMessaging();
                 string msg = string.IsNullOrEmpty(_initResult.Message) ? EMULATION_DESCRIPTION
@@ -815,9 +815,9 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
                         var defaultMethod = defaultMethodSelector.SelectDefaultMethod();
                         if (defaultMethod != null)
                         {
-                            var origin = ActionSource.UserInterfaceScreen;
+                            var origin = ActionSource.User;
 
-                            CurrentActivityManager.BeginActivity(ActivityType.LoadMethod, origin.GetActivityOrigin(), () =>
+                            CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, origin.GetActivityOrigin(), () =>
                                 currentMethodManager.SetCurrentMethodName(defaultMethod.Name, origin)
                                 );
                         }
@@ -993,7 +993,7 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
         private bool TestForWaterControlOpError_InconsistentValves(Exception ex)
         {
             bool result = ex != null && ex is SonoLabAcousticException &&
-                ((SonoLabAcousticException)ex).AcousticControllerException == AcousticExceptionType.AcousticWaterControlOpError_InconsistentValves;
+                ((SonoLabAcousticException)ex).AcousticControllerException == AcousticExceptionType.WaterControlOpError_InconsistentValves;
             return result;
         }
 
@@ -1017,7 +1017,7 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
             if (_currentMethodManager.CurrentMethod == null || !_currentMethodManager.MethodValidationResult.IsValid())
             {
                 string cannotFillMsg = string.Empty;
-                if (startupWaterBehavior == StartupWaterBehaviorOption.UseDefaultTemperature)
+                if (startupWaterBehavior == StartupWaterBehaviorOption.ControlTemperature)
                 {
                     cannotFillMsg = "Using default temperature";
                 }
@@ -1038,7 +1038,7 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
 
             var userChoseToFill = PromptUserToFill();
 
-            if ((startupWaterBehavior == StartupWaterBehaviorOption.FillToAlwaysUseDefaultTip || userChoseToFill)
+            if ((startupWaterBehavior == StartupWaterBehaviorOption.FillUponStartup || userChoseToFill)
                 && _instrumentStatus.IsHomeEstablished
                 && InstrumentConfiguration.Water_AutoFillIsSupported
                 && (!InstrumentConfiguration.Instrument.GetWaterControlScheme().AreSupplyAndWasteReservoirsSupported() || !_instrumentStatus.SupplyReservoirEmpty)
@@ -1048,7 +1048,7 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
                 && (!InstrumentConfiguration.Instrument_FixedTransducer
                     || (_currentMethodManager.CurrentMethod != null && _currentMethodManager.MethodValidationResult.IsValid())))
             {
-                CurrentActivityManager.BeginActivity(ActivityType.FillOnStartupOrUserFill, ActivityOrigin.Automatic,
+                CurrentActivityManager.BeginActivity(ActivityType.FillBathOnStartup, ActivityOrigin.Automatic,
                     () =>
                     {
                         ExceptionHandler.ExecuteLogAndDisplayException(() =>
@@ -1072,8 +1072,8 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
                 string msg = "Fill on startup was skipped: "
                     + (InstrumentConfiguration.Water_AutoFillIsSupported ? string.Empty : "Autofill is not supported. ")
                     + (_instrumentStatus.IsHomeEstablished ? string.Empty : "Instrument is not homed. ")
-                    + (startupWaterBehavior == StartupWaterBehaviorOption.UseDefaultTemperature ? "Instrument is not configured to fill on start. " : string.Empty)
-                    + (startupWaterBehavior == StartupWaterBehaviorOption.NextStartup && !userChoseToFill ? "User chose not to fill. " : string.Empty)
+                    + (startupWaterBehavior == StartupWaterBehaviorOption.ControlTemperature ? "Instrument is not configured to fill on start. " : string.Empty)
+                    + (startupWaterBehavior == StartupWaterBehaviorOption.AskUser && !userChoseToFill ? "User chose not to fill. " : string.Empty)
                     + ((InstrumentConfiguration.Instrument.GetWaterControlScheme().AreSupplyAndWasteReservoirsSupported() && _instrumentStatus.SupplyReservoirEmpty) ? "Supply reservoir is empty. " : string.Empty)
                     + (_instrumentStatus.WaterTank1Fault ? "Water tank is not present. " : string.Empty)
                     + (InstrumentConfiguration.Instrument_FixedTransducer && _currentMethodManager.CurrentMethod == null ? "No method is selected. " : string.Empty)
@@ -1085,7 +1085,7 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
                 _logger.Info(msg);
 
                 //Force a warning message box popup if the user AutoFill was configured/expected (NextStartup would prompt the user, which indicates the user is ok with startup not filling)
-                if (startupWaterBehavior == StartupWaterBehaviorOption.FillToAlwaysUseDefaultTip)
+                if (startupWaterBehavior == StartupWaterBehaviorOption.FillUponStartup)
                 {
                     StaticDialogBoxManager.ShowMessage(msg, "Fill to Load", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
@@ -1099,7 +1099,7 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
         {
             var userChoseToFill = (MessageBoxResult.None);
 
-            if (_sonoLabSettingsRepository.StartupWaterBehavior == StartupWaterBehaviorOption.NextStartup)
+            if (_sonoLabSettingsRepository.StartupWaterBehavior == StartupWaterBehaviorOption.AskUser)
             {
                 float waterLevel;
                 string whatLevel, title, msg;

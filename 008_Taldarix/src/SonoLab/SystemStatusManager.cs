@@ -85,7 +85,7 @@ namespace Taldarix.SonoLab
         }
 
         private static WaterControlScheme Scheme => InstrumentConfiguration.Instrument.GetWaterControlScheme();
-        private static bool HasMotion => InstrumentConfiguration.Motion_System != MotionSystem.NoMotion;
+        private static bool HasMotion => InstrumentConfiguration.Motion_System != MotionSystem.None;
 
         public bool? AcousticsConnectedStatus => _instrumentStatus.AcousticsConnected;
         public bool? MotionConnectedStatus => HasMotion ? _instrumentStatus.MotionConnected == MotionConnectionState.Connected : (bool?)null;

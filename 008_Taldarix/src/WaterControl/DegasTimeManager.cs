@@ -125,9 +125,9 @@ namespace Taldarix.WaterControl
                 else if (_waterFlowControlOn)
                 {
                     _instrument.DegasPumpOn =
-                        _instrumentStatus.WaterFlowStatus == WaterFlowState.WaterAdded
-                        || _instrumentStatus.WaterFlowStatus == WaterFlowState.WaterAddedValveOpen
-                        || _instrumentStatus.WaterFlowStatus == WaterFlowState.ColdWaterAdditionInProgress;
+                        _instrumentStatus.WaterFlowStatus == WaterFlowState.Filling
+                        || _instrumentStatus.WaterFlowStatus == WaterFlowState.Filling
+                        || _instrumentStatus.WaterFlowStatus == WaterFlowState.Filling;
                 }
             }
 
@@ -245,7 +245,7 @@ namespace Taldarix.WaterControl
             {
                 // Only the first of these states records the baseline, so a drain followed by
                 // hot-water addition is measured as one net change from before the drain.
-                if (waterFlowState == WaterFlowState.WaterDrainedPumpOn || waterFlowState == WaterFlowState.WaterDrainedValveOpen || waterFlowState == WaterFlowState.HotWaterAdditionInProgress)
+                if (waterFlowState == WaterFlowState.Draining || waterFlowState == WaterFlowState.Draining || waterFlowState == WaterFlowState.Draining)
                 {
                     if (false == _adjustingWaterLevel)
                     {
@@ -254,7 +254,7 @@ namespace Taldarix.WaterControl
                         _logger.Info($"HandleWaterFlowStateChange waterFlowState={waterFlowState}, _startingWaterLevel={_startingWaterLevel}");
                     }
                 }
-                else if (waterFlowState == WaterFlowState.WaterAdded || waterFlowState == WaterFlowState.WaterNoFlow || waterFlowState == WaterFlowState.ColdWaterAdditionInProgress)
+                else if (waterFlowState == WaterFlowState.Filling || waterFlowState == WaterFlowState.Off || waterFlowState == WaterFlowState.Filling)
                 {
                     // Ends the adjustment. Example: baseline 40 mm, now 55 mm gives a 15 mm delta
                     // to convert. A net drop gives a negative delta, which ComputeDegasTime turns

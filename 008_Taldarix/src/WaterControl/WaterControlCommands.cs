@@ -156,7 +156,7 @@ namespace Taldarix.WaterControl
             DateTime startTime = _lastCommandTime = DateTime.Now;
             _instrumentStatus.LatchedLightCurtainCrossed = _instrumentStatus.LightCurtainCrossed;
             CurrentActivityManager.AbortAutomaticActivityIfRunning();
-            CurrentActivityManager.BeginActivityAsync(ActivityType.WaterLevelAdjust, activityOrigin, () =>
+            CurrentActivityManager.BeginActivityAsync(ActivityType.AdjustWaterLevel, activityOrigin, () =>
             {
                 _sonoLabExceptionHandler.ExecuteLogAndDisplayException(() =>
                 {
@@ -183,7 +183,7 @@ namespace Taldarix.WaterControl
                         _instrument.WaitForWaterAdjustmentToComplete();
                     }
                     WaitAndFillIfWaterLevelSettled(targetWaterLevel, startTime, fillingFromDrainedBath);
-                }, _logger, "Exception in AdjustWaterLevel", LogAction.Log, null, activityOrigin.IsFromUI());
+                }, _logger, "Exception in AdjustWaterLevel", LogAction.Error, null, activityOrigin.IsFromUI());
             });
         }
 
@@ -196,7 +196,7 @@ namespace Taldarix.WaterControl
                 return;
             }
             CurrentActivityManager.AbortAutomaticActivityIfRunning();
-            CurrentActivityManager.BeginActivityAsync(ActivityType.FillToLoadWaterLevel, activityOrigin, () => _sonoLabExceptionHandler.ExecuteLogAndDisplayException(() =>
+            CurrentActivityManager.BeginActivityAsync(ActivityType.FillToLoad, activityOrigin, () => _sonoLabExceptionHandler.ExecuteLogAndDisplayException(() =>
             {
                 float targetLevel = ((Plate)_currentMethodManager.CurrentHolder).LoadWaterLevel;
                 bool fillingFromDrainedBath = _instrument.IsDrained();
@@ -224,7 +224,7 @@ namespace Taldarix.WaterControl
                     _instrument.WaitForWaterAdjustmentToComplete();
                 }
                 WaitAndFillIfWaterLevelSettled(targetLevel, startTime, fillingFromDrainedBath);
-            }, _logger, "Exception in FillToLoad", LogAction.Log, null, activityOrigin.IsFromUI()));
+            }, _logger, "Exception in FillToLoad", LogAction.Error, null, activityOrigin.IsFromUI()));
         }
 
         /// <summary>
@@ -238,7 +238,7 @@ namespace Taldarix.WaterControl
             CurrentActivityManager.AbortAutomaticActivityIfRunning();
             if (InstrumentConfiguration.Instrument.Is230Type())
             {
-                CurrentActivityManager.BeginActivityAsync(ActivityType.FillToLoadWaterLevel, activityOrigin, () => _sonoLabExceptionHandler.ExecuteLogAndDisplayException(() =>
+                CurrentActivityManager.BeginActivityAsync(ActivityType.FillToLoad, activityOrigin, () => _sonoLabExceptionHandler.ExecuteLogAndDisplayException(() =>
                 {
                     bool fillingFromDrainedBath = _instrument.IsDrained();
 
@@ -269,7 +269,7 @@ namespace Taldarix.WaterControl
                         _instrument.WaitForWaterAdjustmentToComplete();
                     }
                     WaitAndFillIfWaterLevelSettled(InstrumentConfiguration.Water_FillWaterLevel, startTime, fillingFromDrainedBath);
-                }, _logger, "Exception in FillToLoad", LogAction.Log, null, activityOrigin.IsFromUI()));
+                }, _logger, "Exception in FillToLoad", LogAction.Error, null, activityOrigin.IsFromUI()));
             }
             else
             {
@@ -279,20 +279,20 @@ namespace Taldarix.WaterControl
 
         private void FillToMinLevel(ActivityOrigin activityOrigin, IHolder holder)
         {
-            CurrentActivityManager.BeginActivityAsync(ActivityType.FillBath, ActivityOrigin.FromApplication, () =>
+            CurrentActivityManager.BeginActivityAsync(ActivityType.FillBath, ActivityOrigin.Automatic, () =>
             {
                 _instrumentStatus.LatchedLightCurtainCrossed = _instrumentStatus.LightCurtainCrossed;
                 _sonoLabExceptionHandler.ExecuteLogAndDisplayException(() =>
                 {
                     try
                     {
-                        if (_instrumentStatus.WaterFlowStatus == WaterFlowState.CirculationRequested)
+                        if (_instrumentStatus.WaterFlowStatus == WaterFlowState.CirculatingRequested)
                         {
                             _instrument.CirculateWater();
                         }
                         else
                         {
-                            if (CurrentActivityManager.CurrentActivity.Origin == ActivityOrigin.FromUser)
+                            if (CurrentActivityManager.CurrentActivity.Origin == ActivityOrigin.UserUI)
                             {
                                 _instrument.SetMinimumWaterLevel(holder, true);
                             }
@@ -305,7 +305,7 @@ namespace Taldarix.WaterControl
                             _instrument.PrepareWaterControl(true);
                         }
                     }
-                    catch (SonoLabMotionException ex) when (ex.MotionControllerError == MotionErrorType.LightCurtainCrossedDuringMotion)
+                    catch (SonoLabMotionException ex) when (ex.MotionControllerError == MotionErrorType.LightCurtainBreach)
                     {
                         StaticDialogBoxManager.ShowMessageNonModal("Motion Interrupted by Light Curtain Breach", "Unable to Fill Tank");
                         _instrumentStatus.LatchedLightCurtainCrossed = _instrumentStatus.LightCurtainCrossed;
@@ -324,8 +324,8 @@ namespace Taldarix.WaterControl
             _sonoLabExceptionHandler.ExecuteLogAndDisplayException(() =>
             {
                 CurrentActivityManager.AbortAutomaticActivityIfRunning();
-            }, _logger, "Exception at start of DrainBath", LogAction.Log, null, activityOrigin.IsFromUI());
-            CurrentActivityManager.BeginActivityAsync(ActivityType.DrainBath, activityOrigin, () => _sonoLabExceptionHandler.ExecuteLogAndDisplayException(() =>
+            }, _logger, "Exception at start of DrainBath", LogAction.Error, null, activityOrigin.IsFromUI());
+            CurrentActivityManager.BeginActivityAsync(ActivityType.Drain, activityOrigin, () => _sonoLabExceptionHandler.ExecuteLogAndDisplayException(() =>
             {
                 DateTime startTime = _lastCommandTime = DateTime.Now;
                 _instrument.TemperatureControlOn = false;
@@ -335,7 +335,7 @@ namespace Taldarix.WaterControl
                     return;
                 }
                 _instrument.WaitForWaterAdjustmentToComplete();
-            }, _logger, "Exception in DrainBath", LogAction.Log, null, activityOrigin.IsFromUI()));
+            }, _logger, "Exception in DrainBath", LogAction.Error, null, activityOrigin.IsFromUI()));
         }
 
         public void TryCirculateWater(bool showUI)
@@ -372,7 +372,7 @@ namespace Taldarix.WaterControl
                     return;
                 }
                 _instrument.WaitForWaterAdjustmentToComplete();
-            }, _logger, "Exception in TryCirculateWater", LogAction.Log, null, showUI);
+            }, _logger, "Exception in TryCirculateWater", LogAction.Error, null, showUI);
         }
 
         public void WaterFlowOff(bool showUI)
@@ -393,12 +393,12 @@ namespace Taldarix.WaterControl
                 }
                 _instrument.ShutOffWater();
                 _instrument.DegasPumpOn = false;
-            }, _logger, "Exception in WaterFlowOff", LogAction.Log, null, showUI);
+            }, _logger, "Exception in WaterFlowOff", LogAction.Error, null, showUI);
         }
 
         public void EnterStandBy()
         {
-            _instrument.ExecuteMotion(() => _instrument.MoveTo(InstrumentLocation.Standby, "<none>", null));
+            _instrument.ExecuteMotion(() => _instrument.MoveTo(InstrumentLocation.Load, "<none>", null));
             _instrument.PurgeDegasPump();
         }
 
@@ -409,7 +409,7 @@ namespace Taldarix.WaterControl
                 return;
             }
             // Call to FillBath was aborted, so water to stay on. See PBI 27258
-            if (CurrentActivityManager.CurrentActivity.Type.IsWaterLevelDrainActivity() == false && state == ActivityState.EndedAbnormally)
+            if (CurrentActivityManager.CurrentActivity.Type.IsWaterLevelDrainActivity() == false && state == ActivityState.Aborted)
             {
                 _logger.Info("Aborting water leveling activity: trying to circulate");
                 if (_instrument.TryCirculateWater())
@@ -439,12 +439,12 @@ namespace Taldarix.WaterControl
         {
             switch (CurrentActivityManager.CurrentActivity.Type)
             {
-                case ActivityType.AdjustWaterLevelToIdle:
+                case ActivityType.AdjustWaterLevel:
                 case ActivityType.FillBath:
-                case ActivityType.WaterLevelAdjust:
-                case ActivityType.FillToLoadWaterLevel:
+                case ActivityType.AdjustWaterLevel:
+                case ActivityType.FillToLoad:
                     return FILL_MESSAGE;
-                case ActivityType.DrainBath:
+                case ActivityType.Drain:
                     return DRAIN_MESSAGE;
                 default:
                     return "";

@@ -29,7 +29,7 @@ namespace Taldarix.WaterControl
       private IAcoustic230Controller _acoustic230Controller;
       private IStateLock _stateLock;
       private ManualResetEvent _waterLevelTaskIdle = new ManualResetEvent(false);
-      private WaterFlowState _previousState = WaterFlowState.ShutOff;
+      private WaterFlowState _previousState = WaterFlowState.Off;
       private ISystemFailuresInfo _systemFailuresInfo;
 
       private WaterAdjustResult _lastWaterAdjustResult = WaterAdjustResult.Not_Run;
@@ -153,7 +153,7 @@ namespace Taldarix.WaterControl
 
         _stateLock.ExecuteLocked("R230WaterFlowManager.HandleWaterLowPressure.2", () => 
         {
-            _instrumentStatus.WaterFlowStatus = WaterFlowState.ShutOff;
+            _instrumentStatus.WaterFlowStatus = WaterFlowState.Off;
         });
 
       }
@@ -171,14 +171,14 @@ namespace Taldarix.WaterControl
 
          switch (InstrumentConfiguration.Instrument.GetWaterControlScheme())
          {
-            case WaterControlScheme.ExternalCirculationLoop:
+            case WaterControlScheme.WCS3_1:
                circulationPumpOn = _acoustic230Controller.GetTurnOnPump2();
                break;
-            case WaterControlScheme.IntegratedChiller:
+            case WaterControlScheme.WCS3_0:
                circulationPumpOn = _acoustic230Controller.GetChillerPumpOn();
                break;
-            case WaterControlScheme.DualBath:
-            case WaterControlScheme.InternalCirculationLoop:
+            case WaterControlScheme.WCS3_05:
+            case WaterControlScheme.INTERNAL1_0:
                circulationPumpOn = _acoustic230Controller.GetTurnOnPump1();
                break;
          }
@@ -189,7 +189,7 @@ namespace Taldarix.WaterControl
             {
                if (!errorIfUnexpectedState)
                {
-                  computedWaterState = WaterFlowState.AdjustingLevel;
+                  computedWaterState = WaterFlowState.Leveling;
                }
             }
 
@@ -205,7 +205,7 @@ namespace Taldarix.WaterControl
             // No level or circulation in progress
             if (!supplyValve && !drainValve)
             {
-               computedWaterState = WaterFlowState.ShutOff;
+               computedWaterState = WaterFlowState.Off;
             }
 
            _instrumentStatus.CirculationPumpOn = false;
@@ -229,10 +229,10 @@ namespace Taldarix.WaterControl
       public bool CanChangeState()
       {
          WaterFlowState waterFlowStatus = _instrumentStatus.WaterFlowStatus;
-         return !(waterFlowStatus == WaterFlowState.RequestedCirculating ||
-                  waterFlowStatus == WaterFlowState.RequestedDraining ||
-                  waterFlowStatus == WaterFlowState.RequestedAdjusting ||
-                  waterFlowStatus == WaterFlowState.RequestedShutOff);
+         return !(waterFlowStatus == WaterFlowState.CirculatingRequested ||
+                  waterFlowStatus == WaterFlowState.DrainingRequested ||
+                  waterFlowStatus == WaterFlowState.LevelingRequested ||
+                  waterFlowStatus == WaterFlowState.OffRequested);
       }
 
       public void WaitForNotRequestedState()
@@ -292,15 +292,15 @@ namespace Taldarix.WaterControl
       {
          switch (InstrumentConfiguration.Instrument.GetWaterControlScheme())
          {
-            case WaterControlScheme.ExternalCirculationLoop:
+            case WaterControlScheme.WCS3_1:
                _acoustic230Controller.SetTurnOnPump2(on);
                break;
-            case WaterControlScheme.IntegratedChiller:
+            case WaterControlScheme.WCS3_0:
                _acoustic230Controller.SetChillerPumpOn(on);
                _acoustic230Controller.SetChillerPumpPwmSetpoint(100);
                break;
-            case WaterControlScheme.DualBath:
-            case WaterControlScheme.InternalCirculationLoop:
+            case WaterControlScheme.WCS3_05:
+            case WaterControlScheme.INTERNAL1_0:
                _acoustic230Controller.SetTurnOnPump1(on);
                break;
          }
@@ -344,12 +344,12 @@ namespace Taldarix.WaterControl
 
                _stateLock.ExecuteLocked("R230WaterFlowManager.Circulate.2", () =>
                {
-                  _instrumentStatus.WaterFlowStatus = WaterFlowState.RequestedCirculating;
+                  _instrumentStatus.WaterFlowStatus = WaterFlowState.CirculatingRequested;
                });
 
                // check if need to abort ongoing water-level-control task
                if (_previousState == WaterFlowState.Draining ||
-                   _previousState == WaterFlowState.AdjustingLevel ||
+                   _previousState == WaterFlowState.Leveling ||
                    _previousState == WaterFlowState.Unknown)
                {
                   if (_acoustic230Controller.WaterTaskIsRunning) // only need to signal AbortWaterLevelControl if task is running
@@ -432,7 +432,7 @@ namespace Taldarix.WaterControl
       /// <param name="targetLevel">The target level to adjust the water to</param>
       public void AdjustLevel(TargetWaterLevelType targetWaterLevelType, double targetLevel)
       {
-         AcousticExceptionType acousticExceptionType = AcousticExceptionType.StateUnknown;
+         AcousticExceptionType acousticExceptionType = AcousticExceptionType.None;
          _stateLock.ExecuteLocked("R230WaterFlowManager.AdjustLevel.1", () =>
          {
              _previousState = _instrumentStatus.WaterFlowStatus;
@@ -440,7 +440,7 @@ namespace Taldarix.WaterControl
 
          _logger.Info(string.Format($"Entering AdjustLevel with previousState={_previousState}, targetWaterLevelType={targetWaterLevelType}"));
 
-         if (_instrumentStatus.WaterFlowStatus == WaterFlowState.AdjustingLevel && _acoustic230Controller.GetWaterLevelSetpoint() == targetLevel)
+         if (_instrumentStatus.WaterFlowStatus == WaterFlowState.Leveling && _acoustic230Controller.GetWaterLevelSetpoint() == targetLevel)
          {
             _logger.Info("R230WaterFlowManager->AdjustLevel() Already adjusting to the target level- just returning to caller");
             LastWaterAdjustResult = WaterAdjustResult.Success;
@@ -451,12 +451,12 @@ namespace Taldarix.WaterControl
 
             _stateLock.ExecuteLocked("R230WaterFlowManager.AdjustLevel.2", () =>
             {
-                _instrumentStatus.WaterFlowStatus = WaterFlowState.RequestedAdjusting;
+                _instrumentStatus.WaterFlowStatus = WaterFlowState.LevelingRequested;
             });
 
             // check to see if need to stop ongoing water-level-control task
             if (_previousState == WaterFlowState.Draining ||
-               _previousState == WaterFlowState.AdjustingLevel ||
+               _previousState == WaterFlowState.Leveling ||
                _previousState == WaterFlowState.Unknown)
             {
                if (_acoustic230Controller.WaterTaskIsRunning) // only need to signal AbortWaterLevelControl if task is running
@@ -555,7 +555,7 @@ namespace Taldarix.WaterControl
                            _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
                         });
 
-                     acousticExceptionType = AcousticExceptionType.WaterLevel_PreconditionCheckFailure;
+                     acousticExceptionType = AcousticExceptionType.WaterControlCouldNotStartPreConditions;
                      SonoLabAcousticException acousticException = new SonoLabAcousticException(message) { AcousticControllerException = acousticExceptionType };
                      AddWaterFlowControlFailure(acousticException, SystemFailureType.WaterLevelStartAdjustment);
 
@@ -582,7 +582,7 @@ namespace Taldarix.WaterControl
                         _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
                      });
 
-                  acousticExceptionType = AcousticExceptionType.FailToStartLevelAdjustment;
+                  acousticExceptionType = AcousticExceptionType.WaterControlCouldNotStart;
                   SonoLabAcousticException acousticException = new SonoLabAcousticException(excepMsg) { AcousticControllerException = acousticExceptionType };
                   AddWaterFlowControlFailure(acousticException, SystemFailureType.WaterLevelController);
 
@@ -611,7 +611,7 @@ namespace Taldarix.WaterControl
             {
                 _stateLock.ExecuteLocked("R230WaterFlowManager.AdjustLevel.9", () =>
                 {
-                    _instrumentStatus.WaterFlowStatus = WaterFlowState.AdjustingLevel;
+                    _instrumentStatus.WaterFlowStatus = WaterFlowState.Leveling;
                 });
             }
          }
@@ -627,7 +627,7 @@ namespace Taldarix.WaterControl
       /// </summary>
       public void Drain()
       {
-         AcousticExceptionType acousticExceptionType = AcousticExceptionType.StateUnknown;
+         AcousticExceptionType acousticExceptionType = AcousticExceptionType.None;
 
         _stateLock.ExecuteLocked("R230WaterFlowManager.Drain.0", () => 
         {
@@ -645,11 +645,11 @@ namespace Taldarix.WaterControl
 
             _stateLock.ExecuteLocked("R230WaterFlowManager.Drain.1", () =>
             {
-                _instrumentStatus.WaterFlowStatus = WaterFlowState.RequestedDraining;
+                _instrumentStatus.WaterFlowStatus = WaterFlowState.DrainingRequested;
             });
 
             // check to see if need to stop ongoing water-level-control task
-            if (_previousState == WaterFlowState.AdjustingLevel || _previousState == WaterFlowState.Unknown)
+            if (_previousState == WaterFlowState.Leveling || _previousState == WaterFlowState.Unknown)
             {
                if (_acoustic230Controller.WaterTaskIsRunning) // only need to signal AbortWaterLevelControl if task is running
                {
@@ -681,7 +681,7 @@ namespace Taldarix.WaterControl
                }
             }
 
-            if (_previousState == WaterFlowState.AdjustingLevel)
+            if (_previousState == WaterFlowState.Leveling)
             {
                LastWaterAdjustResult = WaterAdjustResult.Adjust_Intercepted_By_Circulate;
             }
@@ -739,7 +739,7 @@ namespace Taldarix.WaterControl
                            _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
                         });
 
-                     acousticExceptionType = AcousticExceptionType.WaterLevel_PreconditionCheckFailure;
+                     acousticExceptionType = AcousticExceptionType.WaterControlCouldNotStartPreConditions;
                      SonoLabAcousticException acousticException = new SonoLabAcousticException(msg) { AcousticControllerException = acousticExceptionType };
                      AddWaterFlowControlFailure(acousticException, SystemFailureType.WaterLevelStartAdjustment);
 
@@ -764,7 +764,7 @@ namespace Taldarix.WaterControl
                         _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
                      });
 
-                  acousticExceptionType = AcousticExceptionType.FailToStartLevelAdjustment;
+                  acousticExceptionType = AcousticExceptionType.WaterControlCouldNotStart;
                   SonoLabAcousticException acousticException = new SonoLabAcousticException(msg) { AcousticControllerException = acousticExceptionType };
                   AddWaterFlowControlFailure(acousticException, SystemFailureType.WaterLevelController);
 
@@ -826,12 +826,12 @@ namespace Taldarix.WaterControl
             {
                _stateLock.ExecuteLocked("R230WaterFlowManager.ShutOff.2", () =>
                            {
-                     _instrumentStatus.WaterFlowStatus = WaterFlowState.RequestedShutOff;
+                     _instrumentStatus.WaterFlowStatus = WaterFlowState.OffRequested;
                   });
 
                // check to see if need to stop ongoing water-level-control task
                if (_previousState == WaterFlowState.Draining ||
-                   _previousState == WaterFlowState.AdjustingLevel ||
+                   _previousState == WaterFlowState.Leveling ||
                    _previousState == WaterFlowState.Unknown)
                {
                   if (_acoustic230Controller.WaterTaskIsRunning) // only need to signal AbortWaterLevelControl if task is running
@@ -887,7 +887,7 @@ namespace Taldarix.WaterControl
 
                _stateLock.ExecuteLocked("R230WaterFlowManager.ShutOff.5", () =>
                {
-                  _instrumentStatus.WaterFlowStatus = WaterFlowState.ShutOff;
+                  _instrumentStatus.WaterFlowStatus = WaterFlowState.Off;
                });
             }
             else

@@ -235,7 +235,7 @@ namespace Taldarix.SonoLab.APIServer
       Taldarix.SonoLab.APIClient.Interfaces.MethodState convertedMethodState;
 
       // The internal method state can be either STATE_PAUSE or STATE_PAUSE_PENDING, and ServiceController converts them both into MethodState.STOPPED
-      if (internalMethodState == Common.Interfaces.MethodState.STATE_PAUSE || internalMethodState == Common.Interfaces.MethodState.STATE_PAUSE_PENDING)
+      if (internalMethodState == Common.Interfaces.MethodState.Paused || internalMethodState == Common.Interfaces.MethodState.PauseRequested)
       {
         convertedMethodState = Taldarix.SonoLab.APIClient.Interfaces.MethodState.STOPPED;
       }
@@ -303,35 +303,32 @@ namespace Taldarix.SonoLab.APIServer
 
       switch(state)
       {
-        case WaterFlowState.PRESSURE_TOO_LOW:
-        case WaterFlowState.PRESSURE_CHECK:
+        case WaterFlowState.FillInterrupted:
           _waterState = WaterState.UNAVAILABLE;
           break;
 
-        case WaterFlowState.FLOW_STARTING:
-        case WaterFlowState.WATER_FLOW_STARTING_ESTIMATING_FLOW_TIME:
-        case WaterFlowState.FILLING:
-        case WaterFlowState.FILL_COMPLETE_STARTING_TO_SETTLE:
+        case WaterFlowState.LevelingRequested:
+        case WaterFlowState.Leveling:
+        case WaterFlowState.Filling:
+        case WaterFlowState.FillingRequested:
           _waterState = WaterState.ADJUSTING;
           break;
 
-        case WaterFlowState.FILL_COMPLETE_SETTLED:
-        case WaterFlowState.LEVEL_SETTLED:
+        case WaterFlowState.Circulating:
           _waterState = WaterState.SATISFIED;
           break;
 
-        case WaterFlowState.FILL_TIMEOUT:
-        case WaterFlowState.DRAIN_TIMEOUT:
+        case WaterFlowState.Error:
           _waterState = WaterState.ERROR;
           break;
 
-        case WaterFlowState.WATER_CHANGE_NEEDED:
+        case WaterFlowState.Unknown:
           _waterState = WaterState.UNKNOWN;
           break;
       }
 
       // Clear the water adjustment failure message
-      if(state != WaterFlowState.WATER_CHANGE_NEEDED)
+      if(state != WaterFlowState.Unknown)
       {
         _waterAdjustmentFailure = false;
       }
@@ -341,22 +338,19 @@ namespace Taldarix.SonoLab.APIServer
     {
       switch (state)
       {
-        case WaterFlowState.PRESSURE_TOO_LOW:
-        case WaterFlowState.PRESSURE_CHECK:
+        case WaterFlowState.FillInterrupted:
           return WaterState.UNAVAILABLE;
 
-        case WaterFlowState.FLOW_STARTING:
-        case WaterFlowState.WATER_FLOW_STARTING_ESTIMATING_FLOW_TIME:
-        case WaterFlowState.FILLING:
-        case WaterFlowState.FILL_COMPLETE_STARTING_TO_SETTLE:
+        case WaterFlowState.LevelingRequested:
+        case WaterFlowState.Leveling:
+        case WaterFlowState.Filling:
+        case WaterFlowState.FillingRequested:
           return WaterState.ADJUSTING;
 
-        case WaterFlowState.FILL_COMPLETE_SETTLED:
-        case WaterFlowState.LEVEL_SETTLED:
+        case WaterFlowState.Circulating:
           return WaterState.SATISFIED;
 
-        case WaterFlowState.FILL_TIMEOUT:
-        case WaterFlowState.DRAIN_TIMEOUT:
+        case WaterFlowState.Error:
           return WaterState.ERROR;
 
         default:

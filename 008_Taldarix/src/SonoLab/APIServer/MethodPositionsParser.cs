@@ -181,7 +181,7 @@ namespace Taldarix.SonoLab.APIServer
             if (positions.Any(position => !position.IsValid()))
                 return false;
 
-            if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Tube)
+            if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Point)
             {
                 if (positions.Any(position => !position.HasColumnPosition()))
                     return false;
@@ -265,7 +265,7 @@ namespace Taldarix.SonoLab.APIServer
 
         private static StatusCode GetFailureStatusCode(bool hasScanSteps)
         {
-            if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Tube)
+            if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Point)
             {
                 if (hasScanSteps)
                     return StatusCode.HolderPositionRegionSupported;
@@ -380,14 +380,14 @@ namespace Taldarix.SonoLab.APIServer
         {
             try
             {
-                if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Plate)
+                if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line)
                 {
                     for (int rowNumber = 1; rowNumber <= numberOfRows; rowNumber++)
                     {
                         holderPositions.Add(HolderPositionHelper.ColumnAndRowNumbersToHolderPosition(columnNumber, rowNumber));
                     }
                 }
-                else if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Tube)
+                else if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Point)
                 {
                     holderPositions.Add(HolderPositionHelper.ColumnNumberToHolderPosition(columnNumber));
                 }

@@ -288,7 +288,7 @@ namespace Taldarix.SonoLab.APIServer
 				}
 				case RequestType.MoveToRestPosition:
 				{
-					return MoveToInstrumentLocation(InstrumentLocation.Rest);
+					return MoveToInstrumentLocation(InstrumentLocation.Center);
 				}
 				case RequestType.MoveToLoadPosition:
 				{
@@ -301,7 +301,7 @@ namespace Taldarix.SonoLab.APIServer
 				}
 				case RequestType.MoveToCarouselPosition:
 				{
-					return MoveToInstrumentLocation(InstrumentLocation.Carousel);
+					return MoveToInstrumentLocation(InstrumentLocation.RFIDScan);
 				}
 				case RequestType.MoveToProcessPosition:
 				{
@@ -310,11 +310,11 @@ namespace Taldarix.SonoLab.APIServer
                         return _replyHandler.CreateMotionErrorReply(StatusCode.ReplyError_NoMethodSelected);
 					}
 
-					return MoveToInstrumentLocation(InstrumentLocation.Process);
+					return MoveToInstrumentLocation(InstrumentLocation.Start);
 				}
 				case RequestType.AdjustWaterLevel:
 				{
-					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.RfTubeSystemStandard) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
+					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.TemperatureOnly) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
 
 					if (!InstrumentConfiguration.Water_AutoFillIsSupported) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction, "The instrument is not configured for autofill.");
 
@@ -329,7 +329,7 @@ namespace Taldarix.SonoLab.APIServer
 				}
 				case RequestType.StopWater:
 				{
-					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.RfTubeSystemStandard) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
+					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.TemperatureOnly) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
 					if (_instrument.CanChangeWaterState())
 					{
                         return StopWater();
@@ -338,7 +338,7 @@ namespace Taldarix.SonoLab.APIServer
 				}
 				case RequestType.CirculateBath:
 				{
-					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.RfTubeSystemStandard) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
+					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.TemperatureOnly) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
 					if (_instrument.CanChangeWaterState())
 					{
                         return CirculateWater();
@@ -347,7 +347,7 @@ namespace Taldarix.SonoLab.APIServer
 				}
 				case RequestType.DrainBath:
 				{
-					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.RfTubeSystemStandard) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
+					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.TemperatureOnly) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
 					if (!InstrumentConfiguration.Instrument.GetWaterControlScheme().IsDrainSupported()) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction, "Drain not supported on this instrument.");
 
 					if (_instrument.CanChangeWaterState())
@@ -358,12 +358,12 @@ namespace Taldarix.SonoLab.APIServer
 				}
 				case RequestType.SetAutoFillEnable:
 				{
-					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.RfTubeSystemStandard) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
+					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.TemperatureOnly) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
 					return _requestArgParser.TryParseBoolean(out var isEnabled) ?? AutoFillEnabled(isEnabled);
 				}
 				case RequestType.SetScheduleEnable:
 				{
-					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.RfTubeSystemStandard) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
+					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.TemperatureOnly) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
 					return _requestArgParser.TryParseBoolean(out var isEnabled) ?? ScheduleEnabled(isEnabled);
 				}
                 case RequestType.Execute:
@@ -373,19 +373,19 @@ namespace Taldarix.SonoLab.APIServer
 				case RequestType.DownholderControl:
 				{
 					if (!InstrumentConfiguration.Downholder_IsSupported) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_BadRequestSyntax, "Downholder not supported on this instrument");
-					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.RfTubeSystemStandard) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
+					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.TemperatureOnly) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
 					return _requestArgParser.TryParseBoolean(out var isDownholderControlOn) ?? DownholderControl(isDownholderControlOn);
 				}
 				case RequestType.GetDownholderIsOpen:
 				{
 					if (!InstrumentConfiguration.Downholder_IsSupported) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_BadRequestSyntax, "Downholder not supported on this instrument");
-					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.RfTubeSystemStandard) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
+					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.TemperatureOnly) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
 					return GetDownholderIsOpen();
 				}
 				case RequestType.GetDownholderIsPlatePresent:
 				{
 					if (!InstrumentConfiguration.Downholder_IsSupported) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_BadRequestSyntax, "Downholder not supported on this instrument");
-					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.RfTubeSystemStandard) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
+					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.TemperatureOnly) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_UnsupportedInstrumentFunction);
 					return GetDownholderIsPlatePresent();
 				}
 				default:
@@ -552,8 +552,8 @@ namespace Taldarix.SonoLab.APIServer
 		        {
 		            if (_methodRepository.Exists(methodName))
 		            {
-		                var validationResult = MethodValidationResult.Valid;
-		                CurrentActivityManager.BeginActivity(ActivityType.LoadSelectedMethod, ActivityOrigin.Remote, () => { validationResult = _currentMethodManager.SetCurrentMethodName(methodName, action: ActionSource.RemoteAPI); });
+		                var validationResult = MethodValidationResult.NoError;
+		                CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.API, () => { validationResult = _currentMethodManager.SetCurrentMethodName(methodName, action: ActionSource.API); });
 		                if (validationResult.IsLoadableMethod())
 		                {
 		                    reply = _replyHandler.CreateSuccessReply();
@@ -581,7 +581,7 @@ namespace Taldarix.SonoLab.APIServer
 		    Reply reply;
 		    try
 		    {
-                CurrentActivityManager.BeginActivity(ActivityType.LoadSelectedMethod, ActivityOrigin.Remote, () => _currentMethodManager.SetCurrentMethodName(null, action: ActionSource.RemoteAPI));
+                CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.API, () => _currentMethodManager.SetCurrentMethodName(null, action: ActionSource.API));
     		    reply = _replyHandler.CreateSuccessReply();
     		}
             catch (Exception ex)
@@ -639,7 +639,7 @@ namespace Taldarix.SonoLab.APIServer
             {
                 try
                 {
-                    CurrentActivityManager.BeginActivity(ActivityType.RunProcess, ActivityOrigin.Remote, () => _methodRunner.RunMethod( positions ));
+                    CurrentActivityManager.BeginActivity(ActivityType.RunMethod, ActivityOrigin.API, () => _methodRunner.RunMethod( positions ));
                     reply = _replyHandler.CreateSuccessReply();
                 }
                 catch (SonoLabNoAFAException)
@@ -739,7 +739,7 @@ namespace Taldarix.SonoLab.APIServer
 				}
 				else
 				{
-					CurrentActivityManager.BeginActivityAsync(ActivityType.MoveHome, ActivityOrigin.Remote, () => ExceptionHandler.ExecuteAndLogException(() => _deviceStatusManager.RunMotionAction( () => { _instrument.EstablishHome(true); }), _logger));
+					CurrentActivityManager.BeginActivityAsync(ActivityType.EstablishHome, ActivityOrigin.API, () => ExceptionHandler.ExecuteAndLogException(() => _deviceStatusManager.RunMotionAction( () => { _instrument.EstablishHome(true); }), _logger));
 				    reply = _replyHandler.CreateSuccessReply();
                 }
             }
@@ -771,17 +771,17 @@ namespace Taldarix.SonoLab.APIServer
 				{
 				    reply = _replyHandler.CreateMotionErrorReply(StatusCode.ReplyError_NotHomed);
 				}
-				else if (position == InstrumentLocation.Carousel && _currentMethodManager.CurrentMethod == null)
+				else if (position == InstrumentLocation.RFIDScan && _currentMethodManager.CurrentMethod == null)
 				{
 				    reply = _replyHandler.CreateMotionErrorReply(StatusCode.ReplyError_NoHolderSelected);
 				}
-				else if (position == InstrumentLocation.Process && !InstrumentConfiguration.Water_AutoFillIsSupported && _instrument.IsFillRequired)
+				else if (position == InstrumentLocation.Start && !InstrumentConfiguration.Water_AutoFillIsSupported && _instrument.IsFillRequired)
 				{
 				    reply = _replyHandler.CreateMotionErrorReply(StatusCode.ReplyError_NeedsFill, null, null, MoveResult.NeedsFill);
 				}
 				else
 				{
-                    CurrentActivityManager.BeginActivityAsync(position.GetActivityType(), ActivityOrigin.Remote, () => ExceptionHandler.ExecuteAndLogException(() => _deviceStatusManager.RunMotionAction(() => { _instrument.ExecuteMotion(() => _instrument.MoveTo(position, "<none>", null), $"{nameof(RequestHandler)}.{nameof(MoveToInstrumentLocation)}"); }), _logger));
+                    CurrentActivityManager.BeginActivityAsync(position.GetActivityType(), ActivityOrigin.API, () => ExceptionHandler.ExecuteAndLogException(() => _deviceStatusManager.RunMotionAction(() => { _instrument.ExecuteMotion(() => _instrument.MoveTo(position, "<none>", null), $"{nameof(RequestHandler)}.{nameof(MoveToInstrumentLocation)}"); }), _logger));
 				    reply = _replyHandler.CreateSuccessReply();
                 }
 			}
@@ -803,7 +803,7 @@ namespace Taldarix.SonoLab.APIServer
 				var position = new Coordinate(_instrumentStatus.Position);
 				if (position.SetValues(valuesText))
 				{
-                    CurrentActivityManager.BeginActivity(ActivityType.MoveAbsolute, ActivityOrigin.Remote, () =>
+                    CurrentActivityManager.BeginActivity(ActivityType.MoveAbsolute, ActivityOrigin.API, () =>
 					{
 						var moveCoverAxis = ComputerMoveCoverAxis(position);
 						_instrument?.MoveAbsolute(position, moveCoverAxis);
@@ -834,11 +834,11 @@ namespace Taldarix.SonoLab.APIServer
 					// make sure when you move the cover you talk to the highest priority stop switch:
 					// because moving down means find the top of the stoke you need to find the highest switch while moving up means finding the bottom switch you need to find the lowest limit switch.
 					var currentAxisStates = _instrumentStatus.AxisStates[coverAxis];
-					if (!currentAxisStates.HasFlag(DataRecordAxisSwitchStates.TopSwitch))
+					if (!currentAxisStates.HasFlag(DataRecordAxisSwitchStates.ForwardLimitInactive))
 					{
 						result = moveTarget[coverAxis] < _instrumentStatus.Position[coverAxis];
 					}
-					else if (!currentAxisStates.HasFlag(DataRecordAxisSwitchStates.BottomSwitch))
+					else if (!currentAxisStates.HasFlag(DataRecordAxisSwitchStates.ReverseLimitInactive))
 					{
 						result = moveTarget[coverAxis] > _instrumentStatus.Position[coverAxis];
 					}
@@ -859,7 +859,7 @@ namespace Taldarix.SonoLab.APIServer
 				var position = Coordinate.CreateCoordinateOfLength(InstrumentConfiguration.Motion_NumberOfAxes);
 				if (position.SetValues(valuesText))
 				{
-					CurrentActivityManager.BeginActivity(ActivityType.MoveRelative, ActivityOrigin.Remote, () =>
+					CurrentActivityManager.BeginActivity(ActivityType.MoveRelative, ActivityOrigin.API, () =>
 					{
 						var moveCoverAxis = ComputerMoveCoverAxis(position);
 						_instrument.MoveRelative(position, moveCoverAxis);
@@ -878,7 +878,7 @@ namespace Taldarix.SonoLab.APIServer
             {
 				var holder = _currentMethodManager.CurrentHolder;
 				if (InstrumentConfiguration.Instrument_FixedTransducer && holder == null) return _replyHandler.CreateErrorReply(StatusCode.ReplyError_NoHolderSelected);
-				_waterControlCommands.AdjustWaterLevel(ActivityOrigin.Remote, holder);
+				_waterControlCommands.AdjustWaterLevel(ActivityOrigin.API, holder);
                 return _replyHandler.CreateSuccessReply();
             }
             catch (SonoLabAcousticException ex) when (ex.AcousticControllerException == AcousticExceptionType.MethodStarted)
@@ -934,7 +934,7 @@ namespace Taldarix.SonoLab.APIServer
 		{
             try
 			{
-				_waterControlCommands.DrainBath(ActivityOrigin.Remote);
+				_waterControlCommands.DrainBath(ActivityOrigin.API);
 				return _replyHandler.CreateSuccessReply();
 			}
             catch (UnsupportedOperationException ex)

@@ -224,7 +224,7 @@ namespace Taldarix.SonoLab.Cluster
 
             switch (boardToChange)
             {
-                case ChangeBoardIPType.AcousticController:
+                case ChangeBoardIPType.Acoustic:
                     value = "Testing connection to acoustic controller board....";
                     _eventAggregator.GetEvent<ClusterInstrumentMessageChanged>().Publish(value);
                     _logger.Info("Verifying that there is an instrument with the default acoustic controller IP address connected at " + InstrumentConfiguration.Acoustic_IP_Address);
@@ -259,7 +259,7 @@ namespace Taldarix.SonoLab.Cluster
                     }
                     break;
 
-                case ChangeBoardIPType.MotionController:
+                case ChangeBoardIPType.Motion:
                     
                     value = "Testing connection to motion controller board....";
                     _eventAggregator.GetEvent<ClusterInstrumentMessageChanged>().Publish(value);
@@ -295,7 +295,7 @@ namespace Taldarix.SonoLab.Cluster
                     }
                     break;
 
-                case ChangeBoardIPType.RFIDController:
+                case ChangeBoardIPType.RFID:
 
                     value = "Testing connection to RFID controller" + Environment.NewLine;
                     _eventAggregator.GetEvent<ClusterInstrumentMessageChanged>().Publish(value);
@@ -656,7 +656,7 @@ namespace Taldarix.SonoLab.Cluster
                 throw new Exception("Instrument name " + instrumentName + " already exists in the cluster.");
             }
 
-            ClusterInstrument newInstrument = new ClusterInstrument(instrumentName, "", "", "", "", InstrumentType.Unknown);
+            ClusterInstrument newInstrument = new ClusterInstrument(instrumentName, "", "", "", "", InstrumentType.INVALID);
             newInstrument.InstrumentType = instrumentType;
 
             string output = "Testing connection to new instrument....";
@@ -1088,7 +1088,7 @@ namespace Taldarix.SonoLab.Cluster
                     string rfidIP = string.Format("{0}{1}", IP_FORMAT, (subnetStartingIP + 2));
                     rfidIP = CheckRFIDConnection(rfidIP);
 
-                    ClusterInstrument clusterInstrument = new ClusterInstrument("NA", newAcousticIP, motionIP, rfidIP, "", InstrumentType.Unknown);
+                    ClusterInstrument clusterInstrument = new ClusterInstrument("NA", newAcousticIP, motionIP, rfidIP, "", InstrumentType.INVALID);
                     clusterInstrument.InstrumentSN = GetInstrumentSN(newAcousticIP);
                     clusterInstruments.Add(clusterInstrument);
                 }
@@ -1329,9 +1329,9 @@ namespace Taldarix.SonoLab.Cluster
             if (clusterInstrument.InstrumentType.CanBeClustered())
             {
                 string SonoLab_ExePath;
-                if (clusterInstrument.InstrumentType == InstrumentType.LE220)
+                if (clusterInstrument.InstrumentType == InstrumentType.LE220P)
                     SonoLab_ExePath = InstrumentConfiguration.Taldarix_SonoLab10_0_ExePath;
-                else if (clusterInstrument.InstrumentType == InstrumentType.LE230)
+                else if (clusterInstrument.InstrumentType == InstrumentType.R230)
                     SonoLab_ExePath = InstrumentConfiguration.Taldarix_SonoLab10_1_ExePath;
                 else 
                     SonoLab_ExePath = "Unknown";

@@ -32,7 +32,7 @@ namespace Taldarix.SonoLab.Cluster
             _keyValueRepository = keyValueRepository;
             _eventAggregator = eventAggregator;
             _clusterInstrumentsDBKey = DatabaseKey.ClusterInstruments;
-            _clusterModeOnCache = new BoolWriteThroughCache(_keyValueRepository, DatabaseKey.ClusterModeOnFlag);
+            _clusterModeOnCache = new BoolWriteThroughCache(_keyValueRepository, DatabaseKey.ClusterModeOn);
         }
 
         public List<ClusterInstrument> ClusterInstruments

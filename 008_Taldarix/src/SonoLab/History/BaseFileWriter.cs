@@ -83,11 +83,11 @@ namespace Taldarix.SonoLab.History
     protected string CalculateTreatmentPlateLocationText()
     {
       string ans = "";
-      if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Trough)
+      if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line)
       {
         ans = LatestMotionPosition.ToString();
       }
-      else if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Well)
+      else if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Point)
       {
         ans = string.Join(" ", HolderPositionHelper.CalcPositionsInRange(LatestMotionPosition.GetColumnNumber(), LatestMotionPosition.GetColumnNumber(), Plate.EffectiveNumberOfRows));
       }
@@ -104,7 +104,7 @@ namespace Taldarix.SonoLab.History
     {
       ExceptionHandler.ExecuteAndLogException(() =>
       {
-        if (methodState == MethodState.MethodStarting)
+        if (methodState == MethodState.Starting)
         {
           // Method starting.
           _methodStarted = true;
@@ -118,7 +118,7 @@ namespace Taldarix.SonoLab.History
           IsPaused = false;
           OnMethodStarting();
         }
-        else if (methodState == MethodState.MethodRunning)
+        else if (methodState == MethodState.Running)
         {
           // Method is (still) running.
           if (!_methodRunning)

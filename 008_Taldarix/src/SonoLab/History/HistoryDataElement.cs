@@ -117,7 +117,7 @@ namespace Taldarix.SonoLab.History
         private bool LoadTreatmentReadings()
         {
             var result = _historyDataService?.LoadTreatmentData(_pathToHistoryData, _treatmentReadings, out _treatmentFileName) == true;
-            DataState = (result ? HistoryDataState.TreatmentLoaded : HistoryDataState.MeasurementsInvalid);
+            DataState = (result ? HistoryDataState.FullyLoaded : HistoryDataState.MeasurementsInvalid);
 
             return result;
         }

@@ -196,7 +196,7 @@ namespace Taldarix.SonoLab.History
 
                 if (instrumentType == MotionSystem.DirectPositioningOneSample)
                 {
-                    positions.Add(HolderPosition.P96);
+                    positions.Add(HolderPosition.H12);
                 }
                 else
                 {
@@ -222,7 +222,7 @@ namespace Taldarix.SonoLab.History
                 var instrumentType = InstrumentTypeHelper.InstrumentModelToMotionSystem(_methodRunSummary.InstrumentSummary.InstrumentModel);
                 if (instrumentType == MotionSystem.DirectPositioningOneSample)
                 {
-                    positions.Add(HolderPosition.P96);
+                    positions.Add(HolderPosition.H12);
                 }
                 else
                 {
@@ -252,7 +252,7 @@ namespace Taldarix.SonoLab.History
                 var instrumentType = InstrumentTypeHelper.InstrumentModelToMotionSystem(_methodRunSummary.InstrumentSummary.InstrumentModel);
                 if (instrumentType == MotionSystem.DirectPositioningOneSample)
                 {
-                    steps.SamplePositions.Add(HolderPosition.P96);
+                    steps.SamplePositions.Add(HolderPosition.H12);
                 }
                 else
                 {
@@ -262,7 +262,7 @@ namespace Taldarix.SonoLab.History
 
                 if (instrumentType == MotionSystem.DirectPositioningOneSample)
                 {
-                    item.AddIndexedPositions(index, new List<HolderPosition> { HolderPosition.P96 });
+                    item.AddIndexedPositions(index, new List<HolderPosition> { HolderPosition.H12 });
                 }
                 else
                 {

@@ -88,7 +88,7 @@ namespace Taldarix.SonoLab.History
           stream.WriteLine(COLUMN_HEADERS);
           foreach (IScannedTag scannedTag in scannedTags)
           {
-            string positionAsStr = Plate.RFIDScanLevel == RFIDScanLevel.Row ? scannedTag.Position.GetColumnNumber().ToString() : scannedTag.Position.ToString(); // ticket#3253
+            string positionAsStr = Plate.RFIDScanLevel == RFIDScanLevel.Column ? scannedTag.Position.GetColumnNumber().ToString() : scannedTag.Position.ToString(); // ticket#3253
             if (scannedTag.Tag != null)
             {
               stream.WriteLine(string.Format("{0}, {1}, {2}, {3}", positionAsStr, scannedTag.Tag.SerialNumber, scannedTag.Tag.LotNumber, scannedTag.Tag.BuildDate));

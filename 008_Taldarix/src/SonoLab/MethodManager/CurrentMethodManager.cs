@@ -207,7 +207,7 @@ namespace Taldarix.SonoLab.MethodManager
                     if (CurrentActivityManager.IsActivityRunning())
                         SetCurrentMethodName(CurrentMethodName, ActionSource, checkIfMethodIsRunning,false);
                     else
-                        CurrentActivityManager.BeginActivity<MethodValidationResult>(ActivityType.LOAD_PLATE, ActivityOrigin.INTERNAL,
+                        CurrentActivityManager.BeginActivity<MethodValidationResult>(ActivityType.SelectMethod, ActivityOrigin.Automatic,
                             () => SetCurrentMethodName(CurrentMethodName, ActionSource, checkIfMethodIsRunning, true));
                 }
                 , "CurrentMethodManager.RefreshCurrentMethod", _logger);

@@ -23,7 +23,7 @@ namespace Taldarix.SonoLab.MethodManager
         {
             switch (InstrumentConfiguration.HolderType)
             {
-                case HolderType.PLATE:
+                case HolderType.Plate:
                     return GetPlatesFileInfo();
                 default:
                     throw new Exception($"HolderType not supported: {InstrumentConfiguration.HolderType}");
@@ -39,7 +39,7 @@ namespace Taldarix.SonoLab.MethodManager
             holder = null;
             switch (InstrumentConfiguration.HolderType)
             {
-                case HolderType.PLATE:
+                case HolderType.Plate:
                     MethodValidationResult result = GetPlate(holderNameOrPath, out Plate plate, revalidateIfCached);
                     holder = plate;
                     return result;
@@ -55,7 +55,7 @@ namespace Taldarix.SonoLab.MethodManager
 
             switch (InstrumentConfiguration.HolderType)
             {
-                case HolderType.PLATE:
+                case HolderType.Plate:
                     SavePlate((Plate) holder, sign, isNew);
                     break;
                 default:
@@ -70,7 +70,7 @@ namespace Taldarix.SonoLab.MethodManager
             
             switch (InstrumentConfiguration.HolderType)
             {
-                case HolderType.PLATE:
+                case HolderType.Plate:
                     return PlateExists(holderName);
                 default:
                     throw new Exception($"HolderType not supported: {InstrumentConfiguration.HolderType}");
@@ -150,7 +150,7 @@ namespace Taldarix.SonoLab.MethodManager
             if (!File.Exists(platePath))
             {
                 _plateCache.Remove(platePath);
-                return MethodValidationResult.NOT_FOUND;
+                return MethodValidationResult.MissingPlateFile;
             }
 
             if (_plateCache.TryGetCachedPlate(platePath, out plate))

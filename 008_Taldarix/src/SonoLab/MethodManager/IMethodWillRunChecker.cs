@@ -47,7 +47,17 @@ namespace Taldarix.SonoLab.MethodManager
 
         MissingPlateFile,
 
-        MethodHasInvalidPositions
+        MethodHasInvalidPositions,
+
+        NotUnlocked,
+
+        PlateNotFullyScanned,
+
+        MissingOperatorTags,
+
+        MethodWithObsoleteDevicesNotSupported,
+
+        MethodWithBadFormatNotSupported
     }
 
     /// <summary>

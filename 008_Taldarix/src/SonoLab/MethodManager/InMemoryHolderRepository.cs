@@ -16,9 +16,9 @@ namespace Taldarix.SonoLab.MethodManager
         public override MethodValidationResult GetHolder(string holderNameOrPath, out IHolder holder, bool revalidateIfCached = false)
         {
             if (_dictionary.TryGetValue(holderNameOrPath, out holder))
-                return MethodValidationResult.OK;
+                return MethodValidationResult.NoError;
             else
-                return MethodValidationResult.InvalidMissing;
+                return MethodValidationResult.MissingPlateFile;
         }
 
         public override bool HolderExists(string holderName)

@@ -18,7 +18,7 @@ namespace Taldarix.SonoLab.MethodManager
 
         public override bool ParseMethod(string methodName, bool parseAll, out InstrumentType instrumentType, out string holderName, out string creationNotes)
         {
-            instrumentType = InstrumentType.Undetermined;
+            instrumentType = InstrumentType.INVALID;
             holderName = null;
             creationNotes = null;
             MethodRepository.GetMethod(methodName, out var method);
@@ -35,7 +35,7 @@ namespace Taldarix.SonoLab.MethodManager
         protected override bool ParsePlateDefinition(string plateDefinitionName, out int consumablePartNumber, out InstrumentPlateFamily instrumentPlateFamily, bool parseAll)
         {
             consumablePartNumber = -1;
-            instrumentPlateFamily = InstrumentPlateFamily.Undefined;
+            instrumentPlateFamily = InstrumentPlateFamily.Unknown;
 
             HolderRepository.GetHolder(plateDefinitionName, out var holder);
             if (holder != null)

@@ -32,7 +32,7 @@ namespace Taldarix.SonoLab.MethodManager
                 return method.MethodValidationResult;
             }
             else
-                return MethodValidationResult.NotFound;
+                return MethodValidationResult.MissingMethodFile;
         }
 
         public override void DeleteMethod(string methodName)

@@ -70,7 +70,7 @@ namespace Taldarix.SonoLab.MethodManager
                 case MotionSystem.X_Y_F:
                     double x = CalculateXValue(position, plate, centerPosition);
                     double y = CalculateYValue(centerPosition);
-                    if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.VerticalLinearArray)
+                    if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line)
                     {
                         y += plate.EffectiveRowPitch.Value / 2 * (plate.EffectiveNumberOfRows - 1 - 2 * position.GetRowIndex());
                     }
@@ -117,7 +117,7 @@ namespace Taldarix.SonoLab.MethodManager
         /// </summary>
         public static bool CanUseScanSteps()
         {
-            return InstrumentConfiguration.Method_ScanStepSupported && InstrumentConfiguration.Instrument.GetTransducerShape() == TransducerShape.HorizontalLinearArray;
+            return InstrumentConfiguration.Method_ScanStepSupported && InstrumentConfiguration.Instrument.GetTransducerShape() == TransducerShape.Line;
         }
 
         /// <summary>

@@ -474,7 +474,7 @@ namespace Taldarix.SonoLab.MethodManager
 			bool instrumentPlateFamilyRead = false;
 
 			consumablePartNumber = -1;
-			instrumentPlateFamily = InstrumentPlateFamily.UNASSIGNED;
+			instrumentPlateFamily = InstrumentPlateFamily.Unknown;
 
 			try
 			{

@@ -16,9 +16,9 @@ namespace Taldarix.SonoLab.MethodManager
                 default:
                     switch (InstrumentConfiguration.IPValidationRequirementApproach)
                     {
-                        case IPValidationRequirementApproach.UseHolderOnly:
+                        case IPValidationRequirementApproach.Holder:
                             return holder.RequiresIPValidation;
-                        case IPValidationRequirementApproach.UsePartNumberWhenNoValidSignature:
+                        case IPValidationRequirementApproach.PartNumberList:
                             if (holder.HasValidSignature)
                                 return holder.RequiresIPValidation;
 

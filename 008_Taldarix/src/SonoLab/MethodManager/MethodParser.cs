@@ -327,12 +327,12 @@ namespace Taldarix.SonoLab.MethodManager
 
         private ScanDirection GetScanDirection(ScanStep scanStep)
         {
-            if (scanStep.ScanDirection == ScanDirection.Forwards) return ScanDirection.Forwards;
+            if (scanStep.ScanDirection == ScanDirection.Forward) return ScanDirection.Forward;
 
-            if (scanStep.ScanDirection != ScanDirection.ForwardsBackForwards) throw new SonoLabException($"Unexpected value of ScanStep.ScanDirection: {scanStep.ScanDirection}");
+            if (scanStep.ScanDirection != ScanDirection.Alternate) throw new SonoLabException($"Unexpected value of ScanStep.ScanDirection: {scanStep.ScanDirection}");
             if (!_stepState.TryGetValue(scanStep, out var scanStepDirection))
             {
-                scanStepDirection = ScanDirection.Forwards;
+                scanStepDirection = ScanDirection.Forward;
                 _stepState[scanStep] = scanStepDirection;
             }
 
@@ -341,18 +341,18 @@ namespace Taldarix.SonoLab.MethodManager
 
         private void UpdateScanDirection(ScanStep scanStep)
         {
-            if (scanStep.ScanDirection == ScanDirection.Forwards) return;
+            if (scanStep.ScanDirection == ScanDirection.Forward) return;
 
-            if (scanStep.ScanDirection != ScanDirection.ForwardsBackForwards) throw new SonoLabException($"Unexpected value of ScanStep.ScanDirection: {scanStep.ScanDirection}");
+            if (scanStep.ScanDirection != ScanDirection.Alternate) throw new SonoLabException($"Unexpected value of ScanStep.ScanDirection: {scanStep.ScanDirection}");
             if (!_stepState.TryGetValue(scanStep, out var scanStepDirectionObject)) throw new SonoLabException("Expected _stepState to be populated");
             var scanStepDirection = (ScanDirection)scanStepDirectionObject;
-            if (scanStepDirection == ScanDirection.Forwards)
+            if (scanStepDirection == ScanDirection.Forward)
             {
-                _stepState[scanStep] = ScanDirection.BackwardsBackForwards;
+                _stepState[scanStep] = ScanDirection.Reverse;
             }
-            else if (scanStepDirection == ScanDirection.BackwardsBackForwards)
+            else if (scanStepDirection == ScanDirection.Reverse)
             {
-                _stepState[scanStep] = ScanDirection.Forwards;
+                _stepState[scanStep] = ScanDirection.Forward;
             }
             else throw new SonoLabException($"Unexpected value of scanStepDirection: {scanStepDirectionObject}");
 
@@ -368,10 +368,10 @@ namespace Taldarix.SonoLab.MethodManager
 
                 switch (scanDirection)
                 {
-                    case ScanDirection.Forwards:
+                    case ScanDirection.Forward:
                         AddScanNiblet(scanStep, startPosition, endPosition, scanDirection);
                         break;
-                    case ScanDirection.BackwardsBackForwards:
+                    case ScanDirection.Reverse:
                         AddScanNiblet(scanStep, endPosition, startPosition, scanDirection);
                         break;
                     default:

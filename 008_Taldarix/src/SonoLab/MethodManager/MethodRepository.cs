@@ -61,7 +61,7 @@ namespace Taldarix.SonoLab.MethodManager
             if (methodName == null)
                 throw new ArgumentNullException("methodName");
 
-            MethodValidationResult methodValidationResult = MethodValidationResult.None;
+            MethodValidationResult methodValidationResult = MethodValidationResult.NoError;
             IMethod methodInner = null;
             ExcessiveDurationHelper.LogIfExcessiveDuration(() => { 
                 string methodPath = GetMethodPath(methodName);
@@ -261,7 +261,7 @@ namespace Taldarix.SonoLab.MethodManager
             if (!File.Exists(methodPath))
             {
                 _methodCache.Remove(methodPath);
-                return MethodValidationResult.MethodFileDoesNotExist;
+                return MethodValidationResult.MissingMethodFile;
             }
             else if (_methodCache.TryGetCachedMethod(methodPath, out method))
             {
@@ -284,7 +284,7 @@ namespace Taldarix.SonoLab.MethodManager
                 methodPath = Directory.GetFiles(Path.GetDirectoryName(methodPath), Path.GetFileName(methodPath)).First();
 
                 // Deserialize method
-                validationResult = MethodValidationResult.None;
+                validationResult = MethodValidationResult.NoError;
                 IMethod deserializedMethod = null;
                 ExcessiveDurationHelper.LogIfExcessiveDuration(() => {
                     MethodSerializer serializer = new MethodSerializer();
@@ -298,7 +298,7 @@ namespace Taldarix.SonoLab.MethodManager
 
                 // Make sure you can't get a 1.0 instruments method on a 2.X and vice versa
                 if (!method.IsInCurrentInstrumentFamily())
-                    return MethodValidationResult.MethodAndInstrumentMismatch;
+                    return MethodValidationResult.IncompatibleInstrumentFamily;
 
                 // 9601 -- For backward compatibility, remove .plt from method's holder name
                 if (!string.IsNullOrEmpty(method.HolderName))
@@ -356,7 +356,7 @@ namespace Taldarix.SonoLab.MethodManager
                 bool holderUpdated = false;
                 if (string.IsNullOrEmpty(method.HolderName))
                 {
-                    method.HolderValidationResult = MethodValidationResult.NullHolder;
+                    method.HolderValidationResult = MethodValidationResult.PlateFileNotSpecified;
                     method.Holder = null;
                 }
                 else

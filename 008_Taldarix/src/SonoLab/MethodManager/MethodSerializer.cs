@@ -137,7 +137,7 @@ namespace Taldarix.SonoLab.MethodManager
       }
       catch
       {
-        return MethodValidationResult.MethodConversion;
+        return MethodValidationResult.InvalidMethodFile;
       }
 
       method.HasValidSignature = MethodSigner.VerifySignature((Method)method);
@@ -148,7 +148,7 @@ namespace Taldarix.SonoLab.MethodManager
 
       UpdateToLatestVersion(method);
       AdjustParametersIfNeeded(method);
-      return MethodValidationResult.Success;
+      return MethodValidationResult.NoError;
     }
 
     /// <summary>
@@ -182,7 +182,7 @@ namespace Taldarix.SonoLab.MethodManager
         throw new FileNotFoundException(string.Format("Method file not found: {0}", filePath));
 
       IMethod result = null;
-      MethodValidationResult methodCeck = MethodValidationResult.MethodConversion;
+      MethodValidationResult methodCeck = MethodValidationResult.InvalidMethodFile;
 
       Retryer.DoWithRetries("Create StreamReader",
                             () =>
@@ -223,7 +223,7 @@ namespace Taldarix.SonoLab.MethodManager
       }
       catch (Exception e)
       {
-        throw new SonoLabMethodValidationException(MethodValidationResult.MethodConversion, e);
+        throw new SonoLabMethodValidationException(MethodValidationResult.InvalidMethodFile, e);
       }
 
       method.HasValidSignature = MethodSigner.VerifySignature(method);

@@ -65,7 +65,7 @@ namespace Taldarix.SonoLab.MethodManager
                 // Is the method a legacy (V8) method?
                 if (method.IsSonoLab8Method)
                 {
-                    var methodValidationResult = MethodValidationResult.IsLegacyV8ProcessMethod;
+                    var methodValidationResult = MethodValidationResult.InvalidMethodFile;
                     _logger.Info($"Method [{method.Name}] validation failed: {methodValidationResult.ToDescription()}");
                     return methodValidationResult;
                 }
@@ -73,7 +73,7 @@ namespace Taldarix.SonoLab.MethodManager
                 if (!ValidateMethodParameters(method))
                 {
                     // Parameter validation failed.
-                    var methodValidationResult = MethodValidationResult.ParameterValidationError;
+                    var methodValidationResult = MethodValidationResult.BadMethodParameters;
                     _logger.Info($"Method [{method.Name}] validation failed: {methodValidationResult.ToDescription()}");
                     return methodValidationResult;
                 }
@@ -82,7 +82,7 @@ namespace Taldarix.SonoLab.MethodManager
                 if (!ValidateMethodTemperatureParameters(method))
                 {
                     // Parameter validation failed.
-                    var methodValidationResult = MethodValidationResult.ParameterValidationError;
+                    var methodValidationResult = MethodValidationResult.BadMethodParameters;
                     _logger.Info($"Method [{method.Name}] validation failed: {methodValidationResult.ToDescription()}");
                     return methodValidationResult;
                 }
@@ -91,7 +91,7 @@ namespace Taldarix.SonoLab.MethodManager
                 {
                     if (!ValidateMethodPositions(method))
                     {
-                        var methodValidationResult = MethodValidationResult.InvalidColumnsUsed;
+                        var methodValidationResult = MethodValidationResult.InvalidMethodPositions;
                         _logger.Info($"Method [{method.Name}] validation failed: {methodValidationResult.ToDescription()}");
                         return methodValidationResult;
                     }
@@ -103,7 +103,7 @@ namespace Taldarix.SonoLab.MethodManager
                     return holderValidationResult;
                 }
 
-                return MethodValidationResult.Success;
+                return MethodValidationResult.NoError;
             }
             finally
             {
@@ -177,22 +177,22 @@ namespace Taldarix.SonoLab.MethodManager
                 if (step is AFAStep afa)
                 {
                     // Validate that AIP isn't too high
-                    if (ParameterValidation.ValidateAIP(method.Holder, afa.PIP * afa.DF / 100, AIP_TAGNAME) == ParameterValidationResult.BadParameterValue) return true;
+                    if (ParameterValidation.ValidateAIP(method.Holder, afa.PIP * afa.DF / 100, AIP_TAGNAME) == ParameterValidationResult.Failure) return true;
 
                     // Validate that PIP isn't too high
-                    if (ParameterValidation.ValidatePIP(method.Holder, afa.PIP, PIP_TAGNAME) == ParameterValidationResult.BadParameterValue) return true;
+                    if (ParameterValidation.ValidatePIP(method.Holder, afa.PIP, PIP_TAGNAME) == ParameterValidationResult.Failure) return true;
                 }
 
                 if (step is ProcessStep process)
                 {
                     // Validate that ADither is compatible with plate type
-                    if (ParameterValidation.ValidateDither(method.Holder, process.ADitherRadius, A_DITHER_TAGNAME) == ParameterValidationResult.BadParameterValue) return true;
+                    if (ParameterValidation.ValidateDither(method.Holder, process.ADitherRadius, A_DITHER_TAGNAME) == ParameterValidationResult.Failure) return true;
 
                     // Validate that BDither is compatible with plate type
-                    if (ParameterValidation.ValidateDither(method.Holder, process.BDitherRadius, B_DITHER_TAGNAME) == ParameterValidationResult.BadParameterValue) return true;
+                    if (ParameterValidation.ValidateDither(method.Holder, process.BDitherRadius, B_DITHER_TAGNAME) == ParameterValidationResult.Failure) return true;
 
                     // Validate that CDither is compatible with plate type
-                    if (ParameterValidation.ValidateDither(method.Holder, process.CDitherRadius, C_DITHER_TAGNAME) == ParameterValidationResult.BadParameterValue) return true;
+                    if (ParameterValidation.ValidateDither(method.Holder, process.CDitherRadius, C_DITHER_TAGNAME) == ParameterValidationResult.Failure) return true;
 
                     // Confirm that process step is not empty
                     if (process.SampleLocations.Count == 0) return true;
@@ -200,7 +200,7 @@ namespace Taldarix.SonoLab.MethodManager
                 else if (step is ScanStep scanStep)
                 {
                     // Validate that BDitherRadius is compatible with plate type
-                    if (ParameterValidation.ValidateDither(method.Holder, scanStep.BDitherRadius, B_SCAN_DITHER_TAGNAME) == ParameterValidationResult.BadParameterValue) return true;
+                    if (ParameterValidation.ValidateDither(method.Holder, scanStep.BDitherRadius, B_SCAN_DITHER_TAGNAME) == ParameterValidationResult.Failure) return true;
                 }
                 else if (step is RepeatStep repeat)
                 {
@@ -216,9 +216,9 @@ namespace Taldarix.SonoLab.MethodManager
         {
             var tempSetpoint = method.TempSetpoint;
 
-            if (ParameterValidation.ValidateMinTemp(method.MinRunningTemp, tempSetpoint) == ParameterValidationResult.BadParameterValue) return false;
+            if (ParameterValidation.ValidateMinTemp(method.MinRunningTemp, tempSetpoint) == ParameterValidationResult.Failure) return false;
 
-            if (ParameterValidation.ValidateMaxTemp(method.MaxRunningTemp, tempSetpoint) == ParameterValidationResult.BadParameterValue) return false;
+            if (ParameterValidation.ValidateMaxTemp(method.MaxRunningTemp, tempSetpoint) == ParameterValidationResult.Failure) return false;
 
             return true;
         }
@@ -236,26 +236,26 @@ namespace Taldarix.SonoLab.MethodManager
                     UpdateMaxValueProperties(plate);
 
                     // Make sure the signature is valid
-                    if (!ValidatePlateSignature(plate)) return MethodValidationResult.PlateSignatureIsIncorrectOrBlank;
+                    if (!ValidatePlateSignature(plate)) return MethodValidationResult.InvalidPlateSignature;
 
                     // Check if the plate was expired
                     if (plate.IsExpired())
                     {
-                        return MethodValidationResult.ExpiredHolderType;
+                        return MethodValidationResult.ExpiredPlateFile;
                     }
 
                     if (!InstrumentTypeHelper.IsCompatiblePlateFamily(plate.InstrumentPlateFamily))
-                        return MethodValidationResult.InstrumentPlateFamilyMismatch;
+                        return MethodValidationResult.IncompatiblePlateInstrumentFamily;
 
-                    if (!ValidatePlateProperties(plate)) return MethodValidationResult.PlateParameterValidationError;
+                    if (!ValidatePlateProperties(plate)) return MethodValidationResult.BadPlateParameters;
 
-                    if (!ValidateNetRFIDPosition(plate)) return MethodValidationResult.OutOfRangePosition;
+                    if (!ValidateNetRFIDPosition(plate)) return MethodValidationResult.InvalidMethodPositions;
 
-                    if (!ValidatePlateSource(plate)) return MethodValidationResult.ManPlateIsNotAllowed;
+                    if (!ValidatePlateSource(plate)) return MethodValidationResult.InvalidPlateDefinitionSource;
 
                     if (!ValidatePlateWaterLevels(plate))
                     {
-                        return MethodValidationResult.InvalidWaterLevel;
+                        return MethodValidationResult.InvalidPlateWaterLevel;
                     }
                 }
 
@@ -263,9 +263,9 @@ namespace Taldarix.SonoLab.MethodManager
                 var handheldRFIDManager = GetHandheldRfidManager();
 
                 var result = ValidateRFIDScanLevel(plate, handheldRFIDManager.HandheldRFID_Detected, handheldRFIDManager.UsingHandheld, handheldRFIDManager.HandheldRFID_Captured, handheldRFIDManager.HandheldRFID_Available);
-                if (result != MethodValidationResult.Success) return result;
+                if (result != MethodValidationResult.NoError) return result;
 
-                return MethodValidationResult.Success;
+                return MethodValidationResult.NoError;
             }
             finally
             {
@@ -358,7 +358,7 @@ namespace Taldarix.SonoLab.MethodManager
 
                 // Validate property value
                 var value = property.GetValue(obj, null);
-                if (ParameterValidation.Validate(tagName, value) == ParameterValidationResult.BadParameterValue) return false;
+                if (ParameterValidation.Validate(tagName, value) == ParameterValidationResult.Failure) return false;
             }
 
             return true;
@@ -382,7 +382,7 @@ namespace Taldarix.SonoLab.MethodManager
 
                 // Validate property value
                 var value = property.GetValue(plate, null);
-                if (ParameterValidation.Validate(tagName, value) == ParameterValidationResult.BadParameterValue)
+                if (ParameterValidation.Validate(tagName, value) == ParameterValidationResult.Failure)
                 {
                     var paramName = property.Name;
                     badParameters.Add(new BadParameter(paramName, tagName, value));
@@ -446,7 +446,7 @@ namespace Taldarix.SonoLab.MethodManager
         {
             if (InstrumentConfiguration.Instrument.UsesPlates())
             {
-                if (plate == null) return MethodValidationResult.UnknownHolderType;
+                if (plate == null) return MethodValidationResult.UnknownPlateFileError;
 
                 if (plate.RequiresIPValidation && plate.RFIDScanLevel.RequiresHandheld())
                 {
@@ -455,31 +455,31 @@ namespace Taldarix.SonoLab.MethodManager
                     {
                         if (InstrumentConfiguration.IsClusterInstrument)
                         {
-                            if (HandheldScanningStateExtensionMethods.IsTagScanningComplete(_handheldRfidManager.State)) return MethodValidationResult.Success;
+                            if (HandheldScanningStateExtensionMethods.IsTagScanningComplete(_handheldRfidManager.State)) return MethodValidationResult.NoError;
 
-                            if (!handheldAvailable) return MethodValidationResult.HandheldNotAvailable;
+                            if (!handheldAvailable) return MethodValidationResult.MethodRequiresHandheldRFID_NotAvailable;
 
-                            if (!handheldCaptured) return MethodValidationResult.HandheldNotCaptured;
+                            if (!handheldCaptured) return MethodValidationResult.MethodRequiresHandheldRFID_NotCaptured;
 
                             // If the reader was not able to detect the RFID tag on the plate, fail validation.
-                            if (!handheldDetected) return MethodValidationResult.HandheldTagNotDetected;
+                            if (!handheldDetected) return MethodValidationResult.MethodRequiresHandheldRFID;
                         }
                         else
                         {
                             // If the reader detected the RFID tag on the plate, and handheld RFID is enabled for this plate, pass validation.
-                            if (handheldDetected & handheldEnabled) return MethodValidationResult.Success;
+                            if (handheldDetected & handheldEnabled) return MethodValidationResult.NoError;
 
                             // The reader couldn't detect the RFID tag on the plate, but handheld RFID is enabled for this plate, 
                             // so allow the user to connect the RFID cable and re-populate the Method Properties screen to trigger re-validation.
-                            return MethodValidationResult.HandheldTagNotDetected;
+                            return MethodValidationResult.MethodRequiresHandheldRFID;
                         }
                     }
                     else
-                        return MethodValidationResult.HandheldTagNotDetected;
+                        return MethodValidationResult.MethodRequiresHandheldRFID;
                 }
             }
 
-            return MethodValidationResult.Success;
+            return MethodValidationResult.NoError;
         }
     }
 }

@@ -68,7 +68,7 @@ namespace Taldarix.SonoLab.MethodManager
 
                         if (currentMethod == null)
                         {
-                            LastEvalResult = MethodWillNotRunReason.MethodCanRun;
+                            LastEvalResult = MethodWillNotRunReason.MethodWillRun;
                             return LastEvalResult;
                         }
 
@@ -98,7 +98,7 @@ namespace Taldarix.SonoLab.MethodManager
                             case StatusCode.NicletIsBroken:
                             case StatusCode.NicletsExpected:
                             case StatusCode.EmptySoftWells:
-                                LastEvalResult = MethodWillNotRunReason.MethodWontRun;
+                                LastEvalResult = MethodWillNotRunReason.OtherParsingProblem;
                                 return LastEvalResult;
                         }
 
@@ -114,8 +114,8 @@ namespace Taldarix.SonoLab.MethodManager
                             if (treatedPositions.Count == 0)
                             {
                                 LastEvalResult = restrictedStateIsImpossible
-                                    ? MethodWillNotRunReason.RestrictedStateImpossibleAndNoPositionsToTreat
-                                    : MethodWillNotRunReason.NoPositionsToTreat;
+                                    ? MethodWillNotRunReason.AllPositionsEliminatedByCombinationOfPositionRestrictionsAndSkippedTags
+                                    : MethodWillNotRunReason.AllPositionsEliminatedSolelyBySkippedTags;
                                 return LastEvalResult;
                             }
                         }
@@ -124,35 +124,35 @@ namespace Taldarix.SonoLab.MethodManager
                         if (parseResult == null)
                         {
                             MethodValidationResult validationResult = currentMethod.MethodValidationResult;
-                            if (validationResult == MethodValidationResult.MethodUsesObsoleteStageDevice)
+                            if (validationResult == MethodValidationResult.InvalidMethodFile)
                             {
                                 LastEvalResult = MethodWillNotRunReason.MethodWithObsoleteDevicesNotSupported;
                                 return LastEvalResult;
                             }
-                            if (validationResult == MethodValidationResult.MethodCannotBeLoaded)
+                            if (validationResult == MethodValidationResult.CannotLoadMethodFile)
                             {
                                 LastEvalResult = MethodWillNotRunReason.MethodWithBadFormatNotSupported;
                                 return LastEvalResult;
                             }
 
-                            LastEvalResult = MethodWillNotRunReason.MethodWontRun;
+                            LastEvalResult = MethodWillNotRunReason.OtherParsingProblem;
                             return LastEvalResult;
                         }
 
                         // Can only check for micertube scans if the instrument uses plates
                         if (InstrumentConfiguration.Instrument.UsesPlates() && parseResult.ProcessScanCount == 0)
                         {
-                            LastEvalResult = MethodWillNotRunReason.NoMicrotubesDetected;
+                            LastEvalResult = MethodWillNotRunReason.AllScanStepsEliminatedBySkippingTags;
                             return LastEvalResult;
                         }
 
                         if (restrictedStateIsImpossible | positionsWereSkipped)
                         {
-                            LastEvalResult = MethodWillNotRunReason.MethodWillRunButEncounteredError;
+                            LastEvalResult = MethodWillNotRunReason.MethodWillRunButSomePositionsUntreated;
                             return LastEvalResult;
                         }
 
-                        LastEvalResult = MethodWillNotRunReason.MethodCanRun;
+                        LastEvalResult = MethodWillNotRunReason.MethodWillRun;
                         return LastEvalResult;
                     }
                 },

@@ -11,7 +11,7 @@ namespace Taldarix.SonoLab.MethodManager
     {
         private readonly ILogger _logger = LoggerManager.GetLogger();
         private List<INiblet> _niblets;
-        private HolderPosition _lastPosition = HolderPosition.Position_96;
+        private HolderPosition _lastPosition = HolderPosition.H12;
         private ProcessNiblet _lastProcessNiblet = null;
         private DitherNiblet _lastDitherNiblet = null;
         private float _secondsAtLastPosition = 0;
@@ -39,13 +39,13 @@ namespace Taldarix.SonoLab.MethodManager
                 case ProcessNiblet processNiblet:
                     _lastProcessNiblet = processNiblet;
                     _lastDitherNiblet = null;
-                    _lastPosition = HolderPosition.Position_96;
+                    _lastPosition = HolderPosition.H12;
                     _secondsAtLastPosition = 0;
                     break;
                 case EndProcessNiblet _:
                     _lastDitherNiblet = null;
                     _lastProcessNiblet = null;
-                    _lastPosition = HolderPosition.Position_96;
+                    _lastPosition = HolderPosition.H12;
                     _secondsAtLastPosition = 0;
                     break;
                 case TreatmentNiblet nibletTreatment:

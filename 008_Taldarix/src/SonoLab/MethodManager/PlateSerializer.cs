@@ -86,7 +86,7 @@ namespace Taldarix.SonoLab.MethodManager
             catch
             {
                 plate = null;
-                return MethodValidationResult.CorruptFile;
+                return MethodValidationResult.InvalidPlateFile;
             }
 
             CheckPlateSoftwareVersionArg version = new CheckPlateSoftwareVersionArg();
@@ -100,7 +100,7 @@ namespace Taldarix.SonoLab.MethodManager
             {
                 // Plates with signatures (formats lower than v4.0) are those considered regular/predefined plates, and do not have multipartsignatures.
                 if (String.IsNullOrEmpty(plate.Signature) || (PlateSigner.TryGetVersionNumber(plate, out float plateVersion) && plateVersion < V4_VERSION))
-                    return MethodValidationResult.IncompatibleFile;
+                    return MethodValidationResult.UnknownPlateFileVersion;
             }
 
             // Set updated properties
@@ -110,7 +110,7 @@ namespace Taldarix.SonoLab.MethodManager
                 EnsureStripsHaveOneColumn(plate);
             }
 
-            return MethodValidationResult.Valid;
+            return MethodValidationResult.NoError;
         }
 
         public MethodValidationResult Deserialize(string plateText, out Plate plate, bool updateProperties = true)
@@ -130,11 +130,11 @@ namespace Taldarix.SonoLab.MethodManager
             if (!File.Exists(filePath))
             {
                 plate = null;
-                return MethodValidationResult.PathNotFound;
+                return MethodValidationResult.MissingPlateFile;
             }
 
             Plate innerPlate = null;
-            var result = MethodValidationResult.CorruptFile;
+            var result = MethodValidationResult.InvalidPlateFile;
             Retryer.DoWithRetries("Create StreamReader", () =>
             {
                 using (StreamReader reader = new StreamReader(filePath))
@@ -163,7 +163,7 @@ namespace Taldarix.SonoLab.MethodManager
             }
             catch (Exception ex)
             {
-                throw new SonoLabMethodValidationException(MethodValidationResult.CorruptFile, ex);
+                throw new SonoLabMethodValidationException(MethodValidationResult.InvalidPlateFile, ex);
             }
 
             if (updateVersion)

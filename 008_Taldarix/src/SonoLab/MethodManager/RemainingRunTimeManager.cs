@@ -116,7 +116,7 @@ namespace Taldarix.SonoLab.MethodManager
                     ResetCountdown();
                     SetRemainingRunTime(_currentMethodRunTime);
 
-                }, _logger, null, LogAction.Show, false);
+                }, _logger, null, LogAction.Error, false);
             }, "RemainingRuntimeManager.HandleCurrentMethodChanged", _logger);
         }
 
@@ -125,7 +125,7 @@ namespace Taldarix.SonoLab.MethodManager
             ExceptionHandler.ExecuteAndLogException(() =>
             {
                 // Take the RFID estimate away if the RFID scan has completed
-                if (_previousMethodState == MethodState.RfidScan && !_rfidScanned)
+                if (_previousMethodState == MethodState.RFIDScanning && !_rfidScanned)
                 {
                     _rfidScanned = true;
 
@@ -136,7 +136,7 @@ namespace Taldarix.SonoLab.MethodManager
                     SetRemainingRunTime(_remainingRunTimeExcludingCurrentAction - _currentActionRunTime);
                 }
                 // Take the MoveToStart estimate away if the MoveToStart scan has completed
-                else if (_previousMethodState == MethodState.MoveToStart && !_movedToStartPosition)
+                else if (_previousMethodState == MethodState.MovingToFirstPosition && !_movedToStartPosition)
                 {
                     _movedToStartPosition = true;
 
@@ -148,7 +148,7 @@ namespace Taldarix.SonoLab.MethodManager
                 }
 
                 //// Method began
-                if (methodState == MethodState.Initializing)
+                if (methodState == MethodState.Starting)
                 {
                     _rfidScanned = false;
                     _movedToStartPosition = false;
@@ -187,7 +187,7 @@ namespace Taldarix.SonoLab.MethodManager
                 }
 
                 //// Method unpaused/ing - start countdown
-                else if (methodState == MethodState.Executing)
+                else if (methodState == MethodState.Running)
                 {
                     // Re-calculate runtime in case sample locations changed
                     if (!_methodIsRunning)
@@ -207,7 +207,7 @@ namespace Taldarix.SonoLab.MethodManager
                 }
 
                 // Begin RFID scan
-                else if (methodState == MethodState.RfidScan && (!_rfidScanned))
+                else if (methodState == MethodState.RFIDScanning && (!_rfidScanned))
                 {
                     if (_method.IsIPValidationRequired())
                     {
@@ -221,7 +221,7 @@ namespace Taldarix.SonoLab.MethodManager
                 }
 
                 // Begin Move To Start
-                else if (methodState == MethodState.MoveToStart && (!_movedToStartPosition))
+                else if (methodState == MethodState.MovingToFirstPosition && (!_movedToStartPosition))
                 {
                     _currentActionRunTime = InstrumentConfiguration.Method_MoveToStartTimeEstimate;
 
@@ -233,7 +233,7 @@ namespace Taldarix.SonoLab.MethodManager
 
                 _previousMethodState = methodState;
 
-            }, _logger, null, LogAction.Show, false);
+            }, _logger, null, LogAction.Error, false);
         }
 
         private void TimerCallback(object state)
@@ -249,7 +249,7 @@ namespace Taldarix.SonoLab.MethodManager
                     }
                 }
                 
-            }, _logger, null, LogAction.Show, false);
+            }, _logger, null, LogAction.Error, false);
         }
 
         private void HandleBeginNiblet(INiblet niblet)
@@ -300,7 +300,7 @@ namespace Taldarix.SonoLab.MethodManager
                         break;
                 }
 
-            }, _logger, null, LogAction.Show, false);
+            }, _logger, null, LogAction.Error, false);
         }
 
         private void HandleEndNiblet(INiblet niblet)
@@ -321,7 +321,7 @@ namespace Taldarix.SonoLab.MethodManager
                     _countdownStopwatch.Reset();
                 }
 
-            }, _logger, null, LogAction.Show, false);
+            }, _logger, null, LogAction.Error, false);
         }
 
         private void SetRemainingRunTime(long remainingRunTime)

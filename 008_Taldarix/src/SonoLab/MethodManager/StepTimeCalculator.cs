@@ -233,7 +233,7 @@ namespace Taldarix.SonoLab.MethodManager
             long runTime = (long)((distance / step.Speed + InstrumentConfiguration.Taldarix_ScanOverhead) * 1000 +
                 moveToStartTime);
             _previousCoord = end;
-            if (step.ScanDirection == ScanDirection.OSCILLATING)
+            if (step.ScanDirection == ScanDirection.Alternate)
             {
                 _scanDirectionIsForward = !_scanDirectionIsForward;
             }

@@ -41,13 +41,13 @@ namespace Taldarix.SonoLab.Motion
                 try
                 {
                     _instrument.EstablishHome(false);
-                    breachHappened = _instrument.LastMoveResult == MoveResult.LightCurtainBreachedDuringMove;
+                    breachHappened = _instrument.LastMoveResult == MoveResult.LightCurtainBreachStoppedMove;
                 }
-                catch (SonoLabMotionException e) when (e.MotionControllerError == MotionErrorType.UserCancelled)
+                catch (SonoLabMotionException e) when (e.MotionControllerError == MotionErrorType.UserTerminated)
                 {
                     breachHappened = true;
                 }
-                userCancelled = _instrument.LastMoveResult == MoveResult.UserCancelled;
+                userCancelled = _instrument.LastMoveResult == MoveResult.MoveStoppedManually;
                 if (breachHappened)
                 {
                     StaticDialogBoxManager.ShowMessageNonModal("Motion Interrupted by Light Curtain Breach", "Unable to Home");
@@ -57,7 +57,7 @@ namespace Taldarix.SonoLab.Motion
                 {
                     StaticDialogBoxManager.ShowMessage("Move has been aborted", "Stop Pressed");
                 }
-            }, _logger, "Exception while homing instrument.", LogAction.LogOnlyWithoutUserAction, ExceptionHandler.DontDisplayUserCancelledMotion, true));
+            }, _logger, "Exception while homing instrument.", LogAction.Error, ExceptionHandler.DontDisplayUserCancelledMotion, true));
 
         }
 
@@ -77,14 +77,14 @@ namespace Taldarix.SonoLab.Motion
                     {
                         _instrument.ExecuteMotion(
                             () => _instrument.MoveTo(location, "<none>"));
-                        breachHappened = _instrument.LastMoveResult == MoveResult.LightCurtainBreachedDuringMove;
+                        breachHappened = _instrument.LastMoveResult == MoveResult.LightCurtainBreachStoppedMove;
                     });
                 }
-                catch (SonoLabMotionException e) when (e.MotionControllerError == MotionErrorType.UserCancelled)
+                catch (SonoLabMotionException e) when (e.MotionControllerError == MotionErrorType.UserTerminated)
                 {
                     breachHappened = true;
                 }
-                userCancelled = _instrument.LastMoveResult == MoveResult.UserCancelled;
+                userCancelled = _instrument.LastMoveResult == MoveResult.MoveStoppedManually;
 
                 if (breachHappened)
                 {
@@ -95,7 +95,7 @@ namespace Taldarix.SonoLab.Motion
                 {
                     StaticDialogBoxManager.ShowMessage("Move has been aborted", "Stop Pressed");
                 }
-            }, _logger, caption, LogAction.LogOnlyWithoutUserAction, ExceptionHandler.DontDisplayUserCancelledMotion, true));
+            }, _logger, caption, LogAction.Error, ExceptionHandler.DontDisplayUserCancelledMotion, true));
         }
 
         public void CoverControl(bool open, ActivityOrigin activityOrigin)
@@ -105,7 +105,7 @@ namespace Taldarix.SonoLab.Motion
             ActivityType activityType = open ? ActivityType.OpenCover : ActivityType.CloseCover;
             CurrentActivityManager.BeginActivityAsync(activityType, activityOrigin, () =>
             _sonoLabExceptionHandler.ExecuteLogAndDisplayException(() => 
-            _instrument.ExecuteMotion(() => _instrument.CoverOpen = open), _logger, $"Exception while controlling cover open={open}.", LogAction.LogOnlyWithoutUserAction, ExceptionHandler.DontDisplayUserCancelledMotion, true));
+            _instrument.ExecuteMotion(() => _instrument.CoverOpen = open), _logger, $"Exception while controlling cover open={open}.", LogAction.Error, ExceptionHandler.DontDisplayUserCancelledMotion, true));
         }
 
         public void Stop()
@@ -120,7 +120,7 @@ namespace Taldarix.SonoLab.Motion
                     CurrentActivityManager.AbortActivity();
                     CurrentActivityManager.WaitUntilActivityEnds();
                 }
-            }, _logger, "Exception while stopping motion.", LogAction.LogOnlyWithoutUserAction, ExceptionHandler.DontDisplayUserCancelledMotion);
+            }, _logger, "Exception while stopping motion.", LogAction.Error, ExceptionHandler.DontDisplayUserCancelledMotion);
         }
 
         private void HandleActivityStateChanged(ActivityState state)
@@ -162,17 +162,17 @@ namespace Taldarix.SonoLab.Motion
         {
             switch (CurrentActivityManager.CurrentActivity.Type)
             {
-                case ActivityType.MoveToLoadPosition:
+                case ActivityType.MoveToLoad:
                     return "Moving to Load Position";
-                case ActivityType.MoveToStartPosition:
+                case ActivityType.MoveToStart:
                     return "Moving to Start Position";
-                case ActivityType.MoveToScanPosition:
+                case ActivityType.MoveToRFID:
                     return "Moving to RFID Scan Position";
-                case ActivityType.MoveToServicePosition:
+                case ActivityType.MoveToService:
                     return "Moving to Service Position";
-                case ActivityType.MoveToCenterPosition:
+                case ActivityType.MoveToCenter:
                     return "Moving to Center Position";
-                case ActivityType.MoveToWaterAdjustPosition:
+                case ActivityType.MoveToWaterAdjust:
                     return "Moving to Water Adjust Position";
                 case ActivityType.OpenCover:
                     return "Opening Cover";

@@ -77,7 +77,7 @@ namespace Taldarix.SonoLab.Scheduler
 
             if (!InstrumentConfiguration.PeriodicTaskRunner_IsEnabled)
                 return;
-            if (!InstrumentConfiguration.Schedule_IsSupported && InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.DualSyringe)
+            if (!InstrumentConfiguration.Schedule_IsSupported && InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.TemperatureOnly)
                 return;
 
             _periodicFillStopwatch = new Stopwatch();
@@ -130,7 +130,7 @@ namespace Taldarix.SonoLab.Scheduler
             }
 
             // if we are filling from a drained bath, consider it to be drained until we arrive above min water level
-            if ((waterFlowState == WaterFlowState.Done || waterFlowState == WaterFlowState.Unknown) && _previousWaterFlowState == WaterFlowState.Draining)
+            if ((waterFlowState == WaterFlowState.Off || waterFlowState == WaterFlowState.Unknown) && _previousWaterFlowState == WaterFlowState.Draining)
             {
                 _bathWasDrained = true;
             }
@@ -295,7 +295,7 @@ namespace Taldarix.SonoLab.Scheduler
 
                 if (InstrumentConfiguration.Schedule_HomeUponReady)
                 {
-                    BeginActivity(ActivityType.MethodPreparation, () =>
+                    BeginActivity(ActivityType.ScheduleReady, () =>
                     {
                         _logger.Info("Applying Schedule Ready setting: homing the instrument");
                         _instrument.EstablishHome(true);
@@ -306,16 +306,16 @@ namespace Taldarix.SonoLab.Scheduler
                     return false;
 
                 // periodic tasks are a form of automatic execution, not at the user's behest
-                BeginActivity(ActivityType.MethodPreparation, () =>
+                BeginActivity(ActivityType.ScheduleReady, () =>
                 {
                     _logger.Info($"Applying Schedule Ready setting: setting method to {scheduleSetting.MethodName}");
-                    _currentMethodManager.SetCurrentMethodName(scheduleSetting.MethodName, ActionSource.PeriodicTaskRunner);
+                    _currentMethodManager.SetCurrentMethodName(scheduleSetting.MethodName, ActionSource.Schedule);
                 });
 
                 if (ExitIfInterrupted(actionName))
                     return false;
 
-                BeginActivity(ActivityType.MethodPreparation, () =>
+                BeginActivity(ActivityType.ScheduleReady, () =>
                 {
                     _logger.Info("Applying Schedule Ready setting: SetMinimumWaterLevel");
                     _instrument.SetMinimumWaterLevel(_currentMethodManager.CurrentHolder, true);
@@ -325,7 +325,7 @@ namespace Taldarix.SonoLab.Scheduler
                 if (ExitIfInterrupted(actionName))
                     return false;
 
-                BeginActivity(ActivityType.MethodPreparation, () =>
+                BeginActivity(ActivityType.ScheduleReady, () =>
                 {
                     _logger.Info("Applying Schedule Ready setting: PrepareWaterControl");
                     _instrument.PrepareWaterControl(controlTemperature: true);
@@ -348,7 +348,7 @@ namespace Taldarix.SonoLab.Scheduler
                 if (ExitIfInterrupted(actionName))
                     return false;
 
-                BeginActivity(ActivityType.MethodPreparation, () =>
+                BeginActivity(ActivityType.ScheduleReady, () =>
                 {
                     _logger.Info("Applying Schedule Ready setting: turning on temperature control");
                     _instrument.TemperatureControlOn = true;
@@ -381,15 +381,15 @@ namespace Taldarix.SonoLab.Scheduler
                 _logger.Info("Applying Off schedule setting");
                 _messageManager.ShowMessage(SCHEDULE_OFF_MESSAGE);
 
-                BeginActivity(ActivityType.MethodTermination, () =>
+                BeginActivity(ActivityType.ScheduleOff, () =>
                 {
-                    _currentMethodManager.SetCurrentMethodName(null, ActionSource.PeriodicTaskRunner);
+                    _currentMethodManager.SetCurrentMethodName(null, ActionSource.Schedule);
                 });
 
                 if (ExitIfInterrupted(actionName))
                     return;
 
-                BeginActivity(ActivityType.MethodTermination, () =>
+                BeginActivity(ActivityType.ScheduleOff, () =>
                 {
                     _instrument.TemperatureControlOn = false;
                 });
@@ -401,7 +401,7 @@ namespace Taldarix.SonoLab.Scheduler
 
                 if (InstrumentConfiguration.Schedule_MoveToServiceUponOff)
                 {
-                    BeginActivity(ActivityType.MethodTermination, () =>
+                    BeginActivity(ActivityType.ScheduleOff, () =>
                     {
                         _instrument.ExecuteMotion(() => _instrument.MoveTo(InstrumentLocation.Service, "<none>"));
                     });
@@ -430,7 +430,7 @@ namespace Taldarix.SonoLab.Scheduler
                     return false;
                 }
             }
-            catch (SonoLabMotionException ex) when (ex.MotionControllerError == MotionErrorType.MotionTerminated)
+            catch (SonoLabMotionException ex) when (ex.MotionControllerError == MotionErrorType.UserTerminated)
             {
                 _logger.Info("Periodic Fill: motion was user terminated");
             }
@@ -456,14 +456,14 @@ namespace Taldarix.SonoLab.Scheduler
                     return true; ;
 
                 _logger.Info("Periodic Fill: WaterControlCommands.AdjustWaterLevel");
-                _waterControlCommands.AdjustWaterLevel(ActivityOrigin.PeriodicTaskRunner, _currentMethodManager.CurrentHolder);
+                _waterControlCommands.AdjustWaterLevel(ActivityOrigin.Automatic, _currentMethodManager.CurrentHolder);
 
                 if (ExitIfInterrupted(actionName))
                     return true;
 
                 // turn degas and/or water temp control on accordingly
                 // (may ignore degas) because degas won't have had time to ready before continuing action
-                BeginActivity(ActivityType.Periodic, () =>
+                BeginActivity(ActivityType.PeriodicFill, () =>
                 {
                     _logger.Info("Periodic Fill: PrepareWaterControl");
                     _instrument.PrepareWaterControl(controlTemperature: false);
@@ -477,7 +477,7 @@ namespace Taldarix.SonoLab.Scheduler
                     if (ExitIfInterrupted(actionName))
                         return true;
 
-                    BeginActivity(ActivityType.Periodic, () =>
+                    BeginActivity(ActivityType.PeriodicFill, () =>
                     {
                         _logger.Info($"Periodic Fill: Restoring previous position before Periodic Fill [{restorePosition}]");
                         _instrument.MoveAbsolute(restorePosition, false, true);
@@ -586,7 +586,7 @@ namespace Taldarix.SonoLab.Scheduler
                     _logger.Info(DRAIN_MESSAGE);
                     _messageManager.ShowMessage(DRAIN_MESSAGE);
 
-                    BeginActivity(ActivityType.Unknown, () =>
+                    BeginActivity(ActivityType.None, () =>
                     {
                         _instrument.DrainBath();
                         _bathWasDrained = true;
@@ -616,7 +616,7 @@ namespace Taldarix.SonoLab.Scheduler
                     if (InstrumentConfiguration.Water_AutoFillIsSupported
                         && !_scheduleRepository.PeriodicFillIsEnabled
                         && !_instrumentStatus.InMotion
-                        && (_instrumentStatus.WaterFlowStatus == WaterFlowState.Done || _instrumentStatus.WaterFlowStatus == WaterFlowState.Idle) // don't drain if we are filling or draining
+                        && (_instrumentStatus.WaterFlowStatus == WaterFlowState.Off || _instrumentStatus.WaterFlowStatus == WaterFlowState.Off) // don't drain if we are filling or draining
                         && _instrumentStatus.CurrentWaterLevel < InstrumentConfiguration.Water_LevelMin
                         && !_bathWasDrained // don't drain twice in a row
                         && _systemStatusManager.InstrumentStatus != OkWarningError.Error
@@ -633,7 +633,7 @@ namespace Taldarix.SonoLab.Scheduler
 
         void BeginActivity(ActivityType activityType, Action action)
         {
-            CurrentActivityManager.BeginActivity(activityType, ActivityOrigin.PeriodicTaskRunner, () =>
+            CurrentActivityManager.BeginActivity(activityType, ActivityOrigin.Automatic, () =>
             {
                 _activityWasAborted = false;
                 _activity = CurrentActivityManager.CurrentActivity;

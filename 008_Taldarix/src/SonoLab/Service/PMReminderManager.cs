@@ -77,7 +77,7 @@ namespace Taldarix.SonoLab.Service
 
                     previousReminderDate = weeklyReminderDate;
                 }
-            }, _logger, "SonoLab Error", LogAction.LogOnlyWithoutUserAction);
+            }, _logger, "SonoLab Error", LogAction.Error);
         }
 
         // Displays a PM reminder. The content and style depends if this is the first or a follow-up reminder.
