@@ -81,12 +81,12 @@ namespace Taldarix.SonoLab
                 {
                     _logger.Info("Using MotionControllerEmulator and MotionCommunicatorEmulator");
                     _container.RegisterType<IMotionCommunicator, MotionCommunicatorEmulator>(new ContainerControlledLifetimeManager());
-                    _container.RegisterType<IMotionController, MotionControllerEmulator>(new ContainerControlledLifetimeManager());
+                    // not yet joined: _container.RegisterType<IMotionController, MotionControllerEmulator>(new ContainerControlledLifetimeManager());
                 }
                 else
                 {
-                    _container.RegisterType<IMotionCommunicator, MotionCommunicator>(new ContainerControlledLifetimeManager());
-                    _container.RegisterType<IMotionController, MotionController.MotionController>(new ContainerControlledLifetimeManager());
+                    // not yet joined: _container.RegisterType<IMotionCommunicator, MotionCommunicator>(new ContainerControlledLifetimeManager());
+                    // not yet joined: _container.RegisterType<IMotionController, MotionController.MotionController>(new ContainerControlledLifetimeManager());
                 }
             }
 
@@ -99,7 +99,7 @@ namespace Taldarix.SonoLab
             _container.RegisterType<IWaterControlHelper, WaterControlHelper>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IWaterFlowManager, WaterControl.WaterFlowManager230>(new ContainerControlledLifetimeManager());
 
-            _container.RegisterType<IMethodRunner, MethodRunner>(new ContainerControlledLifetimeManager());
+            // not yet joined: _container.RegisterType<IMethodRunner, MethodRunner>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMethodParser, MethodParser>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMethodRepository, MethodRepository>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMethodQueries, MethodQueries>(new ContainerControlledLifetimeManager());
@@ -130,7 +130,7 @@ namespace Taldarix.SonoLab
             _container.RegisterType<IHttpApiServer, HttpApiServer>(new ContainerControlledLifetimeManager());
 
             _container.RegisterType<IClusterRepository, ClusterRepository>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<IClusterManagement, ClusterManagement>(new ContainerControlledLifetimeManager());
+            // not yet joined: _container.RegisterType<IClusterManagement, ClusterManagement>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IUserRepository, UserRepository>(new ContainerControlledLifetimeManager());
             _container.RegisterType<ICurrentUserManager, CurrentUserManager>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IPermissionsManager, PermissionsManager>(new ContainerControlledLifetimeManager());

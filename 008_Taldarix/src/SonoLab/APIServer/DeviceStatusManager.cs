@@ -180,7 +180,7 @@ namespace Taldarix.SonoLab.APIServer
         deviceStatus.ActivityOrigin = CurrentActivityManager.CurrentActivity.Origin.ToString();
 
         return deviceStatus;
-        }, nameof(DeviceStatusManager) + ".GetDeviceStatus", _logger, maxAllowedMilliseconds: 10000);
+        }, nameof(DeviceStatusManager) + ".GetDeviceStatus", _logger, expectedMaxDuration: 10000);
     }
 
     private string ComputeMessages()

@@ -6,6 +6,8 @@ using Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.APIClient.Interfaces;
+using MethodState = Taldarix.Common.Interfaces.MethodState;
+using MoveResult = Taldarix.Common.Interfaces.MoveResult;
 using Taldarix.SonoLab.MethodManager;
 using Taldarix.SonoLab.Scheduler;
 using Prism.Events;
@@ -120,7 +122,7 @@ namespace Taldarix.SonoLab.APIServer
 							case RequestType.ResumeMethods:
 
 								// method is waiting for user to fill the bath or drain the bath
-								if (_instrumentStatus.CurrentMethodState == MethodState.Wait_ManualFillRequested)
+								if (_instrumentStatus.CurrentMethodState == MethodState.WaitingForManualFill)
 								{
 									var errorStatusCode = 
                                         requestType == RequestType.ResumeMethods ? StatusCode.ReplyError_ResumeMethodError :
@@ -553,7 +555,7 @@ namespace Taldarix.SonoLab.APIServer
 		            if (_methodRepository.Exists(methodName))
 		            {
 		                var validationResult = MethodValidationResult.NoError;
-		                CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.API, () => { validationResult = _currentMethodManager.SetCurrentMethodName(methodName, action: ActionSource.API); });
+		                CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.API, () => { validationResult = _currentMethodManager.SetCurrentMethodName(methodName, actionSource: ActionSource.API); });
 		                if (validationResult.IsLoadableMethod())
 		                {
 		                    reply = _replyHandler.CreateSuccessReply();
@@ -581,7 +583,7 @@ namespace Taldarix.SonoLab.APIServer
 		    Reply reply;
 		    try
 		    {
-                CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.API, () => _currentMethodManager.SetCurrentMethodName(null, action: ActionSource.API));
+                CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.API, () => _currentMethodManager.SetCurrentMethodName(null, actionSource: ActionSource.API));
     		    reply = _replyHandler.CreateSuccessReply();
     		}
             catch (Exception ex)
@@ -777,7 +779,7 @@ namespace Taldarix.SonoLab.APIServer
 				}
 				else if (position == InstrumentLocation.Start && !InstrumentConfiguration.Water_AutoFillIsSupported && _instrument.IsFillRequired)
 				{
-				    reply = _replyHandler.CreateMotionErrorReply(StatusCode.ReplyError_NeedsFill, null, null, MoveResult.NeedsFill);
+				    reply = _replyHandler.CreateMotionErrorReply(StatusCode.ReplyError_NeedsFill, null, null, MoveResult.CannotMoveToStartNotEnoughWater);
 				}
 				else
 				{

@@ -18,6 +18,7 @@ using System.Management;
 using Taldarix.Common.Helpers;
 using System.Text.RegularExpressions;
 using Unity;
+using File = System.IO.File;
 
 namespace Taldarix.SonoLab.Cluster
 {

@@ -70,7 +70,7 @@ namespace Taldarix.SonoLab.History
             var result = true;
             try
             {
-                result = _historyDataService?.LoadSummaryData(_pathToHistoryData, out _methodRunSummary, out _summaryFileName) == true;
+                result = _historyDataService?.LoadSummaryData(_pathToHistoryData, ref _methodRunSummary, ref _summaryFileName) == true;
                 if (result)
                 {
                     _treeService = new HistoryMethodTreeService(_pathToHistoryData, _methodRunSummary, this);
@@ -93,7 +93,7 @@ namespace Taldarix.SonoLab.History
 
         public bool LoadAllMeasurements()
         {
-            _measurementLoadStatus = _historyDataService?.LoadMeasurementData(_pathToHistoryData, _allMeasurements, out _measurementFileName) ?? LoadMeasurementsResult.ExceptionWhileLoading;
+            _measurementLoadStatus = _historyDataService?.LoadMeasurementData(_pathToHistoryData, _allMeasurements, ref _measurementFileName) ?? LoadMeasurementsResult.ExceptionWhileLoading;
 
             switch (_measurementLoadStatus)
             {
@@ -116,7 +116,7 @@ namespace Taldarix.SonoLab.History
 
         private bool LoadTreatmentReadings()
         {
-            var result = _historyDataService?.LoadTreatmentData(_pathToHistoryData, _treatmentReadings, out _treatmentFileName) == true;
+            var result = _historyDataService?.LoadTreatmentData(_pathToHistoryData, _treatmentReadings, ref _treatmentFileName) == true;
             DataState = (result ? HistoryDataState.FullyLoaded : HistoryDataState.MeasurementsInvalid);
 
             return result;

@@ -33,7 +33,7 @@ namespace Taldarix.SonoLab.MethodManager
             _stateLock = stateLock;
             _lastMethodLoadedRepository = lastMethodLoadedRepository;
             _instrumentStatus = instrumentStatus;
-            MethodValidationResult = MethodValidationResult.INVALID;
+            MethodValidationResult = MethodValidationResult.NoMethod;
             _eventAggregator.GetEvent<StatusHandheldRFIDConnectedChanged>().Subscribe(HandheldRFIDStatusChanged);
             _eventAggregator.GetEvent<UseHandheldRFIDSelectionChanged>().Subscribe(HandheldRFIDStatusChanged);
             _eventAggregator.GetEvent<HandheldRFIDIsSupportedChanged>().Subscribe(HandheldRFIDStatusChanged);
@@ -81,7 +81,7 @@ namespace Taldarix.SonoLab.MethodManager
                 if (methodNameIsTheSame)
                 {
                     if (newMethodName == null)
-                        return MethodValidationResult.INVALID; // no method selected
+                        return MethodValidationResult.NoMethod; // no method selected
 
                     if (savedMethod != null && !forceUpdate && _methodRepository.IsCurrent(savedMethod))
                         return MethodValidationResult; // no change
@@ -126,7 +126,7 @@ namespace Taldarix.SonoLab.MethodManager
                 }
                 else
                 {
-                    validationResult = MethodValidationResult.INVALID;
+                    validationResult = MethodValidationResult.NoMethod;
                 }
 
                 _stateLock.ExecuteLocked("CurrentMethodManager.CurrentMethodName.Set", () => {

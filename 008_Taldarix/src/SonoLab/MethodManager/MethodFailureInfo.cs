@@ -4,6 +4,7 @@ using Unity;
 using Taldarix.Common;
 using Taldarix.Common.FileSystem;
 using Taldarix.Common.Interfaces;
+using File = System.IO.File;
 
 namespace Taldarix.SonoLab.MethodManager
 {

@@ -8,6 +8,7 @@ namespace Taldarix.SonoLab.MethodManager
     using Common.Exceptions;
     using Common.Interfaces;
     using common = Common;
+    using Unity;
 
     public class MethodParser : IMethodParser
     {

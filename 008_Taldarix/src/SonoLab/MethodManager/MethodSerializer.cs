@@ -317,8 +317,8 @@ namespace Taldarix.SonoLab.MethodManager
     {
       var oldMinTempResumeValue = method.MinTempResumeValue;
       var oldMaxTempResumeValue = method.MaxTempResumeValue;
-      method.MinTempResumeValue = method.MinTempResumeValue.CoerceToRange(method.MinRunningTemp, method.TempSetpoint - MIN_RESUME_TEMP_OFFSET, true);
-      method.MaxTempResumeValue = method.MaxTempResumeValue.CoerceToRange(method.TempSetpoint + MIN_RESUME_TEMP_OFFSET, method.MaxRunningTemp, true);
+      method.MinTempResumeValue = NumberHelpers.CoerceToRange(method.MinTempResumeValue, method.MinRunningTemp, method.TempSetpoint - MIN_RESUME_TEMP_OFFSET, true);
+      method.MaxTempResumeValue = NumberHelpers.CoerceToRange(method.MaxTempResumeValue, method.TempSetpoint + MIN_RESUME_TEMP_OFFSET, method.MaxRunningTemp, true);
 
       if (method.MinTempResumeValue != oldMinTempResumeValue)
       {

@@ -7,6 +7,7 @@ using Unity;
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
+using Events = Taldarix.Common.Events;
 
 namespace Taldarix.SonoLab.MethodManager
 {

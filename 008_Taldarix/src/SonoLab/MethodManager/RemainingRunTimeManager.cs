@@ -6,6 +6,7 @@ using Taldarix.Common.Interfaces;
 using Prism.Events;
 using ILogger = Taldarix.Common.Interfaces.ILogger;
 using Timer = System.Threading.Timer;
+using Events = Taldarix.Common.Events;
 
 namespace Taldarix.SonoLab.MethodManager
 {

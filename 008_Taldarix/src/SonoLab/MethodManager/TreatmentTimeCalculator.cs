@@ -112,12 +112,12 @@ namespace Taldarix.SonoLab.MethodManager
 
         public long CalculateTreatmentTime( ITreatmentStep step )
         {
-            return step.Duration.SecondsToMilliseconds();
+            return Conversions.SecondsToMilliseconds(step.Duration);
         }
 
         public long CalculateTreatmentTime( IDelayStep step )
         {
-            return step.Duration.SecondsToMilliseconds();
+            return Conversions.SecondsToMilliseconds(step.Duration);
         }
 
         public long CalcOverheadIntroducedByMotionTiming(float speed)
