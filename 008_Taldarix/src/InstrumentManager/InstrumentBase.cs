@@ -315,7 +315,7 @@ namespace Taldarix.InstrumentManager
     {
       InstrumentType modelConfig = InstrumentTypeHelper.InstrumentModelToType(instrumentModel.ToUpper());
 
-      if (modelConfig.IsNotValidInstrument() && !InstrumentConfiguration.Taldarix_ManField_Standalone)
+      if (!modelConfig.IsValidInstrument() && !InstrumentConfiguration.Taldarix_ManField_Standalone)
       {
         throw new SonoLabAcousticException("Instrument type is not valid")
         {

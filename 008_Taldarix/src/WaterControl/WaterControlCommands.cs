@@ -441,7 +441,6 @@ namespace Taldarix.WaterControl
             {
                 case ActivityType.AdjustWaterLevel:
                 case ActivityType.FillBath:
-                case ActivityType.AdjustWaterLevel:
                 case ActivityType.FillToLoad:
                     return FILL_MESSAGE;
                 case ActivityType.Drain:

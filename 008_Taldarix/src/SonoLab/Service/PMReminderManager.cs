@@ -108,7 +108,7 @@ namespace Taldarix.SonoLab.Service
                     "Preventative Maintenance Reminder",
                     MessageBoxButton.OK,
                     MessageBoxImage.Information,
-                    applyToAllCheckboxText: "Stop showing reminders for this preventative maintenance"
+                    applyToAllText: "Stop showing reminders for this preventative maintenance"
                     );
 
                 if (applyToRemaining)

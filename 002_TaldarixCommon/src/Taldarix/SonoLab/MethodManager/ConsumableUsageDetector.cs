@@ -117,7 +117,7 @@ namespace Taldarix.SonoLab.MethodManager
                 // Don't continue, throw an exception about the usage limit being exceeded
                 var exc = new SonoLabConsumableUsageLimitExceeded(exceededPositions);
 
-                _systemFailuresInfo.AddRFIDError(SystemFailureErrorCodes.Senapps_50_TransducerUsageCountExceeded,
+                _systemFailuresInfo.AddRFIDError(SystemFailureErrorCodes.RFID_UsageLimitExeeded,
                                                  exc.Message);
 
                 throw exc;
@@ -180,7 +180,7 @@ namespace Taldarix.SonoLab.MethodManager
                 case RFIDScanLevel.Column:
                     return position1.GetColumnNumber() == position2.GetColumnNumber();
 
-                case RFIDScanLevel.Row:
+                case RFIDScanLevel.Position:
                     return position1 == position2;
 
                 default:
