@@ -29,6 +29,14 @@ namespace Taldarix.Common.Instrumentation
             item.StartExecute(expectedMaxExecute);
         }
 
+        internal static List<PendingWaitItem> GetItems()
+        {
+            lock (_lockObject)
+            {
+                return new List<PendingWaitItem>(_items);
+            }
+        }
+
         internal static void Remove(PendingWaitItem item)
         {
             lock (_lockObject)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace Taldarix.Common.Interfaces
 {
@@ -27,6 +28,7 @@ namespace Taldarix.Common.Interfaces
         string RFIDSerialNumber { get; }
         string RFIDLotNumber { get; }
         string GetMotionFirmwareVersion();
+        Task Init();
         #endregion
 
         #region Acoustic board
@@ -72,6 +74,7 @@ namespace Taldarix.Common.Interfaces
         #endregion
 
         #region Water
+        void WaitForWaterFlowNotRequestedState();
         float TempSetpoint { get; set; }
         float CurrentTemp { get; }
         bool TemperatureControlOn { get; set; }

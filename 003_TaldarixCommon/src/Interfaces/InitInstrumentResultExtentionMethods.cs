@@ -7,6 +7,12 @@ namespace Taldarix.Common.Interfaces
             return result.Result == InitInstrumentResultType.InitSuccess;
         }
 
+        public static bool InitCommunicationFailure(this InitInstrumentResult result)
+        {
+            return result.Result == InitInstrumentResultType.AcousticInitCommunicationFailure ||
+                   result.Result == InitInstrumentResultType.MotionInitCommunicationFailure;
+        }
+
         /// <summary>
         /// This method checks to see if this InitInstrumentResult indicates the
         /// software will be shutting down.  If it does, it sets the message correctly.

@@ -1245,6 +1245,11 @@ namespace Taldarix.InstrumentManager
       return _waterFlowManager.IsDrained();
     }
 
+    public void WaitForWaterFlowNotRequestedState()
+    {
+      _waterFlowManager.WaitForNotRequestedState();
+    }
+
     public bool CanChangeWaterState()
     {
       return _waterFlowManager.CanChangeState();

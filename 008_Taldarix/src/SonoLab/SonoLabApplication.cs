@@ -90,7 +90,7 @@ namespace Taldarix.SonoLab
         protected IParamOperationsManager _paramOperationsManager;
         protected IHandheldRFIDManager _handheldRFIDManager;
         protected IUnityContainer _container;
-        protected InitInstrumentResult _initResult;
+        protected InitInstrumentResult _initResult = new InitInstrumentResult();
         protected bool _launchedOnStartup;
         private bool _isRestarting;
         private bool _disconnectWhenRestarting;
@@ -398,7 +398,7 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
                             ExceptionHandler.ExecuteAndIgnoreAllExceptions(() =>
                             {
                                 //Disconnect the instrument before shutting down, to stop the status threads first
-                                _instrument?.DisconnectFromInstrument(true);
+                                _instrument?.DisconnectFromInstrument();
                             });
                         }
                         _instrument = null;
@@ -616,7 +616,7 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
             else
             {
                 // Handle init failure
-                bool shutdown = _initResult.IsShutdownRequired();
+                bool shutdown = _initResult.CheckForShutdown();
 
                 // special case for error message
                 if (_initResult.InitCommunicationFailure() && !_clusterRepository.ClusterModeOn && _clusterRepository.ClusterInstruments.Count > 0)
@@ -628,7 +628,6 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
                 bool restartInEmulationMode = false;
                 var msgIcon = _initResult.Result == InitInstrumentResultType.ReInitRequired ? MessageBoxImage.Question : MessageBoxImage.Hand;
 
-                _initResult.CalculateResultMessaging();
                 string msg = string.IsNullOrEmpty(_initResult.Message) ? EMULATION_DESCRIPTION
                     : _initResult.Message + Environment.NewLine + Environment.NewLine +
                     "SonoLab may be run in Emulation mode" + Environment.NewLine + EMULATION_DESCRIPTION;

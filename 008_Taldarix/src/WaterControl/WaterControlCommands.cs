@@ -78,7 +78,7 @@ namespace Taldarix.WaterControl
                     _waterControlHelper.WaitAfterFillFromEmpty(() => _waitInterrupted);
                     if (_waitInterrupted)
                     {
-                        _logger.Info($"Exit WaitAndFillIfWaterLevelSettled because method, water, or motion state changed, last water level={_instrumentStatus.LastWaterLevel}, current water level={_instrumentStatus.CurrentWaterLevel}");
+                        _logger.Info($"Exit WaitAndFillIfWaterLevelSettled because method, water, or motion state changed, last water level={_instrumentStatus.AverageWaterLevel}, current water level={_instrumentStatus.CurrentWaterLevel}");
                     }
                 });
 
