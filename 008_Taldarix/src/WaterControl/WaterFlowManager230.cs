@@ -275,7 +275,7 @@ namespace Taldarix.WaterControl
          //Record the current board state
          _instrumentStatus.BoardErrors = _acoustic230Controller.GetErrorsWord();
 
-         _systemFailuresInfo.Add230Error(controlWaterLevelFlags: detailedError, failureType: type, sonolabImmediateMessage: slEx.Message);
+         _systemFailuresInfo.Add230Error(detailedError, type, slEx.Message);
       }
 
       #endregion
@@ -504,7 +504,7 @@ namespace Taldarix.WaterControl
             try
             {
                _acoustic230Controller.SetWaterLevelSetpoint((float)targetLevel);
-               _acoustic230Controller.SetWaterLevelControlMode((ushort)WaterFlowMode.AdjustLevel);
+               _acoustic230Controller.SetWaterLevelControlMode((ushort)WaterLevelControlMode.AdjustLevel);
             }
             catch (Exception ex)
             {
@@ -688,7 +688,7 @@ namespace Taldarix.WaterControl
 
             try
             {
-               _acoustic230Controller.SetWaterLevelControlMode((ushort)WaterFlowMode.Drain);
+               _acoustic230Controller.SetWaterLevelControlMode((ushort)WaterLevelControlMode.Drain);
 
             }
             catch (Exception ex)

@@ -1,0 +1,26 @@
+using Taldarix.Common.Interfaces;
+
+namespace Taldarix.SonoLab
+{
+    /// <summary>
+    /// Questions 008 asks of an instrument type, answered from what Common's InstrumentTypeExtensionMethods reads off the type.
+    /// </summary>
+    public static class InstrumentTypeQuestions
+    {
+        /// <summary>
+        /// Process steps (a scan of the plate's positions) belong to the 230 electronics' methods.
+        /// </summary>
+        public static bool CanHaveProcessSteps(this InstrumentType instrumentType)
+        {
+            return instrumentType.Is230Type();
+        }
+
+        /// <summary>
+        /// An instrument that reads the plates' RFID tags runs only plates that come from Taldarix.
+        /// </summary>
+        public static bool RequiresTaldarixPlates(this InstrumentType instrumentType)
+        {
+            return instrumentType.IsInternalRFIDSupported();
+        }
+    }
+}
