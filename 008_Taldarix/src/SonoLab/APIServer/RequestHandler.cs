@@ -652,7 +652,7 @@ namespace Taldarix.SonoLab.APIServer
                 {
                     reply = _replyHandler.CreateErrorReply(StatusCode.ReplyError_ActivateHandheldReaderInvalid);
                 }
-                catch (Exception ex) when (ex.GetExceptionOrAggregateExceptionOfType<SonoLabMethodValidationException>() is SonoLabMethodValidationException validationEx)
+                catch (Exception ex) when (ExceptionHelpers.GetExceptionOrAggregateExceptionOfType<SonoLabMethodValidationException>(ex) is SonoLabMethodValidationException validationEx)
                 {
                     reply = _replyHandler.CreateErrorReply(StatusCode.ReplyError_MethodIsNotValid, validationEx.MethodValidationResult.ToDescription());
                 }
