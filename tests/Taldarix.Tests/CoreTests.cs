@@ -1,0 +1,262 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Prism.Events;
+using Taldarix.Common;
+using Taldarix.Common.Database;
+using Taldarix.Common.Events;
+using Taldarix.Common.Interfaces;
+using Taldarix.SonoLab;
+using Taldarix.SonoLab.History;
+using Taldarix.SonoLab.MethodManager;
+using Taldarix.SonoLab.Scheduler;
+using Taldarix.SonoLab.Service;
+using Unity;
+using Unity.Lifetime;
+using Xunit;
+using File = System.IO.File;
+
+// The tests of every part set the same statics (InstrumentConfiguration, SonoLabDatabase, the current folder): one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Taldarix.Tests
+{
+    /// <summary>
+    /// The 008 core (Taldarix.SonoLabCore) as its ContainerRegistrationManager wires it, in a temp folder with its own SQLite file;
+    /// the instrument and what lies behind it are recording fakes.
+    /// </summary>
+    public class CoreTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateTempSubdirectory("CoreTests").FullName;
+        private readonly string _previousFolder = Directory.GetCurrentDirectory();
+        private readonly IUnityContainer _container = new UnityContainer();
+
+        public CoreTests()
+        {
+            // Standards' folders are relative on Linux (no CommonDocuments): they land in the temp folder
+            Directory.SetCurrentDirectory(_folder);
+            SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
+            InstrumentConfiguration.Instrument = InstrumentType.R230;
+            InstrumentConfiguration.Motion_System = MotionSystem.None;
+
+            _container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            new ContainerRegistrationManager(_container).DoCompositionRoot();
+            _container.RegisterInstance(Fake<IDialogBoxManager>.Create());
+        }
+
+        public void Dispose()
+        {
+            Directory.SetCurrentDirectory(_previousFolder);
+            _container.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        private T Use<T>(T instance)
+        {
+            _container.RegisterInstance(instance, new ContainerControlledLifetimeManager());
+            return instance;
+        }
+
+        private static void WaitFor(Func<bool> condition, int milliseconds = 10000)
+        {
+            var deadline = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition() && DateTime.Now < deadline)
+                Thread.Sleep(20);
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void ScheduleRepositoryKeepsTheSavedSchedule()
+        {
+            var repository = _container.Resolve<IScheduleRepository>();
+            var monday = repository.Schedule.Settings[(int)DayOfWeek.Monday];
+            monday.ReadyEnabled = true;
+            monday.ReadyTime = new TimeSpan(7, 30, 0);
+            monday.MethodName = "Shear 500bp";
+            repository.ScheduleIsEnabled = true;
+            repository.SaveSchedule();
+
+            var reloaded = new ScheduleRepository(new KeyValueRepository(), new EventAggregator(), _container.Resolve<SonoLab.Cluster.IClusterRepository>());
+            var setting = reloaded.Schedule.Settings[(int)DayOfWeek.Monday];
+            Assert.True(reloaded.ScheduleIsEnabled);
+            Assert.True(setting.ReadyEnabled);
+            Assert.Equal(new TimeSpan(7, 30, 0), setting.ReadyTime);
+            Assert.Equal("Shear 500bp", setting.MethodName);
+            Assert.False(reloaded.Schedule.Settings[(int)DayOfWeek.Tuesday].ReadyEnabled);
+        }
+
+        [Fact]
+        public void PeriodicTaskRunnerTurnsADueScheduleReadyIntoInstrumentCalls()
+        {
+            InstrumentConfiguration.PeriodicTaskRunner_IsEnabled = true;
+            InstrumentConfiguration.PeriodicTaskRunner_Period = 100;
+            InstrumentConfiguration.Taldarix_ManField_Standalone = false;
+            InstrumentConfiguration.Schedule_IsSupported = true;
+            InstrumentConfiguration.Schedule_HomeUponReady = false;
+            InstrumentConfiguration.Schedule_WaterLevelWaitTime = TimeSpan.FromMinutes(2);
+            InstrumentConfiguration.Schedule_TemperatureWaitTime = TimeSpan.Zero;
+            InstrumentConfiguration.Schedule_DegasWaitTime = TimeSpan.FromSeconds(1);
+
+            var instrument = Fake<IInstrument>.Create();
+            Use(instrument);
+            Use(Fake<IMethodRepository>.Create()); // every method is valid
+            Use(Fake<ICurrentMethodManager>.Create());
+            var status = _container.Resolve<IInstrumentStatus>();
+            status.AcousticsConnected = true;
+            status.ConnectedToChiller = true;
+
+            var schedule = _container.Resolve<IScheduleRepository>();
+            var today = schedule.Schedule.GetCurrentScheduleSetting();
+            today.ReadyEnabled = true;
+            today.ReadyTime = TimeSpan.FromMinutes(Math.Ceiling(DateTime.Now.TimeOfDay.TotalMinutes) + 1);
+            today.MethodName = "Shear 500bp";
+            schedule.ScheduleIsEnabled = true;
+            schedule.SaveSchedule();
+
+            var runner = _container.Resolve<IPeriodicTaskRunner>();
+            runner.Run(true);
+            var calls = ((Fake<IInstrument>)(object)instrument).Calls;
+            WaitFor(() => calls.Contains("set_TemperatureControlOn(True)"));
+            runner.Run(false);
+
+            Assert.Equal(new[] { "SetMinimumWaterLevel", "WaitForWaterAdjustmentToComplete", "PrepareWaterControl(True)", "set_TemperatureControlOn(True)" },
+                calls.Select(c => c.StartsWith("PrepareWaterControl") || c.StartsWith("set_") ? c : c.Split('(')[0]).ToArray());
+            Assert.Equal(DateTime.Today, schedule.LastScheduleReadyDateTime.Date);
+        }
+
+        [Fact]
+        public void HistoryWritersWriteARunsRowsThatTheHistoryReadsBack()
+        {
+            InstrumentConfiguration.History_SampleInterval = 50;
+            var delayStep = new DelayStep { ID = Guid.NewGuid(), Duration = 1 };
+            var treatmentStep = new TreatmentStep { ID = Guid.NewGuid(), Duration = 2 };
+            var method = new Method { Name = "Shear", Holder = new Plate { HolderName = "Plate96", HolderPartNumber = 520078, NumberOfRows = 8, NumberOfColumns = 12 } };
+            var runner = Fake<IMethodRunner>.Create();
+            ((Fake<IMethodRunner>)(object)runner).Returns["get_StartTime"] = _ => new DateTime(2025, 3, 4, 5, 6, 7);
+            Use(runner);
+            var currentMethodManager = Fake<ICurrentMethodManager>.Create();
+            ((Fake<ICurrentMethodManager>)(object)currentMethodManager).Returns["get_CurrentMethod"] = _ => method;
+            Use(currentMethodManager);
+            var status = _container.Resolve<IInstrumentStatus>();
+            status.CurrentWaterTemp = 18.5f;
+            _container.Resolve<IHistoryFileWriter>().Enable();
+            _container.Resolve<ILimsFileWriter>().Enable();
+            var events = _container.Resolve<IEventAggregator>();
+
+            events.GetEvent<MethodStateChanged>().Publish(MethodState.Starting);
+            events.GetEvent<MethodBeginNiblet>().Publish(new DelayNiblet(1, delayStep));
+            Thread.Sleep(400);
+            events.GetEvent<MethodEndNiblet>().Publish(new DelayNiblet(1, delayStep));
+            events.GetEvent<MethodBeginNiblet>().Publish(new TreatmentNiblet(75, 20, 200, 2, treatmentStep));
+            events.GetEvent<MethodEndNiblet>().Publish(new TreatmentNiblet(75, 20, 200, 2, treatmentStep));
+            events.GetEvent<WaitForPostRunActionsDone>().Publish(MethodState.Completed);
+
+            var folder = Assert.Single(_container.Resolve<IHistoryDataRepository>().GetHistoryFolders());
+            var history = _container.Resolve<IHistoryDataService>();
+            var measurements = new ObservableCollection<IMeasurementInfo>();
+            string measurementsFile = null;
+            Assert.Equal(LoadMeasurementsResult.Success, history.LoadMeasurementData(folder.DirInfo.FullName, measurements, ref measurementsFile));
+            Assert.NotEmpty(measurements);
+            Assert.All(measurements, m => Assert.Equal(delayStep.ID, m.StepID));
+
+            var treatments = new ObservableCollection<ITreatmentReading>();
+            string treatmentsFile = null;
+            Assert.True(history.LoadTreatmentData(folder.DirInfo.FullName, treatments, ref treatmentsFile));
+            var treatment = Assert.Single(treatments);
+            Assert.Equal("Treatment Completed", treatment.TreatmentStatus);
+            Assert.Equal(75, treatment.PeakIncidentPower);
+            Assert.Equal(2, treatment.Duration);
+            Assert.Equal("Shear", treatment.ProtocolName);
+            Assert.Equal(18.5f, treatment.StartWaterTemperatureInC);
+            Assert.EndsWith("Method Completed,", File.ReadLines(Path.Combine(folder.DirInfo.FullName, treatmentsFile)).Last());
+        }
+
+        [Fact]
+        public void MethodRepositorySignsSavedMethodsAndTellsATamperedFile()
+        {
+            Directory.CreateDirectory(Standards.Instance.SonoLab10MethodsDirectory);
+            Directory.CreateDirectory(Standards.Instance.SonoLab10PlateDefinitionsDirectory);
+            var repository = _container.Resolve<IMethodRepository>();
+            var method = new Method { Name = "Shear", Instrument = InstrumentType.R230, HolderName = "Plate96", TempSetpoint = 7 };
+
+            repository.SaveMethod(method, true, true);
+            repository.GetMethod("Shear", out IMethod reloaded, true);
+            Assert.True(reloaded.HasValidSignature);
+            Assert.Equal(7, ((Method)reloaded).TempSetpoint);
+
+            string path = Directory.GetFiles(Standards.Instance.SonoLab10MethodsDirectory).Single();
+            File.WriteAllText(path, File.ReadAllText(path).Replace("<TempSetpoint>7</TempSetpoint>", "<TempSetpoint>9</TempSetpoint>"));
+            repository.ClearCache();
+            repository.GetMethod("Shear", out IMethod tampered, true);
+            Assert.Equal(9, ((Method)tampered).TempSetpoint);
+            Assert.False(tampered.HasValidSignature);
+
+            File.WriteAllText(path, "<Method><Name>");
+            repository.ClearCache();
+            Assert.Equal(MethodValidationResult.InvalidMethodFile, repository.GetMethod("Shear", out IMethod _, true));
+        }
+
+        [Fact]
+        public void PMReminderIsShownOnceAWeekFromItsFirstReminderDate()
+        {
+            InstrumentConfiguration.Service_ShowPMReminders = true;
+            InstrumentConfiguration.Service_NumberOfWeeksBeforeFirstPMReminder = 2;
+            InstrumentConfiguration.Service_NumberOfWeeklyPMReminders = 3;
+            var clock = new Clock { Today = new DateTime(2025, 6, 1) };
+            Use<IDateTimeService>(clock);
+            var dialogs = (Fake<IDialogBoxManager>)(object)_container.Resolve<IDialogBoxManager>();
+            _container.Resolve<IPMVisitRepository>().NextPMVisitDate = new DateTime(2025, 6, 30);
+            var reminders = _container.Resolve<PMReminderManager>();
+
+            reminders.TryDisplayPMReminder(); // more than two weeks before the visit
+            Assert.Empty(dialogs.Calls);
+
+            clock.Today = new DateTime(2025, 6, 17);
+            reminders.TryDisplayPMReminder();
+            reminders.TryDisplayPMReminder(); // same week: once
+            Assert.Equal(new[] { "ShowMessage" }, dialogs.Calls.Select(c => c.Split('(')[0]).ToArray());
+
+            clock.Today = new DateTime(2025, 6, 24);
+            reminders.TryDisplayPMReminder();
+            Assert.Equal("ShowMessageWithApplyToAll", dialogs.Calls.Last().Split('(')[0]);
+            Assert.Equal(new DateTime(2025, 6, 24), _container.Resolve<IPMVisitRepository>().LastPMReminderDate);
+        }
+
+        private class Clock : IDateTimeService
+        {
+            public DateTime Today { get; set; }
+            public DateTime MinValue => DateTime.MinValue;
+            public DateTime MaxValue => DateTime.MaxValue;
+        }
+    }
+
+    /// <summary>
+    /// A stand-in for an interface that records each call as "Name(arg, ...)" and answers with Returns[name] or the default value.
+    /// </summary>
+    public class Fake<T> : DispatchProxy where T : class
+    {
+        public List<string> Calls { get; } = new List<string>();
+        public Dictionary<string, Func<object[], object>> Returns { get; } = new Dictionary<string, Func<object[], object>>();
+
+        public static T Create() => DispatchProxy.Create<T, Fake<T>>();
+
+        protected override object Invoke(MethodInfo targetMethod, object[] args)
+        {
+            lock (Calls)
+            {
+                if (!targetMethod.Name.StartsWith("get_"))
+                    Calls.Add($"{targetMethod.Name}({string.Join(", ", args ?? new object[0])})");
+            }
+            if (Returns.TryGetValue(targetMethod.Name, out var answer))
+                return answer(args);
+            var type = targetMethod.ReturnType;
+            if (type == typeof(System.Threading.Tasks.Task))
+                return System.Threading.Tasks.Task.CompletedTask;
+            return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+        }
+    }
+}
