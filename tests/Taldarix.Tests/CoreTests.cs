@@ -244,7 +244,7 @@ namespace Taldarix.Tests
 
         public static T Create() => DispatchProxy.Create<T, Fake<T>>();
 
-        protected override object Invoke(MethodInfo targetMethod, object[] args)
+        protected override object Invoke(System.Reflection.MethodInfo targetMethod, object[] args)
         {
             lock (Calls)
             {
