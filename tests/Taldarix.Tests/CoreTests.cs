@@ -41,7 +41,6 @@ namespace Taldarix.Tests
             Directory.SetCurrentDirectory(_folder);
             SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
             InstrumentConfiguration.Instrument = InstrumentType.R230;
-            InstrumentConfiguration.Motion_System = MotionSystem.None;
 
             _container.RegisterInstance<IEventAggregator>(new EventAggregator());
             new ContainerRegistrationManager(_container).DoCompositionRoot();
