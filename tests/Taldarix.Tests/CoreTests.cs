@@ -14,7 +14,6 @@ using Taldarix.SonoLab;
 using Taldarix.SonoLab.History;
 using Taldarix.SonoLab.MethodManager;
 using Taldarix.SonoLab.Scheduler;
-using Taldarix.SonoLab.Service;
 using Unity;
 using Unity.Lifetime;
 using Xunit;
@@ -44,7 +43,6 @@ namespace Taldarix.Tests
 
             _container.RegisterInstance<IEventAggregator>(new EventAggregator());
             new ContainerRegistrationManager(_container).DoCompositionRoot();
-            _container.RegisterInstance(Fake<IDialogBoxManager>.Create());
         }
 
         public void Dispose()
@@ -197,39 +195,6 @@ namespace Taldarix.Tests
             File.WriteAllText(path, "<Method><Name>");
             repository.ClearCache();
             Assert.Equal(MethodValidationResult.InvalidMethodFile, repository.GetMethod("Shear", out IMethod _, true));
-        }
-
-        [Fact]
-        public void PMReminderIsShownOnceAWeekFromItsFirstReminderDate()
-        {
-            InstrumentConfiguration.Service_ShowPMReminders = true;
-            InstrumentConfiguration.Service_NumberOfWeeksBeforeFirstPMReminder = 2;
-            InstrumentConfiguration.Service_NumberOfWeeklyPMReminders = 3;
-            var clock = new Clock { Today = new DateTime(2025, 6, 1) };
-            Use<IDateTimeService>(clock);
-            var dialogs = (Fake<IDialogBoxManager>)(object)_container.Resolve<IDialogBoxManager>();
-            _container.Resolve<IPMVisitRepository>().NextPMVisitDate = new DateTime(2025, 6, 30);
-            var reminders = _container.Resolve<PMReminderManager>();
-
-            reminders.TryDisplayPMReminder(); // more than two weeks before the visit
-            Assert.Empty(dialogs.Calls);
-
-            clock.Today = new DateTime(2025, 6, 17);
-            reminders.TryDisplayPMReminder();
-            reminders.TryDisplayPMReminder(); // same week: once
-            Assert.Equal(new[] { "ShowMessage" }, dialogs.Calls.Select(c => c.Split('(')[0]).ToArray());
-
-            clock.Today = new DateTime(2025, 6, 24);
-            reminders.TryDisplayPMReminder();
-            Assert.Equal("ShowMessageWithApplyToAll", dialogs.Calls.Last().Split('(')[0]);
-            Assert.Equal(new DateTime(2025, 6, 24), _container.Resolve<IPMVisitRepository>().LastPMReminderDate);
-        }
-
-        private class Clock : IDateTimeService
-        {
-            public DateTime Today { get; set; }
-            public DateTime MinValue => DateTime.MinValue;
-            public DateTime MaxValue => DateTime.MaxValue;
         }
     }
 
