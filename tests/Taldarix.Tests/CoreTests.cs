@@ -41,7 +41,10 @@ namespace Taldarix.Tests
             SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
             InstrumentConfiguration.Instrument = InstrumentType.R230;
 
-            _container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            TagLookup.Singleton.LoadParametersFile();
+            var events = new EventAggregator();
+            CurrentActivityManager.Initialize(events);
+            _container.RegisterInstance<IEventAggregator>(events);
             new ContainerRegistrationManager(_container).DoCompositionRoot();
         }
 
