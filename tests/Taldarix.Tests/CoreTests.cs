@@ -36,12 +36,11 @@ namespace Taldarix.Tests
 
         public CoreTests()
         {
+            InstrumentConfiguration.Instrument = InstrumentType.R230;
+            TagLookup.Singleton.LoadParametersFile(); // from the program's folder
             // Standards' folders are relative on Linux (no CommonDocuments): they land in the temp folder
             Directory.SetCurrentDirectory(_folder);
             SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
-            InstrumentConfiguration.Instrument = InstrumentType.R230;
-
-            TagLookup.Singleton.LoadParametersFile();
             var events = new EventAggregator();
             CurrentActivityManager.Initialize(events);
             _container.RegisterInstance<IEventAggregator>(events);
