@@ -107,6 +107,8 @@ namespace Taldarix.Tests
             var status = _container.Resolve<IInstrumentStatus>();
             status.AcousticsConnected = true;
             status.ConnectedToChiller = true;
+            status.MotionConnected = MotionConnectionState.Connected;
+            status.IsHomeEstablished = true;
 
             var schedule = _container.Resolve<IScheduleRepository>();
             var today = schedule.Schedule.GetCurrentScheduleSetting();
@@ -137,6 +139,7 @@ namespace Taldarix.Tests
             var runner = Fake<IMethodRunner>.Create();
             ((Fake<IMethodRunner>)(object)runner).Returns["get_StartTime"] = _ => new DateTime(2025, 3, 4, 5, 6, 7);
             Use(runner);
+            Use(Fake<IInstrument>.Create());
             var currentMethodManager = Fake<ICurrentMethodManager>.Create();
             ((Fake<ICurrentMethodManager>)(object)currentMethodManager).Returns["get_CurrentMethod"] = _ => method;
             Use(currentMethodManager);
