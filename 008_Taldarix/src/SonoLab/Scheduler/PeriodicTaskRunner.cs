@@ -586,7 +586,7 @@ namespace Taldarix.SonoLab.Scheduler
                     _logger.Info(DRAIN_MESSAGE);
                     _messageManager.ShowMessage(DRAIN_MESSAGE);
 
-                    BeginActivity(ActivityType.None, () =>
+                    BeginActivity(ActivityType.AutoDrain, () =>
                     {
                         _instrument.DrainBath();
                         _bathWasDrained = true;
