@@ -1,6 +1,10 @@
 using System;
 using System.Threading.Tasks;
 using Taldarix.Common;
+using Taldarix.Common.Database;
+using Taldarix.SonoLab.History;
+using Taldarix.SonoLab.MethodManager;
+using Taldarix.SonoLab.Scheduler;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Unity;
@@ -9,6 +13,51 @@ namespace Taldarix.SonoLab
 {
     public abstract partial class SonoLabApplication
     {
+        /// <summary>
+        /// After Preinitialize: registers the classes, checks and applies the cluster instrument's settings, points the logs
+        /// and board settings at their folders, and resolves the services the start and the application use.
+        /// </summary>
+        public virtual void Initialize()
+        {
+            ResolveClusterRepository();
+            if (!ValidateClusterParameters())
+                return;
+            if (InstrumentConfiguration.IsClusterInstrument)
+                ConfigureForClusterMode();
+
+            SetLoggingAndBoardSettingsRoot(out string loggingRoot, out string boardSettingsRoot);
+            LoggerManager.Configure(loggingRoot, boardSettingsRoot);
+            CurrentActivityManager.Initialize(_eventAggregator);
+
+            _keyValueRepository = _container.Resolve<IKeyValueRepository>();
+            _keyValueRepository.GetInstrumentName += GetInstrumentNameFromKey;
+            _lastStartTimeCache = new DateTimeWriteThroughCache(_keyValueRepository, DatabaseKey.LastSonoLabStartTime);
+            _lastStartTimeCache.Value = DateTime.Now;
+
+            _instrumentStatus = _container.Resolve<IInstrumentStatus>();
+            _sonoLabSettingsRepository = _container.Resolve<ISonoLabSettingsRepository>();
+            _messageManager = _container.Resolve<IMessageManager>();
+            _currentUserManager = _container.Resolve<ICurrentUserManager>();
+            _permissionsManager = _container.Resolve<IPermissionsManager>();
+            _boardSettings = _container.Resolve<IBoardSettingsValidation>();
+            _consumableUsageRepository = _container.Resolve<IConsumableUsageRepository>();
+            _methodTemplateRepository = _container.Resolve<IMethodTemplateRepository>();
+            _currentMethodManager = _container.Resolve<ICurrentMethodManager>();
+            _scheduleRepository = _container.Resolve<IScheduleRepository>();
+            _methodRunner = _container.Resolve<IMethodRunner>();
+            _remainingTreatmentTimeManager = _container.Resolve<IRemainingRunTimeManager>();
+            _deviceStatusManager = _container.Resolve<IDeviceStatusManager>();
+            _invalidEncoderPositionManager = _container.Resolve<InvalidEncoderPositionManager>();
+            _periodicTaskRunner = _container.Resolve<IPeriodicTaskRunner>();
+            _limsFileWriter = _container.Resolve<ILimsFileWriter>();
+            _historyFileWriter = _container.Resolve<IHistoryFileWriter>();
+            _methodRunSummaryWriter = _container.Resolve<IMethodRunSummaryFileWriter>();
+            _barcodesFileWriter = _container.Resolve<IBarcodesFileWriter>();
+            _rfidScansFileWriter = _container.Resolve<IRFIDScansFileWriter>();
+            _remoteApi = _container.Resolve<IRemoteApi>();
+            _httpApiServer = _container.Resolve<IHttpApiServer>();
+        }
+
         /// <summary>
         /// Resolves the instrument and opens its communication (acoustics, motion, RFID); a failure becomes the
         /// result the start reports (and may offer emulation for).
