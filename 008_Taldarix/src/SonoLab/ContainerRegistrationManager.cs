@@ -10,16 +10,8 @@ using Taldarix.Common.Exceptions;
 using Taldarix.SonoLab.MethodManager;
 using Taldarix.Common.Permissions;
 using Taldarix.Common.Authentication;
-using static Taldarix.MotionController.MotionController;
-using Taldarix.Common.MotionSpeed;
-using Taldarix.Common.DitherPosition;
-using Taldarix.Common.PartLocationManager;
-using Taldarix.Common.Tracing;
 using Taldarix.SonoLab.APIServer;
-using CvrsHttpServer;
-using Taldarix.SonoLab.LegacyAPI;
 using Taldarix.SonoLab.HttpApi;
-using Taldarix.Common.DeviceStatus;
 using Taldarix.MotionController;
 using Taldarix.SonoLab.Scheduler;
 using Taldarix.SonoLab.History;
@@ -78,7 +70,7 @@ namespace Taldarix.SonoLab
 
             _container.RegisterType<IPowerDisplayManager, PowerDisplayManager>(new ContainerControlledLifetimeManager());
 
-            if (InstrumentConfiguration.Motion_System == MotionSystem.NoMotion)
+            if (InstrumentConfiguration.Motion_System == MotionSystem.None)
             {
                 _logger.Info("Using MotionControllerNull");
                 _container.RegisterType<IMotionController, MotionControllerNull>(new ContainerControlledLifetimeManager());
@@ -89,12 +81,12 @@ namespace Taldarix.SonoLab
                 {
                     _logger.Info("Using MotionControllerEmulator and MotionCommunicatorEmulator");
                     _container.RegisterType<IMotionCommunicator, MotionCommunicatorEmulator>(new ContainerControlledLifetimeManager());
-                    _container.RegisterType<IMotionController, MotionControllerEmulator>(new ContainerControlledLifetimeManager());
+                    // not yet joined: _container.RegisterType<IMotionController, MotionControllerEmulator>(new ContainerControlledLifetimeManager());
                 }
                 else
                 {
-                    _container.RegisterType<IMotionCommunicator, MotionCommunicator>(new ContainerControlledLifetimeManager());
-                    _container.RegisterType<IMotionController, MotionController.MotionController>(new ContainerControlledLifetimeManager());
+                    // not yet joined: _container.RegisterType<IMotionCommunicator, MotionCommunicator>(new ContainerControlledLifetimeManager());
+                    // not yet joined: _container.RegisterType<IMotionController, MotionController.MotionController>(new ContainerControlledLifetimeManager());
                 }
             }
 
@@ -105,12 +97,12 @@ namespace Taldarix.SonoLab
             _container.RegisterType<IWaterLevelStabilizationManager, WaterControl.WaterLevelStabilizationManager>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IWaterControlCommands, WaterControl.WaterControlCommands>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IWaterControlHelper, WaterControlHelper>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IWaterFlowManager, WaterControl.WaterFlowManager230>(new ContainerControlledLifetimeManager());
 
-            _container.RegisterType<IMethodRunner, MethodRunner>(new ContainerControlledLifetimeManager());
+            // not yet joined: _container.RegisterType<IMethodRunner, MethodRunner>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMethodParser, MethodParser>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMethodRepository, MethodRepository>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMethodQueries, MethodQueries>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<IMethodRunner, MethodRunner>(new ContainerControlledLifetimeManager());
             _container.RegisterType<ICurrentMethodManager, CurrentMethodManager>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IPositionsManager, MethodPositionsManager.PositionsManager>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMethodWillRunChecker, MethodWillRunChecker>(new ContainerControlledLifetimeManager());
@@ -138,7 +130,7 @@ namespace Taldarix.SonoLab
             _container.RegisterType<IHttpApiServer, HttpApiServer>(new ContainerControlledLifetimeManager());
 
             _container.RegisterType<IClusterRepository, ClusterRepository>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<IClusterManagement, ClusterManagement>(new ContainerControlledLifetimeManager());
+            // not yet joined: _container.RegisterType<IClusterManagement, ClusterManagement>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IUserRepository, UserRepository>(new ContainerControlledLifetimeManager());
             _container.RegisterType<ICurrentUserManager, CurrentUserManager>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IPermissionsManager, PermissionsManager>(new ContainerControlledLifetimeManager());
