@@ -118,6 +118,10 @@ namespace Taldarix.Common
 
         [Description("Cannot turn on circulation pump")]
         CannotTurnOnCirculationPump,
+        [Description("Control voltage output disabled")]
+        ControlVoltageOutputDisabled,
+        [Description("A method has started")]
+        MethodStarted,
 
         [Description("Reply from instrument could not be parsed")]
         InstrumentReplyFormatError

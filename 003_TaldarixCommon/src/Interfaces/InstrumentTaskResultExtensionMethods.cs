@@ -1,13 +1,47 @@
 namespace Taldarix.Common.Interfaces
 {
+    /// <summary>
+    /// Questions about the result and status of an acoustic controller task (treatment, water level).
+    /// </summary>
     public static class InstrumentTaskResultExtensionMethods
     {
-        /// <summary>
-        /// True while the task has started and has not ended yet.
-        /// </summary>
-        public static bool IsActive(this InstrumentTaskResult instrumentTaskResult)
+        public static bool IsActive(this InstrumentTaskResult result)
         {
-            return instrumentTaskResult == InstrumentTaskResult.Started || instrumentTaskResult == InstrumentTaskResult.Active;
+            return result == InstrumentTaskResult.Started || result == InstrumentTaskResult.Active;
+        }
+
+        public static bool IsTreatmentRunning(this InstrumentTaskResult result)
+        {
+            return result.IsActive();
+        }
+
+        public static bool IsTreatmentDone(this InstrumentTaskResult result)
+        {
+            return result == InstrumentTaskResult.Success ||
+                   result == InstrumentTaskResult.Ended ||
+                   result == InstrumentTaskResult.Abort ||
+                   result == InstrumentTaskResult.PreConditionsError ||
+                   result == InstrumentTaskResult.OpError;
+        }
+
+        public static bool WasSuccessfull(this InstrumentTaskResult result)
+        {
+            return result == InstrumentTaskResult.Success || result == InstrumentTaskResult.Ended;
+        }
+
+        public static bool IsPreConditionsErr(this InstrumentTaskResult result)
+        {
+            return result == InstrumentTaskResult.PreConditionsError;
+        }
+
+        public static bool IsOpError(this InstrumentTaskResult result)
+        {
+            return result == InstrumentTaskResult.OpError;
+        }
+
+        public static bool IsIdle(this InstrumentTaskStatus status)
+        {
+            return status == InstrumentTaskStatus.Idle;
         }
     }
 }

@@ -6,6 +6,7 @@ using Taldarix.Common.Interfaces;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Events;
 using Taldarix.SonoLab.APIClient.Interfaces;
+using WaterAdjustResult = Taldarix.Common.Interfaces.WaterAdjustResult;
 
 using Prism.Events;
 using System.Threading;
@@ -28,7 +29,7 @@ namespace Taldarix.WaterControl
       private IAcoustic230Controller _acoustic230Controller;
       private IStateLock _stateLock;
       private ManualResetEvent _waterLevelTaskIdle = new ManualResetEvent(false);
-      private WaterFlowState _previousState = WaterFlowState.ShutOff;
+      private WaterFlowState _previousState = WaterFlowState.Off;
       private ISystemFailuresInfo _systemFailuresInfo;
 
       private WaterAdjustResult _lastWaterAdjustResult = WaterAdjustResult.Not_Run;
@@ -152,7 +153,7 @@ namespace Taldarix.WaterControl
 
         _stateLock.ExecuteLocked("R230WaterFlowManager.HandleWaterLowPressure.2", () => 
         {
-            _instrumentStatus.WaterFlowStatus = WaterFlowState.ShutOff;
+            _instrumentStatus.WaterFlowStatus = WaterFlowState.Off;
         });
 
       }
@@ -170,14 +171,14 @@ namespace Taldarix.WaterControl
 
          switch (InstrumentConfiguration.Instrument.GetWaterControlScheme())
          {
-            case WaterControlScheme.ExternalCirculationLoop:
+            case WaterControlScheme.WCS3_1:
                circulationPumpOn = _acoustic230Controller.GetTurnOnPump2();
                break;
-            case WaterControlScheme.IntegratedChiller:
+            case WaterControlScheme.WCS3_0:
                circulationPumpOn = _acoustic230Controller.GetChillerPumpOn();
                break;
-            case WaterControlScheme.DualBath:
-            case WaterControlScheme.InternalCirculationLoop:
+            case WaterControlScheme.WCS3_05:
+            case WaterControlScheme.INTERNAL1_0:
                circulationPumpOn = _acoustic230Controller.GetTurnOnPump1();
                break;
          }
@@ -188,7 +189,7 @@ namespace Taldarix.WaterControl
             {
                if (!errorIfUnexpectedState)
                {
-                  computedWaterState = WaterFlowState.AdjustingLevel;
+                  computedWaterState = WaterFlowState.Leveling;
                }
             }
 
@@ -204,7 +205,7 @@ namespace Taldarix.WaterControl
             // No level or circulation in progress
             if (!supplyValve && !drainValve)
             {
-               computedWaterState = WaterFlowState.ShutOff;
+               computedWaterState = WaterFlowState.Off;
             }
 
            _instrumentStatus.CirculationPumpOn = false;
@@ -228,10 +229,10 @@ namespace Taldarix.WaterControl
       public bool CanChangeState()
       {
          WaterFlowState waterFlowStatus = _instrumentStatus.WaterFlowStatus;
-         return !(waterFlowStatus == WaterFlowState.RequestedCirculating ||
-                  waterFlowStatus == WaterFlowState.RequestedDraining ||
-                  waterFlowStatus == WaterFlowState.RequestedAdjusting ||
-                  waterFlowStatus == WaterFlowState.RequestedShutOff);
+         return !(waterFlowStatus == WaterFlowState.CirculatingRequested ||
+                  waterFlowStatus == WaterFlowState.DrainingRequested ||
+                  waterFlowStatus == WaterFlowState.LevelingRequested ||
+                  waterFlowStatus == WaterFlowState.OffRequested);
       }
 
       public void WaitForNotRequestedState()
@@ -274,7 +275,7 @@ namespace Taldarix.WaterControl
          //Record the current board state
          _instrumentStatus.BoardErrors = _acoustic230Controller.GetErrorsWord();
 
-         _systemFailuresInfo.Add230Error(controlWaterLevelFlags: detailedError, failureType: type, sonolabImmediateMessage: slEx.Message);
+         _systemFailuresInfo.Add230Error(detailedError, type, slEx.Message);
       }
 
       #endregion
@@ -291,15 +292,15 @@ namespace Taldarix.WaterControl
       {
          switch (InstrumentConfiguration.Instrument.GetWaterControlScheme())
          {
-            case WaterControlScheme.ExternalCirculationLoop:
+            case WaterControlScheme.WCS3_1:
                _acoustic230Controller.SetTurnOnPump2(on);
                break;
-            case WaterControlScheme.IntegratedChiller:
+            case WaterControlScheme.WCS3_0:
                _acoustic230Controller.SetChillerPumpOn(on);
                _acoustic230Controller.SetChillerPumpPwmSetpoint(100);
                break;
-            case WaterControlScheme.DualBath:
-            case WaterControlScheme.InternalCirculationLoop:
+            case WaterControlScheme.WCS3_05:
+            case WaterControlScheme.INTERNAL1_0:
                _acoustic230Controller.SetTurnOnPump1(on);
                break;
          }
@@ -343,12 +344,12 @@ namespace Taldarix.WaterControl
 
                _stateLock.ExecuteLocked("R230WaterFlowManager.Circulate.2", () =>
                {
-                  _instrumentStatus.WaterFlowStatus = WaterFlowState.RequestedCirculating;
+                  _instrumentStatus.WaterFlowStatus = WaterFlowState.CirculatingRequested;
                });
 
                // check if need to abort ongoing water-level-control task
                if (_previousState == WaterFlowState.Draining ||
-                   _previousState == WaterFlowState.AdjustingLevel ||
+                   _previousState == WaterFlowState.Leveling ||
                    _previousState == WaterFlowState.Unknown)
                {
                   if (_acoustic230Controller.WaterTaskIsRunning) // only need to signal AbortWaterLevelControl if task is running
@@ -431,7 +432,7 @@ namespace Taldarix.WaterControl
       /// <param name="targetLevel">The target level to adjust the water to</param>
       public void AdjustLevel(TargetWaterLevelType targetWaterLevelType, double targetLevel)
       {
-         AcousticExceptionType acousticExceptionType = AcousticExceptionType.StateUnknown;
+         AcousticExceptionType acousticExceptionType = AcousticExceptionType.None;
          _stateLock.ExecuteLocked("R230WaterFlowManager.AdjustLevel.1", () =>
          {
              _previousState = _instrumentStatus.WaterFlowStatus;
@@ -439,7 +440,7 @@ namespace Taldarix.WaterControl
 
          _logger.Info(string.Format($"Entering AdjustLevel with previousState={_previousState}, targetWaterLevelType={targetWaterLevelType}"));
 
-         if (_instrumentStatus.WaterFlowStatus == WaterFlowState.AdjustingLevel && _acoustic230Controller.GetWaterLevelSetpoint() == targetLevel)
+         if (_instrumentStatus.WaterFlowStatus == WaterFlowState.Leveling && _acoustic230Controller.GetWaterLevelSetpoint() == targetLevel)
          {
             _logger.Info("R230WaterFlowManager->AdjustLevel() Already adjusting to the target level- just returning to caller");
             LastWaterAdjustResult = WaterAdjustResult.Success;
@@ -450,12 +451,12 @@ namespace Taldarix.WaterControl
 
             _stateLock.ExecuteLocked("R230WaterFlowManager.AdjustLevel.2", () =>
             {
-                _instrumentStatus.WaterFlowStatus = WaterFlowState.RequestedAdjusting;
+                _instrumentStatus.WaterFlowStatus = WaterFlowState.LevelingRequested;
             });
 
             // check to see if need to stop ongoing water-level-control task
             if (_previousState == WaterFlowState.Draining ||
-               _previousState == WaterFlowState.AdjustingLevel ||
+               _previousState == WaterFlowState.Leveling ||
                _previousState == WaterFlowState.Unknown)
             {
                if (_acoustic230Controller.WaterTaskIsRunning) // only need to signal AbortWaterLevelControl if task is running
@@ -503,7 +504,7 @@ namespace Taldarix.WaterControl
             try
             {
                _acoustic230Controller.SetWaterLevelSetpoint((float)targetLevel);
-               _acoustic230Controller.SetWaterLevelControlMode((ushort)WaterFlowMode.AdjustLevel);
+               _acoustic230Controller.SetWaterLevelControlMode((ushort)WaterLevelControlMode.AdjustLevel);
             }
             catch (Exception ex)
             {
@@ -554,7 +555,7 @@ namespace Taldarix.WaterControl
                            _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
                         });
 
-                     acousticExceptionType = AcousticExceptionType.WaterLevel_PreconditionCheckFailure;
+                     acousticExceptionType = AcousticExceptionType.WaterControlCouldNotStartPreConditions;
                      SonoLabAcousticException acousticException = new SonoLabAcousticException(message) { AcousticControllerException = acousticExceptionType };
                      AddWaterFlowControlFailure(acousticException, SystemFailureType.WaterLevelStartAdjustment);
 
@@ -581,7 +582,7 @@ namespace Taldarix.WaterControl
                         _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
                      });
 
-                  acousticExceptionType = AcousticExceptionType.FailToStartLevelAdjustment;
+                  acousticExceptionType = AcousticExceptionType.WaterControlCouldNotStart;
                   SonoLabAcousticException acousticException = new SonoLabAcousticException(excepMsg) { AcousticControllerException = acousticExceptionType };
                   AddWaterFlowControlFailure(acousticException, SystemFailureType.WaterLevelController);
 
@@ -610,7 +611,7 @@ namespace Taldarix.WaterControl
             {
                 _stateLock.ExecuteLocked("R230WaterFlowManager.AdjustLevel.9", () =>
                 {
-                    _instrumentStatus.WaterFlowStatus = WaterFlowState.AdjustingLevel;
+                    _instrumentStatus.WaterFlowStatus = WaterFlowState.Leveling;
                 });
             }
          }
@@ -626,7 +627,7 @@ namespace Taldarix.WaterControl
       /// </summary>
       public void Drain()
       {
-         AcousticExceptionType acousticExceptionType = AcousticExceptionType.StateUnknown;
+         AcousticExceptionType acousticExceptionType = AcousticExceptionType.None;
 
         _stateLock.ExecuteLocked("R230WaterFlowManager.Drain.0", () => 
         {
@@ -644,11 +645,11 @@ namespace Taldarix.WaterControl
 
             _stateLock.ExecuteLocked("R230WaterFlowManager.Drain.1", () =>
             {
-                _instrumentStatus.WaterFlowStatus = WaterFlowState.RequestedDraining;
+                _instrumentStatus.WaterFlowStatus = WaterFlowState.DrainingRequested;
             });
 
             // check to see if need to stop ongoing water-level-control task
-            if (_previousState == WaterFlowState.AdjustingLevel || _previousState == WaterFlowState.Unknown)
+            if (_previousState == WaterFlowState.Leveling || _previousState == WaterFlowState.Unknown)
             {
                if (_acoustic230Controller.WaterTaskIsRunning) // only need to signal AbortWaterLevelControl if task is running
                {
@@ -680,14 +681,14 @@ namespace Taldarix.WaterControl
                }
             }
 
-            if (_previousState == WaterFlowState.AdjustingLevel)
+            if (_previousState == WaterFlowState.Leveling)
             {
                LastWaterAdjustResult = WaterAdjustResult.Adjust_Intercepted_By_Circulate;
             }
 
             try
             {
-               _acoustic230Controller.SetWaterLevelControlMode((ushort)WaterFlowMode.Drain);
+               _acoustic230Controller.SetWaterLevelControlMode((ushort)WaterLevelControlMode.Drain);
 
             }
             catch (Exception ex)
@@ -738,7 +739,7 @@ namespace Taldarix.WaterControl
                            _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
                         });
 
-                     acousticExceptionType = AcousticExceptionType.WaterLevel_PreconditionCheckFailure;
+                     acousticExceptionType = AcousticExceptionType.WaterControlCouldNotStartPreConditions;
                      SonoLabAcousticException acousticException = new SonoLabAcousticException(msg) { AcousticControllerException = acousticExceptionType };
                      AddWaterFlowControlFailure(acousticException, SystemFailureType.WaterLevelStartAdjustment);
 
@@ -763,7 +764,7 @@ namespace Taldarix.WaterControl
                         _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
                      });
 
-                  acousticExceptionType = AcousticExceptionType.FailToStartLevelAdjustment;
+                  acousticExceptionType = AcousticExceptionType.WaterControlCouldNotStart;
                   SonoLabAcousticException acousticException = new SonoLabAcousticException(msg) { AcousticControllerException = acousticExceptionType };
                   AddWaterFlowControlFailure(acousticException, SystemFailureType.WaterLevelController);
 
@@ -825,12 +826,12 @@ namespace Taldarix.WaterControl
             {
                _stateLock.ExecuteLocked("R230WaterFlowManager.ShutOff.2", () =>
                            {
-                     _instrumentStatus.WaterFlowStatus = WaterFlowState.RequestedShutOff;
+                     _instrumentStatus.WaterFlowStatus = WaterFlowState.OffRequested;
                   });
 
                // check to see if need to stop ongoing water-level-control task
                if (_previousState == WaterFlowState.Draining ||
-                   _previousState == WaterFlowState.AdjustingLevel ||
+                   _previousState == WaterFlowState.Leveling ||
                    _previousState == WaterFlowState.Unknown)
                {
                   if (_acoustic230Controller.WaterTaskIsRunning) // only need to signal AbortWaterLevelControl if task is running
@@ -886,7 +887,7 @@ namespace Taldarix.WaterControl
 
                _stateLock.ExecuteLocked("R230WaterFlowManager.ShutOff.5", () =>
                {
-                  _instrumentStatus.WaterFlowStatus = WaterFlowState.ShutOff;
+                  _instrumentStatus.WaterFlowStatus = WaterFlowState.Off;
                });
             }
             else
