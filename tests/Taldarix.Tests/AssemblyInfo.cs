@@ -1,4 +1,4 @@
 using Xunit;
 
-// The API client keeps its address in static settings, which several test classes set.
+// The tests of every part set the same statics (InstrumentConfiguration, SonoLabDatabase, the API client settings, the current folder): one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
