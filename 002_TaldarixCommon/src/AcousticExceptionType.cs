@@ -117,6 +117,13 @@ namespace Taldarix.Common
         StartTreatmentCommandFailed_PowerBoardError,
 
         [Description("Cannot turn on circulation pump")]
-        CannotTurnOnCirculationPump
+        CannotTurnOnCirculationPump,
+        [Description("Control voltage output disabled")]
+        ControlVoltageOutputDisabled,
+        [Description("A method has started")]
+        MethodStarted,
+
+        [Description("Reply from instrument could not be parsed")]
+        InstrumentReplyFormatError
     };
 }

@@ -1,17 +1,15 @@
 using Taldarix.Common;
-using Taldarix.Common.Instruments;
 using Taldarix.Common.Interfaces;
 using Taldarix.Scripting.Core;
 using Prism.Events;
-using SonoLabIntegrationClient.Common;
-using SonoLabIntegrationClient.Interfaces;
+using Taldarix.SonoLab.APIClient;
+using Taldarix.SonoLab.APIClient.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Timers;
 using System.Windows;
 using Microsoft.Scripting.Hosting;
 using IronPython.Hosting;
-using Taldarix.Common.API;
 
 
 namespace Taldarix.Scripting.Core

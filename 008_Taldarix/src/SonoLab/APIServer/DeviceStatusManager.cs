@@ -133,7 +133,7 @@ namespace Taldarix.SonoLab.APIServer
 
         deviceStatus.InMotion = _inMotion || _motionController.IsInMotion();
         deviceStatus.CanMove = !deviceStatus.InMotion && _instrumentStatus.CurrentMethodState.IsntExecuting();
-        deviceStatus.LastMoveResult = _instrument.LastMoveResult;
+        deviceStatus.LastMoveResult = ToAPIMoveResult(_instrument.LastMoveResult);
 
         deviceStatus.CurrentBathTemp = _instrumentStatus.CurrentWaterTemp;
         deviceStatus.CurrentPower = _powerDisplayManager.CurrentPower;
@@ -155,7 +155,7 @@ namespace Taldarix.SonoLab.APIServer
 
         deviceStatus.WaterLevelOk = !_instrumentStatus.WaterLevelTooHigh && !_instrumentStatus.WaterLevelTooLow && !_instrumentStatus.WaterAdjustTimeout;
         deviceStatus.WaterState = _waterState;
-        deviceStatus.LastWaterAdjustResult = _instrument.LastWaterAdjustResult;
+        deviceStatus.LastWaterAdjustResult = (APIClient.Interfaces.WaterAdjustResult)Enum.Parse(typeof(APIClient.Interfaces.WaterAdjustResult), _instrument.LastWaterAdjustResult.ToString());
 
         deviceStatus.DegasTimeRemaining = (int)_degasManager.DegasTimeRemaining.TotalSeconds;
 
@@ -175,12 +175,12 @@ namespace Taldarix.SonoLab.APIServer
           _treatmentPowerOutOfRangeMsg = string.Empty;
         }
         
-        deviceStatus.ActivityType = CurrentActivityManager.CurrentActivity.Type;
-        deviceStatus.ActivityState = CurrentActivityManager.CurrentActivity.State;
-        deviceStatus.ActivityOrigin = CurrentActivityManager.CurrentActivity.Origin;
+        deviceStatus.ActivityType = CurrentActivityManager.CurrentActivity.Type.ToString();
+        deviceStatus.ActivityState = CurrentActivityManager.CurrentActivity.State.ToString();
+        deviceStatus.ActivityOrigin = CurrentActivityManager.CurrentActivity.Origin.ToString();
 
         return deviceStatus;
-        }, nameof(DeviceStatusManager) + ".GetDeviceStatus", _logger, maxAllowedMilliseconds: 10000);
+        }, nameof(DeviceStatusManager) + ".GetDeviceStatus", _logger, expectedMaxDuration: 10000);
     }
 
     private string ComputeMessages()
@@ -235,7 +235,7 @@ namespace Taldarix.SonoLab.APIServer
       Taldarix.SonoLab.APIClient.Interfaces.MethodState convertedMethodState;
 
       // The internal method state can be either STATE_PAUSE or STATE_PAUSE_PENDING, and ServiceController converts them both into MethodState.STOPPED
-      if (internalMethodState == Common.Interfaces.MethodState.STATE_PAUSE || internalMethodState == Common.Interfaces.MethodState.STATE_PAUSE_PENDING)
+      if (internalMethodState == Common.Interfaces.MethodState.Paused || internalMethodState == Common.Interfaces.MethodState.PauseRequested)
       {
         convertedMethodState = Taldarix.SonoLab.APIClient.Interfaces.MethodState.STOPPED;
       }
@@ -253,6 +253,31 @@ namespace Taldarix.SonoLab.APIServer
       }
 
       return convertedMethodState;
+    }
+
+    private static APIClient.Interfaces.MoveResult ToAPIMoveResult(Common.Interfaces.MoveResult moveResult)
+    {
+      switch (moveResult)
+      {
+        case Common.Interfaces.MoveResult.MoveSucceeded:
+        case Common.Interfaces.MoveResult.EncoderDifferencesIgnored:
+          return APIClient.Interfaces.MoveResult.MoveCompleted;
+        case Common.Interfaces.MoveResult.MoveNotStarted:
+        case Common.Interfaces.MoveResult.CannotMoveToStartNotEnoughWater:
+          return APIClient.Interfaces.MoveResult.MoveBlocked;
+        case Common.Interfaces.MoveResult.MoveStoppedByLimit:
+          return APIClient.Interfaces.MoveResult.TargetNotReachable;
+        case Common.Interfaces.MoveResult.LightCurtainBreachStoppedMove:
+        case Common.Interfaces.MoveResult.CoverOrDoorOpenedStoppedMove:
+        case Common.Interfaces.MoveResult.MoveStoppedManually:
+        case Common.Interfaces.MoveResult.ActivityAborted:
+          return APIClient.Interfaces.MoveResult.EmergencyStop;
+        case Common.Interfaces.MoveResult.OtherMoveFailure:
+          return APIClient.Interfaces.MoveResult.ActuatorFailure;
+        default:
+          // None, MoveInProgress, MoveNotRequired: the same name in both
+          return (APIClient.Interfaces.MoveResult)Enum.Parse(typeof(APIClient.Interfaces.MoveResult), moveResult.ToString());
+      }
     }
 
     public void RunMotionAction(Action action)
@@ -278,35 +303,32 @@ namespace Taldarix.SonoLab.APIServer
 
       switch(state)
       {
-        case WaterFlowState.PRESSURE_TOO_LOW:
-        case WaterFlowState.PRESSURE_CHECK:
+        case WaterFlowState.FillInterrupted:
           _waterState = WaterState.UNAVAILABLE;
           break;
 
-        case WaterFlowState.FLOW_STARTING:
-        case WaterFlowState.WATER_FLOW_STARTING_ESTIMATING_FLOW_TIME:
-        case WaterFlowState.FILLING:
-        case WaterFlowState.FILL_COMPLETE_STARTING_TO_SETTLE:
+        case WaterFlowState.LevelingRequested:
+        case WaterFlowState.Leveling:
+        case WaterFlowState.Filling:
+        case WaterFlowState.FillingRequested:
           _waterState = WaterState.ADJUSTING;
           break;
 
-        case WaterFlowState.FILL_COMPLETE_SETTLED:
-        case WaterFlowState.LEVEL_SETTLED:
+        case WaterFlowState.Circulating:
           _waterState = WaterState.SATISFIED;
           break;
 
-        case WaterFlowState.FILL_TIMEOUT:
-        case WaterFlowState.DRAIN_TIMEOUT:
+        case WaterFlowState.Error:
           _waterState = WaterState.ERROR;
           break;
 
-        case WaterFlowState.WATER_CHANGE_NEEDED:
+        case WaterFlowState.Unknown:
           _waterState = WaterState.UNKNOWN;
           break;
       }
 
       // Clear the water adjustment failure message
-      if(state != WaterFlowState.WATER_CHANGE_NEEDED)
+      if(state != WaterFlowState.Unknown)
       {
         _waterAdjustmentFailure = false;
       }
@@ -316,22 +338,19 @@ namespace Taldarix.SonoLab.APIServer
     {
       switch (state)
       {
-        case WaterFlowState.PRESSURE_TOO_LOW:
-        case WaterFlowState.PRESSURE_CHECK:
+        case WaterFlowState.FillInterrupted:
           return WaterState.UNAVAILABLE;
 
-        case WaterFlowState.FLOW_STARTING:
-        case WaterFlowState.WATER_FLOW_STARTING_ESTIMATING_FLOW_TIME:
-        case WaterFlowState.FILLING:
-        case WaterFlowState.FILL_COMPLETE_STARTING_TO_SETTLE:
+        case WaterFlowState.LevelingRequested:
+        case WaterFlowState.Leveling:
+        case WaterFlowState.Filling:
+        case WaterFlowState.FillingRequested:
           return WaterState.ADJUSTING;
 
-        case WaterFlowState.FILL_COMPLETE_SETTLED:
-        case WaterFlowState.LEVEL_SETTLED:
+        case WaterFlowState.Circulating:
           return WaterState.SATISFIED;
 
-        case WaterFlowState.FILL_TIMEOUT:
-        case WaterFlowState.DRAIN_TIMEOUT:
+        case WaterFlowState.Error:
           return WaterState.ERROR;
 
         default:

@@ -16,9 +16,18 @@ namespace Taldarix.SonoLab.MethodManager
             InstrumentType = instrumentType;
         }
 
+        public MethodInfo( string name, InstrumentType instrumentType, PlateDefinitionInfo plateDefinitionInfo, string creationNotes )
+            : this( name, instrumentType )
+        {
+            PlateDefinitionInfo = plateDefinitionInfo;
+            CreationNotes = creationNotes;
+        }
+
         public string Name { get; private set; }
 
         public InstrumentType InstrumentType { get; private set; }
+        public PlateDefinitionInfo PlateDefinitionInfo { get; private set; }
+        public string CreationNotes { get; private set; }
 
         public bool IsInCurrentInstrumentFamily()
         {
