@@ -129,7 +129,7 @@ namespace Taldarix.SonoLab.UI
 				StartupMessageHelper.SetStartupMessage("Creating UI objects", _logger);
 				IUnityContainer container = UnityContainerSingleton.Instance;
 
-				MainWindowViewModel mainWindowViewModel = CurrentActivityManager.BeginActivity<MainWindowViewModel>(ActivityType.Interactive, ActivityOrigin.System, () =>
+				MainWindowViewModel mainWindowViewModel = CurrentActivityManager.BeginActivity<MainWindowViewModel>(ActivityType.Interactive, ActivityOrigin.None, () =>
 				{
 					return container.Resolve<MainWindowViewModel>();
 				});
@@ -303,7 +303,7 @@ namespace Taldarix.SonoLab.UI
 							_instrumentStatus.LatchedLightCurtainCrossed = _instrumentStatus.LightCurtainCrossed;
 						}
 					});
-					CurrentActivityManager.BeginActivityAsync(ActivityType.Home, ActivityOrigin.User, HomeAction).Wait();
+					CurrentActivityManager.BeginActivityAsync(ActivityType.Home, ActivityOrigin.UserUI, HomeAction).Wait();
 				}
 			}
 		}

@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Prism.Commands;
 using Taldarix.Common;
+using Taldarix.Common.Exceptions;
 using Taldarix.Common.FileSystem;
 using Taldarix.Common.Interfaces;
 
@@ -113,7 +114,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
             string documents = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             if (_destinationFolder == null || !Directory.Exists(_destinationFolder.Path))
-                _destinationFolder = new Folder(documents);
+                _destinationFolder = new Folder(documents, false);
             RaisePropertyChanged(nameof(DestinationPath));
         }
 

@@ -6,6 +6,7 @@
 using System.Collections.Generic;
 using Prism.Commands;
 using Taldarix.Common;
+using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 
 namespace Taldarix.SonoLab.UI.ViewModels
@@ -43,7 +44,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             offsets[axis] = step;
 
             UILogger.LogValue(UICommand.ManField_JogMotion, axisAndDirection + " " + StepSizeSelectorVM.CurrentValue);
-            CurrentActivityManager.BeginActivityAsync(ActivityType.Jog, ActivityOrigin.User, () =>
+            CurrentActivityManager.BeginActivityAsync(ActivityType.Jog, ActivityOrigin.ManFieldUI, () =>
             {
                 ExceptionHandler.ExecuteLogAndDisplayException(() =>
                     _instrument.ExecuteMotion(() => _instrument.MoveRelative(new Coordinate(offsets)), "Jog " + axisAndDirection), _logger);

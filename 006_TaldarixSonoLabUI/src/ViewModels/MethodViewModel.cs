@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Windows;
 using Prism.Commands;
 using Taldarix.Common;
+using Taldarix.Common.Exceptions;
 using Taldarix.Common.Events;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.APIServer;
@@ -171,7 +172,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 }
             }
 
-            CurrentActivityManager.BeginActivityAsync(ActivityType.RunMethod, ActivityOrigin.User,
+            CurrentActivityManager.BeginActivityAsync(ActivityType.RunMethod, ActivityOrigin.UserUI,
                 () => ExceptionHandler.ExecuteLogAndDisplayException(() => _methodRunner.RunMethod(positions), _logger));
         }
 

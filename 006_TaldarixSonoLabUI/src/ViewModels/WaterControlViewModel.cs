@@ -572,13 +572,13 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private void FillToLoad()
         {
             UILogger.LogCommand(UICommand.FillToLoad);
-            _waterControlCommands.FillToLoad(ActivityOrigin.User);
+            _waterControlCommands.FillToLoad(ActivityOrigin.UserUI);
         }
 
         private void FillBath()
         {
             UILogger.LogCommand(UICommand.FillBath);
-            _waterControlCommands.FillBath(ActivityOrigin.User);
+            _waterControlCommands.FillBath(ActivityOrigin.UserUI);
         }
 
         public String FillBathText
@@ -630,7 +630,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private void DrainBath()
         {
             UILogger.LogCommand(UICommand.DrainBath);
-            _waterControlCommands.DrainBath(ActivityOrigin.User);
+            _waterControlCommands.DrainBath(ActivityOrigin.UserUI);
         }
 
         private void CirculateWater()
@@ -681,7 +681,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 }
             }, _logger,"SonoLab Error",LogAction.Both,ExceptionHandler.DontDisplayUserCancelledMotion);
 
-            CurrentActivityManager.BeginActivityAsync(ActivityType.StandbyMode, ActivityOrigin.User, execute);
+            CurrentActivityManager.BeginActivityAsync(ActivityType.StandbyMode, ActivityOrigin.UserUI, execute);
         }
 
         protected override void UpdateUI()
