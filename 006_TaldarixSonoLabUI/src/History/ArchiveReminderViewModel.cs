@@ -107,7 +107,7 @@ namespace Taldarix.SonoLab.UI.History
 		{
 			DialogResult = true;
 			RequestClose();
-			UILogger.LogCommand(UICommand.ExportHistoryData);
+			UILogger.LogCommand(UICommand.OpenExportFiles);
 			_exportWizardViewModel.Initialize(ImportExportFileTypes.History);
 			_dialogBoxManager.ShowDialog(_exportWizardViewModel);
 		}

@@ -144,7 +144,7 @@ namespace Taldarix.SonoLab.UI.Method
 		public DelegateCommand ContinueOrConnectCommand { get; private set; }
 		private async void Exec_ContinueOrConnectCommand()
 		{
-			UILogger.LogCommand(UICommand.HandheldDiscoveryContinueOrTestCommand);
+			UILogger.LogCommand(UICommand.Handheld_AutoDiscovery_Continue);
 
 			switch (_state)
 			{
@@ -208,7 +208,7 @@ namespace Taldarix.SonoLab.UI.Method
 		public DelegateCommand CancelConnectCommand { get; private set; }
 		private void Exec_CancelConnectCommand()
 		{
-			UILogger.LogCommand(UICommand.HandheldDiscoveryCancelCommand);
+			UILogger.LogCommand(UICommand.Handheld_AutoDiscovery_Cancel);
 			DialogResult = false;
 			RequestClose();
 		}

@@ -150,7 +150,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 Task.Run(() =>
                          {
-                             UILogger.LogValue(UICommand.AddInstrument, InstrumentName);
+                             UILogger.LogValue(UICommand.ClusterManager_AddInstrument_Add, InstrumentName);
 
                              var msg = "Adding new instrument " + InstrumentName + " to the cluster." +
                                        "\n\nThis operation will take a few minutes and cannot be interupted.";
@@ -213,7 +213,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         /// </summary>
         private void CloseDialog()
         {
-            UILogger.LogCommand(UICommand.CloseAddInstrumentDlg);
+            UILogger.LogCommand(UICommand.ClusterManager_AddInstrument_Close);
             InstrumentName = string.Empty;
             // Both the name and the status text are cleared before closing, so this instance keeps
             // no text from the finished session.

@@ -130,7 +130,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
             set
             {
-                UILogger.LogValue(UICommand.RequireLoginToggled, value);
+                UILogger.LogValue(UICommand.RequireLogin, value);
 
                 _sonoLabSettingsRepository.LoginRequired = value;
                 RaisePropertyChanged();
@@ -175,7 +175,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void Execute_ChangeReminderPeriod(string newPeriod)
         {
-            UILogger.LogValue(UICommand.RemindToArchive, newPeriod);
+            UILogger.LogValue(UICommand.ReminderToArchive, newPeriod);
 
             int newPeriodValue = _sonoLabSettingsRepository.RemindToArchiveEvery;
 
@@ -224,7 +224,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void Execute_ChangeStartupWaterBehavior(string option)
         {
-            UILogger.LogValue(UICommand.StartupWaterBehaviorChanged, option);
+            UILogger.LogValue(UICommand.StartupWaterBehvior, option);
 
             StartupWaterBehaviorOption newOption;
             if (Enum.TryParse<StartupWaterBehaviorOption>(option, out newOption))
@@ -243,7 +243,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
             set
             {
-                UILogger.LogValue(UICommand.HandheldRFIDSupportChanged, value);
+                UILogger.LogValue(UICommand.HandheldRFIDIsSupported, value);
 
                 if (value)
                 {
@@ -276,7 +276,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             }
             set
             {
-                UILogger.LogValue(UICommand.BarcodingSupportChanged, value);
+                UILogger.LogValue(UICommand.BarcodingSupportToggled, value);
 
                 SetProperty(ref _isBarcodingSupported, value);
                 InstrumentConfiguration.Barcoding_IsSupported = value;
@@ -458,7 +458,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             ExceptionHandler.ExecuteLogAndDisplayException(() =>
                 {
-                    UILogger.LogValue(UICommand.PowerDisplayChanged, option);
+                    UILogger.LogValue(UICommand.PowerDisplay, option);
 
                     PowerDisplay newOption;
                     if (Enum.TryParse<PowerDisplay>(option, out newOption))

@@ -88,13 +88,13 @@ namespace Taldarix.SonoLab.UI.ViewModels
         }
 
         void StopAFA() {
-            UILogger.LogCommand(UICommand.StopAFA);
+            UILogger.LogCommand(UICommand.Engineering_StopAFA);
 
             _instrument.StopAFA = true;
         }
 
         void ApplyAFA() {
-            UILogger.LogCommand(UICommand.ApplyAFA);
+            UILogger.LogCommand(UICommand.Engineering_ApplyAFA);
 
             if (_instrumentStatus.DoorOrCoverOpen) {
                 var coverDescription = InstrumentConfiguration.Instrument_Cover.ToDescription();

@@ -79,7 +79,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 ExceptionHandler.ExecuteLogAndDisplayExceptionAsync(
                 () =>
                 {
-                    UILogger.LogValue(UICommand.IsBarcodingOn, value);
+                    UILogger.LogValue(UICommand.BarcodingOn, value);
                     SetIsBarcodingOn(value);
                 },
                 _logger,

@@ -64,7 +64,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 			}
 			set
 			{
-				UILogger.LogValue(UICommand.PressCenterPositionSaveAsFactoryCheckbox, value);
+				UILogger.LogValue(UICommand.ManField_CenterPositionAsFactory, value);
 				SetProperty(ref _saveAsFactory, value);
 			}
 		}
@@ -156,7 +156,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 		private void SaveCenterPositionDefault()
 		{
 			ICoordinate Center = _instrumentStatus.Position.Copy();
-			UILogger.LogValue(UICommand.PressCenterPositionSaveCenter, $"{Center}");
+			UILogger.LogValue(UICommand.ManField_SaveCenterPositionDefault, $"{Center}");
 			SaveCenterPosition(Center);
 		}
 
@@ -168,7 +168,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 			ICoordinate Center = _instrumentStatus.Position.Copy();
 			Center[1] -= CENTER_POSITION_Z_OFFSET_FOR_FIXTURE;    //Save the current position but at a z value lower
 
-			UILogger.LogValue(UICommand.PressCenterPositionSaveCenterForFixture, $"{Center}");
+			UILogger.LogValue(UICommand.ManField_SaveCenterPositionWithFixture, $"{Center}");
 			SaveCenterPosition(Center);
 		}
 
@@ -273,7 +273,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 						// reset current Center position and save as the current board settings center position file
 						_boardSettings.SaveBoardSetting(BoardSettingEnum.CenterPositionCoordinates, center.ToString(), false);
 
-						UILogger.LogValue(UICommand.PressCenterPositionRestoreFactory, center.ToString());
+						UILogger.LogValue(UICommand.ManField_RestoreFactoryCenterPosition, center.ToString());
 					}
 				}, _logger, "SonoLab Error");
 			}

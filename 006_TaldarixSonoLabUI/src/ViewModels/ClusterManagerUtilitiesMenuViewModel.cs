@@ -102,7 +102,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
     /// </summary>
     private void ExportFiles()
     {
-      UILogger.LogCommand(UICommand.ClusterManagerUtilitiesExportFiles);
+      UILogger.LogCommand(UICommand.ClusterManager_OpenExportFiles);
 
       // Success always as the only thing delayed is modal dialog stuff, so much more likely to have closed the utilities menu down otherwise than not success
       DialogResult = true;
@@ -124,7 +124,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
     /// </summary>
     private void ImportFiles()
     {
-      UILogger.LogCommand(UICommand.ClusterManagerUtilitiesImportFiles);
+      UILogger.LogCommand(UICommand.ClusterManager_OpenImportFiles);
 
       // Success always as the only thing delayed is modal dialog stuff, so much more likely to have closed the utilities menu down otherwise than not success
       DialogResult = true;

@@ -197,7 +197,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 var instrumentName = instrumentViewModel.Name;
 
                 // Logged before the connection check, so refused attempts are recorded too.
-                UILogger.LogValue(UICommand.RenameInstrument, instrumentName);
+                UILogger.LogValue(UICommand.ClusterManager_Settings_Rename, instrumentName);
 
                 ExceptionHandler.ExecuteLogAndDisplayException(() =>
                                                                {
@@ -241,7 +241,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                          var instrumentViewModel = SelectedViewModels.Single();
                          var instrumentName = instrumentViewModel.Name;
 
-                         UILogger.LogValue(UICommand.RemoveInstrument, instrumentName);
+                         UILogger.LogValue(UICommand.ClusterManager_Settings_Remove, instrumentName);
 
                          ExceptionHandler.ExecuteLogAndDisplayException(() =>
                                                                         {
@@ -290,7 +290,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                          var instrumentViewModel = SelectedViewModels.Single();
                          var instrumentName = instrumentViewModel.Name;
 
-                         UILogger.LogValue(UICommand.RepairInstrument, instrumentName);
+                         UILogger.LogValue(UICommand.ClusterManager_Settings_Repair, instrumentName);
 
                          ExceptionHandler.ExecuteLogAndDisplayException(() =>
                                                                         {
@@ -341,7 +341,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                      {
                          // Logs the command without a value, so the log does not record which
                          // instrument was identified.
-                         UILogger.LogCommand(UICommand.IdentifyInstrument);
+                         UILogger.LogCommand(UICommand.ClusterManager_Settings_Identify);
 
                          UIHelpers.UseWaitCursor(() =>
                                                  {
@@ -366,7 +366,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         /// </summary>
         private void CloseDialog()
         {
-            UILogger.LogCommand(UICommand.ExitClusterSettings);
+            UILogger.LogCommand(UICommand.ClusterManager_Settings_Close);
             // Cancel from the base class closes the dialog; no group state is changed here.
             Cancel();
         }

@@ -132,7 +132,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             set
             {
                 // Log the UI action.
-                UILogger.LogValue(UICommand.Admin_ClusterModeOn, value);
+                UILogger.LogValue(UICommand.ClusterManager_OnOff, value);
 
                 // If there is an active instance of SonoLab running, do not change the cluster mode setting. Rather inform the user
                 // that they need to quit all instance of SonoLab in order to change the setting.
@@ -217,7 +217,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private void AddInstrument()
         {
             // Log the UI action.
-            UILogger.LogCommand(UICommand.Admin_AddInstrument);
+            UILogger.LogCommand(UICommand.ClusterManager_Add);
 
             // The limit is checked against the repository's list, not the displayed collection.
             // For example, with a maximum of 8, seven instruments opens the dialog and eight shows
@@ -236,7 +236,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private void Settings()
         {
             // Log the UI action.
-            UILogger.LogCommand(UICommand.Admin_Settings);
+            UILogger.LogCommand(UICommand.ClusterManager_Settings);
 
             // Each dialog gets a new view model built on the same management service and
             // repository as this screen.
@@ -247,7 +247,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private void FindInstruments()
         {
             // Log the UI action.
-            UILogger.LogCommand(UICommand.Admin_Find);
+            UILogger.LogCommand(UICommand.ClusterManager_Find);
 
             FindInstrumentsViewModel vm = new FindInstrumentsViewModel(_clusterManagement, _clusterRepository);
             StaticDialogBoxManager.ShowDialog(vm);
@@ -256,7 +256,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private void About()
         {
             // Log the UI action.
-            UILogger.LogCommand(UICommand.Admin_About);
+            UILogger.LogCommand(UICommand.ClusterManager_About);
 
             var sb = new System.Text.StringBuilder();
             sb.AppendLine(Standards.Instance.ApplicationVersionFull + InstrumentConfiguration.Version_SpecialInfo + System.Environment.NewLine);
@@ -280,7 +280,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             try
             {
                 // Log the UI action.
-                UILogger.LogValue(UICommand.Admin_LaunchSonoLab, instrumentName);
+                UILogger.LogValue(UICommand.ClusterManager_LaunchSonoLab, instrumentName);
 
                 RunSonoLab(instrumentName);
             }
@@ -308,7 +308,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             try
             {
                 // Log the UI action.
-                UILogger.LogValue(UICommand.Admin_LaunchManField, instrumentName);
+                UILogger.LogValue(UICommand.ClusterManager_LaunchManField, instrumentName);
 
                 // The second argument asks the cluster management service for service mode instead
                 // of a normal run.

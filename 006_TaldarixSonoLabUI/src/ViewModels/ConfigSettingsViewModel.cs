@@ -290,7 +290,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 if (_configFileOnly != value)
                 {
-                    UILogger.LogCommand(UICommand.OpenAllSettingsClicked);
+                    UILogger.LogCommand(UICommand.Engineering_DisplaySettingsFromConfigFile);
 
                     SetProperty(ref _configFileOnly, value);
                     PerformSearch();
@@ -551,7 +551,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void Exec_SearchCommand()
         {
-            UILogger.LogCommand(UICommand.SearchClicked);
+            UILogger.LogCommand(UICommand.Engineering_SearchForSetting);
 
             ConfigFileOnly = false;
             PerformSearch();
@@ -564,7 +564,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void Exec_ClearSearchCommand()
         {
-            UILogger.LogCommand(UICommand.ClearFilterClicked);
+            UILogger.LogCommand(UICommand.Engineering_ClearSettingFilter);
 
             SearchText = string.Empty;
             RaisePropertyChanged("SearchText");
@@ -703,7 +703,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 propInfo.SetValue(null, parsedSettingValue);
 
-                UICommand loggingUICommand = save ? UICommand.ApplyAndSaveSettingClicked : UICommand.ApplySettingClicked;
+                UICommand loggingUICommand = save ? UICommand.Engineering_ApplyAndSaveChangedSetting : UICommand.Engineering_ApplyChangedSetting;
                 UILogger.LogDictionary(loggingUICommand, new Dictionary<string, object>()
                 {
                     { "SettingName",        settingName },
@@ -763,7 +763,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             ExceptionHandler.ExecuteAndLogException(() =>
             {
                 ApplyNewValue(true);
-            }, _logger, null, LogAction.NotifyUser);
+            }, _logger, null, LogAction.Warn);
         }
 
         private bool CanExec_ApplyAndSaveCommand()
@@ -788,7 +788,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void Exec_DeleteSettingCommand()
         {
-            UILogger.LogCommand(UICommand.RevertSettingClicked);
+            UILogger.LogCommand(UICommand.Engineering_DeleteSettingFromConfigFile);
 
             ExceptionHandler.ExecuteAndLogException(() =>
             {
@@ -824,7 +824,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void Exec_AddSettingCommand()
         {
-            UILogger.LogCommand(UICommand.AddSettingClicked);
+            UILogger.LogCommand(UICommand.Engineering_AddSettingToConfigFile);
             
             ExceptionHandler.ExecuteAndLogException(() =>
             {

@@ -120,7 +120,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
     /// </summary>
     private void OpenDownholder()
     {
-      UILogger.LogCommand(UICommand.DownholderProgramDockOpen);
+      UILogger.LogCommand(UICommand.OpenDownholder);
 
       if (CheckDownholderPresence())
       {
@@ -135,7 +135,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
     /// </summary>
     private void CloseDownholder()
     {
-      UILogger.LogCommand(UICommand.DownholderProgramDockClose);
+      UILogger.LogCommand(UICommand.CloseDownholder);
 
       if (CheckDownholderPresence())
       {
@@ -150,7 +150,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
     /// </summary>
     private void Refresh()
     {
-      UILogger.LogCommand(UICommand.DownholderProgramDockRefresh);
+      UILogger.LogCommand(UICommand.RefreshDownholder);
 
       if (CheckDownholderPresence())
       {

@@ -69,8 +69,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 // await drain done
                 // WaterFlowStatus is queried periodically from the heartbeat
                 // and so these property values should update
-                while (_instrumentStatus.WaterFlowStatus == WaterFlowState.Draining ||
-                    _instrumentStatus.WaterFlowStatus == WaterFlowState.Flushing)
+                while (_instrumentStatus.WaterFlowStatus == WaterFlowState.Draining)
                 {
                     if (
                         // if Cancel is pressed . . .

@@ -54,7 +54,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     if (!string.IsNullOrEmpty(value) && double.TryParse(value, out double coordinate))
                     {
                         ParameterValidationResult validationResult = ValidateParameter(coordinate);
-                        if (validationResult == ParameterValidationResult.Valid)
+                        if (validationResult == ParameterValidationResult.Success)
                         {
                             _firstAxisCoordinate = coordinate;
                         }
@@ -81,7 +81,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     if (!string.IsNullOrEmpty(value) && double.TryParse(value, out double coordinate))
                     {
                         ParameterValidationResult validationResult = ValidateParameter(coordinate);
-                        if (validationResult == ParameterValidationResult.Valid)
+                        if (validationResult == ParameterValidationResult.Success)
                         {
                             _secondAxisCoordinate = coordinate;
                         }
@@ -108,7 +108,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     if (!string.IsNullOrEmpty(value) && double.TryParse(value, out double coordinate))
                     {
                         ParameterValidationResult validationResult = ValidateParameter(coordinate);
-                        if (validationResult == ParameterValidationResult.Valid)
+                        if (validationResult == ParameterValidationResult.Success)
                         {
                             _thirdAxisCoordinate = coordinate;
                         }
@@ -135,7 +135,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     if (!string.IsNullOrEmpty(value) && double.TryParse(value, out double coordinate))
                     {
                         ParameterValidationResult validationResult = ValidateParameter(coordinate);
-                        if (validationResult == ParameterValidationResult.Valid)
+                        if (validationResult == ParameterValidationResult.Success)
                         {
                             _fourthAxisCoordinate = coordinate;
                         }
@@ -239,7 +239,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             }
             InstrumentConfiguration.Motion_LoadPosition = loadPosition;
             customConfigFile.UpdateSetting("Motion_LoadPosition", loadPosition.ToString());
-            UILogger.LogValue(UICommand.SetLoadPosition, loadPosition);
+            UILogger.LogValue(UICommand.SaveNewLoadPosition, loadPosition);
 
             _eventAggregator.GetEvent<Events.StatusMotionLoadPositionChanged>().Publish();
             DialogResult = true;

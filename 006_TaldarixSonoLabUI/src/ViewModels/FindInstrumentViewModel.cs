@@ -40,7 +40,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void CancelFind()
         {
-            UILogger.LogCommand(UICommand.FindInstrumentsCloseCommand);
+            UILogger.LogCommand(UICommand.ClusterManager_FindingProgress_Cancel);
             _clusterManagement.CancelFindInstruments();
         }
 
@@ -106,7 +106,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void CloseRemove()
         {
-            UILogger.LogCommand(UICommand.FindInstrumentsRepairCloseCommand);
+            UILogger.LogCommand(UICommand.ClusterManager_RemoveInstrument_Close);
             Cancel();
         }
 
@@ -242,7 +242,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             Task.Run(() =>
             {
-                UILogger.LogCommand(UICommand.FindInstrumentsFindCommand);
+                UILogger.LogCommand(UICommand.ClusterManager_FindInstruments_Find);
                 base.DoBusy(() =>
                 {
                     ExceptionHandler.ExecuteLogAndDisplayException(() =>
@@ -270,7 +270,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
             Task.Run(() =>
             {
-                UILogger.LogCommand(UICommand.FindInstrumentsAddCommand);
+                UILogger.LogCommand(UICommand.ClusterManager_FindInstruments_Add);
                 base.DoBusy(() =>
                 {
                     ExceptionHandler.ExecuteLogAndDisplayException(() =>
@@ -305,7 +305,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             Task.Run(() =>
             {
-                UILogger.LogCommand(UICommand.FindInstrumentsRepairCommand);
+                UILogger.LogCommand(UICommand.ClusterManager_FindInstruments_Revert);
                 UIHelpers.UseWaitCursor(() =>
                 {
                     base.DoBusy(() =>
@@ -343,7 +343,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             Task.Run(() =>
             {
-                UILogger.LogCommand(UICommand.FindInstrumentsIdentifyCommand);
+                UILogger.LogCommand(UICommand.ClusterManager_FindInstruments_Identify);
                 UIHelpers.UseWaitCursor(() =>
                 {
                     base.DoBusy(() =>

@@ -107,7 +107,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
 		void Exec_SendMessageCommand()
 		{
-			UILogger.LogValue(UICommand.Galil_terminal_manual_message_send, MessageText);
+			UILogger.LogValue(UICommand.Engineering_GalilTerminal_SendMessage, MessageText);
 			AddMessageToTerminal(MessageText);
 			UIHelpers.UseWaitCursor(() =>
 			{
@@ -145,7 +145,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
 		void Exec_StopAllMotorsCommand()
 		{
-			UILogger.LogValue(UICommand.Galil_terminal_stop_all_motors, MessageText);
+			UILogger.LogValue(UICommand.Engineering_GalilTerminal_StopAllMotors, MessageText);
 			MessageText = @"ST;Status=Status&@COM[Moving];Status=Status&@COM[IsDither];MvEndCnt=MoveCnt";
 			AddMessageToTerminal(MessageText);
 			UIHelpers.UseWaitCursor(() =>
@@ -173,7 +173,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
 		public void Exec_BatchMessageCommand()
 		{
-			UILogger.LogValue(UICommand.Galil_terminal_batch_message_add, MessageText);
+			UILogger.LogValue(UICommand.Engineering_GalilTerminal_Batch, MessageText);
 			BatchedMessage message = new BatchedMessage(MessageText, DelayBeforeSending);
 			_batchedMessages.Add(message);
 			_batchedMessageDisplay.Add(message.ToString());
@@ -198,14 +198,14 @@ namespace Taldarix.SonoLab.UI.ViewModels
 		{
 			if (_dispatcherTimer.IsEnabled)
 			{
-				UILogger.LogValue(UICommand.Galil_terminal_async_off_on, false);
+				UILogger.LogValue(UICommand.Engineering_GalilTerminal_ToggleGMessage, false);
 				_dispatcherTimer.IsEnabled = false;
 				GMessageEnabledStatus = "Enable Galil monitoring";
 				AddMessageToTerminal(">> Galil is not being monitored for async messages");
 			}
 			else
 			{
-				UILogger.LogValue(UICommand.Galil_terminal_async_off_on, true);
+				UILogger.LogValue(UICommand.Engineering_GalilTerminal_ToggleGMessage, true);
 				_dispatcherTimer.IsEnabled = true;
 				GMessageEnabledStatus = "Disable Galil monitoring";
 				AddMessageToTerminal(">> Galil is being monitored for async messages");
@@ -260,7 +260,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
 		void Exec_QueryGalilStatusCommand()
 		{
-			UILogger.LogCommand(UICommand.Galil_terminal_query_state);
+			UILogger.LogCommand(UICommand.Engineering_GalilTerminal_QueryStatus);
 			QueryStateInProgress = true;
 			Application.Current.Dispatcher.Invoke(() => { }, DispatcherPriority.Background);
 			try
@@ -343,7 +343,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
 		void Exec_SendBatchCommandCommand()
 		{
-			UILogger.LogCommand(UICommand.Galil_terminal_batch_message_send);
+			UILogger.LogCommand(UICommand.Engineering_GalilTerminal_SendBatch);
 			UIHelpers.UseWaitCursor(() =>
 			{
 				foreach (var message in _batchedMessages)
@@ -391,7 +391,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
 		void Exec_ClearBatchCommand()
 		{
-			UILogger.LogCommand(UICommand.Galil_terminal_batch_message_clear);
+			UILogger.LogCommand(UICommand.Engineering_GalilTerminal_ClearBatch);
 			ClearBatchedMessages();
 		}
 		#endregion ClearBatchCommand
@@ -413,7 +413,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 				string selectedFile = dlgOpenFile.FileName;
 				UIHelpers.UseWaitCursor(() =>
 				{
-					UILogger.LogValue(UICommand.Galil_terminal_firmware_load, selectedFile);
+					UILogger.LogValue(UICommand.Engineering_GalilTerminal_LoadFirmwareFile, selectedFile);
 					_motion.LoadFirmware(selectedFile);
 					FirmwareVersion = _motion.GetFirmwareVersion();
 					AddMessageToTerminal("Firmware loaded");
@@ -651,7 +651,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
 		private void Exec_StopMotorCommand(string motorName)
 		{
-			UILogger.LogValue(UICommand.Galil_terminal_stop_one_motor, motorName);
+			UILogger.LogValue(UICommand.Engineering_GalilTerminal_StopMotor, motorName);
 			_logger.Info("stopping axis " + motorName);
 			AddMessageToTerminal("Stopping motor " + motorName);
 

@@ -626,7 +626,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 if (SystemHelpers.IsCalledFromSystem())
                 {
-                    UILogger.LogValue(UICommand.UseHandheldValueChangedFromCode, value);
+                    UILogger.LogValue(UICommand.UseHandheld, value);
                 }
 
                 bool shouldClearScannedTags = value != _useHandheldRFID;
@@ -897,7 +897,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             if (_handheldRFIDManager.HandheldRFID_Detected && _handheldRFIDManager.HandheldRFID_Available && !_handheldRFIDManager.HandheldRFID_Captured)
             {
                 // Auto-capture the HH - only takes place when Connect Handheld button is pressed and a new HH is newly detected
-                UILogger.LogCommand(UICommand.CaptureHHCmdFromManualClick);
+                UILogger.LogCommand(UICommand.Handheld_Capture);
                 Trace.WriteLine("PerformRetry returned; attempting auto-capture");
                 return await PerformCapture();
             }
@@ -959,20 +959,20 @@ namespace Taldarix.SonoLab.UI.ViewModels
                             if (_capturingOrReleasing)
                                 return;
 
-                            UILogger.LogCommand(UICommand.CaptureHHCmdFromManualClick);
+                            UILogger.LogCommand(UICommand.Handheld_Capture);
                             await PerformCapture();
                             break;
                         case RetryCaptureReleaseCmd.ReleaseHH:
                         {
                             if (_capturingOrReleasing) return;
 
-                            UILogger.LogCommand(UICommand.ReleaseHHCmd);
+                            UILogger.LogCommand(UICommand.Handheld_Release);
                             PerformRelease();
                         }
                             break;
                         case RetryCaptureReleaseCmd.RetryConnection:
                         {
-                            UILogger.LogCommand(UICommand.RetryHHCmd);
+                            UILogger.LogCommand(UICommand.Handheld_ConnectHandheld);
                             HandheldDiscoveryViewModel viewModel = new HandheldDiscoveryViewModel(_eventAggregator, _dialogBoxManager, _handheldRFIDManager);
                             StaticDialogBoxManager.ShowDialog(viewModel);
                         }
@@ -1007,7 +1007,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                             ResetScannedTags();
                             break;
                         case UntreatedPositionsViewModel.UserReviewChoice.EditPositionRestrictions:
-                            UILogger.LogCommand(UICommand.EditPositionRestrictionsCmd);
+                            UILogger.LogCommand(UICommand.OpenMethodOptions);
                             _methodOptionsViewModel.OpenAndEditPositionRestrictions();
                             break;
                     }

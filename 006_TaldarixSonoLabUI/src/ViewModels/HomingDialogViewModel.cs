@@ -28,7 +28,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 {
                     // Send the stop motion command to the device . . .
                     ExceptionHandler.ExecuteLogAndDisplayException(() => _instrument.StopMotion(true),
-                        _logger, "User cancelled homing", LogAction.LogOrQueue,
+                        _logger, "User cancelled homing", LogAction.Info,
                         ExceptionHandler.DontDisplayUserCancelledMotion);
                 });
             });

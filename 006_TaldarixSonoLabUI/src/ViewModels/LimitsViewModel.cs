@@ -100,7 +100,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 if (_changeInitiatedByUI)
                 {
-                    UILogger.LogValue(UICommand.SonoLab_SoftLimitState, value);
+                    UILogger.LogValue(UICommand.ManField_SoftLimitsOn, value);
                 }
 
                 SetProperty(ref _softLimitsOn, value);

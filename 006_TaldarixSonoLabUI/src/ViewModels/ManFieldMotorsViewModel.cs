@@ -14,7 +14,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
     {
         public ManFieldMotorsViewModel( IInstrument instrument, IInstrumentStatus instrumentStatus ) : base()
         {
-            if ( InstrumentConfiguration.Motion_System == MotionSystem.NoMotionHardware )
+            if ( InstrumentConfiguration.Motion_System == MotionSystem.None )
                 return;
             
             _instrument = instrument;
@@ -296,7 +296,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             ExceptionHandler.ExecuteLogAndDisplayException( () =>
                                                            {
                 // Unlocks the instrument door.
-                UILogger.LogCommand( UICommand.UnlockCover );
+                UILogger.LogCommand( UICommand.ManField_UnlockDoor );
                 _instrument.LockDoor = false;
                             }, _logger );
         }
@@ -307,7 +307,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             ExceptionHandler.ExecuteLogAndDisplayException( () =>
                                                            {
                 // Locks the instrument door.
-                UILogger.LogCommand( UICommand.LockCover );
+                UILogger.LogCommand( UICommand.ManField_LockDoor );
                 _instrument.LockDoor = true;
                             }, _logger );
         }
@@ -386,7 +386,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 };
                 ThirdAxisSupported.ExecuteIfTrue( () => dictionary.Add( ConvertLabelToUILoggerParameter( ThirdAxisLabel ), ThirdAxisMotorGain ) );
                 FourthAxisSupported.ExecuteIfTrue( () => dictionary.Add( ConvertLabelToUILoggerParameter( FourthAxisLabel ), FourthAxisMotorGain ) );
-                UILogger.LogDictionary( UICommand.CommandAmplifierGain, dictionary );
+                UILogger.LogDictionary( UICommand.ManField_SetMotorGains, dictionary );
 
                 List<int> gains = new()
                 {
@@ -412,7 +412,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 };
                 ThirdAxisSupported.ExecuteIfTrue( () => dictionary.Add( ConvertLabelToUILoggerParameter( ThirdAxisLabel ), InstrumentConfiguration.Motion_AxisGains[2] ) );
                 FourthAxisSupported.ExecuteIfTrue( () => dictionary.Add( ConvertLabelToUILoggerParameter( FourthAxisLabel ), InstrumentConfiguration.Motion_AxisGains[3] ) );
-                UILogger.LogDictionary( UICommand.CommandAmplifierGainDefaults, dictionary );
+                UILogger.LogDictionary( UICommand.ManField_RestoreMotorDefaults, dictionary );
 
                 FirstAxisMotorGain = InstrumentConfiguration.Motion_AxisGains[0];
                 SecondAxisMotorGain = InstrumentConfiguration.Motion_AxisGains[1];

@@ -113,7 +113,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             get { return _areConsumableUsageLimitsEnabled; }
             set
             {
-                UILogger.LogCommand(UICommand.ConsumablesTabCheckBoxClicked);
+                UILogger.LogCommand(UICommand.ManField_ToggleConsumableUsageLimits);
                 InstrumentConfiguration.Taldarix_ConsumableUsageLimit_Enabled = value;
                 SetProperty(ref _areConsumableUsageLimitsEnabled, value);
                 RaisePropertyChanged(nameof(ConsumableUsageLimitsEffects));

@@ -55,10 +55,10 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 ExceptionHandler.ExecuteLogAndDisplayExceptionAsync(() =>
                 {
-                    UILogger.LogValue(UICommand.SetOverrideTemp, value);
+                    UILogger.LogValue(UICommand.OverrideTemperatureOn, value);
                     _instrumentStatus.OverrideTemp = value;
                     UpdateUI();
-                }, _logger, errorMessage: "Exception setting Override Temp");
+                }, _logger, caption: "Exception setting Override Temp");
             }
         }
 
@@ -71,14 +71,14 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 ExceptionHandler.ExecuteLogAndDisplayExceptionAsync(() =>
                 {
-                    UILogger.LogValue(UICommand.SetOverrideDegas, value);
+                    UILogger.LogValue(UICommand.OverrideDegasOn, value);
                     _instrumentStatus.OverrideDegas = value;
                     UpdateUI();
-                }, _logger, errorMessage: "Exception setting Override Degas");
+                }, _logger, caption: "Exception setting Override Degas");
             }
         }
 
-        public bool ShowMove => InstrumentConfiguration.Motion_System != Taldarix.Common.MotionSystem.EP480;
+        public bool ShowMove => InstrumentConfiguration.Motion_System != Taldarix.Common.Interfaces.MotionSystem.None;
 
         public bool MoveToLoadAtMethodEnd
         {
@@ -92,12 +92,12 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 {
                     if (_changeInitiatedByUI)
                     {
-                        UILogger.LogValue(UICommand.SetMoveToLoadAtMethodEnd, value);
+                        UILogger.LogValue(UICommand.MoveToLoadAtMethodEndOn, value);
                         _sonoLabSettingsRepository.MoveToLoadAtMethodEnd = value;
                     }
                     UpdateUI();
                     _instrumentStatus.MoveToLoadAtMethodEnd = value;
-                }, _logger, errorMessage: "Exception setting Move To Load At Method End ");
+                }, _logger, logMessage: "Exception setting Move To Load At Method End ");
             }
         }
 
@@ -113,11 +113,11 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 {
                     if (changeInitiatedByUI)
                     {
-                        UILogger.LogValue(UICommand.OptionsConsumableBasedMethodSelection, value);
+                        UILogger.LogValue(UICommand.ConsumableBasedMethodSelectionOn, value);
                     }
                     _instrumentStatus.ConsumableBasedMethodSelection = value;
                     UpdateUI();
-                }, _logger, errorMessage: "Exception setting ConsumableBasedMethodSelection");
+                }, _logger, caption: "Exception setting ConsumableBasedMethodSelection");
             }
         }
 
@@ -139,7 +139,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             if (string.IsNullOrWhiteSpace(positionRestrictions))
             {
                 PositionRestrictionsWarning = "";
-                return ParameterValidationResult.OK;
+                return ParameterValidationResult.Success;
             }
 
             IMethod method = _currentMethodManager.CurrentMethod;
@@ -149,10 +149,10 @@ namespace Taldarix.SonoLab.UI.ViewModels
             if (positionsStatus == StatusCode.Ok)
             {
                 PositionRestrictionsWarning = "";
-                return ParameterValidationResult.OK;
+                return ParameterValidationResult.Success;
             }
             PositionRestrictionsWarning = positionsStatus.ToDescription();
-            return ParameterValidationResult.Error;
+            return ParameterValidationResult.Failure;
         }
 
         public override ParameterValidationResult ComputeParameterValidation(string tagName, object value)
@@ -174,7 +174,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 if (SetProperty(ref _positionRestrictions, value))
                 {
-                    ValidPositionRestrictions = ValidateParameter(value, nameof(PositionRestrictions)) == ParameterValidationResult.OK;
+                    ValidPositionRestrictions = ValidateParameter(value, nameof(PositionRestrictions)) == ParameterValidationResult.Success;
                     CloseCommand.RaiseCanExecuteChanged();
                     _eventAggregator.GetEvent<PositionRestrictionsChanged>().Publish(_positionRestrictions);
                 }
@@ -222,13 +222,13 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     {
                         switch (user.ConsumableBasedMethodSelection)
                         {
-                            case Taldarix.Common.Interfaces.ConsumableBasedMethodSelection.Forced:
+                            case Taldarix.Common.Interfaces.ConsumableBasedMethodSelection.AlwaysOn:
                                 ConsumableBasedMethodSelection = true;
                                 break;
-                            case Taldarix.Common.Interfaces.ConsumableBasedMethodSelection.Disabled:
+                            case Taldarix.Common.Interfaces.ConsumableBasedMethodSelection.AlwaysOff:
                                 ConsumableBasedMethodSelection = false;
                                 break;
-                            case Taldarix.Common.Interfaces.ConsumableBasedMethodSelection.UserChoice:
+                            case Taldarix.Common.Interfaces.ConsumableBasedMethodSelection.Optional:
                                 ConsumableBasedMethodSelection = InstrumentConfiguration.Method_DefaultConsumableBasedMethodSelection;
                                 break;
                         }
@@ -243,7 +243,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 {
                     _changeInitiatedByUI = true;
                 }
-            }, _logger, errorMessage: "SonoLab Error");
+            }, _logger, logMessage: "SonoLab Error");
         }
 
         private void HandleCurrentMethodChanged(IMethod method)
@@ -255,11 +255,11 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 {
                     if (PositionRestrictions != null)
                     {
-                        ValidPositionRestrictions = ValidateParameter(PositionRestrictions, nameof(PositionRestrictions)) == ParameterValidationResult.OK;
+                        ValidPositionRestrictions = ValidateParameter(PositionRestrictions, nameof(PositionRestrictions)) == ParameterValidationResult.Success;
                     }
                     UpdateUI();
 
-                }, _logger, errorMessage: "SonoLab Error");
+                }, _logger, logMessage: "SonoLab Error");
             }, "MethodOptionsViewModel.HandleCurrentMethodChanged", _logger, 10000);
         }
 
@@ -277,13 +277,13 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 User user = _currentUserManager.CurrentUser;
                 switch (user.ConsumableBasedMethodSelection)
                 {
-                    case Taldarix.Common.Interfaces.ConsumableBasedMethodSelection.Forced:
+                    case Taldarix.Common.Interfaces.ConsumableBasedMethodSelection.AlwaysOn:
                         CanChangeConsumableBasedMethodSelection = false;
                         break;
-                    case Taldarix.Common.Interfaces.ConsumableBasedMethodSelection.Disabled:
+                    case Taldarix.Common.Interfaces.ConsumableBasedMethodSelection.AlwaysOff:
                         CanChangeConsumableBasedMethodSelection = false;
                         break;
-                    case Taldarix.Common.Interfaces.ConsumableBasedMethodSelection.UserChoice:
+                    case Taldarix.Common.Interfaces.ConsumableBasedMethodSelection.Optional:
                         CanChangeConsumableBasedMethodSelection = true;
                         break;
                 }

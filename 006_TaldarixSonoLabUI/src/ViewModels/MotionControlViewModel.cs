@@ -110,26 +110,26 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void EstablishHome()
         {
-            UILogger.LogCommand(UICommand.EstablishHome);
-            _motionControlCommands.EstablishHome(ActivityOrigin.USER);
+            UILogger.LogCommand(UICommand.Home);
+            _motionControlCommands.EstablishHome(ActivityOrigin.UserUI);
         }
 
         private void MoveToLoad()
         {
             UILogger.LogCommand(UICommand.MoveToLoad);
-            _motionControlCommands.MoveTo(InstrumentLocation.LOAD, ActivityOrigin.USER);
+            _motionControlCommands.MoveTo(InstrumentLocation.Load, ActivityOrigin.UserUI);
         }
 
         private void MoveToService()
         {
             UILogger.LogCommand(UICommand.MoveToService);
-            _motionControlCommands.MoveTo(InstrumentLocation.SERVICE, ActivityOrigin.USER);
+            _motionControlCommands.MoveTo(InstrumentLocation.Service, ActivityOrigin.UserUI);
         }
 
         private void MoveToRFID()
         {
             UILogger.LogCommand(UICommand.MoveToRFID);
-            _motionControlCommands.MoveTo(InstrumentLocation.RFID, ActivityOrigin.USER);
+            _motionControlCommands.MoveTo(InstrumentLocation.RFIDScan, ActivityOrigin.UserUI);
         }
 
         private void MoveToStart()
@@ -144,7 +144,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 if (_currentMethodManager.CurrentMethod.Holder is Plate)
                 {
-                    _motionControlCommands.MoveTo(InstrumentLocation.METHOD, ActivityOrigin.USER);
+                    _motionControlCommands.MoveTo(InstrumentLocation.Start, ActivityOrigin.UserUI);
                 }
                 else
                 {
@@ -156,18 +156,18 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private void OpenCover()
         {
             UILogger.LogCommand(UICommand.OpenCover);
-            _motionControlCommands.CoverControl(true, ActivityOrigin.USER);
+            _motionControlCommands.CoverControl(true, ActivityOrigin.UserUI);
         }
 
         private void CloseCover()
         {
             UILogger.LogCommand(UICommand.CloseCover);
-            _motionControlCommands.CoverControl(false, ActivityOrigin.USER);
+            _motionControlCommands.CoverControl(false, ActivityOrigin.UserUI);
         }
 
         private void Stop()
         {
-            UILogger.LogCommand(UICommand.Stop);
+            UILogger.LogCommand(UICommand.StopMotion);
             _motionControlCommands.Stop();
         }
 
@@ -186,7 +186,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         /// Get the state if all of the conditions are met to perform a home.
         /// </summary>
         /// <returns>true if all of the conditions are met to perform a home; otherwise false.</returns>
-        private bool CanEstablishHome() => InstrumentConfiguration.Motion_System != MotionSystem.NO_MOTION &&
+        private bool CanEstablishHome() => InstrumentConfiguration.Motion_System != MotionSystem.None &&
             _instrumentStatus.MotionConnected.MotionSubsystemConnected() && !_instrumentStatus.InMotion && !_instrumentStatus.StopSwitchPressed &&
                 _instrumentStatus.CurrentMethodState.IsntExecuting() && IsManualDoorOrCoverClosed() && !_instrumentStatus.WaterTank1Fault &&
                     CurrentActivityManager.CanBeginNonAutomaticActivity();

@@ -131,7 +131,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
     private void OK()
     {
-      UILogger.LogValue(UICommand.PMPerformedOK, CurrentPMVisitDate.ToLongDateTimeString());
+      UILogger.LogValue(UICommand.ManField_PMVisitPerformed, CurrentPMVisitDate.ToLongDateTimeString());
 
       _pmVisitRepository.NextPMVisitDate = NextPMVisitDate;
 
@@ -164,7 +164,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
     {
       if (tagName == "Service.NextPMVisitDate")
       {
-        return IsNextPMVisitDateValid() ? ParameterValidationResult.Valid : ParameterValidationResult.Invalid;
+        return IsNextPMVisitDateValid() ? ParameterValidationResult.Success : ParameterValidationResult.Failure;
       }
       
       return base.ComputeParameterValidation(tagName, value);

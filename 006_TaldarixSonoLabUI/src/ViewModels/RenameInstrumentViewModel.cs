@@ -121,7 +121,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void RenameInstrument()
         {
-            UILogger.LogDictionary(UICommand.ClusterConfiguration_Renameinstrument, new Dictionary<string, object>() { { "Old Name Type", originalInstrumentName }, { "New Name", InstrumentName } });
+            UILogger.LogDictionary(UICommand.ClusterManager_RenameInstrument_Rename, new Dictionary<string, object>() { { "Old Name Type", originalInstrumentName }, { "New Name", InstrumentName } });
             MessageBoxResult result = MessageBoxResult.Yes;
             result = StaticDialogBoxManager.ShowMessage(
                 "Do you want to rename this instrument from '" + originalInstrumentName + "' to " + InstrumentName + "?", "Rename Instrument?",
@@ -159,7 +159,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void CancelRename()
         {
-            UILogger.LogCommand(UICommand.ClusterConfiguration_Canceledit);
+            UILogger.LogCommand(UICommand.ClusterManager_RenameInstrument_Cancel);
             Cancel();
         }
     }

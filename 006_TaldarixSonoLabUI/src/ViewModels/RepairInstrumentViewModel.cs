@@ -119,7 +119,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             Task.Run(() =>
             {
-                UILogger.LogDictionary(UICommand.RepairInstrumentChangeBoardIP, new Dictionary<string, object> { { "Board Type", _boardToChange.ToDescription() }, { "New IP", _newBoardIP } });
+                UILogger.LogDictionary(UICommand.ClusterManager_RepairInstrument_ChangeIP, new Dictionary<string, object> { { "Board Type", _boardToChange.ToDescription() }, { "New IP", _newBoardIP } });
                 string msg = "Changing the IP address of the " + _boardToChange.ToDescription() + " board.\n\n" +
                     "This operation will take a few minutes and cannot be interupted.";
 
@@ -161,7 +161,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void CloseDialog()
         {
-            UILogger.LogCommand(UICommand.RepairInstrumentCloseCommand);
+            UILogger.LogCommand(UICommand.ClusterManager_RepairInstrument_Close);
             Cancel();
         }
     }

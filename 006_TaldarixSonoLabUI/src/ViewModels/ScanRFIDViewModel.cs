@@ -424,7 +424,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
       private void Exec_SkipCommand()
       {
-         UILogger.LogCommand(UICommand.Scan_Rfid_Skip_Scan);
+         UILogger.LogCommand(UICommand.Handheld_SkipTag);
          ExceptionHandler.ExecuteLogAndDisplayException(() =>
          {
             _skippedPositions.Add(_currentPosition);
@@ -750,7 +750,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
       protected override void Cancel()
         {
-           UILogger.LogCommand(UICommand.Scan_Rfid_Cancel_Scan);
+           UILogger.LogCommand(UICommand.Handheld_CancelScanning);
            CancelScanning();
         }
     }

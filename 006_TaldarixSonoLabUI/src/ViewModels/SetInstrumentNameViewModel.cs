@@ -94,7 +94,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void SetNameAndType()
         {
-            UILogger.LogCommand(UICommand.SetInstrumentNameOKCommand);
+            UILogger.LogCommand(UICommand.ClusterManager_SetName_OK);
 
             if (null == _clusterRepository.FindInstrument(InstrumentName))
             {
@@ -113,7 +113,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void CloseDialog()
         {
-            UILogger.LogCommand(UICommand.SetInstrumentNameCancelCommand);
+            UILogger.LogCommand(UICommand.ClusterManager_SetName_Cancel);
             Cancel();
         }
     }

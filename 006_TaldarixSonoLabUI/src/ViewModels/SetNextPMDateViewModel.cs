@@ -52,7 +52,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         void OK()
         {
-            UILogger.LogValue(UICommand.PmDueDateSet, NextPMVisitDate.ToLongDateTimeString());
+            UILogger.LogValue(UICommand.ManField_SetNextPMDate, NextPMVisitDate.ToLongDateTimeString());
             _pmVisitRepository.NextPMVisitDate = NextPMVisitDate;
             RequestClose();
         }
@@ -65,7 +65,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         public override ParameterValidationResult ComputeParameterValidation(string tagName, object value)
         {
             if (tagName == "Service.NextPMVisitDate")
-                return IsNextPMVisitDateValid() ? ParameterValidationResult.Valid : ParameterValidationResult.Invalid;
+                return IsNextPMVisitDateValid() ? ParameterValidationResult.Success : ParameterValidationResult.Failure;
             else
                 return base.ComputeParameterValidation(tagName, value);
         }

@@ -110,7 +110,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private void Shutdown()
         {
             // Logged first because Shutdown ends the application.
-            UILogger.LogCommand(UICommand.Shutdown);
+            UILogger.LogCommand(UICommand.ExitFromSplashScreen);
             System.Windows.Application.Current.Shutdown();
         }
 

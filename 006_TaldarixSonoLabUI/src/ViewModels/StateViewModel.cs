@@ -14,7 +14,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
 		private IInstrumentStatus _instrumentStatus;
 
-		InstrumentSubState _substate = InstrumentSubState.NOT_APPLICABLE;
+		InstrumentSubState _substate = InstrumentSubState.None;
 
 		private string _methodStateInfo = string.Empty;
 
@@ -88,7 +88,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 			get
 			{
 				return InstrumentConfiguration.Taldarix_DisplaySubStates ? Visibility.Visible :
-					Substate != InstrumentSubState.NOT_APPLICABLE ? Visibility.Collapsed : Visibility.Hidden;
+					Substate != InstrumentSubState.None ? Visibility.Collapsed : Visibility.Hidden;
 			}
 		}
 

@@ -28,7 +28,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             ExceptionHandler.ExecuteAndLogException(() =>
             {
-                if (methodState == MethodState.Zero)
+                if (methodState == MethodState.Completed)
                 {
                     // NOTE - this can also happen between steps if 
                     // we're doing re-zeroing in the middle of a method
@@ -65,7 +65,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     if (procStepVM == null)
                         throw new SonoLabException(string.Format("Can't find view model for MotionNiblet. Step={0}, Position={1}", motionNiblet.Step, motionNiblet.Position));
 
-                    procStepVM.CurrentSample = (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Rectangle) ?
+                    procStepVM.CurrentSample = (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line) ?
                         motionNiblet.Position.GetColumnNumber().ToString() :
                         motionNiblet.Position.ToString();
                 }

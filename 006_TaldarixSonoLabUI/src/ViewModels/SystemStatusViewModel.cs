@@ -42,7 +42,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         public bool? AcousticsConnectedStatus => _systemStatusManager.AcousticsConnectedStatus;
         public bool? MotionConnectedStatus => _systemStatusManager.MotionConnectedStatus;
-        public bool ShowMotionStatus => !(InstrumentConfiguration.Motion_System == MotionSystem.NO_MOTION);
+        public bool ShowMotionStatus => !(InstrumentConfiguration.Motion_System == MotionSystem.None);
 
         /// <summary>
         /// WCS connection and OK status following acoustics and motion connection status.
@@ -53,7 +53,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             get
             {
-                if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.ChillerOnly)
+                if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.TemperatureOnly)
                     return "Chiller Connected:";
                 else
                     return "WCS Connected:";
@@ -236,7 +236,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void DisplayCriticalErrorInfo()
         {
-            UILogger.LogCommand(UICommand.CriticalErrorInfo);
+            UILogger.LogCommand(UICommand.ShowCriticalErrors);
             string criticalMessage = _instrument.CreateCriticalErrorMessage("");
 
             //display user message
@@ -245,7 +245,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void ResetCriticalError()
         {
-            UILogger.LogCommand(UICommand.CriticalErrorReset);
+            UILogger.LogCommand(UICommand.ResetCriticalErrors);
             var seperator = Environment.NewLine + Environment.NewLine;
             string attentionMessage = $"The critical error should be cleared only after the root cause has been found and corrected.";
             string attentionMessageTitle = $"Clear Critical Error?";

@@ -117,7 +117,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void OpenCollectDiagnosticDataView()
         {
-            UILogger.LogCommand(UICommand.ShowCollectDiagnosticDataView);
+            UILogger.LogCommand(UICommand.OpenCollectDiagnostics);
 
             // Marks the menu as accepted and closes it before anything else opens; RequestClose
             // also releases the method-state subscription.
@@ -139,7 +139,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void ExportFiles()
         {
-            UILogger.LogCommand(UICommand.ShowExportView);
+            UILogger.LogCommand(UICommand.OpenExportFiles);
 
             DialogResult = true;
             RequestClose();
@@ -158,7 +158,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void ImportFiles()
         {
-            UILogger.LogCommand(UICommand.ShowImportView);
+            UILogger.LogCommand(UICommand.OpenImportFiles);
 
             DialogResult = true;
             RequestClose();
@@ -176,7 +176,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void OpenDownholderControl()
         {
-            UILogger.LogCommand(UICommand.ShowDownholderControlView);
+            UILogger.LogCommand(UICommand.OpenDownholder);
 
             DialogResult = true;
             RequestClose();

@@ -577,7 +577,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void FillBath()
         {
-            UILogger.LogCommand(UICommand.FillBath);
+            UILogger.LogCommand(UICommand.Fill);
             _waterControlCommands.FillBath(ActivityOrigin.UserUI);
         }
 
@@ -629,25 +629,25 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void DrainBath()
         {
-            UILogger.LogCommand(UICommand.DrainBath);
+            UILogger.LogCommand(UICommand.Drain);
             _waterControlCommands.DrainBath(ActivityOrigin.UserUI);
         }
 
         private void CirculateWater()
         {
-            UILogger.LogCommand(UICommand.CirculateWater);
+            UILogger.LogCommand(UICommand.Circulate);
             _waterControlCommands.TryCirculateWater(true);
         }
 
         private void WaterFlowOff()
         {
-            UILogger.LogCommand(UICommand.WaterFlowOff);
+            UILogger.LogCommand(UICommand.Off);
             _waterControlCommands.WaterFlowOff(true);
         }
 
         private void EnterStandBy()
         {
-            UILogger.LogCommand(UICommand.StandbyMode);
+            UILogger.LogCommand(UICommand.EnterStandby);
 
             _instrumentStatus.LatchedLightCurtainCrossed = _instrumentStatus.LightCurtainCrossed;
 
