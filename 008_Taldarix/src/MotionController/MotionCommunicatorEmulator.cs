@@ -22,7 +22,10 @@ namespace Taldarix.MotionController
 
         public void GAssign(string ip, string mac) => throw new NotImplementedException();
 
-        public void GClose() => throw new NotImplementedException();
+        public void GClose()
+        {
+            // no-op: the emulated board has no connection
+        }
 
         public void GFirmwareDownload(string filepath) => throw new NotImplementedException();
 
@@ -32,11 +35,14 @@ namespace Taldarix.MotionController
 
         public string[] GIpRequests() => throw new NotImplementedException();
 
-        public string GMessage() => throw new NotImplementedException();
+        public string GMessage() => string.Empty; // the emulated board runs no Galil code that prints
 
         public void GMotionComplete(string axes) => throw new NotImplementedException();
 
-        public void GOpen(string address) => throw new NotImplementedException();
+        public void GOpen(string address)
+        {
+            // no-op: the emulated board has no connection
+        }
 
         public void GProgramDownload(string program, string preprocessor = "") => throw new NotImplementedException();
 

@@ -81,12 +81,12 @@ namespace Taldarix.SonoLab
                 {
                     _logger.Info("Using MotionControllerEmulator and MotionCommunicatorEmulator");
                     _container.RegisterType<IMotionCommunicator, MotionCommunicatorEmulator>(new ContainerControlledLifetimeManager());
-                    // not yet joined: _container.RegisterType<IMotionController, MotionControllerEmulator>(new ContainerControlledLifetimeManager());
+                    _container.RegisterType<IMotionController, MotionControllerEmulator>(new ContainerControlledLifetimeManager());
                 }
                 else
                 {
-                    // not yet joined: _container.RegisterType<IMotionCommunicator, MotionCommunicator>(new ContainerControlledLifetimeManager());
-                    // not yet joined: _container.RegisterType<IMotionController, MotionController.MotionController>(new ContainerControlledLifetimeManager());
+                    _container.RegisterType<IMotionCommunicator, MotionCommunicator>(new ContainerControlledLifetimeManager());
+                    _container.RegisterType<IMotionController, MotionController.MotionController>(new ContainerControlledLifetimeManager());
                 }
             }
 
