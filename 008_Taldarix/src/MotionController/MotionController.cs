@@ -718,6 +718,7 @@ namespace Taldarix.MotionController
             if (_instrumentStatus.Dithering) return;
             _logger.Info($"Start dither {string.Join(",", _ditherParameters)}");
             BeginDither();
+            UpdateStatus();
         }
 
         public void StopDither()
