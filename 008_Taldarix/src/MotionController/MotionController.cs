@@ -304,7 +304,7 @@ namespace Taldarix.MotionController
 
         public virtual string GetFirmwareVersion()
         {
-            return Send("MG _RV");
+            return Send("\u0012\u0016"); // ^R^V: firmware revision
         }
 
         public virtual string GetSerialNumber()
