@@ -19,9 +19,6 @@ using Unity.Lifetime;
 using Xunit;
 using File = System.IO.File;
 
-// The tests of every part set the same statics (InstrumentConfiguration, SonoLabDatabase, the current folder): one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Taldarix.Tests
 {
     /// <summary>
