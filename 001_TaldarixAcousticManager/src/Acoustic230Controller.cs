@@ -702,6 +702,15 @@ namespace Taldarix.AcousticManager
             Connected = true;
         }
 
+        /// <summary>
+        /// Gives the controller a new IP address (dotted form), sent as the board's uint with the first octet highest.
+        /// </summary>
+        public virtual void SetIpAddress(string ipAddress)
+        {
+            byte[] octets = System.Net.IPAddress.Parse(ipAddress).GetAddressBytes();
+            SetIpAddress(((uint)octets[0] << 24) | ((uint)octets[1] << 16) | ((uint)octets[2] << 8) | octets[3]);
+        }
+
         public virtual void Disconnect(bool commandChannelOnly)
         {
             if (!commandChannelOnly)

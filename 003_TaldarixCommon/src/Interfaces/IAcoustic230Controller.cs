@@ -16,6 +16,8 @@ namespace Taldarix.Common.Interfaces
 
         void Disconnect(bool commandChannelOnly);
 
+        void SetIpAddress(string ipAddress);
+
         void StopParameterUpdates();
 
         void RestartParameterUpdates();

@@ -130,7 +130,7 @@ namespace Taldarix.SonoLab
             _container.RegisterType<IHttpApiServer, HttpApiServer>(new ContainerControlledLifetimeManager());
 
             _container.RegisterType<IClusterRepository, ClusterRepository>(new ContainerControlledLifetimeManager());
-            // not yet joined: _container.RegisterType<IClusterManagement, ClusterManagement>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IClusterManagement, ClusterManagement>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IUserRepository, UserRepository>(new ContainerControlledLifetimeManager());
             _container.RegisterType<ICurrentUserManager, CurrentUserManager>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IPermissionsManager, PermissionsManager>(new ContainerControlledLifetimeManager());

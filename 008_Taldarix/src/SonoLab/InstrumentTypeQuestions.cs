@@ -22,5 +22,13 @@ namespace Taldarix.SonoLab
         {
             return instrumentType.IsInternalRFIDSupported();
         }
+
+        /// <summary>
+        /// The cluster manager launches a SonoLab for the LE220-plus (SonoLab 10.0) and the R230 (SonoLab 10.1).
+        /// </summary>
+        public static bool CanBeClustered(this InstrumentType instrumentType)
+        {
+            return instrumentType == InstrumentType.LE220P || instrumentType == InstrumentType.R230;
+        }
     }
 }
