@@ -55,8 +55,8 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
 
             SelectFileTypeVM = new SelectFileTypeViewModel(this);
             SelectHistoryDateRangeVM = new SelectHistoryDateRangeViewModel(this, historyDataRepository, clusterRepository);
-            SelectMethodsVM = new SelectMethodsOrPlateDefsViewModel(this, FileType.MethodFile, methodAndPlateInfoCache);
-            SelectPlateDefsVM = new SelectMethodsOrPlateDefsViewModel(this, FileType.PlateDefinitionFile, methodAndPlateInfoCache);
+            SelectMethodsVM = new SelectMethodsOrPlateDefsViewModel(this, FileType.Method, methodAndPlateInfoCache);
+            SelectPlateDefsVM = new SelectMethodsOrPlateDefsViewModel(this, FileType.PlateDefinition, methodAndPlateInfoCache);
             SelectExportOptionsVM = new SelectExportOptionsViewModel(this, keyValueRepository);
             ConfirmSummaryVM = new ConfirmSummaryViewModel(this);
             ConfirmPlateDefDeletionVM = new ConfirmPlateDefDeletionViewModel(this);
@@ -117,7 +117,7 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
 
         public override IEnumerable<IFile> GetFiles(FileType fileType)
         {
-            var filePaths = (fileType == FileType.MethodFile)
+            var filePaths = (fileType == FileType.Method)
                           ? _methodAndPlateInfoCache.GetMethodFilePaths()
                           : _methodAndPlateInfoCache.GetHolderFilePaths();
 

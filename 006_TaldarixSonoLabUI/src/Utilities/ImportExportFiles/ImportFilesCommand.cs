@@ -25,13 +25,13 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
             {
                 if (methodSourceFiles.Any())
                 {
-                    var methodsDestinationFolder = new Folder(Standards.Instance.SonoLab10MethodsDirectory);
+                    var methodsDestinationFolder = new Folder(Standards.Instance.SonoLab10MethodsDirectory, false);
                     methodsDestinationFolder.CopyHere(methodSourceFiles);
                 }
                 if (plateDefSourceFiles.Any())
                 {
                     var plateDefsDestinationFolder =
-                        new Folder(Standards.Instance.SonoLab10PlateDefinitionsDirectory);
+                        new Folder(Standards.Instance.SonoLab10PlateDefinitionsDirectory, false);
                     plateDefsDestinationFolder.CopyHere(plateDefSourceFiles);
                 }
             }

@@ -34,7 +34,7 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
 
             SelectImportFolderVM = new SelectImportFolderViewModel(this, keyValueRepository);
             SelectMethodsVM = new SelectMethodsOrPlateDefsViewModel(this, FileType.Method, methodAndPlateInfoCache);
-            SelectPlateDefsVM = new SelectMethodsOrPlateDefsViewModel(this, FileType.PlateDef, methodAndPlateInfoCache);
+            SelectPlateDefsVM = new SelectMethodsOrPlateDefsViewModel(this, FileType.PlateDefinition, methodAndPlateInfoCache);
             ResolveCollisionsVM = new ResolveCollisionsViewModel(this);
             ConfirmSummaryVM = new ConfirmSummaryViewModel(this);
         }

@@ -61,7 +61,7 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
 
         public SelectExportOptionsViewModel(WizardViewModelBase wizardViewModel, IKeyValueRepository keyValueRepository) : base(wizardViewModel)
         {
-            _destinationPathWriteThroughCache = new StringWriteThroughCache(keyValueRepository, DatabaseKey.LastExportFolder);
+            _destinationPathWriteThroughCache = new StringWriteThroughCache(keyValueRepository, DatabaseKey.ExportFilePath);
 
             SelectFolderCommand = DelegateCommandHelper.CreateWithLogAndDisplayException(SelectFolder, _logger);
         }
@@ -75,7 +75,7 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
             var destinationPath = _destinationPathWriteThroughCache.Value ?? defaultPath;
             destinationPath = Directory.Exists(destinationPath) ? destinationPath : defaultPath;
 
-            SetDestinationFolder(new Folder(destinationPath));
+            SetDestinationFolder(new Folder(destinationPath, false));
 
             base.Initialize();
         }
@@ -96,8 +96,8 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
             ExportWizardVM.Subtitle = "Specify Export Options";
             ExportWizardVM.CanMoveBack = true;
             ExportWizardVM.CanMoveNext = DestinationFolder != null
-                                          && DestinationPath.IsValidFolderName()
-                                          && ExportFilename.IsValidFileName()
+                                          && FileSystemHelpers.IsValidFolderName(DestinationPath)
+                                          && FileSystemHelpers.IsValidFileName(ExportFilename)
                                           && Directory.Exists(DestinationPath);
             ExportWizardVM.CanFinish = false;
             RaisePropertyChanged("ExportMethods");
@@ -119,11 +119,11 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
         {
             string destinationZipFile;
             string destinationZipName;
-            string filename = ExportFilename.SanitizeFileName();
+            string filename = FileSystemHelpers.SanitizeFileName(ExportFilename);
 
             if (useExistingZipFolder)
             {
-                destinationZipName = (filename.RemoveExtension("zip") ?? "").EnsureExtension("zip");
+                destinationZipName = FileSystemHelpers.EnsureExtension(FileSystemHelpers.RemoveExtension(filename, "zip") ?? "", "zip");
                 destinationZipFile = Path.Combine(DestinationFolder.Path, destinationZipName);
             }
             else
@@ -132,13 +132,13 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
                 do
                 {
                     string suffix = iteration == 0 ? "" : $"_{iteration}";
-                    destinationZipName = (filename.RemoveExtension("zip") + suffix).EnsureExtension("zip");
+                    destinationZipName = FileSystemHelpers.EnsureExtension(FileSystemHelpers.RemoveExtension(filename, "zip") + suffix, "zip");
                     destinationZipFile = Path.Combine(DestinationFolder.Path, destinationZipName);
                     ++iteration;
                 } while (System.IO.File.Exists(destinationZipFile));
             }
 
-            return new ZipFolder(destinationZipFile);
+            return new ZipFolder(destinationZipFile, false);
         } 
     }
 }

@@ -55,9 +55,9 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
 		public SelectImportFolderViewModel(WizardViewModelBase wizardViewModel, IKeyValueRepository keyValueRepository)
 			: base(wizardViewModel)
 		{
-			_sourcePathWriteThroughCache = new StringWriteThroughCache(keyValueRepository, DatabaseKey.SoftwareUpdateFileSelectLocationPath);
+			_sourcePathWriteThroughCache = new StringWriteThroughCache(keyValueRepository, DatabaseKey.ImportFilePath);
 			var folderPath = _sourcePathWriteThroughCache.Value ?? DEFAULT_SOURCE_PATH;
-			var folder = folderPath.CreateFolder();
+			var folder = FileSystemHelpers.CreateFolder(folderPath, true);
 			SelectFolderVM = new SelectFolderViewModel(folder);
 			SelectFolderVM.PropertyChanged += HandlePropertyChanged;
 		}
@@ -74,11 +74,11 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
 		public override void Initialize()
 		{
 			var folderPath = _sourcePathWriteThroughCache.Value ?? DEFAULT_SOURCE_PATH;
-			var folder = folderPath.CreateFolder();
+			var folder = FileSystemHelpers.CreateFolder(folderPath, true);
 			if (!folder.Exists())
 			{
 				// fallback to default path
-				folder = new Folder(DEFAULT_SOURCE_PATH);
+				folder = new Folder(DEFAULT_SOURCE_PATH, true);
 			}
 			SetSourceFolder(folder);
 			SelectFolderVM.OnLoaded();
