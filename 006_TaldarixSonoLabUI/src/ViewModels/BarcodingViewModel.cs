@@ -123,7 +123,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
                 switch (plate.BarcodeScanLevel)
                 {
-                    case BarcodeScanLevel.Plate:
+                    case BarcodeScanLevel.Single:
                         return $"Scan {plateTypeName.ToLower()} barcode";
                     case BarcodeScanLevel.Column:
                         return "Scan column barcodes";
@@ -234,7 +234,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             switch (barcodeScanLevel)
             {
-                case BarcodeScanLevel.Plate:
+                case BarcodeScanLevel.Single:
                     return CreateSingleScanBarcodeViewModel();
 
                 case BarcodeScanLevel.Column:
@@ -250,7 +250,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         
         private ScanBarcodeViewModel CreateSingleScanBarcodeViewModel()
         {
-            return new ScanBarcodeViewModel(_instrumentStatus, BarcodeScanLevel.Plate, null);
+            return new ScanBarcodeViewModel(_instrumentStatus, BarcodeScanLevel.Single, null);
         }
 
         private ScanBarcodeViewModel CreateColumnScanBarcodeViewModel(string positionRestrictionsText)
@@ -268,11 +268,11 @@ namespace Taldarix.SonoLab.UI.ViewModels
             if (loadingPositions == null)
                 return null;
 
-            if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Bar)
+            if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line)
             {
                 var convertedLoadingPositions = new List<HolderPosition>();
 
-                HolderBase mHolder = _currentMethodManager.CurrentHolder;
+                IHolder mHolder = _currentMethodManager.CurrentHolder;
                 Plate mPlate = mHolder as Plate;
                 int numRows = mPlate.EffectiveNumberOfRows;
 
@@ -341,7 +341,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private BarcodeScanLevel GetBarcodeScanLevel(IMethod method = null)
         {
             if (InstrumentConfiguration.Instrument.UsesPlates() == false)
-                return BarcodeScanLevel.Plate;
+                return BarcodeScanLevel.Single;
 
             if (method == null)
             {
@@ -422,7 +422,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     StaticDialogBoxManager.ShowMessage(
                         "Scanned barcodes have been cleared\n\nPlease re-scan barcodes",
                         "Position Restrictions Changed",
-                        System.Windows.MessageBoxImage.Asterisk);
+                        System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
                 }
             }
         }
@@ -449,7 +449,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             _instrumentStatus = instrumentStatus;
             _currentMethodManager = currentMethodManager;
-            _isBarcodingOnCache = new BoolWriteThroughCache(keyValueRepository, DatabaseKey.IsBarcodingOn);
+            _isBarcodingOnCache = new BoolWriteThroughCache(keyValueRepository, DatabaseKey.BarcodingIsOn);
             _instrumentStatus.IsBarcodingOn = InstrumentConfiguration.Barcoding_IsSupported ? _isBarcodingOnCache.Value.GetValueOrDefault() : false;
 
             _eventAggregator.GetEvent<StatusIsBarcodingOnChanged>().Subscribe(HandleIsBarcodingOnChanged);

@@ -55,7 +55,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private readonly IDialogBoxManager _dialogBoxManager;
         private readonly ILogger _logger = LoggerManager.GetLogger();
 
-        private HandheldScanningState _scanningState = HandheldScanningState.Pending;
+        private HandheldScanningState _scanningState = HandheldScanningState.NoTagsScanned;
         private string _positionRestrictions = string.Empty;
         private string _handheldDetectedTooltip = TOOLTIP_IF_HANDHELD_NOT_DETECTED;
         private bool _useHandheldRFID = false;
@@ -250,7 +250,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 _eventAggregator.GetEvent<StatusScannedTagsChanged>().Publish(_instrumentStatus.ScannedTags);
             }
 
-            ScanningState = UseHandheldRFID ? HandheldScanningState.Pending : HandheldScanningState.NotNeeded;
+            ScanningState = UseHandheldRFID ? HandheldScanningState.NoTagsScanned : HandheldScanningState.Off;
             RaisePropertyChanged("NumberOfRFIDsScanned");
             RaisePropertyChanged("NumberOfRFIDsScannedText");
             RaisePropertyChanged("NumScannedBackgroundColor");
@@ -264,7 +264,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 return _handheldRFIDManager.UsingHandheld &&
                        _handheldRFIDManager.HandheldRFID_Connected &&
-                       ScanningState == HandheldScanningState.Pending &&
+                       ScanningState == HandheldScanningState.NoTagsScanned &&
                        _positionsManager.CalcTreatedPositions(_positionRestrictions).Count > 0 &&
                        GetCurrentPlateScanLevel() != RFIDScanLevel.None;
             }
@@ -282,7 +282,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     return true;
 
                 if (!_handheldRFIDManager.UsingHandheld) return false;
-                if (ScanningState != HandheldScanningState.Pending && ScanningState != HandheldScanningState.Scanning) return false;
+                if (ScanningState != HandheldScanningState.NoTagsScanned && ScanningState != HandheldScanningState.ScanningTags) return false;
                 if (_currentMethodManager.CurrentHolder != null && !_currentMethodManager.CurrentHolder.RequiresIPValidation) return false;
 
                 var scanLevel = GetCurrentPlateScanLevel();
@@ -490,8 +490,8 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             get
             {
-                return (ScanningState == HandheldScanningState.Scanned ||
-                   (ScanningState == HandheldScanningState.Scanning && _instrumentStatus.ScannedTags.Count > 0));
+                return (ScanningState == HandheldScanningState.AllTagsScanned ||
+                   (ScanningState == HandheldScanningState.ScanningTags && _instrumentStatus.ScannedTags.Count > 0));
             }
         }
 
@@ -519,7 +519,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
                     var viewModel = CreateScanTagsViewModel(scanLevel, positionRestrictions);
                     if (viewModel == null) return;
-                    ScanningState = HandheldScanningState.Scanning;
+                    ScanningState = HandheldScanningState.ScanningTags;
 
                     bool? result = StaticDialogBoxManager.ShowDialog(viewModel);
                     if (!result.HasValue)
@@ -536,7 +536,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     }
                     else
                     {
-                        ScanningState = HandheldScanningState.Scanned;
+                        ScanningState = HandheldScanningState.AllTagsScanned;
                         RaisePropertyChanged("NumScannedBackgroundColor");
                         RaisePropertyChanged("NumScannedForegroundColor");
                     }
@@ -824,7 +824,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             try
             {
                 IHandheldDiscoveryResult discoveryResult = await _handheldRFIDManager.TestForHandheld("");
-                if (discoveryResult.Outcome == HandheldDiscoveryOutcome.NoSerialPortsDetected)
+                if (discoveryResult.Outcome == HandheldDiscoveryOutcome.NoPortsDetected)
                 {
                     StaticDialogBoxManager.ShowMessage("No serial ports detected\n\nIs the handheld device plugged in?", "Handheld device not detected", MessageBoxButton.OK, MessageBoxImage.Question);
                 }
@@ -832,7 +832,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 {
                     StaticDialogBoxManager.ShowMessage ("Is the handheld device plugged in?", "Handheld device not detected", MessageBoxButton.OK, MessageBoxImage.Question);
                 }
-                else if (discoveryResult.Outcome == HandheldDiscoveryOutcome.HandheldNotFound)
+                else if (discoveryResult.Outcome == HandheldDiscoveryOutcome.NoDeviceDetected)
                 {
                     StaticDialogBoxManager.ShowMessage("Invalid port specified?", "Handheld device not detected", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
@@ -870,7 +870,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 CaptureReleaseOutcome result = await _handheldRFIDManager.ToggleHandheldRFIDCapture(true);
                 bool isCaptured = result == CaptureReleaseOutcome.Captured;
-                if (result == CaptureReleaseOutcome.Failure)
+                if (result == CaptureReleaseOutcome.FailedToCapture)
                 {
                     _logger.Warn("Failed to capture the handheld RFID device");
                 }

@@ -55,7 +55,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             _instrumentStatus = instrumentStatus;
             _scanLevel = scanLevel;
             _positionsToScan = positionsToScan;
-            if (_positionsToScan == null && (_scanLevel == BarcodeScanLevel.Position || _scanLevel == BarcodeScanLevel.PositionWithOrder))
+            if (_positionsToScan == null && (_scanLevel == BarcodeScanLevel.Position || _scanLevel == BarcodeScanLevel.Position))
                 throw new ArgumentNullException("positionsToScan");
             if (_positionsToScan != null && _scanLevel == BarcodeScanLevel.Single)
                 throw new ArgumentException("positionsToScan must be null for Single scan level");
@@ -71,7 +71,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
             if (_scanLevel == BarcodeScanLevel.Single)
             {
-                _currentPosition = HolderPosition.a1;
+                _currentPosition = HolderPosition.A1;
                 SetNextButtonLabel();
             }
             else
@@ -114,7 +114,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         /// <summary>
         /// Determines whether the Position field is visible
         /// </summary>
-        public bool IsPositionVisible => (_scanLevel == BarcodeScanLevel.Position || _scanLevel == BarcodeScanLevel.PositionWithOrder);
+        public bool IsPositionVisible => (_scanLevel == BarcodeScanLevel.Position || _scanLevel == BarcodeScanLevel.Position);
 
         /// <summary>
         /// Gets the label for the Position field
@@ -157,7 +157,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         /// <summary>
         /// Determines whether the well order options are visible
         /// </summary>
-        public bool IsOrderVisible => (_scanLevel == BarcodeScanLevel.PositionWithOrder);
+        public bool IsOrderVisible => (_scanLevel == BarcodeScanLevel.Position);
 
         /// <summary>
         /// Determines whether the well order options can be changed
@@ -268,7 +268,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 PositionText = _currentPosition.GetColumnNumber().ToString();
             }
-            else if (_scanLevel == BarcodeScanLevel.PositionWithOrder)
+            else if (_scanLevel == BarcodeScanLevel.Position)
             {
                 PositionText = _currentPosition.ToString();               
             }
@@ -303,7 +303,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 _positionsToScan = _positionsToScan.OrderBy(holderPosition => holderPosition.GetColumnIndex()).ToList();
             }
-            else if (_scanLevel== BarcodeScanLevel.PositionWithOrder)
+            else if (_scanLevel== BarcodeScanLevel.Position)
             {
                 if (IsColumnsFirst)
                 {
