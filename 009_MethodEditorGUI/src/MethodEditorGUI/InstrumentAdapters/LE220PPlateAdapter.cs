@@ -5,7 +5,6 @@
  * the CoverslipChip family.
  */
 using Taldarix.Common;
-using MethodEditorGUI.DomainModels;
 using MethodEditorGUI.ViewModels;
 using Taldarix.Common.Interfaces;
 using Prism.Events;

@@ -5,7 +5,6 @@
  * the view model holds.
  */
 using Taldarix.Common;
-using MethodEditorGUI.DomainModels;
 using MethodEditorGUI.ViewModels;
 using Taldarix.Common.Interfaces;
 using Prism.Events;

@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+
+namespace MethodEditorGUI.InstrumentAdapters
+{
+    /// <summary>
+    /// What the plate editor asks of the adapter of the selected instrument type: show the fields that
+    /// type uses, fill defaults, and list, load, validate and save its plate definitions.
+    /// </summary>
+    public interface IPlateAdapter
+    {
+        void Initialize();
+        void SetDefaults();
+        List<string> GetPlateList();
+        bool Exists(string plateName);
+        bool LoadPlate(string plateName);
+        bool Validate();
+        void SavePlate(string plateName, bool isNew);
+    }
+}
