@@ -4,9 +4,9 @@ using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Prism.Events;
-using Prism.Ioc;
 using ILogger = Taldarix.Common.Interfaces.ILogger;
 using Timer = System.Threading.Timer;
+using Events = Taldarix.Common.Events;
 
 namespace Taldarix.SonoLab.MethodManager
 {
@@ -117,7 +117,7 @@ namespace Taldarix.SonoLab.MethodManager
                     ResetCountdown();
                     SetRemainingRunTime(_currentMethodRunTime);
 
-                }, _logger, null, LogAction.Show, false);
+                }, _logger, null, LogAction.Error, false);
             }, "RemainingRuntimeManager.HandleCurrentMethodChanged", _logger);
         }
 
@@ -126,7 +126,7 @@ namespace Taldarix.SonoLab.MethodManager
             ExceptionHandler.ExecuteAndLogException(() =>
             {
                 // Take the RFID estimate away if the RFID scan has completed
-                if (_previousMethodState == MethodState.RfidScan && !_rfidScanned)
+                if (_previousMethodState == MethodState.RFIDScanning && !_rfidScanned)
                 {
                     _rfidScanned = true;
 
@@ -137,7 +137,7 @@ namespace Taldarix.SonoLab.MethodManager
                     SetRemainingRunTime(_remainingRunTimeExcludingCurrentAction - _currentActionRunTime);
                 }
                 // Take the MoveToStart estimate away if the MoveToStart scan has completed
-                else if (_previousMethodState == MethodState.MoveToStart && !_movedToStartPosition)
+                else if (_previousMethodState == MethodState.MovingToFirstPosition && !_movedToStartPosition)
                 {
                     _movedToStartPosition = true;
 
@@ -149,7 +149,7 @@ namespace Taldarix.SonoLab.MethodManager
                 }
 
                 //// Method began
-                if (methodState == MethodState.Initializing)
+                if (methodState == MethodState.Starting)
                 {
                     _rfidScanned = false;
                     _movedToStartPosition = false;
@@ -188,7 +188,7 @@ namespace Taldarix.SonoLab.MethodManager
                 }
 
                 //// Method unpaused/ing - start countdown
-                else if (methodState == MethodState.Executing)
+                else if (methodState == MethodState.Running)
                 {
                     // Re-calculate runtime in case sample locations changed
                     if (!_methodIsRunning)
@@ -208,7 +208,7 @@ namespace Taldarix.SonoLab.MethodManager
                 }
 
                 // Begin RFID scan
-                else if (methodState == MethodState.RfidScan && (!_rfidScanned))
+                else if (methodState == MethodState.RFIDScanning && (!_rfidScanned))
                 {
                     if (_method.IsIPValidationRequired())
                     {
@@ -222,7 +222,7 @@ namespace Taldarix.SonoLab.MethodManager
                 }
 
                 // Begin Move To Start
-                else if (methodState == MethodState.MoveToStart && (!_movedToStartPosition))
+                else if (methodState == MethodState.MovingToFirstPosition && (!_movedToStartPosition))
                 {
                     _currentActionRunTime = InstrumentConfiguration.Method_MoveToStartTimeEstimate;
 
@@ -234,7 +234,7 @@ namespace Taldarix.SonoLab.MethodManager
 
                 _previousMethodState = methodState;
 
-            }, _logger, null, LogAction.Show, false);
+            }, _logger, null, LogAction.Error, false);
         }
 
         private void TimerCallback(object state)
@@ -250,7 +250,7 @@ namespace Taldarix.SonoLab.MethodManager
                     }
                 }
                 
-            }, _logger, null, LogAction.Show, false);
+            }, _logger, null, LogAction.Error, false);
         }
 
         private void HandleBeginNiblet(INiblet niblet)
@@ -301,7 +301,7 @@ namespace Taldarix.SonoLab.MethodManager
                         break;
                 }
 
-            }, _logger, null, LogAction.Show, false);
+            }, _logger, null, LogAction.Error, false);
         }
 
         private void HandleEndNiblet(INiblet niblet)
@@ -322,7 +322,7 @@ namespace Taldarix.SonoLab.MethodManager
                     _countdownStopwatch.Reset();
                 }
 
-            }, _logger, null, LogAction.Show, false);
+            }, _logger, null, LogAction.Error, false);
         }
 
         private void SetRemainingRunTime(long remainingRunTime)
