@@ -9,6 +9,7 @@ using MethodEditorGUI.ViewModels;
 using System;
 using System.Collections.Generic;
 using Taldarix.Common;
+using MethodEditorGUI.Helpers;
 
 namespace MethodEditorGUI.InstrumentAdapters
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Taldarix.Common.Interfaces;
 
 namespace MethodEditorGUI.InstrumentAdapters
 {
@@ -6,12 +7,11 @@ namespace MethodEditorGUI.InstrumentAdapters
     /// What the plate editor asks of the adapter of the selected instrument type: show the fields that
     /// type uses, fill defaults, and list, load, validate and save its plate definitions.
     /// </summary>
-    public interface IPlateAdapter
+    public interface IPlateAdapter : IExists
     {
         void Initialize();
         void SetDefaults();
         List<string> GetPlateList();
-        bool Exists(string plateName);
         bool LoadPlate(string plateName);
         bool Validate();
         void SavePlate(string plateName, bool isNew);

@@ -71,7 +71,7 @@ namespace MethodEditorGUI.InstrumentAdapters
             plate.LoadWaterLevel = 0;
             plate.RunWaterLevel = 0;
             plate.MinimumWaterLevel = RoundFloat(_plateViewModel, "MinimumWaterLevel");
-            plate.InstrumentPlateFamily = InstrumentPlateFamily.CoverslipChip;
+            plate.InstrumentPlateFamily = InstrumentPlateFamily.LE_E220P;
         }
     }
 }

@@ -55,7 +55,7 @@ namespace MethodEditorGUI.InstrumentAdapters
             // The base properties go first, so the fixed family, column count and RFID type here
             // always win over the view model.
             base.SetPlateProperties(plate);
-            plate.InstrumentPlateFamily = InstrumentPlateFamily.CoverslipTube;
+            plate.InstrumentPlateFamily = InstrumentPlateFamily.ML230;
             plate.NumberOfColumns = 1;
             plate.RFIDType = RFIDType.Chip;
             // The MaxUsages text is converted with ToInt32(2), and the same number is stored as

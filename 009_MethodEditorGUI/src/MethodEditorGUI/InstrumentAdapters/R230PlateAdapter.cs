@@ -9,6 +9,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Taldarix.Common;
+using Taldarix.Common.Exceptions;
+using Taldarix.Common.Helpers;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.MethodManager;
 using MethodEditorGUI.ViewModels;

@@ -40,7 +40,7 @@ namespace MethodEditorGUI.ViewModels
             },
             _logger,
             "SonoLab Error",
-            LogAction.Display);
+            LogAction.Error);
         }
 
         [Parameter("AFA.PIP")]
@@ -62,7 +62,7 @@ namespace MethodEditorGUI.ViewModels
             },
             _logger,
             "SonoLab Error",
-            LogAction.Display);
+            LogAction.Error);
         }
 
         private void SetAIP()
@@ -96,7 +96,7 @@ namespace MethodEditorGUI.ViewModels
                 },
                 _logger,
                 "SonoLab Error",
-                LogAction.Display);
+                LogAction.Error);
             }
         }
 
@@ -117,7 +117,7 @@ namespace MethodEditorGUI.ViewModels
                 },
                 _logger,
                 "SonoLab Error",
-                LogAction.Display);
+                LogAction.Error);
             }
         }
 

@@ -36,7 +36,7 @@ namespace MethodEditorGUI.ViewModels
                 },
                 _logger,
                 "SonoLab Error",
-                LogAction.Display);
+                LogAction.Error);
             }
         }
 
@@ -57,7 +57,7 @@ namespace MethodEditorGUI.ViewModels
         public override Step ConvertToStep()
         {
             // The Duration text is parsed here, and no fallback value is passed to ToSingle.
-            return new DelayStep(Duration.ToSingle());
+            return new DelayStep(Duration.ToSingle(0f));
         }
 
         /// <summary>

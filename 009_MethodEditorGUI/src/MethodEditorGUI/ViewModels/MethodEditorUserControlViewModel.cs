@@ -14,7 +14,7 @@ using Taldarix.Common.Exceptions;
 using Taldarix.Common.FileSystem;
 using Taldarix.Common.Helpers;
 using Taldarix.Common.Interfaces;
-using Taldarix.Common.SerialInterface.StatusReporting;
+using Taldarix.SonoLab;
 using Taldarix.SonoLab.MethodManager;
 using Taldarix.SonoLab.PlateDiagram;
 using Taldarix.SonoLab.UI;
@@ -249,7 +249,7 @@ namespace MethodEditorGUI.ViewModels
 
                         //Create a time object from that result and format it
                         var ts             = TimeSpan.FromMilliseconds(totalRunTime);
-						treatmentTimeText = ts.FormatTimespan();
+						treatmentTimeText = SystemHelpers.FormatTimespan(ts);
 					}, 
 					typeof(SonoLabIgnoreResultException));
 
@@ -473,8 +473,8 @@ namespace MethodEditorGUI.ViewModels
 			{
 				NumberOfColumns = numberOfColumns;
 				NumberOfRows = numberOfRows;
-				var plateDiagramSelectionMode = (PlateDiagramSelectionMode)(InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Plate ? 1 : 0);
-				PlateDiagramViewModel.Initialize(NumberOfColumns, NumberOfRows, UIOrientation.Landscape, plateDiagramSelectionMode, isReadOnly: false, renderFourWells, renderSixteenWells);
+				var plateDiagramSelectionMode = (PlateDiagramSelectionMode)(InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line ? 1 : 0);
+				PlateDiagramViewModel.Initialize(NumberOfColumns, NumberOfRows, UIOrientation.Landscape, plateDiagramSelectionMode, allowUISelection: true, renderFourWells, renderSixteenWells);
 				PlateDiagramViewModel.DisplaySequenceNumbers = false;
 			}
 			RefreshSamplesDisplay();
@@ -496,7 +496,7 @@ namespace MethodEditorGUI.ViewModels
 					var resultDescription = result.ToDescription();
 					var message = resultDescription + "\n\nMethod: " + methodName;
 					_logger.Warn(message);
-					StaticDialogBoxManager.ShowMessage(message, "Cannot Load Method", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
+					StaticDialogBoxManager.ShowMessage(message, "Cannot Load Method", MessageBoxButton.OK, MessageBoxImage.Warning, 0, MessageBoxResult.OK);
 				}
 			}
 			catch (Exception ex)
@@ -506,7 +506,7 @@ namespace MethodEditorGUI.ViewModels
 				              "\n\nMethod: " + methodName;
 				_logger.Warn(message, ex);
 				StaticDialogBoxManager.ShowMessage(message, "Cannot Load Method", MessageBoxButton.OK,
-					MessageBoxImage.Warning, MessageBoxResult.OK);
+					MessageBoxImage.Warning, 0, MessageBoxResult.OK);
 			}
 			return method;
 		}
@@ -578,7 +578,7 @@ namespace MethodEditorGUI.ViewModels
 							              "\n\nPlease select another plate definition.";
 							_logger.Warn(message);
 							StaticDialogBoxManager.ShowMessage(message, "Cannot Select Plate", MessageBoxButton.OK,
-								MessageBoxImage.Warning, MessageBoxResult.OK);
+								MessageBoxImage.Warning, 0, MessageBoxResult.OK);
 
 							return;
 						}
@@ -589,7 +589,7 @@ namespace MethodEditorGUI.ViewModels
 						              "\n\nPlease select another plate definition.";
 						_logger.Warn(message, ex);
 						StaticDialogBoxManager.ShowMessage(message, "Cannot Select Plate", MessageBoxButton.OK,
-							MessageBoxImage.Warning, MessageBoxResult.OK);
+							MessageBoxImage.Warning, 0, MessageBoxResult.OK);
 					}
 				}
 
@@ -651,11 +651,11 @@ namespace MethodEditorGUI.ViewModels
 		/// <summary>
 		/// Editing is disabled for Unknown, SonoLab8x and SonoPrep instruments.
 		/// </summary>
-		public bool IsEnabled => InstrumentType != InstrumentType.Unknown &&
-		                         InstrumentType != InstrumentType.SonoLab8x &&
-		                         InstrumentType != InstrumentType.SonoPrep;
+		public bool IsEnabled => InstrumentType != InstrumentType.INVALID &&
+		                         InstrumentType != InstrumentType.LE220PforSL8x &&
+		                         InstrumentType != InstrumentType.None;
 
-		public bool IsSonoLab8x => InstrumentType == InstrumentType.SonoLab8x;
+		public bool IsSonoLab8x => InstrumentType == InstrumentType.LE220PforSL8x;
 
 		public InstrumentType InstrumentType { get; set; }
 
@@ -674,7 +674,7 @@ namespace MethodEditorGUI.ViewModels
 			_methodTemplateRepository = methodTemplateRepository;
 			_instrumentStatus = instrumentStatus;
 			_container = container;
-			InstrumentType = InstrumentType.Unknown;
+			InstrumentType = InstrumentType.INVALID;
 			PlateDiagramViewModel = plateDiagramViewModel;
 			_editedMethodPropertyProvider = new EditedMethodPropertyProvider(this);
 			MethodPseudoStepViewModel = new MethodPseudoStepViewModel(this);
@@ -691,7 +691,7 @@ namespace MethodEditorGUI.ViewModels
 			if (!Directory.Exists("C:\\Users\\Public\\Documents\\Taldarix\\SonoLab 10"))
 			{
 				var message = "SonoLab 10 directory with methods, plates, sqlite database not found. Shutting down.";
-				StaticDialogBoxManager.ShowMessage(message, "Missing Folders", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+				StaticDialogBoxManager.ShowMessage(message, "Missing Folders", MessageBoxButton.OK, MessageBoxImage.Error, 0, MessageBoxResult.OK);
 				_logger.Warn(message);
 				Application.Current.Shutdown();
 			}
@@ -773,7 +773,7 @@ namespace MethodEditorGUI.ViewModels
 					{
 						// On an instrument with a single column, a new process step starts with
 						// Column1 as its only sample, so it is not left without samples.
-						processStepVM.SampleLocations.Add(new HolderInfo(HolderPosition.Column1, null));
+						processStepVM.SampleLocations.Add(new HolderInfo(HolderPosition.A1, null));
 					}
 					ParentStepVM.StepViewModels.Add(processStepVM);
 					RefreshSamplesDisplay();
@@ -977,8 +977,8 @@ namespace MethodEditorGUI.ViewModels
 			}
 			else if (SelectedStepViewModel is ProcessStepViewModel)
 			{
-				PlateDiagramViewModel.AllowUISelection = InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Plate;
-				PlateDiagramViewModel.SelectionMode = (PlateDiagramSelectionMode)(InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Plate ? 1 : 0);
+				PlateDiagramViewModel.AllowUISelection = InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line;
+				PlateDiagramViewModel.SelectionMode = (PlateDiagramSelectionMode)(InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line ? 1 : 0);
 				SelectedStepViewModel.IsSelected = true;
 			}
 			else
@@ -1004,7 +1004,7 @@ namespace MethodEditorGUI.ViewModels
 		{
 			if (SelectedStepViewModel != null)
 			{
-				if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Plate)
+				if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line)
         {
 					var sampleSelections = PlateDiagramViewModel.GetSelectedColumns();
 
@@ -1013,8 +1013,8 @@ namespace MethodEditorGUI.ViewModels
 						var selectedSampleCount = sampleSelections.Count();
 						if (selectedSampleCount == 0)
 						{
-							svm.StartLocation = HolderPosition.NotAssigned;
-							svm.EndLocation = HolderPosition.NotAssigned;
+							svm.StartLocation = HolderPosition.None;
+							svm.EndLocation = HolderPosition.None;
 						}
 						else
 						{
@@ -1072,11 +1072,11 @@ namespace MethodEditorGUI.ViewModels
 		/// </summary>
 		internal void SetPlateDiagramPositions(List<HolderPosition> positions)
 		{
-			if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Plate)
+			if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line)
 			{
 				PlateDiagramViewModel.SetColumns(positions);
 			}
-			else if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Well)
+			else if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Point)
 			{
 				PlateDiagramViewModel.SetWells(positions);
 			}
@@ -1263,9 +1263,9 @@ namespace MethodEditorGUI.ViewModels
 
 			methodToSave.Name = methodName;
 			methodToSave.CreationNotes = CreationNotes;
-			methodToSave.TempSetpoint = TempSettingsViewModel.TempSetpoint.ToSingle();
-			methodToSave.MinRunningTemp = TempSettingsViewModel.TempMin.ToSingle();
-			methodToSave.MaxRunningTemp = TempSettingsViewModel.TempMax.ToSingle();
+			methodToSave.TempSetpoint = TempSettingsViewModel.TempSetpoint.ToSingle(0f);
+			methodToSave.MinRunningTemp = TempSettingsViewModel.TempMin.ToSingle(0f);
+			methodToSave.MaxRunningTemp = TempSettingsViewModel.TempMax.ToSingle(0f);
 
 			if (!newMethod)
 			{
@@ -1311,7 +1311,7 @@ namespace MethodEditorGUI.ViewModels
 				caption = "Method contains unsaved changes!\n\n" + caption;
 			}
 			var result = StaticDialogBoxManager.ShowMessage(caption, "Delete Method", MessageBoxButton.YesNoCancel,
-				MessageBoxImage.Question, MessageBoxResult.OK, "Delete", "Archive");
+				MessageBoxImage.Question, 0, MessageBoxResult.OK, "Delete", "Archive");
 			if (result == MessageBoxResult.Yes)
 			{
 				_methodRepository.DeleteMethod(MethodName);
@@ -1342,7 +1342,7 @@ namespace MethodEditorGUI.ViewModels
 					"Press Overwite to overwrite the existing archived method.\nPress Copy to archive a copy of the method file as " +
 					MethodName + "_copy.\nPress Cancel to cancel this operation.", "Method exists in Archive directory",
 					MessageBoxButton.YesNoCancel, MessageBoxImage.Asterisk,
-					MessageBoxResult.OK, "Overwrite", "Copy");
+					0, MessageBoxResult.OK, "Overwrite", "Copy");
 				if (result == MessageBoxResult.Cancel)
 				{
 					return false;
@@ -1474,7 +1474,7 @@ namespace MethodEditorGUI.ViewModels
 					var result = _methodTemplateRepository.GetMethod(template.Name, out method);
 					if (!result.IsLoadableMethod())
 					{
-						StaticDialogBoxManager.ShowMessage("Could not load template: " + template.Name, "Invalid Method Template", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
+						StaticDialogBoxManager.ShowMessage("Could not load template: " + template.Name, "Invalid Method Template", MessageBoxButton.OK, MessageBoxImage.Warning, 0, MessageBoxResult.OK);
 						return false;
 					}
 				}
@@ -1692,9 +1692,9 @@ namespace MethodEditorGUI.ViewModels
 
             Method method = new Method { MethodSteps = pStep.InnerSteps.ToList() };
             method.Instrument = InstrumentConfiguration.Instrument;
-            method.TempSetpoint = TempSettingsViewModel.TempSetpoint.ToSingle();
-            method.MinRunningTemp = TempSettingsViewModel.TempMin.ToSingle();
-            method.MaxRunningTemp = TempSettingsViewModel.TempMax.ToSingle();
+            method.TempSetpoint = TempSettingsViewModel.TempSetpoint.ToSingle(0f);
+            method.MinRunningTemp = TempSettingsViewModel.TempMin.ToSingle(0f);
+            method.MaxRunningTemp = TempSettingsViewModel.TempMax.ToSingle(0f);
             method.MinTempResumeValue = method.MinRunningTemp + InstrumentConfiguration.Method_ResumeTempDelta;
             method.MaxTempResumeValue = method.MaxRunningTemp - InstrumentConfiguration.Method_ResumeTempDelta;
             method.RunDegas = RunDegas;
@@ -2005,7 +2005,7 @@ namespace MethodEditorGUI.ViewModels
 			str.AppendLine();
 			str.AppendLine("Plate: " + _loadedMethod.HolderName);
 			var plateLoadedFromMethod = (Plate)_loadedMethod.Holder;
-			if(validationResult == MethodValidationResult.IsNotEditable && plateLoadedFromMethod != null && plateLoadedFromMethod.ValidationErrors != null)
+			if(validationResult == MethodValidationResult.BadPlateParameters && plateLoadedFromMethod != null && plateLoadedFromMethod.ValidationErrors != null)
 			{
 				//automatically created plate that has bad parameters probably due to temperature change. show that parameter
 				var errors = plateLoadedFromMethod.ValidationErrors as List<BadParameter>;
@@ -2027,7 +2027,7 @@ namespace MethodEditorGUI.ViewModels
 			var message = str.ToString();
 			_logger.Warn(message);
 			StaticDialogBoxManager.ShowMessage(message, "Invalid Plate", MessageBoxButton.OK,
-				MessageBoxImage.Warning, MessageBoxResult.OK);
+				MessageBoxImage.Warning, 0, MessageBoxResult.OK);
 		}
 
 		/// <summary>

@@ -92,20 +92,19 @@ namespace MethodEditorGUI.ViewModels
             // The two R230 types get separate adapter instances, while the four LE220P types below
             // share one. Switching among those four keeps the same adapter, so EnsurePlateAdapter
             // leaves it in place.
-            this._plateAdapterDictionary.Add(InstrumentType.TaldarixR230, new R230PlateAdapter(_eventAggregator, this.PlateVM, methodAndPlateInfoCache, holderRepository));
-            this._plateAdapterDictionary.Add(InstrumentType.TaldarixR230V2, new R230PlateAdapter(_eventAggregator, this.PlateVM, methodAndPlateInfoCache, holderRepository));
+            this._plateAdapterDictionary.Add(InstrumentType.R230, new R230PlateAdapter(_eventAggregator, this.PlateVM, methodAndPlateInfoCache, holderRepository));
+            this._plateAdapterDictionary.Add(InstrumentType.R230X, new R230PlateAdapter(_eventAggregator, this.PlateVM, methodAndPlateInfoCache, holderRepository));
 
             // Plate adapters for the LE220P instrument versions
             var le220PPlateAdapter = new LE220PPlateAdapter(_eventAggregator, this.PlateVM, methodAndPlateInfoCache, holderRepository);
-            this._plateAdapterDictionary.Add(InstrumentType.TaldarixLE220P, le220PPlateAdapter);
-            this._plateAdapterDictionary.Add(InstrumentType.TaldarixLE220Pv2, le220PPlateAdapter);
-            this._plateAdapterDictionary.Add(InstrumentType.TaldarixLE220Pv3, le220PPlateAdapter);
-            this._plateAdapterDictionary.Add(InstrumentType.TaldarixLE220Plus, le220PPlateAdapter);
+            this._plateAdapterDictionary.Add(InstrumentType.LE220P, le220PPlateAdapter);
+            this._plateAdapterDictionary.Add(InstrumentType.LE220PR, le220PPlateAdapter);
+            this._plateAdapterDictionary.Add(InstrumentType.LE220PRSC, le220PPlateAdapter);
+            this._plateAdapterDictionary.Add(InstrumentType.LE220PRSCO, le220PPlateAdapter);
 
             // An instrument type that uses plates but has no entry here makes the dictionary
             // lookup in EnsurePlateAdapter throw KeyNotFoundException.
-            this._plateAdapterDictionary.Add(InstrumentType.TaldarixLE220P1, new LE220PForSL8xPlateAdapter(this.PlateVM));
-            this._plateAdapterDictionary.Add(InstrumentType.TaldarixML230, new ML230PlateAdapter(_eventAggregator, this.PlateVM, methodAndPlateInfoCache, holderRepository));
+            this._plateAdapterDictionary.Add(InstrumentType.ML230, new ML230PlateAdapter(_eventAggregator, this.PlateVM, methodAndPlateInfoCache, holderRepository));
 
             _eventAggregator.GetEvent<MethodOrPlateDefFilesChanged>().Subscribe(this.HandleFilesChanged);
             _eventAggregator.GetEvent<Events.SelectedMethodPlateChanged>().Subscribe(this.HandleSelectedMethodPlateChanged);
@@ -314,10 +313,10 @@ namespace MethodEditorGUI.ViewModels
             // Columns and rows must be equal. A pitch the size leaves null matches any value; a
             // pitch it sets must be equal as a float. For example, a 12 by 8 size without pitches
             // matches any 12 by 8 plate.
-            return plateSize.NumberOfColumns == this.PlateVM.NumberOfColumns.ToInt32() &&
-                   plateSize.NumberOfRows == this.PlateVM.NumberOfRows.ToInt32() &&
-                   (!plateSize.ColumnPitch.HasValue || plateSize.ColumnPitch == this.plateVM.ColumnPitch.ToSingle()) &&
-                   (!plateSize.RowPitch.HasValue || plateSize.RowPitch == this.plateVM.RowPitch.ToSingle());
+            return plateSize.NumberOfColumns == this.PlateVM.NumberOfColumns.ToInt32(0) &&
+                   plateSize.NumberOfRows == this.PlateVM.NumberOfRows.ToInt32(0) &&
+                   (!plateSize.ColumnPitch.HasValue || plateSize.ColumnPitch == this.plateVM.ColumnPitch.ToSingle(0f)) &&
+                   (!plateSize.RowPitch.HasValue || plateSize.RowPitch == this.plateVM.RowPitch.ToSingle(0f));
         }
 
         private void HandleSelectedMethodPlateChanged(string plateName)
@@ -599,7 +598,7 @@ namespace MethodEditorGUI.ViewModels
                 this.SelectedPlate = null;
 
                 // This is to make the 225 software work like the 238 software to save the new definition to the list so you can use it for immediate processing with the method
-                if (this._plateAdapter is LE220PForSL8xPlateAdapter)
+                if (this._currentInstrumentType == InstrumentType.LE220PforSL8x)
                 {
                     // This selects the plate at once rather than waiting for the file-change
                     // notice. _newPlateName stays set, so that later notice re-selects the same

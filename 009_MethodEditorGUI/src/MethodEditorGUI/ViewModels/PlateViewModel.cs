@@ -1362,10 +1362,10 @@ namespace MethodEditorGUI.ViewModels
         /// </summary>
         public BarcodeScanLevel ComputeBarcodeScanLevel()
         {
-            if (BarcodeScanLevelIsNone) return BarcodeScanLevel.none;
-            if (BarcodeScanLevelIsSingle) return BarcodeScanLevel.single;
-            if (BarcodeScanLevelIsColumn) return BarcodeScanLevel.column;
-            return BarcodeScanLevel.position; // BarcodeScanLevelIsPosition
+            if (BarcodeScanLevelIsNone) return BarcodeScanLevel.None;
+            if (BarcodeScanLevelIsSingle) return BarcodeScanLevel.Single;
+            if (BarcodeScanLevelIsColumn) return BarcodeScanLevel.Column;
+            return BarcodeScanLevel.Position; // BarcodeScanLevelIsPosition
         }
 
         /// <summary>
@@ -1375,9 +1375,9 @@ namespace MethodEditorGUI.ViewModels
         /// </summary>
         public RFIDScanLevel ComputeRFIDScanLevel()
         {
-            if (RFIDScanLevelIsColumn) return RFIDScanLevel.column;
-            if (RFIDScanLevelIsPosition) return RFIDScanLevel.position;
-            else return RFIDScanLevel.proteinID;
+            if (RFIDScanLevelIsColumn) return RFIDScanLevel.Column;
+            if (RFIDScanLevelIsPosition) return RFIDScanLevel.Position;
+            else return RFIDScanLevel.Single;
         }
 
         #endregion

@@ -189,7 +189,7 @@ namespace MethodEditorGUI.ViewModels
         {
             get
             {
-                return InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Plate;
+                return InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line;
             }
         }
 
@@ -365,11 +365,11 @@ namespace MethodEditorGUI.ViewModels
             {
                 // Values are parsed back with ToSingle and assigned through the setters, so each
                 // is validated and announced; nothing changes on cancel.
-                ADitherRadius = dialog.ARadius.ToSingle();
-                BDitherRadius = dialog.BRadius.ToSingle();
-                CDitherRadius = dialog.CRadius.ToSingle();
-                PauseDuration = dialog.PauseDuration.ToSingle();
-                DitherSpeed = dialog.Speed.ToSingle();
+                ADitherRadius = dialog.ARadius.ToSingle(0f);
+                BDitherRadius = dialog.BRadius.ToSingle(0f);
+                CDitherRadius = dialog.CRadius.ToSingle(0f);
+                PauseDuration = dialog.PauseDuration.ToSingle(0f);
+                DitherSpeed = dialog.Speed.ToSingle(0f);
                 ChangesMade = true;
                 // Pushes the same five values to every process step in the method, this one
                 // included. The visitor returns false, so the walk never stops early.

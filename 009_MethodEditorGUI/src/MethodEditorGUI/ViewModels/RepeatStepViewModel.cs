@@ -7,13 +7,10 @@
  * a process. Copy keeps the same parent and copies both the count and the children.
  */
 using Taldarix.Common;
-using Taldarix.Common.Collections.Generic;
-using Taldarix.Common.Taldarix.SonoLab.BaseInterfaces;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
-using Taldarix.SonoLab.Common;
+using Taldarix.SonoLab;
 using Taldarix.SonoLab.MethodManager;
-using Taldarix.SonoLab.MethodManager.Interfaces;
 using Prism.Commands;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -115,7 +112,7 @@ namespace MethodEditorGUI.ViewModels
 
             // This is the only place the text count becomes an integer, when the model step is
             // built.
-            step.Iterations = IterationCount.ToInt32();
+            step.Iterations = IterationCount.ToInt32(0);
             return step;
         }
 

@@ -41,7 +41,7 @@ namespace MethodEditorGUI.ViewModels
             EditCommand = new DelegateCommand(Edit);
             BDitherRadius = System.Convert.ToSingle(TagLookup.Singleton.GetDefault(this, "BDitherRadius"));
             DitherSpeed = System.Convert.ToSingle(TagLookup.Singleton.GetDefault(this, "DitherSpeed"));
-            ScanDirection = ScanDirection.Unidirectional;
+            ScanDirection = ScanDirection.Forward;
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace MethodEditorGUI.ViewModels
                 // false.
                 BDitherRadius = vm.BRadius.ToSingle(0.0f);
                 DitherSpeed = vm.Speed.ToSingle(0.0f);
-                ScanDirection = vm.IsBidirectional ? ScanDirection.Bidirectional : ScanDirection.Unidirectional;
+                ScanDirection = vm.IsBidirectional ? ScanDirection.Alternate : ScanDirection.Forward;
 
                 ChangesMade = true;
 
@@ -333,13 +333,13 @@ namespace MethodEditorGUI.ViewModels
                 base.Parent = value;
                 // Outside a repeat step the direction is always forced back to Unidirectional.
                 // Inside a repeat step the current direction is kept.
-                ScanDirection = Parent is RepeatStepViewModel ? ScanDirection : ScanDirection.Unidirectional;
+                ScanDirection = Parent is RepeatStepViewModel ? ScanDirection : ScanDirection.Forward;
             }
         }
 
         public bool IsBidirectional
         {
-            get { return ScanDirection == ScanDirection.Bidirectional; }
+            get { return ScanDirection == ScanDirection.Alternate; }
         }
 
         public bool CanSelectSamples

@@ -91,7 +91,7 @@ namespace MethodEditorGUI.ViewModels
 
                     // Limits are regenerated on every assignment that validates Ok, even when the
                     // setpoint text is unchanged, so limits typed in by hand are replaced.
-                    if (result == ParameterValidationResult.Ok)
+                    if (result == ParameterValidationResult.Success)
                     {
                         this.TempMin = TagLookup.Singleton.GetTag(this, nameof(this.TempMin)).FormatDecimal(Math.Max(this.DefaultTempMin, this.MinTempMin));
                         this.TempMax = TagLookup.Singleton.GetTag(this, nameof(this.TempMax)).FormatDecimal(Math.Min(this.DefaultTempMax, this.MaxTempMax));
@@ -105,7 +105,7 @@ namespace MethodEditorGUI.ViewModels
 
                     // Only a Marginal setpoint raises the parent's ValidationError, and the flag
                     // is rewritten on every assignment.
-                    this.MethodEditorUserControlViewModel.ValidationError = result == ParameterValidationResult.Marginal;
+                    this.MethodEditorUserControlViewModel.ValidationError = result == ParameterValidationResult.Failure;
                 };
 
                 ExceptionHandler.ExecuteLogAndDisplayException(action, _logger);
@@ -175,11 +175,11 @@ namespace MethodEditorGUI.ViewModels
                     var valueFloat = valueString.ToSingle(float.MaxValue);
                     // The range is inclusive at both ends. With the numbers above, 32 is Ok and
                     // 32.1 is Marginal.
-                    return valueFloat >= this.MinTempMin && valueFloat <= this.MaxTempMin ? ParameterValidationResult.Ok : ParameterValidationResult.Marginal;
+                    return valueFloat >= this.MinTempMin && valueFloat <= this.MaxTempMin ? ParameterValidationResult.Success : ParameterValidationResult.Failure;
 
                 case "Method.TempMax":
                     valueFloat = valueString.ToSingle(float.MaxValue);
-                    return valueFloat >= this.MinTempMax && valueFloat <= this.MaxTempMax ? ParameterValidationResult.Ok : ParameterValidationResult.Marginal;
+                    return valueFloat >= this.MinTempMax && valueFloat <= this.MaxTempMax ? ParameterValidationResult.Success : ParameterValidationResult.Failure;
             }
 
             return base.ComputeParameterValidation(tagName, value);

@@ -8,6 +8,7 @@
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
+using Taldarix.SonoLab;
 
 namespace MethodEditorGUI.ViewModels
 {

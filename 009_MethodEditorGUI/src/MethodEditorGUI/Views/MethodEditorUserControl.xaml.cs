@@ -253,7 +253,7 @@ public partial class MethodEditorUserControl : UserControl {
                 UpdateSelection();
                 string targetViewModelTypeName = _dropActionTarget.TargetViewModel == null ? "null" : _dropActionTarget.TargetViewModel.GetType().Name;
             }
-        }, logNonUiThreadException: true);
+        }, logIgnoredException: true);
     }
 
     private void HandlePreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e) {
@@ -374,7 +374,7 @@ public partial class MethodEditorUserControl : UserControl {
                 DragText.Text = action + " " + _sourceViewModel.DisplayName;
                 DragShape.Visibility = Visibility.Visible;
             }
-        }, logNonUiThreadException: true);
+        }, logIgnoredException: true);
     }
 
     private void SetDragShapePosition(MouseEventArgs e) {

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using MethodEditorGUI.Helpers;
 using MethodEditorGUI.ViewModels;
 
 namespace MethodEditorGUI.Views.UserControls
