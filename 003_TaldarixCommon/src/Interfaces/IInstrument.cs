@@ -71,6 +71,8 @@ namespace Taldarix.Common.Interfaces
         void ClearCriticalErrors();
         string CreateCriticalErrorMessage(string msg = "");
         string CheckChillerErrors();
+        void DoTreatment(float peakIncidentPower, uint cyclesPerBurst, float dutyFactor, float treatmentDuration, Func<bool> pauseHandler = null, Action resumeHandler = null);
+        void DoScan(float speed, float peakIncidentPower, uint cyclesPerBurst, float dutyFactor, float bDitherRadius, float ditherSpeed, HolderPosition startPosition, HolderPosition stopPosition, ScanDirection scanDirection, IHolder holder, string pauseHandlerName = "<none>", Action pauseHandler = null);
         #endregion
 
         #region Water
@@ -98,6 +100,8 @@ namespace Taldarix.Common.Interfaces
         void SetLowWaterPressureParameters();
         void SetWaterAdjustmentTimeout(WaterFlowControlType waterFlowControlType = WaterFlowControlType.None);
         void WaitForWaterAdjustmentToComplete(Action pauseHandler = null, bool exitWhenMethodStarts = false);
+        void SetRunWaterLevel(IHolder holder);
+        void WaitUntilDegasComplete(Action pauseHandler = null);
         #endregion
 
         #region Motion
@@ -124,6 +128,16 @@ namespace Taldarix.Common.Interfaces
         void SetEncodersInstalled(List<double> installed, bool updateConfiguration = true);
         string SendGalilMessage(string message);
         string ReadGalilMessage();
+        void MoveToFirstPosition(HolderPosition position, IHolder holder, string pauseHandlerName = "<none>", string resumeHandlerName = "<none>", Action pauseHandler = null, Action resumeHandler = null);
+        void SetDitherParameters(float aDitherRadius, float bDitherRadius, float cDitherRadius, float ditherSpeed, uint ditherPauseDuration = 0);
+        void StartDither();
+        void StopDither();
+        void WaitTilNotDithering(Action stopHandler = null);
+        #endregion
+
+        #region Method run
+        void PrepareToRunMethod(IHolder holder);
+        void PerformPostMethodAction(bool launchedFromAPI, MethodState finalState);
         #endregion
 
         #region RFID

@@ -99,7 +99,7 @@ namespace Taldarix.SonoLab
             _container.RegisterType<IWaterControlHelper, WaterControlHelper>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IWaterFlowManager, WaterControl.WaterFlowManager230>(new ContainerControlledLifetimeManager());
 
-            // not yet joined: _container.RegisterType<IMethodRunner, MethodRunner>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IMethodRunner, MethodRunner>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMethodParser, MethodParser>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMethodRepository, MethodRepository>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IMethodQueries, MethodQueries>(new ContainerControlledLifetimeManager());
