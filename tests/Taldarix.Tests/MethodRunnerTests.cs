@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Prism.Events;
+using Taldarix.Common;
+using Taldarix.Common.Database;
+using Taldarix.Common.Events;
+using Taldarix.Common.Exceptions;
+using Taldarix.Common.Interfaces;
+using Taldarix.SonoLab;
+using Taldarix.SonoLab.History;
+using Taldarix.SonoLab.MethodManager;
+using Unity;
+using Unity.Lifetime;
+using Xunit;
+
+namespace Taldarix.Tests
+{
+    /// <summary>
+    /// The container's MethodRunner on a recording fake instrument: a process step (treatment, delay) over A1 and A2.
+    /// </summary>
+    public class MethodRunnerTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateTempSubdirectory("MethodRunnerTests").FullName;
+        private readonly string _previousFolder = Directory.GetCurrentDirectory();
+        private readonly IUnityContainer _container;
+        private readonly Fake<IInstrument> _instrument;
+        private readonly Fake<ISystemFailuresInfo> _failures;
+        private readonly IEventAggregator _events = new EventAggregator();
+        private readonly List<string> _niblets = new List<string>();
+        private readonly ManualResetEventSlim _done = new ManualResetEventSlim();
+        private MethodState _finalState;
+
+        public MethodRunnerTests()
+        {
+            InstrumentConfiguration.Instrument = InstrumentType.R230;
+            InstrumentConfiguration.IPValidationRequirementApproach = IPValidationRequirementApproach.Holder;
+            TagLookup.Singleton.LoadParametersFile();
+            Directory.SetCurrentDirectory(_folder);
+            SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
+            // the parser finds the positions manager in the program's container
+            UnityContainerSingleton.Initialize();
+            _container = UnityContainerSingleton.Instance;
+            _container.RegisterInstance(_events);
+            new ContainerRegistrationManager(_container).DoCompositionRoot();
+
+            var method = new Method { Name = "Shear", TempSetpoint = 7, HolderName = "Plate96", Holder = new Plate { HolderName = "Plate96", NumberOfRows = 8, NumberOfColumns = 12 } };
+            var positions = new List<HolderInfo> { new HolderInfo(HolderPosition.A1), new HolderInfo(HolderPosition.A2) };
+            method.MethodSteps.Add(new ProcessStep(new Step[] { new TreatmentStep { ID = Guid.NewGuid(), PIP = 75, DF = 20, CPB = 200, Duration = 2 }, new DelayStep { ID = Guid.NewGuid(), Duration = 0.4f } }, positions, 0, 0, 0, 0, 0));
+            var methodManager = Fake<ICurrentMethodManager>.Create();
+            ((Fake<ICurrentMethodManager>)(object)methodManager).Returns["get_CurrentMethod"] = _ => method;
+            Use(methodManager);
+            _instrument = (Fake<IInstrument>)(object)Use(Fake<IInstrument>.Create());
+            _failures = (Fake<ISystemFailuresInfo>)(object)Use(Fake<ISystemFailuresInfo>.Create());
+            _container.Resolve<IInstrumentStatus>().OverrideTemp = true;
+
+            _events.GetEvent<MethodBeginNiblet>().Subscribe(n => { lock (_niblets) _niblets.Add(n.Name + (n is MotionNiblet m ? " " + m.Position : "")); }, true);
+            _events.GetEvent<WaitForPostRunActionsDone>().Subscribe(s => { _finalState = s; _done.Set(); }, true);
+        }
+
+        public void Dispose()
+        {
+            Directory.SetCurrentDirectory(_previousFolder);
+            UnityContainerSingleton.Initialize();
+            Directory.Delete(_folder, true);
+        }
+
+        private T Use<T>(T instance)
+        {
+            _container.RegisterInstance(instance, new ContainerControlledLifetimeManager());
+            return instance;
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            var deadline = DateTime.Now.AddSeconds(10);
+            while (!condition() && DateTime.Now < deadline)
+                Thread.Sleep(10);
+            Assert.True(condition());
+        }
+
+        private string[] InstrumentCalls() { lock (_instrument.Calls) return _instrument.Calls.Select(c => c.StartsWith("set_") ? c : c.Split('(')[0]).ToArray(); }
+
+        [Fact]
+        public void RunsTheParsedNibletsThroughTheInstrumentAndTheHistoryRecordsTheRun()
+        {
+            _container.Resolve<IHistoryFileWriter>().Enable();
+            _container.Resolve<ILimsFileWriter>().Enable();
+            var runner = _container.Resolve<IMethodRunner>();
+
+            runner.RunMethod();
+            Assert.True(_done.Wait(10000));
+
+            Assert.Equal(MethodState.Completed, _finalState);
+            Assert.Equal(new[] { "MethodNiblet", "ProcessNiblet", "MotionNiblet A1", "TreatmentNiblet", "DelayNiblet", "SampleDoneNiblet",
+                "MotionNiblet A2", "TreatmentNiblet", "DelayNiblet", "SampleDoneNiblet", "EndProcessNiblet" }, _niblets);
+            Assert.Equal(new[] { "PrepareToRunMethod", "SetRunWaterLevel", "WaitForWaterAdjustmentToComplete", "set_TempSetpoint(7)", "MoveToFirstPosition", "DoTreatment",
+                "MoveAbsolute", "WaitTillNotMoving", "DoTreatment", "PerformPostMethodAction" }, InstrumentCalls());
+            Assert.Contains("DoTreatment(75, 200, 20, 2", _instrument.Calls[5]);
+            Assert.Equal("PerformPostMethodAction(False, Completed)", _instrument.Calls.Last());
+            Assert.True(runner.EndTime - runner.StartTime >= TimeSpan.FromSeconds(0.8));
+
+            var folder = Assert.Single(_container.Resolve<IHistoryDataRepository>().GetHistoryFolders());
+            Assert.StartsWith($"Shear_{runner.StartTime:MM_dd_yyyy-HH-mm-ss}", folder.DirInfo.Name);
+            var treatments = new ObservableCollection<ITreatmentReading>();
+            string treatmentsFile = null;
+            Assert.True(_container.Resolve<IHistoryDataService>().LoadTreatmentData(folder.DirInfo.FullName, treatments, ref treatmentsFile));
+            Assert.Equal(2, treatments.Count);
+            Assert.EndsWith("Method Completed,", File.ReadLines(Path.Combine(folder.DirInfo.FullName, treatmentsFile)).Last());
+        }
+
+        [Fact]
+        public void PauseHoldsTheRunWhereItIsUntilResumeAndAbortStopsBeforeTheNextNiblet()
+        {
+            var runner = _container.Resolve<IMethodRunner>();
+            var status = _container.Resolve<IInstrumentStatus>();
+            var inDelay = new ManualResetEventSlim();
+            _events.GetEvent<MethodBeginNiblet>().Subscribe(n => { if (n is DelayNiblet) inDelay.Set(); }, true);
+
+            runner.RunMethod();
+            Assert.True(inDelay.Wait(10000));
+            runner.PauseMethod();
+            WaitFor(() => status.CurrentMethodState == MethodState.Paused);
+            Thread.Sleep(600); // longer than the delay: the run stays in it
+            Assert.Equal("DelayNiblet", _niblets.Last());
+            runner.ResumeMethod();
+            Assert.True(_done.Wait(10000));
+            Assert.Equal(MethodState.Completed, _finalState);
+            Assert.True(runner.MethodWasPaused);
+            Assert.Equal(11, _niblets.Count);
+            Assert.Equal(2, _niblets.Count(n => n == "DelayNiblet"));
+
+            _done.Reset();
+            inDelay.Reset();
+            _niblets.Clear();
+            runner.RunMethod();
+            Assert.True(inDelay.Wait(10000));
+            runner.AbortMethod();
+            Assert.True(_done.Wait(10000));
+            Assert.Equal(MethodState.Aborted, _finalState);
+            Assert.Equal("DelayNiblet", _niblets.Last());
+            Assert.Equal("PerformPostMethodAction(False, Aborted)", _instrument.Calls.Last());
+            Assert.Throws<SonoLabInvalidStateException>(() => runner.AbortMethod());
+        }
+
+        [Fact]
+        public void AFailingTreatmentEndsTheRunWithItsFailureInfo()
+        {
+            _instrument.Returns["DoTreatment"] = _ => throw new SonoLabAcousticException("Treatment did not start");
+            _failures.Returns["GetLastFailure"] = _ => new SystemFailureInfo(SystemFailureErrorCodes.Treatment230_AcousticsInhibited, SystemFailureType.Treatment230FailedToStart, "inhibited", "Acoustics inhibited");
+            var runner = _container.Resolve<IMethodRunner>();
+
+            runner.RunMethod();
+            Assert.True(_done.Wait(10000));
+
+            Assert.Equal(MethodState.Failed, _finalState);
+            Assert.Equal("TreatmentNiblet", _niblets.Last());
+            Assert.DoesNotContain("MoveAbsolute", InstrumentCalls());
+            Assert.Equal("PerformPostMethodAction(False, Failed)", _instrument.Calls.Last());
+            Assert.Equal(SystemFailureErrorCodes.Treatment230_AcousticsInhibited, runner.MethodFailureDetails.ID);
+            Assert.IsType<TreatmentNiblet>(runner.MethodFailureDetails.FailedNiblet);
+            Assert.Equal("Acoustics inhibited", runner.MethodErrorMessage);
+            Assert.Single(Directory.GetFiles(Standards.Instance.SonoLab10MethodFailureLogsDirectory, "Shear_Failure_Report_*"));
+        }
+    }
+}
