@@ -32,6 +32,8 @@ namespace Taldarix.Tests
         private readonly IEventAggregator _events = new EventAggregator();
         private readonly List<string> _niblets = new List<string>();
         private readonly ManualResetEventSlim _done = new ManualResetEventSlim();
+        private readonly IHistoryFileWriter _historyFileWriter;
+        private readonly ILimsFileWriter _limsFileWriter;
         private MethodState _finalState;
 
         public MethodRunnerTests()
@@ -57,6 +59,9 @@ namespace Taldarix.Tests
             _failures = (Fake<ISystemFailuresInfo>)(object)Use(Fake<ISystemFailuresInfo>.Create());
             _container.Resolve<IInstrumentStatus>().OverrideTemp = true;
 
+            // the history writers end their files on WaitForPostRunActionsDone before the test goes on
+            _historyFileWriter = _container.Resolve<IHistoryFileWriter>();
+            _limsFileWriter = _container.Resolve<ILimsFileWriter>();
             _events.GetEvent<MethodBeginNiblet>().Subscribe(n => { lock (_niblets) _niblets.Add(n.Name + (n is MotionNiblet m ? " " + m.Position : "")); }, true);
             _events.GetEvent<WaitForPostRunActionsDone>().Subscribe(s => { _finalState = s; _done.Set(); }, true);
         }
@@ -87,8 +92,8 @@ namespace Taldarix.Tests
         [Fact]
         public void RunsTheParsedNibletsThroughTheInstrumentAndTheHistoryRecordsTheRun()
         {
-            _container.Resolve<IHistoryFileWriter>().Enable();
-            _container.Resolve<ILimsFileWriter>().Enable();
+            _historyFileWriter.Enable();
+            _limsFileWriter.Enable();
             var runner = _container.Resolve<IMethodRunner>();
 
             runner.RunMethod();
