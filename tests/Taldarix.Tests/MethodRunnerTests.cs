@@ -46,6 +46,7 @@ namespace Taldarix.Tests
             // the parser finds the positions manager in the program's container
             UnityContainerSingleton.Initialize();
             _container = UnityContainerSingleton.Instance;
+            CurrentActivityManager.Initialize(_events);
             _container.RegisterInstance(_events);
             new ContainerRegistrationManager(_container).DoCompositionRoot();
 
@@ -96,8 +97,10 @@ namespace Taldarix.Tests
             _limsFileWriter.Enable();
             var runner = _container.Resolve<IMethodRunner>();
 
-            runner.RunMethod();
+            // as the API starts it: the run goes on within the activity, which ends with it
+            CurrentActivityManager.BeginActivity(ActivityType.RunMethod, ActivityOrigin.API, () => runner.RunMethod());
             Assert.True(_done.Wait(10000));
+            WaitFor(CurrentActivityManager.CanBeginActivity);
 
             Assert.Equal(MethodState.Completed, _finalState);
             Assert.Equal(new[] { "MethodNiblet", "ProcessNiblet", "MotionNiblet A1", "TreatmentNiblet", "DelayNiblet", "SampleDoneNiblet",
@@ -105,7 +108,7 @@ namespace Taldarix.Tests
             Assert.Equal(new[] { "PrepareToRunMethod", "SetRunWaterLevel", "WaitForWaterAdjustmentToComplete", "set_TempSetpoint(7)", "MoveToFirstPosition", "DoTreatment",
                 "MoveAbsolute", "WaitTillNotMoving", "DoTreatment", "PerformPostMethodAction" }, InstrumentCalls());
             Assert.Contains("DoTreatment(75, 200, 20, 2", _instrument.Calls[5]);
-            Assert.Equal("PerformPostMethodAction(False, Completed)", _instrument.Calls.Last());
+            Assert.Equal("PerformPostMethodAction(True, Completed)", _instrument.Calls.Last());
             Assert.True(runner.EndTime - runner.StartTime >= TimeSpan.FromSeconds(0.8));
 
             var folder = Assert.Single(_container.Resolve<IHistoryDataRepository>().GetHistoryFolders());
