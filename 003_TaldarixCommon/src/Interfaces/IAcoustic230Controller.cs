@@ -12,6 +12,12 @@ namespace Taldarix.Common.Interfaces
 
         void Disconnect();
 
+        void ConnectToController(bool commandChannelOnly, string ipAddress = null, bool singleAttempt = false);
+
+        void Disconnect(bool commandChannelOnly);
+
+        void SetIpAddress(string ipAddress);
+
         void StopParameterUpdates();
 
         void RestartParameterUpdates();
