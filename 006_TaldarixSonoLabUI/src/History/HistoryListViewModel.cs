@@ -200,12 +200,12 @@ namespace Taldarix.SonoLab.UI.History
             string prevDateFoundMsg;
             switch (result)
             {
-                case HistoryPageLoadResult.WithPreviousDate:
+                case HistoryPageLoadResult.ClosestPreviousDateLoaded:
                     _dialogBoxManager.ShowMessage(
                         $"Closest previous date on which methods were run is {this._histories[0].MethodRunDetails.StartTime.Date.ToShortDateString()}",
                         $"No histories found on {date.ToShortDateString()}");
                     break;
-                case HistoryPageLoadResult.NoDatesFound:
+                case HistoryPageLoadResult.NoHistoriesFoundOnDateOrPrevious:
                     prevDateFoundMsg = _historyRepository.OldestHistoryFound != DateTime.MinValue ? $"Oldest methods were run on {_historyRepository.OldestHistoryFound.ToShortDateString()}" : "No method run histories found on disk";
                     _dialogBoxManager.ShowMessage(prevDateFoundMsg, $"No histories found on {date.ToShortDateString()} or previous");
                     break;
@@ -225,7 +225,7 @@ namespace Taldarix.SonoLab.UI.History
                     PageToDate(_dateSelectedWithCalendarOpen);
                     _dateSelectedWithCalendarOpen = DateTime.MinValue;
                 }
-            }, _logger, "SonoLab Error", LogAction.ErrorAndDisplayMessage, null, false);
+            }, _logger, "SonoLab Error", LogAction.Error, null, false);
         }
 
         private void Execute_SelectDateCommand(string selectedDate)
@@ -246,7 +246,7 @@ namespace Taldarix.SonoLab.UI.History
                         PageToDate(date);
                     }
                 }
-            }, _logger, "SonoLab Error", LogAction.ErrorAndDisplayMessage, null, false);
+            }, _logger, "SonoLab Error", LogAction.Error, null, false);
         }
 
         #endregion
@@ -531,7 +531,7 @@ namespace Taldarix.SonoLab.UI.History
                 PopulateDatesList(MonthIndex(monthAndYear), year);
                 SelectedDateIndex = 0; 
 
-            }, _logger, "SonoLab Error", LogAction.ErrorAndDisplayMessage);
+            }, _logger, "SonoLab Error", LogAction.Error);
         }
 
         public DelegateCommand MonthSelectedCommand { get; }
@@ -575,7 +575,7 @@ namespace Taldarix.SonoLab.UI.History
                 DateTime date = new DateTime(year, month, day);
                 PageToDate(date);
 
-            }, _logger, "SonoLab Error", LogAction.ErrorAndDisplayMessage);
+            }, _logger, "SonoLab Error", LogAction.Error);
 
         }
 

@@ -39,7 +39,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         /// Treated as not running until the first MethodStateChanged event arrives, so the details
         /// guard lets everything through before then.
         /// </summary>
-        private MethodState _lastMethodStateReported = MethodState.NotRunning;
+        private MethodState _lastMethodStateReported = MethodState.Idle;
 
         /// <summary>
         /// Initializes a new instance of the HistoryViewModel class.
@@ -125,7 +125,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 },
                 _logger,
                 "SonoLab Error",
-                LogAction.HardStop);
+                LogAction.Fatal);
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 },
                 _logger,
                 "SonoLab Error",
-                LogAction.HardStop);
+                LogAction.Fatal);
         }
 
         private void HandleMethodStateChange(MethodState methodState)

@@ -37,15 +37,15 @@ namespace Taldarix.SonoLab.UI.ViewModels
             _instrumentStatus = instrumentStatus;
             _keyValueRepository = keyValueRepository;
 
-            if (_keyValueRepository.KeyExists(DatabaseKey.ParamsCsvDestination))
+            if (_keyValueRepository.KeyExists(DatabaseKey.Default230ParametersExportPath))
             {
-                string lastSpecifiedPath = _keyValueRepository.GetValue(DatabaseKey.ParamsCsvDestination);
+                string lastSpecifiedPath = _keyValueRepository.GetValue(DatabaseKey.Default230ParametersExportPath);
                 if (Directory.Exists(lastSpecifiedPath))
                     _csvDestination = lastSpecifiedPath;
                 else
                     _logger.Info("Previous path specified for CSV exports of parameter values does not exist. Default path (" + _csvDestination + ") will be used.");
 
-                string defaultCustomDbPath = _keyValueRepository.GetValue(DatabaseKey.DefaultCustomParamsDbPath);
+                string defaultCustomDbPath = _keyValueRepository.GetValue(DatabaseKey.DefaultPathForCustomParametersDatabase);
                 if (Directory.Exists(defaultCustomDbPath))
                     _defaultCustomDbPath = defaultCustomDbPath;
                 else
@@ -140,7 +140,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         bool CanExec_SelectDatabaseFileCommand() => (!IsExportFromConnectedInstrument);
         void Exec_SelectDatabaseFileCommand()
         {
-            UILogger.LogCommand(UICommand.SelectParametersDatabaseClicked);
+            UILogger.LogCommand(UICommand.Engineering_230Params_SelectParamsDbPath);
             OpenFileDialog fileDialog = new OpenFileDialog()
             {
                 Filter = "SQLite database files (*.sqlite)|*.sqlite",
@@ -161,14 +161,14 @@ namespace Taldarix.SonoLab.UI.ViewModels
         bool CanExec_ReadFromInstrumentCommand() => _instrumentStatus.AcousticsConnected;
         void Exec_ReadFromInstrumentCommand()
         {
-            UILogger.LogCommand(UICommand.ReadParametersClicked);
+            UILogger.LogCommand(UICommand.Engineering_230Params_ReadValuesFromInstrument);
 
             Notes = string.Empty;
             InputMessageDialogViewModel vm = new InputMessageDialogViewModel("Enter Notes", Notes);
             if (StaticDialogBoxManager.ShowDialog(vm) == true)
             {
                 Notes = vm.Message.Trim();
-                _paramOperationsManager.StartOperation(ParameterOperationContext.ParametersManuallyCollected, Notes);
+                _paramOperationsManager.StartOperation(ParameterOperationContext.OnDemand, Notes);
             }
             else
                 StaticDialogBoxManager.ShowMessage("Reading parameters has been cancelled.", "230 Parameter Collection", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -178,7 +178,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         bool CanExec_DisplayParamsInfoCommand() => InstrumentConfiguration.Instrument.Is230Type();
         void Exec_DisplayParamsInfoCommand()
         {
-            UILogger.LogCommand(UICommand.ParametersCSVClicked);
+            UILogger.LogCommand(UICommand.Engineering_230Params_DisplayParamsInfo);
 
             int largestParamIndexNum = (_instrument is IInstrument230) ? (_instrument as IInstrument230).LargestGUIx : -1;
             ParamInfoCsvWriter infoWriter = new ParamInfoCsvWriter(Standards.Instance.SonoLab10Directory, _instrument.ControllerSerialNumber);
@@ -217,7 +217,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         bool CanExec_ExportToCsvCommand() => !IsExporting;
         void Exec_ExportToCsvCommand()
         {
-            UILogger.LogCommand(UICommand.ExportToSelectedCsvClicked);
+            UILogger.LogCommand(UICommand.Engineering_230Params_ExportToCsv);
 
             if (!_isExportFromConnectedInstrument && !File.Exists(CustomDatabasePath))
             {
@@ -279,7 +279,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             set
             {
                 if (value != _csvDestination)
-                    _keyValueRepository.SetValue(DatabaseKey.ParamsCsvDestination, value);
+                    _keyValueRepository.SetValue(DatabaseKey.Default230ParametersExportPath, value);
 
                 SetProperty(ref _csvDestination, value);
             }
@@ -292,7 +292,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             set
             {
                 if (value != _defaultCustomDbPath)
-                    _keyValueRepository.SetValue(DatabaseKey.DefaultCustomParamsDbPath, value);
+                    _keyValueRepository.SetValue(DatabaseKey.DefaultPathForCustomParametersDatabase, value);
                 SetProperty(ref _defaultCustomDbPath, value);
             }
         }
@@ -300,7 +300,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         public DelegateCommand SelectCsvDestinationCommand { get; set; }
         void Exec_SelectCsvDestinationCommand()
         {
-            UILogger.LogCommand(UICommand.chooseCSVFilePathClicked);
+            UILogger.LogCommand(UICommand.Engineering_230Params_SelectCsvOutputPath);
 
             VistaFolderBrowserDialog dlg = new VistaFolderBrowserDialog();
             dlg.SelectedPath = CsvDestination;

@@ -108,7 +108,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     }
                     else if (_scheduleRepository.PeriodicFillIsEnabled != value)
                     {
-                        UILogger.LogValue(UICommand.SchedulePeriodicFill, value);
+                        UILogger.LogValue(UICommand.PeriodicFillOn, value);
                         _scheduleRepository.PeriodicFillIsEnabled = value;
                         SetProperty(ref _periodicFillIsOn, value);
                     }                    
@@ -134,7 +134,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     }
                     else
                     {
-                        UILogger.LogValue(UICommand.SchedulePeriodicFillMinutes, value);
+                        UILogger.LogValue(UICommand.PeriodicFillInterval, value);
                         _scheduleRepository.PeriodicFillInterval = new TimeSpan(hours: 0, minutes: value, seconds: 0);
                         SetProperty(ref _periodicFillInterval, value);
 
@@ -174,7 +174,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     }
                     else if (_scheduleRepository.ScheduleIsEnabled != value)
                     {
-                        UILogger.LogValue(UICommand.ScheduleEnabled, value);                        
+                        UILogger.LogValue(UICommand.ScheduleOn, value);                        
                         _scheduleRepository.ScheduleIsEnabled = value;
                         SetProperty(ref _scheduleIsOn, value);
                     }
