@@ -295,7 +295,7 @@ namespace Taldarix.SonoLab.UI
 								breachHappened = true;
 							}
 						},
-							_logger, "User canceled homing", Exceptions.ExceptionHandler.AlwaysDisplay, Exceptions.ExceptionHandler.DontDisplayUserCancelledMotion, false, false);
+							_logger, "User canceled homing", LogAction.Error, ExceptionHandler.DontDisplayUserCancelledMotion, false, false);
 
 						if (breachHappened)
 						{
@@ -459,7 +459,7 @@ namespace Taldarix.SonoLab.UI
 							cancel = true;
 						}
 					}
-				}), _logger, "SonoLab Error", doNotAlwaysLog: false, showOption: Exceptions.ExceptionHandler.AlwaysDisplay);
+				}), _logger, "SonoLab Error");
 				return cancel;
 			}
 			return false;
@@ -538,7 +538,7 @@ namespace Taldarix.SonoLab.UI
 					{
 						cancel = true;
 					}
-				}), _logger, "SonoLab Error", doNotAlwaysLog: false, showOption: Exceptions.ExceptionHandler.AlwaysDisplay);
+				}), _logger, "SonoLab Error");
 				return cancel;
 			}
 			return false;
@@ -650,7 +650,7 @@ namespace Taldarix.SonoLab.UI
 			{
 				_beforeDialogSubscriptionToken = _eventAggregator.GetEvent<BeforeShowDialog>().Subscribe(HandleBeforeShowDialog);
 				var viewModel = new SplashScreenViewModel(this);
-				_splashScreen = StaticDialogBoxManager.ShowWindow("Initialization in progress...", viewModel, hideWindowActions: false, allowClose: false, allowMinimize: true);
+				_splashScreen = StaticDialogBoxManager.ShowWindow("Initialization in progress...", viewModel, noFrame: false);
 			}
 			else
 			{

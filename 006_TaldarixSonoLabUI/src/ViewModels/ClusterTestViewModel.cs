@@ -235,7 +235,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             }
             else
             {
-                StaticDialogBoxManager.ShowMessage("Acoustic IP address has not changed!", string.Empty, messageBoxImage: MessageBoxImage.Exclamation);
+                StaticDialogBoxManager.ShowMessage("Acoustic IP address has not changed!", string.Empty, image: MessageBoxImage.Exclamation);
             }
         }
         private void RevertToDefaultAcousticIP()
@@ -273,7 +273,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             }
             else
             {
-                StaticDialogBoxManager.ShowMessage("Acoustic IP address is already set to default!", string.Empty, messageBoxImage: MessageBoxImage.Exclamation);
+                StaticDialogBoxManager.ShowMessage("Acoustic IP address is already set to default!", string.Empty, image: MessageBoxImage.Exclamation);
             }
         }
         private void ResetAcoustic()
@@ -375,7 +375,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             }
             else
             {
-                StaticDialogBoxManager.ShowMessage("Motion IP address has not changed!", string.Empty, messageBoxImage: MessageBoxImage.Exclamation);
+                StaticDialogBoxManager.ShowMessage("Motion IP address has not changed!", string.Empty, image: MessageBoxImage.Exclamation);
             }
         }
         private void RevertToDefaultMotionIP()
@@ -407,7 +407,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             }
             else
             {
-                StaticDialogBoxManager.ShowMessage("Motion IP address is already set to default!", string.Empty, messageBoxImage: MessageBoxImage.Exclamation);
+                StaticDialogBoxManager.ShowMessage("Motion IP address is already set to default!", string.Empty, image: MessageBoxImage.Exclamation);
             }
         }
         private void BurnMotionIP()
@@ -481,7 +481,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             }
             else
             {
-                StaticDialogBoxManager.ShowMessage("RFID IP address has not changed!", string.Empty, messageBoxImage: MessageBoxImage.Exclamation);
+                StaticDialogBoxManager.ShowMessage("RFID IP address has not changed!", string.Empty, image: MessageBoxImage.Exclamation);
             }
         }
         private void DefaultRFIDIP()
@@ -513,7 +513,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             }
             else
             {
-                StaticDialogBoxManager.ShowMessage("RFID IP addressis already set to the default!", string.Empty, messageBoxImage: MessageBoxImage.Exclamation);
+                StaticDialogBoxManager.ShowMessage("RFID IP addressis already set to the default!", string.Empty, image: MessageBoxImage.Exclamation);
             }
         }
         private void RestartRFID()

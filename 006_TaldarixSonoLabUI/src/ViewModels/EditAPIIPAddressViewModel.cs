@@ -118,7 +118,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     msg = "The new IP address has been saved to the SonoLab.config file.";
                     StaticDialogBoxManager.ShowMessage(
                         message: $"{msg}\n\nRestart any running copy of of SonoLab for the new API Address to be used.",
-                        caption: "API IP Address Updated",
+                        title: "API IP Address Updated",
                         buttons: MessageBoxButton.OK,
                         image: MessageBoxImage.Information);
 
@@ -130,7 +130,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 {
                     StaticDialogBoxManager.ShowMessage(
                         message: $"A client is connected to the API.\n\nPlease disconnect the client before changing the IP address and port.",
-                        caption: "API Client is Connected",
+                        title: "API Client is Connected",
                         buttons: MessageBoxButton.OK,
                         image: MessageBoxImage.Information);
 
@@ -160,7 +160,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     string msg2 = "The API server has been updated to use the new IP address and port.";
                     StaticDialogBoxManager.ShowMessage(
                         message: $"{msg}\n\n{msg2}",
-                        caption: "API IP Address Updated",
+                        title: "API IP Address Updated",
                         buttons: MessageBoxButton.OK,
                         image: MessageBoxImage.Information);
 
