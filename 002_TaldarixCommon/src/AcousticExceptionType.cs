@@ -121,6 +121,9 @@ namespace Taldarix.Common
         [Description("Control voltage output disabled")]
         ControlVoltageOutputDisabled,
         [Description("A method has started")]
-        MethodStarted
+        MethodStarted,
+
+        [Description("Reply from instrument could not be parsed")]
+        InstrumentReplyFormatError
     };
 }
