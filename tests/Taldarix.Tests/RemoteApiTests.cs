@@ -47,8 +47,6 @@ namespace Taldarix.Tests
             _container.RegisterInstance(Fake<ISystemFailuresInfo>.Create(), new ContainerControlledLifetimeManager());
             if (!_container.IsRegistered<IMethodRunner>())
                 _container.RegisterInstance(Fake<IMethodRunner>.Create(), new ContainerControlledLifetimeManager());
-            if (!_container.IsRegistered<IMotionController>())
-                _container.RegisterInstance(Fake<IMotionController>.Create(), new ContainerControlledLifetimeManager());
             _status = _container.Resolve<IInstrumentStatus>();
             _status.AcousticsConnected = true;
 
