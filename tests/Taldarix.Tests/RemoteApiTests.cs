@@ -96,6 +96,11 @@ namespace Taldarix.Tests
             Assert.Equal("Shear", loaded.DeviceStatus.CurrentMethod);
             Reply unknown = Commands.LoadMethod("Nope");
             Assert.Equal(StatusCode.MethodNotFound, unknown.StatusCode);
+            Assert.Equal("Shear", unknown.DeviceStatus.CurrentMethod);
+            Reply run = Commands.RunMethod(); // Shear has no plate definition
+            Assert.Equal(StatusCode.MethodNotValid, run.StatusCode);
+            Assert.Equal(MethodValidationResult.BadMethodParameters.ToDescription(), run.Message);
+            Assert.Equal(StatusCode.ReplyError_CantChangeMethodState, Commands.PauseMethod().StatusCode);
 
             var statusRequest = new Request(RequestType.GetDeviceStatus, null);
             Reply status = Command.SendRequest(statusRequest);
