@@ -5,7 +5,6 @@
  * the CoverslipChip family.
  */
 using Taldarix.Common;
-using MethodEditorGUI.DomainModels;
 using MethodEditorGUI.ViewModels;
 using Taldarix.Common.Interfaces;
 using Prism.Events;
@@ -72,7 +71,7 @@ namespace MethodEditorGUI.InstrumentAdapters
             plate.LoadWaterLevel = 0;
             plate.RunWaterLevel = 0;
             plate.MinimumWaterLevel = RoundFloat(_plateViewModel, "MinimumWaterLevel");
-            plate.InstrumentPlateFamily = InstrumentPlateFamily.CoverslipChip;
+            plate.InstrumentPlateFamily = InstrumentPlateFamily.LE_E220P;
         }
     }
 }
