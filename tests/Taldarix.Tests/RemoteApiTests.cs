@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -45,8 +46,6 @@ namespace Taldarix.Tests
             _container.RegisterInstance(Fake<IInstrument>.Create(), new ContainerControlledLifetimeManager());
             // SystemFailureErrorCodes.xml, which SystemFailuresInfo loads, is not in the first commit
             _container.RegisterInstance(Fake<ISystemFailuresInfo>.Create(), new ContainerControlledLifetimeManager());
-            if (!_container.IsRegistered<IMethodRunner>())
-                _container.RegisterInstance(Fake<IMethodRunner>.Create(), new ContainerControlledLifetimeManager());
             _status = _container.Resolve<IInstrumentStatus>();
             _status.AcousticsConnected = true;
 
@@ -73,8 +72,7 @@ namespace Taldarix.Tests
             return port;
         }
 
-        [Fact]
-        public void ClientRequestsReachTheServerAndGetItsState()
+        private void StartRemoteApi()
         {
             InstrumentConfiguration.API_IPAddress = "127.0.0.1";
             InstrumentConfiguration.API_Port = FreePort();
@@ -84,6 +82,24 @@ namespace Taldarix.Tests
             Commands.IPAddress = "127.0.0.1";
             Commands.Port = InstrumentConfiguration.API_Port;
             Commands.RetryLevel = RetryLevel.None;
+        }
+
+        private static Reply WaitForMethodState(Func<DeviceStatus, bool> condition)
+        {
+            Reply reply = Commands.GetDeviceStatus();
+            for (int i = 0; i < 200 && !condition(reply.DeviceStatus); i++)
+            {
+                Thread.Sleep(25);
+                reply = Commands.GetDeviceStatus();
+            }
+            Assert.True(condition(reply.DeviceStatus), reply.DeviceStatus.MethodState.ToString());
+            return reply;
+        }
+
+        [Fact]
+        public void ClientRequestsReachTheServerAndGetItsState()
+        {
+            StartRemoteApi();
 
             Reply beforeConnect = Commands.GetMethodsList();
             Assert.False(beforeConnect.RequestResult);
@@ -114,6 +130,35 @@ namespace Taldarix.Tests
             Assert.Equal(SonoLab.APIClient.Interfaces.MethodState.Idle, done.DeviceStatus.MethodState);
             Assert.Equal(StatusCode.InvalidRequest, Commands.Execute("Spin").StatusCode);
             Assert.True(Commands.Disconnect().RequestResult);
+        }
+
+        [Fact]
+        public void RunPauseResumeAndAbortDriveTheMethodRunner()
+        {
+            var method = new Method { Name = "Shear", TempSetpoint = 7, HolderName = "Plate96", Holder = new Plate { HolderName = "Plate96", NumberOfRows = 8, NumberOfColumns = 12 } };
+            var positions = new List<HolderInfo> { new HolderInfo(HolderPosition.A1), new HolderInfo(HolderPosition.A2) };
+            method.MethodSteps.Add(new ProcessStep(new Step[] { new TreatmentStep { ID = Guid.NewGuid(), PIP = 75, DF = 20, CPB = 200, Duration = 1 }, new DelayStep { ID = Guid.NewGuid(), Duration = 3 } }, positions, 0, 0, 0, 0, 0));
+            var methodManager = Fake<ICurrentMethodManager>.Create(); // a valid method, loaded
+            ((Fake<ICurrentMethodManager>)(object)methodManager).Returns["get_CurrentMethod"] = _ => method;
+            _container.RegisterInstance(methodManager, new ContainerControlledLifetimeManager());
+            _status.OverrideTemp = true;
+            StartRemoteApi();
+            Commands.Connect();
+
+            Assert.Equal(StatusCode.HolderPositionInvalid, Commands.RunMethod("Z99").StatusCode);
+            Assert.Equal(StatusCode.Ok, Commands.RunMethod("A2").StatusCode);
+            WaitForMethodState(s => s.MethodState == SonoLab.APIClient.Interfaces.MethodState.Running);
+            Assert.Equal(StatusCode.Ok, Commands.PauseMethod().StatusCode);
+            WaitForMethodState(s => s.MethodIsPaused); // PauseRequested or Paused
+            for (int i = 0; i < 200 && _status.CurrentMethodState != Common.Interfaces.MethodState.Paused; i++)
+                Thread.Sleep(25);
+            Assert.Equal(StatusCode.ReplyError_ActivityInProgress, Commands.MoveHome().StatusCode);
+            Assert.Equal(StatusCode.Ok, Commands.ResumeMethod().StatusCode);
+            WaitForMethodState(s => s.MethodState == SonoLab.APIClient.Interfaces.MethodState.Running);
+            Assert.Equal(StatusCode.Ok, Commands.AbortMethod().StatusCode);
+            Reply done = Commands.WaitUntilMethodIsDone();
+            Assert.Equal(SonoLab.APIClient.Interfaces.MethodState.Aborted, done.DeviceStatus.MethodState);
+            Commands.Disconnect();
         }
 
         [Fact]
