@@ -36,6 +36,7 @@ namespace Taldarix.Tests
             InstrumentConfiguration.Instrument = InstrumentType.R230;
             TagLookup.Singleton.LoadParametersFile();
             Directory.SetCurrentDirectory(_folder);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "SystemFailureErrorCodes.xml"), "SystemFailureErrorCodes.xml"); // beside the program
             SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
             UnityContainerSingleton.Initialize();
             _container = UnityContainerSingleton.Instance; // the program's container (SonoLabApplication.Preinitialize)
@@ -44,8 +45,6 @@ namespace Taldarix.Tests
             _container.RegisterInstance<IEventAggregator>(events);
             new ContainerRegistrationManager(_container).DoCompositionRoot();
             _container.RegisterInstance(Fake<IInstrument>.Create(), new ContainerControlledLifetimeManager());
-            // SystemFailureErrorCodes.xml, which SystemFailuresInfo loads, is not in the first commit
-            _container.RegisterInstance(Fake<ISystemFailuresInfo>.Create(), new ContainerControlledLifetimeManager());
             _status = _container.Resolve<IInstrumentStatus>();
             _status.AcousticsConnected = true;
 
