@@ -18,6 +18,7 @@ using System.Management;
 using Taldarix.Common.Helpers;
 using System.Text.RegularExpressions;
 using Unity;
+using File = System.IO.File;
 
 namespace Taldarix.SonoLab.Cluster
 {
@@ -224,7 +225,7 @@ namespace Taldarix.SonoLab.Cluster
 
             switch (boardToChange)
             {
-                case ChangeBoardIPType.AcousticController:
+                case ChangeBoardIPType.Acoustic:
                     value = "Testing connection to acoustic controller board....";
                     _eventAggregator.GetEvent<ClusterInstrumentMessageChanged>().Publish(value);
                     _logger.Info("Verifying that there is an instrument with the default acoustic controller IP address connected at " + InstrumentConfiguration.Acoustic_IP_Address);
@@ -259,7 +260,7 @@ namespace Taldarix.SonoLab.Cluster
                     }
                     break;
 
-                case ChangeBoardIPType.MotionController:
+                case ChangeBoardIPType.Motion:
                     
                     value = "Testing connection to motion controller board....";
                     _eventAggregator.GetEvent<ClusterInstrumentMessageChanged>().Publish(value);
@@ -295,7 +296,7 @@ namespace Taldarix.SonoLab.Cluster
                     }
                     break;
 
-                case ChangeBoardIPType.RFIDController:
+                case ChangeBoardIPType.RFID:
 
                     value = "Testing connection to RFID controller" + Environment.NewLine;
                     _eventAggregator.GetEvent<ClusterInstrumentMessageChanged>().Publish(value);
@@ -656,7 +657,7 @@ namespace Taldarix.SonoLab.Cluster
                 throw new Exception("Instrument name " + instrumentName + " already exists in the cluster.");
             }
 
-            ClusterInstrument newInstrument = new ClusterInstrument(instrumentName, "", "", "", "", InstrumentType.Unknown);
+            ClusterInstrument newInstrument = new ClusterInstrument(instrumentName, "", "", "", "", InstrumentType.INVALID);
             newInstrument.InstrumentType = instrumentType;
 
             string output = "Testing connection to new instrument....";
@@ -1088,7 +1089,7 @@ namespace Taldarix.SonoLab.Cluster
                     string rfidIP = string.Format("{0}{1}", IP_FORMAT, (subnetStartingIP + 2));
                     rfidIP = CheckRFIDConnection(rfidIP);
 
-                    ClusterInstrument clusterInstrument = new ClusterInstrument("NA", newAcousticIP, motionIP, rfidIP, "", InstrumentType.Unknown);
+                    ClusterInstrument clusterInstrument = new ClusterInstrument("NA", newAcousticIP, motionIP, rfidIP, "", InstrumentType.INVALID);
                     clusterInstrument.InstrumentSN = GetInstrumentSN(newAcousticIP);
                     clusterInstruments.Add(clusterInstrument);
                 }
@@ -1184,13 +1185,13 @@ namespace Taldarix.SonoLab.Cluster
 
                 // Create connection to instrument at API port
                 commandsObject.Port = (ushort)Convert.ToSingle(clusterInstrument.API_Port);
-                Reply checkIfInstrumentExists = commandsObject.BasicRequest(RequestType.ReqNop);
-                bool foundInstrument = (checkIfInstrumentExists != null && checkIfInstrumentExists.RequestResult == true && checkIfInstrumentExists.StatusCode == StatusCode.OK);
+                Reply checkIfInstrumentExists = commandsObject.BasicRequest(RequestType.Connect);
+                bool foundInstrument = (checkIfInstrumentExists != null && checkIfInstrumentExists.RequestResult == true && checkIfInstrumentExists.StatusCode == StatusCode.Ok);
 
                 if (foundInstrument)
                 {
                     commandsObject.Execute(string.Format("{0}", ExecuteCommand.ScheduleUpdateNotification), null);
-                    commandsObject.BasicRequest(RequestType.ReqDisconnect);
+                    commandsObject.BasicRequest(RequestType.Disconnect);
                 }
             }
         }
@@ -1212,13 +1213,13 @@ namespace Taldarix.SonoLab.Cluster
 
                 // Create connection to instrument at API port
                 commandsObject.Port = (ushort)Convert.ToSingle(clusterInstrument.API_Port);
-                Reply checkIfInstrumentExists = commandsObject.BasicRequest(RequestType.ReqNop);
-                bool foundInstrument = (checkIfInstrumentExists != null && checkIfInstrumentExists.RequestResult == true && checkIfInstrumentExists.StatusCode == StatusCode.OK);
+                Reply checkIfInstrumentExists = commandsObject.BasicRequest(RequestType.Connect);
+                bool foundInstrument = (checkIfInstrumentExists != null && checkIfInstrumentExists.RequestResult == true && checkIfInstrumentExists.StatusCode == StatusCode.Ok);
 
                 if (foundInstrument)
                 {
                     commandsObject.Execute(string.Format("{0}", ExecuteCommand.ToggleHandheldCapture), isCaptured.ToString());
-                    commandsObject.BasicRequest(RequestType.ReqDisconnect);
+                    commandsObject.BasicRequest(RequestType.Disconnect);
                 }
                 System.Diagnostics.Trace.WriteLine(string.Format("Updating {0} took {1} milliseconds", instrumentName, DateTime.Now.Subtract(startTime).TotalMilliseconds));
             }
@@ -1249,14 +1250,14 @@ namespace Taldarix.SonoLab.Cluster
             commandsObject.IPAddress = _remoteApi.DiscoverRemoteAPI_IPAddress();
             commandsObject.Port = (ushort)Convert.ToSingle(clusterInstrument.API_Port);
             commandsObject.RetryLevel = RetryLevel.None;
-            Reply checkIfInstrumentExists = commandsObject.BasicRequest(RequestType.ReqNop);
+            Reply checkIfInstrumentExists = commandsObject.BasicRequest(RequestType.Connect);
             bool foundInstrument = (checkIfInstrumentExists != null 
                                     && checkIfInstrumentExists.RequestResult == true
-                                    && checkIfInstrumentExists.StatusCode == StatusCode.OK);
+                                    && checkIfInstrumentExists.StatusCode == StatusCode.Ok);
 
             if (foundInstrument)
             {
-                commandsObject.BasicRequest(RequestType.ReqDisconnect);
+                commandsObject.BasicRequest(RequestType.Disconnect);
             }
             return foundInstrument;
         }
@@ -1329,9 +1330,9 @@ namespace Taldarix.SonoLab.Cluster
             if (clusterInstrument.InstrumentType.CanBeClustered())
             {
                 string SonoLab_ExePath;
-                if (clusterInstrument.InstrumentType == InstrumentType.LE220)
+                if (clusterInstrument.InstrumentType == InstrumentType.LE220P)
                     SonoLab_ExePath = InstrumentConfiguration.Taldarix_SonoLab10_0_ExePath;
-                else if (clusterInstrument.InstrumentType == InstrumentType.LE230)
+                else if (clusterInstrument.InstrumentType == InstrumentType.R230)
                     SonoLab_ExePath = InstrumentConfiguration.Taldarix_SonoLab10_1_ExePath;
                 else 
                     SonoLab_ExePath = "Unknown";
