@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using Prism.Events;
 using Taldarix.Common;
-using Taldarix.Common.Collections;
-using Taldarix.Common.DeveloperFacilities;
 using Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
@@ -90,7 +88,7 @@ namespace Taldarix.SonoLab.History
           stream.WriteLine(COLUMN_HEADERS);
           foreach (IScannedTag scannedTag in scannedTags)
           {
-            string positionAsStr = Plate.RFIDScanLevel == RFIDScanLevel.Row ? scannedTag.Position.GetColumnNumber().ToString() : scannedTag.Position.ToString(); // ticket#3253
+            string positionAsStr = Plate.RFIDScanLevel == RFIDScanLevel.Column ? scannedTag.Position.GetColumnNumber().ToString() : scannedTag.Position.ToString(); // ticket#3253
             if (scannedTag.Tag != null)
             {
               stream.WriteLine(string.Format("{0}, {1}, {2}, {3}", positionAsStr, scannedTag.Tag.SerialNumber, scannedTag.Tag.LotNumber, scannedTag.Tag.BuildDate));
