@@ -1,13 +1,11 @@
 using Taldarix.AcousticManager;
 using Taldarix.Common;
-using Taldarix.Common.BaseClasses;
+using Taldarix.Common.Database;
 using Taldarix.Common.Enums;
 using Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Helpers;
 using Taldarix.Common.Interfaces;
-using Taldarix.Common.Loggers;
-using Taldarix.Common.Serializer;
 using Taldarix.MotionController;
 using Taldarix.SonoLab.MethodManager;
 using Prism.Events;
@@ -51,6 +49,8 @@ namespace Taldarix.InstrumentManager
 
         private const int MOTION_STATUS_UPDATE_TIMEOUT = 120;
 
+        private const string LOG_PAUSING_NO_HANDLER = "<none>";
+
         private static readonly ILogger _logger = LoggerManager.GetLogger();
 
         protected IAcoustic230Controller _acoustic230Controller;
@@ -58,8 +58,8 @@ namespace Taldarix.InstrumentManager
         #region Public Methods
 
         #region Constructors
-        public Instrument230(IEventAggregator eventAggregator, IInstrumentStatus instrumentStatus, IMotionController motion, ICurrentMethodManager currentMethodManager, IRFIDComm rfidComm, IWaterFlowManager waterFlowManager, IAcoustic230Controller acoustic230Controller, ISonoLabSettingsRepository sonoLabSettingsRepository, IWaterControlHelper waterControlHelper, IHandheldRFIDManager handheldRFIDManager)
-            : base(eventAggregator, instrumentStatus, motion, currentMethodManager, rfidComm, waterFlowManager, sonoLabSettingsRepository, waterControlHelper, handheldRFIDManager)
+        public Instrument230(IEventAggregator eventAggregator, IInstrumentStatus instrumentStatus, IMotionController motion, ICurrentMethodManager currentMethodManager, IRFIDComm rfidComm, IWaterFlowManager waterFlowManager, IAcoustic230Controller acoustic230Controller, ISonoLabSettingsRepository sonoLabSettingsRepository, IWaterControlHelper waterControlHelper, IHandheldRFIDManager handheldRFIDManager, IDosageRepository dosageRepository, ISystemFailuresInfo systemFailuresInfo, IMessageManager messageManager, MethodTimer methodTimer)
+            : base(eventAggregator, instrumentStatus, motion, currentMethodManager, rfidComm, waterFlowManager, waterControlHelper, sonoLabSettingsRepository, dosageRepository, handheldRFIDManager, systemFailuresInfo, messageManager, methodTimer)
         {
             _acoustic230Controller = acoustic230Controller;
             _eventAggregator.GetEvent<StatusAcousticsConnectedChanged>().Subscribe(HandleAcousticsConnectedChanged);
@@ -733,7 +733,7 @@ namespace Taldarix.InstrumentManager
             }
         }
 
-        public float WaterLevel
+        public override float WaterLevel
         {
             get { return _acoustic230Controller.GetWaterLevel(); }
         }
@@ -1079,12 +1079,20 @@ namespace Taldarix.InstrumentManager
         #endregion Status
 
         #region Diagnostics
-        public override ulong StatusWord
+        public ulong StatusWord
         {
             get { return _acoustic230Controller.GetStatusWord(); }
         }
 
-        public override ulong ErrorsWord { get { return _acoustic230Controller.GetErrorsWord(); } }
+        public ulong ErrorsWord { get { return _acoustic230Controller.GetErrorsWord(); } }
+
+        public int LargestGUIx => Enum.GetValues(typeof(Acoustic230Commands)).Cast<int>().Max();
+
+        public string SendDirectMessage(string command, string value)
+        {
+            if (!string.IsNullOrEmpty(value)) _acoustic230Controller.SetParameterValue(command, value);
+            return _acoustic230Controller.GetParameterValue(command);
+        }
 
         public float IntensityScaleGain
         {
@@ -1361,21 +1369,21 @@ namespace Taldarix.InstrumentManager
             }
         }
 
-        protected override void SetFrequencyHoppingParmameters(Plate currentPlate)
+        protected override void SetFrequencyHoppingParameters(Plate currentPlate)
         {
-            base.SetFrequencyHoppingParmameters(currentPlate);
+            base.SetFrequencyHoppingParameters(currentPlate);
             _defaultFrequencyHopping.FreqHoppingMultiStepped = FreqHoppingMultiStepped;
             // Always set SonoLab multistepped frequency hopping parameter from plate
             FreqHoppingMultiStepped = currentPlate.FreqHoppingMultiStepped.Value;
         }
 
-        protected override void RestoreFrequencyHoppingParmameters()
+        protected override void RestoreFrequencyHoppingParameters()
         {
             if (_defaultFrequencyHopping != null)
             {
                 FreqHoppingMultiStepped = _defaultFrequencyHopping.FreqHoppingMultiStepped;
             }
-            base.RestoreFrequencyHoppingParmameters();
+            base.RestoreFrequencyHoppingParameters();
         }
 
         #endregion Configuration
