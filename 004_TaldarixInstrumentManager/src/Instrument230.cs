@@ -63,7 +63,7 @@ namespace Taldarix.InstrumentManager
         {
             _acoustic230Controller = acoustic230Controller;
             _eventAggregator.GetEvent<StatusAcousticsConnectedChanged>().Subscribe(HandleAcousticsConnectedChanged);
-            _eventAggregator.GetEvent<StatusMotionConnectedChanged>().Subscribe(HandleConnectionLost);
+            _eventAggregator.GetEvent<StatusMotionConnectedChanged>().Subscribe(state => HandleConnectionLost(state.MotionSubsystemConnected()));
             _eventAggregator.GetEvent<StatusRFIDConnectedChanged>().Subscribe(HandleConnectionLost);
             _eventAggregator.GetEvent<MethodCurrentMethodChanged>().Subscribe(HandleMethodChanged);
         }
@@ -77,7 +77,7 @@ namespace Taldarix.InstrumentManager
                     ExceptionHandler.ExecuteLogAndDisplayException(() => { this.PrepareWaterControl(true); }, 
                                                                    _logger, 
                                                                    "SonoLab Error", 
-                                                                   LogAction.LogErrorMessageOnly);
+                                                                   LogAction.Error);
                 }
             }
         }
@@ -94,7 +94,7 @@ namespace Taldarix.InstrumentManager
             {
                 errors = "[RunTreatmentErrors Parm = " + Conversions.ConvertToBinaryString((ulong)(int)runTreatmentFlags) + "] ";
             }
-            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.InvalidTreatmentParameters))
+            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.ArgParamOutOfRange))
             {
                 errors = CheckForTreatmentParameterErrors(errors, acoustic230Errors);
             }
@@ -102,7 +102,7 @@ namespace Taldarix.InstrumentManager
             {
                 errors = CheckForAcousticsInhibitedErrors(forDisplay, errors, acoustic230Errors);
             }
-            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.RfWatchdogTrip) || runTreatmentFlags.HasFlag(RunTreatmentFlags.HardwareWatchdogTrip))
+            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.RfWatchdogError) || runTreatmentFlags.HasFlag(RunTreatmentFlags.AcousticsWatchdogError))
             {
                 if (forDisplay)
                 {
@@ -121,37 +121,17 @@ namespace Taldarix.InstrumentManager
                     }
                 }
             }
-            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.TreatmentAborted))
+            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.UserAborted))
             {
-                errors += RunTreatmentFlags.TreatmentAborted.ToDescription() + ".\n";
+                errors += RunTreatmentFlags.UserAborted.ToDescription() + ".\n";
             }
-            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.PowerLimitExceeded))
+            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.PeakPowerLimitExceeded))
             {
-                errors += RunTreatmentFlags.PowerLimitExceeded.ToDescription() + ".\n";
+                errors += RunTreatmentFlags.PeakPowerLimitExceeded.ToDescription() + ".\n";
             }
-            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.CurrentLimitExceeded))
+            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.AveragePowerLimitExceeded))
             {
-                errors += RunTreatmentFlags.CurrentLimitExceeded.ToDescription() + ".\n";
-            }
-            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.TemperatureOutOfRange))
-            {
-                errors += RunTreatmentFlags.TemperatureOutOfRange.ToDescription() + ".\n";
-            }
-            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.WaterLevelOutOfRange))
-            {
-                errors += RunTreatmentFlags.WaterLevelOutOfRange.ToDescription() + ".\n";
-            }
-            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.DegasNotComplete))
-            {
-                errors += RunTreatmentFlags.DegasNotComplete.ToDescription() + ".\n";
-            }
-            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.CoverOpen))
-            {
-                errors += RunTreatmentFlags.CoverOpen.ToDescription() + ".\n";
-            }
-            if (runTreatmentFlags.HasFlag(RunTreatmentFlags.CommunicationTimeout))
-            {
-                errors += RunTreatmentFlags.CommunicationTimeout.ToDescription() + ".\n";
+                errors += RunTreatmentFlags.AveragePowerLimitExceeded.ToDescription() + ".\n";
             }
             if (string.IsNullOrEmpty(errors) && !forDisplay)
             {
@@ -162,48 +142,48 @@ namespace Taldarix.InstrumentManager
 
         private string CheckForAcousticsInhibitedErrors(bool forDisplay, string errors, Acoustic230Errors acoustic230Errors)
         {
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.DoorOrCoverOpen))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.DoorOrCoverOpenFault))
             {
-                errors = errors + Acoustic230Errors.DoorOrCoverOpen.ToDescription() + ".\n";
+                errors = errors + Acoustic230Errors.DoorOrCoverOpenFault.ToDescription() + ".\n";
             }
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.WaterLevelLow))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.AWaterlevelLowFault))
             {
-                errors = errors + Acoustic230Errors.WaterLevelLow.ToDescription() + ".\n";
+                errors = errors + Acoustic230Errors.AWaterlevelLowFault.ToDescription() + ".\n";
             }
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.EmergencyStop))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.EStop_NotImplemented))
             {
-                errors = errors + Acoustic230Errors.EmergencyStop.ToDescription() + ".\n";
+                errors = errors + Acoustic230Errors.EStop_NotImplemented.ToDescription() + ".\n";
             }
             if (forDisplay)
             {
-                if (acoustic230Errors.HasFlag(Acoustic230Errors.BoardOverTemperature) || acoustic230Errors.HasFlag(Acoustic230Errors.AmplifierOverTemperature))
+                if (acoustic230Errors.HasFlag(Acoustic230Errors.OvertempU40Vadj) || acoustic230Errors.HasFlag(Acoustic230Errors.OvertempU39Hbridge))
                 {
                     errors += HARDWARE_INTERNAL_TEMPERATURE_ERROR + ", see log for details.\n";
                 }
             }
             else
             {
-                if (acoustic230Errors.HasFlag(Acoustic230Errors.BoardOverTemperature))
+                if (acoustic230Errors.HasFlag(Acoustic230Errors.OvertempU40Vadj))
                 {
-                    errors = errors + "Hardware error (" + Acoustic230Errors.BoardOverTemperature.ToDescription() + ").\n";
+                    errors = errors + "Hardware error (" + Acoustic230Errors.OvertempU40Vadj.ToDescription() + ").\n";
                 }
-                if (acoustic230Errors.HasFlag(Acoustic230Errors.AmplifierOverTemperature))
+                if (acoustic230Errors.HasFlag(Acoustic230Errors.OvertempU39Hbridge))
                 {
-                    errors = errors + "Hardware error (" + Acoustic230Errors.AmplifierOverTemperature.ToDescription() + ").\n";
+                    errors = errors + "Hardware error (" + Acoustic230Errors.OvertempU39Hbridge.ToDescription() + ").\n";
                 }
             }
             if (forDisplay)
             {
-                if (acoustic230Errors.HasFlag(Acoustic230Errors.SupplyVoltageError))
+                if (acoustic230Errors.HasFlag(Acoustic230Errors.Voltage48vCriticallyLow))
                 {
                     errors += HARDWARE_INTERNAL_VOLTAGE_ERROR + ", see log for details.\n";
                 }
             }
             else
             {
-                if (acoustic230Errors.HasFlag(Acoustic230Errors.SupplyVoltageError))
+                if (acoustic230Errors.HasFlag(Acoustic230Errors.Voltage48vCriticallyLow))
                 {
-                    errors = errors + "Hardware error (" + Acoustic230Errors.SupplyVoltageError.ToDescription() + ").\n";
+                    errors = errors + "Hardware error (" + Acoustic230Errors.Voltage48vCriticallyLow.ToDescription() + ").\n";
                 }
             }
             return errors;
@@ -211,54 +191,54 @@ namespace Taldarix.InstrumentManager
 
         private string CheckForTreatmentParameterErrors(string errors, Acoustic230Errors acoustic230Errors)
         {
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.PeakIncidentPowerOutOfRange))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.PipTooHigh))
             {
-                errors = errors + Acoustic230Errors.PeakIncidentPowerOutOfRange.ToDescription() + ".\n";
+                errors = errors + Acoustic230Errors.PipTooHigh.ToDescription() + ".\n";
             }
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.DutyFactorOutOfRange))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.DutyFactorTooLow))
             {
-                errors = errors + Acoustic230Errors.DutyFactorOutOfRange.ToDescription() + ".\n";
+                errors = errors + Acoustic230Errors.DutyFactorTooLow.ToDescription() + ".\n";
             }
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.CyclesPerBurstOutOfRange))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.DutyFactorTooHigh))
             {
-                errors = errors + Acoustic230Errors.CyclesPerBurstOutOfRange.ToDescription() + ".\n";
+                errors = errors + Acoustic230Errors.DutyFactorTooHigh.ToDescription() + ".\n";
             }
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.TreatmentTimeOutOfRange))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.CyclesPerBurstTooLow))
             {
-                errors = errors + Acoustic230Errors.TreatmentTimeOutOfRange.ToDescription() + ".\n";
+                errors = errors + Acoustic230Errors.CyclesPerBurstTooLow.ToDescription() + ".\n";
             }
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.AveragePowerOutOfRange))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.CyclesPerBurstTooHigh))
             {
-                errors = errors + Acoustic230Errors.AveragePowerOutOfRange.ToDescription() + ".\n";
+                errors = errors + Acoustic230Errors.CyclesPerBurstTooHigh.ToDescription() + ".\n";
             }
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.FrequencyOutOfRange))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.FrequencyTooLow))
             {
-                errors = errors + Acoustic230Errors.FrequencyOutOfRange.ToDescription() + ".\n";
+                errors = errors + Acoustic230Errors.FrequencyTooLow.ToDescription() + ".\n";
             }
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.TemperatureOutOfRange))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.FrequencyTooHigh))
             {
-                errors = errors + Acoustic230Errors.TemperatureOutOfRange.ToDescription() + ".\n";
+                errors = errors + Acoustic230Errors.FrequencyTooHigh.ToDescription() + ".\n";
             }
             return errors;
         }
 
         private static string CheckForOldWatchdogErrors(string errors, Acoustic230Errors acoustic230Errors)
         {
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.RfWatchdogSlowTrip))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.WatchdogErrorSlow_DEPRECATED))
             {
-                errors = errors + "Hardware error (" + Acoustic230Errors.RfWatchdogSlowTrip.ToDescription() + ").\n";
+                errors = errors + "Hardware error (" + Acoustic230Errors.WatchdogErrorSlow_DEPRECATED.ToDescription() + ").\n";
             }
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.RfWatchdogFastTrip))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.WatchdogErrorFast_DEPRECATED))
             {
-                errors = errors + "Hardware error (" + Acoustic230Errors.RfWatchdogFastTrip.ToDescription() + ").\n";
+                errors = errors + "Hardware error (" + Acoustic230Errors.WatchdogErrorFast_DEPRECATED.ToDescription() + ").\n";
             }
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.WatchdogTimeout))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.WatchdogError_DEPRECATED))
             {
-                errors = errors + "Hardware error (" + Acoustic230Errors.WatchdogTimeout.ToDescription() + ").\n";
+                errors = errors + "Hardware error (" + Acoustic230Errors.WatchdogError_DEPRECATED.ToDescription() + ").\n";
             }
-            if (acoustic230Errors.HasFlag(Acoustic230Errors.WatchdogReset))
+            if (acoustic230Errors.HasFlag(Acoustic230Errors.WatchdogPowerUpTestFailed))
             {
-                errors = errors + "Hardware error (" + Acoustic230Errors.WatchdogReset.ToDescription() + ").\n";
+                errors = errors + "Hardware error (" + Acoustic230Errors.WatchdogPowerUpTestFailed.ToDescription() + ").\n";
             }
             return errors;
         }
@@ -295,7 +275,7 @@ namespace Taldarix.InstrumentManager
         public override void ClearCriticalErrors()
         {
             base.ClearCriticalErrors();
-            _acoustic230Controller.SetErrorsWordMaskClear((ulong)Acoustic230Errors.OperationalErrorFlag);
+            _acoustic230Controller.SetErrorsWordMaskClear((ulong)Acoustic230Errors.WaterAdjustTimeout);
         }
 
         #endregion Working Parameters
@@ -356,11 +336,11 @@ namespace Taldarix.InstrumentManager
             {
                 switch (InstrumentConfiguration.Water_ControlScheme)
                 {
-                    case WaterControlScheme.WCS30_WITH_CHILLER:
-                    case WaterControlScheme.WCS30_LEGACY:
+                    case WaterControlScheme.WCS3_0:
+                    case WaterControlScheme.INTERNAL1_0:
                         return _acoustic230Controller.GetTurnOnPump1();
-                    case WaterControlScheme.WCS31_INTERNAL_BATH_TEMP:
-                    case WaterControlScheme.WCS31_BATH_TEMP_EXTERNAL:
+                    case WaterControlScheme.WCS3_1:
+                    case WaterControlScheme.WCS3_05:
                         return CirculationPumpOn;
                     default:
                         string warningMessage = string.Format("Can't get degas pump status, invalid Water Control Scheme [{0}]", InstrumentConfiguration.Water_ControlScheme);
@@ -378,15 +358,15 @@ namespace Taldarix.InstrumentManager
                 {
                     switch (InstrumentConfiguration.Water_ControlScheme)
                     {
-                        case WaterControlScheme.WCS30_WITH_CHILLER:
-                        case WaterControlScheme.WCS30_LEGACY:
+                        case WaterControlScheme.WCS3_0:
+                        case WaterControlScheme.INTERNAL1_0:
                             Retryer.DoWithRetries(
                                 String.Format("SetTurnOnPump1({0})", value),
                                 () => _acoustic230Controller.SetTurnOnPump1(value),
                                 3, SECONDS_TO_MILLISECONDS, 1, TestForSetValueRejected);
                             break;
-                        case WaterControlScheme.WCS31_INTERNAL_BATH_TEMP:
-                        case WaterControlScheme.WCS31_BATH_TEMP_EXTERNAL:
+                        case WaterControlScheme.WCS3_1:
+                        case WaterControlScheme.WCS3_05:
                             break;
                         default:
                             string warningMessage = string.Format("Can't set degas pump status, invalid Water Control Scheme [{0}]", InstrumentConfiguration.Water_ControlScheme);
@@ -403,7 +383,7 @@ namespace Taldarix.InstrumentManager
                         string desiredState = value ? "on" : "off";
                         throw new SonoLabAcousticException("Problem turning degas pump control " + desiredState, ex)
                         {
-                            AcousticControllerException = AcousticExceptionType.AcousticCmdChangeViolatesInterlock
+                            AcousticControllerException = AcousticExceptionType.SetValueRejected
                         };
                     }
                     throw;
@@ -417,11 +397,11 @@ namespace Taldarix.InstrumentManager
             {
                 switch (InstrumentConfiguration.Water_ControlScheme)
                 {
-                    case WaterControlScheme.WCS30_WITH_CHILLER:
-                    case WaterControlScheme.WCS30_LEGACY:
+                    case WaterControlScheme.WCS3_0:
+                    case WaterControlScheme.INTERNAL1_0:
                         return _acoustic230Controller.GetSpeedSetpointPump1();
-                    case WaterControlScheme.WCS31_INTERNAL_BATH_TEMP:
-                    case WaterControlScheme.WCS31_BATH_TEMP_EXTERNAL:
+                    case WaterControlScheme.WCS3_1:
+                    case WaterControlScheme.WCS3_05:
                         return CirculationPumpSetpoint;
                     default:
                         string warningMessage = string.Format("Can't get degas pump setpoint, invalid Water Control Scheme [{0}]", InstrumentConfiguration.Water_ControlScheme);
@@ -433,8 +413,8 @@ namespace Taldarix.InstrumentManager
             {
                 switch (InstrumentConfiguration.Water_ControlScheme)
                 {
-                    case WaterControlScheme.WCS30_WITH_CHILLER:
-                    case WaterControlScheme.WCS30_LEGACY:
+                    case WaterControlScheme.WCS3_0:
+                    case WaterControlScheme.INTERNAL1_0:
                         _acoustic230Controller.SetSpeedSetpointPump1(value);
                         break;
                 }
@@ -447,8 +427,8 @@ namespace Taldarix.InstrumentManager
             {
                 switch (InstrumentConfiguration.Water_ControlScheme)
                 {
-                    case WaterControlScheme.WCS30_WITH_CHILLER:
-                    case WaterControlScheme.WCS30_LEGACY:
+                    case WaterControlScheme.WCS3_0:
+                    case WaterControlScheme.INTERNAL1_0:
                         return _acoustic230Controller.GetSpeedPump1();
                     default:
                         throw UnsupportedOperationException.SONOLAB_NOT_SUPPORTED;
@@ -469,17 +449,33 @@ namespace Taldarix.InstrumentManager
             {
                 switch (InstrumentConfiguration.Water_ControlScheme)
                 {
-                    case WaterControlScheme.WCS30_LEGACY:
+                    case WaterControlScheme.INTERNAL1_0:
                         return _acoustic230Controller.GetTurnOnPump2();
-                    case WaterControlScheme.WCS30_WITH_CHILLER:
+                    case WaterControlScheme.WCS3_0:
                         return _acoustic230Controller.GetChillerPumpOn();
-                    case WaterControlScheme.WCS31_INTERNAL_BATH_TEMP:
-                    case WaterControlScheme.WCS31_BATH_TEMP_EXTERNAL:
+                    case WaterControlScheme.WCS3_1:
+                    case WaterControlScheme.WCS3_05:
                         return _acoustic230Controller.GetTurnOnPump1();
                     default:
                         string warningMessage = string.Format("Can't get circulation pump status, invalid Water Control Scheme [{0}]", InstrumentConfiguration.Water_ControlScheme);
                         _logger.Error(warningMessage);
                         throw new SonoLabAcousticException(warningMessage);
+                }
+            }
+            set
+            {
+                switch (InstrumentConfiguration.Water_ControlScheme)
+                {
+                    case WaterControlScheme.INTERNAL1_0:
+                        _acoustic230Controller.SetTurnOnPump2(value);
+                        break;
+                    case WaterControlScheme.WCS3_0:
+                        _acoustic230Controller.SetChillerPumpOn(value);
+                        break;
+                    case WaterControlScheme.WCS3_1:
+                    case WaterControlScheme.WCS3_05:
+                        _acoustic230Controller.SetTurnOnPump1(value);
+                        break;
                 }
             }
         }
@@ -490,12 +486,12 @@ namespace Taldarix.InstrumentManager
             {
                 switch (InstrumentConfiguration.Water_ControlScheme)
                 {
-                    case WaterControlScheme.WCS31_INTERNAL_BATH_TEMP:
-                    case WaterControlScheme.WCS31_BATH_TEMP_EXTERNAL:
+                    case WaterControlScheme.WCS3_1:
+                    case WaterControlScheme.WCS3_05:
                         return _acoustic230Controller.GetSpeedSetpointPump1();
-                    case WaterControlScheme.WCS30_LEGACY:
+                    case WaterControlScheme.INTERNAL1_0:
                         return _acoustic230Controller.GetSpeedSetpointPump2();
-                    case WaterControlScheme.WCS30_WITH_CHILLER:
+                    case WaterControlScheme.WCS3_0:
                     default:
                         throw UnsupportedOperationException.SONOLAB_NOT_SUPPORTED;
                 }
@@ -504,14 +500,14 @@ namespace Taldarix.InstrumentManager
             {
                 switch (InstrumentConfiguration.Water_ControlScheme)
                 {
-                    case WaterControlScheme.WCS31_INTERNAL_BATH_TEMP:
-                    case WaterControlScheme.WCS31_BATH_TEMP_EXTERNAL:
+                    case WaterControlScheme.WCS3_1:
+                    case WaterControlScheme.WCS3_05:
                         _acoustic230Controller.SetSpeedSetpointPump1(value);
                         break;
-                    case WaterControlScheme.WCS30_LEGACY:
+                    case WaterControlScheme.INTERNAL1_0:
                         _acoustic230Controller.SetSpeedSetpointPump2(value);
                         break;
-                    case WaterControlScheme.WCS30_WITH_CHILLER:
+                    case WaterControlScheme.WCS3_0:
                     default:
                         throw UnsupportedOperationException.SONOLAB_NOT_SUPPORTED;
                 }
@@ -524,12 +520,12 @@ namespace Taldarix.InstrumentManager
             {
                 switch (InstrumentConfiguration.Water_ControlScheme)
                 {
-                    case WaterControlScheme.WCS31_INTERNAL_BATH_TEMP:
-                    case WaterControlScheme.WCS31_BATH_TEMP_EXTERNAL:
+                    case WaterControlScheme.WCS3_1:
+                    case WaterControlScheme.WCS3_05:
                         return _acoustic230Controller.GetSpeedPump1();
-                    case WaterControlScheme.WCS30_LEGACY:
+                    case WaterControlScheme.INTERNAL1_0:
                         return _acoustic230Controller.GetSpeedPump2();
-                    case WaterControlScheme.WCS30_WITH_CHILLER:
+                    case WaterControlScheme.WCS3_0:
                     default:
                         throw UnsupportedOperationException.SONOLAB_NOT_SUPPORTED;
                 }
@@ -648,7 +644,7 @@ namespace Taldarix.InstrumentManager
                     {
                         throw new SonoLabAcousticException("Problem setting temperature control", ex)
                         {
-                            AcousticControllerException = AcousticExceptionType.AcousticCmdChangeViolatesInterlock
+                            AcousticControllerException = AcousticExceptionType.SetValueRejected
                         };
                     }
                     throw;
@@ -852,7 +848,7 @@ namespace Taldarix.InstrumentManager
                         if (_coverOpen)
                         {
                             var state = _instrumentStatus.AxisStates[InstrumentConfiguration.Motion_CoverAxis];
-                            if (state.HasFlag(AxisState.ForwardLimitSwitch))
+                            if (state.HasFlag(AxisState.ForwardLimitInactive))
                             {
                                 // home established above limit
                                 if (_instrumentStatus.IsHomeEstablished)
@@ -872,7 +868,7 @@ namespace Taldarix.InstrumentManager
                                 // home not established, move over limit slowly
                                 else
                                 {
-                                    MoveSingleAxisRelativeWithRetries(Axis.W, InstrumentConfiguration.Instrument_CoverOpenValue, InstrumentConfiguration.Motion_MovementSpeeds.Select(s => s / 2.0).ToList()[(int)Axis.W]);
+                                    MoveSingleAxisRelativeWithRetries(Axis.D, InstrumentConfiguration.Instrument_CoverOpenValue, InstrumentConfiguration.Motion_MovementSpeeds.Select(s => s / 2.0).ToList()[(int)Axis.D]);
                                 }
                                 WaitTillNotMoving(LOG_PAUSING_NO_HANDLER, null, false);
                                 SetMotionSpeed(MotionSpeed.Slow);
@@ -881,7 +877,7 @@ namespace Taldarix.InstrumentManager
                         else
                         {
                             var state = _instrumentStatus.AxisStates[InstrumentConfiguration.Motion_CoverAxis];
-                            if (state.HasFlag(AxisState.ReverseLimitSwitch))
+                            if (state.HasFlag(AxisState.ReverseLimitInactive))
                             {
                                 // home established below limit
                                 if (_instrumentStatus.IsHomeEstablished)
@@ -910,7 +906,7 @@ namespace Taldarix.InstrumentManager
                                 // home not established, move over limit slowly
                                 else
                                 {
-                                    MoveSingleAxisRelativeWithRetries(Axis.W, -1.0 * InstrumentConfiguration.Instrument_CoverOpenValue, InstrumentConfiguration.Motion_MovementSpeeds.Select(s => s / 2.0).ToList()[(int)Axis.W]);
+                                    MoveSingleAxisRelativeWithRetries(Axis.D, -1.0 * InstrumentConfiguration.Instrument_CoverOpenValue, InstrumentConfiguration.Motion_MovementSpeeds.Select(s => s / 2.0).ToList()[(int)Axis.D]);
                                 }
                                 WaitTillNotMoving(LOG_PAUSING_NO_HANDLER, null, false);
                                 SetMotionSpeed(MotionSpeed.Slow);
@@ -1172,7 +1168,7 @@ namespace Taldarix.InstrumentManager
         {
             base.ConformToInstrumentModel(instrumentModel);
             DetermineWaterControlScheme();
-            if (InstrumentConfiguration.Water_ControlScheme == WaterControlScheme.WCS31_BATH_TEMP_EXTERNAL || InstrumentConfiguration.Water_ControlScheme ==WaterControlScheme.WCS31_INTERNAL_BATH_TEMP)
+            if (InstrumentConfiguration.Water_ControlScheme == WaterControlScheme.WCS3_05 || InstrumentConfiguration.Water_ControlScheme ==WaterControlScheme.WCS3_1)
             {
                 // By default, force configuration of WaterWaitAfterFillFromEmpty unless explicitly overridden by configuration file 
                 if (!ConfigurationOverrides.IsOverridden(() => InstrumentConfiguration.Water_WaitAfterFillFromEmpty))
@@ -1183,20 +1179,20 @@ namespace Taldarix.InstrumentManager
         }
         private void DetermineWaterControlScheme()
         {
-            if (InstrumentConfiguration.Water_ControlScheme == WaterControlScheme.DETECT)
+            if (InstrumentConfiguration.Water_ControlScheme == WaterControlScheme.Unknown)
             {
                 uint pump = _acoustic230Controller.GetWaterSystemPumpCirc();
                 switch (pump)
                 {
                     case 1:
                         var sensor = _acoustic230Controller.GetBathTemperatureSensor();
-                        InstrumentConfiguration.Water_ControlScheme = (sensor == 1) ? WaterControlScheme.WCS31_BATH_TEMP_EXTERNAL : WaterControlScheme.WCS31_INTERNAL_BATH_TEMP;
+                        InstrumentConfiguration.Water_ControlScheme = (sensor == 1) ? WaterControlScheme.WCS3_05 : WaterControlScheme.WCS3_1;
                         break;
                     case 2:
-                        InstrumentConfiguration.Water_ControlScheme = WaterControlScheme.WCS30_LEGACY;
+                        InstrumentConfiguration.Water_ControlScheme = WaterControlScheme.INTERNAL1_0;
                         break;
                     case 3:
-                        InstrumentConfiguration.Water_ControlScheme = WaterControlScheme.WCS30_WITH_CHILLER;
+                        InstrumentConfiguration.Water_ControlScheme = WaterControlScheme.WCS3_0;
                         break;
                     default:
                         string warningMessage = string.Format("Invalid Water System circulation pump number [pump={0}] returned by instrument", pump);
@@ -1216,7 +1212,7 @@ namespace Taldarix.InstrumentManager
             if (turnOffWaterOnStartup)
             {
                 _logger.Info("Shutting off water to make sure to cancel any water adjust task that are running on the instrument");
-                ExceptionHandler.ExecuteAndLogException(() => this.ShutOffWater(), _logger, LogAction.LogErrorMessageOnly);
+                ExceptionHandler.ExecuteAndLogException(() => this.ShutOffWater(), _logger, LogAction.Error);
             }
             if (this.CanCirculate() && !InstrumentConfiguration.Taldarix_ManField_Standalone)
             {
@@ -1394,7 +1390,7 @@ namespace Taldarix.InstrumentManager
             ExceptionHandler.ExecuteAndLogException(() =>
             {
                 _rfidComm.ResetBitConverterBox();
-            }, _logger, LogAction.LogErrorMessageOnly);
+            }, _logger, LogAction.Error);
         }
         #region Treatment
         private Stopwatch _treatmentTimer = new Stopwatch();
@@ -1455,7 +1451,7 @@ namespace Taldarix.InstrumentManager
                         {
                             coverWasOpened = _instrumentStatus.DoorOrCoverOpen;
                             msg = "Failure occurred when starting treatment:";
-                            AcousticControllerException = AcousticExceptionType.AcousticControlStartFailure;
+                            AcousticControllerException = AcousticExceptionType.TreatmentCouldNotStartPreConditions;
                             throw new SonoLabAcousticException();
                         }
                         if (PausedBy(pauseHandler))
@@ -1481,7 +1477,7 @@ namespace Taldarix.InstrumentManager
                         if (TreatmentDidNotRun())
                         {
                             msg = "Failed to detect start of treatment: ";
-                            AcousticControllerException = AcousticExceptionType.AcousticControlDidNotStart;
+                            AcousticControllerException = AcousticExceptionType.TreatmentCouldNotStart;
                             throw new SonoLabAcousticException();
                         }
                         else
@@ -1516,19 +1512,19 @@ namespace Taldarix.InstrumentManager
                         msg = "Treatment did not successfully complete:";
                         if (treatmentResult == InstrumentTaskResult.Active)
                         {
-                            AcousticControllerException = AcousticExceptionType.AcousticControlTimeOut;
+                            AcousticControllerException = AcousticExceptionType.RunTreatmentTimeout;
                             msg = "Treatment timed out and did not successfully complete:";
                             _logger.Error("Treatment timed out when waiting for status to go from Active to Success");
                         }
-                        else if (treatmentResult == InstrumentTaskResult.UserAborted)
+                        else if (treatmentResult == InstrumentTaskResult.Abort)
                         {
                             // User aborted
-                            AcousticControllerException = AcousticExceptionType.UserAborted;
+                            AcousticControllerException = AcousticExceptionType.User_Stopped_AFA;
                         }
                         else
                         {
                             // Instrument failed for some unknown reason
-                            AcousticControllerException = AcousticExceptionType.AcousticControlFailure;
+                            AcousticControllerException = AcousticExceptionType.RunTreatmentError;
                         }
                         // Terminate the treatment loop
                         throw new SonoLabAcousticException(msg, AcousticControllerException);
@@ -1547,8 +1543,8 @@ namespace Taldarix.InstrumentManager
                     {
                         if (!InstrumentConfiguration.Instrument_Cover.IsRemoteOpenable())
                         {
-                            _instrumentStatus.MethodStatusErrorMessage = MethodStatusReason.SonoLabIOSystemForcedQuit;
-                            if (AcousticControllerException == AcousticExceptionType.AcousticControlStartFailure)
+                            _instrumentStatus.MethodStatusReasonMessage = MethodStatusReason.DoorOpenPause;
+                            if (AcousticControllerException == AcousticExceptionType.TreatmentCouldNotStartPreConditions)
                             {
                                 _logger.Info("needToRestartTreatment = true");
                                 _needToRestartTreatment = true;
@@ -1602,7 +1598,7 @@ namespace Taldarix.InstrumentManager
         private bool TreatmentDidNotRun()
         {
             var runTreatmentFlags = (RunTreatmentFlags)_acoustic230Controller.GetRunTreatmentFlags();
-            bool treatmentWasRun = runTreatmentFlags.HasFlag(RunTreatmentFlags.SpaRunning) || runTreatmentFlags.HasFlag(RunTreatmentFlags.SpaComplete);
+            bool treatmentWasRun = runTreatmentFlags == RunTreatmentFlags.Running || runTreatmentFlags.HasFlag(RunTreatmentFlags.NormalCompletion);
             if (_acoustic230Controller.CurrentTreatmentIsRunning() & treatmentWasRun)
             {
                 // We haven't detected the change to Active yet, but treatment has ended and has been recorded in runTreatmentFlags, so the treatment is running.
@@ -1619,7 +1615,7 @@ namespace Taldarix.InstrumentManager
         {
             float estimatedTreatmentRemainingMS = treatmentDuration * SECONDS_TO_MILLISECONDS - _treatmentTimer.ElapsedMilliseconds;
             bool treatmentAlmostDone = !restartTreatment && (estimatedTreatmentRemainingMS < SECONDS_TO_MILLISECONDS);
-            bool treatmentTimedOut = _instrumentStatus.MethodStatusErrorMessage == MethodStatusReason.SonoLabIOSystemForcedQuit;
+            bool treatmentTimedOut = _instrumentStatus.MethodStatusReasonMessage == MethodStatusReason.DoorOpenPause;
             // possibly user paused
             if (PausedBy(pauseHandler) && !treatmentAlmostDone)
             {
@@ -1633,7 +1629,7 @@ namespace Taldarix.InstrumentManager
                 {
                     _logger.Info(String.Format("CheckForPausedTreatment about to invoke resumeHandler\tMethodState={0}", _instrumentStatus.CurrentMethodState));
                     resumeHandler();
-                    _instrumentStatus.MethodStatusErrorMessage = MethodStatusReason.SonoLabNoInformation;
+                    _instrumentStatus.MethodStatusReasonMessage = MethodStatusReason.None;
                     var remainingTreatmentTime = restartTreatment ? treatmentDuration : treatmentDuration - _treatmentTimer.ElapsedMilliseconds / 1000F;
                     if (remainingTreatmentTime > 0)
                     {
@@ -1658,7 +1654,7 @@ namespace Taldarix.InstrumentManager
                 _needToContinueTreatment = false;
                 if(resumeHandler != null)
                     resumeHandler();
-                _instrumentStatus.MethodStatusErrorMessage = MethodStatusReason.SonoLabNoInformation;
+                _instrumentStatus.MethodStatusReasonMessage = MethodStatusReason.None;
             }
         }
 
@@ -1686,7 +1682,7 @@ namespace Taldarix.InstrumentManager
             try
             {
                 var temp = new List<double>(InstrumentConfiguration.Motion_MovementSpeeds);
-                temp[(int)Axis.X] = speed;
+                temp[(int)Axis.A] = speed;
                 _motion.SetSpeeds(temp);
 
                 var plate = (Plate)holder;
@@ -1719,7 +1715,7 @@ namespace Taldarix.InstrumentManager
                     string msg = "Failure occurred when starting treatment during scan:";
                     _logger.Error(String.Format(" TreatmentControlErrors: {0}{1}TreatmentTaskResult: {2}, BoardStatus: {3}, BoardErrors: {4}",
                                                 GetRunTreatmentErrors(), Environment.NewLine, taskStatus, _instrumentStatus.BoardStatusString, _instrumentStatus.BoardErrorsString));
-                    throw new SonoLabAcousticException(msg + Environment.NewLine + GetRunTreatmentErrors(true), AcousticExceptionType.AcousticControlDidNotStart);
+                    throw new SonoLabAcousticException(msg + Environment.NewLine + GetRunTreatmentErrors(true), AcousticExceptionType.TreatmentCouldNotStart);
                 }
                 if (pauseHandler != null)
                 {
@@ -1737,7 +1733,7 @@ namespace Taldarix.InstrumentManager
                 string msg = "Failed to detect start of treatment during scan:";
                 _logger.Error(String.Format(" TreatmentControlErrors: {0}{1}TreatmentTaskResult: {2}, BoardStatus: {3}, BoardErrors: {4}",
                                             GetRunTreatmentErrors(), Environment.NewLine, _instrumentStatus.TreatmentTaskResult, _instrumentStatus.BoardStatusString, _instrumentStatus.BoardErrorsString));
-                throw new SonoLabAcousticException(msg + Environment.NewLine + GetRunTreatmentErrors(true), AcousticExceptionType.AcousticControlDidNotStart);
+                throw new SonoLabAcousticException(msg + Environment.NewLine + GetRunTreatmentErrors(true), AcousticExceptionType.TreatmentCouldNotStart);
             }
 
             _logger.Info("started treatment for scan");
@@ -1757,7 +1753,7 @@ namespace Taldarix.InstrumentManager
                 string msg = "Treatment during scan failed:";
                 _logger.Error(String.Format(" TreatmentControlErrors: {0}{1}TreatmentTaskResult: {2}, BoardStatus: {3}, BoardErrors: {4}",
                                             GetRunTreatmentErrors(), Environment.NewLine, _instrumentStatus.TreatmentTaskResult, _instrumentStatus.BoardStatusString, _instrumentStatus.BoardErrorsString));
-                throw new SonoLabAcousticException(msg + Environment.NewLine + GetRunTreatmentErrors(true), AcousticExceptionType.AcousticControlFailure);
+                throw new SonoLabAcousticException(msg + Environment.NewLine + GetRunTreatmentErrors(true), AcousticExceptionType.RunTreatmentError);
             }
 
             _acoustic230Controller.StopTreatment();
@@ -1791,7 +1787,7 @@ namespace Taldarix.InstrumentManager
                 {
                     MoveAbsoluteWithRetries(coords, false, true, checkCoordinates, LOG_PAUSING_NO_HANDLER, null);
                 }
-                else if (InstrumentConfiguration.Motion_System == MotionSystem.Data_Stage_2)
+                else if (InstrumentConfiguration.Motion_System == MotionSystem.X_Y)
                 {
                     MoveAbsoluteWithRetries(coords, false, false, checkCoordinates, LOG_PAUSING_NO_HANDLER, null);
                 }
@@ -1804,7 +1800,7 @@ namespace Taldarix.InstrumentManager
 
         public void MoveAbsolute(HolderPosition position, IHolder holder)
         {
-            if (position == HolderPosition.UnknownPosition) return;
+            if (position == HolderPosition.None) return;
             ExecuteMotion(() =>
             {
                 var target = InstrumentHelpers.CalculateSampleCoordinate(position, holder, CenterPosition);
@@ -1839,7 +1835,7 @@ namespace Taldarix.InstrumentManager
                     CoverOpen = true;
                     MoveAroundRFIDReader(InstrumentConfiguration.Motion_LoadPosition, pauseHandlerName, pauseHandler);
                     break;
-                case InstrumentLocation.Read:
+                case InstrumentLocation.RFIDScan:
                     ICoordinate target = _motion.GetNetRFIDScanPosition();
                     MoveAroundRFIDReader(target, pauseHandlerName, pauseHandler);
                     if (InstrumentConfiguration.Instrument_CloseCoverWhileRunningMethod)
@@ -1850,10 +1846,10 @@ namespace Taldarix.InstrumentManager
                     WaitTillNotMoving(pauseHandlerName, pauseHandler, false);
                     return;
 
-                case InstrumentLocation.Unload:
+                case InstrumentLocation.Center:
                     MoveAroundRFIDReader(CenterPosition, pauseHandlerName, pauseHandler);
                     break;
-                case InstrumentLocation.FirstSample:
+                case InstrumentLocation.Start:
                     IMethod currentMethod = _currentMethodManager.CurrentMethod;
                     if (currentMethod == null)
                     {
@@ -1959,17 +1955,17 @@ namespace Taldarix.InstrumentManager
 
         private void MoveToScanStart(HolderPosition position, IHolder holder, bool isForwardDirection, string pauseHandlerName = LOG_PAUSING_NO_HANDLER, Action pauseHandler = null)
         {
-            _instrumentStatus.SubState = InstrumentSubState.MovingToScanStart;
-            var target = InstrumentHelpers.CalculateScanStart(position, holder, CenterPosition, isForwardDirection, null);
+            _instrumentStatus.SubState = InstrumentSubState.MoveToScanStart;
+            var target = InstrumentHelpers.CalculateScanStart(position, holder, CenterPosition, isForwardDirection);
             MoveAbsoluteWithRetries(target, InstrumentConfiguration.Motion_ThreeAxisMove, false, true, LOG_PAUSING_NO_HANDLER, null);
             WaitTillNotMoving(pauseHandlerName, pauseHandler, false);
         }
 
         private void MoveToScanEnd(HolderPosition position, IHolder holder, bool isForwardDirection, string stopHandlerName = LOG_PAUSING_NO_HANDLER, Action stopHandler = null)
         {
-            _instrumentStatus.SubState = InstrumentSubState.MovingToScanEnd;
+            _instrumentStatus.SubState = InstrumentSubState.MoveToScanEnd;
             var target = InstrumentHelpers.CalculateScanEnd(position, holder, CenterPosition, isForwardDirection);
-            MoveSingleAxisAbsoluteWithRetries(Axis.X, target[(int)Axis.X], true);
+            MoveSingleAxisAbsoluteWithRetries(Axis.A, target[(int)Axis.A], true);
             WaitTillNotMoving(stopHandlerName, stopHandler, true);
         }
 
@@ -2003,7 +1999,7 @@ namespace Taldarix.InstrumentManager
                 MoveTo(InstrumentLocation.WaterAdjust);
                 WaitTillNotMoving(LOG_PAUSING_NO_HANDLER, null, false);
             }
-            catch (SonoLabMotionException e) when (e.MotionControllerError == MotionErrorType.IdleStateFaultCode)
+            catch (SonoLabMotionException e) when (e.MotionControllerError == MotionErrorType.MotionFault)
             {
                 _logger.Info("MoveToWaterAdjustPosition: motion fault exception caught");
                 bool coverOpen = _instrumentStatus.DoorOrCoverOpen;
@@ -2028,7 +2024,7 @@ namespace Taldarix.InstrumentManager
                 {
                     _instrumentStatus.WaterFlowStatus = WaterFlowState.Filling;
                     await Task.Delay(2000);
-                    _instrumentStatus.WaterFlowStatus = WaterFlowState.Complete;
+                    _instrumentStatus.WaterFlowStatus = WaterFlowState.Circulating;
                 });
             }
             else
@@ -2054,7 +2050,7 @@ namespace Taldarix.InstrumentManager
                     }, "Instrument230.SetLoadWaterLevel:MoveTo WaterAdjust");
                     Thread.Sleep(InstrumentConfiguration.Water_SetLoadWaterLevel_Delay);
                     _logger.Info("Setting Load water level");
-                    _waterFlowManager.AdjustLevel(plate.LoadWaterLevel);
+                    _waterFlowManager.AdjustLevel(TargetWaterLevelType.FillUntil, plate.LoadWaterLevel);
                 }
                 else
                 {
@@ -2115,7 +2111,7 @@ namespace Taldarix.InstrumentManager
                 {
                     _instrumentStatus.WaterFlowStatus = WaterFlowState.Filling;
                     await Task.Delay(2000);
-                    _instrumentStatus.WaterFlowStatus = WaterFlowState.Complete;
+                    _instrumentStatus.WaterFlowStatus = WaterFlowState.Circulating;
                 });
             }
             else
@@ -2137,7 +2133,7 @@ namespace Taldarix.InstrumentManager
                     int delay = InstrumentConfiguration.Taldarix_EmulateAcousticController ? 0 : InstrumentConfiguration.Water_SetRunWaterLevel_Delay;
                     Thread.Sleep(delay);
                     _logger.Info("Setting Run water level");
-                    _waterFlowManager.AdjustLevel(plate.RunWaterLevel + InstrumentConfiguration.Water_RunLevelOffset);
+                    _waterFlowManager.AdjustLevel(TargetWaterLevelType.FillUntil, plate.RunWaterLevel + InstrumentConfiguration.Water_RunLevelOffset);
                 }
                 else
                 {
@@ -2158,12 +2154,12 @@ namespace Taldarix.InstrumentManager
                 {
                     _instrumentStatus.WaterFlowStatus = WaterFlowState.Draining;
                     await Task.Delay(SECONDS_TO_MILLISECONDS * 5);
-                    _instrumentStatus.WaterFlowStatus = WaterFlowState.Empty;
+                    _instrumentStatus.WaterFlowStatus = WaterFlowState.Off;
                 });
             }
             else
             {
-                if (InstrumentConfiguration.Water_ControlScheme != WaterControlScheme.WCS30_LEGACY && !_instrumentStatus.ConnectedToChiller)
+                if (InstrumentConfiguration.Water_ControlScheme != WaterControlScheme.INTERNAL1_0 && !_instrumentStatus.ConnectedToChiller)
                 {
                     _logger.Error("DrainBath: Cannot drain the bath. WCS not connected");
                     throw new SonoLabAcousticException("Cannot drain the water in the bath. WCS not connected");
@@ -2181,19 +2177,19 @@ namespace Taldarix.InstrumentManager
                 {
                     _instrumentStatus.WaterFlowStatus = WaterFlowState.Filling;
                     await Task.Delay(SECONDS_TO_MILLISECONDS * 5);
-                    _instrumentStatus.WaterFlowStatus = WaterFlowState.Complete;
+                    _instrumentStatus.WaterFlowStatus = WaterFlowState.Circulating;
                 });
             }
             else
             {
-                if (InstrumentConfiguration.Water_ControlScheme != WaterControlScheme.WCS30_LEGACY && !_instrumentStatus.ConnectedToChiller)
+                if (InstrumentConfiguration.Water_ControlScheme != WaterControlScheme.INTERNAL1_0 && !_instrumentStatus.ConnectedToChiller)
                 {
                     _logger.Error("FillBath: Cannot fill the bath. WCS not connected");
                     throw new SonoLabAcousticException("Cannot fill the water in the bath. WCS not connected");
                 }
 
                 _logger.Info("Begin fill bath");
-                _waterFlowManager.AdjustLevel(targetLevel);
+                _waterFlowManager.AdjustLevel(TargetWaterLevelType.FillUntil, targetLevel);
             }
         }
 
@@ -2205,16 +2201,16 @@ namespace Taldarix.InstrumentManager
         {
             if (!InstrumentConfiguration.Taldarix_Water_AdjustWaterLevel)
             {
-                _instrumentStatus.WaterFlowStatus = WaterFlowState.Empty;
+                _instrumentStatus.WaterFlowStatus = WaterFlowState.Off;
             }
             else
             {
-                if (InstrumentConfiguration.Water_ControlScheme != WaterControlScheme.WCS30_LEGACY && !_instrumentStatus.ConnectedToChiller)
+                if (InstrumentConfiguration.Water_ControlScheme != WaterControlScheme.INTERNAL1_0 && !_instrumentStatus.ConnectedToChiller)
                 {
                     _logger.Error("ShutOffWater: Cannot shut off the water flow. WCS not connected");
                     throw new SonoLabAcousticException("Cannot shut off the water flow. WCS not connected")
                     {
-                        AcousticControllerException = AcousticExceptionType.ConnectionError
+                        AcousticControllerException = AcousticExceptionType.ChillerNotConnected
                     };
                 }
                 _waterFlowManager.ShutOff();
@@ -2225,16 +2221,16 @@ namespace Taldarix.InstrumentManager
         {
             if (!InstrumentConfiguration.Taldarix_Water_AdjustWaterLevel)
             {
-                _instrumentStatus.WaterFlowStatus = WaterFlowState.Complete;
+                _instrumentStatus.WaterFlowStatus = WaterFlowState.Circulating;
             }
             else
             {
-                if (InstrumentConfiguration.Water_ControlScheme != WaterControlScheme.WCS30_LEGACY && !_instrumentStatus.ConnectedToChiller)
+                if (InstrumentConfiguration.Water_ControlScheme != WaterControlScheme.INTERNAL1_0 && !_instrumentStatus.ConnectedToChiller)
                 {
                     _logger.Error("CirculateWater: Cannot circulate water. WCS not connected");
                     throw new SonoLabAcousticException("Cannot circulate water. WCS not connected")
                     {
-                        AcousticControllerException = AcousticExceptionType.ConnectionError
+                        AcousticControllerException = AcousticExceptionType.ChillerNotConnected
                     };
                 }
                 _waterFlowManager.Circulate();
@@ -2295,7 +2291,7 @@ namespace Taldarix.InstrumentManager
                 _logger.Error(msg);
                 throw new SonoLabAcousticException(msg)
                 {
-                    AcousticControllerException = AcousticExceptionType.WaterControlTimeOut
+                    AcousticControllerException = AcousticExceptionType.WaterControlTimeout
                 };
             }
             if (_instrumentStatus.WaterControlOpError == true)
@@ -2309,7 +2305,7 @@ namespace Taldarix.InstrumentManager
                         ClearCriticalErrors();
                     }
                     string msg = "Water adjustment did not successfully complete.\nPlease ensure the supply reservoir is filled, the waste reservoir is emptied,\nthe water particle filter is installed, and that connectors are fully seated.";
-                    throw new SonoLabAcousticException(msg, AcousticExceptionType.ReservoirFaultOnFill);
+                    throw new SonoLabAcousticException(msg, AcousticExceptionType.WaterReservoirError);
                 }
                 else
                 {
@@ -2317,10 +2313,10 @@ namespace Taldarix.InstrumentManager
                     string msg = "Water adjustment did not successfully complete; an operational error occurred.";
                     _instrumentStatus.WaterControlOpError = false;
                     var controlWaterLevelFlags = (WaterLevelControlFlags)_acoustic230Controller.GetControlWaterLevelFlags();
-                    if (controlWaterLevelFlags.HasFlag(WaterLevelControlFlags.SupplyOnWasteOn))
-                        throw new SonoLabAcousticException(msg, AcousticExceptionType.ControllerSetMultDrainFill);
+                    if (controlWaterLevelFlags.HasFlag(WaterLevelControlFlags.InconsistentValveState))
+                        throw new SonoLabAcousticException(msg, AcousticExceptionType.WaterControlOpError_InconsistentValves);
                     else
-                        throw new SonoLabAcousticException(msg, AcousticExceptionType.ControllerSupplyOnWasteLimitFail);
+                        throw new SonoLabAcousticException(msg, AcousticExceptionType.WaterControlOpError);
                 }
             }
             if(_instrumentStatus.WaterFlowStatus == WaterFlowState.Error)
@@ -2522,7 +2518,7 @@ namespace Taldarix.InstrumentManager
                 ReconnectToMotionSystem(!motionStatusUpdating);
                 await ReconnectToRFIDScanner();
 
-                if (!_instrumentStatus.MotionConnected)
+                if (!_instrumentStatus.MotionConnected.MotionSubsystemConnected())
                 {
                     _logger.Info(String.Format("Motion reconnect, still unresponsive...{0}", _retryTimer.ElapsedMilliseconds));
                 }
@@ -2530,7 +2526,7 @@ namespace Taldarix.InstrumentManager
                 {
                     _logger.Info(String.Format("RFID reconnect, still unresponsive...{0}", _retryTimer.ElapsedMilliseconds));
                 }
-                if (_instrumentStatus.MotionConnected && _instrumentStatus.RFID_Detected)
+                if (_instrumentStatus.MotionConnected.MotionSubsystemConnected() && _instrumentStatus.RFID_Detected)
                 {
                     _retryTimer.Reset();
                     _reconnectRequired = false;
@@ -2574,7 +2570,7 @@ namespace Taldarix.InstrumentManager
             {
                 _acoustic230Controller.Disconnect();
             }
-            if (_instrumentStatus.MotionConnected)
+            if (_instrumentStatus.MotionConnected.MotionSubsystemConnected())
             {
                 _motion.Disconnect();
             }
@@ -2611,10 +2607,10 @@ namespace Taldarix.InstrumentManager
                 }
             }
 
-            if (InstrumentConfiguration.Taldarix_ManField_Standalone && !_instrumentStatus.AcousticsConnected && !_instrumentStatus.MotionConnected && !_instrumentStatus.RFID_Detected)
-                throw new ManFieldInitException("No hardware is responding", ManFieldInitExceptionType.NoHardware);
+            if (InstrumentConfiguration.Taldarix_ManField_Standalone && !_instrumentStatus.AcousticsConnected && !_instrumentStatus.MotionConnected.MotionSubsystemConnected() && !_instrumentStatus.RFID_Detected)
+                throw new ManFieldInitException("No hardware is responding", ManFieldInitExceptionType.AllSubsystemsFail);
 
-            if (_instrumentStatus.AcousticsConnected && _instrumentStatus.MotionConnected)
+            if (_instrumentStatus.AcousticsConnected && _instrumentStatus.MotionConnected.MotionSubsystemConnected())
             {
                 _reconnectTimer = new ThreadTimer(ReconnectThread, 
                                                   InstrumentConfiguration.Instrument_ReconnectTimerInterval, 
@@ -2655,7 +2651,7 @@ namespace Taldarix.InstrumentManager
             {
                 StartupMessageHelper.SetStartupMessage("Initializing motion controller", _logger);
                 _motion.Init(null);
-                _instrumentStatus.MotionConnected = true;
+                _instrumentStatus.MotionConnected = MotionConnectionState.Connected;
                 _logger.Info(string.Format("Motion initialized. FirmwareVersion={0}", _motion.GetFirmwareVersion()));
             }
             catch (Exception e) when (e is SonoLabMotionException || e is SonoLabException)
@@ -2676,7 +2672,7 @@ namespace Taldarix.InstrumentManager
                 StartupMessageHelper.SetStartupMessage("Initializing RFID", _logger);
                 try
                 {
-                    await _rfidComm.DiscoverRFIDProgrammer(connectState: false);
+                    await _rfidComm.DiscoverRFIDProgrammer(dropExistingConnectionFirst: false);
                     _instrumentStatus.RFID_Detected = _rfidComm.ScannerConnected;
                     _logger.Info(String.Format("RFID initialized. RFID_Detected={0}", _instrumentStatus.RFID_Detected));
                 }
@@ -2694,13 +2690,13 @@ namespace Taldarix.InstrumentManager
 
         private void ReconnectToMotionSystem(bool forceReconnect = false)
         {
-            if (!_instrumentStatus.MotionConnected || forceReconnect)
+            if (!_instrumentStatus.MotionConnected.MotionSubsystemConnected() || forceReconnect)
             {
                 try
                 {
                     _motion.Disconnect();
                     _motion.Reconnect();
-                    if (_instrumentStatus.MotionConnected)
+                    if (_instrumentStatus.MotionConnected.MotionSubsystemConnected())
                     {
                         _logger.Info("Reconnect to motion system successful");
                     }
@@ -2709,7 +2705,7 @@ namespace Taldarix.InstrumentManager
                         _logger.Info("Reconnect to motion system failed");
                     }
                 }
-                catch (SonoLabMotionException sme) when (sme.MotionControllerError == MotionErrorType.ClosingPortUnsuccessful)
+                catch (SonoLabMotionException sme) when (sme.MotionControllerError == MotionErrorType.FailedToConnect)
                 {
                     // No-op - Motion Port couldn't close port and in some cases my lock up the system. We should never occur in this block because we've preemptively disconnected the motion controller in the parent block.
                 }
