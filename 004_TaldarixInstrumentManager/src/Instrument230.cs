@@ -1212,7 +1212,7 @@ namespace Taldarix.InstrumentManager
             if (turnOffWaterOnStartup)
             {
                 _logger.Info("Shutting off water to make sure to cancel any water adjust task that are running on the instrument");
-                ExceptionHandler.ExecuteAndLogException(() => this.ShutOffWater(), _logger, LogAction.Error);
+                ExceptionHandler.ExecuteAndLogException(() => this.ShutOffWater(), _logger, logAction: LogAction.Error);
             }
             if (this.CanCirculate() && !InstrumentConfiguration.Taldarix_ManField_Standalone)
             {
@@ -1390,7 +1390,7 @@ namespace Taldarix.InstrumentManager
             ExceptionHandler.ExecuteAndLogException(() =>
             {
                 _rfidComm.ResetBitConverterBox();
-            }, _logger, LogAction.Error);
+            }, _logger, logAction: LogAction.Error);
         }
         #region Treatment
         private Stopwatch _treatmentTimer = new Stopwatch();
