@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Prism.Events;
+using Taldarix.AcousticManager;
+using Taldarix.Common;
+using Taldarix.Common.Database;
+using Taldarix.Common.Exceptions;
+using Taldarix.Common.Interfaces;
+using Taldarix.InstrumentManager;
+using Taldarix.SonoLab;
+using Unity;
+using Unity.Lifetime;
+using Xunit;
+
+namespace Taldarix.Tests
+{
+    /// <summary>
+    /// Instrument230 (004) as the program resolves it for an R230 in emulation: 008's composition root
+    /// (motion emulator, WaterFlowManager230, RFID emulator) and 001's acoustic controller emulator.
+    /// </summary>
+    public class InstrumentTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateTempSubdirectory("InstrumentTests").FullName;
+        private readonly string _previousFolder = Directory.GetCurrentDirectory();
+        private readonly IUnityContainer _container = new UnityContainer();
+        private Instrument230 _instrument;
+
+        public InstrumentTests()
+        {
+            var events = new EventAggregator();
+            UnityContainerSingleton.Instance.RegisterInstance<IEventAggregator>(events);
+            InstrumentConfigurationManager.SetConfiguration(InstrumentType.R230, restoreEmulationMode: true);
+            Directory.SetCurrentDirectory(_folder);
+            SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
+            _container.RegisterInstance<IEventAggregator>(events);
+            new ContainerRegistrationManager(_container).DoCompositionRoot();
+        }
+
+        public void Dispose()
+        {
+            _instrument?.DisconnectFromInstrument();
+            Directory.SetCurrentDirectory(_previousFolder);
+            _container.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        // The program's R230 registrations
+        private void RegisterR230<TAcoustic>() where TAcoustic : IAcoustic230Controller
+        {
+            _container.RegisterType<IAcoustic230Controller, TAcoustic>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<Instrument230>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IInstrument, Instrument230>();
+            _container.RegisterType<IInstrument230, Instrument230>();
+        }
+
+        private async Task<Instrument230> InitializedInstrument()
+        {
+            RegisterR230<Acoustic230ControllerEmulator>();
+            _instrument = (Instrument230)_container.Resolve<IInstrument>();
+            await _instrument.Init();
+            return _instrument;
+        }
+
+        private static void WaitFor(Func<bool> condition, int milliseconds = 20000)
+        {
+            var deadline = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition() && DateTime.Now < deadline)
+                Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public async Task InstrumentInitialisesFromTheEmulatorsAndReportsItsModel()
+        {
+            var instrument = await InitializedInstrument();
+            var status = _container.Resolve<IInstrumentStatus>();
+
+            Assert.Same(instrument, _container.Resolve<IInstrument230>());
+            Assert.Equal("R230", instrument.InstrumentModel);
+            Assert.True(status.AcousticsConnected);
+            Assert.Equal(MotionConnectionState.Connected, status.MotionConnected);
+            Assert.True(status.RFID_Detected);
+            Assert.Equal(WaterControlScheme.WCS3_1, InstrumentConfiguration.Water_ControlScheme);
+        }
+
+        [Fact]
+        public async Task BathFillsAndDrainsThroughTheWaterFlowManager()
+        {
+            var instrument = await InitializedInstrument();
+            var status = _container.Resolve<IInstrumentStatus>();
+
+            instrument.FillBath(25);
+            WaitFor(() => !_container.Resolve<IWaterFlowManager>().IsBusy);
+            instrument.WaitForWaterAdjustmentToComplete();
+            Assert.Equal(WaterAdjustResult.Success, instrument.LastWaterAdjustResult);
+            Assert.InRange(instrument.WaterLevel, 24.5f, 25.5f);
+            Assert.False(instrument.IsDrained());
+
+            instrument.DrainBath();
+            WaitFor(() => status.WaterFlowStatus == WaterFlowState.Off);
+            Assert.True(instrument.IsDrained());
+        }
+
+        [Fact]
+        public async Task TreatmentRunsAndEndsWithItsResult()
+        {
+            var instrument = await InitializedInstrument();
+            var status = _container.Resolve<IInstrumentStatus>();
+
+            instrument.DoTreatment(75f, 200, 10f, 1f);
+
+            Assert.Equal(InstrumentTaskResult.Success, status.TreatmentTaskResult);
+            Assert.False(instrument.TreatmentRunning);
+            Assert.InRange(instrument.TotalTreatmentTime.TotalSeconds, 0.9, 5);
+        }
+
+        /// <summary>
+        /// The board as a door opens during a treatment: the task ends in error with acoustics inhibited.
+        /// </summary>
+        public class DoorOpeningEmulator : Acoustic230ControllerEmulator
+        {
+            private readonly IInstrumentStatus _status;
+            private bool _inhibited;
+
+            public bool OpenDoorDuringNextTreatment { get; set; }
+
+            public DoorOpeningEmulator(IInstrumentStatus instrumentStatus, IEventAggregator eventAggregator, ICurrentMethodManager currentMethodManager)
+                : base(instrumentStatus, eventAggregator, currentMethodManager)
+            {
+                _status = instrumentStatus;
+            }
+
+            public override void DoTreatment(float peakIncidentPower, uint cyclesPerBurst, float dutyFactor, float treatmentDuration)
+            {
+                _inhibited = OpenDoorDuringNextTreatment;
+                if (!OpenDoorDuringNextTreatment)
+                {
+                    base.DoTreatment(peakIncidentPower, cyclesPerBurst, dutyFactor, treatmentDuration);
+                    return;
+                }
+                OpenDoorDuringNextTreatment = false;
+                Task.Run(() =>
+                {
+                    _status.TreatmentTaskResult = InstrumentTaskResult.Active;
+                    Thread.Sleep(500);
+                    _status.DoorOrCoverOpen = true;
+                    _status.TreatmentTaskResult = InstrumentTaskResult.OpError;
+                });
+            }
+
+            public override uint GetRunTreatmentFlags() => _inhibited ? (uint)RunTreatmentFlags.AcousticsInhibited : base.GetRunTreatmentFlags();
+        }
+
+        [Fact]
+        public void DoorOpenedDuringATreatmentPausesTheMethodOrFailsTheTreatmentAsTheCoverAllows()
+        {
+            RegisterR230<DoorOpeningEmulator>();
+            _instrument = (Instrument230)_container.Resolve<IInstrument>();
+            var board = (DoorOpeningEmulator)_container.Resolve<IAcoustic230Controller>();
+            var status = _container.Resolve<IInstrumentStatus>();
+            var pauses = new List<bool>();
+            bool paused = false;
+            _instrument.PauseMethod = allowDelayedPause => { pauses.Add(allowDelayedPause); paused = true; };
+
+            // a cover not opened remotely: the method pauses, resumes once the door is closed, and the treatment completes
+            InstrumentConfiguration.Instrument_Cover = CoverType.LockableDoor;
+            board.OpenDoorDuringNextTreatment = true;
+            _instrument.DoTreatment(75f, 200, 10f, 3f, () => paused, () => { status.DoorOrCoverOpen = false; paused = false; });
+            Assert.Equal(new[] { false }, pauses);
+            Assert.Equal(InstrumentTaskResult.Success, status.TreatmentTaskResult);
+            Assert.Equal(MethodStatusReason.None, status.MethodStatusReasonMessage);
+
+            // a cover opened remotely: the treatment fails
+            InstrumentConfiguration.Instrument_Cover = CoverType.RemoteOpenableCover;
+            board.OpenDoorDuringNextTreatment = true;
+            var failure = Assert.Throws<SonoLabAcousticException>(() => _instrument.DoTreatment(75f, 200, 10f, 3f));
+            Assert.Contains("Door or Cover is Open", failure.Message);
+        }
+    }
+}
