@@ -30,9 +30,12 @@ namespace Taldarix.Tests
 
         public InstrumentTests()
         {
+            // InstrumentConfigurationManager.SetConfiguration(R230, restoreEmulationMode: true) without its configuration file (its reader loads WPF)
+            InstrumentConfiguration.SetDefaultValues();
+            R230Configuration.SetInstrumentOverrides();
+            InstrumentConfiguration.Instrument = InstrumentType.R230;
+            InstrumentConfiguration.User_EmulationMode = true;
             var events = new EventAggregator();
-            UnityContainerSingleton.Instance.RegisterInstance<IEventAggregator>(events);
-            InstrumentConfigurationManager.SetConfiguration(InstrumentType.R230, restoreEmulationMode: true);
             Directory.SetCurrentDirectory(_folder);
             SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
             _container.RegisterInstance<IEventAggregator>(events);
