@@ -38,6 +38,8 @@ namespace Taldarix.Tests
             var events = new EventAggregator();
             Directory.SetCurrentDirectory(_folder);
             SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
+            Directory.CreateDirectory(Standards.Instance.SonoLab10MethodsDirectory);
+            Directory.CreateDirectory(Standards.Instance.SonoLab10PlateDefinitionsDirectory);
             _container.RegisterInstance<IEventAggregator>(events);
             new ContainerRegistrationManager(_container).DoCompositionRoot();
         }
