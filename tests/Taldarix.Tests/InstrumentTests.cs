@@ -42,6 +42,8 @@ namespace Taldarix.Tests
             Directory.CreateDirectory(Standards.Instance.SonoLab10PlateDefinitionsDirectory);
             _container.RegisterInstance<IEventAggregator>(events);
             new ContainerRegistrationManager(_container).DoCompositionRoot();
+            // SystemFailuresInfo reads SystemFailureErrorCodes.xml, which no part ships yet
+            _container.RegisterInstance(Fake<ISystemFailuresInfo>.Create());
         }
 
         public void Dispose()
