@@ -36,6 +36,7 @@ namespace Taldarix.Tests
             InstrumentConfiguration.Instrument = InstrumentType.R230;
             InstrumentConfiguration.User_EmulationMode = true;
             var events = new EventAggregator();
+            UnityContainerSingleton.Instance.RegisterInstance<IEventAggregator>(events);
             Directory.SetCurrentDirectory(_folder);
             SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
             Directory.CreateDirectory(Standards.Instance.SonoLab10MethodsDirectory);
@@ -55,9 +56,9 @@ namespace Taldarix.Tests
         }
 
         // The program's R230 registrations
-        private void RegisterR230<TAcoustic>() where TAcoustic : IAcoustic230Controller
+        private void RegisterR230()
         {
-            _container.RegisterType<IAcoustic230Controller, TAcoustic>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IAcoustic230Controller, Board>(new ContainerControlledLifetimeManager());
             _container.RegisterType<Instrument230>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IInstrument, Instrument230>();
             _container.RegisterType<IInstrument230, Instrument230>();
@@ -65,7 +66,7 @@ namespace Taldarix.Tests
 
         private async Task<Instrument230> InitializedInstrument()
         {
-            RegisterR230<Acoustic230ControllerEmulator>();
+            RegisterR230();
             _instrument = (Instrument230)_container.Resolve<IInstrument>();
             await _instrument.Init();
             return _instrument;
@@ -125,16 +126,17 @@ namespace Taldarix.Tests
         }
 
         /// <summary>
-        /// The board as a door opens during a treatment: the task ends in error with acoustics inhibited.
+        /// 001's emulator with its treatment task run here (its own runs through ExceptionHandler, which loads WPF);
+        /// a door may open during the next treatment: the task then ends in error with acoustics inhibited.
         /// </summary>
-        public class DoorOpeningEmulator : Acoustic230ControllerEmulator
+        public class Board : Acoustic230ControllerEmulator
         {
             private readonly IInstrumentStatus _status;
             private bool _inhibited;
 
             public bool OpenDoorDuringNextTreatment { get; set; }
 
-            public DoorOpeningEmulator(IInstrumentStatus instrumentStatus, IEventAggregator eventAggregator, ICurrentMethodManager currentMethodManager)
+            public Board(IInstrumentStatus instrumentStatus, IEventAggregator eventAggregator, ICurrentMethodManager currentMethodManager)
                 : base(instrumentStatus, eventAggregator, currentMethodManager)
             {
                 _status = instrumentStatus;
@@ -143,18 +145,13 @@ namespace Taldarix.Tests
             public override void DoTreatment(float peakIncidentPower, uint cyclesPerBurst, float dutyFactor, float treatmentDuration)
             {
                 _inhibited = OpenDoorDuringNextTreatment;
-                if (!OpenDoorDuringNextTreatment)
-                {
-                    base.DoTreatment(peakIncidentPower, cyclesPerBurst, dutyFactor, treatmentDuration);
-                    return;
-                }
                 OpenDoorDuringNextTreatment = false;
                 Task.Run(() =>
                 {
                     _status.TreatmentTaskResult = InstrumentTaskResult.Active;
-                    Thread.Sleep(500);
-                    _status.DoorOrCoverOpen = true;
-                    _status.TreatmentTaskResult = InstrumentTaskResult.OpError;
+                    Thread.Sleep(_inhibited ? 500 : (int)(treatmentDuration * 1000));
+                    _status.DoorOrCoverOpen = _inhibited;
+                    _status.TreatmentTaskResult = _inhibited ? InstrumentTaskResult.OpError : InstrumentTaskResult.Success;
                 });
             }
 
@@ -164,9 +161,9 @@ namespace Taldarix.Tests
         [Fact]
         public void DoorOpenedDuringATreatmentPausesTheMethodOrFailsTheTreatmentAsTheCoverAllows()
         {
-            RegisterR230<DoorOpeningEmulator>();
+            RegisterR230();
             _instrument = (Instrument230)_container.Resolve<IInstrument>();
-            var board = (DoorOpeningEmulator)_container.Resolve<IAcoustic230Controller>();
+            var board = (Board)_container.Resolve<IAcoustic230Controller>();
             var status = _container.Resolve<IInstrumentStatus>();
             var pauses = new List<bool>();
             bool paused = false;
