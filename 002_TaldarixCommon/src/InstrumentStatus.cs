@@ -79,7 +79,7 @@ namespace Taldarix.Common
         public InstrumentTaskResult TreatmentTaskResult { get => _treatmentTaskResult; set => Set<StatusTreatmentResultChanged, InstrumentTaskResult>(ref _treatmentTaskResult, value); }
         private WaterTask _waterLevelTask = new WaterTask(InstrumentTaskResult.Unknown, InstrumentTaskStatus.Unknown);
         public WaterTask WaterLevelTask { get => _waterLevelTask; set => Set<StatusWaterLevelTaskChanged, WaterTask>(ref _waterLevelTask, value); }
-        private WaterFlowState _waterFlowStatus;
+        private WaterFlowState _waterFlowStatus = WaterFlowState.Unknown;
         public WaterFlowState WaterFlowStatus { get => _waterFlowStatus; set => Set<StatusWaterFlowStateChanged, WaterFlowState>(ref _waterFlowStatus, value); }
         private MethodState _currentMethodState;
         public MethodState CurrentMethodState { get => _currentMethodState; set => Set<MethodStateChanged, MethodState>(ref _currentMethodState, value); }
