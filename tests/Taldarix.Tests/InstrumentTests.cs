@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Prism.Events;
@@ -27,6 +29,9 @@ namespace Taldarix.Tests
         private readonly string _previousFolder = Directory.GetCurrentDirectory();
         private readonly IUnityContainer _container = new UnityContainer();
         private Instrument230 _instrument;
+        // the configuration as the other tests left it, given back in Dispose
+        private readonly Dictionary<PropertyInfo, object> _configuration = typeof(InstrumentConfiguration).GetProperties(BindingFlags.Public | BindingFlags.Static)
+            .Where(p => p.CanRead && p.SetMethod != null && p.SetMethod.IsPublic).ToDictionary(p => p, p => p.GetValue(null));
 
         public InstrumentTests()
         {
@@ -50,6 +55,8 @@ namespace Taldarix.Tests
         public void Dispose()
         {
             _instrument?.DisconnectFromInstrument();
+            foreach (var setting in _configuration)
+                setting.Key.SetValue(null, setting.Value);
             Directory.SetCurrentDirectory(_previousFolder);
             _container.Dispose();
             Directory.Delete(_folder, true);
