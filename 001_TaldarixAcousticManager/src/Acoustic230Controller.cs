@@ -683,6 +683,45 @@ namespace Taldarix.AcousticManager
             }
         }
 
+        /// <summary>
+        /// Connects the command channel alone (the cluster manager's checks of a board), to ipAddress or else the
+        /// configured address; singleAttempt tries once, for an address that may hold no controller.
+        /// </summary>
+        public virtual void ConnectToController(bool commandChannelOnly, string ipAddress = null, bool singleAttempt = false)
+        {
+            if (!commandChannelOnly)
+            {
+                ConnectToController();
+                return;
+            }
+            Retryer.DoWithRetries("_acoustic230Comm.Connect", () =>
+                    _acoustic230Comm.Connect(ipAddress ?? InstrumentConfiguration.Acoustic_IP_Address,
+                                             InstrumentConfiguration.Acoustic_Port,
+                                             ACOUSTIC230_TIMEOUT,
+                                             "Command Channel"), singleAttempt ? 1 : 3, 2000, 1, null, null);
+            Connected = true;
+        }
+
+        /// <summary>
+        /// Gives the controller a new IP address (dotted form), sent as the board's uint with the first octet highest.
+        /// </summary>
+        public virtual void SetIpAddress(string ipAddress)
+        {
+            byte[] octets = System.Net.IPAddress.Parse(ipAddress).GetAddressBytes();
+            SetIpAddress(((uint)octets[0] << 24) | ((uint)octets[1] << 16) | ((uint)octets[2] << 8) | octets[3]);
+        }
+
+        public virtual void Disconnect(bool commandChannelOnly)
+        {
+            if (!commandChannelOnly)
+            {
+                Disconnect();
+                return;
+            }
+            _acoustic230Comm.Disconnect();
+            Connected = false;
+        }
+
         public virtual void Disconnect()
         {
             _logger.Info("Disconnecting from acoustic controller");
@@ -1013,8 +1052,8 @@ namespace Taldarix.AcousticManager
                             //return value true and false are expected as 1 and 0, so convert back
                             valueToCheck = result == "1" ? "true" : valueToCheck = "false";
                             break;
-                        case "UInt64":
-                        case "UInt32":
+                        case "ulong":
+                        case "uint":
                         case "int":
                             valueToCheck = result; //direct string comparison, the acoustic controller must send them back exactly as entered or it's wrong
                             if (result != requestValue)
