@@ -46,10 +46,9 @@ namespace Taldarix.Tests
             SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
             Directory.CreateDirectory(Standards.Instance.SonoLab10MethodsDirectory);
             Directory.CreateDirectory(Standards.Instance.SonoLab10PlateDefinitionsDirectory);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "SystemFailureErrorCodes.xml"), "SystemFailureErrorCodes.xml"); // beside the program
             _container.RegisterInstance<IEventAggregator>(events);
             new ContainerRegistrationManager(_container).DoCompositionRoot();
-            // SystemFailuresInfo reads SystemFailureErrorCodes.xml, which no part ships yet
-            _container.RegisterInstance(Fake<ISystemFailuresInfo>.Create());
         }
 
         public void Dispose()
