@@ -58,6 +58,8 @@ namespace Taldarix.SonoLab.MethodManager
             _methodParser = methodParser;
             _systemFailuresInfo = systemFailuresInfo;
             _methodTimer = methodTimer;
+            if (instrument is Taldarix.InstrumentManager.InstrumentBase instrumentBase)
+                instrumentBase.PauseMethod = PauseMethod;   // the instrument pauses the run when a door or light curtain opens
         }
 
         public IMethodFailureInfo MethodFailureDetails { get; private set; }
