@@ -129,7 +129,7 @@ namespace Taldarix.SonoLab.UI
 				StartupMessageHelper.SetStartupMessage("Creating UI objects", _logger);
 				IUnityContainer container = UnityContainerSingleton.Instance;
 
-				MainWindowViewModel mainWindowViewModel = CurrentActivityManager.BeginActivity<MainWindowViewModel>(ActivityType.Interactive, ActivityOrigin.None, () =>
+				MainWindowViewModel mainWindowViewModel = CurrentActivityManager.BeginActivity<MainWindowViewModel>(ActivityType.Startup, ActivityOrigin.None, () =>
 				{
 					return container.Resolve<MainWindowViewModel>();
 				});

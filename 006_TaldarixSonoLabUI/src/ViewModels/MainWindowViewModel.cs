@@ -12,9 +12,10 @@ using Prism.Commands;
 using Taldarix.Common;
 using Taldarix.Common.Events;
 using Taldarix.Common.Interfaces;
+using Taldarix.SonoLab.UI.ViewModels;
 using Unity;
 
-namespace Taldarix.SonoLab.UI.ViewModels
+namespace Taldarix.SonoLab.UI
 {
     public class MainWindowViewModel : ViewModelBase
     {

@@ -5,7 +5,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Taldarix.Common;
-using Taldarix.SonoLabCore;
 
 namespace Taldarix.SonoLab.UI.Views
 {

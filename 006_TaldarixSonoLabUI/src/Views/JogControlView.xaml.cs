@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
-using Taldarix.Common.Windows.Utilities;
-using Taldarix.SonoLab.EngineeringViewModel;
 using Taldarix.Common;
 using Taldarix.SonoLab.UI.Properties;
 using System.Windows.Threading;

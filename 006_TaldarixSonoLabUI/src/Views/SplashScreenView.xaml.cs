@@ -3,7 +3,6 @@
  */
 using System.Windows;
 using System.Windows.Controls;
-using Taldarix.Common.Windows.Utilities;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.UI.ViewModels;
