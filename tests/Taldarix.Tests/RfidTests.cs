@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using Prism.Events;
 using Taldarix.Common;
@@ -67,6 +68,11 @@ namespace Taldarix.Tests
             byte[] controllerInfo = new byte[26];
             controllerInfo[AbxProtocolUtils.CONTROLLER_PROCESSOR_SERIAL_NUMBER] = 0x42;
             byte[] writeRequest = null;
+
+            // The TCP connect blocks a pool thread on a socket completion that, on Linux, needs a second one, within 1 s;
+            // this reader and other tests' servers block pool threads, and the pool adds one only every ~0.5 s
+            ThreadPool.GetMinThreads(out int workers, out int io);
+            ThreadPool.SetMinThreads(Math.Max(workers, 32), io);
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
