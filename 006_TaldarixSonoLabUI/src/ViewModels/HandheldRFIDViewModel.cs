@@ -14,8 +14,6 @@ using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.Cluster;
 using Taldarix.SonoLab.MethodManager;
-using Taldarix.SonoLab.ScriptSupport;
-using Taldarix.SonoLab.UI.Interfaces;
 using Taldarix.SonoLab.UI.Method;
 using Prism.Commands;
 using Prism.Events;
@@ -57,7 +55,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private readonly IDialogBoxManager _dialogBoxManager;
         private readonly ILogger _logger = LoggerManager.GetLogger();
 
-        private HandheldScanningState _scanningState = HandheldScanningState.Pending;
+        private HandheldScanningState _scanningState = HandheldScanningState.NoTagsScanned;
         private string _positionRestrictions = string.Empty;
         private string _handheldDetectedTooltip = TOOLTIP_IF_HANDHELD_NOT_DETECTED;
         private bool _useHandheldRFID = false;
@@ -153,7 +151,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             RaisePropertyChanged("RetryOrCaptureOrReleaseButtonLabel");
         }
 
-        void HandleMethodStateChanged(MethodState state)
+        void HandleMethodStateChanged(Common.Interfaces.MethodState state)
         {
             _methodIsRunning = state.IsExecuting();
 
@@ -252,7 +250,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 _eventAggregator.GetEvent<StatusScannedTagsChanged>().Publish(_instrumentStatus.ScannedTags);
             }
 
-            ScanningState = UseHandheldRFID ? HandheldScanningState.Pending : HandheldScanningState.NotNeeded;
+            ScanningState = UseHandheldRFID ? HandheldScanningState.NoTagsScanned : HandheldScanningState.Off;
             RaisePropertyChanged("NumberOfRFIDsScanned");
             RaisePropertyChanged("NumberOfRFIDsScannedText");
             RaisePropertyChanged("NumScannedBackgroundColor");
@@ -266,7 +264,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 return _handheldRFIDManager.UsingHandheld &&
                        _handheldRFIDManager.HandheldRFID_Connected &&
-                       ScanningState == HandheldScanningState.Pending &&
+                       ScanningState == HandheldScanningState.NoTagsScanned &&
                        _positionsManager.CalcTreatedPositions(_positionRestrictions).Count > 0 &&
                        GetCurrentPlateScanLevel() != RFIDScanLevel.None;
             }
@@ -284,7 +282,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     return true;
 
                 if (!_handheldRFIDManager.UsingHandheld) return false;
-                if (ScanningState != HandheldScanningState.Pending && ScanningState != HandheldScanningState.Scanning) return false;
+                if (ScanningState != HandheldScanningState.NoTagsScanned && ScanningState != HandheldScanningState.ScanningTags) return false;
                 if (_currentMethodManager.CurrentHolder != null && !_currentMethodManager.CurrentHolder.RequiresIPValidation) return false;
 
                 var scanLevel = GetCurrentPlateScanLevel();
@@ -492,8 +490,8 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             get
             {
-                return (ScanningState == HandheldScanningState.Scanned ||
-                   (ScanningState == HandheldScanningState.Scanning && _instrumentStatus.ScannedTags.Count > 0));
+                return (ScanningState == HandheldScanningState.AllTagsScanned ||
+                   (ScanningState == HandheldScanningState.ScanningTags && _instrumentStatus.ScannedTags.Count > 0));
             }
         }
 
@@ -521,7 +519,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
                     var viewModel = CreateScanTagsViewModel(scanLevel, positionRestrictions);
                     if (viewModel == null) return;
-                    ScanningState = HandheldScanningState.Scanning;
+                    ScanningState = HandheldScanningState.ScanningTags;
 
                     bool? result = StaticDialogBoxManager.ShowDialog(viewModel);
                     if (!result.HasValue)
@@ -538,7 +536,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     }
                     else
                     {
-                        ScanningState = HandheldScanningState.Scanned;
+                        ScanningState = HandheldScanningState.AllTagsScanned;
                         RaisePropertyChanged("NumScannedBackgroundColor");
                         RaisePropertyChanged("NumScannedForegroundColor");
                     }
@@ -628,7 +626,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 if (SystemHelpers.IsCalledFromSystem())
                 {
-                    UILogger.LogValue(UICommand.UseHandheldValueChangedFromCode, value);
+                    UILogger.LogValue(UICommand.UseHandheld, value);
                 }
 
                 bool shouldClearScannedTags = value != _useHandheldRFID;
@@ -826,7 +824,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             try
             {
                 IHandheldDiscoveryResult discoveryResult = await _handheldRFIDManager.TestForHandheld("");
-                if (discoveryResult.Outcome == HandheldDiscoveryOutcome.NoSerialPortsDetected)
+                if (discoveryResult.Outcome == HandheldDiscoveryOutcome.NoPortsDetected)
                 {
                     StaticDialogBoxManager.ShowMessage("No serial ports detected\n\nIs the handheld device plugged in?", "Handheld device not detected", MessageBoxButton.OK, MessageBoxImage.Question);
                 }
@@ -834,7 +832,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 {
                     StaticDialogBoxManager.ShowMessage ("Is the handheld device plugged in?", "Handheld device not detected", MessageBoxButton.OK, MessageBoxImage.Question);
                 }
-                else if (discoveryResult.Outcome == HandheldDiscoveryOutcome.HandheldNotFound)
+                else if (discoveryResult.Outcome == HandheldDiscoveryOutcome.NoDeviceDetected)
                 {
                     StaticDialogBoxManager.ShowMessage("Invalid port specified?", "Handheld device not detected", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
@@ -872,7 +870,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 CaptureReleaseOutcome result = await _handheldRFIDManager.ToggleHandheldRFIDCapture(true);
                 bool isCaptured = result == CaptureReleaseOutcome.Captured;
-                if (result == CaptureReleaseOutcome.Failure)
+                if (result == CaptureReleaseOutcome.FailedToCapture)
                 {
                     _logger.Warn("Failed to capture the handheld RFID device");
                 }
@@ -899,7 +897,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             if (_handheldRFIDManager.HandheldRFID_Detected && _handheldRFIDManager.HandheldRFID_Available && !_handheldRFIDManager.HandheldRFID_Captured)
             {
                 // Auto-capture the HH - only takes place when Connect Handheld button is pressed and a new HH is newly detected
-                UILogger.LogCommand(UICommand.CaptureHHCmdFromManualClick);
+                UILogger.LogCommand(UICommand.Handheld_Capture);
                 Trace.WriteLine("PerformRetry returned; attempting auto-capture");
                 return await PerformCapture();
             }
@@ -961,20 +959,20 @@ namespace Taldarix.SonoLab.UI.ViewModels
                             if (_capturingOrReleasing)
                                 return;
 
-                            UILogger.LogCommand(UICommand.CaptureHHCmdFromManualClick);
+                            UILogger.LogCommand(UICommand.Handheld_Capture);
                             await PerformCapture();
                             break;
                         case RetryCaptureReleaseCmd.ReleaseHH:
                         {
                             if (_capturingOrReleasing) return;
 
-                            UILogger.LogCommand(UICommand.ReleaseHHCmd);
+                            UILogger.LogCommand(UICommand.Handheld_Release);
                             PerformRelease();
                         }
                             break;
                         case RetryCaptureReleaseCmd.RetryConnection:
                         {
-                            UILogger.LogCommand(UICommand.RetryHHCmd);
+                            UILogger.LogCommand(UICommand.Handheld_ConnectHandheld);
                             HandheldDiscoveryViewModel viewModel = new HandheldDiscoveryViewModel(_eventAggregator, _dialogBoxManager, _handheldRFIDManager);
                             StaticDialogBoxManager.ShowDialog(viewModel);
                         }
@@ -1009,7 +1007,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                             ResetScannedTags();
                             break;
                         case UntreatedPositionsViewModel.UserReviewChoice.EditPositionRestrictions:
-                            UILogger.LogCommand(UICommand.EditPositionRestrictionsCmd);
+                            UILogger.LogCommand(UICommand.OpenMethodOptions);
                             _methodOptionsViewModel.OpenAndEditPositionRestrictions();
                             break;
                     }
