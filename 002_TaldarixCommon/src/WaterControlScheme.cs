@@ -21,6 +21,14 @@ namespace Taldarix.Common
 		[Description("Internal 1.0")]
 		INTERNAL1_0,
 		[Description("Temperature only")]
-		TemperatureOnly
+		TemperatureOnly,
+		[Description("Evolution")]
+		Evolution,
+		[Description("Standard")]
+		Standard,
+		[Description("Digital")]
+		Digital,
+		[Description("No water control")]
+		NoWaterControl
     }
 }

@@ -17,5 +17,6 @@ namespace Taldarix.Common
         [Description("Unknown")]            Unknown,
         [Description("Error")]              Error,
         [Description("FillInterrupted")]    FillInterrupted,
+        [Description("Water flow control disabled")] WaterFlowControlDisabled,
     }
 }

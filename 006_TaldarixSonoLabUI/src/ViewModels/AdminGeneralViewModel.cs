@@ -293,7 +293,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     {
                         customConfigFile.UpdateSetting("Barcoding_IsSupported", value.ToString());
                     }
-                }, _logger, null, Common.Interfaces.LogAction.Log, false);
+                }, _logger, null, Common.Interfaces.LogAction.Info, false);
             }
         }
 

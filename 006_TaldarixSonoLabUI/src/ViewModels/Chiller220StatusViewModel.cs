@@ -20,7 +20,7 @@ public Visibility Chiller220StatusVisible {
 get { return InstrumentConfiguration.Instrument.Is220Type() ? Visibility.Visible : Visibility.Collapsed; }
 }
 public bool ChillerEnabled => InstrumentConfiguration.Instrument.GetWaterControlScheme().IsChillerSupported();
-public bool ChillerStatusVisible => InstrumentConfiguration.Instrument.GetWaterControlScheme().IsChillerResetSupported();
+public bool ChillerStatusVisible => InstrumentConfiguration.Instrument.GetWaterControlScheme().IsChillerStatusSupported();
 private string _chillerConnectionStatus;
 public string ChillerConnectionStatus { get { return _chillerConnectionStatus; } set { SetProperty(ref _chillerConnectionStatus, value); } }
 string _chillerFaultBitsDisplay = string.Empty;

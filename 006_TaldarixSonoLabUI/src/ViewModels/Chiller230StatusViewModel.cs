@@ -22,7 +22,7 @@ public Visibility Chiller230StatusVisible {
 get { return InstrumentConfiguration.Instrument.Is230Type() ? Visibility.Visible : Visibility.Collapsed; }
 }
 public bool ChillerEnabled => InstrumentConfiguration.Instrument.GetWaterControlScheme().IsChillerSupported();
-public bool ChillerStatusVisible => InstrumentConfiguration.Instrument.GetWaterControlScheme().IsChillerResetSupported();
+public bool ChillerStatusVisible => InstrumentConfiguration.Instrument.GetWaterControlScheme().IsChillerStatusSupported();
 private string _chillerConnectionStatus;
 public string ChillerConnectionStatus { get { return _chillerConnectionStatus; } set { SetProperty(ref _chillerConnectionStatus, value); } }
 string _chillerFaultBitsDisplay = string.Empty;
@@ -64,26 +64,26 @@ UIHelpers.Invoke(() => {
 ChillerStatusBitsDisplay = string.Format("0x{0:X8}", (uint)chillerStatus);
 Acoustics230ChillerStatus status = (Acoustics230ChillerStatus)chillerStatus;
 ChillerRunning = status.HasFlag(Acoustics230ChillerStatus.Running);
-ChillerRemote = status.HasFlag(Acoustics230ChillerStatus.Remote);
+ChillerRemote = status.HasFlag(Acoustics230ChillerStatus.RemoteControlled);
 ChillerReady = status.HasFlag(Acoustics230ChillerStatus.Ready);
-ChillerLowTemperatureAlarm = status.HasFlag(Acoustics230ChillerStatus.LowTemperature);
-ChillerHighTemperatureAlarm = status.HasFlag(Acoustics230ChillerStatus.HighTemperature);
+ChillerLowTemperatureAlarm = status.HasFlag(Acoustics230ChillerStatus.TemperatureLow);
+ChillerHighTemperatureAlarm = status.HasFlag(Acoustics230ChillerStatus.TemperatureHigh);
 ChillerHeating = status.HasFlag(Acoustics230ChillerStatus.Heating);
-ChillerSystemWarning = status.HasFlag(Acoustics230ChillerStatus.SystemWarning);
-ChillerSystemAlarm = status.HasFlag(Acoustics230ChillerStatus.SystemAlarm);
+ChillerSystemWarning = status.HasFlag(Acoustics230ChillerStatus.WarningSet);
+ChillerSystemAlarm = status.HasFlag(Acoustics230ChillerStatus.AlarmSet);
 });
 }
 private void HandleChillerFaultsChanged(ulong chillerFaults) {
 UIHelpers.Invoke(() => {
 ChillerFaultBitsDisplay = string.Format("0x{0:X8}", chillerFaults);
 Acoustics230ChillerError error = (Acoustics230ChillerError)chillerFaults;
-ChillerRTDFault = error.HasFlag(Acoustics230ChillerError.RTDOpenOrShortError);
+ChillerRTDFault = error.HasFlag(Acoustics230ChillerError.TemperatureSensorFailure);
 ChillerTankLevelLow = error.HasFlag(Acoustics230ChillerError.TankLevelLow);
-ChillerPumpFail = error.HasFlag(Acoustics230ChillerError.PumpFail);
-ChillerFanFail = error.HasFlag(Acoustics230ChillerError.FanFail);
-ChillerTemperatureAlarmFault = (chillerFaults & (ulong)Acoustics230ChillerError.TemperatureAlarmPersistantError) == (ulong)Acoustics230ChillerError.TemperatureAlarmPersistantError;
-ChillerPumpCurrentLowFault = error.HasFlag(Acoustics230ChillerError.PumpCurrentLowError);
-ChillerCoolantFlowLowFault = error.HasFlag(Acoustics230ChillerError.CoolantFlowLowError);
+ChillerPumpFail = error.HasFlag(Acoustics230ChillerError.PumpFailure);
+ChillerFanFail = error.HasFlag(Acoustics230ChillerError.FanFailure);
+ChillerTemperatureAlarmFault = (chillerFaults & (ulong)Acoustics230ChillerError.TempAlarm) == (ulong)Acoustics230ChillerError.TempAlarm;
+ChillerPumpCurrentLowFault = error.HasFlag(Acoustics230ChillerError.PumpCurrentLow);
+ChillerCoolantFlowLowFault = error.HasFlag(Acoustics230ChillerError.CoolantFlowLow);
 });
 }
 private void HandleChillerConnectionChanged(bool connected) {

@@ -103,7 +103,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     UpdateMethodWaterLevels();
                     UpdateMethodTemperatures();
                     UpdateUI();
-                }, _logger, "SonoLab Error", LogAction.Both, null);
+                }, _logger, "SonoLab Error", LogAction.Error, null);
             }, "WaterControlViewModel.HandleCurrentMethodChanged", _logger));
         }
 
@@ -112,7 +112,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             if (InstrumentConfiguration.Instrument.Is220Type())
             {
-                if (_instrumentStatus.WaterFlowStatus == Taldarix.Common.WaterFlowState.Downward)
+                if (_instrumentStatus.WaterFlowStatus == Taldarix.Common.WaterFlowState.Filling)
                     _filling = true;
                 else
                     _filling = false;
@@ -131,7 +131,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 _waterFlowControlEnabled = waterFlowControlEnabled;
                 UIHelpers.InvokeAsync(() => UpdateUI());
-            }, _logger, "SonoLab Error", LogAction.Both, null);
+            }, _logger, "SonoLab Error", LogAction.Error, null);
         }
 
         private void HandleAcousticsOnChanged(bool c)
@@ -587,7 +587,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 if (InstrumentConfiguration.Instrument.Is230Type())
                     return "Fill";
-                else if (_instrumentStatus.WaterFlowStatus == Taldarix.Common.WaterFlowState.Downward)
+                else if (_instrumentStatus.WaterFlowStatus == Taldarix.Common.WaterFlowState.Filling)
                     return "Stop Fill";
                 else
                     return "Fill Tank";
@@ -602,7 +602,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     return "Click to fill tank";
                 else if (_instrumentStatus.CurrentMethodState.IsExecuting())
                     return "Cannot control fill while method executing";
-                else if (_instrumentStatus.WaterFlowStatus == Taldarix.Common.WaterFlowState.Downward)
+                else if (_instrumentStatus.WaterFlowStatus == Taldarix.Common.WaterFlowState.Filling)
                     return "Click to stop auto-fill";
                 else if (!InstrumentConfiguration.Water_AutoFillIsSupported)
                     return "Periodic fill is disabled in configuration";
@@ -661,11 +661,11 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     _instrument.ExecuteMotion(() => _instrument.MoveTo(InstrumentLocation.Service));
 
                     //This is a gross way to find out if the light curtain was broken in the MoveTo() call above.
-                    breachHappened = (_instrument.LastMoveResult == MoveResult.LightCurtainBroken);
+                    breachHappened = (_instrument.LastMoveResult == MoveResult.LightCurtainBreachStoppedMove);
 
                     _instrument.PurgeDegasPump();
                 }
-                catch (SonoLabMotionException e) when (e.MotionControllerError == MotionErrorType.LightCurtainTriggered)
+                catch (SonoLabMotionException e) when (e.MotionControllerError == MotionErrorType.LightCurtainBreach)
                 {
                     breachHappened = true;
                 }
@@ -679,10 +679,16 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     StaticDialogBoxManager.ShowMessageNonModal("Motion Interrupted by Light Curtain Breach", "Unable to Enter Standby Mode");
                     _instrumentStatus.LatchedLightCurtainCrossed = _instrumentStatus.LightCurtainCrossed;
                 }
-            }, _logger,"SonoLab Error",LogAction.Both,ExceptionHandler.DontDisplayUserCancelledMotion);
+            }, _logger,"SonoLab Error",LogAction.Error,ExceptionHandler.DontDisplayUserCancelledMotion);
 
-            CurrentActivityManager.BeginActivityAsync(ActivityType.StandbyMode, ActivityOrigin.UserUI, execute);
+            CurrentActivityManager.BeginActivityAsync(ActivityType.EnterStandby, ActivityOrigin.UserUI, execute);
         }
+
+        public bool CanChangeWaterState => _instrument.CanChangeWaterState();
+        public bool OverrideTemp => _instrumentStatus.OverrideTemp;
+        public bool OverrideDegas => _instrumentStatus.OverrideDegas;
+        public bool CriticalError => _instrumentStatus.CriticalError;
+        public bool Enabled => _permissionsManager.CanControlInstrument();
 
         protected override void UpdateUI()
         {
