@@ -242,4 +242,5 @@ public enum UICommand
     BackupAndRestore_BackupSonoLab_Close,
     BackupAndRestore_RestoreSonoLab_Restore,
     BackupAndRestore_RestoreSonoLab_Close,
+    Print,
 }

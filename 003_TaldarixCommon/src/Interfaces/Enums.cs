@@ -562,7 +562,9 @@ namespace Taldarix.Common.Interfaces
 		XYZTheta,
 		AdvancedADCOther,
 		DirectPositioningOneSample,
-		TransducerOnlySystem
+		TransducerOnlySystem,
+		CoveragePlusSyringePump,
+		SonolabSyringePump
 	}
 
 	public enum ParameterOperationContext

@@ -81,6 +81,15 @@ namespace Taldarix.Common.Interfaces
         }
 
         /// <summary>
+        /// Every known scheme but the temperature-only one runs both the water flow and its temperature.
+        /// </summary>
+        public static bool ControlsWaterFlowAndTemperature(this InstrumentType instrumentType)
+        {
+            var scheme = instrumentType.GetWaterControlScheme();
+            return scheme != WaterControlScheme.Unknown && scheme != WaterControlScheme.NoWaterControl && scheme != WaterControlScheme.TemperatureOnly;
+        }
+
+        /// <summary>
         /// The internal water system reports only whether the water is at its level, not a level.
         /// </summary>
         public static bool IsWaterLevelBinary(this InstrumentType instrumentType)

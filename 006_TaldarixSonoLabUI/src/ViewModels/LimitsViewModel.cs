@@ -281,14 +281,14 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             UIHelpers.InvokeAsync(() =>
             {
-                FLimitSwitches = limitStates.Select(x => x.HasFlag(LimitState.FLimitSwitchOn)).ToList();
-                RLimitSwitches = limitStates.Select(x => x.HasFlag(LimitState.RLimitSwitchOn)).ToList();
+                FLimitSwitches = limitStates.Select(x => x.HasFlag(LimitState.ForwardLimitSwitchActive)).ToList();
+                RLimitSwitches = limitStates.Select(x => x.HasFlag(LimitState.ReverseLimitSwitchActive)).ToList();
 
-                FLimitSwitchesActive = limitStates.Select(x => x.HasFlag(LimitState.FLimitSwitchOn)).ToList();
-                RLimitSwitchesActive = limitStates.Select(x => x.HasFlag(LimitState.RLimitSwitchOn)).ToList();
+                FLimitSwitchesActive = limitStates.Select(x => x.HasFlag(LimitState.ForwardLimitSwitchActive)).ToList();
+                RLimitSwitchesActive = limitStates.Select(x => x.HasFlag(LimitState.ReverseLimitSwitchActive)).ToList();
 
-                FSoftLimitsActive = limitStates.Select(x => x.HasFlag(LimitState.FSoftLimitActive)).ToList();
-                RSoftLimitsActive = limitStates.Select(x => x.HasFlag(LimitState.RSoftLimitActive)).ToList();
+                FSoftLimitsActive = limitStates.Select(x => x.HasFlag(LimitState.ForwardSoftLimitActive)).ToList();
+                RSoftLimitsActive = limitStates.Select(x => x.HasFlag(LimitState.ReverseSoftLimitActive)).ToList();
             });
         }
 
@@ -305,8 +305,8 @@ namespace Taldarix.SonoLab.UI.ViewModels
             _forwardSoftLimits = _instrument.ForwardSoftLimits;
             _reverseSoftLimits = _instrument.ReverseSoftLimits;
 
-            FSoftLimits = MotionConversion.ConvertToMillimeters(_forwardSoftLimits, ConversionType.Absolute).Select(x => x >= int.MaxValue ? "INACTIVE" : $"{x:F2}").ToList();
-            RSoftLimits = MotionConversion.ConvertToMillimeters(_reverseSoftLimits, ConversionType.Absolute).Select(x => x <= int.MinValue ? "INACTIVE" : $"{x:F2}").ToList();
+            FSoftLimits = _forwardSoftLimits.Select(x => x >= int.MaxValue ? "INACTIVE" : $"{x:F2}").ToList();
+            RSoftLimits = _reverseSoftLimits.Select(x => x <= int.MinValue ? "INACTIVE" : $"{x:F2}").ToList();
         }
     }
 }

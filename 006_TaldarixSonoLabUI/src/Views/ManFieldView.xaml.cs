@@ -41,7 +41,7 @@ namespace Taldarix.SonoLab.UI.Views
 
                 if (_lastSelectedIndex != -1)
                 {
-                    UILogger.LogValue(UICommand.ManFieldMainTab_SelectionChanged_NavigateTabs, tabName);
+                    UILogger.LogValue(UICommand.ManField_SelectTab, tabName);
                 }
 
                 switch (tab)
