@@ -7,6 +7,7 @@ using Taldarix.SonoLab.MethodManager;
 using Taldarix.SonoLab.Scheduler;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
+using Taldarix.Scripting.Core;
 using Unity;
 
 namespace Taldarix.SonoLab
@@ -68,6 +69,8 @@ namespace Taldarix.SonoLab
             try
             {
                 _instrument = _container.Resolve<IInstrument>();
+                _instrumentScripter = _container.Resolve<IScriptInstrumentControl>();
+                new ScriptingCustomization().CustomizeScriptVariables(_instrument, _instrumentStatus, this, _instrumentScripter);
                 var instrumentStatus = _container.Resolve<IInstrumentStatus>();
                 await _instrument.Init();
 

@@ -167,7 +167,9 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
             if (UIHelpers.ShowUI)
             {
                 Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+                Application.Current.DispatcherUnhandledException += Application_DispatcherUnhandledException;
             }
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 
             CommandLineArgs.Args = args ?? new string[0];
             InstrumentConfiguration.ApplicationType = InitialApplicationType;
@@ -176,6 +178,15 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
             Task.Run(async () =>
             {
                 bool exit = false;
+                ParseCommandLineClusterParameter();
+                Preinitialize();
+                SetInstrumentConfiguration();
+                ParseCommandLineParameters();   // after the configuration's defaults, which it overrides
+                Invoke(Initialize);             // registers the classes and resolves the services the checks read
+                if (IsShuttingDown)
+                {
+                    return;
+                }
                 Invoke(() =>
                 {
                     if (ShutdownIfLaunchOnStartupIsSuppressed())
@@ -197,7 +208,20 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
                     return;
                 }
 
-                LoadStyles();
+                Invoke(LoadStyles);
+                try
+                {
+                    await Start();
+                }
+                catch (SonoLabSwitchToEmulationModeException)
+                {
+                    RestartInEmulationMode();
+                    return;
+                }
+                if (!IsShuttingDown)
+                {
+                    AfterStart();
+                }
             });
         }
 
