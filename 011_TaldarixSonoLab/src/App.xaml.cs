@@ -3,10 +3,6 @@
  * method; App.xaml declares this same class.
  */
 using Taldarix.Common.Interfaces;
-using Taldarix.SonoLab.Core;
-using Taldarix.SonoLab.Core.DeviceManagementServices;
-using Taldarix.SonoLab.Core.Instruments;
-using Taldarix.SonoLab.Core.Services;
 using Taldarix.SonoLab.Service;
 using Unity;
 using Unity.Lifetime;
