@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using Prism.Events;
+using Taldarix.AcousticManager;
+using Taldarix.Common;
+using Taldarix.Common.Database;
+using Taldarix.Common.Interfaces;
+using Taldarix.MotionController;
+using Taldarix.RFIDManager;
+using Taldarix.SonoLab;
+using Unity;
+using Xunit;
+
+namespace Taldarix.Tests
+{
+    /// <summary>
+    /// The program's start (011) for EMULATE: the container as SonoLabApplication registers it (Preinitialize's registrations,
+    /// the core's composition root, then R230Application.RegisterInstrument, its ContainerRegistrationCompleted handler).
+    /// The UI's own registrations (UIContainerRegistrationManager) name WPF windows and are left out here.
+    /// </summary>
+    public class StartTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateTempSubdirectory("StartTests").FullName;
+        private readonly string _previousFolder = Directory.GetCurrentDirectory();
+        private readonly IUnityContainer _container = new UnityContainer();
+
+        private class InitService : IInstrumentInitService
+        {
+        }
+
+        public StartTests()
+        {
+            UIHelpers.ShowUI = false;
+            // SetInstrumentConfiguration for the R230 without its configuration file (its reader loads WPF), then EMULATE
+            InstrumentConfiguration.SetDefaultValues();
+            R230Configuration.SetInstrumentOverrides();
+            InstrumentConfiguration.Instrument = InstrumentType.R230;
+            InstrumentConfiguration.User_EmulationMode = true;
+            Directory.SetCurrentDirectory(_folder);
+            SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
+            // SystemFailuresInfo loads its error descriptions from the program's folder
+            File.WriteAllText("SystemFailureErrorCodes.xml", "<SystemFailureErrorCodes />");
+            var events = new EventAggregator();
+            UnityContainerSingleton.Instance.RegisterInstance<IEventAggregator>(events);
+            _container.RegisterInstance<IEventAggregator>(events);
+            _container.RegisterType<IXDocument, XDocumentWrapper>();
+        }
+
+        public void Dispose()
+        {
+            Directory.SetCurrentDirectory(_previousFolder);
+            _container.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void EmulatedR230ResolvesTheInstrumentOnItsEmulatorsAndTheServicesTheStartUses()
+        {
+            new ContainerRegistrationManager(_container).DoCompositionRoot();
+            R230Application.RegisterInstrument(_container, new InitService());
+
+            var instrument = _container.Resolve<IInstrument>();
+            Assert.Same(instrument, _container.Resolve<IInstrument230>());
+            Assert.IsType<Acoustic230ControllerEmulator>(_container.Resolve<IAcoustic230Controller>());
+            Assert.IsType<MotionControllerEmulator>(_container.Resolve<IMotionController>());
+            Assert.IsType<RFIDCommEmulator>(_container.Resolve<IRFIDComm>());
+            Assert.IsType<InitService>(_container.Resolve<IInstrumentInitService>());
+
+            _container.Resolve<IMethodRunner>();
+            _container.Resolve<IRemoteApi>();
+            _container.Resolve<IHttpApiServer>();
+            _container.Resolve<ILimsFileWriter>();
+            _container.Resolve<IHistoryFileWriter>();
+            _container.Resolve<IMethodRunSummaryFileWriter>();
+            _container.Resolve<IBarcodesFileWriter>();
+            _container.Resolve<IRFIDScansFileWriter>();
+            _container.Resolve<IScriptInstrumentControl>();
+            _container.Resolve<IRFIDHTTPComm>();
+            instrument.DisconnectFromInstrument();
+        }
+    }
+}
