@@ -30,7 +30,6 @@ namespace Taldarix.Tests
 
         public StartTests()
         {
-            UIHelpers.ShowUI = false;
             // SetInstrumentConfiguration for the R230 without its configuration file (its reader loads WPF), then EMULATE
             InstrumentConfiguration.SetDefaultValues();
             R230Configuration.SetInstrumentOverrides();
@@ -38,6 +37,7 @@ namespace Taldarix.Tests
             InstrumentConfiguration.User_EmulationMode = true;
             Directory.SetCurrentDirectory(_folder);
             SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
+            Standards.Instance.SetupSonoLab10Directories();
             // SystemFailuresInfo loads its error descriptions from the program's folder
             File.WriteAllText("SystemFailureErrorCodes.xml", "<SystemFailureErrorCodes />");
             var events = new EventAggregator();

@@ -179,6 +179,7 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
             {
                 bool exit = false;
                 ParseCommandLineClusterParameter();
+                Standards.Instance.SetupSonoLab10Directories();
                 Preinitialize();
                 SetInstrumentConfiguration();
                 ParseCommandLineParameters();   // after the configuration's defaults, which it overrides
