@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Taldarix.Common;
 using Taldarix.Common.Database;
+using Taldarix.Common.Events;
 using Taldarix.SonoLab.History;
 using Taldarix.SonoLab.MethodManager;
 using Taldarix.SonoLab.Scheduler;
@@ -57,6 +58,8 @@ namespace Taldarix.SonoLab
             _rfidScansFileWriter = _container.Resolve<IRFIDScansFileWriter>();
             _remoteApi = _container.Resolve<IRemoteApi>();
             _httpApiServer = _container.Resolve<IHttpApiServer>();
+            _eventAggregator.GetEvent<StatusRestartRequested>().Subscribe(HandleRestartApplication);
+            _eventAggregator.GetEvent<ScriptStarting>().Subscribe(LatchLightCurtainCrossed);
         }
 
         /// <summary>

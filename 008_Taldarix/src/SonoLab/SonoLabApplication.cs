@@ -179,7 +179,14 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
             {
                 bool exit = false;
                 ParseCommandLineClusterParameter();
+                if (!SingleInstanceManager.TryStart(Standards.Instance.ApplicationVersion + InstrumentConfiguration.ClusterInstrumentName))
+                {
+                    HandleOtherInstanceRunning();
+                    return;
+                }
                 Standards.Instance.SetupSonoLab10Directories();
+                CancellationInitialization = new CancellationTokenSource();
+                CancellationInitialization.Token.Register(RestartInEmulationMode);  // the splash screen's Enter Emulation Mode
                 Preinitialize();
                 SetInstrumentConfiguration();
                 ParseCommandLineParameters();   // after the configuration's defaults, which it overrides
