@@ -38,8 +38,8 @@ namespace Taldarix.Tests
             Directory.SetCurrentDirectory(_folder);
             SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
             Standards.Instance.SetupSonoLab10Directories();
-            // SystemFailuresInfo loads its error descriptions from the program's folder
-            File.WriteAllText("SystemFailureErrorCodes.xml", "<SystemFailureErrorCodes />");
+            // SystemFailuresInfo loads its error descriptions from the current folder, the program's folder at its start
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "SystemFailureErrorCodes.xml"), "SystemFailureErrorCodes.xml");
             var events = new EventAggregator();
             UnityContainerSingleton.Instance.RegisterInstance<IEventAggregator>(events);
             _container.RegisterInstance<IEventAggregator>(events);

@@ -966,10 +966,9 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
                 });
             });
 
-            var entryAssembly = Assembly.GetEntryAssembly();
             var startInfo = new ProcessStartInfo
             {
-                FileName = entryAssembly.Location,
+                FileName = Environment.ProcessPath,     // the program (the entry assembly is a .dll beside it)
                 Arguments = cmdlineArguments
             };
             Process.Start(startInfo);
