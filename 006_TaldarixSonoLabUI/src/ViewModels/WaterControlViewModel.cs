@@ -572,13 +572,13 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private void FillToLoad()
         {
             UILogger.LogCommand(UICommand.FillToLoad);
-            _waterControlCommands.FillToLoad(ActivityOrigin.User);
+            _waterControlCommands.FillToLoad(ActivityOrigin.UserUI);
         }
 
         private void FillBath()
         {
-            UILogger.LogCommand(UICommand.FillBath);
-            _waterControlCommands.FillBath(ActivityOrigin.User);
+            UILogger.LogCommand(UICommand.Fill);
+            _waterControlCommands.FillBath(ActivityOrigin.UserUI);
         }
 
         public String FillBathText
@@ -629,25 +629,25 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void DrainBath()
         {
-            UILogger.LogCommand(UICommand.DrainBath);
-            _waterControlCommands.DrainBath(ActivityOrigin.User);
+            UILogger.LogCommand(UICommand.Drain);
+            _waterControlCommands.DrainBath(ActivityOrigin.UserUI);
         }
 
         private void CirculateWater()
         {
-            UILogger.LogCommand(UICommand.CirculateWater);
+            UILogger.LogCommand(UICommand.Circulate);
             _waterControlCommands.TryCirculateWater(true);
         }
 
         private void WaterFlowOff()
         {
-            UILogger.LogCommand(UICommand.WaterFlowOff);
+            UILogger.LogCommand(UICommand.Off);
             _waterControlCommands.WaterFlowOff(true);
         }
 
         private void EnterStandBy()
         {
-            UILogger.LogCommand(UICommand.StandbyMode);
+            UILogger.LogCommand(UICommand.EnterStandby);
 
             _instrumentStatus.LatchedLightCurtainCrossed = _instrumentStatus.LightCurtainCrossed;
 
@@ -681,7 +681,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 }
             }, _logger,"SonoLab Error",LogAction.Both,ExceptionHandler.DontDisplayUserCancelledMotion);
 
-            CurrentActivityManager.BeginActivityAsync(ActivityType.StandbyMode, ActivityOrigin.User, execute);
+            CurrentActivityManager.BeginActivityAsync(ActivityType.StandbyMode, ActivityOrigin.UserUI, execute);
         }
 
         protected override void UpdateUI()
