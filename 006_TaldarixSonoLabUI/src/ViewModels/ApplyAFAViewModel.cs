@@ -122,7 +122,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                                 StaticDialogBoxManager.ShowMessage("AFA has been successfully applied", "", MessageBoxButton.OK, MessageBoxImage.Information);
                             }
                         }
-                        catch(SonoLabAcousticException ex) when (ex.AcousticControllerException == AcousticExceptionType.ApplyAfaStopped) {
+                        catch(SonoLabAcousticException ex) when (ex.AcousticControllerException == AcousticExceptionType.User_Stopped_AFA) {
                             _logger.Info("Apply AFA was stopped by user.");
                             StaticDialogBoxManager.ShowMessage("AFA was stopped by user", "", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         }
@@ -141,7 +141,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             _logger.Info($"Applying AFA:, PIP: {peakIncidentPower}, CPB: {cyclesPerBurst}, DF: {dutyFactor}, Duration: {treatmentDuration}");
             try {
-                _instrument.DoAFA(peakIncidentPower,
+                _instrument.DoTreatment(peakIncidentPower,
                                     cyclesPerBurst,
                                     dutyFactor / 100.0f,
                                     treatmentDuration);

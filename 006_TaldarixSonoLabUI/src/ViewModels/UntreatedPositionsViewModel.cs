@@ -41,7 +41,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private IMethodParser _methodParser;
         private IMethodWillRunChecker _methodWillRunChecker;
         private string _positionRestrictions;
-        private MethodWillNotRunReason _methodWillNotRunReason = WillNotRunReason.Error; 
+        private MethodWillNotRunReason _methodWillNotRunReason = WillNotRunReason.NotDetermined; 
 
 
         public UntreatedPositionsViewModel(IInstrumentStatus instrumentStatus,
@@ -84,7 +84,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void HandlePositionRestrictionsChanged(string newRestrictions)
         {
-            _methodWillNotRunReason = WillNotRunReason.Error;
+            _methodWillNotRunReason = WillNotRunReason.NotDetermined;
 
             CheckIfMethodWillNotRun();
             UpdateUI();
@@ -93,7 +93,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void HandleMethodStateChanged(MethodState c)
         {
-            _methodWillNotRunReason = WillNotRunReason.Error;
+            _methodWillNotRunReason = WillNotRunReason.NotDetermined;
 
             CheckIfMethodWillNotRun();
             UpdateUI();
@@ -115,8 +115,8 @@ namespace Taldarix.SonoLab.UI.ViewModels
         public bool MethodWillNotRunVisible =>(_currentMethodManager.CurrentMethod == null) ||
                                                 _methodWillNotRunReason switch
                                                 {
-                                                    WillNotRunReason.None => false,
-                                                    WillNotRunReason.SkippedTagsMethodError => false,
+                                                    WillNotRunReason.MethodWillRun => false,
+                                                    WillNotRunReason.MethodWillRunButSomePositionsUntreated => false,
                                                     _ => true
                                                 };
 
@@ -124,13 +124,13 @@ namespace Taldarix.SonoLab.UI.ViewModels
             ? NO_METHOD_SELECTED_WARNING
             : _methodWillNotRunReason switch
             {
-                WillNotRunReason.PositionRestrictionsMethodError => ILLEGAL_POSITION_RESTRICTION_SYNTAX_WARNING,
-                WillNotRunReason.PositionRestrictionsOutOfRange => POSITION_RESTRICTIONS_OUT_OF_RANGE_WARNING,
-                WillNotRunReason.PositionRestrictionsEliminateAllMethodPositions => ALL_POSITIONS_ELIMINATED_BY_RESTRICTIONS_WARNING,
-                WillNotRunReason.SkippedTagsEliminateAllMethodPositions => ALL_POSITIONS_ELIMINATED_BY_SKIPPED_TAGS_WARNING,
-                WillNotRunReason.BothRestrictionsEliminateAllMethodPositions => ALL_POSITIONS_ELIMINATED_BY_COMBO_WARNING,
-                WillNotRunReason.SkippedTagsMethodWithAllVibrateSteps => ALL_SCAN_STEPS_ELIMINATED_WARNING,
-                WillNotRunReason.SkippedTagsOtherMethodError => _methodWillRunChecker.LastParseCodeDescription,
+                WillNotRunReason.IllegalPositionRestrictionSyntax => ILLEGAL_POSITION_RESTRICTION_SYNTAX_WARNING,
+                WillNotRunReason.PositionRestrictionsIncludeAnOutOfRangePosition => POSITION_RESTRICTIONS_OUT_OF_RANGE_WARNING,
+                WillNotRunReason.AllPositionsEliminatedSolelyByPositionRestrictions => ALL_POSITIONS_ELIMINATED_BY_RESTRICTIONS_WARNING,
+                WillNotRunReason.AllPositionsEliminatedSolelyBySkippedTags => ALL_POSITIONS_ELIMINATED_BY_SKIPPED_TAGS_WARNING,
+                WillNotRunReason.AllPositionsEliminatedByCombinationOfPositionRestrictionsAndSkippedTags => ALL_POSITIONS_ELIMINATED_BY_COMBO_WARNING,
+                WillNotRunReason.AllScanStepsEliminatedBySkippingTags => ALL_SCAN_STEPS_ELIMINATED_WARNING,
+                WillNotRunReason.OtherParsingProblem => _methodWillRunChecker.LastParseCodeDescription,
                 _ => string.Empty
             };
 
@@ -143,14 +143,14 @@ namespace Taldarix.SonoLab.UI.ViewModels
             : 
           _methodWillNotRunReason switch
           {
-              WillNotRunReason.Error => SOME_POSITIONS_UNTREATED_TITLE,
-              WillNotRunReason.PositionRestrictionsMethodError => METHOD_WILL_NOT_RUN_TITLE,
-              WillNotRunReason.PositionRestrictionsOutOfRange => METHOD_WILL_NOT_RUN_TITLE,
-              WillNotRunReason.PositionRestrictionsEliminateAllMethodPositions => METHOD_WILL_NOT_RUN_TITLE,
-              WillNotRunReason.SkippedTagsEliminateAllMethodPositions => METHOD_WILL_NOT_RUN_TITLE,
-              WillNotRunReason.BothRestrictionsEliminateAllMethodPositions => METHOD_WILL_NOT_RUN_TITLE,
-              WillNotRunReason.SkippedTagsMethodWithAllVibrateSteps => METHOD_WILL_NOT_RUN_TITLE,
-              WillNotRunReason.SkippedTagsOtherMethodError => METHOD_WILL_NOT_RUN_TITLE,
+              WillNotRunReason.NotDetermined => SOME_POSITIONS_UNTREATED_TITLE,
+              WillNotRunReason.IllegalPositionRestrictionSyntax => METHOD_WILL_NOT_RUN_TITLE,
+              WillNotRunReason.PositionRestrictionsIncludeAnOutOfRangePosition => METHOD_WILL_NOT_RUN_TITLE,
+              WillNotRunReason.AllPositionsEliminatedSolelyByPositionRestrictions => METHOD_WILL_NOT_RUN_TITLE,
+              WillNotRunReason.AllPositionsEliminatedSolelyBySkippedTags => METHOD_WILL_NOT_RUN_TITLE,
+              WillNotRunReason.AllPositionsEliminatedByCombinationOfPositionRestrictionsAndSkippedTags => METHOD_WILL_NOT_RUN_TITLE,
+              WillNotRunReason.AllScanStepsEliminatedBySkippingTags => METHOD_WILL_NOT_RUN_TITLE,
+              WillNotRunReason.OtherParsingProblem => METHOD_WILL_NOT_RUN_TITLE,
               _ =>  SOME_POSITIONS_UNTREATED_TITLE
           };
 
@@ -177,13 +177,13 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 {
                     switch (scanLevel)
                     {
-                        case RFIDScanLevel.WellIP:
+                        case RFIDScanLevel.Position:
                             sb.Append(string.Format("{0} ", p));
                             break;
-                        case RFIDScanLevel.PlateIP:
+                        case RFIDScanLevel.Column:
                             sb.Append(string.Format("{0} ", p.GetColumnNumber()));
                             break;
-                        case RFIDScanLevel.TubeID:
+                        case RFIDScanLevel.Single:
                             sb.Append(string.Format("{0} ", p));
                             break;
                         case RFIDScanLevel.None:
