@@ -4,5 +4,6 @@ namespace Taldarix.Common
     {
         Label,
         Chip,
+        SameRFIDForAllWells,
     }
 }

@@ -230,6 +230,7 @@ namespace Taldarix.Common.Interfaces
         Position,
         PlateRFIDStandardPlusCBMS,
         PlateRFIDAdvancedPlusCBMS,
+        MethodSelection,
     }
 
     public enum MethodState

@@ -573,20 +573,20 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 if (token.IsCancellationRequested)
                     return new ScanRFIDResult(ResultOfScan.Cancelled);
 
-                if (scanResult == null || scanResult.Outcome == ScanOutcome.InternalError)
+                if (scanResult == null || scanResult.Outcome == ScanOutcome.ScanFailure)
                     return new ScanRFIDResult(ResultOfScan.ScanFailure);
 
-                PlateNotProgrammed = scanResult.Outcome == ScanOutcome.TagNotProgrammed;
+                PlateNotProgrammed = scanResult.Outcome == ScanOutcome.PlateNotProgrammed;
                 if (PlateNotProgrammed)
                     return new ScanRFIDResult(ResultOfScan.UnprogrammedTag);
 
-                if(scanResult.Outcome == ScanOutcome.HandheldNotConnected)
+                if(scanResult.Outcome == ScanOutcome.NotConnected)
                     return new ScanRFIDResult(ResultOfScan.HandheldNotConnected);
 
-                if (scanResult.Outcome == ScanOutcome.TagInvalid)
+                if (scanResult.Outcome == ScanOutcome.InvalidCryptoHash)
                     return new ScanRFIDResult(ResultOfScan.InvalidTag);
 
-                PlateExpired = scanResult.Outcome == ScanOutcome.TagExpired;
+                PlateExpired = scanResult.Outcome == ScanOutcome.PlateExpired;
                 if (PlateExpired)
                 {
                   //allow the user to select OK or Cancel to use the plate that is expired!
@@ -614,7 +614,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 if (UsageLimitExceeded)
                    return new ScanRFIDResult(ResultOfScan.UsageLimitExceeded, scanResult.Tag,scanResult.Message);
 
-                if (scanResult.Outcome != ScanOutcome.Ok)
+                if (scanResult.Outcome != ScanOutcome.Success)
                     return new ScanRFIDResult(ResultOfScan.ScanFailure);
 
                 if (_scanLevel == RFIDScanLevel.MethodSelection) // no need to check things below if all positions are treated the same
