@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Prism.Events;
+using Taldarix.Common;
+using Taldarix.Common.Database;
+using Taldarix.Common.Interfaces;
+using Taldarix.SonoLab;
+using Taldarix.SonoLab.Cluster;
+using Unity;
+using Xunit;
+using File = System.IO.File;
+
+namespace Taldarix.Tests
+{
+    /// <summary>
+    /// The Cluster Manager's logic (008 ClusterRepository, ClusterManagement) as the 008 ContainerRegistrationManager wires it
+    /// into the shared container, in a temp folder with its own SQLite file; the boards are not reached.
+    /// </summary>
+    public class ClusterTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateTempSubdirectory("ClusterTests").FullName;
+        private readonly string _previousFolder = Directory.GetCurrentDirectory();
+        private readonly IUnityContainer _container;
+
+        public ClusterTests()
+        {
+            InstrumentConfiguration.Instrument = InstrumentType.R230;
+            InstrumentConfiguration.ApplicationType = ApplicationType.ClusterManager;
+            // Standards' folders are relative on Linux (no CommonDocuments): they land in the temp folder
+            Directory.SetCurrentDirectory(_folder);
+            SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
+            UnityContainerSingleton.Initialize();
+            _container = UnityContainerSingleton.Instance;
+            var events = new EventAggregator();
+            CurrentActivityManager.Initialize(events);
+            _container.RegisterInstance<IEventAggregator>(events);
+            new ContainerRegistrationManager(_container).DoCompositionRoot();
+        }
+
+        public void Dispose()
+        {
+            Directory.SetCurrentDirectory(_previousFolder);
+            UnityContainerSingleton.Initialize();
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void ClusterRepositoryKeepsInstrumentsAndClusterMode()
+        {
+            var repository = _container.Resolve<IClusterRepository>();
+            Assert.Empty(repository.ClusterInstruments);
+            repository.AddInstrument(new ClusterInstrument("Lab 1", "192.168.0.30", "192.168.0.31", "192.168.0.32", "8101", InstrumentType.R230));
+            repository.AddInstrument(new ClusterInstrument("Lab 2", "192.168.0.33", "192.168.0.34", "192.168.0.35", "8102", InstrumentType.R230));
+            repository.ClusterModeOn = true;
+            repository.RenameInstrument("Lab 2", "Lab 3");
+            Assert.Throws<Exception>(() => repository.RenameInstrument("Lab 1", "lab 3"));
+            repository.DeleteInstrument("Lab 1");
+            Assert.Throws<Exception>(() => repository.DeleteInstrument("Lab 1"));
+
+            var reloaded = new ClusterRepository(new KeyValueRepository(), new EventAggregator());
+            Assert.True(reloaded.ClusterModeOn);
+            var kept = Assert.Single(reloaded.ClusterInstruments);
+            Assert.Equal(("Lab 3", "192.168.0.33", "192.168.0.35", "8102", InstrumentType.R230),
+                (kept.Name, kept.AcousticController_IP, kept.RFIDController_IP, kept.API_Port, kept.InstrumentType));
+            Assert.Same(reloaded.FindInstrument("LAB 3"), kept);
+        }
+
+        [Fact]
+        public void ClusterManagementAddsRenamesAndRemovesAnInstrumentsFoldersAndConfig()
+        {
+            var repository = _container.Resolve<IClusterRepository>();
+            var management = _container.Resolve<IClusterManagement>();
+            var standards = Standards.Instance;
+            string[] Folders(string name) => new[]
+            {
+                Path.Combine(standards.SonoLab10HistoryDirectory, name, "Archive"),
+                Path.Combine(standards.SonoLab10LogsDirectory, name, "Method Failure Reports"),
+                Path.Combine(standards.SonoLab10DiagnosticsDirectory, name),
+                Path.Combine(standards.SonoLab10BoardSettingsDirectory, name),
+            };
+            string Config(string name) => standards.SonoLab10Directory + @"\" + name + ".config";
+
+            management.AddDiscoveredInstrument(new ClusterInstrument("Lab 1", "192.168.0.42", "192.168.0.43", "192.168.0.44"));
+            management.AddDiscoveredInstrument(new ClusterInstrument("Lab 2", "192.168.0.45", "192.168.0.46", "192.168.0.47"));
+            Assert.Throws<Exception>(() => management.AddDiscoveredInstrument(new ClusterInstrument("lab 1")));
+            Assert.Equal(new[] { "8101", "8102" }, repository.ClusterInstruments.Select(i => i.API_Port));
+            Assert.All(Folders("Lab 1"), folder => Assert.True(Directory.Exists(folder), folder));
+            Assert.True(File.Exists(Config("Lab 1")));
+
+            management.RenameInstrument("Lab 1", "Lab 3");
+            Assert.Equal("8101", repository.FindInstrument("Lab 3").API_Port);
+            Assert.All(Folders("Lab 3"), folder => Assert.True(Directory.Exists(folder), folder));
+            Assert.All(Folders("Lab 1"), folder => Assert.False(Directory.Exists(folder), folder));
+            Assert.True(File.Exists(Config("Lab 3")));
+            Assert.False(File.Exists(Config("Lab 1")));
+
+            // RemoveInstrument first reverts the boards to their default addresses, which ends in dialogs (WPF);
+            // then it deletes the instrument and puts its files away, as here
+            repository.DeleteInstrument("Lab 3");
+            typeof(ClusterManagement).GetMethod("CleanupInstrumentFilesAndFolders", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(management, new object[] { "Lab 3" });
+            Assert.False(File.Exists(Config("Lab 3")));
+            Assert.All(Folders("Lab 3"), folder => Assert.False(Directory.Exists(folder), folder));
+            Assert.Single(Directory.GetDirectories(standards.SonoLab10LogsDirectory, "Lab 3_REMOVED_*"));
+        }
+    }
+}
