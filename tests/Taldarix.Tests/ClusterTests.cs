@@ -3,12 +3,15 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Prism.Events;
+using Taldarix.AcousticManager;
 using Taldarix.Common;
 using Taldarix.Common.Database;
 using Taldarix.Common.Interfaces;
+using Taldarix.RFIDManager;
 using Taldarix.SonoLab;
 using Taldarix.SonoLab.Cluster;
 using Unity;
+using Unity.Lifetime;
 using Xunit;
 using File = System.IO.File;
 
@@ -16,7 +19,7 @@ namespace Taldarix.Tests
 {
     /// <summary>
     /// The Cluster Manager's logic (008 ClusterRepository, ClusterManagement) as the 008 ContainerRegistrationManager wires it
-    /// into the shared container, in a temp folder with its own SQLite file; the boards are not reached.
+    /// into the shared container, in a temp folder with its own SQLite file, with the R230's acoustic controller emulator and HTTP RFID reader it reaches the boards through.
     /// </summary>
     public class ClusterTests : IDisposable
     {
@@ -31,12 +34,16 @@ namespace Taldarix.Tests
             // Standards' folders are relative on Linux (no CommonDocuments): they land in the temp folder
             Directory.SetCurrentDirectory(_folder);
             SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
+            Standards.Instance.SetupSonoLab10Directories();
             UnityContainerSingleton.Initialize();
             _container = UnityContainerSingleton.Instance;
             var events = new EventAggregator();
             CurrentActivityManager.Initialize(events);
             _container.RegisterInstance<IEventAggregator>(events);
             new ContainerRegistrationManager(_container).DoCompositionRoot();
+            // what the Cluster Manager's application registers beside (ClusterManagement reaches the boards through them)
+            _container.RegisterType<IAcoustic230Controller, Acoustic230ControllerEmulator>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IRFIDHTTPComm, RFIDHTTPComm>(new ContainerControlledLifetimeManager());
         }
 
         public void Dispose()

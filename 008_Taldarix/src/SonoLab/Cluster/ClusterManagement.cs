@@ -1310,11 +1310,11 @@ namespace Taldarix.SonoLab.Cluster
                 return;
             }
             
-            string clusterArguments = CLUSTER_INSTRUMENT_ARG + instrumentName;
+            string clusterArguments = "\"" + CLUSTER_INSTRUMENT_ARG + instrumentName + "\"";   // quoted: an instrument or user name may hold spaces
             User user = _currentUserManager.CurrentUser;
             if (user != null && user.Username != DEFAULT_BUILTIN_USERNAME)
             {
-                clusterArguments += " " + CLUSTER_USER_ARG + user.Username;
+                clusterArguments += " \"" + CLUSTER_USER_ARG + user.Username + "\"";
             }
             
             if (ManFieldMode)
@@ -1387,11 +1387,11 @@ namespace Taldarix.SonoLab.Cluster
                     .Where(item => item.CommandLine.Contains(argSearchPattern));
 
 
-                var regex = new Regex("(" + CLUSTER_INSTRUMENT_ARG + instrumentName + ")(\\s|$)");
+                var regex = new Regex("(" + CLUSTER_INSTRUMENT_ARG + Regex.Escape(instrumentName) + ")(\\s|\"|$)");
                 foreach (var processAndCmdLine in matchingProcesses)
                 {
                     Trace.WriteLine(processAndCmdLine.CommandLine);
-                    //Ensure it surrounded by spaces or at the end of the string
+                    //Ensure it surrounded by spaces or quotes or at the end of the string
                     if (regex.IsMatch(processAndCmdLine.CommandLine))
                     {
                         isManField = processAndCmdLine.CommandLine.Contains(MANFIELD_ARG);
