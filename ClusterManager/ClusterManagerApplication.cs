@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Taldarix.Common;
 using Taldarix.Common.Events;
+using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.Cluster;
 using Unity;
 

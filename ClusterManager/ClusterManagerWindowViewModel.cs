@@ -7,6 +7,7 @@ using Taldarix.Common;
 using Taldarix.Common.Events;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.UI.ViewModels;
+using Unity;
 
 namespace Taldarix.SonoLab.ClusterManager
 {
