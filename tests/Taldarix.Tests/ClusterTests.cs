@@ -19,12 +19,13 @@ namespace Taldarix.Tests
 {
     /// <summary>
     /// The Cluster Manager's logic (008 ClusterRepository, ClusterManagement) as the 008 ContainerRegistrationManager wires it
-    /// into the shared container, in a temp folder with its own SQLite file, with the R230's acoustic controller emulator and HTTP RFID reader it reaches the boards through.
+    /// into the shared container, in a temp folder with its own SQLite file, with the R230's acoustic controller and HTTP RFID reader it reaches the boards through (not reached here).
     /// </summary>
     public class ClusterTests : IDisposable
     {
         private readonly string _folder = Directory.CreateTempSubdirectory("ClusterTests").FullName;
         private readonly string _previousFolder = Directory.GetCurrentDirectory();
+        private readonly ApplicationType _previousApplicationType = InstrumentConfiguration.ApplicationType;
         private readonly IUnityContainer _container;
 
         public ClusterTests()
@@ -42,13 +43,14 @@ namespace Taldarix.Tests
             _container.RegisterInstance<IEventAggregator>(events);
             new ContainerRegistrationManager(_container).DoCompositionRoot();
             // what the Cluster Manager's application registers beside (ClusterManagement reaches the boards through them)
-            _container.RegisterType<IAcoustic230Controller, Acoustic230ControllerEmulator>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IAcoustic230Controller, Acoustic230Controller>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IRFIDHTTPComm, RFIDHTTPComm>(new ContainerControlledLifetimeManager());
         }
 
         public void Dispose()
         {
             Directory.SetCurrentDirectory(_previousFolder);
+            InstrumentConfiguration.ApplicationType = _previousApplicationType;
             UnityContainerSingleton.Initialize();
             Directory.Delete(_folder, true);
         }
