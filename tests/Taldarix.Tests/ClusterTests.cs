@@ -105,6 +105,13 @@ namespace Taldarix.Tests
             Assert.True(File.Exists(Config("Lab 3")));
             Assert.False(File.Exists(Config("Lab 1")));
 
+            // the Cluster Manager's start puts back what is missing
+            Directory.Delete(Path.Combine(standards.SonoLab10HistoryDirectory, "Lab 2"), true);
+            File.Delete(Config("Lab 2"));
+            management.EnsureFoldersAndConfigsExist();
+            Assert.All(Folders("Lab 2"), folder => Assert.True(Directory.Exists(folder), folder));
+            Assert.True(File.Exists(Config("Lab 2")));
+
             // RemoveInstrument first reverts the boards to their default addresses, which ends in dialogs (WPF);
             // then it deletes the instrument and puts its files away, as here
             repository.DeleteInstrument("Lab 3");

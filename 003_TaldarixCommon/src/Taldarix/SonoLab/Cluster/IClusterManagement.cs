@@ -28,6 +28,10 @@ namespace Taldarix.SonoLab.Cluster
 
         void NotifyHandheldCaptureChange(bool isCaptured);
 
+        void NotifyClusterScheduleChange();
+
+        void EnsureFoldersAndConfigsExist();
+
         bool IsInstrumentConnected(string instrumentName);
 
         void RunSonoLab(string instrumentName, bool ManFieldMode = false);
