@@ -11,8 +11,6 @@ using Taldarix.Common;
 using Taldarix.Common.Events;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.UI.Utilities.ImportExportFiles;
-using Taldarix.SonoLabCore;
-using Taldarix.SonoLabCore.Params;
 using Prism.Commands;
 using Prism.Events;
 using System.Threading.Tasks;
@@ -119,7 +117,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void OpenCollectDiagnosticDataView()
         {
-            UILogger.LogCommand(UICommand.ShowCollectDiagnosticDataView);
+            UILogger.LogCommand(UICommand.OpenCollectDiagnostics);
 
             // Marks the menu as accepted and closes it before anything else opens; RequestClose
             // also releases the method-state subscription.
@@ -141,7 +139,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void ExportFiles()
         {
-            UILogger.LogCommand(UICommand.ShowExportView);
+            UILogger.LogCommand(UICommand.OpenExportFiles);
 
             DialogResult = true;
             RequestClose();
@@ -160,7 +158,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void ImportFiles()
         {
-            UILogger.LogCommand(UICommand.ShowImportView);
+            UILogger.LogCommand(UICommand.OpenImportFiles);
 
             DialogResult = true;
             RequestClose();
@@ -178,7 +176,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void OpenDownholderControl()
         {
-            UILogger.LogCommand(UICommand.ShowDownholderControlView);
+            UILogger.LogCommand(UICommand.OpenDownholder);
 
             DialogResult = true;
             RequestClose();
