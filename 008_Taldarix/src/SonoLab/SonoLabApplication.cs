@@ -179,6 +179,14 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
             {
                 bool exit = false;
                 ParseCommandLineClusterParameter();
+                if (!SingleInstanceManager.TryStart(Standards.Instance.ApplicationVersion + InstrumentConfiguration.ClusterInstrumentName))
+                {
+                    HandleOtherInstanceRunning();
+                    return;
+                }
+                Standards.Instance.SetupSonoLab10Directories();
+                CancellationInitialization = new CancellationTokenSource();
+                CancellationInitialization.Token.Register(RestartInEmulationMode);  // the splash screen's Enter Emulation Mode
                 Preinitialize();
                 SetInstrumentConfiguration();
                 ParseCommandLineParameters();   // after the configuration's defaults, which it overrides
@@ -958,10 +966,9 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
                 });
             });
 
-            var entryAssembly = Assembly.GetEntryAssembly();
             var startInfo = new ProcessStartInfo
             {
-                FileName = entryAssembly.Location,
+                FileName = Environment.ProcessPath,     // the program (the entry assembly is a .dll beside it)
                 Arguments = cmdlineArguments
             };
             Process.Start(startInfo);
