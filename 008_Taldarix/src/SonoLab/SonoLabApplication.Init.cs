@@ -2,11 +2,13 @@ using System;
 using System.Threading.Tasks;
 using Taldarix.Common;
 using Taldarix.Common.Database;
+using Taldarix.Common.Events;
 using Taldarix.SonoLab.History;
 using Taldarix.SonoLab.MethodManager;
 using Taldarix.SonoLab.Scheduler;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
+using Taldarix.Scripting.Core;
 using Unity;
 
 namespace Taldarix.SonoLab
@@ -56,6 +58,8 @@ namespace Taldarix.SonoLab
             _rfidScansFileWriter = _container.Resolve<IRFIDScansFileWriter>();
             _remoteApi = _container.Resolve<IRemoteApi>();
             _httpApiServer = _container.Resolve<IHttpApiServer>();
+            _eventAggregator.GetEvent<StatusRestartRequested>().Subscribe(HandleRestartApplication);
+            _eventAggregator.GetEvent<ScriptStarting>().Subscribe(LatchLightCurtainCrossed);
         }
 
         /// <summary>
@@ -68,6 +72,8 @@ namespace Taldarix.SonoLab
             try
             {
                 _instrument = _container.Resolve<IInstrument>();
+                _instrumentScripter = _container.Resolve<IScriptInstrumentControl>();
+                new ScriptingCustomization().CustomizeScriptVariables(_instrument, _instrumentStatus, this, _instrumentScripter);
                 var instrumentStatus = _container.Resolve<IInstrumentStatus>();
                 await _instrument.Init();
 
