@@ -94,5 +94,7 @@ public enum DatabaseKey
 
     SonoLabDeletedSessions,
 
-    SonoLabPlateHistory
+    SonoLabPlateHistory,
+
+    Methods
 }

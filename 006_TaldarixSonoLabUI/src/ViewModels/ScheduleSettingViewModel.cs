@@ -51,7 +51,7 @@ namespace Taldarix.SonoLab.UI.ViewModels {
 
 				string postName = "";
 				var methodValidationResult = ValidationResult;
-				if (methodValidationResult == MethodValidationResult.NotFound) {
+				if (methodValidationResult == MethodValidationResult.MissingMethodFile) {
 					postName = "NOT FOUND - ";
 				} else if (!methodValidationResult.IsValid()) {
 					postName = "INVALID - ";

@@ -72,7 +72,7 @@ namespace Taldarix.SonoLab.UI.ViewModels {
 		public string SelectedMethodName {
 			get => _selectedMethodName;
 			set {
-				var methodValidationResult = MethodValidationResult.NotTestedYet;
+				var methodValidationResult = MethodValidationResult.NoMethod;
 				if (!string.IsNullOrEmpty(value)) {
 					methodValidationResult = _methodRepository.GetMethod(value, out _, false);
 				}

@@ -381,7 +381,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {            
             foreach (var vm in ScheduleSettingViewModels)
             {                
-                vm.IsSelected = vm.ScheduleSetting.DayOfTheWeek >= DayOfTheWeek.Monday && vm.ScheduleSetting.DayOfTheWeek <= DayOfTheWeek.Friday;
+                vm.IsSelected = vm.ScheduleSetting.DayOfTheWeek >= DayOfWeek.Monday && vm.ScheduleSetting.DayOfTheWeek <= DayOfWeek.Friday;
             }            
         }
 
@@ -416,7 +416,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 switch (arg.DatabaseKey)
                 {
-                    case DatabaseKey.ScheduleSettings:
+                    case DatabaseKey.Schedule:
                     case DatabaseKey.Methods:
                         {
                             if (InstrumentConfiguration.IsClusterInstrument && !UseCommonSchedule)
@@ -535,7 +535,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             if (string.IsNullOrEmpty(methodName))
             {
-                return MethodValidationResult.INVALID_METHOD_REASON_NOT_SET;
+                return MethodValidationResult.NoMethod;
             }
 
             MethodValidationResult result = _methodRepository.GetMethod(methodName, out _, false);
