@@ -102,7 +102,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 		/// <summary>
 		/// controls the visibility of the fixture
 		/// </summary>
-		public bool SaveWithFixtureVisible => (InstrumentConfiguration.Instrument == InstrumentType.hp440morn);
+		public bool SaveWithFixtureVisible => (InstrumentConfiguration.Instrument == InstrumentType.E220X);
 
 		/// <summary>
 		/// controls the visibility of the Restore Factory Setting button
@@ -213,7 +213,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 					{
 						if (_boardSettings.FoundBackupBoardSettings())
 						{
-							_boardSettings.SaveBoardSetting(BoardSettingEnum.CenterPositionCoordinates, centerPos.ToString(), SaveAsFactory);
+							_boardSettings.SaveBoardSetting(BoardSettingEnum.CenterPosition, centerPos.ToString(), SaveAsFactory);
 						}
 					}
 					catch (System.Exception ex) // For HP-440  there is no Board Settings file, so safe to ignore the error and move on
@@ -254,7 +254,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
 				ExceptionHandler.ExecuteLogAndDisplayException(() =>
 				{
-					Coordinate center = new Coordinate(_boardSettings.GetBoardSetting(BoardSettingEnum.CenterPositionCoordinates, true));
+					Coordinate center = new Coordinate(_boardSettings.GetBoardSetting(BoardSettingEnum.CenterPosition, true));
 					List<string> centerString = center.Select(x => x.ToString("F2")).ToList();
 
 					var img = string.IsNullOrEmpty(warning) ? MessageBoxImage.Information : MessageBoxImage.Warning;
@@ -271,7 +271,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 						StaticDialogBoxManager.ShowMessage("New center position set as (" + string.Join(", ", Center) + ")");
 
 						// reset current Center position and save as the current board settings center position file
-						_boardSettings.SaveBoardSetting(BoardSettingEnum.CenterPositionCoordinates, center.ToString(), false);
+						_boardSettings.SaveBoardSetting(BoardSettingEnum.CenterPosition, center.ToString(), false);
 
 						UILogger.LogValue(UICommand.ManField_RestoreFactoryCenterPosition, center.ToString());
 					}

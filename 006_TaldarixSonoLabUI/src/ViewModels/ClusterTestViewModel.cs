@@ -325,7 +325,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 Status += $"Cycle {i}: Adding Cluster Instrument Test1";
                 System.Diagnostics.Trace.WriteLine($"Cycle {i}: Adding Cluster Instrument Test1");
-                _clusterManagement.AddInstrument("Test1", InstrumentType.MotionController);
+                _clusterManagement.AddInstrument("Test1", InstrumentType.R230);
                 System.Diagnostics.Trace.WriteLine("Waiting 10s to revert");
                 Thread.Sleep(WAIT_MS);
                 Status += $"Cycle {i}: Reverting Cluster Instrument Test1";

@@ -218,20 +218,20 @@ namespace Taldarix.SonoLab.UI.ViewModels
             Coordinate loadPosition;
             switch (InstrumentConfiguration.Instrument)
             {
-                case InstrumentType.c3:
-                case InstrumentType.c3_SA:
-                case InstrumentType.c7:
-                case InstrumentType.c10:
-                case InstrumentType.c8:
-                case InstrumentType.c12:
-                case InstrumentType.c13:
+                case InstrumentType.LE220P:
+                case InstrumentType.LE220PR:
+                case InstrumentType.LE220PRSC:
+                case InstrumentType.LE220PRSCO:
+                case InstrumentType.E220PR:
+                case InstrumentType.E220X:
+                case InstrumentType.E220P:
                     loadPosition = new Coordinate(_firstAxisCoordinate, _secondAxisCoordinate, _thirdAxisCoordinate, 0);
                     break;
-                case InstrumentType.c20:
-                case InstrumentType.c17:
+                case InstrumentType.R230:
+                case InstrumentType.R230X:
                     loadPosition = new Coordinate(_firstAxisCoordinate, _secondAxisCoordinate, _thirdAxisCoordinate);
                     break;
-                case InstrumentType.c18:
+                case InstrumentType.ML230:
                     loadPosition = new Coordinate(_firstAxisCoordinate, _secondAxisCoordinate);
                     break;
                 default:

@@ -13,7 +13,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
     {
         private readonly ILogger _logger = LoggerManager.GetLogger();
         private IClusterRepository _clusterRepository;
-        private List<InstrumentType> _instrumentTypes = new List<InstrumentType> { InstrumentType.SonoLab7, InstrumentType.SonoLab900S };
+        private List<InstrumentType> _instrumentTypes = new List<InstrumentType> { InstrumentType.R230, InstrumentType.LE220P };
         private string _instrumentName;
         private InstrumentType _selectedInstrumentType;
 
@@ -84,12 +84,12 @@ namespace Taldarix.SonoLab.UI.ViewModels
             CancelCommand = new DelegateCommand(CloseDialog);
 
             InstrumentName = string.Empty;
-            SelectedInstrumentType = InstrumentType.SonoLab7;
+            SelectedInstrumentType = InstrumentType.R230;
         }
 
         private bool NameIsValid()
         {
-            return !ValidationError && InstrumentName.IsValidFileName();
+            return !ValidationError && Common.FileSystem.FileSystemHelpers.IsValidFileName(InstrumentName);
         }
 
         private void SetNameAndType()

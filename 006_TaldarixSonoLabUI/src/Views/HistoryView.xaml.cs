@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Taldarix.Common.Interfaces;
 using log4net;
 using Taldarix.Common;
-using Taldarix.Common.Windows.Utilities;
 using Taldarix.SonoLab.UI.ViewModels;
 
 namespace Taldarix.SonoLab.UI.Views
