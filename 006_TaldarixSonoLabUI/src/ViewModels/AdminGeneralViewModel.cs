@@ -86,7 +86,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 switch (arg.DatabaseKey)
                 {
-                    case Database.DatabaseKey.AdminGeneralSettingBarcodeSupported:
+                    case Common.Database.DatabaseKey.BarcodingIsOn:
                         arg.ClusterInstrumentName = InstrumentConfiguration.ClusterInstrumentName;
                         break;
                 }
