@@ -236,9 +236,9 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             IEnumerable<User> results = _userRepository.Users;
             User currentUser = _currentUserManager.CurrentUser;
-            if (currentUser.Role != UserRole.SuperAdmin)
+            if (currentUser.Role != Role.Taldarix)
             {
-                results = results.Where(user => user.Role != UserRole.SuperAdmin);
+                results = results.Where(user => user.Role != Role.Taldarix);
             }
 
             return results;

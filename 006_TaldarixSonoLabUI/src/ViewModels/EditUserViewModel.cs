@@ -35,8 +35,8 @@ namespace Taldarix.SonoLab.UI.ViewModels
         /// Role choices handed out by Roles; the next list adds one more role and is offered only
         /// when the signed-in user already holds that role.
         /// </summary>
-        private List<Role> _standardRoles = new List<Role> { Role.Operator, Role.Supervisor, Role.Administrator };
-        private List<Role> _taldarixRoles = new List<Role> { Role.Operator, Role.Supervisor, Role.Administrator, Role.Taldarix };
+        private List<Role> _standardRoles = new List<Role> { Role.Operator, Role.Editor, Role.Administrator };
+        private List<Role> _taldarixRoles = new List<Role> { Role.Operator, Role.Editor, Role.Administrator, Role.Taldarix };
         /// <summary>
         /// Copied to and from the User record; InitializeNew sets it true, InitializeEdit takes the
         /// stored value.
@@ -158,7 +158,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             // New users may always pick a role; an existing user with a built-in username keeps
             // the role it has.
-            get { return _isNew || (!UserRepository.IsBuiltInUsername(Username)); }
+            get { return _isNew || (!Common.Authentication.UserRepository.IsBuiltInUsername(Username)); }
         }
 
         private bool _allMethods;
@@ -351,7 +351,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             AssignedMethods.Clear();
             if (!user.AllMethods)
             {
-                PopulateAssignedMethods(user.MethodNames);
+                PopulateAssignedMethods(new HashSet<string>(user.MethodNames));
             }
             _changesMade = false;
         }

@@ -89,7 +89,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
     public bool IsDefaultUser
     {
       // could be computed here, too...
-      get { return UserRepository.IsDefaultUsername(Username); } 
+      get { return Common.Authentication.UserRepository.IsDefaultUsername(Username); } 
     }
 
     /// <summary>

@@ -19,6 +19,12 @@ namespace Taldarix.Common.Authentication
         private readonly object _lock = new object();
         private List<User> _users;
 
+        /// <summary>Whether <paramref name="username"/> names the built-in "Default" user.</summary>
+        public static bool IsDefaultUsername(string username) => string.Equals(username?.Trim(), DEFAULT_BUILTIN_USERNAME, StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>Whether <paramref name="username"/> names a built-in user; "Default" is the only one.</summary>
+        public static bool IsBuiltInUsername(string username) => IsDefaultUsername(username);
+
         public UserRepository(IKeyValueRepository keyValueRepository)
         {
             _keyValueRepository = keyValueRepository;
