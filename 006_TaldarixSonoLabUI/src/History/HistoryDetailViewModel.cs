@@ -83,22 +83,22 @@ namespace Taldarix.SonoLab.UI.History
                     StepDetailViewModels.Clear();
                     StepDetailViewModels.AddRange(vms);
 
-                    XAxisPresent = itemSelected.DitherParameters.InstrumentMotionSystem != MotionSystem.Plate_Mount;
+                    XAxisPresent = itemSelected.DitherParameters.InstrumentMotionSystem != MotionSystem.YDither_Z;
                     DitherSpeed = itemSelected.DitherParameters.DitherSpeed;
                     DitherPause = itemSelected.DitherParameters.DitherPause;
                     switch (itemSelected.DitherParameters.InstrumentMotionSystem)
                     {
-                        case MotionSystem.Plate_Mount:
+                        case MotionSystem.YDither_Z:
                             XDither = "-";
                             YDither = itemSelected.DitherParameters.AAxisDither;
                             ZDither = itemSelected.DitherParameters.BAxisDither;
                             break;
-                        case MotionSystem.Focussed_Ultrasonicator:
+                        case MotionSystem.None:
                             XDither = "-";
                             YDither = "-";
                             ZDither = "-";
                             break;
-                        case MotionSystem.Xyz_Cartesian:
+                        case MotionSystem.X_Y_Z_XPrime:
                         default:
                             XDither = itemSelected.DitherParameters.AAxisDither;
                             YDither = itemSelected.DitherParameters.BAxisDither;
@@ -106,7 +106,7 @@ namespace Taldarix.SonoLab.UI.History
                             break;
                     }
 
-                }, _logger, logAction: LogAction.Throw);
+                }, _logger, rethrow: true);
             });
         }
 
@@ -174,21 +174,21 @@ namespace Taldarix.SonoLab.UI.History
             ExceptionHandler.ExecuteLogAndDisplayException(() =>
             {
                 _selectedHistory = value;
-                if (_selectedHistory.MeasurementsState.NeedsLoading())
+                if (_selectedHistory.MeasurementsState != LoadMeasurementsResult.Success)
                 {
-                    _selectedHistory.MeasurementsState = LoadMeasurementsResult.TryingToLoad;
+                    _selectedHistory.MeasurementsState = LoadMeasurementsResult.NotLoaded;
                 }
                 if (_selectedHistory.HolderInfo is Plate)
                 {
                     var transducerShape = InstrumentTypeHelper.InstrumentModelToType(_selectedHistory.InstrumentSummary.InstrumentModel).GetTransducerShape();
 
-                    _selectionMode = transducerShape == TransducerShape.Linear ? PlateDiagramSelectionMode.FullColumn : PlateDiagramSelectionMode.Wells;
+                    _selectionMode = transducerShape == TransducerShape.Line ? PlateDiagramSelectionMode.Columns : PlateDiagramSelectionMode.Wells;
 
                     var plate = _selectedHistory.HolderInfo as Plate;
                     _plateDiagramViewModel.Initialize(
                         plate.EffectiveNumberOfColumns,
                         plate.EffectiveNumberOfRows,
-                        UIOrientation.Vertical,
+                        UIOrientation.Portrait,
                         _selectionMode,
                         false,
                         plate.Is384,
@@ -222,22 +222,22 @@ namespace Taldarix.SonoLab.UI.History
                         _selectedHistory = value;
                         if (_selectedHistory != null)
                         {
-                            if (_selectedHistory.MeasurementsState.NeedsLoading())
+                            if (_selectedHistory.MeasurementsState != LoadMeasurementsResult.Success)
                             {
-                                _selectedHistory.MeasurementsState = LoadMeasurementsResult.TryingToLoad;
+                                _selectedHistory.MeasurementsState = LoadMeasurementsResult.NotLoaded;
                             }
 
                             if (_selectedHistory.HolderInfo is Plate)
                             {
                                 var transducerShape = InstrumentTypeHelper.InstrumentModelToType(_selectedHistory.InstrumentSummary.InstrumentModel).GetTransducerShape();
 
-                                _selectionMode = transducerShape == TransducerShape.Linear ? PlateDiagramSelectionMode.FullColumn : PlateDiagramSelectionMode.Wells;
+                                _selectionMode = transducerShape == TransducerShape.Line ? PlateDiagramSelectionMode.Columns : PlateDiagramSelectionMode.Wells;
 
                                 var plate = _selectedHistory.HolderInfo as Plate;
                                 _plateDiagramViewModel.Initialize(
                                     plate.EffectiveNumberOfColumns,
                                     plate.EffectiveNumberOfRows,
-                                    UIOrientation.Vertical,
+                                    UIOrientation.Portrait,
                                     _selectionMode,
                                     false,
                                     plate.Is384,
@@ -254,7 +254,7 @@ namespace Taldarix.SonoLab.UI.History
                         RaisePropertyChanged("MeasurementsNotLoaded");
                         RaisePropertyChanged("MeasurementsWarning");
 
-                    }, _logger, logAction: LogAction.Throw);
+                    }, _logger, rethrow: true);
                 });
             }
         }
@@ -451,25 +451,25 @@ namespace Taldarix.SonoLab.UI.History
         #endregion
 
         public bool MeasurementsNotLoaded =>
-            _selectedHistory?.MeasurementLoadStatus is var loadStatus && loadStatus != LoadMeasurementsResult.Loaded;
+            _selectedHistory?.MeasurementLoadStatus is var loadStatus && loadStatus != LoadMeasurementsResult.Success;
 
         private string MeasurementLoadWarning(LoadMeasurementsResult loadResult)
         {
             switch (loadResult)
             {
-                case LoadMeasurementsResult.TryingToLoad:
+                case LoadMeasurementsResult.NotLoaded:
                     return "Measurements file not yet loaded.";
-                case LoadMeasurementsResult.Loaded:
+                case LoadMeasurementsResult.Success:
                     return "Measurements loaded";
-                case LoadMeasurementsResult.NoFile:
+                case LoadMeasurementsResult.MeasurementsFileNotFound:
                     return "Measurements file not found.";
-                case LoadMeasurementsResult.FileEmpty:
+                case LoadMeasurementsResult.MeasurementsFileEmpty:
                     return "Measurements file is empty.";
-                case LoadMeasurementsResult.LockedByExcel:
+                case LoadMeasurementsResult.MeasurementsFileLockedByExcel:
                     return "Unable to load measurements: file is locked by Excel.";
-                case LoadMeasurementsResult.ExceptionDuringLoad:
+                case LoadMeasurementsResult.ExceptionWhileLoading:
                     return "Unable to load measurements: exception while loading.";
-                case LoadMeasurementsResult.WrongFormat:
+                case LoadMeasurementsResult.BadFormatMeasurementsFile:
                     return "Unable to load measurements: bad format file.";
                 default:
                     return "Measurements file not yet loaded.";
@@ -478,7 +478,7 @@ namespace Taldarix.SonoLab.UI.History
         /// <summary>
         /// Warning to display if measurements not loaded
         /// </summary>
-        public string MeasurementsWarning => MeasurementLoadWarning(_selectedHistory?.MeasurementLoadStatus ?? LoadMeasurementsResult.TryingToLoad);
+        public string MeasurementsWarning => MeasurementLoadWarning(_selectedHistory?.MeasurementLoadStatus ?? LoadMeasurementsResult.NotLoaded);
 
         /// <summary>
         /// Power setting label for user
@@ -488,7 +488,7 @@ namespace Taldarix.SonoLab.UI.History
             get
             {
                 if (InstrumentConfiguration.UI_PowerDisplayOptionSupported)
-                    return _powerDisplayManager.CurrentPowerDisplay == PowerDisplay.Measured ? "Showing Measured Power" : "Showing Effective Power";
+                    return _powerDisplayManager.CurrentPowerDisplay == PowerDisplay.MeasuredPower ? "Showing Measured Power" : "Showing Effective Power";
                 else return "";
             }
         }
@@ -511,9 +511,9 @@ namespace Taldarix.SonoLab.UI.History
                 else
                 {
                     var transducerShape = InstrumentTypeHelper.InstrumentModelToType(_selectedHistory.InstrumentSummary.InstrumentModel).GetTransducerShape();
-                    if (transducerShape == TransducerShape.Linear)
+                    if (transducerShape == TransducerShape.Line)
                     {
-                        _plateDiagramViewModel.SelectionMode = PlateDiagramSelectionMode.FullColumn;
+                        _plateDiagramViewModel.SelectionMode = PlateDiagramSelectionMode.Columns;
                         _plateDiagramViewModel.SetColumns(selection.Samples);
                     }
                     else

@@ -5,6 +5,7 @@ using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.History;
 using System.Windows;
 using System.Linq;
+using MethodEditorGUI.Helpers;
 
 namespace Taldarix.SonoLab.UI.History
 {
@@ -99,9 +100,9 @@ namespace Taldarix.SonoLab.UI.History
                         {
                             continue;
                         }
-                        if (InstrumentTypeHelper.InstrumentModelToType(StepDetails.MethodRunSummary.InstrumentSummary.InstrumentModel).GetTransducerShape() == TransducerShape.rectangle)
+                        if (InstrumentTypeHelper.InstrumentModelToType(StepDetails.MethodRunSummary.InstrumentSummary.InstrumentModel).GetTransducerShape() == TransducerShape.Line)
                         {
-                            return InstrumentTypeHelper.InstrumentModelToMotionSystem(StepDetails.MethodRunSummary.InstrumentSummary.InstrumentModel) == MotionSystem.Cartesian ? "-" : HolderPositionHelper.StringToHolderPosition(spositions[0]).ToString();
+                            return InstrumentTypeHelper.InstrumentModelToMotionSystem(StepDetails.MethodRunSummary.InstrumentSummary.InstrumentModel) == MotionSystem.X_Y_Z_XPrime ? "-" : HolderPositionHelper.StringToHolderPosition(spositions[0]).ToString();
                         }
                         return HolderPositionHelper.StringToHolderPosition(spositions[0]).GetColumnNumber().ToString();
                     }
@@ -124,7 +125,7 @@ namespace Taldarix.SonoLab.UI.History
         {
             get
             {
-                return InstrumentTypeHelper.InstrumentModelToMotionSystem(StepDetails.MethodRunSummary.InstrumentSummary.InstrumentModel) == MotionSystem.Cartesian ? Visibility.Collapsed : Visibility.Visible;
+                return InstrumentTypeHelper.InstrumentModelToMotionSystem(StepDetails.MethodRunSummary.InstrumentSummary.InstrumentModel) == MotionSystem.X_Y_Z_XPrime ? Visibility.Collapsed : Visibility.Visible;
             }
         }
     }
