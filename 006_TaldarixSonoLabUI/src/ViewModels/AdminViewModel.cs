@@ -1,4 +1,5 @@
 using Taldarix.Common;
+using Taldarix.Common.Interfaces;
 using Prism.Commands;
 
 namespace Taldarix.SonoLab.UI.ViewModels
