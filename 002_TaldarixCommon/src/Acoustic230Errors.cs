@@ -80,5 +80,6 @@ namespace Taldarix.Common
         AcousticsWdPwrUpTstFail = 0b_0010_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000,
         [Description("Voltage 48v Critically Low")]Voltage48vCriticallyLow = 0b_0100_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000,
         ZeroAdjustDacCalPwdUpTestErr = 0b_0100_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0001,
+        None = 0,
     }
 }

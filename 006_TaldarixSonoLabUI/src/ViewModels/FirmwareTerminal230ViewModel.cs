@@ -55,34 +55,34 @@ namespace Taldarix.SonoLab.UI.ViewModels
         // Common get backup commands
         private readonly List<Acoustic230Commands> _commonGetCommands = new List<Acoustic230Commands>() 
         {   
-            Acoustic230Commands.ProtocolVersionInfo,
-            Acoustic230Commands.InstrumentModel,
-            Acoustic230Commands.InstrumentSerialNumber,
-            Acoustic230Commands.InstrumentFirmwareVersion,
-            Acoustic230Commands.AcousticFrequency,
-            Acoustic230Commands.Max_Pressure_Value_Hz,
-            Acoustic230Commands.Max_Pressure_Value_kHz,
-            Acoustic230Commands.Max_Pressure_Value_MHz,
-            Acoustic230Commands.Min_Temperature_Value_Celsius,
-            Acoustic230Commands.Min_Pressure_Value_psi,
-            Acoustic230Commands.Run_Treatment_Flag_Status,
-            Acoustic230Commands.Transducer_Position_Count,
-            Acoustic230Commands.Vessel_Position_Count,
-            Acoustic230Commands.Control_Water_Level_flags,
-            Acoustic230Commands.Max_Treatment_Time_sec,
-            Acoustic230Commands.Max_Treatment_Time_min,
-            Acoustic230Commands.Max_Treatment_Time_hr,
-            Acoustic230Commands.Treatment_Monitor_Flag_Bits,
-            Acoustic230Commands.Water_Removal_Rate,
-            Acoustic230Commands.Manual_Water_Removal_Rate,
-            Acoustic230Commands.Control_Water_Level_switch_debounce_in_msec,
-            Acoustic230Commands.Control_Water_Level_out_on_time_in_msec,
-            Acoustic230Commands.Max_Frequency_Hz,
-            Acoustic230Commands.Min_Frequency_Hz,
-            Acoustic230Commands.Max_Frequency_kHz,
-            Acoustic230Commands.Min_Frequency_kHz,
-            Acoustic230Commands.Max_Frequency_MHz,
-            Acoustic230Commands.Min_Frequency_MHz
+            Acoustic230Commands.REV,
+            Acoustic230Commands.SU,
+            Acoustic230Commands.SN,
+            Acoustic230Commands.MHWFWI0,
+            Acoustic230Commands.CF,
+            // no such 230 parameter: Acoustic230Commands.Max_Pressure_Value_Hz,
+            // no such 230 parameter: Acoustic230Commands.Max_Pressure_Value_kHz,
+            // no such 230 parameter: Acoustic230Commands.Max_Pressure_Value_MHz,
+            Acoustic230Commands.RBL,
+            Acoustic230Commands.PMN,
+            Acoustic230Commands.RTFLG,
+            // no such 230 parameter: Acoustic230Commands.Transducer_Position_Count,
+            // no such 230 parameter: Acoustic230Commands.Vessel_Position_Count,
+            Acoustic230Commands.CWLFLG,
+            // no such 230 parameter: Acoustic230Commands.Max_Treatment_Time_sec,
+            // no such 230 parameter: Acoustic230Commands.Max_Treatment_Time_min,
+            // no such 230 parameter: Acoustic230Commands.Max_Treatment_Time_hr,
+            // no such 230 parameter: Acoustic230Commands.Treatment_Monitor_Flag_Bits,
+            // no such 230 parameter: Acoustic230Commands.Water_Removal_Rate,
+            // no such 230 parameter: Acoustic230Commands.Manual_Water_Removal_Rate,
+            // no such 230 parameter: Acoustic230Commands.Control_Water_Level_switch_debounce_in_msec,
+            // no such 230 parameter: Acoustic230Commands.Control_Water_Level_out_on_time_in_msec,
+            // no such 230 parameter: Acoustic230Commands.Max_Frequency_Hz,
+            // no such 230 parameter: Acoustic230Commands.Min_Frequency_Hz,
+            // no such 230 parameter: Acoustic230Commands.Max_Frequency_kHz,
+            // no such 230 parameter: Acoustic230Commands.Min_Frequency_kHz,
+            // no such 230 parameter: Acoustic230Commands.Max_Frequency_MHz,
+            // no such 230 parameter: Acoustic230Commands.Min_Frequency_MHz
         };
 
 
@@ -103,7 +103,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 CommonCommands.Add(new Command230Info(((int)cmd).ToString(), Enum.GetName(typeof(Acoustic230Commands), cmd), cmd.ToDescription()));
             }
 
-            foreach (var stat in _acoustic230Status.Where(stat => stat != Acoustic230Status.None && !stat.HideInTerminal()))
+            foreach (var stat in _acoustic230Status.Where(stat => stat != Acoustic230Status.StatusDefault && !stat.HideInTerminal()))
             {
                 StatusBits.Add(new Instrument230BitFlags(stat.ToString(), (UInt64)stat, false));
             }
@@ -387,7 +387,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             var status = (Acoustic230Status)boardStatus;
 
-            foreach(var stat in _acoustic230Status.Where(stat => stat != Acoustic230Status.None && !stat.HideInTerminal()))
+            foreach(var stat in _acoustic230Status.Where(stat => stat != Acoustic230Status.StatusDefault && !stat.HideInTerminal()))
             {
                 var stattype = (UInt64)stat;
                 var bitSet = StatusBits.Where(statBits => statBits.ID == stattype).SingleOrDefault();
@@ -418,7 +418,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private void GetFlags()
         {
             // Run Treatment Flags
-            var cmdGUID = Convert.ToString((int)Acoustic230Commands.Run_Treatment_Flag_Status);
+            var cmdGUID = Convert.ToString((int)Acoustic230Commands.RTFLG);
             var response = Convert.ToUInt32(_instrument.SendDirectMessage(cmdGUID, ""));
 
             var result = Conversions.ConvertToBinaryString(response, false, " | ", 32);
@@ -426,7 +426,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             RunTreatmentFlagsHex = $"0x{response:X8}";
 
             // Control Water Level Flags
-            cmdGUID = Convert.ToString((int)Acoustic230Commands.Control_Water_Level_flags);
+            cmdGUID = Convert.ToString((int)Acoustic230Commands.CWLFLG);
             var respWaterLevel = Convert.ToUInt32(_instrument.SendDirectMessage(cmdGUID, ""));
 
             result = Conversions.ConvertToBinaryString(respWaterLevel, false, " | ", 32);
@@ -490,7 +490,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                         {
                             var instrument230 = _container.Resolve<IInstrument230>();
                             var configFile = Path.Combine(Standards.Instance.FirmwareBackupDirectory, "config_" + _instrument.InstrumentModel + "_TERMINAL_BACKUP.txt");
-                            instrument230.SaveConfigParametersFromInstrument(configFile, parametersToBackup, false);
+                            instrument230.SaveConfigParametersFromInstrument(configFile, parametersToBackup);
                         }
                         catch (Exception)
                         {

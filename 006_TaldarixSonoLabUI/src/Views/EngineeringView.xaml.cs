@@ -13,7 +13,6 @@ using System.Windows.Controls;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.UI.ViewModels;
-using Icon = Taldarix.Common.Icon;
 using Taldarix.Common;
 using System.Windows.Threading;
 
