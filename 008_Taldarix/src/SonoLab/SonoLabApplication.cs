@@ -167,7 +167,9 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
             if (UIHelpers.ShowUI)
             {
                 Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
+                Application.Current.DispatcherUnhandledException += Application_DispatcherUnhandledException;
             }
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 
             CommandLineArgs.Args = args ?? new string[0];
             InstrumentConfiguration.ApplicationType = InitialApplicationType;
@@ -176,6 +178,23 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
             Task.Run(async () =>
             {
                 bool exit = false;
+                ParseCommandLineClusterParameter();
+                if (!SingleInstanceManager.TryStart(Standards.Instance.ApplicationVersion + InstrumentConfiguration.ClusterInstrumentName))
+                {
+                    HandleOtherInstanceRunning();
+                    return;
+                }
+                Standards.Instance.SetupSonoLab10Directories();
+                CancellationInitialization = new CancellationTokenSource();
+                CancellationInitialization.Token.Register(RestartInEmulationMode);  // the splash screen's Enter Emulation Mode
+                Preinitialize();
+                SetInstrumentConfiguration();
+                ParseCommandLineParameters();   // after the configuration's defaults, which it overrides
+                Invoke(Initialize);             // registers the classes and resolves the services the checks read
+                if (IsShuttingDown)
+                {
+                    return;
+                }
                 Invoke(() =>
                 {
                     if (ShutdownIfLaunchOnStartupIsSuppressed())
@@ -197,7 +216,20 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
                     return;
                 }
 
-                LoadStyles();
+                Invoke(LoadStyles);
+                try
+                {
+                    await Start();
+                }
+                catch (SonoLabSwitchToEmulationModeException)
+                {
+                    RestartInEmulationMode();
+                    return;
+                }
+                if (!IsShuttingDown)
+                {
+                    AfterStart();
+                }
             });
         }
 
@@ -934,10 +966,9 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
                 });
             });
 
-            var entryAssembly = Assembly.GetEntryAssembly();
             var startInfo = new ProcessStartInfo
             {
-                FileName = entryAssembly.Location,
+                FileName = Environment.ProcessPath,     // the program (the entry assembly is a .dll beside it)
                 Arguments = cmdlineArguments
             };
             Process.Start(startInfo);
