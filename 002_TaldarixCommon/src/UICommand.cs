@@ -243,4 +243,5 @@ public enum UICommand
     BackupAndRestore_RestoreSonoLab_Restore,
     BackupAndRestore_RestoreSonoLab_Close,
     Print,
+    ShutdownAttempt,
 }

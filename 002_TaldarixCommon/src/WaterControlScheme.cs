@@ -29,6 +29,8 @@ namespace Taldarix.Common
 		[Description("Digital")]
 		Digital,
 		[Description("No water control")]
-		NoWaterControl
+		NoWaterControl,
+		[Description("CFF230")]
+		CFF230
     }
 }

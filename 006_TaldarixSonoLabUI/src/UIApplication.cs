@@ -213,7 +213,7 @@ namespace Taldarix.SonoLab.UI
 
 					if (InstrumentConfiguration.Instrument.GetWaterControlScheme() == WaterControlScheme.CFF230)
 					{
-						_sonoLabSettingsRepository.StartupWaterBehavior = StartupWaterBehaviorOption.MinimumWater;
+						_sonoLabSettingsRepository.StartupWaterBehavior = StartupWaterBehaviorOption.ControlTemperature;
 					}
 					else
 					{
@@ -278,7 +278,7 @@ namespace Taldarix.SonoLab.UI
 				}
 				if (result == MessageBoxResult.Yes)
 				{
-					UILogger.LogCommand(UICommand.InstrumentHome);
+					UILogger.LogCommand(UICommand.Home);
 					bool breachHappened = false;
 					Action HomeAction = new Action(delegate
 					{
@@ -288,9 +288,9 @@ namespace Taldarix.SonoLab.UI
 							{
 								_instrumentStatus.LatchedLightCurtainCrossed = _instrumentStatus.LightCurtainCrossed;
 								_instrument.EstablishHome(false);
-								breachHappened = _instrument.LastMoveResult == MoveResult.Breach;
+								breachHappened = _instrument.LastMoveResult == MoveResult.LightCurtainBreachStoppedMove;
 							}
-							catch (SonoLabMotionException exc) when (exc.MotionControllerError == MotionErrorType.BreachDelayExceeded)
+							catch (SonoLabMotionException exc) when (exc.MotionControllerError == MotionErrorType.LightCurtainBreach)
 							{
 								breachHappened = true;
 							}
@@ -299,11 +299,11 @@ namespace Taldarix.SonoLab.UI
 
 						if (breachHappened)
 						{
-							StaticDialogBoxManager.ShowMessageNonModal("Motion Interrupted by Light Curtain Breach", "Unable to Home", MessageBoxImage.None, showAnywayIfMainWindowIsClosed: true);
+							StaticDialogBoxManager.ShowMessageNonModal("Motion Interrupted by Light Curtain Breach", "Unable to Home", MessageBoxImage.None);
 							_instrumentStatus.LatchedLightCurtainCrossed = _instrumentStatus.LightCurtainCrossed;
 						}
 					});
-					CurrentActivityManager.BeginActivityAsync(ActivityType.Home, ActivityOrigin.UserUI, HomeAction).Wait();
+					CurrentActivityManager.BeginActivityAsync(ActivityType.EstablishHome, ActivityOrigin.UserUI, HomeAction).Wait();
 				}
 			}
 		}
@@ -400,7 +400,7 @@ namespace Taldarix.SonoLab.UI
 				if (res == MessageBoxResult.Cancel)
 					return true;
 
-				UILogger.LogCommand(UICommand.MethodAbort);
+				UILogger.LogCommand(UICommand.AbortMethodUponExit);
 				if (_instrumentStatus.CurrentMethodState.IsExecuting())
 				{
 					ExceptionHandler.ExecuteAndIgnoreAllExceptions(() => { _methodRunner.AbortMethod(false); }, true);
@@ -436,7 +436,7 @@ namespace Taldarix.SonoLab.UI
 
 					if (drainVM.SelectedButton == 1)
 					{
-						UILogger.LogCommand(UICommand.DrainThenExit);
+						UILogger.LogCommand(UICommand.DrainUponExit);
 						cancel = DrainBath();
 					}
 					else if (drainVM.SelectedButton == 3)
@@ -711,7 +711,7 @@ namespace Taldarix.SonoLab.UI
 						"An issue with the motion system encoders has been detected." + Environment.NewLine +
 						"The encoders of the following axes are out of tolerance and have been disabled: " + _instrumentStatus.EncoderStates.GetAxesOutOfTolerance() + Environment.NewLine + Environment.NewLine +
 						"The instrument can be used, but please contact Taldarix Service to address the issue.",
-						"Motion System Warning", MessageBoxImage.Warning, showAnywayIfMainWindowIsClosed: true);
+						"Motion System Warning", MessageBoxImage.Warning);
 				}
 			}
 		}
