@@ -3,13 +3,17 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Prism.Events;
 using Taldarix.Common;
 using Taldarix.Common.Database;
 using Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
+using Taldarix.InstrumentManager;
+using Taldarix.MotionController;
 using Taldarix.SonoLab;
 using Taldarix.SonoLab.History;
 using Taldarix.SonoLab.MethodManager;
@@ -172,6 +176,55 @@ namespace Taldarix.Tests
             Assert.IsType<TreatmentNiblet>(runner.MethodFailureDetails.FailedNiblet);
             Assert.Equal("Acoustics inhibited", runner.MethodErrorMessage);
             Assert.Single(Directory.GetFiles(Standards.Instance.SonoLab10MethodFailureLogsDirectory, "Shear_Failure_Report_*"));
+        }
+
+        [Fact]
+        public async Task AMethodLoadedThroughTheCurrentMethodManagerRunsToItsEndOnTheEmulatedInstrument()
+        {
+            // the R230 configuration in emulation as InstrumentTests sets it, given back at the end
+            var configuration = typeof(InstrumentConfiguration).GetProperties(BindingFlags.Public | BindingFlags.Static)
+                .Where(p => p.CanRead && p.SetMethod != null && p.SetMethod.IsPublic).ToDictionary(p => p, p => p.GetValue(null));
+            InstrumentConfiguration.SetDefaultValues();
+            R230Configuration.SetInstrumentOverrides();
+            InstrumentConfiguration.User_EmulationMode = true;
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "SystemFailureErrorCodes.xml"), "SystemFailureErrorCodes.xml");
+            Directory.CreateDirectory(Standards.Instance.SonoLab10MethodsDirectory);
+            Directory.CreateDirectory(Standards.Instance.SonoLab10PlateDefinitionsDirectory);
+            // the composition root's choices for emulation and the program's R230 registrations (the constructor put fakes in)
+            _container.RegisterType<IMotionCommunicator, MotionCommunicatorEmulator>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IMotionController, MotionControllerEmulator>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<ICurrentMethodManager, CurrentMethodManager>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IAcoustic230Controller, InstrumentTests.Board>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<Instrument230>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IInstrument, Instrument230>();
+            _container.RegisterType<IInstrument230, Instrument230>();
+            var instrument = (Instrument230)_container.Resolve<IInstrument>();
+            try
+            {
+                ((HolderRepository)_container.Resolve<IHolderRepository>()).SaveHolder(new Plate { Name = "Plate96", HolderName = "Plate96", NumberOfRows = 8, NumberOfColumns = 12, ColumnPitch = 9, RowPitch = 9, InstrumentPlateFamily = InstrumentPlateFamily.R230, Source = PlateSource.Taldarix }, true, true);
+                var method = new Method { Name = "Shear", Instrument = InstrumentType.R230, HolderName = "Plate96", TempSetpoint = 20, MinRunningTemp = 17, MaxRunningTemp = 23 };
+                var positions = new List<HolderInfo> { new HolderInfo(HolderPosition.A1), new HolderInfo(HolderPosition.A2) };
+                method.MethodSteps.Add(new ProcessStep(new Step[] { new TreatmentStep { ID = Guid.NewGuid(), PIP = 75, DF = 20, CPB = 200, Duration = 1 } }, positions, 0, 0, 0, 20, 0));
+                _container.Resolve<IMethodRepository>().SaveMethod(method, true, true);
+                var manager = _container.Resolve<ICurrentMethodManager>();
+                // loaded before the instrument connects: once connected, a method change prepares the water through ExceptionHandler (WPF)
+                Assert.Equal(MethodValidationResult.NoError, CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.API, () => manager.SetCurrentMethodName("Shear", ActionSource.API)));
+                await instrument.Init();
+
+                _container.Resolve<IMethodRunner>().RunMethod();
+                Assert.True(_done.Wait(60000));
+
+                Assert.Equal(MethodState.Completed, _finalState);
+                Assert.Equal(2, _niblets.Count(n => n == "TreatmentNiblet"));
+                Assert.Equal(new[] { "MotionNiblet A1", "MotionNiblet A2" }, _niblets.Where(n => n.StartsWith("Motion")));
+                Assert.Equal(InstrumentTaskResult.Success, _container.Resolve<IInstrumentStatus>().TreatmentTaskResult);
+            }
+            finally
+            {
+                instrument.DisconnectFromInstrument();
+                foreach (var setting in configuration)
+                    setting.Key.SetValue(null, setting.Value);
+            }
         }
     }
 }
