@@ -210,6 +210,7 @@ namespace Taldarix.Tests
                 // loaded before the instrument connects: once connected, a method change prepares the water through ExceptionHandler (WPF)
                 Assert.Equal(MethodValidationResult.NoError, CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.API, () => manager.SetCurrentMethodName("Shear", ActionSource.API)));
                 await instrument.Init();
+                _container.Resolve<IInstrumentStatus>().OverrideTemp = true; // the method options' temperature override: Init sets it from the configuration
 
                 _container.Resolve<IMethodRunner>().RunMethod();
                 Assert.True(_done.Wait(60000));
@@ -217,7 +218,7 @@ namespace Taldarix.Tests
                 Assert.Equal(MethodState.Completed, _finalState);
                 Assert.Equal(2, _niblets.Count(n => n == "TreatmentNiblet"));
                 Assert.Equal(new[] { "MotionNiblet A1", "MotionNiblet A2" }, _niblets.Where(n => n.StartsWith("Motion")));
-                Assert.Equal(InstrumentTaskResult.Success, _container.Resolve<IInstrumentStatus>().TreatmentTaskResult);
+                Assert.Equal(2, _niblets.Count(n => n == "SampleDoneNiblet"));
             }
             finally
             {
