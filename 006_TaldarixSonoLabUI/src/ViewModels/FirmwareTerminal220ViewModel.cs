@@ -115,32 +115,32 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void InitCommandList ()
         {
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_INSTRUMENT_STATUS_BITS, "GA", "retrieve instrument status word"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_INTERNAL_ERROR_FLAGS, "GE", "retrieve internal board error flags"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_RF_ERROR_CODE, "GR", "retrieve RF board error code"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_RF_ERROR_STRING, "GS", "retrieve RF board error string"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_CABINET_HUMIDITY, "HH", "retrieve cabinet humidity"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_WATERWORKS_WATER_LEVEL, "HM", "retrieve current water level"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_WATERWORKS_PRESSURE, "HR", "retrieve current water pressure"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_VALVE1_STATE, "HS", "queries valve 1 state"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_CABINET_TEMP, "HT", "retrieve cabinet temperature"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_VALVE2_STATE, "HW", "queries valve 2 state"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_INSTRUMENT_STATUS_WORD, "IA", "retrieve instrument status flags"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_INSTRUMENT_ERROR_NUMBER, "IE", "retrieve instrument error number"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_DOOR_LOCK_STATE, "LD", "queries door lock status"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_VALVE2_COUNT, "NW", "queries valve 2 count"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_BATH_TEMP, "RB", "retrieve current bath temperature"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_AVERAGE_INCIDENT_POWER, "RW", "retrieves average incident power from the power board, in watts."));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_SET_CYCLES_PER_BURST, "SWC", "retrieve current cycles-per-burst setting"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_SET_DUTY_FACTOR, "SWD", "retrieve current duty factor setting"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_SET_INTENSITY, "SWI", "retrieve current treatment intensity"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_SET_PEAK_INCIDENT_POWER, "SWP", "retrieve current peak incident power setting"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_CHILLER_SETPOINT_TEMP, "TCG", "queries temperature setpoint from chiller"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_CHILLER_HIGH_TEMP_FAULT, "TCH", "retrieves current maximum temperature"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_CHILLER_REMOTE_CONTROL_STATE, "TCK", "queries chiller's remote-control state"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_CHILLER_LOW_TEMP_FAULT, "TCN", "retrieves current minimum temperature"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_CHILLER_STATUS_BYTE, "TCQ", "retrieves current chiller fault / on-off status"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GET_TEMP_CONTROL_SETPOINT, "TCS", "queries temperature setpoint from firmware"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetStatusCode, "GA", "retrieve instrument status word"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetInternalBoardError, "GE", "retrieve internal board error flags"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.RFBoard_ErrorInt, "GR", "retrieve RF board error code"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.RFBoard_ErrorString, "GS", "retrieve RF board error string"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetCabinetHumidity, "HH", "retrieve cabinet humidity"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetWaterLevel, "HM", "retrieve current water level"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetWaterPressure, "HR", "retrieve current water pressure"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetSupplyStatus, "HS", "queries valve 1 state"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetCabinetTemperature, "HT", "retrieve cabinet temperature"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetWasteStatus, "HW", "queries valve 2 state"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetControllerStatus, "IA", "retrieve instrument status flags"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetErrorCode, "IE", "retrieve instrument error number"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetDoorState, "LD", "queries door lock status"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetWasteCount, "NW", "queries valve 2 count"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetBathTemp, "RB", "retrieve current bath temperature"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetPower, "RW", "retrieves average incident power from the power board, in watts."));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetCPB, "SWC", "retrieve current cycles-per-burst setting"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetDutyFactor, "SWD", "retrieve current duty factor setting"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetIntensity, "SWI", "retrieve current treatment intensity"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetPIP, "SWP", "retrieve current peak incident power setting"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetChillerSetpoint, "TCG", "queries temperature setpoint from chiller"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetUpperTempLimit, "TCH", "retrieves current maximum temperature"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetChillerRemoteControlState, "TCK", "queries chiller's remote-control state"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetLowerTempLimit, "TCN", "retrieves current minimum temperature"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetChillerStatus, "TCQ", "retrieves current chiller fault / on-off status"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetTempSetpoint, "TCS", "queries temperature setpoint from firmware"));
         }
 
         private void HandleDtrEnabledChanged (bool acousticsOn)
@@ -251,43 +251,43 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         void UpdateInstrumentStatusUI (Instrument220StatusFlags flags)
         {
-            IsSupplyValveOn = flags.HasFlag (Instrument220StatusFlags.BITPOS_SUPPLY_VALVE);
-            IsWasteValveOn = flags.HasFlag (Instrument220StatusFlags.BITPOS_WASTE_VALVE);
-            IsBypassValveOn = flags.HasFlag (Instrument220StatusFlags.BITPOS_BYPASS_VALVE);
-            IsUVOn = flags.HasFlag (Instrument220StatusFlags.BITPOS_UV_ON);
-            IsSupplyReservoirEmpty = flags.HasFlag (Instrument220StatusFlags.BITPOS_SUPPLY_RESERVOIR_EMPTY);
-            IsWasteReservoirFull = flags.HasFlag (Instrument220StatusFlags.BITPOS_WASTE_RESERVOIR_FULL);
-            IsUVIntensityLow = flags.HasFlag (Instrument220StatusFlags.BITPOS_UV_INTENSITY_LOW);
-            IsWaterPressureTooHigh = flags.HasFlag (Instrument220StatusFlags.BITPOS_WATER_PRESSURE_TOO_HIGH);
-            IsWaterPressureTooLow = flags.HasFlag (Instrument220StatusFlags.BITPOS_WATER_PRESSURE_TOO_LOW);
-            IsHumidityHigh = flags.HasFlag (Instrument220StatusFlags.BITPOS_HUMIDITY_HIGH);
-            IsCabinetTempHigh = flags.HasFlag (Instrument220StatusFlags.BITPOS_CABINET_TEMP_HIGH);
-            IsCabinetTempLow = flags.HasFlag (Instrument220StatusFlags.BITPOS_CABINET_TEMP_LOW);
-            IsFlowRateLow = flags.HasFlag (Instrument220StatusFlags.BITPOS_FLOW_RATE_LOW);
-            IsBathLow = flags.HasFlag (Instrument220StatusFlags.BITPOS_BATH_LOW);
-            IsBathHigh = flags.HasFlag (Instrument220StatusFlags.BITPOS_BATH_HIGH);
-            IsWaterWorksShutDown = flags.HasFlag (Instrument220StatusFlags.BITPOS_WATER_WORKS_SHUT_DOWN);
-            IsWaterWorksDisabledByDTR = flags.HasFlag (Instrument220StatusFlags.BITPOS_WATER_WORKS_DISABLED_BY_DTR);
-            IsPumpStarved = flags.HasFlag (Instrument220StatusFlags.BITPOS_PUMP_STARVED);
-            HasWaterWorksOverflow = flags.HasFlag (Instrument220StatusFlags.BITPOS_WATER_WORKS_OVERFLOW);
-            HasDoorOrCoverOpenFault = flags.HasFlag (Instrument220StatusFlags.BITPOS_DOOR_OR_COVER_OPEN_FAULT);
-            HasWaterTank1Fault_Error = flags.HasFlag (Instrument220StatusFlags.BITPOS_WATER_TANK1_FAULT_ERROR);
-            HasWaterTank2Fault_Error = flags.HasFlag (Instrument220StatusFlags.BITPOS_WATER_TANK2_FAULT_ERROR);
-            IsDegasPumpOff = flags.HasFlag (Instrument220StatusFlags.BITPOS_DEGAS_PUMP_OFF);
-            IsWaterLevelLow = flags.HasFlag (Instrument220StatusFlags.BITPOS_WATER_LEVEL_LOW);
-            IsStopSwitchPressed = flags.HasFlag (Instrument220StatusFlags.BITPOS_EMERGENCY_STOP_SWITCH_PRESSED);
-            AreMotorsDisabled = flags.HasFlag (Instrument220StatusFlags.BITPOS_MOTORS_DISABLED);
-            HasPowerBoardError = flags.HasFlag (Instrument220StatusFlags.BITPOS_POWER_BOARD_ERROR);
-            IsWaterTempLow = flags.HasFlag (Instrument220StatusFlags.BITPOS_WATER_TEMP_LOW);
-            IsWaterTempHigh = flags.HasFlag (Instrument220StatusFlags.BITPOS_WATER_TEMP_HIGH);
-            IsWaterNotDegassed = flags.HasFlag (Instrument220StatusFlags.BITPOS_WATER_NOT_DEGASSED);
-            IsWaterLevelHigh = flags.HasFlag (Instrument220StatusFlags.BITPOS_WATER_LEVEL_HIGH);
-            IsPowerBoardDisabledByDTR = flags.HasFlag (Instrument220StatusFlags.BITPOS_POWER_BOARD_DISABLED_BY_DTR);
-            HasInterlockFault = flags.HasFlag (Instrument220StatusFlags.BITPOS_INTERLOCK_FAULT);
-            IsPowerBoardCommError = flags.HasFlag (Instrument220StatusFlags.BITPOS_POWER_BOARD_COMM_ERROR);
-            IsTempUnregulated = flags.HasFlag (Instrument220StatusFlags.BITPOS_TEMPERATURE_UNREGULATED);
-            HasTempControlFault = flags.HasFlag (Instrument220StatusFlags.BITPOS_TEMP_CONTROL_FAULT);
-            UsingTempDefaultSetpoint = flags.HasFlag (Instrument220StatusFlags.BITPOS_USING_TEMP_DEFAULT_SETPOINT);
+            IsSupplyValveOn = flags.HasFlag (Instrument220StatusFlags.SupplyValveOn);
+            IsWasteValveOn = flags.HasFlag (Instrument220StatusFlags.WasteValveOn);
+            IsBypassValveOn = flags.HasFlag (Instrument220StatusFlags.BypassValveOn);
+            IsUVOn = flags.HasFlag (Instrument220StatusFlags.UVOn);
+            IsSupplyReservoirEmpty = flags.HasFlag (Instrument220StatusFlags.SupplyReservoirEmpty);
+            IsWasteReservoirFull = flags.HasFlag (Instrument220StatusFlags.WasteReservoirFull);
+            IsUVIntensityLow = flags.HasFlag (Instrument220StatusFlags.UVIntensityLow);
+            IsWaterPressureTooHigh = flags.HasFlag (Instrument220StatusFlags.WaterPressureTooHigh);
+            IsWaterPressureTooLow = flags.HasFlag (Instrument220StatusFlags.WaterPressureTooLow);
+            IsHumidityHigh = flags.HasFlag (Instrument220StatusFlags.HumidityHigh);
+            IsCabinetTempHigh = flags.HasFlag (Instrument220StatusFlags.CabinetTempHigh);
+            IsCabinetTempLow = flags.HasFlag (Instrument220StatusFlags.CabinetTempLow);
+            IsFlowRateLow = flags.HasFlag (Instrument220StatusFlags.FlowRateLow);
+            IsBathLow = flags.HasFlag (Instrument220StatusFlags.BathLow);
+            IsBathHigh = flags.HasFlag (Instrument220StatusFlags.BathHigh);
+            IsWaterWorksShutDown = flags.HasFlag (Instrument220StatusFlags.WaterWorksShutDown);
+            IsWaterWorksDisabledByDTR = flags.HasFlag (Instrument220StatusFlags.WaterWorksDisabledByDTR);
+            IsPumpStarved = flags.HasFlag (Instrument220StatusFlags.PumpIsStarved);
+            HasWaterWorksOverflow = flags.HasFlag (Instrument220StatusFlags.WaterWorksOverflow);
+            HasDoorOrCoverOpenFault = flags.HasFlag (Instrument220StatusFlags.DoorOrCoverOpenFault);
+            HasWaterTank1Fault_Error = flags.HasFlag (Instrument220StatusFlags.waterTank1Fault_Error);
+            HasWaterTank2Fault_Error = flags.HasFlag (Instrument220StatusFlags.waterTank2Fault_Error);
+            IsDegasPumpOff = flags.HasFlag (Instrument220StatusFlags.degasPumpIsOff);
+            IsWaterLevelLow = flags.HasFlag (Instrument220StatusFlags.waterLevelLow);
+            IsStopSwitchPressed = flags.HasFlag (Instrument220StatusFlags.StopSwitchPressed);
+            AreMotorsDisabled = flags.HasFlag (Instrument220StatusFlags.MotorsDisabled);
+            HasPowerBoardError = flags.HasFlag (Instrument220StatusFlags.PowerBoardError);
+            IsWaterTempLow = flags.HasFlag (Instrument220StatusFlags.waterTempLow);
+            IsWaterTempHigh = flags.HasFlag (Instrument220StatusFlags.waterTempHigh);
+            IsWaterNotDegassed = flags.HasFlag (Instrument220StatusFlags.waterNotDegassed);
+            IsWaterLevelHigh = flags.HasFlag (Instrument220StatusFlags.waterLevelHigh);
+            IsPowerBoardDisabledByDTR = flags.HasFlag (Instrument220StatusFlags.PowerBoardDisabledByDTR);
+            HasInterlockFault = flags.HasFlag (Instrument220StatusFlags.interlockFault);
+            IsPowerBoardCommError = flags.HasFlag (Instrument220StatusFlags.PowerBoardCommError);
+            IsTempUnregulated = flags.HasFlag (Instrument220StatusFlags.tempUnregulated);
+            HasTempControlFault = flags.HasFlag (Instrument220StatusFlags.TempControlFault);
+            UsingTempDefaultSetpoint = flags.HasFlag (Instrument220StatusFlags.tempDefaultSetpoint);
         }
 
         public bool IsDTROn
