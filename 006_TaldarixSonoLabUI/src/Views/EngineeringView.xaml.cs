@@ -55,7 +55,7 @@ namespace Taldarix.SonoLab.UI.Views
                 var tab = (EngineeringTabs) selectedIndex;
 
                 var tabName = Enum.GetName(typeof(EngineeringTabs), tab);
-                UILogger.LogValue(UICommand.ControlMenu_EngineeringTabSelected, tabName);
+                UILogger.LogValue(UICommand.Engineering_SelectTab, tabName);
 
                 switch (tab)
                 {
