@@ -115,7 +115,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void InitCommandList ()
         {
-            _commandInfo.Add (new CommandInfo (ControlCommands.GetStatusCode, "GA", "retrieve instrument status word"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetControllerStatus, "GA", "retrieve instrument status word"));
             _commandInfo.Add (new CommandInfo (ControlCommands.GetInternalBoardError, "GE", "retrieve internal board error flags"));
             _commandInfo.Add (new CommandInfo (ControlCommands.RFBoard_ErrorInt, "GR", "retrieve RF board error code"));
             _commandInfo.Add (new CommandInfo (ControlCommands.RFBoard_ErrorString, "GS", "retrieve RF board error string"));
@@ -125,7 +125,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             _commandInfo.Add (new CommandInfo (ControlCommands.GetSupplyStatus, "HS", "queries valve 1 state"));
             _commandInfo.Add (new CommandInfo (ControlCommands.GetCabinetTemperature, "HT", "retrieve cabinet temperature"));
             _commandInfo.Add (new CommandInfo (ControlCommands.GetWasteStatus, "HW", "queries valve 2 state"));
-            _commandInfo.Add (new CommandInfo (ControlCommands.GetControllerStatus, "IA", "retrieve instrument status flags"));
+            _commandInfo.Add (new CommandInfo (ControlCommands.GetStatusCode, "IA", "retrieve instrument status flags"));
             _commandInfo.Add (new CommandInfo (ControlCommands.GetErrorCode, "IE", "retrieve instrument error number"));
             _commandInfo.Add (new CommandInfo (ControlCommands.GetDoorState, "LD", "queries door lock status"));
             _commandInfo.Add (new CommandInfo (ControlCommands.GetWasteCount, "NW", "queries valve 2 count"));

@@ -92,32 +92,32 @@ namespace Taldarix.SonoLab.UI.ViewModels
 		#endregion
 		private void InitCommandList()
         {
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetStatusWord, "GA", "retrieve instrument status word"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetBoardError, "GE", "retrieve internal board error flags"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetControllerStatus, "GA", "retrieve instrument status word"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetInternalBoardError, "GE", "retrieve internal board error flags"));
             _commandInfo.Add(new CommandInfo(ControlCommands.GetErrorCode, "GR", "retrieve RF board error code"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetInternalErrorString, "GS", "retrieve RF board error string"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetCabinetHumidityReading, "HH", "retrieve cabinet humidity"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetWaterLevelReading, "HM", "retrieve current water level"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetWaterPressureReading, "HR", "retrieve current water pressure"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.VerifyValve1State, "HS", "queries valve 1 state"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetCabinetTempReading, "HT", "retrieve cabinet temperature"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.VerifyValve2State, "HW", "queries valve 2 state"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.RFBoard_ErrorString, "GS", "retrieve RF board error string"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetCabinetHumidity, "HH", "retrieve cabinet humidity"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetWaterLevel, "HM", "retrieve current water level"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetWaterPressure, "HR", "retrieve current water pressure"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetSupplyStatus, "HS", "queries valve 1 state"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetCabinetTemperature, "HT", "retrieve cabinet temperature"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetWasteStatus, "HW", "queries valve 2 state"));
             _commandInfo.Add(new CommandInfo(ControlCommands.GetStatusCode, "IA", "retrieve instrument status flags"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetInstrumentError, "IE", "retrieve instrument error number"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetDoorLockState, "LD", "queries door lock status"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetValve2Counts, "NW", "queries valve 2 count"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetCurrentBathTemperature, "RB", "retrieve current bath temperature"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetCurrentWatts, "RW", "retrieves average incident power from the power board, in watts."));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetCyclesPerBurstSetting, "SWC", "retrieve current cycles-per-burst setting"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetDutyFactorSetting, "SWD", "retrieve current duty factor setting"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetTreatmentIntensity, "SWI", "retrieve current treatment intensity"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetPeakIncidentPowerSetting, "SWP", "retrieve current peak incident power setting"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetTempSetPointFromChiller, "TCG", "queries temperature setpoint from chiller"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetChillerMaxTemp, "TCH", "retrieves current maximum temperature"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetChillerRemotePowerState, "TCK", "queries chiller's remote-control state"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetChillerMinTemp, "TCN", "retrieves current minimum temperature"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetErrorCode, "IE", "retrieve instrument error number"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetDoorState, "LD", "queries door lock status"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetWasteCount, "NW", "queries valve 2 count"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetBathTemp, "RB", "retrieve current bath temperature"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetPower, "RW", "retrieves average incident power from the power board, in watts."));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetCPB, "SWC", "retrieve current cycles-per-burst setting"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetDutyFactor, "SWD", "retrieve current duty factor setting"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetIntensity, "SWI", "retrieve current treatment intensity"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetPIP, "SWP", "retrieve current peak incident power setting"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetChillerSetpoint, "TCG", "queries temperature setpoint from chiller"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetUpperTempLimit, "TCH", "retrieves current maximum temperature"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetChillerRemoteControlState, "TCK", "queries chiller's remote-control state"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetLowerTempLimit, "TCN", "retrieves current minimum temperature"));
             _commandInfo.Add(new CommandInfo(ControlCommands.GetChillerStatus, "TCQ", "retrieves current chiller fault / on-off status"));
-            _commandInfo.Add(new CommandInfo(ControlCommands.GetTempSetPointFromFirmware, "TCS", "queries temperature setpoint from firmware"));
+            _commandInfo.Add(new CommandInfo(ControlCommands.GetTempSetpoint, "TCS", "queries temperature setpoint from firmware"));
         }
 
         private void HandleDtrEnabledChanged(bool acousticsOn)
@@ -217,43 +217,43 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void UpdateInstrumentStatusUI(Instrument220StatusFlags flags)
         {
-            IsSupplyValveOn = flags.HasFlag(Instrument220StatusFlags.SUPPLY_VALVE1_ON);
-            IsWasteValveOn = flags.HasFlag(Instrument220StatusFlags.WASTE_VALVE1_ON);
-            IsBypassValveOn = flags.HasFlag(Instrument220StatusFlags.BYPASS_VALVE2_ON);
-            IsUVOn = flags.HasFlag(Instrument220StatusFlags.UV_REPORTED_ON);
-            IsSupplyReservoirEmpty = flags.HasFlag(Instrument220StatusFlags.SUPPLY_RESERVOIR_EMPTY);
-            IsWasteReservoirFull = flags.HasFlag(Instrument220StatusFlags.WASTE_RESERVOIR_FULL);
-            IsUVIntensityLow = flags.HasFlag(Instrument220StatusFlags.UV_INTENSITY_LOW);
-            IsWaterPressureTooHigh = flags.HasFlag(Instrument220StatusFlags.WATER_PRES_TOO_HIGH);
-            IsWaterPressureTooLow = flags.HasFlag(Instrument220StatusFlags.WATER_PRES_TOO_LOW);
-            IsHumidityHigh = flags.HasFlag(Instrument220StatusFlags.HUMIDITY_HIGH);
-            IsCabinetTempHigh = flags.HasFlag(Instrument220StatusFlags.CABINET_TEMP_HIGH);
-            IsCabinetTempLow = flags.HasFlag(Instrument220StatusFlags.CABINET_TEMP_LOW);
-            IsFlowRateLow = flags.HasFlag(Instrument220StatusFlags.FLOWRATE_LOW);
-            IsBathLow = flags.HasFlag(Instrument220StatusFlags.BATH_LOW);
-            IsBathHigh = flags.HasFlag(Instrument220StatusFlags.BATH_HIGH);
-            IsWaterWorksShutDown = flags.HasFlag(Instrument220StatusFlags.WATER_WORKS_SHUT_DOWN);
-            IsWaterWorksDisabledByDTR = flags.HasFlag(Instrument220StatusFlags.WATER_WORKS_DISABLED);
-            IsPumpStarved = flags.HasFlag(Instrument220StatusFlags.PUMP_STARVED);
-            HasWaterWorksOverflow = flags.HasFlag(Instrument220StatusFlags.WATER_WORKS_OVERFLOW);
-            HasDoorOrCoverOpenFault = flags.HasFlag(Instrument220StatusFlags.COVER_OPEN_ERROR);
-            HasWaterTank1Fault_Error = flags.HasFlag(Instrument220StatusFlags.WATER_TANK1_FAULT);
-            HasWaterTank2Fault_Error = flags.HasFlag(Instrument220StatusFlags.WATER_TANK2_FAULT);
-            IsDegasPumpOff = flags.HasFlag(Instrument220StatusFlags.DEGAS_PUMP_OFF);
-            IsWaterLevelLow = flags.HasFlag(Instrument220StatusFlags.WATER_LEVEL_LOW);
-            IsStopSwitchPressed = flags.HasFlag(Instrument220StatusFlags.STOP_SWITCH);
-            AreMotorsDisabled = flags.HasFlag(Instrument220StatusFlags.MOTORS_DISABLED);
-            HasPowerBoardError = flags.HasFlag(Instrument220StatusFlags.POWER_BOARD_ERROR);
-            IsWaterTempLow = flags.HasFlag(Instrument220StatusFlags.WATER_TEMP_LOW);
-            IsWaterTempHigh = flags.HasFlag(Instrument220StatusFlags.WATER_TEMP_HIGH);
-            IsWaterNotDegassed = flags.HasFlag(Instrument220StatusFlags.WATER_NOT_DEGASSED);
-            IsWaterLevelHigh = flags.HasFlag(Instrument220StatusFlags.WATER_LEVEL_HIGH);
-            IsPowerBoardDisabledByDTR = flags.HasFlag(Instrument220StatusFlags.POWER_BOARD_DISABLED);
-            HasInterlockFault = flags.HasFlag(Instrument220StatusFlags.INTERLOCK_FAULT);
-            IsPowerBoardCommError = flags.HasFlag(Instrument220StatusFlags.POWER_BOARD_COMM_ERROR);
-            IsTempUnregulated = flags.HasFlag(Instrument220StatusFlags.TEMP_UNREGULATED);
-            HasTempControlFault = flags.HasFlag(Instrument220StatusFlags.TEMP_CONTROL_FAULT);
-            UsingTempDefaultSetpoint = flags.HasFlag(Instrument220StatusFlags.TEMP_SETPOINT_ERROR);
+            IsSupplyValveOn = flags.HasFlag(Instrument220StatusFlags.SupplyValveOn);
+            IsWasteValveOn = flags.HasFlag(Instrument220StatusFlags.WasteValveOn);
+            IsBypassValveOn = flags.HasFlag(Instrument220StatusFlags.BypassValveOn);
+            IsUVOn = flags.HasFlag(Instrument220StatusFlags.UVOn);
+            IsSupplyReservoirEmpty = flags.HasFlag(Instrument220StatusFlags.SupplyReservoirEmpty);
+            IsWasteReservoirFull = flags.HasFlag(Instrument220StatusFlags.WasteReservoirFull);
+            IsUVIntensityLow = flags.HasFlag(Instrument220StatusFlags.UVIntensityLow);
+            IsWaterPressureTooHigh = flags.HasFlag(Instrument220StatusFlags.WaterPressureTooHigh);
+            IsWaterPressureTooLow = flags.HasFlag(Instrument220StatusFlags.WaterPressureTooLow);
+            IsHumidityHigh = flags.HasFlag(Instrument220StatusFlags.HumidityHigh);
+            IsCabinetTempHigh = flags.HasFlag(Instrument220StatusFlags.CabinetTempHigh);
+            IsCabinetTempLow = flags.HasFlag(Instrument220StatusFlags.CabinetTempLow);
+            IsFlowRateLow = flags.HasFlag(Instrument220StatusFlags.FlowRateLow);
+            IsBathLow = flags.HasFlag(Instrument220StatusFlags.BathLow);
+            IsBathHigh = flags.HasFlag(Instrument220StatusFlags.BathHigh);
+            IsWaterWorksShutDown = flags.HasFlag(Instrument220StatusFlags.WaterWorksShutDown);
+            IsWaterWorksDisabledByDTR = flags.HasFlag(Instrument220StatusFlags.WaterWorksDisabledByDTR);
+            IsPumpStarved = flags.HasFlag(Instrument220StatusFlags.PumpIsStarved);
+            HasWaterWorksOverflow = flags.HasFlag(Instrument220StatusFlags.WaterWorksOverflow);
+            HasDoorOrCoverOpenFault = flags.HasFlag(Instrument220StatusFlags.DoorOrCoverOpenFault);
+            HasWaterTank1Fault_Error = flags.HasFlag(Instrument220StatusFlags.waterTank1Fault_Error);
+            HasWaterTank2Fault_Error = flags.HasFlag(Instrument220StatusFlags.waterTank2Fault_Error);
+            IsDegasPumpOff = flags.HasFlag(Instrument220StatusFlags.degasPumpIsOff);
+            IsWaterLevelLow = flags.HasFlag(Instrument220StatusFlags.waterLevelLow);
+            IsStopSwitchPressed = flags.HasFlag(Instrument220StatusFlags.StopSwitchPressed);
+            AreMotorsDisabled = flags.HasFlag(Instrument220StatusFlags.MotorsDisabled);
+            HasPowerBoardError = flags.HasFlag(Instrument220StatusFlags.PowerBoardError);
+            IsWaterTempLow = flags.HasFlag(Instrument220StatusFlags.waterTempLow);
+            IsWaterTempHigh = flags.HasFlag(Instrument220StatusFlags.waterTempHigh);
+            IsWaterNotDegassed = flags.HasFlag(Instrument220StatusFlags.waterNotDegassed);
+            IsWaterLevelHigh = flags.HasFlag(Instrument220StatusFlags.waterLevelHigh);
+            IsPowerBoardDisabledByDTR = flags.HasFlag(Instrument220StatusFlags.PowerBoardDisabledByDTR);
+            HasInterlockFault = flags.HasFlag(Instrument220StatusFlags.interlockFault);
+            IsPowerBoardCommError = flags.HasFlag(Instrument220StatusFlags.PowerBoardCommError);
+            IsTempUnregulated = flags.HasFlag(Instrument220StatusFlags.tempUnregulated);
+            HasTempControlFault = flags.HasFlag(Instrument220StatusFlags.TempControlFault);
+            UsingTempDefaultSetpoint = flags.HasFlag(Instrument220StatusFlags.tempDefaultSetpoint);
         }
 
         #region Bit interpretation properties
