@@ -7,6 +7,7 @@ using Taldarix.Common.UI;
 using Taldarix.SonoLab.UI.ViewModels;
 using Taldarix.Common;
 using Taldarix.SonoLab.UI.History;
+using Taldarix.Scripting.UI;
 
 namespace Taldarix.SonoLab.UI
 {
@@ -57,6 +58,7 @@ namespace Taldarix.SonoLab.UI
             _container.RegisterType<HistoryListViewModel, HistoryListViewModel>(new ContainerControlledLifetimeManager()); 
             _container.RegisterType<HistoryDetailViewModel, HistoryDetailViewModel>(new ContainerControlledLifetimeManager());
             _container.RegisterType<PlateViewModel, PlateViewModel>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<ScriptEditorViewModel, ScriptEditorViewModel>(new ContainerControlledLifetimeManager());
 
         }
     }

@@ -124,17 +124,13 @@ namespace Taldarix.Tests
             Assert.False(reloaded.Schedule.Settings[(int)DayOfWeek.Tuesday].ReadyEnabled);
         }
 
-        [Fact]
-        public void PeriodicTaskRunnerTurnsADueScheduleReadyIntoInstrumentCalls()
+        // The periodic task runner's surroundings: a recording instrument, an instrument with no error and every method valid
+        private Fake<IInstrument> UseRecordingInstrumentForThePeriodicTaskRunner()
         {
             InstrumentConfiguration.PeriodicTaskRunner_IsEnabled = true;
             InstrumentConfiguration.PeriodicTaskRunner_Period = 100;
             InstrumentConfiguration.Taldarix_ManField_Standalone = false;
             InstrumentConfiguration.Schedule_IsSupported = true;
-            InstrumentConfiguration.Schedule_HomeUponReady = false;
-            InstrumentConfiguration.Schedule_WaterLevelWaitTime = TimeSpan.FromMinutes(2);
-            InstrumentConfiguration.Schedule_TemperatureWaitTime = TimeSpan.Zero;
-            InstrumentConfiguration.Schedule_DegasWaitTime = TimeSpan.FromSeconds(1);
 
             var instrument = Fake<IInstrument>.Create();
             Use(instrument);
@@ -145,6 +141,17 @@ namespace Taldarix.Tests
             status.ConnectedToChiller = true;
             status.MotionConnected = MotionConnectionState.Connected;
             status.IsHomeEstablished = true;
+            return (Fake<IInstrument>)(object)instrument;
+        }
+
+        [Fact]
+        public void PeriodicTaskRunnerTurnsADueScheduleReadyIntoInstrumentCalls()
+        {
+            InstrumentConfiguration.Schedule_HomeUponReady = false;
+            InstrumentConfiguration.Schedule_WaterLevelWaitTime = TimeSpan.FromMinutes(2);
+            InstrumentConfiguration.Schedule_TemperatureWaitTime = TimeSpan.Zero;
+            InstrumentConfiguration.Schedule_DegasWaitTime = TimeSpan.FromSeconds(1);
+            var calls = UseRecordingInstrumentForThePeriodicTaskRunner().Calls;
 
             var schedule = _container.Resolve<IScheduleRepository>();
             var today = schedule.Schedule.GetCurrentScheduleSetting();
@@ -156,13 +163,32 @@ namespace Taldarix.Tests
 
             var runner = _container.Resolve<IPeriodicTaskRunner>();
             runner.Run(true);
-            var calls = ((Fake<IInstrument>)(object)instrument).Calls;
             WaitFor(() => calls.Contains("set_TemperatureControlOn(True)"));
             runner.Run(false);
 
             Assert.Equal(new[] { "SetMinimumWaterLevel", "WaitForWaterAdjustmentToComplete", "PrepareWaterControl(True)", "set_TemperatureControlOn(True)" },
                 calls.Select(c => c.StartsWith("PrepareWaterControl") || c.StartsWith("set_") ? c : c.Split('(')[0]).ToArray());
             Assert.Equal(DateTime.Today, schedule.LastScheduleReadyDateTime.Date);
+        }
+
+        [Fact]
+        public void PeriodicFillKeepsTemperatureControlOn()
+        {
+            InstrumentConfiguration.Water_AutoFillIsSupported = true;
+            InstrumentConfiguration.Instrument_FixedTransducer = false; // no method loaded: the fill itself has nothing to do
+            var instrument = UseRecordingInstrumentForThePeriodicTaskRunner();
+            instrument.Returns["get_IsFillRequired"] = _ => true;
+            _container.Resolve<IInstrumentStatus>().Position = new Coordinate(0, 0, 0);
+            var schedule = _container.Resolve<IScheduleRepository>();
+            schedule.PeriodicFillInterval = TimeSpan.Zero;
+            schedule.PeriodicFillIsEnabled = true;
+
+            var runner = _container.Resolve<IPeriodicTaskRunner>();
+            runner.Run(true);
+            WaitFor(() => instrument.Calls.Any(c => c.StartsWith("PrepareWaterControl")));
+            runner.Run(false);
+
+            Assert.Equal("PrepareWaterControl(True)", instrument.Calls.First(c => c.StartsWith("PrepareWaterControl")));
         }
 
         [Fact]

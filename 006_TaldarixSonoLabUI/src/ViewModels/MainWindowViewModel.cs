@@ -2,8 +2,9 @@
  * Backs the main window: its seven tabs (see SonoLabTabs), each with its view model, the title bar
  * (title, the logged-in user, log in and out, minimize, maximize and close) and the shutdown that
  * the window asks for. Which tabs show follows the current user's permissions and the tabs' own
- * validity (UIEvents.SonoLabTabValidChanged); a tab that disappears while selected hands the
- * selection back to the Method tab. Closing asks the application (UIApplication.CancelShutdown)
+ * validity (UIEvents.SonoLabTabValidChanged), but for the Schedule tab, which stays reachable while
+ * its settings are invalid so they can be mended there; a tab that disappears while selected hands
+ * the selection back to the Method tab. Closing asks the application (UIApplication.CancelShutdown)
  * whether to stay open, which runs the exit prompts.
  */
 using System;
@@ -80,7 +81,7 @@ namespace Taldarix.SonoLab.UI
 
         public string CurrentUserName => _currentUserManager.IsLoggedIn ? _currentUserManager.CurrentUsername : string.Empty;
 
-        public bool IsScheduleTabVisible => IsTabValid(SonoLabTabs.Schedule) && _permissionsManager.CanAccessMethod();
+        public bool IsScheduleTabVisible => _permissionsManager.CanAccessMethod();
         public bool IsAdminTabVisible => IsTabValid(SonoLabTabs.Admin) && _permissionsManager.CanAccessAdmin();
         public bool IsManFieldTabVisible => IsTabValid(SonoLabTabs.ManField) && _permissionsManager.CanAccessManField();
         public bool IsEngineeringTabVisible => IsTabValid(SonoLabTabs.Engineering) && _permissionsManager.CanAccessEngineering();

@@ -466,7 +466,7 @@ namespace Taldarix.SonoLab.Scheduler
                 BeginActivity(ActivityType.PeriodicFill, () =>
                 {
                     _logger.Info("Periodic Fill: PrepareWaterControl");
-                    _instrument.PrepareWaterControl(controlTemperature: false);
+                    _instrument.PrepareWaterControl(controlTemperature: true);
                 });
 
                 if (ExitIfInterrupted(actionName))
