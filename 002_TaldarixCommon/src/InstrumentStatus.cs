@@ -113,6 +113,8 @@ namespace Taldarix.Common
         public bool DegasPumpOn { get => _degasPumpOn; set => Set<StatusWaterDegasPumpChanged, bool>(ref _degasPumpOn, value); }
         private bool _circulationPumpOn;
         public bool CirculationPumpOn { get => _circulationPumpOn; set => Set<StatusWaterCirculationPumpChanged, bool>(ref _circulationPumpOn, value); }
+        private bool _waterFlowControlOn;
+        public bool WaterFlowControlOn { get => _waterFlowControlOn; set => Set<StatusWaterFlowControlOnChanged, bool>(ref _waterFlowControlOn, value); }
         private bool _chillerTempControlOn;
         public bool ChillerTempControlOn { get => _chillerTempControlOn; set => Set<StatusWaterTempControlOnChanged, bool>(ref _chillerTempControlOn, value); }
         private bool _wasteValveOpen;

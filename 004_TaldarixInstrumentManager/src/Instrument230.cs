@@ -1209,6 +1209,7 @@ namespace Taldarix.InstrumentManager
 
         public void SetInitialWaterFlowState(bool turnOffWaterOnStartup = true)
         {
+            _instrumentStatus.WaterFlowControlOn = true;
             if (turnOffWaterOnStartup)
             {
                 _logger.Info("Shutting off water to make sure to cancel any water adjust task that are running on the instrument");

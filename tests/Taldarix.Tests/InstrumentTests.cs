@@ -189,5 +189,24 @@ namespace Taldarix.Tests
             var failure = Assert.Throws<SonoLabAcousticException>(() => _instrument.DoTreatment(75f, 200, 10f, 3f));
             Assert.Contains("Door or Cover is Open", failure.Message);
         }
+
+        [Fact]
+        public async Task WaterFlowControlTurnsOnWhenTheR230sWaterControlStarts()
+        {
+            RegisterR230();
+            _container.Resolve<IDegasTimeManager>(); // listening, as in the program
+            var status = _container.Resolve<IInstrumentStatus>();
+            _instrument = (Instrument230)_container.Resolve<IInstrument>();
+            await _instrument.Init();
+            Assert.True(status.WaterFlowControlOn);
+            Assert.True(status.DegasPumpOn);
+
+            // with water flow control on, the DegasTimeManager runs the degas pump only while water is being added
+            _instrument.FillBath(25);
+            WaitFor(() => !_container.Resolve<IWaterFlowManager>().IsBusy);
+            _instrument.WaitForWaterAdjustmentToComplete();
+            Assert.Equal(WaterFlowState.Circulating, status.WaterFlowStatus);
+            Assert.False(status.DegasPumpOn);
+        }
     }
 }

@@ -48,6 +48,7 @@ namespace Taldarix.Common.Interfaces
 
         bool DegasPumpOn { get; set; }
         bool CirculationPumpOn { get; set; }
+        bool WaterFlowControlOn { get; set; }
         bool ChillerTempControlOn { get; set; }
         bool WasteValveOpen { get; set; }
         bool SupplyValveOpen { get; set; }

@@ -6,6 +6,7 @@
 using System.Collections.Generic;
 using Prism.Commands;
 using Taldarix.Common;
+using Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 
@@ -25,6 +26,8 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
             StepSizeSelectorVM = new StepSizeSelectorViewModel(new List<float> { 0.01f, 0.1f, 0.5f, 1f, 5f, 10f }, defaultIndex: 3);
             JogCommand = new DelegateCommand<string>(Jog, _ => CanJog());
+            _eventAggregator.GetEvent<StatusHomedChanged>().Subscribe(_ => UIHelpers.InvokeAsync(UpdateCanJog));
+            _eventAggregator.GetEvent<StatusMotionConnectedChanged>().Subscribe(_ => UIHelpers.InvokeAsync(UpdateCanJog));
         }
 
         public StepSizeSelectorViewModel StepSizeSelectorVM { get; private set; }

@@ -235,6 +235,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             RaisePropertyChanged(nameof(MethodState));
             RaisePropertyChanged(nameof(SelectedMethodName));
             RaisePropertyChanged(nameof(CanRunMethods));
+            RaisePropertyChanged(nameof(PositionRestrictions));
             RunCommand.RaiseCanExecuteChanged();
             PauseCommand.RaiseCanExecuteChanged();
             ResumeCommand.RaiseCanExecuteChanged();
