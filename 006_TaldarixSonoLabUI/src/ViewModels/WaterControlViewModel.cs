@@ -67,6 +67,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             _eventAggregator.GetEvent<UserCurrentUserChanged>().Subscribe(HandleWithUpdateUI);
             _eventAggregator.GetEvent<LoginRequiredChanged>().Subscribe(HandleWithUpdateUI);
             _eventAggregator.GetEvent<MethodCurrentMethodChanged>().Subscribe(HandleCurrentMethodChanged);
+            _waterFlowControlEnabled = _instrumentStatus.WaterFlowControlOn;
             _eventAggregator.GetEvent<StatusWaterFlowControlOnChanged>().Subscribe(HandleWaterFlowControlChange);
             _eventAggregator.GetEvent<StatusAcousticsOnChanged>().Subscribe(HandleAcousticsOnChanged);
             _eventAggregator.GetEvent<ActivityStateChanged>().Subscribe(HandleWithUpdateUI);
