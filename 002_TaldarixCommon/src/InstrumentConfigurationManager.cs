@@ -63,6 +63,7 @@ namespace Taldarix.Common
             switch(instrumentType)
             {
                 case InstrumentType.INVALID :
+                case InstrumentType.None :
                     break;
                 case InstrumentType.R230 :
                     R230Configuration.SetInstrumentOverrides();

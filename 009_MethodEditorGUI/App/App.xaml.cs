@@ -1,6 +1,6 @@
 /*
  * The Method/Plate Editor program: sets up the core's classes as SonoLab does (container, instrument
- * configuration of the last instrument type run, parameter tags), shows the method editor and the
+ * configuration of the last instrument type run, else the R230's, parameter tags), shows the method editor and the
  * plate editor, and publishes the configured instrument type, which the editors wait for.
  */
 using System;
@@ -40,6 +40,8 @@ namespace MethodAndPlateEditor
                 new ContainerRegistrationManager(container).DoCompositionRoot();
 
                 var instrumentType = container.Resolve<ILastInstrumentTypeRunRepository>().GetLastInstrumentTypeRun();
+                if (instrumentType == InstrumentType.None)
+                    instrumentType = InstrumentType.R230; // none recorded: the type this SonoLab runs as (R230Application.InitialInstrumentType)
                 InstrumentConfigurationManager.SetConfiguration(instrumentType);
                 TagLookup.Singleton.LoadParametersFile();
 

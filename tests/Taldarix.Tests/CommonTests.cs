@@ -14,6 +14,7 @@ using Taldarix.Common.Configuration;
 using Taldarix.Common.Database;
 using Taldarix.Common.FileSystem;
 using Taldarix.Common.Interfaces;
+using Unity;
 using Xunit;
 using File = System.IO.File;
 
@@ -250,6 +251,23 @@ namespace Taldarix.Tests
             Assert.Equal(new[] { "Plate.plt", "Prime.mthd" }, Directory.GetFiles(restored).Select(Path.GetFileName).OrderBy(name => name));
             Assert.All(new Folder(source, false, "Methods").GetChildFiles(), file =>
                 Assert.True(file.HasSameContent(new Taldarix.Common.FileSystem.File(Path.Combine(restored, file.Filename)))));
+        }
+
+        [Fact]
+        public void NoLastInstrumentTypeRecordedConfiguresWithoutOverrides()
+        {
+            // Backup and Restore's start (007 App.OnStartup) on a database where SonoLab never recorded a type
+            SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
+            var container = new UnityContainer();
+            container.RegisterType<IKeyValueRepository, KeyValueRepository>();
+            container.RegisterType<ILastInstrumentTypeRunRepository, LastInstrumentTypeRunRepository>();
+            var instrumentType = container.Resolve<ILastInstrumentTypeRunRepository>().GetLastInstrumentTypeRun();
+
+            // SetConfiguration's own step for the type; its next step reads the config files, whose reader loads WPF
+            var setInstrumentOverrides = typeof(InstrumentConfigurationManager).GetMethod("SetInstrumentOverrides", BindingFlags.NonPublic | BindingFlags.Static);
+            setInstrumentOverrides.Invoke(null, new object[] { instrumentType });
+
+            Assert.Equal(InstrumentType.None, InstrumentConfiguration.Instrument);
         }
     }
 }
