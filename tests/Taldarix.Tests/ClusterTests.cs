@@ -120,5 +120,14 @@ namespace Taldarix.Tests
             Assert.All(Folders("Lab 3"), folder => Assert.False(Directory.Exists(folder), folder));
             Assert.Single(Directory.GetDirectories(standards.SonoLab10LogsDirectory, "Lab 3_REMOVED_*"));
         }
+
+        [Fact]
+        public void AnInstrumentAddedWithAddInstrumentsDefaultTypeCanBeLaunched()
+        {
+            var addInstrument = new Taldarix.SonoLab.UI.ViewModels.AddInstrumentViewModel(_container.Resolve<IClusterManagement>(), _container.Resolve<IClusterRepository>());
+
+            Assert.Equal(addInstrument.InstrumentTypes.First(), addInstrument.SelectedInstrumentType);
+            Assert.True(addInstrument.SelectedInstrumentType.CanBeClustered()); // StartNewInstance's check before it launches SonoLab
+        }
     }
 }

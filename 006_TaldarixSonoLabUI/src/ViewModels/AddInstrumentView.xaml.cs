@@ -33,8 +33,8 @@ namespace Taldarix.SonoLab.UI.ViewModels
         /// The only two types offered; the constructor selects the first one as the default.
         /// </summary>
         private List<InstrumentType> _instrumentTypes = new List<InstrumentType>() {
-            Common.Interfaces.InstrumentType.ML230, 
-            Common.Interfaces.InstrumentType.E220P
+            Common.Interfaces.InstrumentType.R230, 
+            Common.Interfaces.InstrumentType.LE220P
         };
         private InstrumentType _selectedInstrumentType;
         private string _statusMessage;
@@ -109,7 +109,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             // mid-operation.
             CloseCommand = new DelegateCommand(CloseDialog, () => { return !IsBusy; });
 
-            SelectedInstrumentType = Common.Interfaces.InstrumentType.ML230;
+            SelectedInstrumentType = Common.Interfaces.InstrumentType.R230;
 
             // Each published message is appended rather than replacing the text, so the log
             // accumulates until CloseDialog clears it.
