@@ -1787,7 +1787,7 @@ namespace Taldarix.InstrumentManager
                 {
                     MoveAbsoluteWithRetries(coords, false, true, checkCoordinates, LOG_PAUSING_NO_HANDLER, null);
                 }
-                else if (InstrumentConfiguration.Motion_System == MotionSystem.X_Y)
+                else if (InstrumentConfiguration.Motion_System == MotionSystem.X_Y_Z_XPrime)
                 {
                     MoveAbsoluteWithRetries(coords, false, false, checkCoordinates, LOG_PAUSING_NO_HANDLER, null);
                 }

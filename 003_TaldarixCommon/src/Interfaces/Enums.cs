@@ -557,15 +557,10 @@ namespace Taldarix.Common.Interfaces
 		X_Y_Z_ZPrime, // aka 4-axis, 4 stage
 		None,  // used for M230 etc. series
 		Unknown,
-		X_Y,
-		X_Y_F,
-		Y_Z,
 		XYZTheta,
 		AdvancedADCOther,
 		DirectPositioningOneSample,
-		TransducerOnlySystem,
-		CoveragePlusSyringePump,
-		SonolabSyringePump
+		TransducerOnlySystem
 	}
 
 	public enum ParameterOperationContext

@@ -216,9 +216,9 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 switch ( InstrumentConfiguration.Motion_System )
                 {
-                    case MotionSystem.CoveragePlusSyringePump:
+                    case MotionSystem.X_Y_Z_XPrime:
                         return "Cover";
-                    case MotionSystem.SonolabSyringePump:
+                    case MotionSystem.X_Y_Z_ZPrime:
                         return "Xducer";
                     default:
                         return "?";

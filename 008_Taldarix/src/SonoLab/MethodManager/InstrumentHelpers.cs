@@ -17,7 +17,7 @@ namespace Taldarix.SonoLab.MethodManager
             double x = CalculateXValue(position, plate, centerPosition) + directionInt * InstrumentConfiguration.Method_ScanStartMotionOffset;
             double y = CalculateYValue(centerPosition);
             double z = CalculateZValue(plate, centerPosition);
-            return InstrumentConfiguration.Motion_System == MotionSystem.X_Y ? new Coordinate(x, y, z) : new Coordinate(x, y, z, 0.0);
+            return InstrumentConfiguration.Motion_System == MotionSystem.X_Y_Z_XPrime ? new Coordinate(x, y, z) : new Coordinate(x, y, z, 0.0);
         }
 
         /// <summary>
@@ -66,8 +66,8 @@ namespace Taldarix.SonoLab.MethodManager
             Plate plate = (Plate)holder;
             switch (InstrumentConfiguration.Motion_System)
             {
-                case MotionSystem.X_Y:
-                case MotionSystem.X_Y_F:
+                case MotionSystem.X_Y_Z_XPrime:
+                case MotionSystem.X_Y_Z_ZPrime:
                     double x = CalculateXValue(position, plate, centerPosition);
                     double y = CalculateYValue(centerPosition);
                     if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line)
@@ -76,8 +76,8 @@ namespace Taldarix.SonoLab.MethodManager
                     }
 
                     double z = CalculateZValue(plate, centerPosition);
-                    return InstrumentConfiguration.Motion_System == MotionSystem.X_Y ? new Coordinate(x, y, z) : new Coordinate(x, y, z, 0.0);
-                case MotionSystem.Y_Z:
+                    return InstrumentConfiguration.Motion_System == MotionSystem.X_Y_Z_XPrime ? new Coordinate(x, y, z) : new Coordinate(x, y, z, 0.0);
+                case MotionSystem.YDither_Z:
                     y = CalculateYValue(centerPosition);
                     z = CalculateZValue(plate, centerPosition);
                     return new Coordinate(y, z);
