@@ -17,6 +17,7 @@ using Taldarix.MotionController;
 using Taldarix.SonoLab;
 using Taldarix.SonoLab.History;
 using Taldarix.SonoLab.MethodManager;
+using Taldarix.SonoLab.UI.ViewModels;
 using Unity;
 using Unity.Lifetime;
 using Xunit;
@@ -226,6 +227,19 @@ namespace Taldarix.Tests
                 foreach (var setting in configuration)
                     setting.Key.SetValue(null, setting.Value);
             }
+        }
+
+        [Fact]
+        public void ScanBarcodeDialogNamesColumnsAtColumnLevelAndWellsInTheChosenOrderAtWellLevel()
+        {
+            var status = _container.Resolve<IInstrumentStatus>();
+            var columns = new ScanBarcodeViewModel(status, BarcodeScanLevel.Column, new List<HolderPosition> { HolderPosition.A3, HolderPosition.A1 });
+            Assert.Equal(("Column", "1", "Next Column", false), (columns.PositionLabel, columns.PositionText, columns.NextButtonLabel, columns.IsOrderVisible));
+
+            var wells = new ScanBarcodeViewModel(status, BarcodeScanLevel.Position, new List<HolderPosition> { HolderPosition.B1, HolderPosition.A2 });
+            Assert.Equal(("Position", "A2", "Next Position", true), (wells.PositionLabel, wells.PositionText, wells.NextButtonLabel, wells.IsOrderVisible));
+            wells.IsColumnsFirst = false; // down each column first: B1, then A2
+            Assert.Equal("B1", wells.PositionText);
         }
     }
 }

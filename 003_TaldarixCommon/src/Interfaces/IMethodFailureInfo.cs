@@ -26,5 +26,10 @@ namespace Taldarix.Common.Interfaces
         /// <returns>string containing the method failure report.</returns>
         string CreateMethodFailureReport(string parameters = null);
 
+        /// <summary>
+        /// The file the method failure report was written to; null until it is written.
+        /// </summary>
+        string ReportFileName { get; }
+
     }
 }

@@ -63,14 +63,23 @@ namespace Taldarix.SonoLab.UI.ViewModels
             OpenWaterControlCommand = DelegateCommandHelper.CreateWithLogAndDisplayException(() => OpenPanel(UICommand.OpenWaterControl, WaterControlVM), _logger);
             OpenSystemStatusCommand = DelegateCommandHelper.CreateWithLogAndDisplayException(() => OpenPanel(UICommand.OpenSystemStatus, SystemStatusVM), _logger);
             OpenUtilitiesMenuCommand = DelegateCommandHelper.CreateWithLogAndDisplayException(OpenUtilitiesMenu, _logger);
-            ScanBarcodesCommand = DelegateCommandHelper.CreateWithLogAndDisplayException(() => BarcodingVM.ScanBarcodes(PositionRestrictions), CanChangeMethod, _logger, false);
+            ScanBarcodesCommand = DelegateCommandHelper.CreateWithLogAndDisplayException(ScanBarcodes, () => CanChangeMethod() && BarcodingVM.CanScanBarcodes, _logger, false);
             ScanRFIDsCommand = DelegateCommandHelper.CreateWithLogAndDisplayException(ScanRFIDs, () => CanChangeMethod() && HandheldViewModel.CanScanTags, _logger, false);
 
             _eventAggregator.GetEvent<MethodStateChanged>().Subscribe(_ => UIHelpers.InvokeAsync(UpdateUI));
+            _eventAggregator.GetEvent<MethodStateChanged>().Subscribe(state =>
+            {
+                if (state == MethodState.Failed && !_methodRunner.LaunchedFromAPI && _methodRunner.MethodFailureDetails != null)
+                    UIHelpers.InvokeAsync(ShowMethodFailure);
+            });
             _eventAggregator.GetEvent<MethodCurrentMethodChanged>().Subscribe(_ => UIHelpers.InvokeAsync(UpdateUI));
             _eventAggregator.GetEvent<UserCurrentUserChanged>().Subscribe(_ => UIHelpers.InvokeAsync(UpdateUI));
             _eventAggregator.GetEvent<PositionRestrictionsChanged>().Subscribe(_ => UIHelpers.InvokeAsync(UpdateUI));
             _eventAggregator.GetEvent<UIEvents.MethodAndPlateListRefreshed>().Subscribe(() => UIHelpers.InvokeAsync(RefreshMethodNames));
+            _eventAggregator.GetEvent<StatusIsBarcodingOnChanged>().Subscribe(_ => UIHelpers.InvokeAsync(ScanBarcodesCommand.RaiseCanExecuteChanged));
+            _eventAggregator.GetEvent<UseHandheldRFIDSelectionChanged>().Subscribe(_ => UIHelpers.InvokeAsync(ScanRFIDsCommand.RaiseCanExecuteChanged));
+            _eventAggregator.GetEvent<StatusHandheldRFIDConnectedChanged>().Subscribe(_ => UIHelpers.InvokeAsync(ScanRFIDsCommand.RaiseCanExecuteChanged));
+            _eventAggregator.GetEvent<HandheldScanningStateChanged>().Subscribe(_ => UIHelpers.InvokeAsync(ScanRFIDsCommand.RaiseCanExecuteChanged));
 
             RefreshMethodNames();
         }
@@ -125,7 +134,8 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     return;
 
                 UILogger.LogValue(UICommand.SelectMethod, value);
-                MethodValidationResult result = _currentMethodManager.SetCurrentMethodName(value, ActionSource.User);
+                MethodValidationResult result = CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.UserUI,
+                    () => _currentMethodManager.SetCurrentMethodName(value, ActionSource.User));
                 if (result != MethodValidationResult.NoError)
                     StaticDialogBoxManager.ShowMessage($"The method \"{value}\" cannot be loaded: {result.ToDescription()}", "Select Method",
                         MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -154,7 +164,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             UILogger.LogValue(UICommand.RunMethod, _currentMethodManager.CurrentMethodName);
 
             MethodWillNotRunReason reason = _methodWillRunChecker.CheckIfMethodWillRun();
-            if (reason != MethodWillNotRunReason.MethodWillRun)
+            if (reason != MethodWillNotRunReason.MethodWillRun && reason != MethodWillNotRunReason.MethodWillRunButSomePositionsUntreated)
             {
                 StaticDialogBoxManager.ShowMessage(reason.ToDescription(), "Method Will Not Run", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
@@ -174,6 +184,13 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
             CurrentActivityManager.BeginActivityAsync(ActivityType.RunMethod, ActivityOrigin.UserUI,
                 () => ExceptionHandler.ExecuteLogAndDisplayException(() => _methodRunner.RunMethod(positions), _logger));
+        }
+
+        private void ShowMethodFailure()
+        {
+            IMethodFailureInfo details = _methodRunner.MethodFailureDetails;
+            StaticDialogBoxManager.ShowDialog(new MethodFailureDialogViewModel(details.MethodName, details.Type.ToDescription(), details.DisplayDescription,
+                ((int)details.ID).ToString(), _methodRunner.EndTime.ToString(), details.ReportFileName));
         }
 
         private void Pause()
@@ -209,6 +226,12 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             MethodNames = _methodAndPlateInfoCache.GetMethodNames();
             RaisePropertyChanged(nameof(SelectedMethodName));
+        }
+
+        private void ScanBarcodes()
+        {
+            BarcodingVM.ScanBarcodes(PositionRestrictions);
+            ScanBarcodesCommand.RaiseCanExecuteChanged();
         }
 
         private void ScanRFIDs()

@@ -55,7 +55,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             _instrumentStatus = instrumentStatus;
             _scanLevel = scanLevel;
             _positionsToScan = positionsToScan;
-            if (_positionsToScan == null && (_scanLevel == BarcodeScanLevel.Position || _scanLevel == BarcodeScanLevel.Position))
+            if (_positionsToScan == null && (_scanLevel == BarcodeScanLevel.Column || _scanLevel == BarcodeScanLevel.Position))
                 throw new ArgumentNullException("positionsToScan");
             if (_positionsToScan != null && _scanLevel == BarcodeScanLevel.Single)
                 throw new ArgumentException("positionsToScan must be null for Single scan level");
@@ -114,12 +114,12 @@ namespace Taldarix.SonoLab.UI.ViewModels
         /// <summary>
         /// Determines whether the Position field is visible
         /// </summary>
-        public bool IsPositionVisible => (_scanLevel == BarcodeScanLevel.Position || _scanLevel == BarcodeScanLevel.Position);
+        public bool IsPositionVisible => (_scanLevel == BarcodeScanLevel.Column || _scanLevel == BarcodeScanLevel.Position);
 
         /// <summary>
         /// Gets the label for the Position field
         /// </summary>
-        public string PositionLabel => (_scanLevel == BarcodeScanLevel.Position ? "Column" : "Position");
+        public string PositionLabel => (_scanLevel == BarcodeScanLevel.Column ? "Column" : "Position");
 
         /// <summary>
         /// Gets or sets the Position field text
@@ -264,7 +264,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             _currentPosition = newPosition;
 
-            if (_scanLevel == BarcodeScanLevel.Position)
+            if (_scanLevel == BarcodeScanLevel.Column)
             {
                 PositionText = _currentPosition.GetColumnNumber().ToString();
             }
@@ -287,7 +287,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             }
             else
             {
-                NextButtonLabel = (_scanLevel == BarcodeScanLevel.Position ? NEXT_COLUMN_LABEL : NEXT_POSITION_LABEL);
+                NextButtonLabel = (_scanLevel == BarcodeScanLevel.Column ? NEXT_COLUMN_LABEL : NEXT_POSITION_LABEL);
             }
         }
 
@@ -299,7 +299,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             if (_scanLevel == BarcodeScanLevel.Single)
                 return;     // no positions to sort
 
-            if (_scanLevel == BarcodeScanLevel.Position)
+            if (_scanLevel == BarcodeScanLevel.Column)
             {
                 _positionsToScan = _positionsToScan.OrderBy(holderPosition => holderPosition.GetColumnIndex()).ToList();
             }

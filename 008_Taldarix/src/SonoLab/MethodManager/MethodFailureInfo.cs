@@ -23,6 +23,7 @@ namespace Taldarix.SonoLab.MethodManager
         public ulong BoardStatus { get; set; }
         public string Instrument { get; set; }
         public string ExceptionMessage { get; set; }
+        public string ReportFileName { get; private set; }
 
         public MethodFailureInfo(
             SystemFailureErrorCodes id,
@@ -98,7 +99,7 @@ namespace Taldarix.SonoLab.MethodManager
                 report += parameters;
             }
             File.AppendAllText(fileNamePath, report);
-            return fileNamePath;
+            return ReportFileName = fileNamePath;
         }
     }
 }
