@@ -183,7 +183,20 @@ namespace Taldarix.Tests
             status.CurrentWaterTemp = 18.5f;
             _container.Resolve<IHistoryFileWriter>().Enable();
             _container.Resolve<ILimsFileWriter>().Enable();
+            var summaryWriter = _container.Resolve<IMethodRunSummaryFileWriter>();
+            summaryWriter.Enable();
             var events = _container.Resolve<IEventAggregator>();
+            var history = _container.Resolve<IHistoryDataService>();
+            var endStates = new List<string>(); // the summary's end state as HistoryStarted, then HistoryDone, tell the history tab
+            void ReadEndState(bool changed)
+            {
+                MethodRunSummary summary = null;
+                string summaryFile = null;
+                Assert.True(changed && history.LoadSummaryData(summaryWriter.PathToSummaryForRunningMethod, ref summary, ref summaryFile));
+                endStates.Add(summary.MethodRunDetails.EndState ?? "");
+            }
+            events.GetEvent<HistoryStarted>().Subscribe(ReadEndState);
+            events.GetEvent<HistoryDone>().Subscribe(ReadEndState);
 
             events.GetEvent<MethodStateChanged>().Publish(MethodState.Starting);
             events.GetEvent<MethodBeginNiblet>().Publish(new DelayNiblet(1, delayStep));
@@ -193,8 +206,8 @@ namespace Taldarix.Tests
             events.GetEvent<MethodEndNiblet>().Publish(new TreatmentNiblet(75, 20, 200, 2, treatmentStep));
             events.GetEvent<WaitForPostRunActionsDone>().Publish(MethodState.Completed);
 
+            Assert.Equal(new[] { "", MethodState.Completed.ToDescription() }, endStates);
             var folder = Assert.Single(_container.Resolve<IHistoryDataRepository>().GetHistoryFolders());
-            var history = _container.Resolve<IHistoryDataService>();
             var measurements = new ObservableCollection<IMeasurementInfo>();
             string measurementsFile = null;
             Assert.Equal(LoadMeasurementsResult.Success, history.LoadMeasurementData(folder.DirInfo.FullName, measurements, ref measurementsFile));

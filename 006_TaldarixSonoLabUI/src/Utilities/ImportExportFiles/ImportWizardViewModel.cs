@@ -139,6 +139,7 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
             var success = _importFilesCommand.ImportMethodAndPlateDefFiles(methodsToImport, plateDefsToImport);
             if (success)
             {
+                _eventAggregator.GetEvent<UIEvents.MethodAndPlateListRefreshed>().Publish();
                 _dialogBoxManager.ShowMessage("File import succeeded", "File Import", MessageBoxButton.OK);
                 base.Finish();
             }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Xml.Serialization;
 using Prism.Events;
 using Taldarix.Common;
+using Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.MethodManager;
@@ -62,7 +63,6 @@ namespace Taldarix.SonoLab.History
                 details.UserName = _currentUserManager.CurrentUsername;
                 details.UserFirstName = _currentUserManager.CurrentUserFirstName;
                 details.UserLastName = _currentUserManager.CurrentUserLastName;
-                details.EndState = MethodState.Running.ToDescription();
                 details.PositionRestrictions = _methodRunner.PositionRestrictions;
                 details.StartWaterLevel = _instrumentStatus.CurrentWaterLevel;
                 details.StartWaterTemperature = _instrumentStatus.CurrentWaterTemp;
@@ -76,6 +76,7 @@ namespace Taldarix.SonoLab.History
                 }
 
                 WriteFile();
+                _eventAggregator.GetEvent<HistoryStarted>().Publish(true);
             }, _logger);
         }
 
@@ -108,6 +109,7 @@ namespace Taldarix.SonoLab.History
                 details.EndWaterLevel = _instrumentStatus.CurrentWaterLevel;
                 details.EndWaterTemperature = _instrumentStatus.CurrentWaterTemp;
                 WriteFile();
+                _eventAggregator.GetEvent<HistoryDone>().Publish(true);
             }, _logger);
 
             _summary = null;
