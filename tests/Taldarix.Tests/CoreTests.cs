@@ -250,6 +250,23 @@ namespace Taldarix.Tests
             repository.ClearCache();
             Assert.Equal(MethodValidationResult.InvalidMethodFile, repository.GetMethod("Shear", out IMethod _, true));
         }
+
+        [Fact]
+        public void DiagnosticsZipExportedAsTheDialogCallsItLandsInTheChosenFolder()
+        {
+            // Collect builds its XML through System.Management (Windows only) and CollectDiagnosticsViewModel needs WPF:
+            // the zip stands where Collect leaves it, and Export gets the target as the view model now passes it
+            string chosen = Directory.CreateDirectory(Path.Combine(_folder, "Chosen")).FullName;
+            Standards.Instance.SetupSonoLab10Directories();
+            var zip = new FileInfo(Path.Combine(Standards.Instance.SonoLab10DiagnosticsDirectory, "Diag_R230_SN1_12_18_2026-10-00-00.zip"));
+            File.WriteAllText(zip.FullName, "zip");
+            Use(Fake<IInstrument>.Create());
+            Use(Fake<IAcoustic230Controller>.Create());
+
+            var result = _container.Resolve<IDiagnosticInfoManager>().Export(zip.FullName, Path.Combine(chosen, zip.Name));
+            Assert.Equal(ExportResult.Success, result);
+            Assert.Equal("zip", File.ReadAllText(Path.Combine(chosen, zip.Name)));
+        }
     }
 
     /// <summary>

@@ -164,9 +164,10 @@ namespace Taldarix.SonoLab.UI.ViewModels
                             return;
                         }
 
-                        ExportResult exportResult = _diagnosticInfoManager.Export(result.ZipFile.FullName, destination);
+                        string target = Path.Combine(destination, result.ZipFile.Name);
+                        ExportResult exportResult = _diagnosticInfoManager.Export(result.ZipFile.FullName, target);
                         StatusMessage = exportResult == ExportResult.Success ?
-                            "Diagnostic data saved to " + Path.Combine(destination, result.ZipFile.Name) :
+                            "Diagnostic data saved to " + target :
                             "Diagnostic data could not be saved to " + destination + ": " + exportResult;
                     }
                     finally
