@@ -209,7 +209,20 @@ namespace Taldarix.Tests
             status.CurrentWaterTemp = 18.5f;
             _container.Resolve<IHistoryFileWriter>().Enable();
             _container.Resolve<ILimsFileWriter>().Enable();
+            var summaryWriter = _container.Resolve<IMethodRunSummaryFileWriter>();
+            summaryWriter.Enable();
             var events = _container.Resolve<IEventAggregator>();
+            var history = _container.Resolve<IHistoryDataService>();
+            var endStates = new List<string>(); // the summary's end state as HistoryStarted, then HistoryDone, tell the history tab
+            void ReadEndState(bool changed)
+            {
+                MethodRunSummary summary = null;
+                string summaryFile = null;
+                Assert.True(changed && history.LoadSummaryData(summaryWriter.PathToSummaryForRunningMethod, ref summary, ref summaryFile));
+                endStates.Add(summary.MethodRunDetails.EndState ?? "");
+            }
+            events.GetEvent<HistoryStarted>().Subscribe(ReadEndState);
+            events.GetEvent<HistoryDone>().Subscribe(ReadEndState);
 
             events.GetEvent<MethodStateChanged>().Publish(MethodState.Starting);
             events.GetEvent<MethodBeginNiblet>().Publish(new DelayNiblet(1, delayStep));
@@ -219,8 +232,8 @@ namespace Taldarix.Tests
             events.GetEvent<MethodEndNiblet>().Publish(new TreatmentNiblet(75, 20, 200, 2, treatmentStep));
             events.GetEvent<WaitForPostRunActionsDone>().Publish(MethodState.Completed);
 
+            Assert.Equal(new[] { "", MethodState.Completed.ToDescription() }, endStates);
             var folder = Assert.Single(_container.Resolve<IHistoryDataRepository>().GetHistoryFolders());
-            var history = _container.Resolve<IHistoryDataService>();
             var measurements = new ObservableCollection<IMeasurementInfo>();
             string measurementsFile = null;
             Assert.Equal(LoadMeasurementsResult.Success, history.LoadMeasurementData(folder.DirInfo.FullName, measurements, ref measurementsFile));
@@ -262,6 +275,23 @@ namespace Taldarix.Tests
             File.WriteAllText(path, "<Method><Name>");
             repository.ClearCache();
             Assert.Equal(MethodValidationResult.InvalidMethodFile, repository.GetMethod("Shear", out IMethod _, true));
+        }
+
+        [Fact]
+        public void DiagnosticsZipExportedAsTheDialogCallsItLandsInTheChosenFolder()
+        {
+            // Collect builds its XML through System.Management (Windows only) and CollectDiagnosticsViewModel needs WPF:
+            // the zip stands where Collect leaves it, and Export gets the target as the view model now passes it
+            string chosen = Directory.CreateDirectory(Path.Combine(_folder, "Chosen")).FullName;
+            Standards.Instance.SetupSonoLab10Directories();
+            var zip = new FileInfo(Path.Combine(Standards.Instance.SonoLab10DiagnosticsDirectory, "Diag_R230_SN1_12_18_2026-10-00-00.zip"));
+            File.WriteAllText(zip.FullName, "zip");
+            Use(Fake<IInstrument>.Create());
+            Use(Fake<IAcoustic230Controller>.Create());
+
+            var result = _container.Resolve<IDiagnosticInfoManager>().Export(zip.FullName, Path.Combine(chosen, zip.Name));
+            Assert.Equal(ExportResult.Success, result);
+            Assert.Equal("zip", File.ReadAllText(Path.Combine(chosen, zip.Name)));
         }
     }
 
