@@ -1593,6 +1593,14 @@ namespace Taldarix.InstrumentManager
             _treatmentTimer.Stop();
             _logger.Info(String.Format("Treatment stopped after a duration of: {0}", _treatmentTimer.ElapsedMilliseconds));
             TotalTreatmentTime = TotalTreatmentTime.Add(_treatmentTimer.Elapsed);
+            AddDosageReading(peakIncidentPower, dutyFactor);
+        }
+
+        private void AddDosageReading(float peakIncidentPower, float dutyFactor)
+        {
+            string transducerSN = TransducerSerialNumber;
+            _dosageRepository.AddTransducer(transducerSN);
+            _dosageRepository.AddDosageReading(transducerSN, peakIncidentPower * dutyFactor / 100, _treatmentTimer.Elapsed.TotalSeconds);
         }
 
         private bool TreatmentDidNotRun()
@@ -1759,6 +1767,7 @@ namespace Taldarix.InstrumentManager
             _acoustic230Controller.StopTreatment();
             _treatmentTimer.Stop();
             TotalTreatmentTime = TotalTreatmentTime.Add(_treatmentTimer.Elapsed);
+            AddDosageReading(peakIncidentPower, dutyFactor);
             _logger.Info("Treatment stopped after scan");
 
             StopDither();

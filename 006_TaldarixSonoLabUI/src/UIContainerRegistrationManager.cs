@@ -53,6 +53,7 @@ namespace Taldarix.SonoLab.UI
             _container.RegisterType<ManFieldInstrumentHistoryViewModel, ManFieldInstrumentHistoryViewModel>(new ContainerControlledLifetimeManager());
             _container.RegisterType<JogControlViewModel, JogControlViewModel>(new ContainerControlledLifetimeManager());
             _container.RegisterType<LimitsViewModel, LimitsViewModel>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<CenterPositionSettingViewModel, CenterPositionSettingViewModel>();
             _container.RegisterType<HistoryViewModel, HistoryViewModel>(new ContainerControlledLifetimeManager());
             _container.RegisterType<HistoryListViewModel, HistoryListViewModel>(new ContainerControlledLifetimeManager()); 
             _container.RegisterType<HistoryDetailViewModel, HistoryDetailViewModel>(new ContainerControlledLifetimeManager());

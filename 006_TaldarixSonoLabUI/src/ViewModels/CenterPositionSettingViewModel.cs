@@ -133,6 +133,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 			_instrumentStatus = instrumentStatus;
 			_boardSettings = boardSettings;
 			_motionSystem = InstrumentConfiguration.Motion_System;
+			Center = _instrument.CenterPosition.Select(x => x.ToString("F2")).ToList();
 
 			CloseCommand = new DelegateCommand(Close);
 			SaveCenterPositionCommand = new DelegateCommand(SaveCenterPositionDefault);

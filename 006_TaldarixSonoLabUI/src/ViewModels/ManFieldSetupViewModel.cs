@@ -83,7 +83,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             InstrumentModel = _instrument.InstrumentModel;
             InstrumentSerialNumber = _instrument.InstrumentSerialNumber;
             ControllerSerialNumber = _instrument.ControllerSerialNumber;
-            TransducerSerialNumber = _boardSettings.GetBoardSetting(BoardSettingEnum.TransducerSN);
+            TransducerSerialNumber = _instrument.TransducerSerialNumber;
             RaisePropertyChanged(nameof(ControllerFirmwareVersion));
             RaisePropertyChanged(nameof(PowerBoardFirmwareVersion));
             RaisePropertyChanged(nameof(BoardSettingsMismatch));
@@ -97,10 +97,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             _instrument.InstrumentModel = InstrumentModel;
             _instrument.InstrumentSerialNumber = InstrumentSerialNumber;
             _instrument.ControllerSerialNumber = ControllerSerialNumber;
-            _boardSettings.SaveBoardSetting(BoardSettingEnum.InstrumentModel, InstrumentModel);
-            _boardSettings.SaveBoardSetting(BoardSettingEnum.InstrumentSN, InstrumentSerialNumber);
-            _boardSettings.SaveBoardSetting(BoardSettingEnum.ControllerBoardSN, ControllerSerialNumber);
-            _boardSettings.SaveBoardSetting(BoardSettingEnum.TransducerSN, TransducerSerialNumber);
+            _instrument.TransducerSerialNumber = TransducerSerialNumber;
             _boardSettings.SaveBoardSettingsToFile();
             _boardSettings.ClearBoardSettingFailures();
             _instrumentStatus.BoardSettingsMismatch = false;
