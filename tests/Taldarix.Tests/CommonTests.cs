@@ -134,8 +134,33 @@ namespace Taldarix.Tests
                 Assert.Equal(session, manager.Get_PK_CurrentSession());
                 Assert.Equal("SN7", manager.GetInstrumentSerialNumber());
                 var records = manager.GetParamsForLatestSession("SN7").OrderBy(r => r.ParamGUIx).ToList();
-                Assert.Equal(new[] { "value0", "value1", "value2" }, records.Select(r => r.ParamValue));
+                Assert.Equal(new[] { "value0", "value1", "value2", "value3" }, records.Select(r => r.ParamValue));
                 Assert.All(records, r => Assert.Equal(("SN7", "On-Demand", "by test"), (r.SerialNumber, r.Context, r.Note)));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(currentDirectory);
+            }
+        }
+
+        [Fact]
+        public void ParameterCategoriesLoadFromTheShippedFileAndFilterTheSavedSession()
+        {
+            string currentDirectory = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(_folder);
+            try
+            {
+                Directory.CreateDirectory(Standards.Instance.SonoLab10Directory);
+                InstrumentConfiguration.Instrument = InstrumentType.R230;
+                var instrumentStatus = new InstrumentStatus(new EventAggregator(), new StateLock()) { AcousticsConnected = true };
+                var manager = new ParamOperationsManager(new EventAggregator(), DispatchProxy.Create<IFakeInstrument230, FakeInstrument230>(), instrumentStatus);
+
+                manager.AddNewSession();
+                manager.UpdateInstrumentSerialNumber("SN8");
+                manager.StartOperation(ParameterOperationContext.OnDemand, "by test");
+
+                string category = Assert.Single(manager.Categories);
+                Assert.Equal(4, manager.GetParamsForLatestSession("SN8", category).Count());
             }
             finally
             {

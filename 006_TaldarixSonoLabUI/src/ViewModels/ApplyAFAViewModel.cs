@@ -90,7 +90,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         void StopAFA() {
             UILogger.LogCommand(UICommand.Engineering_StopAFA);
 
-            _instrument.StopAFA = true;
+            _instrument.StopTreatment();
         }
 
         void ApplyAFA() {
@@ -143,7 +143,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             try {
                 _instrument.DoTreatment(peakIncidentPower,
                                     cyclesPerBurst,
-                                    dutyFactor / 100.0f,
+                                    dutyFactor,
                                     treatmentDuration);
             } catch {
                 _instrument.StopTreatment();

@@ -197,7 +197,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 _logger.Warn("Exception while trying to calculate parameter info", ex);
             }
 
-            Process.Start(infoWriter.CurrentCsvFile);
+            Process.Start(new ProcessStartInfo(infoWriter.CurrentCsvFile) { UseShellExecute = true });
         }
 
         bool _isExporting = false;
@@ -258,7 +258,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                         csvWriter.WriteNextParameter(record);
 
                     Trace.WriteLine($"Exec_ExportToCsvCommand Elapsed={sw.Elapsed}");
-                    Process.Start(csvWriter.CurrentCsvFile);
+                    Process.Start(new ProcessStartInfo(csvWriter.CurrentCsvFile) { UseShellExecute = true });
                 });
 
             }
