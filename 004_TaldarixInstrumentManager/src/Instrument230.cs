@@ -1209,6 +1209,7 @@ namespace Taldarix.InstrumentManager
 
         public void SetInitialWaterFlowState(bool turnOffWaterOnStartup = true)
         {
+            _instrumentStatus.WaterFlowControlOn = true;
             if (turnOffWaterOnStartup)
             {
                 _logger.Info("Shutting off water to make sure to cancel any water adjust task that are running on the instrument");
@@ -1796,7 +1797,7 @@ namespace Taldarix.InstrumentManager
                 {
                     MoveAbsoluteWithRetries(coords, false, true, checkCoordinates, LOG_PAUSING_NO_HANDLER, null);
                 }
-                else if (InstrumentConfiguration.Motion_System == MotionSystem.X_Y)
+                else if (InstrumentConfiguration.Motion_System == MotionSystem.X_Y_Z_XPrime)
                 {
                     MoveAbsoluteWithRetries(coords, false, false, checkCoordinates, LOG_PAUSING_NO_HANDLER, null);
                 }
