@@ -227,5 +227,55 @@ namespace Taldarix.Tests
                     setting.Key.SetValue(null, setting.Value);
             }
         }
+
+        [Fact]
+        public async Task ACompletedTreatmentAddsItsDoseToTheDoseHistory()
+        {
+            var configuration = typeof(InstrumentConfiguration).GetProperties(BindingFlags.Public | BindingFlags.Static)
+                .Where(p => p.CanRead && p.SetMethod != null && p.SetMethod.IsPublic).ToDictionary(p => p, p => p.GetValue(null));
+            InstrumentConfiguration.SetDefaultValues();
+            R230Configuration.SetInstrumentOverrides();
+            InstrumentConfiguration.User_EmulationMode = true;
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "SystemFailureErrorCodes.xml"), "SystemFailureErrorCodes.xml");
+            Directory.CreateDirectory(Standards.Instance.SonoLab10MethodsDirectory);
+            Directory.CreateDirectory(Standards.Instance.SonoLab10PlateDefinitionsDirectory);
+            // the emulators and the program's R230 registrations, and a runner on them (the constructor's runner holds the fakes)
+            _container.RegisterType<IMotionCommunicator, MotionCommunicatorEmulator>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IMotionController, MotionControllerEmulator>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<ICurrentMethodManager, CurrentMethodManager>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IAcoustic230Controller, InstrumentTests.Board>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<Instrument230>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IInstrument, Instrument230>();
+            _container.RegisterType<IInstrument230, Instrument230>();
+            _container.RegisterType<IMethodRunner, MethodRunner>(new ContainerControlledLifetimeManager());
+            var instrument = (Instrument230)_container.Resolve<IInstrument>();
+            try
+            {
+                ((HolderRepository)_container.Resolve<IHolderRepository>()).SaveHolder(new Plate { Name = "Plate96", HolderName = "Plate96", NumberOfRows = 8, NumberOfColumns = 12, ColumnPitch = 9, RowPitch = 9, InstrumentPlateFamily = InstrumentPlateFamily.R230, Source = PlateSource.Taldarix }, true, true);
+                var method = new Method { Name = "Dose", Instrument = InstrumentType.R230, HolderName = "Plate96", TempSetpoint = 20, MinRunningTemp = 17, MaxRunningTemp = 23 };
+                method.MethodSteps.Add(new ProcessStep(new Step[] { new TreatmentStep { ID = Guid.NewGuid(), PIP = 75, DF = 20, CPB = 200, Duration = 1 } }, new List<HolderInfo> { new HolderInfo(HolderPosition.A1) }, 0, 0, 0, 20, 0));
+                _container.Resolve<IMethodRepository>().SaveMethod(method, true, true);
+                var manager = _container.Resolve<ICurrentMethodManager>();
+                Assert.Equal(MethodValidationResult.NoError, CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.API, () => manager.SetCurrentMethodName("Dose", ActionSource.API)));
+                await instrument.Init();
+                _container.Resolve<IInstrumentStatus>().OverrideTemp = true;
+                instrument.SoftLimitsOn = false; // the emulated R230's first move is beyond its soft limits here (not this test's subject)
+
+                _container.Resolve<IMethodRunner>().RunMethod();
+                Assert.True(_done.Wait(60000));
+
+                Assert.Equal(MethodState.Completed, _finalState);
+                var dose = Assert.Single(_container.Resolve<IDosageRepository>().DoseHistory);
+                Assert.Equal(instrument.TransducerSerialNumber, dose.SerialNumber);
+                Assert.Equal(75 * 20 / 100.0, dose.TotalDose, 3); // AIP = PIP x DF
+                Assert.InRange(dose.TotalDuration, 0.8, 3);
+            }
+            finally
+            {
+                instrument.DisconnectFromInstrument();
+                foreach (var setting in configuration)
+                    setting.Key.SetValue(null, setting.Value);
+            }
+        }
     }
 }
