@@ -80,7 +80,7 @@ namespace Taldarix.SonoLab.UI
 					{
 						_unlockDialog.ShowDialog();
 					}), true);
-					shutdownRequested = unlock.State == UnlockScreenState.Cancel;
+					shutdownRequested = unlock.State != UnlockScreenState.Unlock;
 
 					if (InstrumentConfiguration.Taldarix_ShowSplashScreen && !shutdownRequested)
 					{

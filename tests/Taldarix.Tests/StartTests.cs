@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Prism.Events;
 using Taldarix.AcousticManager;
 using Taldarix.Common;
@@ -26,6 +29,18 @@ namespace Taldarix.Tests
 
         private class InitService : IInstrumentInitService
         {
+        }
+
+        /// <summary>SonoLabApplication's start without its splash screen (WPF), to call InitInstrument on the test's container.</summary>
+        private class ManFieldApplication : SonoLabApplication
+        {
+            public ManFieldApplication(IUnityContainer container) { _container = container; }
+            public override InstrumentType InitialInstrumentType => InstrumentType.R230;
+            protected override ContainerRegistrationManager CreateContainerRegistrationManager(IUnityContainer container) => new ContainerRegistrationManager(container);
+            protected override void ShowSplashScreen() { }
+            protected override void HideSplashScreen() { }
+            protected override void CloseSplashScreen() { }
+            public Task<InitInstrumentResult> Init() => InitInstrument();
         }
 
         public StartTests()
@@ -77,6 +92,36 @@ namespace Taldarix.Tests
             _container.Resolve<IScriptInstrumentControl>();
             _container.Resolve<IRFIDHTTPComm>();
             instrument.DisconnectFromInstrument();
+        }
+
+        [Fact]
+        public async Task ManFieldStandaloneWithNothingAnsweringReportsNoSubsystemsResponding()
+        {
+            InstrumentConfiguration.User_EmulationMode = false;
+            InstrumentConfiguration.Taldarix_ManField_Standalone = true;
+            InstrumentConfiguration.Acoustic_IP_Address = InstrumentConfiguration.RFID_IP_Address = "127.0.0.1";
+            InstrumentConfiguration.Acoustic_Port = UnusedPort();
+            InstrumentConfiguration.Motion_IP_Address = $"127.0.0.1:{UnusedPort()}";
+            InstrumentConfiguration.RFID_IP_Port = UnusedPort();
+            var application = new ManFieldApplication(_container);
+            new ContainerRegistrationManager(_container).DoCompositionRoot();
+            R230Application.RegisterInstrument(_container, application);
+            try
+            {
+                Assert.Equal(InitInstrumentResultType.NoSubsystemsResponding, (await application.Init()).Result);
+            }
+            finally
+            {
+                InstrumentConfiguration.Taldarix_ManField_Standalone = false;
+            }
+        }
+
+        private static int UnusedPort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            listener.Stop();
+            return ((IPEndPoint)listener.LocalEndpoint).Port;
         }
     }
 }

@@ -97,13 +97,16 @@ namespace Taldarix.SonoLab.UI.Views
 
             if (isKeyCombinationPressed)
             {
+                // handled here: the window's input bindings (the same keys) would close it a second time
                 if (e.Key == Key.M)
                 {
                     UnlockApplication();
+                    e.Handled = true;
                 }
                 else if (e.Key == Key.X)
                 {
                     PerformShutdown();
+                    e.Handled = true;
                 }
             }
             else

@@ -77,14 +77,21 @@ namespace Taldarix.SonoLab
                 var instrumentStatus = _container.Resolve<IInstrumentStatus>();
                 await _instrument.Init();
 
-                if (!instrumentStatus.AcousticsConnected)
+                // ManField runs with acoustics or motion missing: Instrument230.Init throws what it treats as fatal
+                bool manField = InstrumentConfiguration.Taldarix_ManField_Standalone;
+                if (!manField && !instrumentStatus.AcousticsConnected)
                 {
                     result.Result = InitInstrumentResultType.AcousticInitCommunicationFailure;
                 }
-                else if (InstrumentConfiguration.Motion_System != MotionSystem.None && !instrumentStatus.MotionConnected.MotionSubsystemConnected())
+                else if (!manField && InstrumentConfiguration.Motion_System != MotionSystem.None && !instrumentStatus.MotionConnected.MotionSubsystemConnected())
                 {
                     result.Result = InitInstrumentResultType.MotionInitCommunicationFailure;
                 }
+            }
+            catch (ManFieldInitException ex)
+            {
+                _logger.Error("Instrument initialization: no subsystem responding", ex);
+                result.Result = InitInstrumentResultType.NoSubsystemsResponding;
             }
             catch (SonoLabUnsupportedInstrumentException ex)
             {
