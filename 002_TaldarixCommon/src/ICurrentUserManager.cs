@@ -11,6 +11,7 @@ namespace Taldarix.Common
         bool Login(string username, string password);
         bool SwitchUser(string username);
         bool CanLogin(string username, string password);
+        bool MustSetPassword(string username);
         void Logout();
     }
 }

@@ -237,6 +237,30 @@ namespace Taldarix.Tests
             repository.ClearCache();
             Assert.Equal(MethodValidationResult.InvalidMethodFile, repository.GetMethod("Shear", out IMethod _, true));
         }
+
+        [Fact]
+        public void AUserWhosePasswordWasClearedSetsANewOneAndLogsIn()
+        {
+            var users = _container.Resolve<IUserRepository>();
+            var currentUser = _container.Resolve<ICurrentUserManager>();
+            var user = new User { Username = "Operator1", Role = Role.Operator };
+            users.Users.Add(user);
+            user.ChangePassword("First1");
+            user.ResetPassword();   // the admin's Clear Password
+            users.Save();
+
+            Assert.False(currentUser.Login("Operator1", ""));
+            Assert.True(currentUser.MustSetPassword("Operator1"));
+            // what the login's SetPasswordViewModel (not in admin mode) does with the new password
+            Assert.False(user.IsPasswordReused("Second2"));
+            user.ChangePassword("Second2");
+            users.Save();
+            users.ResetUsersCache();
+
+            Assert.True(currentUser.Login("Operator1", "Second2"));
+            Assert.Equal("Operator1", currentUser.CurrentUsername);
+            Assert.False(currentUser.MustSetPassword("Operator1"));
+        }
     }
 
     /// <summary>

@@ -35,6 +35,16 @@ namespace Taldarix.Common.Authentication
             return user != null && user.Password != null && user.Password == User.HashPassword(password);
         }
 
+        /// <summary>
+        /// Whether the named user's password was cleared (the admin's Clear Password): the user sets a new one before logging in.
+        /// The built-in Default user has no password and is never cleared.
+        /// </summary>
+        public bool MustSetPassword(string username)
+        {
+            User user = _userRepository.FindUser(username);
+            return user != null && user.Password == null && !UserRepository.IsBuiltInUsername(user.Username);
+        }
+
         public bool Login(string username, string password)
         {
             if (!CanLogin(username, password))

@@ -8,7 +8,7 @@ namespace Taldarix.Common.Permissions
     /// <summary>
     /// What the current user may do, by role: Operator runs the methods given to him; the roles between Operator and
     /// Administrator also edit methods and the schedule; Administrator also manages users; Taldarix also reaches
-    /// ManField and Engineering. When no login is required, everything an Administrator may do is allowed.
+    /// ManField and Engineering, which ManField standalone mode (behind its lock screen) opens to everyone. When no login is required, everything an Administrator may do is allowed.
     /// </summary>
     public class PermissionsManager : IPermissionsManager
     {
@@ -73,6 +73,6 @@ namespace Taldarix.Common.Permissions
         public bool CanDeleteUser(User user) => CanEditUser(user) && user.CanDelete && user.Username != _currentUserManager.CurrentUsername;
 
         public bool CanAccessManField() => InstrumentConfiguration.Taldarix_ManField_Standalone || HasRank(4);
-        public bool CanAccessEngineering() => HasRank(4);
+        public bool CanAccessEngineering() => InstrumentConfiguration.Taldarix_ManField_Standalone || HasRank(4);
     }
 }
