@@ -176,6 +176,7 @@ namespace Taldarix.Tests
         {
             InstrumentConfiguration.Water_AutoFillIsSupported = true;
             InstrumentConfiguration.Instrument_FixedTransducer = false; // no method loaded: the fill itself has nothing to do
+            InstrumentConfiguration.Instrument_ServicePositionSupported = false; // the R230's XPrime axes would count a moving transducer anywhere as at service position
             var instrument = UseRecordingInstrumentForThePeriodicTaskRunner();
             instrument.Returns["get_IsFillRequired"] = _ => true;
             _container.Resolve<IInstrumentStatus>().Position = new Coordinate(0, 0, 0);
