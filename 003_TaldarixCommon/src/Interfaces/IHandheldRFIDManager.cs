@@ -34,6 +34,8 @@ namespace Taldarix.Common.Interfaces
 
         Task<CaptureReleaseOutcome> ToggleHandheldRFIDCapture(bool capture);
 
+        CheckUsageDelegate CheckConsumableUsage { get; set; }
+
         Task<IRFIDScanResult> ScanTag(CancellationToken token, HolderPosition position, bool logAtInfoLevel = true);
     }
 }

@@ -141,6 +141,8 @@ namespace Taldarix.Common.Interfaces
         #endregion
 
         #region RFID
+        bool MoveToRFIDAndWait(string handlePausingRFIDName = "<none>", Action handlePausingRFID = null);
+
         IRFIDScanResult ScanRFIDTag(bool validateTag = false, bool validatePartNumber = true, bool resetAfterFailedReads = true, int partNumber = 0, int maxRetries = 0, Func<bool> pauseHandler = null);
         #endregion
     }

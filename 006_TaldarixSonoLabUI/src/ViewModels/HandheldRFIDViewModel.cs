@@ -90,6 +90,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             _handheldRFIDManager = handheldRFIDManager;
             _methodOptionsViewModel = methodOptionsViewModel;
             _consumableUsageDetector = consumableUsageDetector;
+            _handheldRFIDManager.CheckConsumableUsage = _consumableUsageDetector.RFIDTagScanned;
             _clusterManagement = clusterManager;
             _dialogBoxManager = dialogBoxManager;
 

@@ -31,6 +31,7 @@ namespace Taldarix.SonoLab.MethodManager
         private readonly IMethodParser _methodParser;
         private readonly ISystemFailuresInfo _systemFailuresInfo;
         private readonly MethodTimer _methodTimer;
+        private readonly IConsumableUsageDetector _consumableUsageDetector;
 
         private readonly ILogger _logger = LoggerManager.GetLogger();
         private readonly object _lock = new object();
@@ -46,10 +47,11 @@ namespace Taldarix.SonoLab.MethodManager
         private bool _treatmentApplied;
         private bool _movedToFirstPosition;
         private INiblet _currentNiblet;
+        private HolderPosition _currentPosition;
         private string _methodErrorMessage;
 
         public MethodRunner(IEventAggregator eventAggregator, IInstrument instrument, IInstrumentStatus instrumentStatus, ICurrentMethodManager currentMethodManager,
-            IMethodParser methodParser, ISystemFailuresInfo systemFailuresInfo, MethodTimer methodTimer)
+            IMethodParser methodParser, ISystemFailuresInfo systemFailuresInfo, MethodTimer methodTimer, IConsumableUsageDetector consumableUsageDetector)
         {
             _eventAggregator = eventAggregator;
             _instrument = instrument;
@@ -58,6 +60,7 @@ namespace Taldarix.SonoLab.MethodManager
             _methodParser = methodParser;
             _systemFailuresInfo = systemFailuresInfo;
             _methodTimer = methodTimer;
+            _consumableUsageDetector = consumableUsageDetector;
             if (instrument is Taldarix.InstrumentManager.InstrumentBase instrumentBase)
                 instrumentBase.PauseMethod = PauseMethod;   // the instrument pauses the run when a door or light curtain opens
         }
@@ -264,6 +267,7 @@ namespace Taldarix.SonoLab.MethodManager
                         _instrument.SetDitherParameters(processNiblet.DitherRadiusOne, processNiblet.DitherRadiusTwo, processNiblet.DitherRadiusThree, processNiblet.DitherSpeed, processNiblet.DitherPauseDuration);
                     break;
                 case MotionNiblet motionNiblet:
+                    _currentPosition = motionNiblet.Position;
                     if (!_movedToFirstPosition)
                     {
                         SetRunState(MethodState.MovingToFirstPosition);
@@ -290,11 +294,13 @@ namespace Taldarix.SonoLab.MethodManager
                     break;
                 case TreatmentNiblet treatmentNiblet:
                     _treatmentApplied = true;
+                    _consumableUsageDetector.TreatmentStarted(_currentPosition);
                     _instrument.DoTreatment(treatmentNiblet.PIP, treatmentNiblet.CPB, treatmentNiblet.DF, treatmentNiblet.Duration, IsImmediatePauseRequested, HandlePausing);
                     break;
                 case ScanNiblet scanNiblet:
                     _treatmentApplied = true;
                     _movedToFirstPosition = true;
+                    _consumableUsageDetector.ScanStarted(scanNiblet.StartPosition, scanNiblet.EndPosition);
                     _instrument.DoScan(scanNiblet.Speed, scanNiblet.PIP, scanNiblet.CPB, scanNiblet.DF, scanNiblet.BDitherRadius, scanNiblet.DitherSpeed,
                         scanNiblet.StartPosition, scanNiblet.EndPosition, scanNiblet.Direction, holder, nameof(PauseIfRequested), () => PauseIfRequested());
                     break;
@@ -316,16 +322,21 @@ namespace Taldarix.SonoLab.MethodManager
         {
             _methodTimer.CreateLogFile(methodNiblet, _instrument.CenterPosition);
             _methodTimer.StartMethodTimer();
+            _consumableUsageDetector.MethodStarted();
 
             if (methodNiblet.Method.IsIPValidationRequired())
             {
                 SetRunState(MethodState.RFIDScanning);
+                if (!_instrument.MoveToRFIDAndWait(nameof(PauseIfRequested), () => PauseIfRequested())) throw new SonoLabException("The plate could not be moved to the RFID reader");
                 var scanResult = _instrument.ScanRFIDTag(true, true, true, holder.ConsumablePartNumber, 0, () => PauseIfRequested());
                 if (scanResult.Outcome == ScanOutcome.Cancelled) throw new SonoLabMethodAbortException(true);
                 if (scanResult.Outcome != ScanOutcome.Success) throw new SonoLabException($"RFID scan of the plate failed: {scanResult.Outcome.ToDescription()}");
                 RFIDSerialNumber = scanResult.Tag?.SerialNumber ?? string.Empty;
                 RFIDLotNumber = scanResult.Tag?.LotNumber ?? string.Empty;
                 RFIDBuildDate = scanResult.Tag?.BuildDate;
+                // the whole holder's positions are checked against its usage limit; a consumable past it ends the run here
+                _consumableUsageDetector.RFIDTagScanned(scanResult.Tag.TagID, HolderPosition.P12_B1);
+                _instrumentStatus.ScannedTags = new List<IScannedTag> { new RFIDScannedTag(HolderPosition.All, scanResult.Tag, RFIDScanLevel.Single) };
             }
 
             _instrument.PrepareToRunMethod(holder);

@@ -1,11 +1,10 @@
 using System.Globalization;
-using Taldarix.Common;
 using Taldarix.Common.Interfaces;
 
-namespace Taldarix.SonoLab.UI.ViewModels
+namespace Taldarix.Common
 {
     /// <summary>
-    /// A tag read (or skipped, Tag null) by the handheld scanner at one position, at the plate's scan level.
+    /// A tag read (or skipped, Tag null) by the handheld scanner at one position, or by the built-in reader for the whole holder, at the plate's scan level.
     /// </summary>
     public class RFIDScannedTag : IScannedTag
     {
