@@ -14,6 +14,7 @@ using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.InstrumentManager;
 using Taldarix.MotionController;
+using Taldarix.RFIDManager;
 using Taldarix.SonoLab;
 using Taldarix.SonoLab.History;
 using Taldarix.SonoLab.MethodManager;
@@ -283,6 +284,70 @@ namespace Taldarix.Tests
                 Assert.Equal(instrument.TransducerSerialNumber, dose.SerialNumber);
                 Assert.Equal(75 * 20 / 100.0, dose.TotalDose, 3); // AIP = PIP x DF
                 Assert.InRange(dose.TotalDuration, 0.8, 3);
+            }
+            finally
+            {
+                instrument.DisconnectFromInstrument();
+                foreach (var setting in configuration)
+                    setting.Key.SetValue(null, setting.Value);
+            }
+        }
+
+        [Fact]
+        public async Task TheBuiltInRFIDScanIsRecordedAndAConsumableAtItsUsageLimitStopsTheRun()
+        {
+            var configuration = typeof(InstrumentConfiguration).GetProperties(BindingFlags.Public | BindingFlags.Static)
+                .Where(p => p.CanRead && p.SetMethod != null && p.SetMethod.IsPublic).ToDictionary(p => p, p => p.GetValue(null));
+            InstrumentConfiguration.SetDefaultValues();
+            R230Configuration.SetInstrumentOverrides();
+            InstrumentConfiguration.User_EmulationMode = true;
+            InstrumentConfiguration.RFID_NumberOfEmulatedTags = 0; // the RFIDCommEmulator's one fixed tag ID (generated IDs are not counted)
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "SystemFailureErrorCodes.xml"), "SystemFailureErrorCodes.xml");
+            Directory.CreateDirectory(Standards.Instance.SonoLab10MethodsDirectory);
+            Directory.CreateDirectory(Standards.Instance.SonoLab10PlateDefinitionsDirectory);
+            _container.RegisterType<IMotionCommunicator, MotionCommunicatorEmulator>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IMotionController, MotionControllerEmulator>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<ICurrentMethodManager, CurrentMethodManager>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IAcoustic230Controller, InstrumentTests.Board>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<Instrument230>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IInstrument, Instrument230>();
+            _container.RegisterType<IInstrument230, Instrument230>();
+            _container.RegisterType<IMethodRunner, MethodRunner>(new ContainerControlledLifetimeManager());
+            // the emulated reader, and a detector on the real method manager (the constructor's runner built one on the fakes)
+            _container.RegisterType<IRFIDComm, RFIDCommEmulator>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<IConsumableUsageDetector, ConsumableUsageDetector>(new ContainerControlledLifetimeManager());
+            var instrument = (Instrument230)_container.Resolve<IInstrument>();
+            try
+            {
+                // a plate that needs its RFID tag read and may be used once a position
+                ((HolderRepository)_container.Resolve<IHolderRepository>()).SaveHolder(new Plate { Name = "Plate96", HolderName = "Plate96", NumberOfRows = 8, NumberOfColumns = 12, ColumnPitch = 9, RowPitch = 9, InstrumentPlateFamily = InstrumentPlateFamily.R230, Source = PlateSource.Taldarix, RequiresIPValidation = true, RFIDScanLevel = RFIDScanLevel.Single, MaxUsagesPerPosition = 1 }, true, true);
+                var method = new Method { Name = "Tagged", Instrument = InstrumentType.R230, HolderName = "Plate96", TempSetpoint = 20, MinRunningTemp = 17, MaxRunningTemp = 23 };
+                method.MethodSteps.Add(new ProcessStep(new Step[] { new TreatmentStep { ID = Guid.NewGuid(), PIP = 75, DF = 20, CPB = 200, Duration = 1 } }, new List<HolderInfo> { new HolderInfo(HolderPosition.A1) }, 0, 0, 0, 20, 0));
+                _container.Resolve<IMethodRepository>().SaveMethod(method, true, true);
+                var manager = _container.Resolve<ICurrentMethodManager>();
+                Assert.Equal(MethodValidationResult.NoError, CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.API, () => manager.SetCurrentMethodName("Tagged", ActionSource.API)));
+                await instrument.Init();
+                _container.Resolve<IInstrumentStatus>().OverrideTemp = true;
+                instrument.SoftLimitsOn = false; // the emulated R230's first move is beyond its soft limits here (not this test's subject)
+                _container.Resolve<IConsumableUsageRepository>().Initialize(); // as the program's start does
+                _container.Resolve<IRFIDScansFileWriter>().Enable();
+                var runner = _container.Resolve<IMethodRunner>();
+
+                // under the limit: the run completes, its RFID scans file holds the tag, and A1's use is counted
+                runner.RunMethod();
+                Assert.True(_done.Wait(60000));
+                Assert.Equal(MethodState.Completed, _finalState);
+                var rfidFile = Assert.Single(Directory.GetFiles(Standards.Instance.SonoLab10HistoryDirectory, "RFID_*", SearchOption.AllDirectories));
+                Assert.Equal("All, 0x01020304, EMULATE0, " + new DateTime(2018, 4, 17), File.ReadLines(rfidFile).Last());
+
+                // the same consumable, now at its limit: the run stops at the scan, before any treatment
+                _done.Reset();
+                _niblets.Clear();
+                runner.RunMethod();
+                Assert.True(_done.Wait(60000));
+                Assert.Equal(MethodState.Failed, _finalState);
+                Assert.DoesNotContain("TreatmentNiblet", _niblets);
+                Assert.Equal("Consumable usage limit exceeded at position(s): A1", runner.MethodErrorMessage);
             }
             finally
             {
