@@ -70,7 +70,7 @@ namespace Taldarix.SonoLab.MethodManager
                 case MotionSystem.X_Y_Z_ZPrime:
                     double x = CalculateXValue(position, plate, centerPosition);
                     double y = CalculateYValue(centerPosition);
-                    if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line)
+                    if (InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Point)
                     {
                         y += plate.EffectiveRowPitch.Value / 2 * (plate.EffectiveNumberOfRows - 1 - 2 * position.GetRowIndex());
                     }
