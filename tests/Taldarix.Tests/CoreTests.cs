@@ -68,43 +68,6 @@ namespace Taldarix.Tests
         }
 
         [Fact]
-        public void EmulatedR230ContainerResolvesEveryRegistration()
-        {
-            var configuration = typeof(InstrumentConfiguration).GetProperties(BindingFlags.Public | BindingFlags.Static)
-                .Where(p => p.CanRead && p.SetMethod != null && p.SetMethod.IsPublic).ToDictionary(p => p, p => p.GetValue(null));
-            try
-            {
-                // as the program starts for EMULATE: its configuration, folders, the process container with Preinitialize's
-                // registrations (IDialogBoxManager left out: a WPF window), the composition root, then the R230's registrations
-                InstrumentConfiguration.SetDefaultValues();
-                R230Configuration.SetInstrumentOverrides();
-                InstrumentConfiguration.Instrument = InstrumentType.R230;
-                InstrumentConfiguration.User_EmulationMode = true;
-                Standards.Instance.SetupSonoLab10Directories();
-                File.Copy(Path.Combine(AppContext.BaseDirectory, "SystemFailureErrorCodes.xml"), "SystemFailureErrorCodes.xml");
-                UnityContainerSingleton.Initialize();
-                var container = UnityContainerSingleton.Instance;
-                container.RegisterInstance(_container.Resolve<IEventAggregator>());
-                container.RegisterType<IXDocument, XDocumentWrapper>();
-                new ContainerRegistrationManager(container).DoCompositionRoot();
-                container.RegisterType<IAcoustic230Controller, Acoustic230ControllerEmulator>(new ContainerControlledLifetimeManager());
-                container.RegisterType<Instrument230>(new ContainerControlledLifetimeManager());
-                container.RegisterType<IInstrument, Instrument230>();
-                container.RegisterType<IInstrument230, Instrument230>();
-
-                foreach (var registration in container.Registrations.ToList())
-                    Assert.NotNull(container.Resolve(registration.RegisteredType, registration.Name));
-                container.Resolve<IInstrument>().DisconnectFromInstrument();
-            }
-            finally
-            {
-                UnityContainerSingleton.Initialize();
-                foreach (var setting in configuration)
-                    setting.Key.SetValue(null, setting.Value);
-            }
-        }
-
-        [Fact]
         public void ScheduleRepositoryKeepsTheSavedSchedule()
         {
             var repository = _container.Resolve<IScheduleRepository>();

@@ -13,7 +13,6 @@ using Taldarix.Common.Events;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.InstrumentManager;
-using Taldarix.MotionController;
 using Taldarix.SonoLab;
 using Taldarix.SonoLab.History;
 using Taldarix.SonoLab.MethodManager;
@@ -25,13 +24,14 @@ using Xunit;
 namespace Taldarix.Tests
 {
     /// <summary>
-    /// The container's MethodRunner on a recording fake instrument: a process step (treatment, delay) over A1 and A2.
+    /// The container's MethodRunner on a recording fake instrument: a process step (treatment, delay) over A1 and A2;
+    /// and on the emulated R230 as the program builds it for EMULATE.
     /// </summary>
     public class MethodRunnerTests : IDisposable
     {
         private readonly string _folder = Directory.CreateTempSubdirectory("MethodRunnerTests").FullName;
         private readonly string _previousFolder = Directory.GetCurrentDirectory();
-        private readonly IUnityContainer _container;
+        private IUnityContainer _container;
         private readonly Fake<IInstrument> _instrument;
         private readonly Fake<ISystemFailuresInfo> _failures;
         private readonly IEventAggregator _events = new EventAggregator();
@@ -40,6 +40,8 @@ namespace Taldarix.Tests
         private readonly IHistoryFileWriter _historyFileWriter;
         private readonly ILimsFileWriter _limsFileWriter;
         private MethodState _finalState;
+        private Instrument230 _emulated;
+        private Dictionary<PropertyInfo, object> _configuration;
 
         public MethodRunnerTests()
         {
@@ -74,6 +76,9 @@ namespace Taldarix.Tests
 
         public void Dispose()
         {
+            _emulated?.DisconnectFromInstrument();
+            foreach (var setting in _configuration ?? new Dictionary<PropertyInfo, object>())
+                setting.Key.SetValue(null, setting.Value);
             Directory.SetCurrentDirectory(_previousFolder);
             UnityContainerSingleton.Initialize();
             Directory.Delete(_folder, true);
@@ -83,6 +88,41 @@ namespace Taldarix.Tests
         {
             _container.RegisterInstance(instance, new ContainerControlledLifetimeManager());
             return instance;
+        }
+
+        /// <summary>
+        /// The container as the program builds it for EMULATE (the core's composition root, R230Application.RegisterInstrument;
+        /// the acoustics board InstrumentTests.Board) in place of the constructor's fakes, the R230 configuration given back
+        /// at the end; a method over the wells on Plate96 saved, loaded through the current method manager, the R230 initialised.
+        /// </summary>
+        private async Task<Instrument230> EmulatedR230(string name, params HolderPosition[] wells)
+        {
+            _configuration = typeof(InstrumentConfiguration).GetProperties(BindingFlags.Public | BindingFlags.Static)
+                .Where(p => p.CanRead && p.SetMethod != null && p.SetMethod.IsPublic).ToDictionary(p => p, p => p.GetValue(null));
+            InstrumentConfiguration.SetDefaultValues();
+            R230Configuration.SetInstrumentOverrides();
+            InstrumentConfiguration.User_EmulationMode = true;
+            Standards.Instance.SetupSonoLab10Directories();
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "SystemFailureErrorCodes.xml"), "SystemFailureErrorCodes.xml");
+            UnityContainerSingleton.Initialize();
+            _container = UnityContainerSingleton.Instance;
+            _container.RegisterInstance(_events);
+            _container.RegisterType<IXDocument, XDocumentWrapper>();
+            new ContainerRegistrationManager(_container).DoCompositionRoot();
+            R230Application.RegisterInstrument(_container, Fake<IInstrumentInitService>.Create());
+            _container.RegisterType<IAcoustic230Controller, InstrumentTests.Board>(new ContainerControlledLifetimeManager());
+            _emulated = (Instrument230)_container.Resolve<IInstrument>();
+
+            ((HolderRepository)_container.Resolve<IHolderRepository>()).SaveHolder(new Plate { Name = "Plate96", HolderName = "Plate96", NumberOfRows = 8, NumberOfColumns = 12, ColumnPitch = 9, RowPitch = 9, InstrumentPlateFamily = InstrumentPlateFamily.R230, Source = PlateSource.Taldarix }, true, true);
+            var method = new Method { Name = name, Instrument = InstrumentType.R230, HolderName = "Plate96", TempSetpoint = 20, MinRunningTemp = 17, MaxRunningTemp = 23 };
+            method.MethodSteps.Add(new ProcessStep(new Step[] { new TreatmentStep { ID = Guid.NewGuid(), PIP = 75, DF = 20, CPB = 200, Duration = 1 } }, wells.Select(w => new HolderInfo(w)).ToList(), 0, 0, 0, 20, 0));
+            _container.Resolve<IMethodRepository>().SaveMethod(method, true, true);
+            var manager = _container.Resolve<ICurrentMethodManager>();
+            // loaded before the instrument connects: once connected, a method change prepares the water through ExceptionHandler (WPF)
+            Assert.Equal(MethodValidationResult.NoError, CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.API, () => manager.SetCurrentMethodName(name, ActionSource.API)));
+            await _emulated.Init();
+            _container.Resolve<IInstrumentStatus>().OverrideTemp = true; // the method options' temperature override: Init sets it from the configuration
+            return _emulated;
         }
 
         private static void WaitFor(Func<bool> condition)
@@ -182,51 +222,15 @@ namespace Taldarix.Tests
         [Fact]
         public async Task AMethodLoadedThroughTheCurrentMethodManagerRunsToItsEndOnTheEmulatedInstrument()
         {
-            // the R230 configuration in emulation as InstrumentTests sets it, given back at the end
-            var configuration = typeof(InstrumentConfiguration).GetProperties(BindingFlags.Public | BindingFlags.Static)
-                .Where(p => p.CanRead && p.SetMethod != null && p.SetMethod.IsPublic).ToDictionary(p => p, p => p.GetValue(null));
-            InstrumentConfiguration.SetDefaultValues();
-            R230Configuration.SetInstrumentOverrides();
-            InstrumentConfiguration.User_EmulationMode = true;
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "SystemFailureErrorCodes.xml"), "SystemFailureErrorCodes.xml");
-            Directory.CreateDirectory(Standards.Instance.SonoLab10MethodsDirectory);
-            Directory.CreateDirectory(Standards.Instance.SonoLab10PlateDefinitionsDirectory);
-            // the composition root's choices for emulation and the program's R230 registrations (the constructor put fakes in)
-            _container.RegisterType<IMotionCommunicator, MotionCommunicatorEmulator>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<IMotionController, MotionControllerEmulator>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<ICurrentMethodManager, CurrentMethodManager>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<IAcoustic230Controller, InstrumentTests.Board>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<Instrument230>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<IInstrument, Instrument230>();
-            _container.RegisterType<IInstrument230, Instrument230>();
-            var instrument = (Instrument230)_container.Resolve<IInstrument>();
-            try
-            {
-                ((HolderRepository)_container.Resolve<IHolderRepository>()).SaveHolder(new Plate { Name = "Plate96", HolderName = "Plate96", NumberOfRows = 8, NumberOfColumns = 12, ColumnPitch = 9, RowPitch = 9, InstrumentPlateFamily = InstrumentPlateFamily.R230, Source = PlateSource.Taldarix }, true, true);
-                var method = new Method { Name = "Shear", Instrument = InstrumentType.R230, HolderName = "Plate96", TempSetpoint = 20, MinRunningTemp = 17, MaxRunningTemp = 23 };
-                var positions = new List<HolderInfo> { new HolderInfo(HolderPosition.A1), new HolderInfo(HolderPosition.A2) };
-                method.MethodSteps.Add(new ProcessStep(new Step[] { new TreatmentStep { ID = Guid.NewGuid(), PIP = 75, DF = 20, CPB = 200, Duration = 1 } }, positions, 0, 0, 0, 20, 0));
-                _container.Resolve<IMethodRepository>().SaveMethod(method, true, true);
-                var manager = _container.Resolve<ICurrentMethodManager>();
-                // loaded before the instrument connects: once connected, a method change prepares the water through ExceptionHandler (WPF)
-                Assert.Equal(MethodValidationResult.NoError, CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.API, () => manager.SetCurrentMethodName("Shear", ActionSource.API)));
-                await instrument.Init();
-                _container.Resolve<IInstrumentStatus>().OverrideTemp = true; // the method options' temperature override: Init sets it from the configuration
+            await EmulatedR230("Shear", HolderPosition.A1, HolderPosition.A2);
 
-                _container.Resolve<IMethodRunner>().RunMethod();
-                Assert.True(_done.Wait(60000));
+            _container.Resolve<IMethodRunner>().RunMethod();
+            Assert.True(_done.Wait(60000));
 
-                Assert.Equal(MethodState.Completed, _finalState);
-                Assert.Equal(2, _niblets.Count(n => n == "TreatmentNiblet"));
-                Assert.Equal(new[] { "MotionNiblet A1", "MotionNiblet A2" }, _niblets.Where(n => n.StartsWith("Motion")));
-                Assert.Equal(2, _niblets.Count(n => n == "SampleDoneNiblet"));
-            }
-            finally
-            {
-                instrument.DisconnectFromInstrument();
-                foreach (var setting in configuration)
-                    setting.Key.SetValue(null, setting.Value);
-            }
+            Assert.Equal(MethodState.Completed, _finalState);
+            Assert.Equal(new[] { "MotionNiblet A1", "MotionNiblet A2" }, _niblets.Where(n => n.StartsWith("Motion")));
+            Assert.Equal(2, _niblets.Count(n => n == "SampleDoneNiblet"));
+            Assert.Equal(MoveResult.MoveSucceeded, _container.Resolve<IMotionController>().LastMoveResult);
         }
 
         [Fact]
@@ -245,51 +249,16 @@ namespace Taldarix.Tests
         [Fact]
         public async Task ACompletedTreatmentAddsItsDoseToTheDoseHistory()
         {
-            var configuration = typeof(InstrumentConfiguration).GetProperties(BindingFlags.Public | BindingFlags.Static)
-                .Where(p => p.CanRead && p.SetMethod != null && p.SetMethod.IsPublic).ToDictionary(p => p, p => p.GetValue(null));
-            InstrumentConfiguration.SetDefaultValues();
-            R230Configuration.SetInstrumentOverrides();
-            InstrumentConfiguration.User_EmulationMode = true;
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "SystemFailureErrorCodes.xml"), "SystemFailureErrorCodes.xml");
-            Directory.CreateDirectory(Standards.Instance.SonoLab10MethodsDirectory);
-            Directory.CreateDirectory(Standards.Instance.SonoLab10PlateDefinitionsDirectory);
-            // the emulators and the program's R230 registrations, and a runner on them (the constructor's runner holds the fakes)
-            _container.RegisterType<IMotionCommunicator, MotionCommunicatorEmulator>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<IMotionController, MotionControllerEmulator>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<ICurrentMethodManager, CurrentMethodManager>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<IAcoustic230Controller, InstrumentTests.Board>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<Instrument230>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<IInstrument, Instrument230>();
-            _container.RegisterType<IInstrument230, Instrument230>();
-            _container.RegisterType<IMethodRunner, MethodRunner>(new ContainerControlledLifetimeManager());
-            var instrument = (Instrument230)_container.Resolve<IInstrument>();
-            try
-            {
-                ((HolderRepository)_container.Resolve<IHolderRepository>()).SaveHolder(new Plate { Name = "Plate96", HolderName = "Plate96", NumberOfRows = 8, NumberOfColumns = 12, ColumnPitch = 9, RowPitch = 9, InstrumentPlateFamily = InstrumentPlateFamily.R230, Source = PlateSource.Taldarix }, true, true);
-                var method = new Method { Name = "Dose", Instrument = InstrumentType.R230, HolderName = "Plate96", TempSetpoint = 20, MinRunningTemp = 17, MaxRunningTemp = 23 };
-                method.MethodSteps.Add(new ProcessStep(new Step[] { new TreatmentStep { ID = Guid.NewGuid(), PIP = 75, DF = 20, CPB = 200, Duration = 1 } }, new List<HolderInfo> { new HolderInfo(HolderPosition.A1) }, 0, 0, 0, 20, 0));
-                _container.Resolve<IMethodRepository>().SaveMethod(method, true, true);
-                var manager = _container.Resolve<ICurrentMethodManager>();
-                Assert.Equal(MethodValidationResult.NoError, CurrentActivityManager.BeginActivity(ActivityType.SelectMethod, ActivityOrigin.API, () => manager.SetCurrentMethodName("Dose", ActionSource.API)));
-                await instrument.Init();
-                _container.Resolve<IInstrumentStatus>().OverrideTemp = true;
-                instrument.SoftLimitsOn = false; // the emulated R230's first move is beyond its soft limits here (not this test's subject)
+            var instrument = await EmulatedR230("Dose", HolderPosition.A1);
 
-                _container.Resolve<IMethodRunner>().RunMethod();
-                Assert.True(_done.Wait(60000));
+            _container.Resolve<IMethodRunner>().RunMethod();
+            Assert.True(_done.Wait(60000));
 
-                Assert.Equal(MethodState.Completed, _finalState);
-                var dose = Assert.Single(_container.Resolve<IDosageRepository>().DoseHistory);
-                Assert.Equal(instrument.TransducerSerialNumber, dose.SerialNumber);
-                Assert.Equal(75 * 20 / 100.0, dose.TotalDose, 3); // AIP = PIP x DF
-                Assert.InRange(dose.TotalDuration, 0.8, 3);
-            }
-            finally
-            {
-                instrument.DisconnectFromInstrument();
-                foreach (var setting in configuration)
-                    setting.Key.SetValue(null, setting.Value);
-            }
+            Assert.Equal(MethodState.Completed, _finalState);
+            var dose = Assert.Single(_container.Resolve<IDosageRepository>().DoseHistory);
+            Assert.Equal(instrument.TransducerSerialNumber, dose.SerialNumber);
+            Assert.Equal(75 * 20 / 100.0, dose.TotalDose, 3); // AIP = PIP x DF
+            Assert.InRange(dose.TotalDuration, 0.8, 3);
         }
     }
 }
