@@ -383,11 +383,12 @@ namespace Taldarix.SonoLab.MethodManager
         private void ReportFailure(IMethod method, Exception ex)
         {
             var failure = _systemFailuresInfo.GetLastFailure();
+            bool described = !string.IsNullOrEmpty(failure?.DisplayDescription); // a failure recorded with no text (the usage limit's) reports the exception's
             var details = new MethodFailureInfo(
                 failure?.ID ?? SystemFailureErrorCodes.Unspecified,
                 failure?.FailureType ?? SystemFailureType.Application,
-                failure?.Description ?? ex.Message,
-                failure?.DisplayDescription ?? ex.Message,
+                described ? failure.Description : ex.Message,
+                described ? failure.DisplayDescription : ex.Message,
                 method.Name,
                 method.HolderName,
                 _currentNiblet,
