@@ -194,19 +194,22 @@ namespace Taldarix.Tests
         public async Task WaterFlowControlTurnsOnWhenTheR230sWaterControlStarts()
         {
             RegisterR230();
-            _container.Resolve<IDegasTimeManager>(); // listening, as in the program
+            var degasTimeManager = _container.Resolve<IDegasTimeManager>(); // listening, as in the program
             var status = _container.Resolve<IInstrumentStatus>();
             _instrument = (Instrument230)_container.Resolve<IInstrument>();
             await _instrument.Init();
             Assert.True(status.WaterFlowControlOn);
             Assert.True(status.DegasPumpOn);
 
-            // with water flow control on, the DegasTimeManager runs the degas pump only while water is being added
+            // with water flow control on, the DegasTimeManager runs the degas pump only while water is being added,
+            // and the water a fill adds adds degas time
+            var degasTimeBeforeFill = degasTimeManager.DegasTimeRemaining;
             _instrument.FillBath(25);
             WaitFor(() => !_container.Resolve<IWaterFlowManager>().IsBusy);
             _instrument.WaitForWaterAdjustmentToComplete();
             Assert.Equal(WaterFlowState.Circulating, status.WaterFlowStatus);
             Assert.False(status.DegasPumpOn);
+            Assert.True(degasTimeManager.DegasTimeRemaining > degasTimeBeforeFill);
         }
     }
 }

@@ -37,8 +37,8 @@ namespace Taldarix.WaterControl
         private Timer _statusTimer;
 
         /// <summary>
-        /// True from the first drain or hot-water state until the next add or no-flow state, so the
-        /// baseline level is captured once for the whole adjustment.
+        /// True from the first drain or fill state until the bath is next at rest (off or
+        /// circulating), so the baseline level is captured once for the whole adjustment.
         /// </summary>
         private bool _adjustingWaterLevel = false;
         /// <summary>
@@ -110,7 +110,7 @@ namespace Taldarix.WaterControl
 
         /// <summary>
         /// A drained bath always forces the pump off; otherwise, with flow control on, the pump
-        /// runs only while water is being added cold. With flow control off, or when the pump
+        /// runs only while water is being added (a fill). With flow control off, or when the pump
         /// cannot be operated, its state is left alone. The countdown is then synced to the status
         /// reading of the pump, not to the value just written.
         /// </summary>
@@ -124,10 +124,7 @@ namespace Taldarix.WaterControl
                 }
                 else if (_waterFlowControlOn)
                 {
-                    _instrument.DegasPumpOn =
-                        _instrumentStatus.WaterFlowStatus == WaterFlowState.Filling
-                        || _instrumentStatus.WaterFlowStatus == WaterFlowState.Filling
-                        || _instrumentStatus.WaterFlowStatus == WaterFlowState.Filling;
+                    _instrument.DegasPumpOn = _instrumentStatus.WaterFlowStatus.IsLeveling();
                 }
             }
 
@@ -243,9 +240,9 @@ namespace Taldarix.WaterControl
 
             lock (_lockObject)
             {
-                // Only the first of these states records the baseline, so a drain followed by
-                // hot-water addition is measured as one net change from before the drain.
-                if (waterFlowState == WaterFlowState.Draining || waterFlowState == WaterFlowState.Draining || waterFlowState == WaterFlowState.Draining)
+                // Only the first of these states records the baseline, so a drain followed by a
+                // fill is measured as one net change from before the drain.
+                if (waterFlowState.IsDraining() || waterFlowState.IsLeveling())
                 {
                     if (false == _adjustingWaterLevel)
                     {
@@ -254,10 +251,10 @@ namespace Taldarix.WaterControl
                         _logger.Info($"HandleWaterFlowStateChange waterFlowState={waterFlowState}, _startingWaterLevel={_startingWaterLevel}");
                     }
                 }
-                else if (waterFlowState == WaterFlowState.Filling || waterFlowState == WaterFlowState.Off || waterFlowState == WaterFlowState.Filling)
+                else if (waterFlowState == WaterFlowState.Off || waterFlowState == WaterFlowState.Circulating)
                 {
-                    // Ends the adjustment. Example: baseline 40 mm, now 55 mm gives a 15 mm delta
-                    // to convert. A net drop gives a negative delta, which ComputeDegasTime turns
+                    // At rest, ends the adjustment. Example: baseline 40 mm, now 55 mm gives a 15 mm
+                    // delta to convert. A net drop gives a negative delta, which ComputeDegasTime turns
                     // into zero, leaving the countdown unchanged. A drained bath clears it
                     // instead.
                     if (_adjustingWaterLevel)

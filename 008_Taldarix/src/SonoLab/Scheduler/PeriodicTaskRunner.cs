@@ -616,7 +616,7 @@ namespace Taldarix.SonoLab.Scheduler
                     if (InstrumentConfiguration.Water_AutoFillIsSupported
                         && !_scheduleRepository.PeriodicFillIsEnabled
                         && !_instrumentStatus.InMotion
-                        && (_instrumentStatus.WaterFlowStatus == WaterFlowState.Off || _instrumentStatus.WaterFlowStatus == WaterFlowState.Off) // don't drain if we are filling or draining
+                        && (_instrumentStatus.WaterFlowStatus == WaterFlowState.Off || _instrumentStatus.WaterFlowStatus == WaterFlowState.Circulating) // don't drain if we are filling or draining
                         && _instrumentStatus.CurrentWaterLevel < InstrumentConfiguration.Water_LevelMin
                         && !_bathWasDrained // don't drain twice in a row
                         && _systemStatusManager.InstrumentStatus != OkWarningError.Error
