@@ -242,7 +242,7 @@ namespace Taldarix.WaterControl
             {
                 // Only the first of these states records the baseline, so a drain followed by a
                 // fill is measured as one net change from before the drain.
-                if (waterFlowState.IsDraining() || waterFlowState.IsLeveling())
+                if (waterFlowState.IsAdjustingLevel())
                 {
                     if (false == _adjustingWaterLevel)
                     {
