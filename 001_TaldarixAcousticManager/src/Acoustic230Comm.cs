@@ -173,8 +173,22 @@ namespace Taldarix.AcousticManager
             return isConnected;
         }
 
+        private void ReleaseReceiver()
+        {
+            if (_tcpReceiver != null)
+            {
+                _tcpReceiver.EventReceived -= HandleEventReceived;
+                _tcpReceiver.RemoteDisconnect -= HandleRemoteDisconnect;
+                _tcpReceiver.StopListeningForEvents();
+                _tcpReceiver.Close();
+                _tcpReceiver = null;
+            }
+            _connected = false;
+        }
+
         public void Connect(String server, int port, int timeout = DEFAULT_TIMEOUT, String connectionName = "No name connection")
         {
+            ReleaseReceiver();
             _tcpReceiver = new TcpReceiver();
             _tcpReceiver.EventReceived += HandleEventReceived;
             _tcpReceiver.RemoteDisconnect += HandleRemoteDisconnect;
@@ -196,7 +210,13 @@ namespace Taldarix.AcousticManager
             }
             catch (AggregateException ae) when (ae.InnerException as SocketException != null)
             {
+                ReleaseReceiver();
                 throw ae.InnerException as SocketException;
+            }
+            catch
+            {
+                ReleaseReceiver();
+                throw;
             }
             _logger.Info(connectionName + " connected to 230 controller board");
         }
