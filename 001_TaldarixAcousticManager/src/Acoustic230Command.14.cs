@@ -3,6 +3,7 @@ using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 
 using System;
+using System.Globalization;
 
 namespace Taldarix.AcousticManager
 {
@@ -447,9 +448,9 @@ namespace Taldarix.AcousticManager
         public virtual void SetUvMod_DutyCycleOn(float value)
         {
             // SET CID=0, VID=99
-            var setCmd = "SET" + "\t" + "0" + "\t" + "99" + "\t" + value.ToString().ToLower();
+            var setCmd = "SET" + "\t" + "0" + "\t" + "99" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(setCmd);
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn(String.Format("SET: value of  UvMod_DutyCycleOn={0} was rejected by the controller and stayed as result={1}", value, result));
             }
@@ -473,9 +474,9 @@ namespace Taldarix.AcousticManager
                     _logger.Info(String.Format("GET UvMod_DutyCycleOn: [{0}] cmd={1}, result={2}", 99, getCmd, resultStr));
                 if (resultStr.Contains("inf"))
                 {
-                    resultStr = Single.PositiveInfinity.ToString();
+                    resultStr = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(resultStr);
+                result = float.Parse(resultStr, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
