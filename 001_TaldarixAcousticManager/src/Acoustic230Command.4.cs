@@ -2,6 +2,7 @@ using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using System;
+using System.Globalization;
 
 namespace Taldarix.AcousticManager
 {
@@ -18,8 +19,8 @@ namespace Taldarix.AcousticManager
 				{
 					_logger.Info($"GET RfWatchdogTripsAllLimitAddPerSecDur: [{310}] cmd={cmd}, result={result}");
 				}
-				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(); }
-				rc = Single.Parse(result);
+				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture); }
+				rc = Single.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -41,9 +42,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetAcousticFrequency(float value)
         {
-            string cmd = "SET\t0\t17\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t17\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			double resultDouble = Math.Round(float.Parse(result), 2);
+			double resultDouble = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (resultDouble != Math.Round(value, 2))
 			{
 				_logger.Warn($"SET: value of  AcousticFrequency={value} was rejected by the controller and stayed as result={result}");
@@ -67,8 +68,8 @@ namespace Taldarix.AcousticManager
 				{
 					_logger.Info($"GET AcousticFrequency: [{17}] cmd={cmd}, result={result}");
 				}
-				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(); }
-				rc = Single.Parse(result);
+				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture); }
+				rc = Single.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -90,9 +91,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetPeakIncidentPower(float value)
         {
-            string cmd = "SET\t0\t18\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t18\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			double resultDouble = Math.Round(float.Parse(result), 2);
+			double resultDouble = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (resultDouble != Math.Round(value, 2))
 			{
 				_logger.Warn($"SET: value of  PeakIncidentPower={value} was rejected by the controller and stayed as result={result}");
@@ -116,8 +117,8 @@ namespace Taldarix.AcousticManager
 				{
 					_logger.Info($"GET PeakIncidentPower: [{18}] cmd={cmd}, result={result}");
 				}
-				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(); }
-				rc = Single.Parse(result);
+				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture); }
+				rc = Single.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -139,9 +140,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetDutyFactor(float value)
         {
-            string cmd = "SET\t0\t19\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t19\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			double resultDouble = Math.Round(float.Parse(result), 2);
+			double resultDouble = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (resultDouble != Math.Round(value, 2))
 			{
 				_logger.Warn($"SET: value of  DutyFactor={value} was rejected by the controller and stayed as result={result}");
@@ -165,8 +166,8 @@ namespace Taldarix.AcousticManager
 				{
 					_logger.Info($"GET DutyFactor: [{19}] cmd={cmd}, result={result}");
 				}
-				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(); }
-				rc = Single.Parse(result);
+				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture); }
+				rc = Single.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -235,9 +236,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetAcousticTreatmentDuration(float value)
         {
-            string cmd = "SET\t0\t21\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t21\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			double resultDouble = Math.Round(float.Parse(result), 2);
+			double resultDouble = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (resultDouble != Math.Round(value, 2))
 			{
 				_logger.Warn($"SET: value of  AcousticTreatmentDuration={value} was rejected by the controller and stayed as result={result}");
@@ -261,8 +262,8 @@ namespace Taldarix.AcousticManager
 				{
 					_logger.Info($"GET AcousticTreatmentDuration: [{21}] cmd={cmd}, result={result}");
 				}
-				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(); }
-				rc = Single.Parse(result);
+				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture); }
+				rc = Single.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -570,9 +571,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetFreqHoppingExcursion(float value)
         {
-            string cmd = "SET\t0\t216\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t216\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			double resultDouble = Math.Round(float.Parse(result), 2);
+			double resultDouble = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (resultDouble != Math.Round(value, 2))
 			{
 				_logger.Warn($"SET: value of  FreqHoppingExcursion={value} was rejected by the controller and stayed as result={result}");
@@ -596,8 +597,8 @@ namespace Taldarix.AcousticManager
 				{
 					_logger.Info($"GET FreqHoppingExcursion: [{216}] cmd={cmd}, result={result}");
 				}
-				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(); }
-				rc = Single.Parse(result);
+				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture); }
+				rc = Single.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -619,9 +620,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetFreqHoppingPeriod(float value)
         {
-            string cmd = "SET\t0\t217\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t217\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			double resultDouble = Math.Round(float.Parse(result), 2);
+			double resultDouble = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (resultDouble != Math.Round(value, 2))
 			{
 				_logger.Warn($"SET: value of  FreqHoppingPeriod={value} was rejected by the controller and stayed as result={result}");
@@ -645,8 +646,8 @@ namespace Taldarix.AcousticManager
 				{
 					_logger.Info($"GET FreqHoppingPeriod: [{217}] cmd={cmd}, result={result}");
 				}
-				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(); }
-				rc = Single.Parse(result);
+				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture); }
+				rc = Single.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -764,9 +765,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetStartRampupTimeDF(float value)
         {
-            string cmd = "SET\t0\t268\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t268\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			double resultDouble = Math.Round(float.Parse(result), 2);
+			double resultDouble = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (resultDouble != Math.Round(value, 2))
 			{
 				_logger.Warn($"SET: value of  StartRampupTimeDF={value} was rejected by the controller and stayed as result={result}");
@@ -790,8 +791,8 @@ namespace Taldarix.AcousticManager
 				{
 					_logger.Info($"GET StartRampupTimeDF: [{268}] cmd={cmd}, result={result}");
 				}
-				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(); }
-				rc = Single.Parse(result);
+				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture); }
+				rc = Single.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -813,9 +814,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetStartRampupTimePIP(float value)
         {
-            string cmd = "SET\t0\t269\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t269\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			double resultDouble = Math.Round(float.Parse(result), 2);
+			double resultDouble = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (resultDouble != Math.Round(value, 2))
 			{
 				_logger.Warn($"SET: value of  StartRampupTimePIP={value} was rejected by the controller and stayed as result={result}");
@@ -839,8 +840,8 @@ namespace Taldarix.AcousticManager
 				{
 					_logger.Info($"GET StartRampupTimePIP: [{269}] cmd={cmd}, result={result}");
 				}
-				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(); }
-				rc = Single.Parse(result);
+				if (result.Contains("inf")) { result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture); }
+				rc = Single.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
