@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
@@ -18,11 +19,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetISquaredAdcVoltageGain(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "191" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "191" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  ISquaredAdcVoltageGain={value} was rejected by the controller and stayed as result={result}");
             }
@@ -57,10 +58,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                iSquaredAdcVoltageGain = float.Parse(result);
+                iSquaredAdcVoltageGain = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -93,11 +94,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetSensorHumidityPolyCoeff3(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "56" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "56" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SensorHumidityPolyCoeff3={value} was rejected by the controller and stayed as result={result}");
             }
@@ -132,10 +133,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                sensorHumidityPolyCoeff3 = float.Parse(result);
+                sensorHumidityPolyCoeff3 = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -168,11 +169,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetSensorHumidityPolyCoeff2(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "57" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "57" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SensorHumidityPolyCoeff2={value} was rejected by the controller and stayed as result={result}");
             }
@@ -207,10 +208,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                sensorHumidityPolyCoeff2 = float.Parse(result);
+                sensorHumidityPolyCoeff2 = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -243,11 +244,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetSensorHumidityPolyCoeff1(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "58" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "58" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SensorHumidityPolyCoeff1={value} was rejected by the controller and stayed as result={result}");
             }
@@ -282,10 +283,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                sensorHumidityPolyCoeff1 = float.Parse(result);
+                sensorHumidityPolyCoeff1 = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -318,11 +319,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetSensorHumidityPolyCoeff0(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "59" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "59" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SensorHumidityPolyCoeff0={value} was rejected by the controller and stayed as result={result}");
             }
@@ -357,10 +358,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                sensorHumidityPolyCoeff0 = float.Parse(result);
+                sensorHumidityPolyCoeff0 = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -393,11 +394,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetSensorPressureVoltsFull(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "60" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "60" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SensorPressureVoltsFull={value} was rejected by the controller and stayed as result={result}");
             }
@@ -432,10 +433,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                sensorPressureVoltsFull = float.Parse(result);
+                sensorPressureVoltsFull = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -468,11 +469,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetSensorPressureVoltsZero(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "61" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "61" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SensorPressureVoltsZero={value} was rejected by the controller and stayed as result={result}");
             }
@@ -507,10 +508,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                sensorPressureVoltsZero = float.Parse(result);
+                sensorPressureVoltsZero = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -543,11 +544,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetSensorPressureMeasMaxPsi(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "62" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "62" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SensorPressureMeasMaxPsi={value} was rejected by the controller and stayed as result={result}");
             }
@@ -582,10 +583,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                sensorPressureMeasMaxPsi = float.Parse(result);
+                sensorPressureMeasMaxPsi = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -618,11 +619,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetSensorPressureMeasMinPsi(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "63" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "63" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SensorPressureMeasMinPsi={value} was rejected by the controller and stayed as result={result}");
             }
@@ -657,10 +658,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                sensorPressureMeasMinPsi = float.Parse(result);
+                sensorPressureMeasMinPsi = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -693,11 +694,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetSensorWaterLevelVoltsFull(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "64" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "64" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SensorWaterLevelVoltsFull={value} was rejected by the controller and stayed as result={result}");
             }
@@ -732,10 +733,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                sensorWaterLevelVoltsFull = float.Parse(result);
+                sensorWaterLevelVoltsFull = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -768,11 +769,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetSensorWaterLevelVoltsZero(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "65" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "65" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SensorWaterLevelVoltsZero={value} was rejected by the controller and stayed as result={result}");
             }
@@ -807,10 +808,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                sensorWaterLevelVoltsZero = float.Parse(result);
+                sensorWaterLevelVoltsZero = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -843,11 +844,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetSensorWaterLevelMeasMaxMm(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "66" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "66" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SensorWaterLevelMeasMaxMm={value} was rejected by the controller and stayed as result={result}");
             }
@@ -882,10 +883,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                sensorWaterLevelMeasMaxMm = float.Parse(result);
+                sensorWaterLevelMeasMaxMm = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -918,11 +919,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetSensorWaterLevelMeasMinMm(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "67" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "67" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SensorWaterLevelMeasMinMm={value} was rejected by the controller and stayed as result={result}");
             }
@@ -957,10 +958,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                sensorWaterLevelMeasMinMm = float.Parse(result);
+                sensorWaterLevelMeasMinMm = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -993,11 +994,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetThrmWaterTempSteinhartHartA(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "68" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "68" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  ThrmWaterTempSteinhartHartA={value} was rejected by the controller and stayed as result={result}");
             }
@@ -1032,10 +1033,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                thrmWaterTempSteinhartHartA = float.Parse(result);
+                thrmWaterTempSteinhartHartA = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -1068,11 +1069,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetThrmWaterTempSteinhartHartB(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "69" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "69" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  ThrmWaterTempSteinhartHartB={value} was rejected by the controller and stayed as result={result}");
             }
@@ -1107,10 +1108,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                thrmWaterTempSteinhartHartB = float.Parse(result);
+                thrmWaterTempSteinhartHartB = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -1143,11 +1144,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetThrmWaterTempSteinhartHartC(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "70" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "70" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  ThrmWaterTempSteinhartHartC={value} was rejected by the controller and stayed as result={result}");
             }
@@ -1182,10 +1183,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                thrmWaterTempSteinhartHartC = float.Parse(result);
+                thrmWaterTempSteinhartHartC = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....
@@ -1218,11 +1219,11 @@ namespace Taldarix.AcousticManager
         /// <param name="value">system value to be SET at the Acoustic230</param>
         public virtual void SetThrmAmbientTempSteinhartHartA(float value)
         {
-            string cmd = "SET" + "\t" + "0" + "\t" + "256" + "\t" + value.ToString().ToLower();
+            string cmd = "SET" + "\t" + "0" + "\t" + "256" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             //make sure the command we SET is what was returned
-            if (Math.Round(float.Parse(result), 2) != Math.Round(value, 2))
+            if (Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2) != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  ThrmAmbientTempSteinhartHartA={value} was rejected by the controller and stayed as result={result}");
             }
@@ -1257,10 +1258,10 @@ namespace Taldarix.AcousticManager
                 // handle fringe case due to serial comms failure and GetAcousticPower returning +infinity
                 if (result.Contains("inf"))
                 {
-                    result = float.PositiveInfinity.ToString();
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                thrmAmbientTempSteinhartHartA = float.Parse(result);
+                thrmAmbientTempSteinhartHartA = float.Parse(result, CultureInfo.InvariantCulture);
             }
 
             //// Rethrow sonolab comm exceptions in order to handle them if parse from getting here ....

@@ -1,4 +1,5 @@
  using System;
+ using System.Globalization;
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
@@ -14,10 +15,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetThrmAmbientTempSteinhartHartB(float value)
         {
             const int etype = 257; //Thermal. Temperature calculation parameter B for the Steinhart-Hart equation.hart_b.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  ThrmAmbientTempSteinhartHartB={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -44,8 +45,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET ThrmAmbientTempSteinhartHartB: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -71,10 +72,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetThrmAmbientTempSteinhartHartC(float value)
         {
             const int etype = 258; //Thermal. Temperature calculation parameter C for the Steinhart-Hart equation.hart_c.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  ThrmAmbientTempSteinhartHartC={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -101,8 +102,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET ThrmAmbientTempSteinhartHartC: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -185,10 +186,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetRtdCallendarVanDusenR0(float value)
         {
             const int etype = 134; //Thermal. R0 value and Callendar Van Dusen equation parameter R0.cRTD_vandusen_r0.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  RtdCallendarVanDusenR0={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -215,8 +216,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET RtdCallendarVanDusenR0: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -242,10 +243,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetRtdCallendarVanDusenA(float value)
         {
             const int etype = 135; //Thermal. Callendar Van Dusen equation parameter A.cRTD_vandusen_a.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  RtdCallendarVanDusenA={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -272,8 +273,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET RtdCallendarVanDusenA: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -299,10 +300,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetRtdCallendarVanDusenB(float value)
         {
             const int etype = 136; //Thermal. Callendar Van Dusen equation parameter B.cRTD_vandusen_b.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  RtdCallendarVanDusenB={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -329,8 +330,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET RtdCallendarVanDusenB: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -413,10 +414,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetThrmCtrlPidGainProportionalCool(float value)
         {
             const int etype = 201; //Thermal. Thermal controller Proportional Cool gain.tctrl_pid.prop_gain_cool.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  ThrmCtrlPidGainProportionalCool={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -443,8 +444,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET ThrmCtrlPidGainProportionalCool: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -470,10 +471,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetThrmCtrlPidGainIntegralCool(float value)
         {
             const int etype = 202; //Thermal. Thermal controller Integral Cool gain.tctrl_pid.int_gain_cool.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  ThrmCtrlPidGainIntegralCool={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -500,8 +501,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET ThrmCtrlPidGainIntegralCool: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -527,10 +528,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetThrmCtrlPidGainDerivativeCool(float value)
         {
             const int etype = 203; //Thermal. Thermal controller Derivative Cool gain.tctrl_pid.deriv_gain_cool.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  ThrmCtrlPidGainDerivativeCool={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -557,8 +558,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET ThrmCtrlPidGainDerivativeCool: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -584,10 +585,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetThrmCtrlPidIntegralRangeCnstrFactor(float value)
         {
             const int etype = 238; //Thermal. Thermal controller integral error anti-wind-up factor.tctrl_pid.integral_range_cnstr_factor.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  ThrmCtrlPidIntegralRangeCnstrFactor={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -614,8 +615,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET ThrmCtrlPidIntegralRangeCnstrFactor: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -641,10 +642,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetThrmCtrlPidDerivativeLoPassDecay(float value)
         {
             const int etype = 204; //Thermal. Thermal controller lo pass decay factor for derivative error term.tctrl_pid.deriv_lo_pass_decay.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  ThrmCtrlPidDerivativeLoPassDecay={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -671,8 +672,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET ThrmCtrlPidDerivativeLoPassDecay: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -698,10 +699,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetThrmCtrlPidGainProportionalHeat(float value)
         {
             const int etype = 244; //Thermal. Thermal controller Proportional Heat gain.tctrl_pid.prop_gain_heat.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  ThrmCtrlPidGainProportionalHeat={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -728,8 +729,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET ThrmCtrlPidGainProportionalHeat: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -755,10 +756,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetThrmCtrlPidGainIntegralHeat(float value)
         {
             const int etype = 245; //Thermal. Thermal controller Integral Heat gain.tctrl_pid.int_gain_heat.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  ThrmCtrlPidGainIntegralHeat={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -785,8 +786,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET ThrmCtrlPidGainIntegralHeat: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -812,10 +813,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetThrmCtrlPidGainDerivativeHeat(float value)
         {
             const int etype = 246; //Thermal. Thermal controller Derivative Heat gain.tctrl_pid.deriv_gain_heat.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  ThrmCtrlPidGainDerivativeHeat={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -842,8 +843,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET ThrmCtrlPidGainDerivativeHeat: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -871,10 +872,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetHumidity_ErrLimitHigh(float value)
         {
             const int etype = 114; //humidity_sensor.err_limit_high.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  Humidity_ErrLimitHigh={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -901,8 +902,8 @@ namespace Taldarix.AcousticManager
                     _logger.Info(string.Format("GET Humidity_ErrLimitHigh: [{0}] cmd={1}, result={2}", etype, cmd, result));
                 }
                 if (result.Contains("inf"))
-                    result = float.PositiveInfinity.ToString();
-                reply = float.Parse(result);
+                    result = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+                reply = float.Parse(result, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -928,10 +929,10 @@ namespace Taldarix.AcousticManager
         public virtual void SetWaterPressure_ErrLimitLow(float value)
         {
             const int etype = 115; //water_pressure_sensor.err_limit_low.
-            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString().ToLower();
+            var cmd = "SET" + "\t0\t" + etype + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var test = Math.Round(float.Parse(result), 2);
+            var test = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (test != Math.Round(value, 2))
             {
                 _logger.Warn(string.Format("SET: value of  WaterPressure_ErrLimitLow={0} was rejected by the controller and stayed as result={1}", value, result));

@@ -2,6 +2,7 @@ using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using System;
+using System.Globalization;
 
 namespace Taldarix.AcousticManager
 {
@@ -37,10 +38,10 @@ namespace Taldarix.AcousticManager
 
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
                
-                minimumWaterPressure = float.Parse(response);
+                minimumWaterPressure = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -63,11 +64,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetWaterPressure_ErrLimitHigh(float value)
         {
             // set water pressure error high limit to the instrument (idProp = 116)
-            string cmd = $"SET\t0\t116\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t116\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if (respNumber != Math.Round(value, 2))
             {
@@ -104,9 +105,9 @@ namespace Taldarix.AcousticManager
 
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                maximumWaterPressure = float.Parse(response);
+                maximumWaterPressure = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -129,11 +130,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetWaterLevel_ErrLimitLow(float value)
         {
             // set water level error low limit to the instrument (idProp = 117)
-            string cmd = $"SET\t0\t117\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t117\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if (respNumber != Math.Round(value, 2))
             {
@@ -170,10 +171,10 @@ namespace Taldarix.AcousticManager
 
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                minWaterLevel = float.Parse(response);
+                minWaterLevel = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -196,11 +197,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetWaterLevel_ErrLimitHigh(float value)
         {
             // set water level error high limit to the instrument (idProp = 118)
-            string cmd = $"SET\t0\t118\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t118\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if(respNumber != Math.Round(value, 2))
             {
@@ -236,10 +237,10 @@ namespace Taldarix.AcousticManager
                 }
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                maxWaterLevel = float.Parse(response);
+                maxWaterLevel = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -325,11 +326,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetWaterTemperature_ErrLimitLow(float value)
         {
             // set water temperature error low limit to the instrument (idProp = 119)
-            string cmd = $"SET\t0\t119\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t119\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             var response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if (respNumber != Math.Round(value, 2))
             {
@@ -366,9 +367,9 @@ namespace Taldarix.AcousticManager
 
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                minWaterTemperature = float.Parse(response);
+                minWaterTemperature = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -391,11 +392,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetWaterTemperature_ErrLimitHigh(float value)
         {
             // set water temperature error high limit to the instrument (idProp = 120)
-            string cmd = $"SET\t0\t120\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t120\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if (respNumber != Math.Round(value, 2))
             {
@@ -431,9 +432,9 @@ namespace Taldarix.AcousticManager
                 }
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                maxWaterTemperature = float.Parse(response);
+                maxWaterTemperature = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -457,11 +458,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetUvLampCurrent_ErrLimitLow(float value)
         {
             // set uv lamp current error low limit to the instrument (idProp = 207)
-            string cmd = $"SET\t0\t207\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t207\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if (respNumber != Math.Round(value, 2))
             {
@@ -497,10 +498,10 @@ namespace Taldarix.AcousticManager
                 }
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                minUvLampCurrent = float.Parse(response);
+                minUvLampCurrent = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -524,11 +525,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetVadjMeasured_ErrDeviationPctMax(float value)
         {
             // set VadjMeasured_ErrDeviationPctMax error threshold value to the instrument (idProp = 278)
-            string cmd = $"SET\t0\t278\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t278\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if (respNumber != Math.Round(value, 2))
             {
@@ -564,10 +565,10 @@ namespace Taldarix.AcousticManager
                 }
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                vadjErrorDeviationPctMax = float.Parse(response);
+                vadjErrorDeviationPctMax = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -590,11 +591,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetVadjMeasured_ErrDeviationAbsMin(float value)
         {
             // set VadjMeasured_ErrDeviationAbsMin error threshold value to the instrument (idProp = 279)
-            string cmd = $"SET\t0\t279\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t279\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if (respNumber != Math.Round(value, 2))
             {
@@ -630,10 +631,10 @@ namespace Taldarix.AcousticManager
                 }
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                vadjErrorDeviationAbsMin = float.Parse(response);
+                vadjErrorDeviationAbsMin = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -716,11 +717,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetPwrMeasured_ErrDeviationPctMax(float value)
         {
             // set PwrMeasured_ErrDeviationPctMax error threshold value to the instrument (idProp = 281)
-            string cmd = $"SET\t0\t281\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t281\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if (respNumber != Math.Round(value, 2))
             {
@@ -756,10 +757,10 @@ namespace Taldarix.AcousticManager
                 }
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                pwrErrorDeviationPctMax = float.Parse(response);
+                pwrErrorDeviationPctMax = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -782,11 +783,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetPwrMeasured_ErrDeviationAbsMin(float value)
         {
             // set PwrMeasured_ErrDeviationAbsMin error threshold value to the instrument (idProp = 282)
-            string cmd = $"SET\t0\t282\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t282\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if (respNumber != Math.Round(value, 2))
             {
@@ -822,10 +823,10 @@ namespace Taldarix.AcousticManager
                 }
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                pwrErrorDeviationAbsMin = float.Parse(response);
+                pwrErrorDeviationAbsMin = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -909,11 +910,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetSpeedPump1_ErrDeviationMax(float value)
         {
             // set speed pump 1 error threshold value to the instrument (idProp = 122)
-            string cmd = $"SET\t0\t122\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t122\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if (respNumber != Math.Round(value, 2))
             {
@@ -949,10 +950,10 @@ namespace Taldarix.AcousticManager
                 }
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                pumpSpeedErrMax1 = float.Parse(response);
+                pumpSpeedErrMax1 = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -976,11 +977,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetSpeedPump2_ErrDeviationMax(float value)
         {
             // set speed pump 2 error threshold value to the instrument (idProp = 123)
-            string cmd = $"SET\t0\t123\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t123\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if (respNumber != Math.Round(value, 2))
             {
@@ -1016,10 +1017,10 @@ namespace Taldarix.AcousticManager
                 }
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                pumpSpeedErrMax1 = float.Parse(response);
+                pumpSpeedErrMax1 = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1043,11 +1044,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetMethodWaterTemp_ErrLimitLow(float value)
         {
             // set method water temp limit to the instrument (idProp = 140)
-            string cmd = $"SET\t0\t140\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t140\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if (respNumber != Math.Round(value, 2))
             {
@@ -1083,10 +1084,10 @@ namespace Taldarix.AcousticManager
                 }
                 if (response.Contains("inf"))
                 {
-                    response = float.PositiveInfinity.ToString();
+                    response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                methodWaterTempErrLimitLow = float.Parse(response);
+                methodWaterTempErrLimitLow = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1109,11 +1110,11 @@ namespace Taldarix.AcousticManager
         public virtual void SetMethodWaterTemp_ErrLimitHigh(float value)
         {
             // set method water temp limit to the instrument (idProp = 141)
-            string cmd = $"SET\t0\t141\t{value.ToString().ToLower()}";
+            string cmd = $"SET\t0\t141\t{value.ToString(CultureInfo.InvariantCulture).ToLower()}";
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            var respNumber = Math.Round(float.Parse(response), 2);
+            var respNumber = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
 
             if (respNumber != Math.Round(value, 2))
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
@@ -28,9 +29,9 @@ namespace Taldarix.AcousticManager
                 //Patch for inf responses from the controller
                 if (responseString.Contains("inf"))
                 {
-                    responseString = float.PositiveInfinity.ToString();
+                    responseString = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnValue = float.Parse(responseString);
+                returnValue = float.Parse(responseString, CultureInfo.InvariantCulture);
 
             }
             catch (SonoLabAcousticException)
@@ -160,13 +161,13 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetControlWaterLevel_ErrRateOfChngMin(float value)
         {
-            string sValueSet = value.ToString().ToLower();
+            string sValueSet = value.ToString(CultureInfo.InvariantCulture).ToLower();
 
             string cmd = "SET\t0\t237" + "\t" + sValueSet;
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            double existing = Math.Round(float.Parse(response), 2);
+            double existing = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
             if (existing != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  ControlWaterLevel_ErrRateOfChngMin={value} was rejected by the controller and stayed as result={response}");
@@ -190,9 +191,9 @@ namespace Taldarix.AcousticManager
                 //Patch for inf responses from the controller
                 if (responseString.Contains("inf"))
                 {
-                    responseString = float.PositiveInfinity.ToString();
+                    responseString = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnValue = float.Parse(responseString);
+                returnValue = float.Parse(responseString, CultureInfo.InvariantCulture);
 
             }
             catch (SonoLabAcousticException ex)
@@ -255,13 +256,13 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetMethodTemperatureSetpoint(float value)
         {
-            string sValueSet = value.ToString().ToLower();
+            string sValueSet = value.ToString(CultureInfo.InvariantCulture).ToLower();
 
             string cmd = "SET\t0\t76" + "\t" + sValueSet;
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            double existing = Math.Round(float.Parse(response), 2);
+            double existing = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
             if (existing != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  MethodTemperatureSetpoint={value} was rejected by the controller and stayed as result={response}");
@@ -285,9 +286,9 @@ namespace Taldarix.AcousticManager
                 //Patch for inf responses from the controller
                 if (responseString.Contains("inf"))
                 {
-                    responseString = float.PositiveInfinity.ToString();
+                    responseString = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnValue = float.Parse(responseString);
+                returnValue = float.Parse(responseString, CultureInfo.InvariantCulture);
 
             }
             catch (SonoLabAcousticException ex)
@@ -313,13 +314,13 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetChillerSetpointOffset(float value)
         {
-            string sValueSet = value.ToString().ToLower();
+            string sValueSet = value.ToString(CultureInfo.InvariantCulture).ToLower();
 
             string cmd = "SET\t0\t128" + "\t" + sValueSet;
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            double existing = Math.Round(float.Parse(response), 2);
+            double existing = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
             if (existing != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  ChillerSetpointOffset={value} was rejected by the controller and stayed as result={response}");
@@ -343,9 +344,9 @@ namespace Taldarix.AcousticManager
                 //Patch for inf responses from the controller
                 if (responseString.Contains("inf"))
                 {
-                    responseString = float.PositiveInfinity.ToString();
+                    responseString = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnValue = float.Parse(responseString);
+                returnValue = float.Parse(responseString, CultureInfo.InvariantCulture);
 
             }
             catch (SonoLabAcousticException ex)
@@ -631,13 +632,13 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetSpeedSetpointPump1(float value)
         {
-            string sValueSet = value.ToString().ToLower();
+            string sValueSet = value.ToString(CultureInfo.InvariantCulture).ToLower();
 
             string cmd = "SET\t0\t77" + "\t" + sValueSet;
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            double existing = Math.Round(float.Parse(response), 2);
+            double existing = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
             if (existing != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SpeedSetpointPump1={value} was rejected by the controller and stayed as result={response}");
@@ -661,9 +662,9 @@ namespace Taldarix.AcousticManager
                 //Patch for inf responses from the controller
                 if (responseString.Contains("inf"))
                 {
-                    responseString = float.PositiveInfinity.ToString();
+                    responseString = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnValue = float.Parse(responseString);
+                returnValue = float.Parse(responseString, CultureInfo.InvariantCulture);
 
             }
             catch (SonoLabAcousticException ex)
@@ -797,13 +798,13 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetSpeedSetpointPump2(float value)
         {
-            string sValueSet = value.ToString().ToLower();
+            string sValueSet = value.ToString(CultureInfo.InvariantCulture).ToLower();
 
             string cmd = "SET\t0\t79" + "\t" + sValueSet;
 
             string response = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
-            double existing = Math.Round(float.Parse(response), 2);
+            double existing = Math.Round(float.Parse(response, CultureInfo.InvariantCulture), 2);
             if (existing != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  SpeedSetpointPump2={value} was rejected by the controller and stayed as result={response}");
@@ -827,9 +828,9 @@ namespace Taldarix.AcousticManager
                 //Patch for inf responses from the controller
                 if (responseString.Contains("inf"))
                 {
-                    responseString = float.PositiveInfinity.ToString();
+                    responseString = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnValue = float.Parse(responseString);
+                returnValue = float.Parse(responseString, CultureInfo.InvariantCulture);
 
             }
             catch (SonoLabAcousticException ex)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
@@ -434,9 +435,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -497,9 +498,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -966,9 +967,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetTempSensErrorLimitHBridge(float value)
         {
-            string cmd = "SET\t0\t73\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t73\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  TempSensErrorLimitHBridge={value} was rejected by the controller and stayed as result={result}");
@@ -993,9 +994,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1015,9 +1016,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetTempSensHysteresisHBridge(float value)
         {
-            string cmd = "SET\t0\t74\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t74\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  TempSensHysteresisHBridge={value} was rejected by the controller and stayed as result={result}");
@@ -1042,9 +1043,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1064,9 +1065,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetTempSensErrorLimitVadjReg(float value)
         {
-            string cmd = "SET\t0\t90\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t90\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  TempSensErrorLimitVadjReg={value} was rejected by the controller and stayed as result={result}");
@@ -1091,9 +1092,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1113,9 +1114,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetTempSensHysteresisVadjReg(float value)
         {
-            string cmd = "SET\t0\t91\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t91\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  TempSensHysteresisVadjReg={value} was rejected by the controller and stayed as result={result}");
@@ -1140,9 +1141,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1162,9 +1163,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetMcuTemperature_LoPassDecay(float value)
         {
-            string cmd = "SET\t0\t125\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t125\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  McuTemperature_LoPassDecay={value} was rejected by the controller and stayed as result={result}");
@@ -1189,9 +1190,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1255,9 +1256,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetWaterPressure_LoPassDecay(float value)
         {
-            string cmd = "SET\t0\t361\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t361\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  WaterPressure_LoPassDecay={value} was rejected by the controller and stayed as result={result}");
@@ -1282,9 +1283,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1304,9 +1305,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetWaterLevel_LoPassDecay(float value)
         {
-            string cmd = "SET\t0\t185\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t185\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  WaterLevel_LoPassDecay={value} was rejected by the controller and stayed as result={result}");
@@ -1331,9 +1332,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1353,9 +1354,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetWaterTemperature_InlierRange(float value)
         {
-            string cmd = "SET\t0\t301\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t301\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  WaterTemperature_InlierRange={value} was rejected by the controller and stayed as result={result}");
@@ -1380,9 +1381,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1534,9 +1535,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetPressureFloor_CircPumpOff(float value)
         {
-            string cmd = "SET\t0\t364\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t364\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  PressureFloor_CircPumpOff={value} was rejected by the controller and stayed as result={result}");
@@ -1561,9 +1562,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1627,9 +1628,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetUnexpectedWaterLevelChangeThreshold(float value)
         {
-            string cmd = "SET\t0\t181\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t181\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  UnexpectedWaterLevelChangeThreshold={value} was rejected by the controller and stayed as result={result}");
@@ -1654,9 +1655,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1676,9 +1677,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetThrmCtrlPidProcessTempControlledMin(float value)
         {
-            string cmd = "SET\t0\t355\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t355\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  ThrmCtrlPidProcessTempControlledMin={value} was rejected by the controller and stayed as result={result}");
@@ -1703,9 +1704,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1725,9 +1726,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetThrmCtrlPidProcessTempControlledMax(float value)
         {
-            string cmd = "SET\t0\t356\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t356\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  ThrmCtrlPidProcessTempControlledMax={value} was rejected by the controller and stayed as result={result}");
@@ -1752,9 +1753,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1774,9 +1775,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVoltageMonitor_p48V_CriticalLow(float value)
         {
-            string cmd = "SET\t0\t274\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t274\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VoltageMonitor_p48V_CriticalLow={value} was rejected by the controller and stayed as result={result}");
@@ -1801,9 +1802,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1823,9 +1824,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVoltageMonitor_p48V_ErrLimitLow(float value)
         {
-            string cmd = "SET\t0\t100\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t100\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VoltageMonitor_p48V_ErrLimitLow={value} was rejected by the controller and stayed as result={result}");
@@ -1850,9 +1851,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1872,9 +1873,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVoltageMonitor_p48V_ErrLimitHigh(float value)
         {
-            string cmd = "SET\t0\t101\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t101\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VoltageMonitor_p48V_ErrLimitHigh={value} was rejected by the controller and stayed as result={result}");
@@ -1899,9 +1900,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1921,9 +1922,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVoltageMonitor_p24V_ErrLimitLow(float value)
         {
-            string cmd = "SET\t0\t102\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t102\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VoltageMonitor_p24V_ErrLimitLow={value} was rejected by the controller and stayed as result={result}");
@@ -1948,9 +1949,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1970,9 +1971,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVoltageMonitor_p24V_ErrLimitHigh(float value)
         {
-            string cmd = "SET\t0\t103\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t103\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VoltageMonitor_p24V_ErrLimitHigh={value} was rejected by the controller and stayed as result={result}");
@@ -1997,9 +1998,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2019,9 +2020,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVoltageMonitor_p12V_ErrLimitLow(float value)
         {
-            string cmd = "SET\t0\t104\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t104\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VoltageMonitor_p12V_ErrLimitLow={value} was rejected by the controller and stayed as result={result}");
@@ -2046,9 +2047,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2068,9 +2069,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVoltageMonitor_p12V_ErrLimitHigh(float value)
         {
-            string cmd = "SET\t0\t105\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t105\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VoltageMonitor_p12V_ErrLimitHigh={value} was rejected by the controller and stayed as result={result}");
@@ -2095,9 +2096,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2117,9 +2118,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVoltageMonitor_p5V_ErrLimitLow(float value)
         {
-            string cmd = "SET\t0\t106\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t106\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VoltageMonitor_p5V_ErrLimitLow={value} was rejected by the controller and stayed as result={result}");
@@ -2144,9 +2145,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2166,9 +2167,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVoltageMonitor_p5V_ErrLimitHigh(float value)
         {
-            string cmd = "SET\t0\t107\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t107\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VoltageMonitor_p5V_ErrLimitHigh={value} was rejected by the controller and stayed as result={result}");
@@ -2193,9 +2194,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2215,9 +2216,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVoltageMonitor_n5V_ErrLimitLow(float value)
         {
-            string cmd = "SET\t0\t108\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t108\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VoltageMonitor_n5V_ErrLimitLow={value} was rejected by the controller and stayed as result={result}");
@@ -2242,9 +2243,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2264,9 +2265,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVoltageMonitor_n5V_ErrLimitHigh(float value)
         {
-            string cmd = "SET\t0\t109\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t109\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VoltageMonitor_n5V_ErrLimitHigh={value} was rejected by the controller and stayed as result={result}");
@@ -2291,9 +2292,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2313,9 +2314,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVoltageMonitor_n12V_ErrLimitLow(float value)
         {
-            string cmd = "SET\t0\t110\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t110\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VoltageMonitor_n12V_ErrLimitLow={value} was rejected by the controller and stayed as result={result}");
@@ -2340,9 +2341,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2362,9 +2363,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVoltageMonitor_n12V_ErrLimitHigh(float value)
         {
-            string cmd = "SET\t0\t111\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t111\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VoltageMonitor_n12V_ErrLimitHigh={value} was rejected by the controller and stayed as result={result}");
@@ -2389,9 +2390,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2411,9 +2412,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetBatteryVoltage_ErrLimitLow(float value)
         {
-            string cmd = "SET\t0\t112\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t112\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  BatteryVoltage_ErrLimitLow={value} was rejected by the controller and stayed as result={result}");
@@ -2438,9 +2439,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2460,9 +2461,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetMcuTemperature_ErrLimitHigh(float value)
         {
-            string cmd = "SET\t0\t113\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t113\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  McuTemperature_ErrLimitHigh={value} was rejected by the controller and stayed as result={result}");
@@ -2487,9 +2488,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2509,9 +2510,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetHseLseNormRatio_ErrDeviationPctMax(float value)
         {
-            string cmd = "SET\t0\t392\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t392\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  HseLseNormRatio_ErrDeviationPctMax={value} was rejected by the controller and stayed as result={result}");
@@ -2536,9 +2537,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2558,9 +2559,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetHseLseNormRatio_ErrDeviationPctLax(float value)
         {
-            string cmd = "SET\t0\t396\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t396\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  HseLseNormRatio_ErrDeviationPctLax={value} was rejected by the controller and stayed as result={result}");
@@ -2585,9 +2586,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2739,9 +2740,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetWaterTempCtrlUnreg_ErrDeviationLow(float value)
         {
-            string cmd = "SET\t0\t341\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t341\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  WaterTempCtrlUnreg_ErrDeviationLow={value} was rejected by the controller and stayed as result={result}");
@@ -2766,9 +2767,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2788,9 +2789,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetWaterTempCtrlUnreg_ErrDeviationHigh(float value)
         {
-            string cmd = "SET\t0\t342\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t342\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  WaterTempCtrlUnreg_ErrDeviationHigh={value} was rejected by the controller and stayed as result={result}");
@@ -2815,9 +2816,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2837,9 +2838,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVadjStats_ErrLimitWarn(float value)
         {
-            string cmd = "SET\t0\t381\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t381\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VadjStats_ErrLimitWarn={value} was rejected by the controller and stayed as result={result}");
@@ -2864,9 +2865,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -2886,9 +2887,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVadjStats_ErrLimitFail(float value)
         {
-            string cmd = "SET\t0\t382\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t382\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VadjStats_ErrLimitFail={value} was rejected by the controller and stayed as result={result}");
@@ -2913,9 +2914,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -3128,9 +3129,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetBatteryChargingAutoFastThreshold(float value)
         {
-            string cmd = "SET\t0\t346\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t346\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  BatteryChargingAutoFastThreshold={value} was rejected by the controller and stayed as result={result}");
@@ -3155,9 +3156,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -3312,9 +3313,9 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVadjVoltageSetImmediate(float value)
         {
-            string cmd = "SET\t0\t380\t" + value.ToString().ToLower();
+            string cmd = "SET\t0\t380\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-            double recvValue = Math.Round(float.Parse(result), 2);
+            double recvValue = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
             if (recvValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of  VadjVoltageSetImmediate={value} was rejected by the controller and stayed as result={result}");
@@ -3339,9 +3340,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
@@ -202,10 +203,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetSpeedSetpointDefaultPump1(float value)
         {
-            string commandStr = "SET\t0\t231\t" + value.ToString().ToLower();
+            string commandStr = "SET\t0\t231\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string replyStr = _acoustic230Comm.SendReceiveCommandWithRetry(commandStr);
             //Allow for near enough matching because the echo'd value is to 2 DP
-            var roundedValue = Math.Round(float.Parse(replyStr), 2);
+            var roundedValue = Math.Round(float.Parse(replyStr, CultureInfo.InvariantCulture), 2);
             if (roundedValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of " + $" SpeedSetpointDefaultPump1={value} was rejected by the controller and stayed as result={replyStr}");
@@ -232,9 +233,9 @@ namespace Taldarix.AcousticManager
                 if (replyStr.Contains("inf"))
                 {
                     // Hacky but gets round the issue of infinity not being output by device when floats are expected.
-                    replyStr = Single.PositiveInfinity.ToString();
+                    replyStr = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                nodeData = float.Parse(replyStr);
+                nodeData = float.Parse(replyStr, CultureInfo.InvariantCulture);
 
             }
             catch (SonoLabAcousticException)
@@ -256,10 +257,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetSpeedSetpointDefaultPump2(float value)
         {
-            string commandStr = "SET\t0\t232\t" + value.ToString().ToLower();
+            string commandStr = "SET\t0\t232\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string replyStr = _acoustic230Comm.SendReceiveCommandWithRetry(commandStr);
             //Allow for near enough matching because the echo'd value is to 2 DP
-            var roundedValue = Math.Round(float.Parse(replyStr), 2);
+            var roundedValue = Math.Round(float.Parse(replyStr, CultureInfo.InvariantCulture), 2);
             if (roundedValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of " + $" SpeedSetpointDefaultPump2={value} was rejected by the controller and stayed as result={replyStr}");
@@ -286,9 +287,9 @@ namespace Taldarix.AcousticManager
                 if (replyStr.Contains("inf"))
                 {
                     // Hacky but gets round the issue of infinity not being output by device when floats are expected.
-                    replyStr = Single.PositiveInfinity.ToString();
+                    replyStr = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                nodeData = float.Parse(replyStr);
+                nodeData = float.Parse(replyStr, CultureInfo.InvariantCulture);
 
             }
             catch (SonoLabAcousticException)
@@ -310,10 +311,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetAuxSpeedSetpointPump1(float value)
         {
-            string commandStr = "SET\t0\t239\t" + value.ToString().ToLower();
+            string commandStr = "SET\t0\t239\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string replyStr = _acoustic230Comm.SendReceiveCommandWithRetry(commandStr);
             //Allow for near enough matching because the echo'd value is to 2 DP
-            var roundedValue = Math.Round(float.Parse(replyStr), 2);
+            var roundedValue = Math.Round(float.Parse(replyStr, CultureInfo.InvariantCulture), 2);
             if (roundedValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of " + $" AuxSpeedSetpointPump1={value} was rejected by the controller and stayed as result={replyStr}");
@@ -340,9 +341,9 @@ namespace Taldarix.AcousticManager
                 if (replyStr.Contains("inf"))
                 {
                     // Hacky but gets round the issue of infinity not being output by device when floats are expected.
-                    replyStr = Single.PositiveInfinity.ToString();
+                    replyStr = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                nodeData = float.Parse(replyStr);
+                nodeData = float.Parse(replyStr, CultureInfo.InvariantCulture);
 
             }
             catch (SonoLabAcousticException)
@@ -364,10 +365,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetAuxSpeedSetpointPump2(float value)
         {
-            string commandStr = "SET\t0\t240\t" + value.ToString().ToLower();
+            string commandStr = "SET\t0\t240\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string replyStr = _acoustic230Comm.SendReceiveCommandWithRetry(commandStr);
             //Allow for near enough matching because the echo'd value is to 2 DP
-            var roundedValue = Math.Round(float.Parse(replyStr), 2);
+            var roundedValue = Math.Round(float.Parse(replyStr, CultureInfo.InvariantCulture), 2);
             if (roundedValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of " + $" AuxSpeedSetpointPump2={value} was rejected by the controller and stayed as result={replyStr}");
@@ -394,9 +395,9 @@ namespace Taldarix.AcousticManager
                 if (replyStr.Contains("inf"))
                 {
                     // Hacky but gets round the issue of infinity not being output by device when floats are expected.
-                    replyStr = Single.PositiveInfinity.ToString();
+                    replyStr = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                nodeData = float.Parse(replyStr);
+                nodeData = float.Parse(replyStr, CultureInfo.InvariantCulture);
 
             }
             catch (SonoLabAcousticException)
@@ -804,10 +805,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetQuadraticCalCoefficient0(float value)
         {
-            string commandStr = "SET\t0\t260\t" + value.ToString().ToLower();
+            string commandStr = "SET\t0\t260\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string replyStr = _acoustic230Comm.SendReceiveCommandWithRetry(commandStr);
             //Allow for near enough matching because the echo'd value is to 2 DP
-            var roundedValue = Math.Round(float.Parse(replyStr), 2);
+            var roundedValue = Math.Round(float.Parse(replyStr, CultureInfo.InvariantCulture), 2);
             if (roundedValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of " + $" QuadraticCalCoefficient0={value} was rejected by the controller and stayed as result={replyStr}");
@@ -834,9 +835,9 @@ namespace Taldarix.AcousticManager
                 if (replyStr.Contains("inf"))
                 {
                     // Hacky but gets round the issue of infinity not being output by device when floats are expected.
-                    replyStr = Single.PositiveInfinity.ToString();
+                    replyStr = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                nodeData = float.Parse(replyStr);
+                nodeData = float.Parse(replyStr, CultureInfo.InvariantCulture);
 
             }
             catch (SonoLabAcousticException)
@@ -858,10 +859,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetQuadraticCalCoefficient1(float value)
         {
-            string commandStr = "SET\t0\t261\t" + value.ToString().ToLower();
+            string commandStr = "SET\t0\t261\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
             string replyStr = _acoustic230Comm.SendReceiveCommandWithRetry(commandStr);
             //Allow for near enough matching because the echo'd value is to 2 DP
-            var roundedValue = Math.Round(float.Parse(replyStr), 2);
+            var roundedValue = Math.Round(float.Parse(replyStr, CultureInfo.InvariantCulture), 2);
             if (roundedValue != Math.Round(value, 2))
             {
                 _logger.Warn($"SET: value of " + $" QuadraticCalCoefficient1={value} was rejected by the controller and stayed as result={replyStr}");
@@ -888,9 +889,9 @@ namespace Taldarix.AcousticManager
                 if (replyStr.Contains("inf"))
                 {
                     // Hacky but gets round the issue of infinity not being output by device when floats are expected.
-                    replyStr = Single.PositiveInfinity.ToString();
+                    replyStr = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                nodeData = float.Parse(replyStr);
+                nodeData = float.Parse(replyStr, CultureInfo.InvariantCulture);
 
             }
             catch (SonoLabAcousticException)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
@@ -10,9 +11,9 @@ namespace Taldarix.AcousticManager
 	{
 		public virtual void SetQuadraticCalCoefficient2(float value)
 		{
-			var cmd = "SET\t0\t262\t" + value.ToString().ToLower();
+			var cmd = "SET\t0\t262\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			var roundResult = Math.Round(float.Parse(result), 2);
+			var roundResult = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (roundResult != Math.Round(value, 2))
 			{
 				_logger.Warn(String.Format("SET: value of  QuadraticCalCoefficient2={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -39,9 +40,9 @@ namespace Taldarix.AcousticManager
 				}
 				if (result.Contains("inf"))
 				{
-					result = Single.PositiveInfinity.ToString();
+					result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
 				}
-				retValue = float.Parse(result);
+				retValue = float.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -58,9 +59,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetVoltageDacScalingGain(float value)
 		{
-			var cmd = "SET\t0\t10\t" + value.ToString().ToLower();
+			var cmd = "SET\t0\t10\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			var roundResult = Math.Round(float.Parse(result), 2);
+			var roundResult = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (roundResult != Math.Round(value, 2))
 			{
 				_logger.Warn(String.Format("SET: value of  VoltageDacScalingGain={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -87,9 +88,9 @@ namespace Taldarix.AcousticManager
 				}
 				if (result.Contains("inf"))
 				{
-					result = Single.PositiveInfinity.ToString();
+					result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
 				}
-				retValue = float.Parse(result);
+				retValue = float.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -106,9 +107,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetVoltageDacScalingOffset(float value)
 		{
-			var cmd = "SET\t0\t11\t" + value.ToString().ToLower();
+			var cmd = "SET\t0\t11\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			var roundResult = Math.Round(float.Parse(result), 2);
+			var roundResult = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (roundResult != Math.Round(value, 2))
 			{
 				_logger.Warn(String.Format("SET: value of  VoltageDacScalingOffset={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -135,9 +136,9 @@ namespace Taldarix.AcousticManager
 				}
 				if (result.Contains("inf"))
 				{
-					result = Single.PositiveInfinity.ToString();
+					result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
 				}
-				retValue = float.Parse(result);
+				retValue = float.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -154,9 +155,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetIntensityScalingGain(float value)
 		{
-			var cmd = "SET\t0\t12\t" + value.ToString().ToLower();
+			var cmd = "SET\t0\t12\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			var roundResult = Math.Round(float.Parse(result), 2);
+			var roundResult = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (roundResult != Math.Round(value, 2))
 			{
 				_logger.Warn(String.Format("SET: value of  IntensityScalingGain={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -183,9 +184,9 @@ namespace Taldarix.AcousticManager
 				}
 				if (result.Contains("inf"))
 				{
-					result = Single.PositiveInfinity.ToString();
+					result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
 				}
-				retValue = float.Parse(result);
+				retValue = float.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -202,9 +203,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetIntensityScalingOffset(float value)
 		{
-			var cmd = "SET\t0\t13\t" + value.ToString().ToLower();
+			var cmd = "SET\t0\t13\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			var roundResult = Math.Round(float.Parse(result), 2);
+			var roundResult = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (roundResult != Math.Round(value, 2))
 			{
 				_logger.Warn(String.Format("SET: value of  IntensityScalingOffset={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -231,9 +232,9 @@ namespace Taldarix.AcousticManager
 				}
 				if (result.Contains("inf"))
 				{
-					result = Single.PositiveInfinity.ToString();
+					result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
 				}
-				retValue = float.Parse(result);
+				retValue = float.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -250,9 +251,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetTransducerImpedance(float value)
 		{
-			var cmd = "SET\t0\t14\t" + value.ToString().ToLower();
+			var cmd = "SET\t0\t14\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			var roundResult = Math.Round(float.Parse(result), 2);
+			var roundResult = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (roundResult != Math.Round(value, 2))
 			{
 				_logger.Warn(String.Format("SET: value of  TransducerImpedance={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -279,9 +280,9 @@ namespace Taldarix.AcousticManager
 				}
 				if (result.Contains("inf"))
 				{
-					result = Single.PositiveInfinity.ToString();
+					result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
 				}
-				retValue = float.Parse(result);
+				retValue = float.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -298,9 +299,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetCalibrationImpedance(float value)
 		{
-			var cmd = "SET\t0\t15\t" + value.ToString().ToLower();
+			var cmd = "SET\t0\t15\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			var roundResult = Math.Round(float.Parse(result), 2);
+			var roundResult = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (roundResult != Math.Round(value, 2))
 			{
 				_logger.Warn(String.Format("SET: value of  CalibrationImpedance={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -327,9 +328,9 @@ namespace Taldarix.AcousticManager
 				}
 				if (result.Contains("inf"))
 				{
-					result = Single.PositiveInfinity.ToString();
+					result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
 				}
-				retValue = float.Parse(result);
+				retValue = float.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -346,9 +347,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetCalibrationFrequency(float value)
 		{
-			var cmd = "SET\t0\t299\t" + value.ToString().ToLower();
+			var cmd = "SET\t0\t299\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			var roundResult = Math.Round(float.Parse(result), 2);
+			var roundResult = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (roundResult != Math.Round(value, 2))
 			{
 				_logger.Warn(String.Format("SET: value of  CalibrationFrequency={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -375,9 +376,9 @@ namespace Taldarix.AcousticManager
 				}
 				if (result.Contains("inf"))
 				{
-					result = Single.PositiveInfinity.ToString();
+					result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
 				}
-				retValue = float.Parse(result);
+				retValue = float.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -394,9 +395,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetAcousticEfficiency(float value)
 		{
-			var cmd = "SET\t0\t16\t" + value.ToString().ToLower();
+			var cmd = "SET\t0\t16\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			var roundResult = Math.Round(float.Parse(result), 2);
+			var roundResult = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (roundResult != Math.Round(value, 2))
 			{
 				_logger.Warn(String.Format("SET: value of  AcousticEfficiency={0} was rejected by the controller and stayed as result={1}", value, result));
@@ -423,9 +424,9 @@ namespace Taldarix.AcousticManager
 				}
 				if (result.Contains("inf"))
 				{
-					result = Single.PositiveInfinity.ToString();
+					result = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
 				}
-				retValue = float.Parse(result);
+				retValue = float.Parse(result, CultureInfo.InvariantCulture);
 			}
 			catch (SonoLabAcousticException)
 			{
@@ -786,9 +787,9 @@ namespace Taldarix.AcousticManager
 
 		public virtual void SetRfWatchdogTripsAllLimitAddPerSecDur(float value)
 		{
-			var cmd = "SET\t0\t310\t" + value.ToString().ToLower();
+			var cmd = "SET\t0\t310\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 			var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
-			var roundResult = Math.Round(float.Parse(result), 2);
+			var roundResult = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
 			if (roundResult != Math.Round(value, 2))
 			{
 				_logger.Warn(String.Format("SET: value of  RfWatchdogTripsAllLimitAddPerSecDur={0} was rejected by the controller and stayed as result={1}", value, result));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
@@ -84,10 +85,10 @@ namespace Taldarix.AcousticManager
                 // MACRO-3512: Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
-                    stringResult = Single.PositiveInfinity.ToString();
+                    stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                result = Single.Parse(stringResult);
+                result = Single.Parse(stringResult, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -127,10 +128,10 @@ namespace Taldarix.AcousticManager
                 // MACRO-3512: Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
-                    stringResult = Single.PositiveInfinity.ToString();
+                    stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                result = Single.Parse(stringResult);
+                result = Single.Parse(stringResult, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -318,10 +319,10 @@ namespace Taldarix.AcousticManager
                 // MACRO-3512: Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
-                    stringResult = Single.PositiveInfinity.ToString();
+                    stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                result = Single.Parse(stringResult);
+                result = Single.Parse(stringResult, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -361,10 +362,10 @@ namespace Taldarix.AcousticManager
                 // MACRO-3512: Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
-                    stringResult = Single.PositiveInfinity.ToString();
+                    stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                result = Single.Parse(stringResult);
+                result = Single.Parse(stringResult, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -838,12 +839,12 @@ namespace Taldarix.AcousticManager
         /// </summary>
         public virtual void SetWaterLevelSetpoint(float value)
         {
-            var cmd = "SET\t0\t96\t" + value.ToString().ToLower();
+            var cmd = "SET\t0\t96\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             // .Net internal round/Parse precision issue require us to round before we compare!
-            var returnedValue = Math.Round(Single.Parse(result),2);
+            var returnedValue = Math.Round(Single.Parse(result, CultureInfo.InvariantCulture),2);
             if (returnedValue != Math.Round(value,2))
             {
                 _logger.Warn($"SET: value of  WaterLevelSetpoint={value} was rejected by the controller and stayed as result={result}");
@@ -878,10 +879,10 @@ namespace Taldarix.AcousticManager
                 // MACRO-3512: Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
-                    stringResult = Single.PositiveInfinity.ToString();
+                    stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                result = Single.Parse(stringResult);
+                result = Single.Parse(stringResult, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -907,12 +908,12 @@ namespace Taldarix.AcousticManager
         /// </summary>
         public virtual void SetWaterLevelDeviationMax(float value)
         {
-            var cmd = "SET\t0\t121\t" + value.ToString().ToLower();
+            var cmd = "SET\t0\t121\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             // .Net internal round/Parse precision issue require us to round before we compare!
-            var returnedValue = Math.Round(Single.Parse(result),2);
+            var returnedValue = Math.Round(Single.Parse(result, CultureInfo.InvariantCulture),2);
             if (returnedValue != Math.Round(value,2))
             {
                 _logger.Warn($"SET: value of  WaterLevelDeviationMax={value} was rejected by the controller and stayed as result={result}");
@@ -949,10 +950,10 @@ namespace Taldarix.AcousticManager
                 // MACRO-3512: Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
-                    stringResult = Single.PositiveInfinity.ToString();
+                    stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                result = Single.Parse(stringResult);
+                result = Single.Parse(stringResult, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -979,12 +980,12 @@ namespace Taldarix.AcousticManager
         /// </summary>
         public virtual void SetWaterLevelTargetOffsetFilling(float value)
         {
-            var cmd = "SET\t0\t156\t" + value.ToString().ToLower();
+            var cmd = "SET\t0\t156\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             // .Net internal round/Parse precision issue require us to round before we compare!
-            var returnedValue = Math.Round(Single.Parse(result),2);
+            var returnedValue = Math.Round(Single.Parse(result, CultureInfo.InvariantCulture),2);
             if (returnedValue != Math.Round(value,2))
             {
                 _logger.Warn($"SET: value of  WaterLevelTargetOffsetFilling={value} was rejected by the controller and stayed as result={result}");
@@ -1022,10 +1023,10 @@ namespace Taldarix.AcousticManager
                 // MACRO-3512: Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
-                    stringResult = Single.PositiveInfinity.ToString();
+                    stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                result = Single.Parse(stringResult);
+                result = Single.Parse(stringResult, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1052,12 +1053,12 @@ namespace Taldarix.AcousticManager
         /// </summary>
         public virtual void SetWaterLevelTargetOffsetEmptying(float value)
         {
-            var cmd = "SET\t0\t157\t" + value.ToString().ToLower();
+            var cmd = "SET\t0\t157\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             // .Net internal round/Parse precision issue require us to round before we compare!
-            var returnedValue = Math.Round(Single.Parse(result),2);
+            var returnedValue = Math.Round(Single.Parse(result, CultureInfo.InvariantCulture),2);
             if (returnedValue != Math.Round(value,2))
             {
                 _logger.Warn($"SET: value of  WaterLevelTargetOffsetEmptying={value} was rejected by the controller and stayed as result={result}");
@@ -1095,10 +1096,10 @@ namespace Taldarix.AcousticManager
                 // MACRO-3512: Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
-                    stringResult = Single.PositiveInfinity.ToString();
+                    stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                result = Single.Parse(stringResult);
+                result = Single.Parse(stringResult, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1124,12 +1125,12 @@ namespace Taldarix.AcousticManager
         /// </summary>
         public virtual void SetWaterLevelDrainEvacLevelThreshold(float value)
         {
-            var cmd = "SET\t0\t224\t" + value.ToString().ToLower();
+            var cmd = "SET\t0\t224\t" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             // .Net internal round/Parse precision issue require us to round before we compare!
-            var returnedValue = Math.Round(Single.Parse(result),2);
+            var returnedValue = Math.Round(Single.Parse(result, CultureInfo.InvariantCulture),2);
             if (returnedValue != Math.Round(value,2))
             {
                 _logger.Warn($"SET: value of  WaterLevelDrainEvacLevelThreshold={value} was rejected by the controller and stayed as result={result}");
@@ -1164,10 +1165,10 @@ namespace Taldarix.AcousticManager
                 // MACRO-3512: Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
-                    stringResult = Single.PositiveInfinity.ToString();
+                    stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                result = Single.Parse(stringResult);
+                result = Single.Parse(stringResult, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {

@@ -2,6 +2,7 @@ using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using System;
+using System.Globalization;
 
 namespace Taldarix.AcousticManager
 {
@@ -34,9 +35,9 @@ namespace Taldarix.AcousticManager
 	}
 	public virtual void SetWaterLevelSpeedLevelingPumpBoard(float value)
 	{
-		string reqStr = "SET	0	229	" + value.ToString().ToLower();
+		string reqStr = "SET	0	229	" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 		string replyStr = _acoustic230Comm.SendReceiveCommandWithRetry(reqStr);
-		var newVal = Math.Round(float.Parse(replyStr), 2);
+		var newVal = Math.Round(float.Parse(replyStr, CultureInfo.InvariantCulture), 2);
 		if (newVal != Math.Round(value, 2))
 		{
 			 _logger.Warn(string.Format("SET: value of  WaterLevelSpeedLevelingPumpBoard={0} was rejected by the controller and stayed as result={1}", value, replyStr));
@@ -63,9 +64,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -81,9 +82,9 @@ namespace Taldarix.AcousticManager
 	}
 	public virtual void SetWaterLevelSpeedLevelingSlowBoard(float value)
 	{
-		string reqStr = "SET	0	242	" + value.ToString().ToLower();
+		string reqStr = "SET	0	242	" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 		string replyStr = _acoustic230Comm.SendReceiveCommandWithRetry(reqStr);
-		var newVal = Math.Round(float.Parse(replyStr), 2);
+		var newVal = Math.Round(float.Parse(replyStr, CultureInfo.InvariantCulture), 2);
 		if (newVal != Math.Round(value, 2))
 		{
 			 _logger.Warn(string.Format("SET: value of  WaterLevelSpeedLevelingSlowBoard={0} was rejected by the controller and stayed as result={1}", value, replyStr));
@@ -110,9 +111,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -128,9 +129,9 @@ namespace Taldarix.AcousticManager
 	}
 	public virtual void SetWaterLevelCloseLevelingSlowBoard(float value)
 	{
-		string reqStr = "SET	0	243	" + value.ToString().ToLower();
+		string reqStr = "SET	0	243	" + value.ToString(CultureInfo.InvariantCulture).ToLower();
 		string replyStr = _acoustic230Comm.SendReceiveCommandWithRetry(reqStr);
-		var newVal = Math.Round(float.Parse(replyStr), 2);
+		var newVal = Math.Round(float.Parse(replyStr, CultureInfo.InvariantCulture), 2);
 		if (newVal != Math.Round(value, 2))
 		{
 			 _logger.Warn(string.Format("SET: value of  WaterLevelCloseLevelingSlowBoard={0} was rejected by the controller and stayed as result={1}", value, replyStr));
@@ -157,9 +158,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -322,9 +323,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -351,9 +352,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -380,9 +381,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -409,9 +410,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -438,9 +439,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -467,9 +468,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -496,9 +497,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -525,9 +526,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -579,9 +580,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -608,9 +609,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -637,9 +638,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -666,9 +667,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -695,9 +696,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -724,9 +725,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -753,9 +754,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -782,9 +783,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{
@@ -811,9 +812,9 @@ namespace Taldarix.AcousticManager
             }
             if (replyStr.Contains("inf"))
             {
-                replyStr = float.PositiveInfinity.ToString();
+                replyStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
             }
-            result = float.Parse(replyStr);
+            result = float.Parse(replyStr, CultureInfo.InvariantCulture);
 		}
 		catch (SonoLabAcousticException)
 		{

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 namespace Taldarix.AcousticManager
 {
 	/// <summary>
@@ -19,8 +20,8 @@ namespace Taldarix.AcousticManager
 				string val = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 				if (Taldarix.Common.InstrumentConfiguration.Taldarix_DebugInstrumentGetCommands)
 				    _logger.Info(string.Format("GET WaterLevel: [{0}] cmd={1}, result={2}", 42, cmd, val));
-		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString();
-				rtn = Single.Parse(val);
+		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+				rtn = Single.Parse(val, CultureInfo.InvariantCulture);
 			} catch (Taldarix.Common.Exceptions.SonoLabAcousticException) {
 				throw;
 			} catch (FormatException fe) {
@@ -46,8 +47,8 @@ namespace Taldarix.AcousticManager
 				string val = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 				if (Taldarix.Common.InstrumentConfiguration.Taldarix_DebugInstrumentGetCommands)
 				    _logger.Info(string.Format("GET WaterTemperatureReadings: [{0}] cmd={1}, result={2}", 300, cmd, val));
-		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString();
-				rtn = Single.Parse(val);
+		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+				rtn = Single.Parse(val, CultureInfo.InvariantCulture);
 			} catch (Taldarix.Common.Exceptions.SonoLabAcousticException) {
 				throw;
 			} catch (FormatException fe) {
@@ -73,8 +74,8 @@ namespace Taldarix.AcousticManager
 				string val = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 				if (Taldarix.Common.InstrumentConfiguration.Taldarix_DebugInstrumentGetCommands)
 				    _logger.Info(string.Format("GET WaterTemperature: [{0}] cmd={1}, result={2}", 43, cmd, val));
-		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString();
-				rtn = Single.Parse(val);
+		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+				rtn = Single.Parse(val, CultureInfo.InvariantCulture);
 			} catch (Taldarix.Common.Exceptions.SonoLabAcousticException) {
 				throw;
 			} catch (FormatException fe) {
@@ -100,8 +101,8 @@ namespace Taldarix.AcousticManager
 				string val = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 				if (Taldarix.Common.InstrumentConfiguration.Taldarix_DebugInstrumentGetCommands)
 				    _logger.Info(string.Format("GET UvLampCurrent: [{0}] cmd={1}, result={2}", 208, cmd, val));
-		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString();
-				rtn = Single.Parse(val);
+		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+				rtn = Single.Parse(val, CultureInfo.InvariantCulture);
 			} catch (Taldarix.Common.Exceptions.SonoLabAcousticException) {
 				throw;
 			} catch (FormatException fe) {
@@ -127,8 +128,8 @@ namespace Taldarix.AcousticManager
 				string val = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 				if (Taldarix.Common.InstrumentConfiguration.Taldarix_DebugInstrumentGetCommands)
 				    _logger.Info(string.Format("GET AmbientTemperature: [{0}] cmd={1}, result={2}", 255, cmd, val));
-		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString();
-				rtn = Single.Parse(val);
+		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+				rtn = Single.Parse(val, CultureInfo.InvariantCulture);
 			} catch (Taldarix.Common.Exceptions.SonoLabAcousticException) {
 				throw;
 			} catch (FormatException fe) {
@@ -154,8 +155,8 @@ namespace Taldarix.AcousticManager
 				string val = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 				if (Taldarix.Common.InstrumentConfiguration.Taldarix_DebugInstrumentGetCommands)
 				    _logger.Info(string.Format("GET ThermistorTemperatureMeasured: [{0}] cmd={1}, result={2}", 219, cmd, val));
-		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString();
-				rtn = Single.Parse(val);
+		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+				rtn = Single.Parse(val, CultureInfo.InvariantCulture);
 			} catch (Taldarix.Common.Exceptions.SonoLabAcousticException) {
 				throw;
 			} catch (FormatException fe) {
@@ -181,8 +182,8 @@ namespace Taldarix.AcousticManager
 				string val = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 				if (Taldarix.Common.InstrumentConfiguration.Taldarix_DebugInstrumentGetCommands)
 				    _logger.Info(string.Format("GET RdtTemperatureMeasured: [{0}] cmd={1}, result={2}", 296, cmd, val));
-		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString();
-				rtn = Single.Parse(val);
+		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+				rtn = Single.Parse(val, CultureInfo.InvariantCulture);
 			} catch (Taldarix.Common.Exceptions.SonoLabAcousticException) {
 				throw;
 			} catch (FormatException fe) {
@@ -208,8 +209,8 @@ namespace Taldarix.AcousticManager
 				string val = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 				if (Taldarix.Common.InstrumentConfiguration.Taldarix_DebugInstrumentGetCommands)
 				    _logger.Info(string.Format("GET ChillerTemperatureMeasured: [{0}] cmd={1}, result={2}", 72, cmd, val));
-		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString();
-				rtn = Single.Parse(val);
+		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+				rtn = Single.Parse(val, CultureInfo.InvariantCulture);
 			} catch (Taldarix.Common.Exceptions.SonoLabAcousticException) {
 				throw;
 			} catch (FormatException fe) {
@@ -313,8 +314,8 @@ namespace Taldarix.AcousticManager
 				string val = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 				if (Taldarix.Common.InstrumentConfiguration.Taldarix_DebugInstrumentGetCommands)
 				    _logger.Info(string.Format("GET TemperatureMeasuredHBridge: [{0}] cmd={1}, result={2}", 92, cmd, val));
-		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString();
-				rtn = Single.Parse(val);
+		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+				rtn = Single.Parse(val, CultureInfo.InvariantCulture);
 			} catch (Taldarix.Common.Exceptions.SonoLabAcousticException) {
 				throw;
 			} catch (FormatException fe) {
@@ -340,8 +341,8 @@ namespace Taldarix.AcousticManager
 				string val = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 				if (Taldarix.Common.InstrumentConfiguration.Taldarix_DebugInstrumentGetCommands)
 				    _logger.Info(string.Format("GET TemperatureMeasuredVadjReg: [{0}] cmd={1}, result={2}", 93, cmd, val));
-		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString();
-				rtn = Single.Parse(val);
+		if (val.Contains("inf")) val = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
+				rtn = Single.Parse(val, CultureInfo.InvariantCulture);
 			} catch (Taldarix.Common.Exceptions.SonoLabAcousticException) {
 				throw;
 			} catch (FormatException fe) {

@@ -1,6 +1,7 @@
 namespace Taldarix.AcousticManager
 {
     using System;
+    using System.Globalization;
     using Common;
     using Common.Exceptions;
     using Common.Interfaces;
@@ -368,10 +369,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetTransducerCenterFrequency(float value)
         {
-            var acousticCommand = "SET" + "\t" + "0" + "\t" + "49" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "49" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
-            var resultVal = Math.Round(float.Parse(resultStr), 2);
+            var resultVal = Math.Round(float.Parse(resultStr, CultureInfo.InvariantCulture), 2);
             if (resultVal != Math.Round(value, 2)) // 2 digits after decimal point
             {
                 _logger.Warn(string.Format("SET: value of  TransducerCenterFrequency={0} was rejected by the controller and stayed as result={1}", value, resultStr));
@@ -398,9 +399,9 @@ namespace Taldarix.AcousticManager
                 }
                 if (resultStr.Contains("inf"))
                 {
-                    resultStr = float.PositiveInfinity.ToString();
+                    resultStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnVal = float.Parse(resultStr);
+                returnVal = float.Parse(resultStr, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -418,10 +419,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVadjDacCountsToAdcVoltsGain(float value)
         {
-            var acousticCommand = "SET" + "\t" + "0" + "\t" + "276" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "276" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
-            var resultVal = Math.Round(float.Parse(resultStr), 2);
+            var resultVal = Math.Round(float.Parse(resultStr, CultureInfo.InvariantCulture), 2);
             if (resultVal != Math.Round(value, 2)) // 2 digits after decimal point
             {
                 _logger.Warn(string.Format("SET: value of  VadjDacCountsToAdcVoltsGain={0} was rejected by the controller and stayed as result={1}", value, resultStr));
@@ -448,9 +449,9 @@ namespace Taldarix.AcousticManager
                 }
                 if (resultStr.Contains("inf"))
                 {
-                    resultStr = float.PositiveInfinity.ToString();
+                    resultStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnVal = float.Parse(resultStr);
+                returnVal = float.Parse(resultStr, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -468,10 +469,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVadjDacCountsToAdcVoltsOffset(float value)
         {
-            var acousticCommand = "SET" + "\t" + "0" + "\t" + "277" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "277" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
-            var resultVal = Math.Round(float.Parse(resultStr), 2);
+            var resultVal = Math.Round(float.Parse(resultStr, CultureInfo.InvariantCulture), 2);
             if (resultVal != Math.Round(value, 2)) // 2 digits after decimal point
             {
                 _logger.Warn(string.Format("SET: value of  VadjDacCountsToAdcVoltsOffset={0} was rejected by the controller and stayed as result={1}", value, resultStr));
@@ -498,9 +499,9 @@ namespace Taldarix.AcousticManager
                 }
                 if (resultStr.Contains("inf"))
                 {
-                    resultStr = float.PositiveInfinity.ToString();
+                    resultStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnVal = float.Parse(resultStr);
+                returnVal = float.Parse(resultStr, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -518,10 +519,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetPowerSupplyMaximumAvailablePower(float value)
         {
-            var acousticCommand = "SET" + "\t" + "0" + "\t" + "230" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "230" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
-            var resultVal = Math.Round(float.Parse(resultStr), 2);
+            var resultVal = Math.Round(float.Parse(resultStr, CultureInfo.InvariantCulture), 2);
             if (resultVal != Math.Round(value, 2)) // 2 digits after decimal point
             {
                 _logger.Warn(string.Format("SET: value of  PowerSupplyMaximumAvailablePower={0} was rejected by the controller and stayed as result={1}", value, resultStr));
@@ -548,9 +549,9 @@ namespace Taldarix.AcousticManager
                 }
                 if (resultStr.Contains("inf"))
                 {
-                    resultStr = float.PositiveInfinity.ToString();
+                    resultStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnVal = float.Parse(resultStr);
+                returnVal = float.Parse(resultStr, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -568,10 +569,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetMinimumUsableAveragePower(float value)
         {
-            var acousticCommand = "SET" + "\t" + "0" + "\t" + "264" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "264" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
-            var resultVal = Math.Round(float.Parse(resultStr), 2);
+            var resultVal = Math.Round(float.Parse(resultStr, CultureInfo.InvariantCulture), 2);
             if (resultVal != Math.Round(value, 2)) // 2 digits after decimal point
             {
                 _logger.Warn(string.Format("SET: value of  MinimumUsableAveragePower={0} was rejected by the controller and stayed as result={1}", value, resultStr));
@@ -598,9 +599,9 @@ namespace Taldarix.AcousticManager
                 }
                 if (resultStr.Contains("inf"))
                 {
-                    resultStr = float.PositiveInfinity.ToString();
+                    resultStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnVal = float.Parse(resultStr);
+                returnVal = float.Parse(resultStr, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -618,10 +619,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVadjAdcVoltageOffset(float value)
         {
-            var acousticCommand = "SET" + "\t" + "0" + "\t" + "186" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "186" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
-            var resultVal = Math.Round(float.Parse(resultStr), 2);
+            var resultVal = Math.Round(float.Parse(resultStr, CultureInfo.InvariantCulture), 2);
             if (resultVal != Math.Round(value, 2)) // 2 digits after decimal point
             {
                 _logger.Warn(string.Format("SET: value of  VadjAdcVoltageOffset={0} was rejected by the controller and stayed as result={1}", value, resultStr));
@@ -648,9 +649,9 @@ namespace Taldarix.AcousticManager
                 }
                 if (resultStr.Contains("inf"))
                 {
-                    resultStr = float.PositiveInfinity.ToString();
+                    resultStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnVal = float.Parse(resultStr);
+                returnVal = float.Parse(resultStr, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -668,10 +669,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetVadjAdcVoltageGain(float value)
         {
-            var acousticCommand = "SET" + "\t" + "0" + "\t" + "187" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "187" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
-            var resultVal = Math.Round(float.Parse(resultStr), 2);
+            var resultVal = Math.Round(float.Parse(resultStr, CultureInfo.InvariantCulture), 2);
             if (resultVal != Math.Round(value, 2)) // 2 digits after decimal point
             {
                 _logger.Warn(string.Format("SET: value of  VadjAdcVoltageGain={0} was rejected by the controller and stayed as result={1}", value, resultStr));
@@ -698,9 +699,9 @@ namespace Taldarix.AcousticManager
                 }
                 if (resultStr.Contains("inf"))
                 {
-                    resultStr = float.PositiveInfinity.ToString();
+                    resultStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnVal = float.Parse(resultStr);
+                returnVal = float.Parse(resultStr, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -718,10 +719,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetRfPowerAdcVoltageOffset(float value)
         {
-            var acousticCommand = "SET" + "\t" + "0" + "\t" + "188" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "188" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
-            var resultVal = Math.Round(float.Parse(resultStr), 2);
+            var resultVal = Math.Round(float.Parse(resultStr, CultureInfo.InvariantCulture), 2);
             if (resultVal != Math.Round(value, 2)) // 2 digits after decimal point
             {
                 _logger.Warn(string.Format("SET: value of  RfPowerAdcVoltageOffset={0} was rejected by the controller and stayed as result={1}", value, resultStr));
@@ -748,9 +749,9 @@ namespace Taldarix.AcousticManager
                 }
                 if (resultStr.Contains("inf"))
                 {
-                    resultStr = float.PositiveInfinity.ToString();
+                    resultStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnVal = float.Parse(resultStr);
+                returnVal = float.Parse(resultStr, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -768,10 +769,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetRfPowerAdcVoltageGain(float value)
         {
-            var acousticCommand = "SET" + "\t" + "0" + "\t" + "189" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "189" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
-            var resultVal = Math.Round(float.Parse(resultStr), 2);
+            var resultVal = Math.Round(float.Parse(resultStr, CultureInfo.InvariantCulture), 2);
             if (resultVal != Math.Round(value, 2)) // 2 digits after decimal point
             {
                 _logger.Warn(string.Format("SET: value of  RfPowerAdcVoltageGain={0} was rejected by the controller and stayed as result={1}", value, resultStr));
@@ -798,9 +799,9 @@ namespace Taldarix.AcousticManager
                 }
                 if (resultStr.Contains("inf"))
                 {
-                    resultStr = float.PositiveInfinity.ToString();
+                    resultStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnVal = float.Parse(resultStr);
+                returnVal = float.Parse(resultStr, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -818,10 +819,10 @@ namespace Taldarix.AcousticManager
 
         public virtual void SetISquaredAdcVoltageOffset(float value)
         {
-            var acousticCommand = "SET" + "\t" + "0" + "\t" + "190" + "\t" + value.ToString().ToLower(); // SET\tfilter\tvariable id\tvalue
+            var acousticCommand = "SET" + "\t" + "0" + "\t" + "190" + "\t" + value.ToString(CultureInfo.InvariantCulture).ToLower(); // SET\tfilter\tvariable id\tvalue
             var resultStr = _acoustic230Comm.SendReceiveCommandWithRetry(acousticCommand);
             
-            var resultVal = Math.Round(float.Parse(resultStr), 2);
+            var resultVal = Math.Round(float.Parse(resultStr, CultureInfo.InvariantCulture), 2);
             if (resultVal != Math.Round(value, 2)) // 2 digits after decimal point
             {
                 _logger.Warn(string.Format("SET: value of  ISquaredAdcVoltageOffset={0} was rejected by the controller and stayed as result={1}", value, resultStr));
@@ -848,9 +849,9 @@ namespace Taldarix.AcousticManager
                 }
                 if (resultStr.Contains("inf"))
                 {
-                    resultStr = float.PositiveInfinity.ToString();
+                    resultStr = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                returnVal = float.Parse(resultStr);
+                returnVal = float.Parse(resultStr, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {

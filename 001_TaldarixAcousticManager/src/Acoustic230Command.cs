@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Taldarix.Common;
 using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
@@ -521,9 +522,9 @@ namespace Taldarix.AcousticManager
                 // Test for "infinite" value
                 if (str.Contains("inf"))
                 {
-                    str = float.PositiveInfinity.ToString();
+                    str = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
-                result = float.Parse(str);
+                result = float.Parse(str, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
@@ -263,7 +264,7 @@ namespace Taldarix.AcousticManager
             {
                 float valueAsFloat;
 
-                if (float.TryParse(parmVal, out valueAsFloat))
+                if (float.TryParse(parmVal, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out valueAsFloat))
                 {
                     _logger.Info($"EVT: {cmd} {valueAsFloat}");
                 }
@@ -418,23 +419,23 @@ namespace Taldarix.AcousticManager
                         {
                             case Acoustic230Commands.RW:
                                 //Set the Instrument Status Power Level
-                                _instrumentStatus.CurrentPower = float.Parse(parmValue);
+                                _instrumentStatus.CurrentPower = float.Parse(parmValue, CultureInfo.InvariantCulture);
                                 break;
                             case Acoustic230Commands.RH:
                                 // Set the Instrument Status Humidity Value
-                                _instrumentStatus.CurrentHumidity = float.Parse(parmValue);
+                                _instrumentStatus.CurrentHumidity = float.Parse(parmValue, CultureInfo.InvariantCulture);
                                 break;
                             case Acoustic230Commands.PR:
                                 //Set the Instrument Status Water Pressure
-                                _instrumentStatus.CurrentWaterPressure = float.Parse(parmValue);
+                                _instrumentStatus.CurrentWaterPressure = float.Parse(parmValue, CultureInfo.InvariantCulture);
                                 break;
                             case Acoustic230Commands.HM:
                                 //Set the Instrument Status Water Level
-                                _instrumentStatus.CurrentWaterLevel = float.Parse(parmValue);
+                                _instrumentStatus.CurrentWaterLevel = float.Parse(parmValue, CultureInfo.InvariantCulture);
                                 break;
                             case Acoustic230Commands.RB:
                                 // Set the Instrument Status Water Temperature
-                                _instrumentStatus.CurrentWaterTemp = float.Parse(parmValue);
+                                _instrumentStatus.CurrentWaterTemp = float.Parse(parmValue, CultureInfo.InvariantCulture);
                                 break;
                             case Acoustic230Commands.STAT:
                                 //Parse out the status values and set them in the instrument status
@@ -1063,8 +1064,8 @@ namespace Taldarix.AcousticManager
                             return;
                         case "float":
                             //There's precision issues when setting a float value, so always round the value to 2 decimals places (127.50 instead of 127.5)
-                            double rounded = Math.Round(float.Parse(result), 2);
-                            if (rounded != Math.Round(float.Parse(requestValue), 2))
+                            double rounded = Math.Round(float.Parse(result, CultureInfo.InvariantCulture), 2);
+                            if (rounded != Math.Round(float.Parse(requestValue, CultureInfo.InvariantCulture), 2))
                             {
                                 _logger.Warn("SET: value of " + cmd.ToDescription() + "(" + parmGuix + ") was rejected by the controller and stayed as result=" + result);
                             }
