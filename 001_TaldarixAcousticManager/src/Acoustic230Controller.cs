@@ -234,7 +234,7 @@ namespace Taldarix.AcousticManager
 
         private void DumpStatAndErrFlags(Acoustic230Commands cmd, string flagsValue)
         {
-            if (cmd.ToString().StartsWith("STAT"))
+            if (cmd == Acoustic230Commands.STAT)
             {
                 ulong statusWord;
                 if (ulong.TryParse(flagsValue, out statusWord))
@@ -243,7 +243,7 @@ namespace Taldarix.AcousticManager
                     _logger.Info("STAT: " + StatToFlags(statusWord));
                 }
             }
-            else if (cmd.ToString().StartsWith("ERR"))
+            else if (cmd == Acoustic230Commands.ERR)
             {
                 ulong errWord;
                 if (ulong.TryParse(flagsValue, out errWord))
@@ -737,6 +737,7 @@ namespace Taldarix.AcousticManager
                 }
             }
             ShutdownCommunication();
+            Connected = false;
             _instrumentStatus.AcousticsConnected = false;
             _logger.Info("Disconnected from Acoustic Controller");
         }
