@@ -160,13 +160,30 @@ namespace Taldarix.AcousticManager
  
         public void StartStatusUpdates()
         {
+            if (_statusTimer == null)
+            {
+                _statusTimer = new ThreadTimer(GetStatus, STATUS_THREAD_INTERVAL, STATUS_THREAD_INTERVAL,
+                    "Accoustic230 Emulation Status");
+            }
             _statusTimer.Start();
-            _waterFlowThread.Start();
+            if (!_waterFlowThread.IsAlive)
+            {
+                if (!_waterFlowThread.ThreadState.HasFlag(System.Threading.ThreadState.Unstarted))
+                {
+                    _waterFlowThread = new Thread(RunWaterControl)
+                    {
+                        Name = "Water Flow Thread",
+                        IsBackground = true
+                    };
+                }
+                _runWaterFlowThread = true;
+                _waterFlowThread.Start();
+            }
         }
 
         public void StopStatusThread()
         {
-            _statusTimer.Stop();
+            _statusTimer?.Stop();
             _statusTimer = null;
 
             // shutdown status thread
