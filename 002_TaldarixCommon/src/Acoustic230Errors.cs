@@ -79,7 +79,7 @@ namespace Taldarix.Common
         [Description("Chiller Pump Uncontrolled Or Off")]ChillerPumpUnctrlOrOff = 0b_0001_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000,
         AcousticsWdPwrUpTstFail = 0b_0010_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000,
         [Description("Voltage 48v Critically Low")]Voltage48vCriticallyLow = 0b_0100_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000,
-        ZeroAdjustDacCalPwdUpTestErr = 0b_0100_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0001,
+        ZeroAdjustDacCalPwdUpTestErr = 0b_1000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000_0000,
         None = 0,
     }
 }
