@@ -27,7 +27,7 @@ namespace Taldarix.Common
             if (separator == null)
                 throw new ArgumentNullException(nameof(separator));
 
-            return array == null ? string.Empty : string.Join(separator, array);
+            return array == null ? string.Empty : string.Join(separator, Array.ConvertAll(array, item => item?.ToString()));
         }
     }
 }
