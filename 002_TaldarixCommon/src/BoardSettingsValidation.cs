@@ -569,7 +569,8 @@ namespace Taldarix.Common
             if (null != lastErrors)
             {
                 lastErrors.TryGetValue(instrumentModelSN, out var historyThisInstrument);
-                if (null != historyThisInstrument && historyThisInstrument.Count == BOARDSETTING_FAILURES_LIMIT)
+                if (null != historyThisInstrument && historyThisInstrument.Count == BOARDSETTING_FAILURES_LIMIT
+                    && (historyThisInstrument.Last() - historyThisInstrument.First()).Days < MIN_ALLOWED_DAYS_BETWEEN_FAIULURES)
                 {
                     repeatingFailures = true;
                 }
@@ -740,8 +741,8 @@ namespace Taldarix.Common
             isEqual = CompareSetting("TransducerImpedance", _boardSettings.TransducerImpedance, _instrument.TransducerImpedance) && isEqual;
             isEqual = CompareSetting("TransducerAcousticEfficiency", _boardSettings.TransducerAcousticEfficiency, _instrument.TransducerAcousticEfficiency) && isEqual;
             isEqual = CompareSetting("CalibrationImpedance", _boardSettings.CalibrationImpedance, _instrument.CalibrationImpedance) && isEqual;
-            isEqual = CompareSetting("FreqHoppingPeriod", _boardSettings.FreqHoppingPeriod, _instrument.FreqHoppingPeriod) && isEqual;
-            isEqual = CompareSetting("FreqHoppingExcursion", _boardSettings.FreqHoppingExcursion, _instrument.FreqHoppingExcursion) && isEqual;
+            isEqual = CompareSetting("FreqHoppingPeriod", _boardSettings.FreqHoppingPeriod, _instrument.FreqHoppingPeriod, 4) && isEqual;
+            isEqual = CompareSetting("FreqHoppingExcursion", _boardSettings.FreqHoppingExcursion, _instrument.FreqHoppingExcursion, 4) && isEqual;
             if (InstrumentConfiguration.Instrument.Is230Type())
             {
                 isEqual = CompareSetting("FreqHoppingMultiStepped", _boardSettings.FreqHoppingMultiStepped,
