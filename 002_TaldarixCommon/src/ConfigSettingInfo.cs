@@ -50,7 +50,7 @@ namespace Taldarix.Common
                     }
                     if (sb.Length == 0)
                         return string.Empty;
-                    return sb.ToString().Substring(0, sb.Length - 1);
+                    return sb.ToString().Substring(0, sb.Length - 2);
                 }
                 return _value;
             }
