@@ -8,17 +8,17 @@ namespace Taldarix.Common
     public static class ConnectionTypeExtensionMethods
     {
         /// <summary>
-        /// Gets whether the instrument is using serial communication
+        /// Gets whether the connection type is serial communication
         /// </summary>
         /// <param name="connection">A <see cref="ConnectionType"/></param>
         /// <returns></returns>
-        public static bool IsSerial(this ConnectionType connection) => InstrumentConfiguration.Instrument_ConnectionType == ConnectionType.Serial;
+        public static bool IsSerial(this ConnectionType connection) => connection == ConnectionType.Serial;
 
         /// <summary>
-        /// Gets whether the instrument is using an ethernet connection
+        /// Gets whether the connection type is an ethernet connection
         /// </summary>
         /// <param name="connection">A <see cref="ConnectionType"/></param>
         /// <returns></returns>
-        public static bool IsEthernet(this ConnectionType connection) => InstrumentConfiguration.Instrument_ConnectionType == ConnectionType.Ethernet;
+        public static bool IsEthernet(this ConnectionType connection) => connection == ConnectionType.Ethernet;
     }
 }
