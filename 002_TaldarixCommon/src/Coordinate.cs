@@ -154,7 +154,7 @@ namespace Taldarix.Common
         {
             Coordinate c = obj as Coordinate;
             if (c == null)
-                throw new ArgumentOutOfRangeException("obj");
+                return false;
 
             if (Length != c.Length)
                 return false;
@@ -176,7 +176,7 @@ namespace Taldarix.Common
                 return false;
             for (int i = 0; i < InstrumentConfiguration.Motion_NumberOfAxes; i++)
             {
-                if (i == InstrumentConfiguration.Motion_CoverAxis)
+                if (skipCoverAxis && i == InstrumentConfiguration.Motion_CoverAxis)
                 {
                     continue;
                 }

@@ -28,7 +28,7 @@ namespace Taldarix.Common
 
         private void Set<TEvent, T>(ref T field, T value) where TEvent : PubSubEvent<T>, new()
         {
-            // Coordinate.Equals throws for null, so null is compared here
+            // field may be null, so null is compared here
             if (field == null ? value == null : value != null && field.Equals(value)) return;
             field = value;
             _eventAggregator.GetEvent<TEvent>().Publish(value);
