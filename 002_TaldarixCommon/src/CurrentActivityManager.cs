@@ -86,22 +86,19 @@ namespace Taldarix.Common
 
         public static void ContinueActivity(Action action, String threadTask)
         {
-            ThrowIfActivityCannotBeContinued(action);
-            ActivityThread activityThread = CreateActivityThread(threadTask);
+            ActivityThread activityThread = CreateContinuedActivityThread(action, threadTask);
             WrapWithBeginEndActivityThread(action, activityThread).Invoke();
         }
 
         public static Task ContinueActivityAsync(Action action, String threadTask)
         {
-            ThrowIfActivityCannotBeContinued(action);
-            ActivityThread activityThread = CreateActivityThread(threadTask);
+            ActivityThread activityThread = CreateContinuedActivityThread(action, threadTask);
             return Task.Run(WrapWithBeginEndActivityThread(action, activityThread));
         }
 
         public static Task<T> ContinueActivityAsync<T>(Func<T> func, String threadTask)
         {
-            ThrowIfActivityCannotBeContinued(func);
-            ActivityThread activityThread = CreateActivityThread(threadTask);
+            ActivityThread activityThread = CreateContinuedActivityThread(func, threadTask);
             return Task.Run(WrapWithBeginEndActivityThread(func, activityThread));
         }
 
@@ -166,10 +163,9 @@ namespace Taldarix.Common
 
         private static void CreateActivity(ActivityType type, ActivityOrigin origin, Object actionOrFunc)
         {
-            ThrowIfActivityCannotBegin(type, actionOrFunc);
-
             lock (_lock)
             {
+                ThrowIfActivityCannotBegin(type, actionOrFunc);
                 CurrentActivity = new Activity(type, origin, _eventAggregator);
                 CurrentActivity.State = ActivityState.Running;
             }
@@ -289,6 +285,15 @@ namespace Taldarix.Common
 
                 if (!CurrentActivity.State.IsRunning())
                     throw new SonoLabInvalidStateException("Cannot continue activity: no activity is running");
+            }
+        }
+
+        private static ActivityThread CreateContinuedActivityThread(Object actionOrFunc, String threadTask)
+        {
+            lock (_lock)
+            {
+                ThrowIfActivityCannotBeContinued(actionOrFunc);
+                return CreateActivityThread(threadTask);
             }
         }
     }
