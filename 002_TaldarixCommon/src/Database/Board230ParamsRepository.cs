@@ -134,6 +134,7 @@ namespace Taldarix.Common.Database
 
                                 c.CommandText = "begin";
                                 c.ExecuteNonQuery();
+                                bool completed = false;
 
                                 try
                                 {
@@ -147,10 +148,11 @@ namespace Taldarix.Common.Database
                                             throw new Exception(string.Format("Unexpected number of affected rows: {0}", rows));
                                         }
                                     }
+                                    completed = true;
                                 }
                                 finally
                                 {
-                                    c.CommandText = "end";
+                                    c.CommandText = completed ? "end" : "rollback";
                                     c.ExecuteNonQuery();
                                 }
                             }
