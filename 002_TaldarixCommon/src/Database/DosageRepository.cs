@@ -134,8 +134,8 @@ namespace Taldarix.Common.Database
                                     try
                                     {
                                         string sn = r.GetString(0);
-                                        float dose = r.GetFloat(1);
-                                        float duration = r.GetFloat(2);
+                                        double dose = r.GetDouble(1);
+                                        double duration = r.GetDouble(2);
                                         history.Add(new TransducerDosageHistory(sn, dose, duration));
                                     }
                                     catch (Exception ex)
@@ -276,8 +276,8 @@ namespace Taldarix.Common.Database
                             {
                                 try
                                 {
-                                    dose = r.GetFloat(0);
-                                    duration = r.GetFloat(1);
+                                    dose = r.GetDouble(0);
+                                    duration = r.GetDouble(1);
                                 }
                                 catch (Exception e)
                                 {
