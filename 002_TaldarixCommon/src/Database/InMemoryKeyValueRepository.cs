@@ -77,7 +77,18 @@ namespace Taldarix.Common.Database
             Dictionary<string, string> dict;
             if (!_instrumentKeyValueDictionary.TryGetValue(oldInstrumentName, out dict))
                 return 0;
-            _instrumentKeyValueDictionary[newInstrumentName] = dict;
+            if (oldInstrumentName == newInstrumentName)
+                return dict.Count;
+            Dictionary<string, string> target;
+            if (_instrumentKeyValueDictionary.TryGetValue(newInstrumentName, out target))
+            {
+                foreach (KeyValuePair<string, string> kv in dict)
+                    target[kv.Key] = kv.Value;
+            }
+            else
+            {
+                _instrumentKeyValueDictionary[newInstrumentName] = dict;
+            }
             _instrumentKeyValueDictionary.Remove(oldInstrumentName);
             return dict.Count;
         }
