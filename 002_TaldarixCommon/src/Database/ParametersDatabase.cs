@@ -79,11 +79,10 @@ namespace Taldarix.Common.Database
 
         static public bool IsValidParametersDatabase(string path)
         {
-            SQLiteConnection cxn = new SQLiteConnection(UNCSafeConnectionString(path));
-            cxn.Open();
-
+            using (SQLiteConnection cxn = new SQLiteConnection(UNCSafeConnectionString(path)))
             using (SQLiteCommand command = cxn.CreateCommand())
             {
+                cxn.Open();
                 command.CommandText = "SELECT * FROM sqlite_master WHERE type = 'table' AND name = 'Board230Parameters'";
                 try
                 {
@@ -131,7 +130,7 @@ namespace Taldarix.Common.Database
                     string viewName = "viewCurrentSession";
                     command.CommandText = "CREATE VIEW IF NOT EXISTS " + viewName + " AS " + 
                                     "SELECT ParamNumber, ParamValue, TimeStamp FROM Board230Parameters, ParamOperation op " +
-                                        " WHERE fkOperation IN " +
+                                        " WHERE fkOperation = op.pkParamOperation AND fkOperation IN " +
                                             "    (SELECT pkParamOperation FROM ParamOperation op " +
                                             "     WHERE fkSession IN(SELECT MAX(pkSession) FROM Session) " +
                                             " ) ORDER BY TimeStamp, ParamNumber";
