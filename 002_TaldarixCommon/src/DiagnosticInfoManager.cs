@@ -181,15 +181,16 @@ namespace Taldarix.Common
                     // We want to store the log files in the archive within a subfolder, the name of which should be the path in which the file was found
                     // minus the prefix that is the known base firmware folder
                     string parentFolder = fileInfo.DirectoryName;
-                    string parentFolderSubpath = parentFolder.Remove(0, FIRMWARE_FOLDER.Length + 1);
+                    string parentFolderSubpath = parentFolder.Length > FIRMWARE_FOLDER.Length ? parentFolder.Remove(0, FIRMWARE_FOLDER.Length + 1) + "/" : string.Empty;
                     try
                     {
-                        archive.CreateEntryFromFile(fileInfo.FullName, "Firmware 230 Series/" + parentFolderSubpath + "/" + fileInfo.Name);
+                        archive.CreateEntryFromFile(fileInfo.FullName, "Firmware 230 Series/" + parentFolderSubpath + fileInfo.Name);
                     }
                     catch (IOException ex)
                     {
                         // Usually due to trying to create a zip entry within the archive that matches a previous one
-                        // In this case, the file will be skipped, so the IO exception is not concerning
+                        // In this case, the file will be skipped and the IO exception logged
+                        _logger.Warn("Exception while trying to add " + fileInfo.FullName + " to diagnostic data; file will be skipped", ex);
                     }
                 }
             }
@@ -462,7 +463,8 @@ namespace Taldarix.Common
                     catch (IOException ex)
                     {
                         // Usually due to trying to create a zip entry within the archive that matches a previous one
-                        // In this case, the file will be skipped, so the IO exception is not concerning
+                        // In this case, the file will be skipped and the IO exception logged
+                        _logger.Warn("Exception while trying to add " + fileInfo.FullName + " to diagnostic data; file will be skipped", ex);
                     }
                 }
             }
@@ -548,7 +550,7 @@ namespace Taldarix.Common
             attribute.Value = _currentUserManager.CurrentUserFirstName;
             currentUserNode.Attributes.Append(attribute);
             attribute = xmlDoc.CreateAttribute("Last");
-            attribute.Value = _currentUserManager.CurrentUserFirstName;
+            attribute.Value = _currentUserManager.CurrentUserLastName;
             currentUserNode.Attributes.Append(attribute);
 
             // User Notes
@@ -690,10 +692,10 @@ namespace Taldarix.Common
                     double percentFull = (memAttributes.TotalVisibleMemorySize - memAttributes.FreePhysicalMemory) /
                         memAttributes.TotalVisibleMemorySize * 100.0;
                     attribute = xmlDoc.CreateAttribute("TotalVisibleMemorySize");
-                    attribute.Value = memAttributes.TotalVisibleMemorySize.FormatBytes();
+                    attribute.Value = (memAttributes.TotalVisibleMemorySize * 1024).FormatBytes();
                     memoryNode.Attributes.Append(attribute);
                     attribute = xmlDoc.CreateAttribute("FreePhysicalMemory");
-                    attribute.Value = memAttributes.FreePhysicalMemory.FormatBytes();
+                    attribute.Value = (memAttributes.FreePhysicalMemory * 1024).FormatBytes();
                     memoryNode.Attributes.Append(attribute);
                     attribute = xmlDoc.CreateAttribute("PercentMemoryInUse");
                     attribute.Value = $"{percentFull:F2}";
