@@ -79,6 +79,9 @@ namespace Taldarix.Common
         {
             // Runs on a thread-pool thread; the remaining time is truncated, so 2.7 seconds shows
             // as 2, and closing starts at the first tick with under one second left.
+            if (_countdownTimer == null)
+                return;
+
             CountdownSecondsRemaining = (int)(_countdownEndTime - DateTime.Now).TotalSeconds;
 
             if (CountdownSecondsRemaining <= 0)
@@ -97,6 +100,7 @@ namespace Taldarix.Common
         /// </summary>
         protected virtual void RequestClose()
         {
+            Interlocked.Exchange(ref _countdownTimer, null)?.Dispose();
             CloseRequested?.Invoke(this, EventArgs.Empty);
         }
 

@@ -36,6 +36,9 @@ namespace Taldarix.Common
         {
             // The value is truncated toward zero, so a 3-second countdown reads 2 after half a
             // second and reaches 0 once less than one second remains.
+            if (_countdownTimer == null)
+                return;
+
             CountdownSecondsRemaining = (int)(_countdownEndTime - DateTime.Now).TotalSeconds;
 
             if (CountdownSecondsRemaining <= 0)
@@ -45,6 +48,12 @@ namespace Taldarix.Common
 
                 UIHelpers.InvokeAsync(() => { RequestClose(); });
             }
+        }
+
+        protected override void RequestClose()
+        {
+            Interlocked.Exchange(ref _countdownTimer, null)?.Dispose();
+            base.RequestClose();
         }
 
         public TimedMessageViewModel(string message, int countdownTime)
