@@ -25,11 +25,11 @@ namespace Taldarix.Common
 
             // generate the salt value. this is a 128-bit array of random data ~n
             byte[] salt;
-            new RNGCryptoServiceProvider().GetBytes(salt = new byte[SALT_SIZE]);
+            using (RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider()) rng.GetBytes(salt = new byte[SALT_SIZE]);
 
             // first hash the text using the salt ~n
-            Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(text, salt, 10000);
-            byte[] hash = pbkdf2.GetBytes(HASH_SIZE);
+            byte[] hash;
+            using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(text, salt, 10000)) hash = pbkdf2.GetBytes(HASH_SIZE);
 
             // combine the salt with the resulting hash value and convert to base64 ~n
             byte[] hashBytes = new byte[SALT_SIZE + HASH_SIZE];

@@ -34,7 +34,8 @@ namespace Taldarix.Common
             byte[] passwordBytes = Encoding.UTF8.GetBytes(password);
 
             // Compute the hash of the password. ~n
-            passwordBytes = SHA256.Create().ComputeHash(passwordBytes);
+            using (SHA256 sha = SHA256.Create())
+                passwordBytes = sha.ComputeHash(passwordBytes);
 
             // Perform the encryption. ~n
             byte[] encrypted = Encrypt(textBytes, passwordBytes);
@@ -64,7 +65,8 @@ namespace Taldarix.Common
             byte[] passwordBytes = Encoding.UTF8.GetBytes(password);
 
             // Compute the hash of the password. ~n
-            passwordBytes = SHA256.Create().ComputeHash(passwordBytes);
+            using (SHA256 sha = SHA256.Create())
+                passwordBytes = sha.ComputeHash(passwordBytes);
 
             // Perform the decryption. ~n
             byte[] decrypted = Decrypt(encryptedBytes, passwordBytes);
@@ -86,7 +88,7 @@ namespace Taldarix.Common
             {
                 using (RijndaelManaged rmCrypto = new RijndaelManaged())
                 {
-                    Rfc2898DeriveBytes saltIterator = new Rfc2898DeriveBytes(passwordBytes, saltBytes, 1000);
+                    using Rfc2898DeriveBytes saltIterator = new Rfc2898DeriveBytes(passwordBytes, saltBytes, 1000);
 
                     rmCrypto.KeySize = 256;
                     rmCrypto.BlockSize = 128;
@@ -123,7 +125,7 @@ namespace Taldarix.Common
             {
                 using (RijndaelManaged rmCrypto = new RijndaelManaged())
                 {
-                    Rfc2898DeriveBytes saltIterator = new Rfc2898DeriveBytes(passwordBytes, saltBytes, 1000);
+                    using Rfc2898DeriveBytes saltIterator = new Rfc2898DeriveBytes(passwordBytes, saltBytes, 1000);
 
                     rmCrypto.KeySize = 256;
                     rmCrypto.BlockSize = 128;
