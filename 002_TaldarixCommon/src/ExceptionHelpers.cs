@@ -21,16 +21,16 @@ namespace Taldarix.Common
 
         public static bool IsNotExceptionOrAggregateExceptionOfType<T>(Exception ex)
         {
-            if (!(ex is T))
+            if (ex is T)
             {
-                return true;
+                return false;
             }
 
-            if (!(ex is AggregateException aggregateEx) || !ContainsExceptionOfType<T>(aggregateEx))
+            if (ex is AggregateException aggregateEx && ContainsExceptionOfType<T>(aggregateEx))
             {
-                return true;
+                return false;
             }
-            return false;
+            return true;
         }
 
         public static bool ContainsExceptionOfType<T>(AggregateException aggregateEx)
