@@ -31,7 +31,7 @@ namespace Taldarix.Common
                 }
                 Console.WriteLine();
                 Console.WriteLine("StackTrace:");
-                Console.WriteLine(Environment.StackTrace);
+                Console.WriteLine(methodReturn.Exception.StackTrace);
             }
 
             return methodReturn;
