@@ -300,7 +300,8 @@ namespace Taldarix.Common.Exceptions
             }
             catch (Exception ex)
             {
-                LogAndDisplayException(ex, logger, message, logAction, true);
+                LogException(ex, logger, message, logAction, true);
+                DisplayException(ex);
                 if (rethrow)
                 {
                     throw;
