@@ -39,7 +39,7 @@ namespace Taldarix.Common
                     // entry instead of ending.
                     foreach (Action action in _actions.GetConsumingEnumerable())
                     {
-                        action();
+                        ExceptionHandler.ExecuteAndIgnoreAllExceptions(() => action(), true);
                     }
                 }, true);
             });
