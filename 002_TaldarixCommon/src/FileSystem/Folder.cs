@@ -225,7 +225,7 @@ namespace Taldarix.Common.FileSystem
 
         public override int GetHashCode()
         {
-            return Path.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(Path);
         }
 
         public override string ToString()
