@@ -8,12 +8,12 @@ namespace Taldarix.Common.FileSystem
         /// <summary>
         /// Reads both files one byte at a time inside nested OpenRead callbacks, so both streams
         /// stay open together. Files of unequal length differ once the shorter one returns -1:
-        /// 'abc' against 'ab' fails on the third byte. result starts true and is only set false
-        /// when two read bytes differ.
+        /// 'abc' against 'ab' fails on the third byte. result starts false and is only set true
+        /// when both streams end together with every byte equal.
         /// </summary>
         public static bool HasSameContent(this IFile thisFile, IFile thatFile)
         {
-            bool result = true;
+            bool result = false;
 
             thisFile.OpenRead(thisStream =>
             {
@@ -32,7 +32,10 @@ namespace Taldarix.Common.FileSystem
 
                         // either stream ended, by now we know that both bytes are equal
                         if (thisByte == -1)
+                        {
+                            result = true;
                             break;
+                        }
                     }
                 });
             });
