@@ -21,12 +21,12 @@ namespace Taldarix.Common.FileSystem
         }
 
         /// <summary>
-        /// Takes the text after the last '.zip' and keeps its last segment:
+        /// Takes the text after the archive path and keeps its last segment:
         /// 'C:\\a\\b.zip/docs/a.txt' gives 'a.txt', and Name then gives 'a'.
         /// </summary>
         public string Filename
         {
-            get { return System.IO.Path.GetFileName(Path.Substring(Path.LastIndexOf(ZIP_FILE_EXT) + ZIP_FILE_EXT.Length)); }
+            get { return System.IO.Path.GetFileName(LocalPath); }
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace Taldarix.Common.FileSystem
 
         public override int GetHashCode()
         {
-            return Path.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(Path);
         }
 
         public override string ToString()
