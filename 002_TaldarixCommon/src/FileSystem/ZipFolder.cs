@@ -232,7 +232,7 @@ namespace Taldarix.Common.FileSystem
                 var result = new HashSet<string>();
                 int localPathLength = _localPath.Length;
 
-                var entriesInTheFolder = archive.Entries.Where(e => e.FullName.StartsWith(_localPath));
+                var entriesInTheFolder = archive.Entries.Where(e => e.FullName.StartsWith(_localPath, StringComparison.OrdinalIgnoreCase));
 
                 foreach (ZipArchiveEntry entry in entriesInTheFolder)
                 {
@@ -375,7 +375,7 @@ namespace Taldarix.Common.FileSystem
 
         public override int GetHashCode()
         {
-            return Path.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(Path);
         }
 
         public override string ToString()
