@@ -17,7 +17,7 @@ namespace Taldarix.Common.Helpers
 
             int unitIndex;
             double result = numBytes;
-            for (unitIndex = 0; unitIndex < units.Length && numBytes >= 1024; unitIndex++, numBytes /= 1024)
+            for (unitIndex = 0; unitIndex < units.Length - 1 && numBytes >= 1024; unitIndex++, numBytes /= 1024)
             {
                 result = numBytes / 1024;
             }

@@ -9,7 +9,7 @@ namespace Taldarix.Common.Helpers
             string[] sizeSuffixes = { "B", "KB", "MB", "GB", "TB" };
             int i;
             double dblSAnsBytes = numBytes;
-            for (i = 0; i < sizeSuffixes.Length && numBytes >= 1024; i++, numBytes /= 1024)
+            for (i = 0; i < sizeSuffixes.Length - 1 && numBytes >= 1024; i++, numBytes /= 1024)
             {
                 dblSAnsBytes = numBytes / 1024.0;
             }

@@ -71,7 +71,7 @@ namespace Taldarix.SonoLab.UI.History
 			string[] suffix = { "B", "KB", "MB", "GB", "TB" };
 			double dblSByte = bytes;
 			int i = 0;
-			for (; i < suffix.Length && bytes >= 1024; i++, bytes /= 1024)
+			for (; i < suffix.Length - 1 && bytes >= 1024; i++, bytes /= 1024)
 			{
 				dblSByte = bytes / 1024.0;
 			}
