@@ -39,11 +39,11 @@ namespace Taldarix.Common.Helpers
         }
 
         /// <summary>
-        /// Scans the whole backing array, not only the first Count slots.
+        /// Scans only the first Count slots of the backing array.
         /// </summary>
         public bool Contains(T item)
         {
-            return ((IEnumerable<T>)_items).Contains(item);
+            return _items.Take(Count).Contains(item);
         }
 
         /// <summary>
