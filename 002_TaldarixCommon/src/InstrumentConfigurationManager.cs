@@ -289,15 +289,15 @@ namespace Taldarix.Common
                         if (configDefaultValue == null)
                         {
                             // if the config setting always initializes to NULL
-                            // and the v.Value has either been set to someting or is null it is not the default value, e.g. add it for display
-                            if (!string.IsNullOrEmpty(v.Value.ToString()))  // catch basic types, too and NULL
+                            // and the v.Value has been set to someting it is not the default value, e.g. add it for display
+                            if (!string.IsNullOrEmpty(v.Value.ToString()) && v.Value.ToString() != NULL_VALUE)  // catch basic types, too
                             {
                                 configNonDefaults.Add(v); // a setting of null does not equal a default value set
                             }
                         }
                         else
                         {
-                            if (configDefaultValue.ToString() != v.Value.ToString())
+                            if (GetValueText(configDefaultValue) != v.Value.ToString())
                             {
                                 configNonDefaults.Add(v); // a non-null setting is different from the default
                             }
