@@ -130,14 +130,19 @@ namespace Taldarix.Common
 
         public virtual void StartInstrumentMonitoring()
         {
+            if (_monitorTimer == null)
+            {
+                _monitorTimer = new ThreadTimer(RunMonitor, InstrumentConfiguration.Instrument_WaterMonitorTimerInterval,
+                    InstrumentConfiguration.Instrument_WaterMonitorTimerInterval, "Instrument Monitor Thread");
+            }
             _monitorTimer.Start();
         }
 
         public virtual void StopInstrumentMonitoring()
         {
-            _monitorTimer.Stop();
-            // Dropping the timer means this instance is not restarted after a stop, because a
-            // later StartInstrumentMonitoring call has no timer to start.
+            _monitorTimer?.Stop();
+            // Dropping the timer releases it; a later StartInstrumentMonitoring call builds a
+            // new one.
             _monitorTimer = null;
         }
     }
