@@ -530,20 +530,20 @@ namespace Taldarix.Common
         {
             return
                 "    <Step xsi:type=\"ProcessStep\">\r\n" +
-                "      <ID>59fb48aa-b64f-48d2-bc0e-507a650adfbc</ID>\r\n" +
+                "      <ID>" + System.Guid.NewGuid() + "</ID>\r\n" +
                 "      <InnerSteps>\r\n" +
                 "        <Step xsi:type=\"RepeatStep\">\r\n" +
-                "          <ID>b9b320cb-2716-4acf-8d2d-e55ce6b7ad8d</ID>\r\n" +
+                "          <ID>" + System.Guid.NewGuid() + "</ID>\r\n" +
                 "          <InnerSteps>\r\n" +
                 "            <Step xsi:type=\"TreatmentStep\">\r\n" +
-                "              <ID>61cf0675-94cd-4a16-9aa3-ab694b80fcd6</ID>\r\n" +
+                "              <ID>" + System.Guid.NewGuid() + "</ID>\r\n" +
                 "              <PIP>0</PIP>\r\n" +
                 "              <DF>0</DF>\r\n" +
                 "              <CPB>0</CPB>\r\n" +
                 "              <Duration>0</Duration>\r\n" +
                 "            </Step>\r\n" +
                 "            <Step xsi:type=\"DelayStep\">\r\n" +
-                "              <ID>65a2486b-34d4-4b9a-82f6-15c8aa70e098</ID>\r\n" +
+                "              <ID>" + System.Guid.NewGuid() + "</ID>\r\n" +
                 "              <Duration>-1</Duration>\r\n" +
                 "            </Step>\r\n" +
                 "          </InnerSteps>\r\n" +
