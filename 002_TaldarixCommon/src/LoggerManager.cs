@@ -168,7 +168,7 @@ namespace Taldarix.Common
                     LoggerList.Add(new LoggerInfo(ErrorAppender, logger, MainErrorLogger));
                 }
 
-                foreach (var appender in appenders)
+                foreach (var appender in appenders.OfType<FileAppender>())
                 {
                     Debug.WriteLine($"[{count}] appender = {appender.Name}\tlogger = {log.Name}");
                     LoggerList.Add(new LoggerInfo(appender as FileAppender, logger, null));                    
