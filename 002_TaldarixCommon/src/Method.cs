@@ -102,6 +102,10 @@ namespace Taldarix.Common
         {
             Name = method.Name;
             Version = method.Version;
+            IsTaldarix = method.IsTaldarix;
+            Instrument = method.Instrument;
+            RunDegas = method.RunDegas;
+            TempOffset = method.TempOffset;
             CreationNotes = method.CreationNotes;
             TempSetpoint = method.TempSetpoint;
             MinRunningTemp = method.MinRunningTemp;
@@ -114,6 +118,7 @@ namespace Taldarix.Common
             WaterAdjustmentLevelThreshold = method.WaterAdjustmentLevelThreshold;
 
             CreatedBy = method.CreatedBy;
+            CreatedOn = method.CreatedOn;
             LastEditedOn = method.LastEditedOn;
             LastEditedBy = method.LastEditedBy;
 
@@ -141,16 +146,16 @@ namespace Taldarix.Common
 
         public bool DoesPositionFallWithinScanStep(HolderPosition pos)
         {
-            foreach(Step step in MethodSteps)
+            return VisitSteps(step =>
             {
                 if(step is ScanStep)
                 {
                     ScanStep ss = step as ScanStep;
                     if(pos >= ss.StartPosition && pos <= ss.EndPosition) { return true; }
                 }
-            }
 
-            return false;
+                return false;
+            });
         }
 
         public IStep FirstAfaStep
@@ -250,7 +255,7 @@ namespace Taldarix.Common
                     }
                 }
 
-                return positions;
+                return positions.Distinct();
             }
             else
             {
