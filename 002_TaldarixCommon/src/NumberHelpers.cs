@@ -34,7 +34,8 @@ namespace Taldarix.Common
             {
                 return 0;
             }
-            double roundedValue = Math.Round(value, significantDigits);
+            double scale = Math.Pow(10, Math.Floor(Math.Log10(Math.Abs((double)value))) + 1);
+            double roundedValue = scale * Math.Round(value / scale, Math.Min(significantDigits, 15));
             return Convert.ToSingle(roundedValue);
         }
     }
