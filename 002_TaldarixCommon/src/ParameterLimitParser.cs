@@ -9,6 +9,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Taldarix.Common.Exceptions;
 
@@ -29,7 +30,7 @@ namespace Taldarix.Common
             foreach (var token in tokens)
             {
                 //text=85000
-                if (float.TryParse(token, out var constantValue))
+                if (float.TryParse(token, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var constantValue))
                 {
                     clauses.Add(new ConstantClause{Value = constantValue});
                     continue;
@@ -56,7 +57,7 @@ namespace Taldarix.Common
                     // number nor a lookup, Value stays null and no error is raised here.
                     var lastParen = token.IndexOf(')');
                     var subToken = token.Substring(lastParen + 1);
-                    if (float.TryParse(subToken, out var resultConstant))
+                    if (float.TryParse(subToken, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var resultConstant))
                     {
                         clause.Value = new ConstantClause
                         {
@@ -106,7 +107,7 @@ namespace Taldarix.Common
                     // Both coordinates must parse as floats. The point count is not checked here,
                     // so a table with fewer than two points fails only when LinearLookup is built
                     // at first evaluation.
-                    if (float.TryParse(pointTokens[0], out var xValue) && float.TryParse(pointTokens[1], out var yValue))
+                    if (float.TryParse(pointTokens[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var xValue) && float.TryParse(pointTokens[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var yValue))
                     {
                         lookupClause.LookupDataPoints.Add(new LookupDataPoint{ X = xValue, Y = yValue });
                     }
