@@ -24,7 +24,7 @@ namespace Taldarix.Common
 			if (cr >= 0 || stringValue.Length > MAX_CHARACTERS)
 			{
 				// just display the first bit, upto the line feed or 50 chars, whichever comes first
-				int length = Math.Min(MAX_CHARACTERS, cr > 0 ? cr : stringValue.Length);
+				int length = Math.Min(MAX_CHARACTERS, cr >= 0 ? cr : stringValue.Length);
 				stringValue = stringValue.Substring(0, length) + ELLIPSIS;
 			}
 
