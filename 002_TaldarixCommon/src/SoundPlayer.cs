@@ -11,7 +11,7 @@ namespace Taldarix.Common
         {
             if (UIHelpers.ShowUI && InstrumentConfiguration.Application_Beep)
             {
-                new SoundPlayer(".\\Resources\\beep-02.mp3", uriKind).PlaySound();
+                new SoundPlayer(filePath, uriKind).PlaySound();
             }
         }
 
