@@ -17,7 +17,7 @@ namespace Taldarix.Common
             double value;
             if (IsNumericLiteral(text))
             {
-                double.TryParse(text, out value);
+                value = double.Parse(text);
             }
             else
             {
@@ -36,7 +36,7 @@ namespace Taldarix.Common
             int value;
             if (IsNumericLiteral(text))
             {
-                int.TryParse(text, out value);
+                value = int.Parse(text);
             }
             else
             {
