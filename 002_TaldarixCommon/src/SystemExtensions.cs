@@ -87,7 +87,7 @@ namespace Taldarix.Common
             StringBuilder sb = new StringBuilder();
             foreach (T value in valueList)
             {
-                if (enumValues.HasFlag(value))
+                if (enumValues.HasFlag(value) && (!value.Equals(default(T)) || enumValues.Equals(default(T))))
                 {
                     string str = useDescriptions ? value.ToDescription() : value.ToString();
                     sb.AppendLine(str);
