@@ -532,7 +532,7 @@ namespace Taldarix.Common
                     break;
                 case SystemFailureType.WasteTankFull:
                     systemFailureErrorCode = SystemFailureErrorCodes.WasteTankFull;
-                    descriptionStr = GetErrorCodeDescription(systemFailureErrorCode) + "\nCheck the water supply and verify that the hose connections to the water supply are correct.";
+                    descriptionStr = GetErrorCodeDescription(systemFailureErrorCode) + "\nEmpty the waste tank and verify that the hose connections to the waste tank are correct.";
                     break;
                 case SystemFailureType.CoolingWaterFlowSwitchOff:
                     systemFailureErrorCode = SystemFailureErrorCodes.CFSwitchTrippedUnexpected;
