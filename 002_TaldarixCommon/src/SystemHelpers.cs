@@ -120,7 +120,9 @@ namespace Taldarix.Common
             string directoryName = Path.GetDirectoryName(filename);
             if (!String.IsNullOrEmpty(directoryName))
             {
-                filename = filename.Substring(directoryName.Length + 1);
+                char lastChar = directoryName[directoryName.Length - 1];
+                bool endsWithSeparator = lastChar == Path.DirectorySeparatorChar || lastChar == Path.AltDirectorySeparatorChar;
+                filename = filename.Substring(directoryName.Length + (endsWithSeparator ? 0 : 1));
             }
             //  Remove extension, if present
             if (filename.EndsWith(extension))
