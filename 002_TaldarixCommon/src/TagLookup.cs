@@ -90,7 +90,7 @@ namespace Taldarix.Common
         //-----------------------------------------------------------------------
         public ITagInformation GetTag(string tagName)
         {
-            return _parameterDataRepository.GetParameterData(tagName);
+            return tagName == null ? null : _parameterDataRepository.GetParameterData(tagName);
         }
 
         //-----------------------------------------------------------------------
@@ -173,7 +173,11 @@ namespace Taldarix.Common
                     prompt = string.Format(INTEGER_PROMPT, tag.DisplayName);
                 }
 
-                if (max == null)
+                if (min == null && max == null)
+                {
+                    return prompt;
+                }
+                else if (max == null)
                 {
                     var minString = tag.Type == ParameterType.Decimal ?
                         tag.FormatDecimal(min, DECIMAL_PROMPT_FORMAT_STRING) :
@@ -215,7 +219,7 @@ namespace Taldarix.Common
         public object GetDefault(object obj, string propName)
         {
             string tagName = GetTagName(obj, propName);
-            var defaultValue = GetTag(tagName).Default;
+            var defaultValue = GetTag(tagName)?.Default;
             return defaultValue;
         }
 
@@ -228,7 +232,7 @@ namespace Taldarix.Common
         public object GetMin(object obj, string propName)
         {
             string tagName = GetTagName(obj, propName);
-            var minValue = GetTag(tagName).Min;
+            var minValue = GetTag(tagName)?.Min;
             return minValue;
         }
 
@@ -241,7 +245,7 @@ namespace Taldarix.Common
         public object GetMax(object obj, string propName)
         {
             string tagName = GetTagName(obj, propName);
-            var minValue = GetTag(tagName).Max;
+            var minValue = GetTag(tagName)?.Max;
             return minValue;
         }
 
@@ -254,7 +258,7 @@ namespace Taldarix.Common
         {
             string tagName = GetTagName(obj, propName);
             var tag = GetTag(tagName);
-            return tag.DisplayName;
+            return tag?.DisplayName;
         }
     }
 }
