@@ -99,14 +99,14 @@ namespace Taldarix.Common
         }
 
         /// <summary>
-        /// Sends through the wrapped SendDirectCommand and uses the same label as
+        /// Sends through the wrapped SendReceiveCommand and uses the same label as
         /// SendDirectCommand, so the two calls look identical in that label.
         /// </summary>
         public string SendReceiveCommand(string cmd)
         {
             return ExecuteLocked("ThreadsafeAcousticComm.SendDirectCommand(" + cmd + ")", () =>
             {
-                return _acousticComm.SendDirectCommand(cmd);
+                return _acousticComm.SendReceiveCommand(cmd);
             }, false, 10000);
         }
     }
