@@ -351,7 +351,7 @@ namespace Taldarix.Common
 			catch (Exception ex)
 			{
 				_logger.Warn(string.Format("Exception thrown in ThreadsafePort.ReadAsync()"), ex);
-				return Task.FromResult<int>(0);
+				throw;
 			}
 
 			return bytesRead;
@@ -404,6 +404,8 @@ namespace Taldarix.Common
 
 						bufOffset += bytesRead;
 						bytesLeftToRead -= bytesRead;
+						if (bytesLeftToRead <= 0)
+							break;
 						if (bytesLeftToRead > 0)
 						{
 							string bytes = bytesRead == 1 ? "byte" : "bytes";
@@ -438,6 +440,7 @@ namespace Taldarix.Common
 			{
 				_logger.Info("readTask timed out");
 				taskHasTimedOut = true;
+				await readTask;
 			}
 
 			// Either way, we return a result so the caller can do something colorful with it
@@ -550,6 +553,11 @@ namespace Taldarix.Common
 								totalBytesRead = 0;
 								break;
 							}
+
+							// start again at the beginning of the buffer
+							totalBytesRead = 0;
+							bufOffset = 0;
+							bytesLeftToRead = count;
 						}
 						else if (parseResult == ParseReplyResult.ReplyPartiallyReceived)
 						{
@@ -600,6 +608,7 @@ namespace Taldarix.Common
 			if (!ranOK)
 			{
 				taskHasTimedOut = true;
+				await readTask;
 			}
 
 			if (parseResult == ParseReplyResult.InvalidReply && numDiscards >= MAX_DISCARDS)
