@@ -72,9 +72,10 @@ namespace Taldarix.Common
                     }
 
                     float[] deltas = new float[_numberOfSamples - 1];
+                    int oldestIndex = (_nextSampleIndex - _numberOfSamples + _maxNumberOfSamples) % _maxNumberOfSamples;
                     for (int index = 1; index < _numberOfSamples; index++)
                     {
-                        deltas[index - 1] = Math.Abs(_samples[index] - _samples[index - 1]);
+                        deltas[index - 1] = Math.Abs(_samples[(oldestIndex + index) % _maxNumberOfSamples] - _samples[(oldestIndex + index - 1) % _maxNumberOfSamples]);
                     }
                     return deltas.Average();
                 }
