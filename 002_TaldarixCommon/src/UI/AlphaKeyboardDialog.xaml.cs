@@ -115,8 +115,13 @@ namespace Taldarix.Common.UI
                 }
 
                 //Determine screen resolution
-                double screenWidth = SystemParameters.PrimaryScreenWidth;
-                double screenHeight = SystemParameters.PrimaryScreenHeight;
+                // Screen and keyboard sizes are logical units, so they are turned into device
+                // pixels to match the element's corners.
+                var toDevice = PresentationSource.FromVisual(owningWindow).CompositionTarget.TransformToDevice;
+                var screenSize = toDevice.Transform(new Point(SystemParameters.PrimaryScreenWidth, SystemParameters.PrimaryScreenHeight));
+                var keyboardSize = toDevice.Transform(new Point(_keyboardDialogSingleton.Width, _keyboardDialogSingleton.Height));
+                double screenWidth = screenSize.X;
+                double screenHeight = screenSize.Y;
 
                 // Make "standard" positioning calculations (keyboard to lower right of element.)
                 var positionOnScreen = upperLeftOfBeingEdited;
@@ -127,9 +132,9 @@ namespace Taldarix.Common.UI
                     // On the left half, the keyboard's left edge lines up with the element's left
                     // edge and is pulled back if it would run past the screen's right edge.
                     positionOnScreen.X = upperLeftOfBeingEdited.X;
-                    if ((positionOnScreen.X + _keyboardDialogSingleton.Width) > screenWidth)
+                    if ((positionOnScreen.X + keyboardSize.X) > screenWidth)
                     {
-                        positionOnScreen.X = screenWidth - _keyboardDialogSingleton.Width;
+                        positionOnScreen.X = screenWidth - keyboardSize.X;
                     }
                 }
                 else
@@ -137,7 +142,7 @@ namespace Taldarix.Common.UI
                     // On the right half, the keyboard's right edge lines up with the element's
                     // right edge. For example, with a right edge at 1699 and a keyboard width of
                     // 800, X becomes 899, and it is raised to 0 if the result is negative.
-                    positionOnScreen.X = lowerRightOfBeingEdited.X - _keyboardDialogSingleton.Width;
+                    positionOnScreen.X = lowerRightOfBeingEdited.X - keyboardSize.X;
                     if (positionOnScreen.X < 0)
                     {
                         positionOnScreen.X = 0;
@@ -150,16 +155,16 @@ namespace Taldarix.Common.UI
                     // On the top half, the keyboard goes just below the element and is moved up if
                     // its bottom would pass the screen's bottom.
                     positionOnScreen.Y = lowerRightOfBeingEdited.Y;
-                    if ((positionOnScreen.Y + _keyboardDialogSingleton.Height) > screenHeight)
+                    if ((positionOnScreen.Y + keyboardSize.Y) > screenHeight)
                     {
-                        positionOnScreen.Y = screenHeight - _keyboardDialogSingleton.Height;
+                        positionOnScreen.Y = screenHeight - keyboardSize.Y;
                     }
                 }
                 else
                 {
                     // On the bottom half, the keyboard goes just above the element, with 0 as the
                     // lowest allowed Y.
-                    positionOnScreen.Y = upperLeftOfBeingEdited.Y - _keyboardDialogSingleton.Height;
+                    positionOnScreen.Y = upperLeftOfBeingEdited.Y - keyboardSize.Y;
                     if (positionOnScreen.Y < 0)
                     {
                         positionOnScreen.Y = 0;
