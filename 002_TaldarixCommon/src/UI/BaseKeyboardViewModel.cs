@@ -436,11 +436,12 @@ namespace Taldarix.Common.UI
         {
             // Nothing sits before caret 0.
             if (MyCaretIndex == 0) return;
-            bool endsWithCRLF = TextContents.EndsWith(Environment.NewLine);
+            bool endsWithCRLF = TextContents.Substring(0, MyCaretIndex).EndsWith(Environment.NewLine);
             int removeCnt = endsWithCRLF ? 2 : 1;
             if (IsPasswordKeyboard)
             {
                 PlainText = PlainText.Remove(MyCaretIndex - 1, 1);
+                TextContents = new string('*', PlainText.Length);
             }
             else
             {
@@ -463,6 +464,7 @@ namespace Taldarix.Common.UI
             if (IsPasswordKeyboard)
             {
                 PlainText = PlainText.Remove(MyCaretIndex, 1);
+                TextContents = new string('*', PlainText.Length);
             }
             else
             {
