@@ -110,6 +110,14 @@ namespace Taldarix.Common.UI
                     }
                 }
 
+                // convert pixels to logical screen coordinates
+                // Converts from device pixels to the owning window's logical units, so at 125%
+                // scaling a pixel Y of 500 becomes 400.
+                var source = PresentationSource.FromVisual(owningWindow);
+                var fromDevice = source.CompositionTarget.TransformFromDevice;
+                upperLeftOfBeingEdited = fromDevice.Transform(upperLeftOfBeingEdited);
+                lowerRightOfBeingEdited = fromDevice.Transform(lowerRightOfBeingEdited);
+
                 //Determine screen resolution
                 double screenWidth = SystemParameters.PrimaryScreenWidth;
                 double screenHeight = SystemParameters.PrimaryScreenHeight;
@@ -162,11 +170,9 @@ namespace Taldarix.Common.UI
                     }
                 }
 
-                // convert pixels to logical screen coordinates
-                var source = PresentationSource.FromVisual(owningWindow);
-                // Converts from device pixels to the owning window's logical units, so at 125%
-                // scaling a pixel Y of 500 becomes 400.
-                var positionOnLogical = source.CompositionTarget.TransformFromDevice.Transform(positionOnScreen);
+                // The corners were converted to the owning window's logical units above, so the
+                // position is already logical.
+                var positionOnLogical = positionOnScreen;
 
                 return positionOnLogical;
             }
