@@ -98,8 +98,11 @@ namespace Taldarix.Common.UI
             if (InstrumentConfiguration.Instrument_Cover.IsRemoteOpenable())
             {
                 // Closing the cover runs on a worker thread and is awaited, so the dialog closes
-                // only after it returns.
-                await Task.Run(() => _instrument.CoverOpen = false);
+                // only after it succeeds. Failures are logged and shown as for opening.
+                bool coverClosed = false;
+                await Task.Run(() => TaskHelpers.RunLogAndDisplayException(() => { _instrument.CoverOpen = false; coverClosed = true; }, _logger));
+                if (!coverClosed)
+                    return;
             }
 
             DialogResult = true;
