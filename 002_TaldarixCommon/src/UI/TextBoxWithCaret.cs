@@ -92,7 +92,12 @@ namespace Taldarix.Common.UI
             //  Tell WPF to make our TextBox always swallow Ctrl+C, Ctrl+X, and Ctrl+V
             //  (We don't want people sticking passwords and user ids into the clipboard).
             CommandManager.AddPreviewExecutedHandler(this, PreviewExecutedHandler);
-            InputManager.Current.PreNotifyInput += PreNotifyInput;
+            Loaded += (s, e) =>
+            {
+                InputManager.Current.PreNotifyInput -= PreNotifyInput;
+                InputManager.Current.PreNotifyInput += PreNotifyInput;
+            };
+            Unloaded += (s, e) => InputManager.Current.PreNotifyInput -= PreNotifyInput;
 
             _maskTimer = new DispatcherTimer
             {
@@ -477,7 +482,7 @@ namespace Taldarix.Common.UI
             if (e.StagingItem.Input.RoutedEvent != Keyboard.KeyDownEvent)
                 return;
 
-            if (!(Keyboard.FocusedElement is TextBoxWithCaret))
+            if (!ReferenceEquals(Keyboard.FocusedElement, this))
                 return;
 
             var keyEvent = e.StagingItem.Input as KeyEventArgs;
@@ -592,7 +597,10 @@ namespace Taldarix.Common.UI
                     case Key.Delete:
                         if (SelectionLength > 0)
                         {
-                            RemoveFromSecureString(SelectionStart, SelectionLength);
+                            var start = SelectionStart;
+                            PlainText = _plainText.Remove(start, SelectionLength);
+                            CaretIndex = start;
+                            MyCaretIndex = start;
                         }
                         else if ((pressedKey == Key.Delete) && (CaretIndex < Text.Length))
                         {
@@ -600,7 +608,6 @@ namespace Taldarix.Common.UI
                             if (idx < _plainText.Length)
                             {
                                 PlainText = _plainText.Remove(idx, 1);
-                                RemoveFromSecureString(idx, 1);
                                 if (IsTextObscured)
                                 {
                                     MaskAllDisplayText();
@@ -619,7 +626,6 @@ namespace Taldarix.Common.UI
                             if (idx <= _plainText.Length)
                             {
                                 PlainText = _plainText.Remove(idx - 1, 1);
-                                RemoveFromSecureString(idx - 1, 1);
                                 if (IsTextObscured)
                                 {
                                     MaskAllDisplayText();
@@ -658,9 +664,14 @@ namespace Taldarix.Common.UI
             {
                 if (IsTextObscured)
                 {
+                    foreach (var change in e.Changes)
+                    {
+                        _plainText = _plainText.Remove(change.Offset, change.RemovedLength)
+                            .Insert(change.Offset, Text.Substring(change.Offset, change.AddedLength));
+                    }
                     _securePassword.Clear();
 
-                    foreach (char c in Text)
+                    foreach (char c in _plainText)
                     {
                         _securePassword.AppendChar(c);
                     }
@@ -824,8 +835,8 @@ namespace Taldarix.Common.UI
 
         public SecureString SecurePassword
         {
-            get { return (SecureString) GetValue(PasswordProperty); }
-            set { SetValue(PasswordProperty, value); }
+            get { return _securePassword; }
+            set { _securePassword = value; }
         }
 
         public void ClearPassword()
