@@ -394,13 +394,14 @@ namespace Taldarix.Common
         }
 
         /// <summary>
-        /// Compares by reference with Application.Current.Windows on the UI thread, or on the test
-        /// thread in test hosts; a closed window has left that collection.
+        /// Compares by reference with Application.Current.Windows on the application's dispatcher,
+        /// in test hosts too, and reports false with no current application; a closed window has
+        /// left that collection.
         /// </summary>
         public static bool IsWindowOpen(Window window)
         {
             bool isOpen = false;
-            UIHelpers.Invoke(() => 
+            Application.Current?.Dispatcher?.Invoke(() => 
             {
                 foreach (var w in Application.Current.Windows)
                 {
