@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Runtime.ExceptionServices;
 using Taldarix.Common.Interfaces;
 
 namespace Taldarix.Common
@@ -40,11 +41,16 @@ namespace Taldarix.Common
             else
             {
                 actionDoneEvent = new AutoResetEvent(false);
+                Exception actionException = null;
                 Action actionDecorator = () =>
                 {
                     try
                     {
                         action();
+                    }
+                    catch (Exception ex)
+                    {
+                        actionException = ex;
                     }
                     finally
                     {
@@ -56,6 +62,10 @@ namespace Taldarix.Common
                     _actions.Add(actionDecorator);
                 }
                 actionDoneEvent.WaitOne();
+                if (actionException != null)
+                {
+                    ExceptionDispatchInfo.Capture(actionException).Throw();
+                }
             }
         }
 
@@ -114,7 +124,15 @@ namespace Taldarix.Common
                         threadStartedEvent.Set();
                         foreach (var action in _actions.GetConsumingEnumerable())
                         {
-                            action();
+                            try
+                            {
+                                action();
+                            }
+                            catch (Exception ex) when (!(ex is ThreadAbortException))
+                            {
+                                Trace.WriteLine($"Exception in test thread action: {ex.Message}");
+                                _logger.Error("Exception in test thread action", ex);
+                            }
                         }
                         CleanupThread();
                         Trace.WriteLine($"Exiting test thread");
