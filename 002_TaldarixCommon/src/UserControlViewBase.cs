@@ -18,14 +18,22 @@ namespace Taldarix.Common
 
         private void Window_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            var oldViewModel = e.OldValue as UserControlViewModelBase;
+            if (oldViewModel != null)
+            {
+                oldViewModel.BringIntoViewRequested -= ViewModel_BringIntoViewRequested;
+            }
             var viewModel = DataContext as UserControlViewModelBase;
             if (viewModel != null)
             {
-                viewModel.BringIntoViewRequested += (object sender2, EventArgs e2) =>
-                {
-                    UIHelpers.InvokeAsync(BringIntoView);
-                };
+                viewModel.BringIntoViewRequested -= ViewModel_BringIntoViewRequested;
+                viewModel.BringIntoViewRequested += ViewModel_BringIntoViewRequested;
             }
+        }
+
+        private void ViewModel_BringIntoViewRequested(object sender2, EventArgs e2)
+        {
+            UIHelpers.InvokeAsync(BringIntoView);
         }
     }
 }
