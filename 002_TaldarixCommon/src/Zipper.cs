@@ -41,8 +41,14 @@ namespace Taldarix.Common
 				// is being copied so that analysis can gather up the zipped files.
 				string tempFilename = sourceFilename + ".copy.txt";
 				File.Copy(sourceFilename, tempFilename);
-				_archive.CreateEntryFromFile(tempFilename, entryName);
-				ExceptionHandler.ExecuteAndIgnoreAllExceptions(() => File.Delete(tempFilename), true);
+				try
+				{
+					_archive.CreateEntryFromFile(tempFilename, entryName);
+				}
+				finally
+				{
+					ExceptionHandler.ExecuteAndIgnoreAllExceptions(() => File.Delete(tempFilename), true);
+				}
 				_logger.Info($"IOException while creating zip entry, had to copy file {sourceFilename}");
 			}
 		}
