@@ -513,7 +513,7 @@ namespace Taldarix.Common.Interfaces
 		[TransducerShape(TransducerShape.Point)]
 		[MotionSystem(MotionSystem.None)]
 		[WaterControlScheme(WaterControlScheme.TemperatureOnly)]
-		[InstrumentFamily(InstrumentFamily.INVALID)]
+		[InstrumentFamily(InstrumentFamily.M230)]
 		[InstrumentPlateFamily(InstrumentPlateFamily.None)]
 		M230,
 		[Description("Use for non-instrument-specific apps like Backup and Restore")]
