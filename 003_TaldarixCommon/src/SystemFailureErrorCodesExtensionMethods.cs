@@ -46,7 +46,6 @@ namespace Taldarix.Common
         {
             switch (systemFailureErrorCode)
             {
-                case SystemFailureErrorCodes.Motion_MoveCompleteTimeout:
                 case SystemFailureErrorCodes.Motion_DitherFault:
                 case SystemFailureErrorCodes.Motion_DitherCompleteTimeout:
                 case SystemFailureErrorCodes.Motion_DitherStartTimeout:
