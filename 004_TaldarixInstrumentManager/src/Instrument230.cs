@@ -602,12 +602,12 @@ namespace Taldarix.InstrumentManager
 
         public float TempFaultHighLimit
         {
-            get { return _acoustic230Controller.GetWaterLevel_ErrLimitHigh(); }
+            get { return _acoustic230Controller.GetWaterTemperature_ErrLimitHigh(); }
         }
 
         public float TempFaultLowLimit
         {
-            get { return _acoustic230Controller.GetWaterLevel_ErrLimitLow(); }
+            get { return _acoustic230Controller.GetWaterTemperature_ErrLimitLow(); }
         }
 
         public float Humidity
@@ -1420,6 +1420,7 @@ namespace Taldarix.InstrumentManager
             }
             catch (Exception ex)
             {
+                TreatmentRunning = false;
                 msg = "DoTreatment: failed to send Start Treatment to instrument\n " + ex.Message;
                 AcousticExceptionType exceptionType = ex is SonoLabAcousticException ? (ex as SonoLabAcousticException).AcousticControllerException : AcousticExceptionType.None;
                 throw new SonoLabAcousticException(msg)
@@ -1561,6 +1562,7 @@ namespace Taldarix.InstrumentManager
                             const string ERROR_MSG = "Door or Cover is Open, if this persists, the instrument requires service.";
                             _logger.Error(String.Format("Treatment failed: {0} TreatmentControlErrors: {1}{2}TreatmentTaskResult: {3}, BoardStatus: {4}, BoardErrors: {5}",
                                                         ERROR_MSG, GetRunTreatmentErrors(), Environment.NewLine, treatmentResult, _instrumentStatus.BoardStatusString, _instrumentStatus.BoardErrorsString));
+                            TreatmentRunning = false;
                             throw new SonoLabAcousticException(ERROR_MSG, AcousticControllerException);
                         }
                     }
@@ -1704,6 +1706,7 @@ namespace Taldarix.InstrumentManager
             }
             catch (Exception ex)
             {
+                _motion.RestoreDefaultSpeeds();
                 throw new SonoLabAcousticException("DoScan: failed to start treatment" + Environment.NewLine + ex.Message, ex);
             }
 
@@ -1721,6 +1724,7 @@ namespace Taldarix.InstrumentManager
                 }
                 if (taskStatus.IsPreConditionsErr())
                 {
+                    _motion.RestoreDefaultSpeeds();
                     string msg = "Failure occurred when starting treatment during scan:";
                     _logger.Error(String.Format(" TreatmentControlErrors: {0}{1}TreatmentTaskResult: {2}, BoardStatus: {3}, BoardErrors: {4}",
                                                 GetRunTreatmentErrors(), Environment.NewLine, taskStatus, _instrumentStatus.BoardStatusString, _instrumentStatus.BoardErrorsString));
@@ -1739,6 +1743,7 @@ namespace Taldarix.InstrumentManager
                 _instrumentStatus.TreatmentTaskResult != InstrumentTaskResult.Success &&
                 !_instrumentStatus.TreatmentTaskResult.IsActive())
             {
+                _motion.RestoreDefaultSpeeds();
                 string msg = "Failed to detect start of treatment during scan:";
                 _logger.Error(String.Format(" TreatmentControlErrors: {0}{1}TreatmentTaskResult: {2}, BoardStatus: {3}, BoardErrors: {4}",
                                             GetRunTreatmentErrors(), Environment.NewLine, _instrumentStatus.TreatmentTaskResult, _instrumentStatus.BoardStatusString, _instrumentStatus.BoardErrorsString));
