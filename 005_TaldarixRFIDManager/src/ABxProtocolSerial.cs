@@ -15,6 +15,7 @@ namespace Taldarix.RFIDManager
         private InstrumentComm _instrumentComm = new InstrumentComm();
         private bool _portInitialized = false;
         private bool _portOpen = false;
+        private volatile bool _abortReplyRead = false;
 
         private const int NUM_TRANSMIT_RETRIES = 3;
         private const int WAIT_BETWEEN_XMIT_AND_READ = 1000;
@@ -115,8 +116,15 @@ namespace Taldarix.RFIDManager
             // read available data as one string
             try
             {
+                _abortReplyRead = false;
                 var t = ReadReplyAsync(cmd, operation);
                 var success = t.Wait(TimeSpan.FromSeconds(2)); // wait for the reply to be read
+                if (!success)
+                {
+                    _abortReplyRead = true;
+                    t.Wait();
+                    throw new TimeoutException($"No complete reply received during {operation}");
+                }
             }
             catch (Exception ex) when (ex.IsExceptionOrAggregateExceptionOfType<TimeoutException>())
             {
@@ -165,7 +173,7 @@ namespace Taldarix.RFIDManager
                     {
                         replyBytes = _instrumentComm.Read(100);
                         cmd.AddReplyBytes(replyBytes);
-                    } while (cmd.MessageResult == AbxMessageResult.PendingReply);
+                    } while (cmd.MessageResult == AbxMessageResult.PendingReply && !_abortReplyRead);
 
                     return true;
                 }
@@ -367,8 +375,9 @@ namespace Taldarix.RFIDManager
                 }
                 catch
                 {
-                    // don't break out here.  Let it run thru string decode.
+                    // don't break out here.  Let it retry.
                     exceptionWhileReading = true;
+                    continue;
                 }
 
                 // Check for a complete well formed response
@@ -386,7 +395,7 @@ namespace Taldarix.RFIDManager
             } while (numRetries > 0);
 
             // Check for a scanner error response
-            if (AbxProtocolUtils.IsResponseScannerError(readResponse))
+            if (!exceptionWhileReading && AbxProtocolUtils.IsResponseScannerError(readResponse))
             {
                 throw new SonoLabRFIDException("Failed to read tag ID: " + AbxProtocolUtils.AbxError(readResponse[5]))
                 {
@@ -396,7 +405,7 @@ namespace Taldarix.RFIDManager
             }
 
             // Check for a timeout error or bad read response
-            if (readResponse.Length != AbxProtocolUtils.READ_ID_RESPONSE_SIZE)
+            if (!exceptionWhileReading && readResponse.Length != AbxProtocolUtils.READ_ID_RESPONSE_SIZE)
             {
                 throw new SonoLabRFIDException($"Timed out while trying to read RFID tag ID: {readResponse.Length} total bytes read.")
                 {
@@ -482,6 +491,15 @@ namespace Taldarix.RFIDManager
                 }
                 // ready for another retry
             } while (numRetries > 0);
+
+            if (!AbxProtocolUtils.IsResponseHeaderWellFormed(writeResponse))
+            {
+                throw new SonoLabRFIDException("Failed to write tag Info")
+                {
+                    RFIDCommError = CommError.ReceiveError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.WriteFailure
+                };
+            }
         }
 
         #endregion
