@@ -62,6 +62,7 @@ namespace Taldarix.RFIDManager.ABx_Protocol
             }
             else
             {
+              _replyPayload = null;
               _messageResult = AbxMessageResult.ReplyHasUnexpectedLength;
             }
         }
