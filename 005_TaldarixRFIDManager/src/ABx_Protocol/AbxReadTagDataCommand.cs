@@ -55,7 +55,9 @@ namespace Taldarix.RFIDManager.ABx_Protocol
         protected override void ExtractPayloadFromReply(byte[] messageReply)
         {
             _replyPayload = new byte[80];
-            System.Array.Copy(messageReply, HEADER_SIZE, _replyPayload, 0, 80);
+            int available = messageReply.Length - HEADER_SIZE;
+            if (available > 0)
+                System.Array.Copy(messageReply, HEADER_SIZE, _replyPayload, 0, System.Math.Min(available, 80));
         }
 
         /// <summary>
