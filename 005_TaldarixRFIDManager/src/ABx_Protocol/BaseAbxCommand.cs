@@ -41,7 +41,7 @@ namespace Taldarix.RFIDManager.ABx_Protocol
         
         protected int SizeOfPayload { get; set; } = 0;
 
-        protected static byte[] _messagePacket = null; 
+        protected byte[] _messagePacket = null; 
 
         protected BaseAbxCommand()
         {
