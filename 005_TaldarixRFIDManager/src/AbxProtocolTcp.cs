@@ -212,6 +212,14 @@ namespace Taldarix.RFIDManager
                     }
                 }
             }
+            catch (SonoLabRFIDException)
+            {
+                throw;
+            }
+            catch (AggregateException ae) when (ae.InnerException is SonoLabRFIDException)
+            {
+                throw ae.InnerException;
+            }
             catch (System.TimeoutException)
             {
                 _logger.Error("Timed out while trying to read RFID tag.");
@@ -258,6 +266,11 @@ namespace Taldarix.RFIDManager
             {
                 // We are disconnecting, or have disconnected and have not reconnected yet
                 _logger.Info("This is where we would drop the existing connection and try to reconnect");
+                throw new SonoLabRFIDException("Failed to read tag ID: no bytes received from RFID scanner")
+                {
+                    RFIDCommError = CommError.ReceiveError,
+                    RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure
+                };
             }
             else if (readResponse.Length > AbxProtocolUtils.HEADER_SIZE + 80)
             {
