@@ -231,8 +231,8 @@ namespace Taldarix.RFIDManager
         {
             byte[] hash;
 
-            SHA256 sha = SHA256.Create();
-            hash = sha.ComputeHash(data);
+            using (SHA256 sha = SHA256.Create())
+                hash = sha.ComputeHash(data);
 
             return hash;
         }
@@ -291,7 +291,7 @@ namespace Taldarix.RFIDManager
                 return -1;
             }
 
-            for (int index = 0; index < response.Length - 2; index++)
+            for (int index = 0; index <= response.Length - 2; index++)
             {
                 if (response[index] == AbxProtocolUtils.PACKET_HEADER[0] &&
                     response[index + 1] == AbxProtocolUtils.PACKET_HEADER[1])
