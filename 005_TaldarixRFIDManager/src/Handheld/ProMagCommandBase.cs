@@ -87,6 +87,9 @@ namespace Taldarix.RFIDManager.Handheld
                 if (value == null)
                     _logger.Info("Clearing ProMagCommandBase SDK");
 
+                if (_sdk != null)
+                    _sdk.DataReceive -= HandleCommandResponse;
+
                 _sdk = value;
 
                 if (value != null)
