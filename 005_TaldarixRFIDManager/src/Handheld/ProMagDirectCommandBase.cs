@@ -88,7 +88,7 @@ namespace Taldarix.RFIDManager.Handheld
 
                 if (!PortStillExists())
                 {
-                    _logger.Warn($"Port { _port.PortName } no longer detected in system; probably disconnected");
+                    _logger.Warn($"Port { _port?.PortName } no longer detected in system; probably disconnected");
                     _sendResult = HandheldSendOutcome.NoComPort;
                     return _sendResult;
                 }
@@ -134,7 +134,7 @@ namespace Taldarix.RFIDManager.Handheld
             finally
             {
                 // leaving it open will mean the command is not sent when retried
-                if (_port.IsOpen)
+                if (_port != null && _port.IsOpen)
                 {
                     _port.Close();
                 }
@@ -311,7 +311,7 @@ namespace Taldarix.RFIDManager.Handheld
             }
             catch (Exception)
             {
-                return false;
+                throw;
             }
         }
 
@@ -434,6 +434,7 @@ namespace Taldarix.RFIDManager.Handheld
             catch (IndexOutOfRangeException iex)
             {
                 _logger.Warn("Exception thrown in CalculateSendResult", iex);
+                _sendResult = HandheldSendOutcome.InvalidData;
             }
 
             return _sendResult;
