@@ -12,6 +12,7 @@ namespace Taldarix.RFIDManager.Handheld
     public ReadMultipleBlocksDirectCommand(uint numBlocksToRead = NUM_BLOCKS_IN_TALDARIX_TAG) :
       base()
     {
+      _numBlocksToRead = numBlocksToRead;
       _commandName = "ReadMultipleBlocksDirectCommand";
       _commandCategory = 3; // ISO-15693 category
       _commandID = 3;
@@ -28,7 +29,7 @@ namespace Taldarix.RFIDManager.Handheld
       buffer[3] = 0x03;
       buffer[4] = 0x03;
       buffer[5] = START_AT_BLOCK_ZERO;
-      buffer[6] = NUM_BLOCKS_IN_TALDARIX_TAG;
+      buffer[6] = (byte)_numBlocksToRead;
       buffer[7] = CalculateChecksum(buffer);
       return buffer;
     }
@@ -81,5 +82,6 @@ namespace Taldarix.RFIDManager.Handheld
     private const byte LENGTH_OF_PAYLOAD = 4; // from this packet; everything after length byte, including checksum!
     private const byte START_AT_BLOCK_ZERO = 0;
     private RFIDTagData _tagData;
+    private readonly uint _numBlocksToRead;
   }
 }
