@@ -131,6 +131,7 @@ namespace Taldarix.RFIDManager
     {
      // should never happen.  But if it does, then let's just reset state and not worry about it.
      HandheldRFID_Detected = false;
+     ValidatedCommPort = string.Empty;
     }
 
    }
@@ -296,6 +297,9 @@ namespace Taldarix.RFIDManager
    
    if(delayBetweenScans > 0)
     await Task.Delay(delayBetweenScans);
+
+   if (scanResult.Outcome == ScanOutcome.UsageLimitExceeded)
+    return scanResult;
 
    if (HandheldRFID.CurrentTag.IsProgrammed())
    {
