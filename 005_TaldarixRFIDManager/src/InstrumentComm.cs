@@ -78,7 +78,7 @@ namespace Taldarix.RFIDManager
             }
             else
             {
-                _logger.Info("Failed to open " + _port.PortName);
+                _logger.Info("Failed to open " + _port?.PortName);
             }
             return opened;
         }
@@ -137,7 +137,7 @@ namespace Taldarix.RFIDManager
 
         public void ClosePort()
         {
-            if (_port.IsOpen)
+            if (_port != null && _port.IsOpen)
             {
                 _logger.Info("Closed " + _port.PortName);
                 _port.Close();
