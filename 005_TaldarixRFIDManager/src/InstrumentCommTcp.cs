@@ -84,6 +84,9 @@ namespace Taldarix.RFIDManager
         {
             return Task.Run(() =>
             {
+                if (_tcpReceiver == null)
+                    InitTcpReceiver();
+
                 // Connected?
                 if (_tcpReceiver.IsConnected)
                     return true;
