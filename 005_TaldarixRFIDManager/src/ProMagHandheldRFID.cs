@@ -59,7 +59,7 @@ namespace Taldarix.RFIDManager
         /// <summary>
         /// Determines which ports to test for handheld presence when a power-up 
         /// or recovery event requires a handheld search...but limited to the 
-        /// maximum that may have changed other than THE last one we used.
+        /// ports currently present on the system.
         /// 
         /// The problem:  Queries to different ports attempting to discover the
         /// handheld could cause odd disturbances to other devices.  The DLP-2232PB's
@@ -99,13 +99,13 @@ namespace Taldarix.RFIDManager
 
 
             // Next, create a new list for untested ports in ascending order.  Since we
-            // have eliminated duplicates, this will include a maximum of PortCount - 1,
+            // have eliminated duplicates, this will include a maximum of PortCount,
             // the fewest ports ever needing testing except for no ports needing tests
             // at all.
 
             List<string> portsToTest = new List<string>();
 
-            int maxNumberOfDuplicatePortsToAdd = currentPorts.Length - 1;
+            int maxNumberOfDuplicatePortsToAdd = currentPorts.Length;
 
             // Include HandheldPortTestInfo for ports which have been tested, sorted
             // ascending by the number of tests performed
@@ -184,6 +184,7 @@ namespace Taldarix.RFIDManager
                 _logger.Info($"Initial attempt at HH discovery, no need to wait");
             }
 
+            _forceDelayBetweenDiscoveryAttempts.Restart();
         }
 
         
@@ -549,6 +550,10 @@ namespace Taldarix.RFIDManager
                 _logger.Info($"{sp.PortName} is in use by another application");
                 return false;
             }
+            catch (System.IO.IOException ex) {
+                _logger.Info($"{sp.PortName} could not be opened: {ex.Message}");
+                return false;
+            }
 
 
             // ...try an isolated command to see if the other party is really the handheld device...
@@ -573,6 +578,7 @@ namespace Taldarix.RFIDManager
                 return true;
             }
 
+            if (sp.IsOpen) sp.Close();
             return false;
         }
 
