@@ -71,7 +71,8 @@ namespace Taldarix.RFIDManager
 
             Random random = new Random();
             int randomNum = random.Next(MIN_EMULATED_TAG_ID, MAX_EMULATED_TAG_ID);
-            return $"0x{randomNum:X}";
+            _tagID = $"0x{randomNum:X}";
+            return _tagID;
         }
 
         /// <summary>
