@@ -137,7 +137,7 @@ namespace Taldarix.RFIDManager
         /// </summary>
         public bool ScannerConnected
         {
-            get => !_emulateBadInfoReply;       // simulate good or bad info reply
+            get => _scannerConnected && !_emulateBadInfoReply;       // simulate good or bad info reply
             private set => _scannerConnected = value;
         }
 
