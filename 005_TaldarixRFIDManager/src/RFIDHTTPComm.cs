@@ -105,7 +105,10 @@ namespace Taldarix.RFIDManager
                 _logger.Error("Unable to send URL to the RFID Bit Converter." + 
                     Environment.NewLine + "URL=" + url,
                     ex);
-                throw;
+                if (!ignoreErrors)
+                {
+                    throw;
+                }
             }
         }
     }
