@@ -35,7 +35,7 @@ namespace Taldarix.RFIDManager
             }
                         
             scanOutcome = result.Outcome;
-            if (scanOutcome == ScanOutcome.Cancelled)
+            if (scanOutcome == ScanOutcome.Cancelled || result.Tag == null)
             {
                 return result;
             }
