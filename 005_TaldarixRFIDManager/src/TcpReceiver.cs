@@ -73,6 +73,12 @@ namespace Taldarix.RFIDManager
         /// </summary>
         private bool _disposed = false;
 
+        /// <summary>
+        /// A read still outstanding after a timed-out Read, and the buffer it fills
+        /// </summary>
+        private Task<int> _pendingRead;
+        private byte[] _pendingBuffer;
+
         #endregion
 
         #region Properties
@@ -276,10 +282,20 @@ namespace Taldarix.RFIDManager
                 {
                     // The wait is bounded with Task.Wait and ReadTimeout instead of relying on the
                     // socket's receive timeout.
-                    Task<int> t = _stream.ReadAsync(data, 0, data.Length);
-                
-                    if (t.Wait(ReadTimeout))
+                    // A read left outstanding by an earlier timeout is awaited again rather than
+                    // starting a second read on the stream.
+                    if (_pendingRead == null)
                     {
+                        _pendingBuffer = data;
+                        _pendingRead = _stream.ReadAsync(data, 0, data.Length);
+                    }
+                    data = _pendingBuffer;
+                    Task<int> t = _pendingRead;
+                
+                    if (Task.WaitAny(new Task[] { t }, ReadTimeout) == 0)
+                    {
+                        _pendingRead = null;
+                        _pendingBuffer = null;
                         // Number of bytes we have read from the stream
                         int numBytes = t.Result;
 
