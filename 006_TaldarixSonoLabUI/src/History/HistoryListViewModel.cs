@@ -211,6 +211,11 @@ namespace Taldarix.SonoLab.UI.History
                     break;
             }
 
+            if (_histories.Count > 0)
+            {
+                PopulateDatesList(_histories[0].MethodRunDetails.StartTime.Month, _histories[0].MethodRunDetails.StartTime.Year);
+            }
+
             SynchronizeCalendarDate();
         }
 
