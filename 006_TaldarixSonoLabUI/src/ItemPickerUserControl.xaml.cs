@@ -48,8 +48,7 @@ namespace Taldarix.SonoLab.UI
             new PropertyMetadata("Current Selection"));
 
         /// <summary>
-        /// Registered without metadata, so ItemsSource starts as null and must be set before a
-        /// click.
+        /// Registered without metadata, so ItemsSource starts as null until it is set.
         /// </summary>
         public static readonly DependencyProperty ItemsSourceProperty =
             DependencyProperty.Register("ItemsSource", typeof(IEnumerable<String>), typeof(ItemPickerUserControl),
@@ -168,10 +167,10 @@ namespace Taldarix.SonoLab.UI
 
         private void PickItem_Click(object sender, RoutedEventArgs e)
         {
-            // double.MinValue remains only when ItemsSource is empty, and it then becomes the
+            // double.MinValue remains only when ItemsSource is empty or null, and it then becomes the
             // int.MinValue no-width value for the dialog.
             double lengthOfLongestItemFound = double.MinValue;
-            foreach (var item in ItemsSource)
+            foreach (var item in ItemsSource ?? new String[0])
             {
                 var measurement = MeasureString(item);
                 if (measurement.Width > lengthOfLongestItemFound)
