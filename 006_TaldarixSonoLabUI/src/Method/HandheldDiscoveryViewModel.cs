@@ -175,6 +175,8 @@ namespace Taldarix.SonoLab.UI.Method
 								}
 							}
 						});
+						if (string.IsNullOrEmpty(portToTest))
+							return;
 						IHandheldDiscoveryResult result = await _handheldRfidManager.TestForHandheld(portToTest);
 
 						if (result.Outcome.DiscoverySucceeded())
