@@ -116,6 +116,7 @@ namespace Taldarix.SonoLab.UI
 					else
 					{
 						Shutdown();
+						return;
 					}
 				}
 				CreateAndOpenMainWindow();
