@@ -66,6 +66,7 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
         public bool ExportHistory(IEnumerable<IFolder> selectedFolders, ZipFolder destinationZipFolder, bool deleteFoldersAfterExport)
         {
             bool isSuccessful = false;
+            var copiedFolders = new List<IFolder>();
 
             var destZipFolder = (ZipFolder)destinationZipFolder.GetDescendantFolder(ImportExportPaths.HISTORY_DEST_FOLDER);
 
@@ -76,7 +77,10 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
                     ? destZipFolder
                     : (ZipFolder)destZipFolder.GetDescendantFolder(grouping.Key);
 
-                isSuccessful |= CopyFoldersAndDisplayErrorIfFailure(zipFolderToUse, grouping);
+                bool groupCopied = CopyFoldersAndDisplayErrorIfFailure(zipFolderToUse, grouping);
+                isSuccessful |= groupCopied;
+                if (groupCopied)
+                    copiedFolders.AddRange(grouping);
             }
 
             if (isSuccessful && deleteFoldersAfterExport)
@@ -84,7 +88,7 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
                 Thread.Sleep(500);//Wait a bit before deleting because of file locks created by compression to zip files
                 try
                 {
-                    isSuccessful = DeleteFoldersAndWarnIfNotDeleted(selectedFolders);
+                    isSuccessful = DeleteFoldersAndWarnIfNotDeleted(copiedFolders);
                 }
                 finally
                 {
@@ -104,6 +108,8 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
         {
             bool isSuccessful = false;
 
+            var copiedLogFiles = new List<IFile>();
+            var copiedReportFiles = new List<IFile>();
             var logFiles = filesToExport.Where(file => file.HasExtension(Standards.Instance.LogExtension));
             var logDestinationZipFolder = (ZipFolder)destinationZipFolder.GetDescendantFolder(ImportExportPaths.LOGS_DEST_FOLDER);
             var logGroupings = logFiles.GroupBy(iFile => (iFile as ClusterInstrumentFile)?.ParentFolder ?? "");
@@ -113,7 +119,10 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
                     ? logDestinationZipFolder
                     : (ZipFolder) logDestinationZipFolder.GetDescendantFolder(grouping.Key);
 
-                isSuccessful = CopyFilesAndDisplayErrorIfFailure(zipFolderToUse, grouping) || isSuccessful;
+                bool groupCopied = CopyFilesAndDisplayErrorIfFailure(zipFolderToUse, grouping);
+                isSuccessful = groupCopied || isSuccessful;
+                if (groupCopied)
+                    copiedLogFiles.AddRange(grouping);
             }
 
             var mthdReportFiles = filesToExport.Where(file => file.HasExtension(ImportExportPaths.MTHD_FAIL_REPORT_EXTENSION));
@@ -131,13 +140,16 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
                     var destFolder = string.Format(ImportExportPaths.MTHD_FAIL_REPORT_CLUSTER_DEST_FOLDER, grouping.Key);
                     zipFolderToUse = (ZipFolder)destinationZipFolder.GetDescendantFolder(destFolder);
                 }
-                isSuccessful = CopyFilesAndDisplayErrorIfFailure(zipFolderToUse, grouping) || isSuccessful;
+                bool reportGroupCopied = CopyFilesAndDisplayErrorIfFailure(zipFolderToUse, grouping);
+                isSuccessful = reportGroupCopied || isSuccessful;
+                if (reportGroupCopied)
+                    copiedReportFiles.AddRange(grouping);
             }
 
             if (isSuccessful && deleteFilesAfterExport)
             {
-                isSuccessful = DeleteFilesAndWarnIfNotDeleted(logFiles);
-                isSuccessful = DeleteFilesAndWarnIfNotDeleted(mthdReportFiles) && isSuccessful;
+                isSuccessful = DeleteFilesAndWarnIfNotDeleted(copiedLogFiles);
+                isSuccessful = DeleteFilesAndWarnIfNotDeleted(copiedReportFiles) && isSuccessful;
             }
 
             if(isSuccessful)
