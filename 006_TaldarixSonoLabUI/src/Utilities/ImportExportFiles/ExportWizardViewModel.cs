@@ -148,7 +148,7 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
                 }
                 else if (_exportFileType.IncludesLogFiles())
                 {
-                    firstStepVM = SelectExportOptionsVM;
+                    firstStepVM = GetSelectExportOptionsVMAndEnsureFilename();
                 }
 
                 firstStepVM.Entering(firstTime: true);
