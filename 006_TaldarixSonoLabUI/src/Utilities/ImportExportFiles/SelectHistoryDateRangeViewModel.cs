@@ -232,7 +232,7 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
 						{
 							PopulateMonthList();
 							SelectedMonthIndex = 0;
-							PopulateDatesList(_histories[0].MethodRunDetails.StartTime.Month, _histories[0].MethodRunDetails.StartTime.Year);
+							PopulateDatesList(_historyFolders[0].Timestamp.Month, _historyFolders[0].Timestamp.Year);
 						});
 					}
 				});
