@@ -269,6 +269,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
 						Center = centerString;
 
 						_instrument.CenterPosition = center;
+						_instrument.SetSoftLimits();
 						StaticDialogBoxManager.ShowMessage("New center position set as (" + string.Join(", ", Center) + ")");
 
 						// reset current Center position and save as the current board settings center position file
