@@ -140,7 +140,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 }
             }
 
-            if (_value == "NULL" || propType == typeof(List<string>))
+            if (propType == typeof(List<string>))
             {
                 if (string.IsNullOrEmpty(_value.Trim())) return string.Empty;
 
