@@ -225,7 +225,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 case InstrumentType.E220PR:
                 case InstrumentType.E220X:
                 case InstrumentType.E220P:
-                    loadPosition = new Coordinate(_firstAxisCoordinate, _secondAxisCoordinate, _thirdAxisCoordinate, 0);
+                    loadPosition = new Coordinate(_firstAxisCoordinate, _secondAxisCoordinate, _thirdAxisCoordinate, _fourthAxisCoordinate);
                     break;
                 case InstrumentType.R230:
                 case InstrumentType.R230X:
