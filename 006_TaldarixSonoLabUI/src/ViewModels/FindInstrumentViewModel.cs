@@ -67,6 +67,8 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private ClusterInstrument _clusterInstrument;
         private bool _revertOnly;
 
+        public bool Reverted { get; private set; }
+
         private string _statusMessage;
         public string StatusMessage
         {
@@ -133,6 +135,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                             {
                                 _clusterManagement.RevertInstrument(_clusterInstrument);
                                 this.StatusMessage += "\nInstrument has been successfully been reverted to default settings\n\n";
+                                Reverted = true;
                             }
                         }
                         catch (System.Exception exception)
@@ -327,11 +330,14 @@ namespace Taldarix.SonoLab.UI.ViewModels
                                 var rfidIP = this.SelectedViewModels.Single().RFIDController_IP;
                                 var removeVm = new RemoveInstrumentViewModel(_clusterManagement, new ClusterInstrument("NA", acousticIP, motionIP, rfidIP));
                                 StaticDialogBoxManager.ShowDialog(removeVm);
-                                RemoveProccessedInstrumentFromList(acousticIP);
-                                StaticDialogBoxManager.ShowMessage("Discovered instrument has been reverted to default settings.",
-                                                            "",
-                                                            MessageBoxButton.OK,
-                                                            MessageBoxImage.None);
+                                if (removeVm.Reverted)
+                                {
+                                    RemoveProccessedInstrumentFromList(acousticIP);
+                                    StaticDialogBoxManager.ShowMessage("Discovered instrument has been reverted to default settings.",
+                                                                "",
+                                                                MessageBoxButton.OK,
+                                                                MessageBoxImage.None);
+                                }
                             }
                         }, _logger);
                     });
