@@ -23,7 +23,21 @@ namespace Taldarix.SonoLab.UI.ViewModels
         public bool AcousticConnectionStatus
         {
             get { return _acousticConnectionStatus; }
-            set { SetProperty(ref _acousticConnectionStatus, value); }
+            set
+            {
+                if (SetProperty(ref _acousticConnectionStatus, value))
+                {
+                    bool wasEnabled = RampupIsEnabled;
+                    RampupIsEnabled = value && InstrumentConfiguration.Instrument.Is230Type() &&
+                                      _instrument.ControllerFirmwareVersionInt >= RAMPUP_MIN_FIRMWARE_VERSION;
+                    if (RampupIsEnabled && !wasEnabled)
+                    {
+                        DoRefesh();
+                    }
+
+                    UpdateUI();
+                }
+            }
         }
         
         private bool _rampupIsEnabled;
