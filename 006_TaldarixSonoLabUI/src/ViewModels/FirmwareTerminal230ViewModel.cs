@@ -516,7 +516,18 @@ namespace Taldarix.SonoLab.UI.ViewModels
             ClearTerminalCommand = new DelegateCommand(() => ClearTerminal());
             CopyToClipboardCommand = new DelegateCommand(() => CopyToClipboard());
             GetStatusCommand = new DelegateCommand(() => GetStatus(), () => Can_GetStatus());
-            GetFlagsCommand = new DelegateCommand(() => GetFlags());
+            GetFlagsCommand = new DelegateCommand(() =>
+            {
+                try
+                {
+                    GetFlags();
+                }
+                catch (Exception ex)
+                {
+                    AddMessageToTerminal(ex.ToString());
+                    LogMessage($"Terminal get flags failed:{Environment.NewLine}{ex}");
+                }
+            });
             GetLGQCommand = new DelegateCommand(() => GetLGQ());
 
             MessagesViewSource = new CollectionViewSource { Source = _terminalMessages };
@@ -544,12 +555,18 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 {
                     StaticDialogBoxManager.ShowMessage("CAUTION!\n\nPlease be careful, using this screen can change the behaviour of the instrument.", "Instrument Terminal", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     BackupParametersForTerminal();
-
-                    ProcessStatusWord(_instrumentStatus.BoardStatus);
-                    ProcessErrorsWord(_instrumentStatus.BoardErrors);
-                    GetFlags();
-
                     _firstTimeTabIsActivated = true;
+
+                    try
+                    {
+                        ProcessStatusWord(_instrumentStatus.BoardStatus);
+                        ProcessErrorsWord(_instrumentStatus.BoardErrors);
+                        GetFlags();
+                    }
+                    catch (Exception ex)
+                    {
+                        LogMessage($"Terminal initial status read failed:{Environment.NewLine}{ex}");
+                    }
                 }
             });
         }
