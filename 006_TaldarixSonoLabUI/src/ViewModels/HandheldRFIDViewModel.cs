@@ -472,7 +472,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             StringBuilder stringBuilder = new StringBuilder();
             foreach (IScannedTag tag in _instrumentStatus.ScannedTags)
             {
-                if (tag.Tag == null)
+                if (tag == null || tag.Tag == null)
                     continue;
 
                 string positionText = scanLevel == RFIDScanLevel.Position ? String.Format("{0}", tag.Position) : String.Format("{0}", tag.Position.GetColumnNumber());
