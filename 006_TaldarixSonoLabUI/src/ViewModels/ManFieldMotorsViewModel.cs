@@ -255,12 +255,12 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 if ( ( _instrumentStatus.MotionConnected ).MotionSubsystemConnected() )
                 {
                     GetMotorGains();
-                    if ( _statusMotionConnectedChanged == null )
-                    {
-                        // Add motion connected change subscription.
-                        _statusMotionConnectedChanged = _eventAggregator.GetEvent<StatusMotionConnectedChanged>().Subscribe( ( MotionConnectionState motionConnected ) => MotionConnected = motionConnected.MotionSubsystemConnected(), ThreadOption.UIThread );
-                        _logger.Info( $"{nameof( ManFieldMotorsViewModel )}.{nameof( ActivateTab )}(): _statusMotionConnectedChanged={_statusMotionConnectedChanged.GetHashCode()}" );
-                    }
+                }
+                if ( _statusMotionConnectedChanged == null )
+                {
+                    // Add motion connected change subscription.
+                    _statusMotionConnectedChanged = _eventAggregator.GetEvent<StatusMotionConnectedChanged>().Subscribe( ( MotionConnectionState motionConnected ) => MotionConnected = motionConnected.MotionSubsystemConnected(), ThreadOption.UIThread );
+                    _logger.Info( $"{nameof( ManFieldMotorsViewModel )}.{nameof( ActivateTab )}(): _statusMotionConnectedChanged={_statusMotionConnectedChanged.GetHashCode()}" );
                 }
                 MotionConnected = ( _instrumentStatus.MotionConnected ).MotionSubsystemConnected();
             }
@@ -278,7 +278,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         }
         public void DeactivateTab()
         {
-            if ( ( _instrumentStatus.MotionConnected ).MotionSubsystemConnected() )
+            if ( _statusMotionConnectedChanged != null )
             {
                 // Remove Motion Connection Changed event.
                 _eventAggregator.GetEvent<StatusMotionConnectedChanged>().Unsubscribe( _statusMotionConnectedChanged );
