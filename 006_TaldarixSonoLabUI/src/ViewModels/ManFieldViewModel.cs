@@ -315,6 +315,8 @@ namespace Taldarix.SonoLab.UI.ViewModels
             set
             {
                 SetProperty(ref _isInstrumentIdle, value);
+                PrintSetupTabCommand.RaiseCanExecuteChanged();
+                PrintMotionTabCommand.RaiseCanExecuteChanged();
             }
         }
 
