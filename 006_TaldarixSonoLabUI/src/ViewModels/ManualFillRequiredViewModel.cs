@@ -57,6 +57,8 @@ namespace Taldarix.SonoLab.UI.ViewModels
             _eventAggregator.GetEvent<StatusWaterLevelChanged>().Subscribe(HandleWaterLevelChanged);
             _eventAggregator.GetEvent<StatusDoorOrCoverOpenChanged>().Subscribe(HandleDoorOpenChanged);
             _eventAggregator.GetEvent<StatusLightCurtainCrossedChanged>().Subscribe(HandleLightCurtainBreached);
+
+            HandleWaterLevelChanged((float)_currentLevel);
         }
 
         public string MinLevelRequired
