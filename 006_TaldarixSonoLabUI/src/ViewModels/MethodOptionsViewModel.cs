@@ -298,7 +298,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             UpdateCanChangeConsumableBasedMethodSelection();
             RaisePropertyChanged(nameof(OverrideTemp));
             RaisePropertyChanged(nameof(OverrideDegas));
-            RaisePropertyChanged("MoveToLoad");
+            RaisePropertyChanged(nameof(MoveToLoadAtMethodEnd));
             RaisePropertyChanged(nameof(IsEnabled));
             RaisePropertyChanged(nameof(ConsumableBasedMethodSelection));
             RaisePropertyChanged(nameof(CanChangeConsumableBasedMethodSelection));
