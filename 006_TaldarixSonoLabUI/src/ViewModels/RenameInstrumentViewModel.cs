@@ -131,6 +131,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 System.Threading.Tasks.Task.Run(() =>
                 {
+                    bool renamed = false;
                     UIHelpers.UseWaitCursor(() =>
                     {
                         DoBusy(
@@ -140,6 +141,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                                 {
                                     _logger.Info($"Renaming instrument {originalInstrumentName} to {InstrumentName}");
                                     _clusterManagement.RenameInstrument(originalInstrumentName, InstrumentName);
+                                    renamed = true;
                                 }
                                 catch (Exception ex)
                                 {
@@ -148,8 +150,11 @@ namespace Taldarix.SonoLab.UI.ViewModels
                                 }
                             });
                     });
-                    DialogResult = true;
-                    this.RequestClose();
+                    if (renamed)
+                    {
+                        DialogResult = true;
+                        this.RequestClose();
+                    }
                 });
             } else
             {
