@@ -402,11 +402,14 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 _logger.Info("Common schedule was updated from the cluster manager.");
                 _scheduleRepository.ResetScheduleCaches();
 
-                if (_sonoLabRunningInClusterMode && UseCommonSchedule)
+                UIHelpers.Invoke(() =>
                 {
-                    UpdateScheduleSettingsFromDB();
-                    UpdateUI();
-                }
+                    if (_sonoLabRunningInClusterMode && UseCommonSchedule)
+                    {
+                        UpdateScheduleSettingsFromDB();
+                        UpdateUI();
+                    }
+                });
             });
         }
 
@@ -495,7 +498,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             IEnumerable<ScheduleSettingViewModel> enabledSettingVMs = ScheduleSettingViewModels.Where(scheduleSettingVM => scheduleSettingVM.ReadyEnabled);
             IEnumerable<string> methodNames = enabledSettingVMs.Select(scheduleSettingVM => scheduleSettingVM.MethodName).
                 Distinct(StringComparer.OrdinalIgnoreCase);
-            Dictionary<string, MethodValidationResult> methodNameToValidationResult = new Dictionary<string, MethodValidationResult>();
+            Dictionary<string, MethodValidationResult> methodNameToValidationResult = new Dictionary<string, MethodValidationResult>(StringComparer.OrdinalIgnoreCase);
             bool isTabValid = true;
 
             foreach (string methodName in methodNames)
