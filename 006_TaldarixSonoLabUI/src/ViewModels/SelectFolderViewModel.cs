@@ -155,11 +155,11 @@ namespace Taldarix.SonoLab.UI.ViewModels
             if (selectedFolderVM == null)
                 return;
 
-            // Selecting the parent entry never moves FolderVM, so Folder here is still the folder
-            // last reached by selecting or opening.
+            // Selecting the parent entry never moves FolderVM, so Folder here may still be a
+            // selected child; the parent is taken from the opened folder instead.
             if (IsGoUpFolderViewModel(selectedFolderVM))
             {
-                FolderVM = new FolderViewModel(Folder.GetParent(), false, null);
+                FolderVM = new FolderViewModel(_openFolderVM.Folder.GetParent(), false, null);
                 _openFolderVM = FolderVM;
             }
             else
@@ -175,6 +175,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                     // through UIHelpers.Invoke, and the list is rebuilt from the current folder.
                     UIHelpers.Invoke(() => StaticDialogBoxManager.ShowMessage("Folder not found: " + selectedFolderVM.Folder.Path, "Folder not found",
                         System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation));
+                    FolderVM = _openFolderVM;
                 }
 
             }
