@@ -42,7 +42,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 // typed name; a name with no matching user, or a user without a password, hides
                 // the field.
                 User user = FindUser(this.Username);
-                IsOldPasswordVisible = (user != null) && (user.Password != null);
+                IsOldPasswordVisible = !IsAdminMode && (user != null) && (user.Password != null);
                 UpdateUI();
             }
         }
