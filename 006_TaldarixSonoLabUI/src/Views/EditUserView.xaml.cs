@@ -24,11 +24,16 @@ namespace Taldarix.SonoLab.UI.Views
         {
             _viewModel = DataContext as EditUserViewModel;
 
+            AvailableMethods.SelectionChanged -= AvailableMethods_SelectionChanged;
+            AssignedMethods.SelectionChanged -= AssignedMethods_SelectionChanged;
+            AvailableMethods.MouseDoubleClick -= AvailableMethods_MouseDoubleClick;
+            AssignedMethods.MouseDoubleClick -= AssignedMethods_MouseDoubleClick;
             AvailableMethods.SelectionChanged += AvailableMethods_SelectionChanged;
             AssignedMethods.SelectionChanged += AssignedMethods_SelectionChanged;
             AvailableMethods.MouseDoubleClick += AvailableMethods_MouseDoubleClick;
             AssignedMethods.MouseDoubleClick += AssignedMethods_MouseDoubleClick;
 
+            AllMethodsRadioButton.Checked -= AllMethodsRadioButton_Checked;
             AllMethodsRadioButton.Checked += AllMethodsRadioButton_Checked;
         }
 
