@@ -13,6 +13,7 @@ namespace Taldarix.SonoLab.UI.Views
     public partial class LoginView : UserControlViewBase   
     {
         public LoginViewModel _viewModel;
+        private bool _handlersCreated;
 
         public LoginView()
         {
@@ -24,13 +25,17 @@ namespace Taldarix.SonoLab.UI.Views
 
         void LoginView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e0)
         {
+            _viewModel = this.DataContext as LoginViewModel;
+            if (_handlersCreated)
+            {
+                return;
+            }
+            _handlersCreated = true;
             TextBoxAndPasswordBoxDescriptionHelper.CreateUsernameEventHandlers(this.Username, this.UsernameLabel);
 
-            LoginViewModel viewModel = this.DataContext as LoginViewModel;
             TextBoxAndPasswordBoxDescriptionHelper.CreatePasswordEventHandlers(this.Password, this.PasswordLabel);
-            // The lambda captures the local view model from this DataContext change, not a field,
-            // so later edits go to that instance.
-            this.Password.PasswordChanged += (s, e) => { viewModel.Password = this.Password.Password; };
+            // The lambda reads the view model field, so edits go to the current DataContext.
+            this.Password.PasswordChanged += (s, e) => { if (_viewModel != null) { _viewModel.Password = this.Password.Password; } };
 
         }
 
