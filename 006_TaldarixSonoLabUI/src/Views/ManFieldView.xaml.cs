@@ -96,6 +96,9 @@ namespace Taldarix.SonoLab.UI.Views
                         case ManFieldTabs.Water:
                             manFielIdViewModel.ManFieldWaterVM.DeactivateTab();
                             break;
+                        case ManFieldTabs.Service:
+                            manFielIdViewModel.ManFieldServiceVM.ActiveControl = false;
+                            break;
                         case ManFieldTabs.Scripting:
                             break;
                         case ManFieldTabs.Downholder:
