@@ -14,6 +14,7 @@ namespace Taldarix.SonoLab.UI.Views
     public partial class SetPasswordView : UserControlViewBase    
     {
         private SetPasswordViewModel _viewModel;
+        private bool _handlersCreated;
 
         public SetPasswordView()
         {
@@ -25,9 +26,15 @@ namespace Taldarix.SonoLab.UI.Views
 
         void LoginView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e0)
         {
-            TextBoxAndPasswordBoxDescriptionHelper.CreateUsernameEventHandlers(this.Username, this.UsernameLabel);
-
             _viewModel = this.DataContext as SetPasswordViewModel;
+
+            if (_handlersCreated)
+            {
+                return;
+            }
+            _handlersCreated = true;
+
+            TextBoxAndPasswordBoxDescriptionHelper.CreateUsernameEventHandlers(this.Username, this.UsernameLabel);
 
             TextBoxAndPasswordBoxDescriptionHelper.CreatePasswordEventHandlers(this.OldPassword, this.OldPasswordLabel);
             // The lambda reads the _viewModel field when the event fires, so it writes to
