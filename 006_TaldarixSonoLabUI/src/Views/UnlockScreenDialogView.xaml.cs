@@ -30,6 +30,7 @@ namespace Taldarix.SonoLab.UI.Views
         {
             _eventAggregator = eventAggregator;
             _eventAggregator.GetEvent<OnscreenKeyboardInputChanged>().Subscribe(EvalKeyboardInput);
+            Closed += (s, e) => _eventAggregator.GetEvent<OnscreenKeyboardInputChanged>().Unsubscribe(EvalKeyboardInput);
             State = UnlockScreenState.Displayed;
 
             InitializeComponent();
