@@ -86,11 +86,13 @@ namespace Taldarix.SonoLab10BackupAndRestore
                     var title = Standards.Instance.ApplicationVersion;
                     _logger.Info("Another instance of " + title + " is already running");
                     MessageBox.Show("Another instance of " + title + " is already running", "Warning!", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    Shutdown();
                 }
             }
             catch (Exception exception)
             {
                 MessageBox.Show("Exception message: " + exception.Message, "Error Starting Application", MessageBoxButton.OK, MessageBoxImage.Hand);
+                Shutdown();
             }
         }
 
