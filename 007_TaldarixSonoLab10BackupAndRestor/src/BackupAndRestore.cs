@@ -44,7 +44,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
                 {
                     var sourceFolderPath = Path.Combine(sonoLabDirectoryPath, folder);
                     var destinationZipFolder = (Common.FileSystem.ZipFolder)destinationFolder.GetDescendantFolder(folder);
-                    backupSuccessful = BackupFolder(sourceFolderPath, destinationZipFolder);
+                    backupSuccessful &= BackupFolder(sourceFolderPath, destinationZipFolder);
                 }
             }
 
@@ -65,7 +65,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
             var folders = Directory.EnumerateDirectories(sourceFolder)
                 .Select(path => new Common.FileSystem.Folder(path, false))
                 .ToList();
-            backupSuccessful = CopyFoldersAndDisplayErrorIfFailure(destinationFolder, folders);
+            backupSuccessful &= CopyFoldersAndDisplayErrorIfFailure(destinationFolder, folders);
 
             return backupSuccessful;
         }
@@ -130,6 +130,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
             _eventAggregator = eventAggregator;
             _currentSourceFolderPath = sourceFolder.Path;
             var time = new TimeSpan();
+            var restoreSuccessful = true;
 
             var timer = new Common.Helpers.ThreadTimer(UpdateRestoreProgress, 0, CHECK_RESTORE_PROGRESS_INTERVAL_MS, "RestoreProgress");
 
@@ -161,13 +162,14 @@ namespace Taldarix.SonoLab10BackupAndRestore
             }
             catch (Exception ex)
             {
+                restoreSuccessful = false;
                 _logger.Error($"Error extracting SonoLab backup from {sourceFolder.Path}", ex);
             }
             timer.Stop();
 
             _stopwatch.Stop();
             _logger.Info($"Restore took {_stopwatch.Elapsed.Hours}h{_stopwatch.Elapsed.Minutes}m{_stopwatch.Elapsed.Seconds}s");
-            return true;
+            return restoreSuccessful;
         }
 
         private void UpdateDeletingSonoLabDir()
