@@ -81,7 +81,16 @@ namespace Taldarix.MotionController
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + MotionStatus.GetHashCode();
+                hash = hash * 31 + MotionError.GetHashCode();
+                hash = hash * 31 + MoveCount;
+                hash = hash * 31 + MoveFinishCount;
+                hash = hash * 31 + DitherCount;
+                return hash;
+            }
         }
         #endregion Equality
     }
