@@ -75,7 +75,9 @@ namespace Taldarix.SonoLab.APIServer
     public void Disable()
     {
       _eventAggregator.GetEvent<StatusWaterFlowStateChanged>().Unsubscribe(HandleStatusWaterManagerStateChanged);
+      _eventAggregator.GetEvent<StatusWaterManualFillRequired>().Unsubscribe(HandleManualFillRequired);
       _eventAggregator.GetEvent<StatusWaterAdjustmentFailed>().Unsubscribe(HandleWaterAdjustmentFailed);
+      _eventAggregator.GetEvent<TreatmentOutputOutOfRange>().Unsubscribe(HandleTreatmentOutOfRange);
     }
 
     private string FormatRFIDTagInfo(IScannedTag scannedTag, bool formattingSerialNumber)
