@@ -440,7 +440,7 @@ namespace Taldarix.SonoLab.APIServer
             // Check if we need to remove a connection due to abnormal termination
             finally
             {
-                if (numberOfRequests > 1 && !connectionCountDecreased)
+                if (numberOfRequests > 0 && !connectionCountDecreased)
                 {
                     UpdateConnectionCount(false);
                 }
