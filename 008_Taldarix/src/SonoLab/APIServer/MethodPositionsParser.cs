@@ -159,7 +159,7 @@ namespace Taldarix.SonoLab.APIServer
                 List<HolderPosition> methodHolderPositions = method.GetExpandedPositions().ToList();
                 var matchingPositions = methodHolderPositions
                     .Where((position => parsedHolderPositions.Contains(position))).ToList();
-                if (matchingPositions.Count == 0)
+                if (matchingPositions.Count == 0 || positions.OfType<WellPosition>().Any(well => !methodHolderPositions.Contains(well.HolderPosition)))
                     return StatusCode.HolderPositionInMethod;
 
                 holderPositions = parsedHolderPositions;
@@ -190,7 +190,7 @@ namespace Taldarix.SonoLab.APIServer
                     return false;
             }
 
-            var plate = (Plate)method.Holder;
+            var plate = method.Holder as Plate;
             if (plate == null)
                 return true;
 
@@ -218,12 +218,9 @@ namespace Taldarix.SonoLab.APIServer
                 {
                     if (!plate.IsValidRowNumber(rowPosition.RowNumber))
                         throw new SonoLabInvalidPositionException();
-                    if (Enum.TryParse($"A{rowPosition.RowNumber}", out HolderPosition holderPosition))
+                    if (!methodHolderPositions.Any(methodPosition => methodPosition.GetRowNumber() == rowPosition.RowNumber))
                     {
-                        if (!methodHolderPositions.Contains(holderPosition))
-                        {
-                            throw new SonoLabInvalidPositionException();
-                        }
+                        throw new SonoLabInvalidPositionException();
                     }
                 }
                 else if (position is PositionRange range
@@ -293,11 +290,11 @@ namespace Taldarix.SonoLab.APIServer
                     if (rangeValues.Length != 2)
                         return null;
 
-                    Position pos1 = ParsePosition(rangeValues[0]);
+                    Position pos1 = ParsePosition(rangeValues[0].Trim());
                     if (!(pos1 is LinearPosition linearPos1))
                         return null;
 
-                    Position pos2 = ParsePosition(rangeValues[1]);
+                    Position pos2 = ParsePosition(rangeValues[1].Trim());
                     if (!(pos2 is LinearPosition linearPos2))
                         return null;
 
