@@ -71,7 +71,7 @@ namespace Taldarix.SonoLab.Cluster
 
         public void SaveCluster()
         {
-            string[] duplicates = _clusterInstruments.GroupBy(u => u.Name)
+            string[] duplicates = _clusterInstruments.GroupBy(u => u.Name, StringComparer.OrdinalIgnoreCase)
                                                      .Where(g => g.Count() > 1)
                                                      .Select(g => g.Key)
                                                      .ToArray();
@@ -98,8 +98,16 @@ namespace Taldarix.SonoLab.Cluster
 
         public void AddInstrument(ClusterInstrument instrument)
         {
-            _clusterInstruments.Add(instrument);
-            ClusterInstruments = _clusterInstruments;
+            ClusterInstruments.Add(instrument);
+            try
+            {
+                ClusterInstruments = _clusterInstruments;
+            }
+            catch
+            {
+                _clusterInstruments.RemoveAt(_clusterInstruments.Count - 1);
+                throw;
+            }
             _eventAggregator.GetEvent<ClusterInstrumentsChanged>().Publish();
         }
 
