@@ -21,8 +21,9 @@ namespace Taldarix.SonoLab.History
                 return defaultVal;
 
             int value;
-            valid = int.TryParse(values[idx], out value);
-            if (valid)
+            bool parsed = int.TryParse(values[idx], out value);
+            valid = valid && parsed;
+            if (parsed)
                 return value;
 
             return defaultVal;
@@ -35,8 +36,9 @@ namespace Taldarix.SonoLab.History
                 return defaultVal;
 
             float value;
-            valid = float.TryParse(values[idx], out value);
-            if (valid) 
+            bool parsed = float.TryParse(values[idx], out value);
+            valid = valid && parsed;
+            if (parsed) 
                 return value; 
 
             return defaultVal;
@@ -49,8 +51,9 @@ namespace Taldarix.SonoLab.History
                 return defaultVal;
 
             TimeSpan value;
-            valid = TimeSpan.TryParse(values[idx], out value);
-            if (valid)
+            bool parsed = TimeSpan.TryParse(values[idx], out value);
+            valid = valid && parsed;
+            if (parsed)
                 return value;
 
             return defaultVal;
@@ -63,8 +66,9 @@ namespace Taldarix.SonoLab.History
                 return defaultVal;
 
             DateTime value;
-            valid = DateTime.TryParse(values[idx], out value);
-            if (valid)
+            bool parsed = DateTime.TryParse(values[idx], out value);
+            valid = valid && parsed;
+            if (parsed)
                 return value;
 
             return defaultVal;
@@ -76,7 +80,6 @@ namespace Taldarix.SonoLab.History
             if (idx == -1)
                 return defaultVal;
 
-            valid = true;
             return values[idx];
         }
 
@@ -87,8 +90,9 @@ namespace Taldarix.SonoLab.History
                 return defaultVal;
 
             Guid value;
-            valid = Guid.TryParse(values[idx], out value);
-            if (valid)
+            bool parsed = Guid.TryParse(values[idx], out value);
+            valid = valid && parsed;
+            if (parsed)
                 return value;
 
             return defaultVal;
