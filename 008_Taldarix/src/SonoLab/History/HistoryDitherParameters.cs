@@ -39,8 +39,11 @@ namespace Taldarix.SonoLab.History
         public HistoryDitherParameters(ScanStep scan, MotionSystem instrumentMotionSystem)
         {
             InstrumentMotionSystem = instrumentMotionSystem;
+            AAxisDither = NO_DITHER_PARAMETER;
             BAxisDither = scan.BDitherRadius.ToString("F1");
+            CAxisDither = NO_DITHER_PARAMETER;
             DitherSpeed = scan.DitherSpeed.ToString("F1");
+            DitherPause = NO_DITHER_PARAMETER;
         }
 
 #endregion
