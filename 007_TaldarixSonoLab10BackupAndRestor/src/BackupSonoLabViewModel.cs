@@ -127,7 +127,7 @@ namespace Taldarix.SonoLab10BackupAndRestore
 
         public void Initialize()
         {
-            BackupFilename = $"SonoLab_Backup_{DateTime.Now:MM_dd_yyyy-hh-mm-ss}.zip";
+            BackupFilename = $"SonoLab_Backup_{DateTime.Now:MM_dd_yyyy-HH-mm-ss}.zip";
             var myDocumentsFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             SetDestinationFolder(new Folder(myDocumentsFolderPath, false));
 

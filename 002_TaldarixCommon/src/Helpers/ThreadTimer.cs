@@ -136,7 +136,7 @@ namespace Taldarix.Common.Helpers
 
         private void CreateTimerLogFile()
         {
-            string fileName = string.Format("{0}_Timer_Log{1:MM_dd_yyyy-hh-mm-ss}.txt", _functionToRunName, DateTime.Now);
+            string fileName = string.Format("{0}_Timer_Log{1:MM_dd_yyyy-HH-mm-ss}.txt", _functionToRunName, DateTime.Now);
             _fullFileName = Path.Combine(_reportFilePath, fileName);
             using (StreamWriter sw = File.CreateText(_fullFileName))
             {

@@ -333,7 +333,7 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
                 filename += "Logs_";
             }
 
-            SelectExportOptionsVM.ExportFilename = $"{filename}{DateTime.Now:MM_dd_yyyy-hh-mm-ss}.zip";
+            SelectExportOptionsVM.ExportFilename = $"{filename}{DateTime.Now:MM_dd_yyyy-HH-mm-ss}.zip";
 
             return SelectExportOptionsVM;
         }

@@ -64,7 +64,7 @@ namespace Taldarix.SonoLab.History
 
     private string CreateFilename()
     {
-      return string.Format("{0}_{1:MM_dd_yyyy-hh-mm-ss}.{2}", BARCODES_FILE_PREFIX, _methodRunner.StartTime, Standards.Instance.BarcodesExtension);
+      return string.Format("{0}_{1:MM_dd_yyyy-HH-mm-ss}.{2}", BARCODES_FILE_PREFIX, _methodRunner.StartTime, Standards.Instance.BarcodesExtension);
     }
   }
 }

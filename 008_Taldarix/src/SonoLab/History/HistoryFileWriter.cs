@@ -400,7 +400,7 @@ namespace Taldarix.SonoLab.History
         private string CreateHistoryFilename()
         {
             return $"{Standards.Instance.HistoryMeasurementsPrefix}_" +
-                   $"{MethodStartTime:MM_dd_yyyy-hh-mm-ss}.{Standards.Instance.HistoryMeasurementsExtension}";
+                   $"{MethodStartTime:MM_dd_yyyy-HH-mm-ss}.{Standards.Instance.HistoryMeasurementsExtension}";
         }
 
         private string GetPower()

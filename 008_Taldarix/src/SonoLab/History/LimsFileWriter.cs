@@ -39,7 +39,7 @@ namespace Taldarix.SonoLab.History
             ExceptionHandler.ExecuteAndLogException(() =>
             {
                 string folder = HistoryFolderManager.CreateMethodRunFolder(_methodRunner, Method);
-                _filePath = Path.Combine(folder, $"{METHOD_RUN_TREATMENTS_FILE_PREFIX}_{MethodStartTime:MM_dd_yyyy-hh-mm-ss}.{Standards.Instance.HistoryTreatmentsExtension}");
+                _filePath = Path.Combine(folder, $"{METHOD_RUN_TREATMENTS_FILE_PREFIX}_{MethodStartTime:MM_dd_yyyy-HH-mm-ss}.{Standards.Instance.HistoryTreatmentsExtension}");
                 File.WriteAllText(_filePath, METHOD_RUN_TREATMENTS_COLUMN_HEADERS + Environment.NewLine);
                 _methodStartTemp = _instrumentStatus.CurrentWaterTemp;
                 _methodStartLevel = _instrumentStatus.CurrentWaterLevel;

@@ -37,7 +37,7 @@ namespace Taldarix.SonoLab.History
             ExceptionHandler.ExecuteAndLogException(() =>
             {
                 string folder = HistoryFolderManager.CreateMethodRunFolder(_methodRunner, Method);
-                _filePath = Path.Combine(folder, $"{Standards.Instance.HistorySummaryPrefix}_{MethodStartTime:MM_dd_yyyy-hh-mm-ss}.{Standards.Instance.HistorySummaryExtension}");
+                _filePath = Path.Combine(folder, $"{Standards.Instance.HistorySummaryPrefix}_{MethodStartTime:MM_dd_yyyy-HH-mm-ss}.{Standards.Instance.HistorySummaryExtension}");
                 PathToSummaryForRunningMethod = folder;
 
                 _summary = new MethodRunSummary(Method) { WasConverted = true };

@@ -106,7 +106,7 @@ namespace Taldarix.SonoLab.History
 
     private string CreateFilename()
     {
-      return string.Format("{0}_{1:MM_dd_yyyy-hh-mm-ss}.{2}", RFID_FILE_PREFIX, _methodRunner.StartTime, Standards.Instance.RFIDScansExtension);
+      return string.Format("{0}_{1:MM_dd_yyyy-HH-mm-ss}.{2}", RFID_FILE_PREFIX, _methodRunner.StartTime, Standards.Instance.RFIDScansExtension);
     }
   }
 }

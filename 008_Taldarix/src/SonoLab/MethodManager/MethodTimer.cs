@@ -33,7 +33,7 @@ namespace Taldarix.SonoLab.MethodManager
                 var dir = Path.Combine(fileDirectory, "Method timing");
                 Directory.CreateDirectory(dir);
 
-                var fileName = Path.Combine(dir, $"{method.Name}_{DateTime.Now:yyyy-MM-dd-hh-mm-ss}.csv");
+                var fileName = Path.Combine(dir, $"{method.Name}_{DateTime.Now:yyyy-MM-dd-HH-mm-ss}.csv");
                 _outputFile = new FileInfo(fileName);
 
                 using (var sw = _outputFile.AppendText())
