@@ -127,7 +127,8 @@ namespace Taldarix.SonoLab.History
 
                     long minSpace = InstrumentConfiguration.History_WarnIfBelowMinimumDiskSpaceInGB * ONE_GB;
                     if (FreeBytesOnHistoryDrive > minSpace) return;
-                    if (HistoryFolderDiskUsage.DiskUsage.NumberOfFolders == 0) return;
+                    var diskUsage = HistoryFolderDiskUsage.DiskUsage;
+                    if (diskUsage == null || diskUsage.NumberOfFolders == 0) return;
 
                     IDialogViewModel archiveReminder = unityContainerInstance.Resolve<IArchiveReminderViewModel>();
 
@@ -168,7 +169,7 @@ namespace Taldarix.SonoLab.History
         {
             get
             {
-                if (_freeBytesOnHistoryDrive == 0)
+                // Always read current free space so later checks see up-to-date values
                 {
                     DirectoryInfo history = new DirectoryInfo(Standards.Instance.SonoLab10HistoryDirectory);
 
