@@ -34,6 +34,7 @@ namespace Taldarix.SonoLab.HttpApi
 
         private bool _keepRunning = true;
         private object _lock = new object();
+        private HttpListener _server;
 
         #endregion
 
@@ -62,6 +63,7 @@ namespace Taldarix.SonoLab.HttpApi
                         server.AuthenticationSchemes = AuthenticationSchemes.Anonymous;
                         server.Prefixes.Add(value);
                         server.Start();
+                        _server = server;
                         _keepRunning = true;
                         IsRunning = true;
                         _logger.Info("HTTP API Server has started");
@@ -121,6 +123,9 @@ namespace Taldarix.SonoLab.HttpApi
                             responseString = "Exception handling request: " + ex.Message;
                             _logger.Error("HTTP API Server exception handling a request", ex);
 
+                            if (response == null)
+                                break;
+
                             response.StatusCode = (int)HttpStatusCode.InternalServerError;
                             response.StatusDescription = responseString;
                         }
@@ -147,6 +152,8 @@ namespace Taldarix.SonoLab.HttpApi
             lock (_lock)
             {
                 _keepRunning = false;
+                if (_server != null)
+                    _server.Stop();
             }
         }
 
