@@ -146,6 +146,7 @@ namespace Taldarix.SonoLab.HttpApi
                         _logger.Debug("Exception while executing " + typeName + "." + methodInfo.Name, tie);
                         found = true; // even though it's not what we want we did execute this method.
                         value = tie.InnerException == null ? "Method threw unknown exception" : "Method threw exception: " + tie.InnerException.Message + ", exception type: " + tie.InnerException.GetType().FullName;
+                        break;
                     }
                     catch (Exception ex)
                     {
