@@ -226,7 +226,10 @@ namespace Taldarix.SonoLab.MethodManager
 
         private string GetPlatePath(string plateName)
         {
-            return Path.Combine(Standards.Instance.SonoLab10PlateDefinitionsDirectory, plateName) + "." + Standards.Instance.PlateExtension;
+            string platePath = Path.Combine(Standards.Instance.SonoLab10PlateDefinitionsDirectory, plateName);
+            if (platePath.EndsWith(PLATE_FILE_EXTENSION, StringComparison.OrdinalIgnoreCase))
+                return platePath;
+            return platePath + "." + Standards.Instance.PlateExtension;
         }
     }
 }
