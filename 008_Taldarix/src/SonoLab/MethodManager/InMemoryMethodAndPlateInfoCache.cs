@@ -43,6 +43,7 @@ namespace Taldarix.SonoLab.MethodManager
                 var plate = (Plate)holder;
                 consumablePartNumber = plate.ConsumablePartNumber;
                 instrumentPlateFamily = plate.InstrumentPlateFamily;
+                return true;
             }
             return false;
         }
