@@ -30,7 +30,7 @@ namespace Taldarix.SonoLab.MethodManager
             double x = CalculateXValue(position, plate, centerPosition) + directionInt * InstrumentConfiguration.Method_ScanEndMotionOffset;
             double y = CalculateYValue(centerPosition);
             double z = CalculateZValue(plate, centerPosition);
-            return new Coordinate(x, y, z);
+            return InstrumentConfiguration.Motion_System == MotionSystem.X_Y_Z_XPrime ? new Coordinate(x, y, z) : new Coordinate(x, y, z, 0.0);
         }
 
         /// <summary>
