@@ -57,8 +57,9 @@ namespace Taldarix.SonoLab.MethodManager
 
                 if (_instrumentStatus.CurrentMethodState.IsExecuting())
                 {
-                    _subscriptionToken =
-                        _eventAggregator.GetEvent<MethodStateChanged>().Subscribe(HandleMethodStateChanged);
+                    if (_subscriptionToken == null)
+                        _subscriptionToken =
+                            _eventAggregator.GetEvent<MethodStateChanged>().Subscribe(HandleMethodStateChanged);
                 }
                 else
                 {
@@ -74,7 +75,8 @@ namespace Taldarix.SonoLab.MethodManager
                 if (methodState.IsntExecuting())
                 {
                     DisplayMessage();
-                    _subscriptionToken.Dispose();
+                    _subscriptionToken?.Dispose();
+                    _subscriptionToken = null;
                 }
             }, _logger);
         }
