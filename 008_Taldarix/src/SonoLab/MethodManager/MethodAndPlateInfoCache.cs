@@ -73,6 +73,10 @@ namespace Taldarix.SonoLab.MethodManager
 			{
 				Directory.CreateDirectory(MethodsFolderPath);
 			}
+			if (WatchPlateDefFiles && !Directory.Exists(_plateDefinitionsFolder))
+			{
+				Directory.CreateDirectory(_plateDefinitionsFolder);
+			}
 
 			// Create and start the Method FileSystemWatcher.
 			if (WatchMethodFiles)
@@ -145,7 +149,7 @@ namespace Taldarix.SonoLab.MethodManager
 			{
 				RefreshIfNeeded();
 
-				return _methodNameToMethodInfo.Values;
+				return _methodNameToMethodInfo.Values.ToList();
 			}
 		}
 
@@ -158,7 +162,7 @@ namespace Taldarix.SonoLab.MethodManager
 			{
 				RefreshIfNeeded();
 
-				return _plateDefinitionNameToPlateInfo.Values;
+				return _plateDefinitionNameToPlateInfo.Values.ToList();
 			}
 		}
 		#endregion
@@ -213,7 +217,10 @@ namespace Taldarix.SonoLab.MethodManager
 				}
 				finally
 				{
-					_collectFileChangesTask = null;
+					lock (_fileChangedLockObject)
+					{
+						_collectFileChangesTask = _fileSystemEventArgQueue.IsEmpty ? null : StartCollectingFileChanges();
+					}
 				}
 			}, _logger);
 		}
@@ -339,8 +346,10 @@ namespace Taldarix.SonoLab.MethodManager
 			{
 				using (XmlReader reader = XmlReader.Create(methodFileStream))
 				{
-					while (reader.Read())
+					bool contentRead = false;
+					while (contentRead || reader.Read())
 					{
+						contentRead = false;
 						switch (reader.NodeType)
 						{
 							case XmlNodeType.Element:
@@ -348,12 +357,15 @@ namespace Taldarix.SonoLab.MethodManager
 								{
 									case "Instrument":
 										instrumentType = (InstrumentType)Enum.Parse(typeof(InstrumentType), reader.ReadElementContentAsString());
+										contentRead = true;
 										break;
 									case "HolderName":
 										holderName = reader.ReadElementContentAsString();
+										contentRead = true;
 										break;
 									case "CreationNotes":
 										creationNotes = reader.ReadElementContentAsString();
+										contentRead = true;
 										break;
 								}
 								if (!parseAll && instrumentType != InstrumentType.None && holderName != null && creationNotes != null)
