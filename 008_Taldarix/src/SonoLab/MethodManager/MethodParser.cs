@@ -61,6 +61,11 @@ namespace Taldarix.SonoLab.MethodManager
                     InitializeSampleCurrentProcessCounts();
                     SetSampleTotalProcessCounts();
                 }
+                else
+                {
+                    _sampleCurrentProcessCount = null;
+                    _sampleTotalProcessCount = null;
+                }
 
                 _niblets = new NibletList();
                 _niblets.Add(new MethodNiblet(method));
@@ -142,7 +147,12 @@ namespace Taldarix.SonoLab.MethodManager
                 _sampleTotalProcessCount.Add(0);
             }
 
-            foreach (var step in _method.MethodSteps)
+            AddSampleTotalProcessCounts(_method.MethodSteps, 1);
+        }
+
+        private void AddSampleTotalProcessCounts(IEnumerable<Step> steps, int multiplier)
+        {
+            foreach (var step in steps)
             {
                 if (step is ProcessStep processStep)
                 {
@@ -155,8 +165,13 @@ namespace Taldarix.SonoLab.MethodManager
                     foreach (var hi in FilterProcessStepLocations(processStep, _positions))
                     {
                         var col = hi.Position.GetColumnIndex();
-                        _sampleTotalProcessCount[col]++;
+                        _sampleTotalProcessCount[col] += multiplier;
                     }
+                }
+                else if (step is RepeatStep repeatStep)
+                {
+                    var iterations = _limitIterations ? Math.Min(2, repeatStep.Iterations) : repeatStep.Iterations;
+                    AddSampleTotalProcessCounts(repeatStep.InnerSteps, multiplier * iterations);
                 }
             }
         }
@@ -293,11 +308,14 @@ namespace Taldarix.SonoLab.MethodManager
                 }
 
                 // sample done
-                var col = hi.Position.GetColumnIndex();
-                _sampleCurrentProcessCount[col]++;
-                if (_sampleCurrentProcessCount[col] >= _sampleTotalProcessCount[col])
+                if (_sampleCurrentProcessCount != null && _sampleTotalProcessCount != null)
                 {
-                    _niblets.Add(new SampleDoneNiblet(hi.Position, step));
+                    var col = hi.Position.GetColumnIndex();
+                    _sampleCurrentProcessCount[col]++;
+                    if (_sampleCurrentProcessCount[col] >= _sampleTotalProcessCount[col])
+                    {
+                        _niblets.Add(new SampleDoneNiblet(hi.Position, step));
+                    }
                 }
             }
 
@@ -309,7 +327,7 @@ namespace Taldarix.SonoLab.MethodManager
             if (step.InnerSteps.Count == 0) return;
 
             // for each iteration of the repeat
-            var iterations = _limitIterations ? 2 : step.Iterations;
+            var iterations = _limitIterations ? Math.Min(2, step.Iterations) : step.Iterations;
             for (var i = 0; i < iterations; i++)
             {
                 _niblets.Add(new RepeatNiblet(i + 1, step));
