@@ -151,7 +151,7 @@ namespace Taldarix.SonoLab.MethodManager
             // Remove .plt from holder name, if it has it (user could have copied from an older method).
             if (InstrumentConfiguration.Instrument.UsesPlates()) // 9601
             {
-                if (Path.GetExtension(method.HolderName).Equals(".plt", StringComparison.OrdinalIgnoreCase))
+                if (!string.IsNullOrEmpty(method.HolderName) && Path.GetExtension(method.HolderName).Equals(".plt", StringComparison.OrdinalIgnoreCase))
                     method.HolderName = Path.GetFileNameWithoutExtension(method.HolderName);
             }
 
