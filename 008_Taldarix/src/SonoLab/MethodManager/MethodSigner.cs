@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using Taldarix.Common;
 using Taldarix.Common.Interfaces;
@@ -49,7 +50,7 @@ namespace Taldarix.SonoLab.MethodManager
                 "Position"
             });
             _propertyNames.Add(2.0F, _propertyNames[1.0F]);
-            HashSet<string> version3PropertyNames = _propertyNames[1.0F];
+            HashSet<string> version3PropertyNames = new HashSet<string>(_propertyNames[1.0F]);
             version3PropertyNames.Add("RunDegas");
             _propertyNames.Add(3.0F, version3PropertyNames);
             _propertyNames.Add(4.0F, new HashSet<string>() {
@@ -63,7 +64,7 @@ namespace Taldarix.SonoLab.MethodManager
         {
             Method method = (Method)(object)iMethod;
             float baseVersion = Math.Min(version, 3.0F);
-            method.Signature = ObjectSigner.GenerateHash(method, _propertyNames[baseVersion], baseVersion.ToString("F1"));
+            method.Signature = ObjectSigner.GenerateHash(method, _propertyNames[baseVersion], baseVersion.ToString("F1", CultureInfo.InvariantCulture));
 
             if (version > 3.0F)
             {
@@ -113,7 +114,8 @@ namespace Taldarix.SonoLab.MethodManager
                 }
                 else if (!string.IsNullOrEmpty(method.Signature))
                 {
-                    if (!float.TryParse(ObjectSigner.GetVersionNumber(method.Signature), out float signatureVersion))
+                    string signatureVersionString = ObjectSigner.GetVersionNumber(method.Signature);
+                    if (!float.TryParse(signatureVersionString, NumberStyles.Float, CultureInfo.InvariantCulture, out float signatureVersion) && !float.TryParse(signatureVersionString, out signatureVersion))
                         return false;
 
                     if (_propertyNames.TryGetValue(signatureVersion, out HashSet<string> propertyNames))
