@@ -206,8 +206,9 @@ namespace Taldarix.SonoLab.MethodManager
                     {
                         _lastParseResult = _methodParser.Parse(_currentMethodManager.CurrentMethod, positionsToTreat, true);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        _logger.Info($"Method parser failed while parsing the current method: {ex}");
                         _lastParseResult = null;
                     }
                 }
@@ -221,6 +222,6 @@ namespace Taldarix.SonoLab.MethodManager
             set { _positionRestrictions = value.Trim(); }
         }
 
-        public string LastParseCodeDescription => _lastPositionsParseResult.Code.ToDescription();
+        public string LastParseCodeDescription => _lastPositionsParseResult?.Code.ToDescription();
     }
 }
