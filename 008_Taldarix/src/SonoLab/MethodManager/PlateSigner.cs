@@ -2,6 +2,7 @@ using Taldarix.Common;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Text;
 
 namespace Taldarix.SonoLab.MethodManager
@@ -174,7 +175,7 @@ namespace Taldarix.SonoLab.MethodManager
     public static void Sign(Plate plate, float version = 10F)
     {
       var minPropVersion = Math.Min(version, 5F);
-      plate.Signature = ObjectSigner.GenerateHash(plate, _propertyNames[minPropVersion], minPropVersion.ToString("F1"));
+      plate.Signature = ObjectSigner.GenerateHash(plate, _propertyNames[minPropVersion], minPropVersion.ToString("F1", CultureInfo.InvariantCulture));
       if (version > 5F)
       {
         var minPropVersionToSign = Math.Min(version, 8F);
@@ -236,7 +237,7 @@ namespace Taldarix.SonoLab.MethodManager
       else if (!string.IsNullOrEmpty(plate.Signature))
       {
         var versionStr = ObjectSigner.GetVersionNumber(plate.Signature);
-        if (!float.TryParse(versionStr, out var version))
+        if (!float.TryParse(versionStr, NumberStyles.Float, CultureInfo.InvariantCulture, out var version) && !float.TryParse(versionStr, out version))
           return false;
         if (_propertyNames.TryGetValue(version, out var keysToHash))
           result = ObjectSigner.VerifyHash(plate, plate.Signature, keysToHash);
@@ -319,6 +320,8 @@ namespace Taldarix.SonoLab.MethodManager
 
       // Each signature segment index is offset by version 8, for example, V9 is in position 0 (first segment).
       var signatureIndex = Convert.ToInt32(version - 8F) - 1;
+      if (signatureIndex < 0 || signature == null || signature.Length < PlateSigner.SIGNATURE_SEGMENT_SIZE * (signatureIndex + 1))
+        return false;
       var segment = signature.Substring(
         PlateSigner.SIGNATURE_SEGMENT_SIZE * signatureIndex,
         PlateSigner.SIGNATURE_SEGMENT_SIZE
