@@ -219,6 +219,10 @@ namespace Taldarix.SonoLab.MethodManager
                         _countdownStopwatch.Reset();
                         StartCountdown();
                     }
+                    else
+                    {
+                        _currentActionRunTime = 0;
+                    }
                 }
 
                 // Begin Move To Start
@@ -288,6 +292,7 @@ namespace Taldarix.SonoLab.MethodManager
                         var holderPosition = (Coordinate)InstrumentHelpers.CalculateSampleCoordinate(mn.Position, _holder, position);
                         var moveTime = _stepTimeCalculator.GetLongestAxisMoveTime(holderPosition, _previousCoord);
                         _moveTime = moveTime;
+                        _currentActionRunTime = moveTime;
                         
                         _previousCoord = holderPosition;
                         _countdownStopwatch.Reset();
