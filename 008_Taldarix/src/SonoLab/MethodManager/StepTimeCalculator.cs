@@ -215,6 +215,12 @@ namespace Taldarix.SonoLab.MethodManager
             {
                 bool hasscan = MethodParser.FilterScanStepLocations(step, PositionRestrictions, out sPos, out ePos);
                 if (!hasscan) return 0;
+                if (!_scanDirectionIsForward)
+                {
+                    HolderPosition tmp = sPos;
+                    sPos = ePos;
+                    ePos = tmp;
+                }
             }
             Coordinate coord = Coordinate.CreateCoordinateOfLength(InstrumentConfiguration.Motion_NumberOfAxes);
             if (!sPos.IsSinglePosition() || !ePos.IsSinglePosition())
