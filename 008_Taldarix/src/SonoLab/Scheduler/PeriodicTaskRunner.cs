@@ -426,8 +426,7 @@ namespace Taldarix.SonoLab.Scheduler
             {
                 if (CanApplyPeriodicFill())
                 {
-                    ApplyPeriodicFill();
-                    return false;
+                    return ApplyPeriodicFill();
                 }
             }
             catch (SonoLabMotionException ex) when (ex.MotionControllerError == MotionErrorType.UserTerminated)
