@@ -238,6 +238,7 @@ namespace Taldarix.SonoLab.Scheduler
 
         InstrumentConfiguration.IsClusterInstrument = false;
         InstrumentConfiguration.ClusterInstrumentName = string.Empty;
+        _useCommonScheduleCache.FlushCache();
       }
     }
 
