@@ -76,7 +76,7 @@ namespace Taldarix.SonoLab
         {
             APPBARDATA abd = new APPBARDATA();
             abd.cbSize = (uint)(Marshal.SizeOf(abd));
-            abd.hWnd = FindWindow("System_TrayWnd", null);
+            abd.hWnd = FindWindow("Shell_TrayWnd", null);
             abd.lParam = (int)option;
             SHAppBarMessage((uint)AppBarMessages.SetState, ref abd);
         }
@@ -85,7 +85,7 @@ namespace Taldarix.SonoLab
         {
             APPBARDATA abd = new APPBARDATA();
             abd.cbSize = (uint)(Marshal.SizeOf(abd));
-            abd.hWnd = FindWindow("System_TrayWnd", null);
+            abd.hWnd = FindWindow("Shell_TrayWnd", null);
             return (AppBarState)SHAppBarMessage((uint)AppBarMessages.GetState, ref abd);
         }
     }
