@@ -217,7 +217,7 @@ namespace Taldarix.SonoLabCore.Water
                 }
             );
             _logger.Info($"Entering AdjustLevel with previousState={_previousState}");
-            if (_instrumentStatus.WaterFlowStatus == WaterFlowState.CirculationOrFillPurging && _fillSetpoint == targetLevel)
+            if (_instrumentStatus.WaterFlowStatus == WaterFlowState.CirculationOrFillPurging && _fillSetpoint == (float)targetLevel)
             {
                 _logger.Info($"LE220PlusWaterFlowManager.AdjustLevel(): Already filling to {targetLevel} - just returning to caller");
                 LastWaterAdjustResult = WaterAdjustResult.Success;
@@ -275,6 +275,7 @@ namespace Taldarix.SonoLabCore.Water
                 _instrumentStatus.WaterFlowStatus = WaterFlowState.RequestedButFailed;
                 LastWaterAdjustResult = WaterAdjustResult.UnableToFill;
                 RestoreDTRState();
+                IsBusy = false;
                 throw new SonoLabAcousticException(_error) {AcousticControllerException=AcousticExceptionType.UnableToFillTank }; 
             }
             _logger.Info($"Monitoring fill from starting level of {_instrumentStatus.CurrentWaterLevel:F2} to target level of {_fillSetpoint}");
@@ -392,7 +393,8 @@ namespace Taldarix.SonoLabCore.Water
                 }
                 if (string.IsNullOrEmpty(_error))
                 {
-                    return;
+                    if (_instrumentStatus.WaterFlowStatus == WaterFlowState.CirculationOrFillPurging)
+                        return;
                 }
                 else
                 {
