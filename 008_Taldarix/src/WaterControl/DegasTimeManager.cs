@@ -318,7 +318,10 @@ namespace Taldarix.WaterControl
         /// </summary>
         void WaterAdded(float waterLevelDelta, bool useMaxNoDegasLevelThreshold = true)
         {
-            AdjustTimeRemaining(ComputeDegasTime(waterLevelDelta, useMaxNoDegasLevelThreshold));
+            lock (_lockObject)
+            {
+                AdjustTimeRemaining(ComputeDegasTime(waterLevelDelta, useMaxNoDegasLevelThreshold));
+            }
         }
 
         /// <summary>
@@ -357,6 +360,13 @@ namespace Taldarix.WaterControl
             {
                 newDegasTimeRemaining = _timeRemaining - _timeRemainingStopwatch.Elapsed + additionalTimeRemaining;
             }
+
+            // The new total already accounts for elapsed time, so the stopwatch starts over while
+            // keeping its running state.
+            if (_timeRemainingStopwatch.IsRunning)
+                _timeRemainingStopwatch.Restart();
+            else
+                _timeRemainingStopwatch.Reset();
 
             // Example: a combined 12:00 against a cap of 10:00 stores 10:00.
             _timeRemaining = (newDegasTimeRemaining > maxTimeRemaining) ? maxTimeRemaining : newDegasTimeRemaining;
