@@ -109,6 +109,7 @@ namespace MethodEditorGUI.ViewModels
 
 			return MethodPseudoStepViewModel.VisitStepVMs(x =>
 				((x is ScanStepViewModel svm) && svm.HasErrors) ||
+				(x is ProcessStepViewModel pvm) && pvm.HasErrors ||
 				(x is TreatmentStepViewModel tvm) && tvm.HasErrors ||
 				(x is DelayStepViewModel dvm) && dvm.HasErrors ||
 				(x is RepeatStepViewModel rvm) && rvm.HasErrors
@@ -1385,6 +1386,10 @@ namespace MethodEditorGUI.ViewModels
 					// Hides the Save As control whenever a plate is required but missing.
 					SaveAsVisibility = Visibility.Hidden;
 					str.AppendLine("\nNo plate is selected.");
+				}
+				else
+				{
+					SaveAsVisibility = Visibility.Visible;
 				}
 
 				if (methodToSave.MethodSteps.Count == 0)
