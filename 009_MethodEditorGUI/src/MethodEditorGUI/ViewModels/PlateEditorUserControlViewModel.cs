@@ -331,7 +331,7 @@ namespace MethodEditorGUI.ViewModels
         private void HandleFilesChanged(List<FileChangeEventArg> fileChangeEvents)
         {
             // Only changes to plate definition files refresh the list; other files are ignored.
-            if (fileChangeEvents.Any(fileChange => Standards.Instance.IsPlateDefinitionFilename(fileChange.FilePath)))
+            if (this._plateAdapter != null && fileChangeEvents.Any(fileChange => Standards.Instance.IsPlateDefinitionFilename(fileChange.FilePath)))
             {
                 this.PlateList = this._plateAdapter.GetPlateList();
 
