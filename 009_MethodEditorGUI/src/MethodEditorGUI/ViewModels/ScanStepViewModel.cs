@@ -170,7 +170,7 @@ namespace MethodEditorGUI.ViewModels
                         {
                             scanStepViewModel.BDitherRadius = BDitherRadius;
                             scanStepViewModel.DitherSpeed = DitherSpeed;
-                            scanStepViewModel.ScanDirection = ScanDirection;
+                            scanStepViewModel.ScanDirection = scanStepViewModel.Parent is RepeatStepViewModel ? ScanDirection : ScanDirection.Forward;
                         }
                         return false;
                     });
