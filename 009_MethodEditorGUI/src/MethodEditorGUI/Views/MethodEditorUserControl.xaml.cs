@@ -49,6 +49,7 @@ public partial class MethodEditorUserControl : UserControl {
     /// </summary>
     DispatcherTimer _timer;
     Object _lockObject = new object();
+    Window _keyWindow;
     MouseEventArgs _lastMouseMoveEventArgs; // The last mouse move event args. This is needed to handle a control key change event.
     DragDropState _dragDropState;
     /// <summary>
@@ -73,13 +74,21 @@ public partial class MethodEditorUserControl : UserControl {
         InitializeComponent();
         DragDropState = DragDropState.Idle;
         Loaded += MethodEditorUserControl_Loaded;
-        // Class handlers on Window with handledEventsToo true, so Ctrl and Esc are seen in every
-        // window even when another element already handled the key.
-        EventManager.RegisterClassHandler(typeof(Window), Keyboard.KeyDownEvent, new KeyEventHandler(HandleKeyChange), true);
-        EventManager.RegisterClassHandler(typeof(Window), Keyboard.KeyUpEvent, new KeyEventHandler(HandleKeyChange), true);
+        // Handlers on the hosting window with handledEventsToo true, so Ctrl and Esc are seen
+        // even when another element already handled the key.
+        Unloaded += MethodEditorUserControl_Unloaded;
+    }
+
+    private void MethodEditorUserControl_Unloaded(object sender, RoutedEventArgs e) {
+        _keyWindow?.RemoveHandler(Keyboard.KeyDownEvent, new KeyEventHandler(HandleKeyChange));
+        _keyWindow?.RemoveHandler(Keyboard.KeyUpEvent, new KeyEventHandler(HandleKeyChange));
+        _keyWindow = null;
     }
 
     private void MethodEditorUserControl_Loaded(object sender, RoutedEventArgs e) {
+        _keyWindow = Window.GetWindow(this);
+        _keyWindow?.AddHandler(Keyboard.KeyDownEvent, new KeyEventHandler(HandleKeyChange), true);
+        _keyWindow?.AddHandler(Keyboard.KeyUpEvent, new KeyEventHandler(HandleKeyChange), true);
         PreviewMouseLeftButtonDown += HandlePreviewMouseLeftButtonDown;
         PreviewMouseMove += HandlePreviewMouseMove;
         PreviewMouseLeftButtonUp += HandlePreviewMouseLeftButtonUp;
@@ -399,8 +408,9 @@ public partial class MethodEditorUserControl : UserControl {
             if (_timer == null && canScroll.Invoke())
             {
                 // With the stored target cleared, a release during auto-scroll drops nothing
-                // unless a later move sets a new target.
+                // unless a later move or the end of scrolling sets a new target.
                 _dropActionTarget = DropActionTarget.None;
+                UpdateSelection();
                 _timer = new DispatcherTimer();
                 _timer.Interval = new TimeSpan(0, 0, 0, 0, SCROLL_STEP_INTERVAL_MILLISECONDS);
                 _timer.Tick += (sender2, e2) =>
@@ -414,11 +424,8 @@ public partial class MethodEditorUserControl : UserControl {
                         }
                         else {
                             StopScrolling();
-                            if (up) {
-                                TrySetDropActionFirst();
-                            }
-                            else {
-                                TrySetDropActionLast();
+                            if (_lastMouseMoveEventArgs != null) {
+                                UpdateDropActionTarget(_lastMouseMoveEventArgs);
                             }
                         }
                     }, _logger);
