@@ -33,6 +33,7 @@ namespace Taldarix.SonoLab.PlateDiagram
 		/// </summary>
 		private HashSet<WellPoint> _currentSelection;  
 		private bool _extendMode;
+		private Window _keyWindow;
 		private bool ColumnSelectionMode => _plateDiagramViewModel.SelectionMode == PlateDiagramSelectionMode.Columns || _plateDiagramViewModel.SelectionMode == PlateDiagramSelectionMode.ColumnRange;
 		
 		public PlateDiagramView()
@@ -41,7 +42,21 @@ namespace Taldarix.SonoLab.PlateDiagram
 			DataContextChanged += PlateDiagramView_DataContextChanged;
 			
 			// Any key press ends the selection promptly
-			EventManager.RegisterClassHandler(typeof(Window), Keyboard.KeyDownEvent, new KeyEventHandler(HandleKeyChange), true);
+			Loaded += PlateDiagramView_Loaded;
+			Unloaded += PlateDiagramView_Unloaded;
+		}
+
+		private void PlateDiagramView_Loaded(object sender, RoutedEventArgs e)
+		{
+			_keyWindow?.RemoveHandler(Keyboard.KeyDownEvent, new KeyEventHandler(HandleKeyChange));
+			_keyWindow = Window.GetWindow(this);
+			_keyWindow?.AddHandler(Keyboard.KeyDownEvent, new KeyEventHandler(HandleKeyChange), true);
+		}
+
+		private void PlateDiagramView_Unloaded(object sender, RoutedEventArgs e)
+		{
+			_keyWindow?.RemoveHandler(Keyboard.KeyDownEvent, new KeyEventHandler(HandleKeyChange));
+			_keyWindow = null;
 		}
 
 		private void HandleKeyChange(object sender, KeyEventArgs e)
