@@ -97,10 +97,10 @@ namespace Taldarix.SonoLab.PlateDiagram
 
 
 		/// <summary>
-		/// Toggling is allowed only in None and Columns modes, so in Wells and ColumnRange modes
+		/// Toggling is allowed only in None, Columns and Wells modes, so in ColumnRange mode
 		/// ToggleColumn and ToggleWell do nothing.
 		/// </summary>
-		public bool AllowToggle => SelectionMode == PlateDiagramSelectionMode.None || SelectionMode == PlateDiagramSelectionMode.Columns;
+		public bool AllowToggle => SelectionMode == PlateDiagramSelectionMode.None || SelectionMode == PlateDiagramSelectionMode.Columns || SelectionMode == PlateDiagramSelectionMode.Wells;
 	
 
 		public bool AllowExtendMode => SelectionMode == PlateDiagramSelectionMode.None || SelectionMode == PlateDiagramSelectionMode.Columns;
