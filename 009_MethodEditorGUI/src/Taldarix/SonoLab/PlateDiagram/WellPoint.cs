@@ -67,7 +67,9 @@ namespace Taldarix.SonoLab.PlateDiagram
 
 		public static bool operator ==(WellPoint point1, WellPoint point2)
 		{
-			// If either side is null the result is false, even when both sides are null.
+			// Two nulls are equal; if only one side is null the result is false.
+			if ((object)point1 == null && (object)point2 == null)
+				return true;
 			if ((object)point1 == null || (object)point2 == null)
 				return false;
 			return point1.Equals(point2);
@@ -75,7 +77,7 @@ namespace Taldarix.SonoLab.PlateDiagram
 
 		public static bool operator !=(WellPoint point1, WellPoint point2)
 		{
-			return !point1.Equals(point2);
+			return !(point1 == point2);
 		}
 	}
 }
