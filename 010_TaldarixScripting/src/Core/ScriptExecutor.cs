@@ -257,6 +257,7 @@ namespace Taldarix.Scripting.Core
                 {
                     _commandsObject.Disconnect();
                 }
+                _commandsObject.AfterReply -= CommandsObject_AfterReply;
                 statusCallback(scriptExecutionStatus);
                 _eventAggregator.GetEvent<ScriptEnded>().Publish(scriptExecutionStatus);
             }
