@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -108,6 +109,25 @@ namespace Taldarix.Tests
         }
 
         [Fact]
+        public void Connecting_again_closes_the_earlier_connection()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var comm = new Acoustic230Comm();
+
+            comm.Connect("127.0.0.1", port, 1000);
+            using var first = listener.AcceptTcpClient();
+            comm.Connect("127.0.0.1", port, 1000);
+            using var second = listener.AcceptTcpClient();
+            first.ReceiveTimeout = 5000;
+            Assert.Equal(0, first.GetStream().Read(new byte[1], 0, 1));
+
+            comm.Disconnect();
+            listener.Stop();
+        }
+
+        [Fact]
         public void Parameter_and_task_events_reach_the_instrument_status()
         {
             using var board = new FakeBoard();
@@ -124,6 +144,30 @@ namespace Taldarix.Tests
             Assert.Equal(InstrumentTaskResult.Active, status.TreatmentTaskResult);
             board.SendTask("TSK\t0:00:00:12.02\t0\t22\t-er");
             WaitFor(() => status.TreatmentTaskResult == InstrumentTaskResult.Success);
+        }
+
+        [Fact]
+        public void Values_keep_their_decimal_point_on_a_host_whose_culture_uses_a_comma()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using var board = new FakeBoard();
+                var status = new InstrumentStatus(new EventAggregator(), new StateLock());
+                var controller = Connect(board, status);
+
+                controller.SetPeakIncidentPower(42.5f);
+                Assert.Equal("42.5", board.Values["18"]);
+                board.Values["43"] = "25.5";
+                Assert.Equal(25.5f, controller.GetWaterTemperature());
+                board.SendEvent("EVT\t0:00:00:01.00\t43\t24.50");
+                WaitFor(() => status.CurrentWaterTemp == 24.5f);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         private sealed class NoCurrentMethod : ICurrentMethodManager
@@ -145,6 +189,21 @@ namespace Taldarix.Tests
 
             emulator.StartWaterLevelControl();
             Assert.Equal(InstrumentTaskResult.Active, status.WaterLevelTask.Result);
+            WaitFor(() => status.WaterLevelTask.Result == InstrumentTaskResult.Success);
+            emulator.StopStatusThread();
+        }
+
+        [Fact]
+        public void Emulator_starts_its_status_updates_again_after_a_disconnect()
+        {
+            var status = new InstrumentStatus(new EventAggregator(), new StateLock());
+            var emulator = new Acoustic230ControllerEmulator(status, new EventAggregator(), new NoCurrentMethod());
+            emulator.StartStatusUpdates();
+            emulator.Disconnect();
+            emulator.Disconnect();
+
+            emulator.StartStatusUpdates();
+            emulator.StartWaterLevelControl();
             WaitFor(() => status.WaterLevelTask.Result == InstrumentTaskResult.Success);
             emulator.StopStatusThread();
         }

@@ -77,6 +77,19 @@ namespace Taldarix.Tests
         }
 
         [Fact]
+        public void AFreshRepositoryAddsAnInstrumentAndRefusesANameThatDiffersOnlyInCase()
+        {
+            var repository = new ClusterRepository(new KeyValueRepository(), new EventAggregator());
+            repository.AddInstrument(new ClusterInstrument("Lab 1", "192.168.0.30", "192.168.0.31", "192.168.0.32", "8101", InstrumentType.R230));
+            Assert.ThrowsAny<Exception>(() => repository.AddInstrument(new ClusterInstrument("LAB 1", "192.168.0.33", "192.168.0.34", "192.168.0.35", "8102", InstrumentType.R230)));
+
+            // the refused one is not kept: the next add saves, and the name is still found
+            repository.AddInstrument(new ClusterInstrument("Lab 2", "192.168.0.33", "192.168.0.34", "192.168.0.35", "8102", InstrumentType.R230));
+            Assert.Equal(new[] { "Lab 1", "Lab 2" }, new ClusterRepository(new KeyValueRepository(), new EventAggregator()).ClusterInstruments.Select(i => i.Name));
+            Assert.Equal("192.168.0.30", repository.FindInstrument("lab 1").AcousticController_IP);
+        }
+
+        [Fact]
         public void ClusterManagementAddsRenamesAndRemovesAnInstrumentsFoldersAndConfig()
         {
             var repository = _container.Resolve<IClusterRepository>();

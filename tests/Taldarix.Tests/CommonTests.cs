@@ -219,6 +219,70 @@ namespace Taldarix.Tests
         }
 
         [Fact]
+        public void BoardErrorsListOnlyTheFlagsThatAreSet()
+        {
+            var status = new InstrumentStatus(new EventAggregator(), new StateLock());
+            ulong doorOpenAnd48vLow = (ulong)(Acoustic230Errors.DoorOrCoverOpenFault | Acoustic230Errors.Voltage48vCriticallyLow);
+
+            Assert.Equal(new[] { "Door or Cover open", "Voltage 48v Critically Low" }, status.GetDetailedBoardErrors(doorOpenAnd48vLow).Split(Environment.NewLine));
+        }
+
+        [Fact]
+        public void TransducerDoseTotalsKeepTheirPrecision()
+        {
+            SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
+            var repository = new DosageRepository();
+            repository.AddDosageReading("XD1", 123456.789, 1);
+            repository.AddDosageReading("XD1", 1, 0.5);
+
+            Assert.Equal(123457.789, repository.GetDosageForTransducer("XD1").TotalDose, 6);
+            Assert.Equal(123457.789, repository.DoseHistory.Single().TotalDose, 6);
+        }
+
+        [Fact]
+        public void WaterLevelChangeIsAveragedOverNeighbouringSamplesAfterTheBufferWraps()
+        {
+            var level = new TimeAveragedFloat(3, 0);
+            foreach (var sample in new[] { 1f, 2f, 3f, 10f })
+                level.AddSample(sample);
+
+            // Held samples, oldest first: 2, 3, 10
+            Assert.Equal(4f, level.AverageChange);
+        }
+
+        [Fact]
+        public void CalibrationValuesRoundToSignificantDigits()
+        {
+            Assert.Equal(12300f, NumberHelpers.RoundToSignificantDigits(12345.678f, 3));
+            Assert.Equal(0.0012346f, NumberHelpers.RoundToSignificantDigits(0.00123456f, 5));
+        }
+
+        [Fact]
+        public void TestThreadActionFailureReachesItsCallerAndLaterActionsStillRun()
+        {
+            // UIHelpers runs UI work on this thread in test hosts
+            var type = typeof(NumberHelpers).Assembly.GetType("Taldarix.Common.UITestThread");
+            var testThread = Activator.CreateInstance(type, true);
+            void Invoke(string name, Action action) => type.GetMethod(name).Invoke(testThread, new object[] { action });
+            try
+            {
+                var failure = Assert.Throws<TargetInvocationException>(() => Invoke("Invoke", () => throw new InvalidOperationException("no window")));
+                Assert.IsType<InvalidOperationException>(failure.InnerException);
+
+                var release = new ManualResetEventSlim();
+                var laterActionRan = new ManualResetEventSlim();
+                Invoke("InvokeAsync", () => { release.Wait(); throw new InvalidOperationException("no window"); });
+                Invoke("InvokeAsync", laterActionRan.Set);
+                release.Set();
+                Assert.True(laterActionRan.Wait(5000));
+            }
+            finally
+            {
+                type.GetMethod("StopTestThreadWhenEmpty").Invoke(testThread, null);
+            }
+        }
+
+        [Fact]
         public void ParameterValuesAreHeldToTheirLimitsAndTheHolders()
         {
             InstrumentConfiguration.Instrument = InstrumentType.R230;
@@ -276,6 +340,44 @@ namespace Taldarix.Tests
             Assert.Equal(new[] { "Plate.plt", "Prime.mthd" }, Directory.GetFiles(restored).Select(Path.GetFileName).OrderBy(name => name));
             Assert.All(new Folder(source, false, "Methods").GetChildFiles(), file =>
                 Assert.True(file.HasSameContent(new Taldarix.Common.FileSystem.File(Path.Combine(restored, file.Filename)))));
+        }
+
+        [Fact]
+        public void ZipEntriesAreNamedAndComparedByTheirEntry()
+        {
+            string source = Path.Combine(_folder, "Methods");
+            Directory.CreateDirectory(source);
+            File.WriteAllText(Path.Combine(source, "Prime.mthd"), "<Method />");
+            File.WriteAllBytes(Path.Combine(source, "Old.zip"), new byte[] { 80, 75, 5, 6 });
+            string zipPath = Path.Combine(_folder, "Backup.zip");
+            new ZipFolder(zipPath, false).CopyHere(new IFolder[] { new Folder(source, false, "Methods") });
+
+            var zippedFolder = new ZipFolder(zipPath, false).GetDescendantFolder("Methods");
+            Assert.Equal(new[] { "Old.zip", "Prime.mthd" }, zippedFolder.GetChildFiles().Select(file => file.Filename).OrderBy(name => name));
+            var prime = new Taldarix.Common.FileSystem.File(Path.Combine(source, "Prime.mthd"));
+            Assert.True(zippedFolder.GetDescendantFile("Prime.mthd").HasSameContent(prime));
+            Assert.False(zippedFolder.GetDescendantFile("Missing.mthd").HasSameContent(prime));
+        }
+
+        [Fact]
+        public void ByteCountsFormatUpToTerabytes()
+        {
+            Assert.Equal("1.5 KB", Taldarix.Common.Helpers.DoubleExtensionMethods.FormatBytes(1536).Replace(',', '.'));
+            Assert.Equal("1024.0 TB", Taldarix.Common.Helpers.DoubleExtensionMethods.FormatBytes(Math.Pow(1024, 5)).Replace(',', '.'));
+            Assert.Equal("1024.0 TB", Taldarix.Common.Helpers.LongExtensionMethods.FormatBytes(1L << 50).Replace(',', '.'));
+        }
+
+        [Fact]
+        public void ColumnValidatedPlateExpandsEachColumnOnce()
+        {
+            InstrumentConfiguration.Instrument = InstrumentType.R230;   // a line transducer
+            TagLookup.Singleton.LoadParametersFile();
+            var method = new Method { Holder = new Plate { NumberOfRows = 8, NumberOfColumns = 12, RFIDScanLevel = RFIDScanLevel.Column } };
+            method.MethodSteps.Add(new ProcessStep(new Step[] { new DelayStep(5) }, new List<HolderInfo> { new HolderInfo(HolderPosition.A1), new HolderInfo(HolderPosition.B1) }, 0, 0, 0, 0, 0));
+
+            var positions = method.GetExpandedPositions().ToList();
+            Assert.Equal(8, positions.Count);
+            Assert.Equal(8, positions.Distinct().Count());
         }
 
         [Fact]

@@ -191,6 +191,20 @@ namespace Taldarix.Tests
         }
 
         [Fact]
+        public void ATreatmentFailedByAnOpenDoorLeavesTheDoorInterlockChecked()
+        {
+            RegisterR230();
+            _instrument = (Instrument230)_container.Resolve<IInstrument>();
+            var board = (Board)_container.Resolve<IAcoustic230Controller>();
+            InstrumentConfiguration.Instrument_Cover = CoverType.RemoteOpenableCover;
+            board.OpenDoorDuringNextTreatment = true;
+
+            Assert.Throws<SonoLabAcousticException>(() => _instrument.DoTreatment(75f, 200, 10f, 3f));
+            Assert.False(_instrument.TreatmentRunning);
+            Assert.True(_instrument.IsCheckDoorInterlockNeeded());
+        }
+
+        [Fact]
         public async Task WaterFlowControlTurnsOnWhenTheR230sWaterControlStarts()
         {
             RegisterR230();

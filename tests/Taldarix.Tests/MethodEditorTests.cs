@@ -114,5 +114,17 @@ namespace Taldarix.Tests
             Assert.Equal(new[] { HolderPosition.A1, HolderPosition.A2 }, diagram.GetSelectedWells());
             Assert.Equal(2, diagram.ColumnViewModels[1].WellViewModels[0].SequenceNumber);
         }
+
+        [Fact]
+        public void PlateDiagramInWellsModeTogglesAClickedWellAndARow()
+        {
+            var diagram = new PlateDiagramViewModel();
+            diagram.Initialize(3, 2, UIOrientation.Landscape, PlateDiagramSelectionMode.Wells, true);
+            diagram.Toggle(new WellPoint(2, 1)); // a click on well A2
+            Assert.Equal(new[] { HolderPosition.A2 }, diagram.GetSelectedWells());
+
+            diagram.ToggleRow(2);
+            Assert.Equal(new[] { HolderPosition.A2, HolderPosition.B1, HolderPosition.B2, HolderPosition.B3 }, diagram.GetSelectedWells());
+        }
     }
 }

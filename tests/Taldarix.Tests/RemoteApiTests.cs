@@ -178,5 +178,22 @@ namespace Taldarix.Tests
             }
             server.Stop();
         }
+
+        [Fact]
+        public void HttpServerStopsWithoutAnotherRequest()
+        {
+            InstrumentConfiguration.HttpApi_IPAddress = "127.0.0.1";
+            InstrumentConfiguration.HttpApi_Port = FreePort();
+            var server = _container.Resolve<IHttpApiServer>();
+            server.Start();
+            for (int i = 0; i < 100 && !server.IsRunning; i++)
+                Thread.Sleep(20);
+            Assert.True(server.IsRunning);
+
+            server.Stop();
+            for (int i = 0; i < 100 && server.IsRunning; i++)
+                Thread.Sleep(20);
+            Assert.False(server.IsRunning);
+        }
     }
 }

@@ -116,6 +116,26 @@ namespace Taldarix.Tests
         }
 
         [Fact]
+        public void TcpReceiverGivesAReplyThatCameAfterAReadTimedOut()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var receiver = new TcpReceiver { ReadTimeout = 300 })
+            {
+                receiver.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+                using (TcpClient reader = listener.AcceptTcpClient())
+                {
+                    listener.Stop();
+                    Assert.Throws<TimeoutException>(() => receiver.Read());
+
+                    byte[] reply = Reply(0x07, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
+                    reader.GetStream().Write(reply);
+                    Assert.Equal(reply, receiver.Read());
+                }
+            }
+        }
+
+        [Fact]
         public async Task EmulatorReturnsAValidTagThroughIRFIDComm()
         {
             InstrumentConfiguration.Taldarix_EmulateRFIDComm = true;
