@@ -327,6 +327,7 @@ namespace Taldarix.Tests
             Directory.CreateDirectory(source);
             File.WriteAllText(Path.Combine(source, "Prime.mthd"), "<Method />");
             File.WriteAllBytes(Path.Combine(source, "Plate.plt"), new byte[] { 0, 1, 2, 255 });
+            File.WriteAllBytes(Path.Combine(source, "Old.zip"), new byte[] { 80, 75, 5, 6 });
             string zipPath = Path.Combine(_folder, "Backup.zip");
 
             new ZipFolder(zipPath, false).CopyHere(new IFolder[] { new Folder(source, false, "Methods") });
@@ -337,26 +338,10 @@ namespace Taldarix.Tests
             Directory.CreateDirectory(restored);
             new Folder(restored, false, "Restored").CopyHere(zippedFolder.GetChildFiles());
 
-            Assert.Equal(new[] { "Plate.plt", "Prime.mthd" }, Directory.GetFiles(restored).Select(Path.GetFileName).OrderBy(name => name));
+            Assert.Equal(new[] { "Old.zip", "Plate.plt", "Prime.mthd" }, Directory.GetFiles(restored).Select(Path.GetFileName).OrderBy(name => name));
             Assert.All(new Folder(source, false, "Methods").GetChildFiles(), file =>
                 Assert.True(file.HasSameContent(new Taldarix.Common.FileSystem.File(Path.Combine(restored, file.Filename)))));
-        }
-
-        [Fact]
-        public void ZipEntriesAreNamedAndComparedByTheirEntry()
-        {
-            string source = Path.Combine(_folder, "Methods");
-            Directory.CreateDirectory(source);
-            File.WriteAllText(Path.Combine(source, "Prime.mthd"), "<Method />");
-            File.WriteAllBytes(Path.Combine(source, "Old.zip"), new byte[] { 80, 75, 5, 6 });
-            string zipPath = Path.Combine(_folder, "Backup.zip");
-            new ZipFolder(zipPath, false).CopyHere(new IFolder[] { new Folder(source, false, "Methods") });
-
-            var zippedFolder = new ZipFolder(zipPath, false).GetDescendantFolder("Methods");
-            Assert.Equal(new[] { "Old.zip", "Prime.mthd" }, zippedFolder.GetChildFiles().Select(file => file.Filename).OrderBy(name => name));
-            var prime = new Taldarix.Common.FileSystem.File(Path.Combine(source, "Prime.mthd"));
-            Assert.True(zippedFolder.GetDescendantFile("Prime.mthd").HasSameContent(prime));
-            Assert.False(zippedFolder.GetDescendantFile("Missing.mthd").HasSameContent(prime));
+            Assert.False(zippedFolder.GetDescendantFile("Missing.mthd").HasSameContent(new Taldarix.Common.FileSystem.File(Path.Combine(source, "Prime.mthd"))));
         }
 
         [Fact]
