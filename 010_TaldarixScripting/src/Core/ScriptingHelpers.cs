@@ -72,7 +72,7 @@ namespace Taldarix.Scripting.Core
 			{
 				num2 = (str[num - 2] - 48) * 10;
 			}
-			return num2 + (str[num - 1] - 48);
+			return (num >= 1) ? num2 + (str[num - 1] - 48) : num2;
 		}
 
 		public MessageBoxResult ShowMessageBox(string text, string caption = "", bool YesNo = false)
