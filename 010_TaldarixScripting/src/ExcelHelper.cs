@@ -92,7 +92,7 @@ namespace Taldarix.Scripting
 		{
 			ScriptExecutor.ThrowIfAborted();
 
-			return xlWorkSheet.Cells[line, col].Value.ToString();
+			return Convert.ToString(xlWorkSheet.Cells[line, col].Value);
 		}
 
 		public void Save(string fileName)
@@ -104,10 +104,10 @@ namespace Taldarix.Scripting
 				ws.Cells.AutoFitColumns(0);
 			}
 
+			ScriptExecutor.ThrowIfAborted();
+
 			try
 			{
-				ScriptExecutor.ThrowIfAborted();
-
 				FileInfo outputFile = new FileInfo(fileName);
 				if (outputFile.Exists)
 				{
