@@ -91,11 +91,12 @@ namespace Taldarix.Scripting
 			{
 				text = text + ", Time: " + DateTime.Now.ToLongDateTimeString();
 			}
+			var logFilePath = LogFilePath;
 			_actions.Add(() =>
 			{
 				Retryer.DoWithRetries("ScriptLogger.WriteLine", () =>
 				{
-					using (StreamWriter w = File.AppendText(LogFilePath))
+					using (StreamWriter w = File.AppendText(logFilePath))
 					{
 						w.WriteLine(text);
 					}
@@ -110,11 +111,12 @@ namespace Taldarix.Scripting
 		public void Write(string text)
 		{
 			ScriptExecutor.ThrowIfAborted(20);
+			var logFilePath = LogFilePath;
 			_actions.Add(() =>
 			{
 				Retryer.DoWithRetries("ScriptLogger.Write", () =>
 				{
-					using (StreamWriter w = File.AppendText(LogFilePath))
+					using (StreamWriter w = File.AppendText(logFilePath))
 					{
 						w.Write(text);
 					}
