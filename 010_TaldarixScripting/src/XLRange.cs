@@ -119,7 +119,7 @@ namespace Taldarix.Scripting
 				sRow = rowCol.Item1.ToString();
 			}
 
-			char sCol = Convert.ToChar(Convert.ToInt16('a') + rowCol.Item2 - 1);
+			string sCol = ColumnName(rowCol.Item2);
 			
 			return sCol.ToString() + sRow;
 		}
@@ -139,7 +139,7 @@ namespace Taldarix.Scripting
 				sRow = numRow.ToString();
 			}
 
-			char sCol = Convert.ToChar(Convert.ToInt16('a') + numCol - 1);
+			string sCol = ColumnName(numCol);
 			if (isAbsolute)
 			{
 				return "$" + sCol.ToString() + "$" + sRow;
@@ -148,6 +148,18 @@ namespace Taldarix.Scripting
 			{
 				return sCol.ToString() + sRow;
 			}
+		}
+
+		private static string ColumnName(int col)
+		{
+			string name = "";
+			while (col > 0)
+			{
+				int rem = (col - 1) % 26;
+				name = Convert.ToChar('a' + rem) + name;
+				col = (col - 1) / 26;
+			}
+			return name;
 		}
 	}
 }
