@@ -137,6 +137,50 @@ namespace Taldarix.Tests
             Assert.Equal("Sample", excel.GetCell(1, 1));
             Assert.Equal("7", excel.GetCell(1, 2));
             Assert.Equal(2.5.ToString(), excel.GetCell(2, 2));
+            Assert.Equal("", excel.GetCell(3, 3));
+        }
+
+        [Fact]
+        public void CellAddressesNameColumnsBeyondZWithTwoLetters()
+        {
+            Assert.Equal("z9", XLRange.ToA1(9, 26, false));
+            Assert.Equal("$aa$12", XLRange.ToA1(12, 27, true));
+            Assert.Equal("ab3", new XLRange().ToA1(Tuple.Create(3, 28)));
+        }
+
+        [Fact]
+        public void MillimetresAreReadFromTheDigitsBeforeTheUnit()
+        {
+            var helpers = new ScriptingHelpers(new CommandsObject());
+
+            Assert.Equal(12, helpers.GetMM("Plate_12mm"));
+            Assert.Equal(0, helpers.GetMM("Plate"));
+        }
+
+        [Fact]
+        public void LinesQueuedForAScriptsLogStayInItWhenTheNextScriptStarts()
+        {
+            ScriptLogger.Instance.CreateFile(Path.Combine(_folder, "first.py"));
+            string firstLog = ScriptLogger.Instance.LogFilePath;
+            // the first log is held open once made, so its queued lines wait for their retries until the next script has started
+            FileStream held = null;
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                try { held = new FileStream(firstLog, FileMode.Open, FileAccess.ReadWrite, FileShare.None); return true; }
+                catch (IOException) { return false; }
+            }, 5000));
+            using (held)
+            {
+                ScriptLogger.Instance.WriteLine("first line");
+                ScriptLogger.Instance.Write(".");
+                ScriptLogger.Instance.CreateFile(Path.Combine(_folder, "second.py"));
+            }
+            string secondLog = ScriptLogger.Instance.LogFilePath;
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(secondLog), 10000));
+
+            Assert.StartsWith("first line", File.ReadAllText(firstLog));
+            Assert.EndsWith(Environment.NewLine + ".", File.ReadAllText(firstLog));
+            Assert.Equal("", File.ReadAllText(secondLog));
         }
     }
 }
