@@ -48,7 +48,7 @@ namespace Taldarix.SonoLab.APIClient.Interfaces
         Cancelled,
         [Description("Unknown")]
         Unknown,
-        // Names the server maps its own method states to (008 DeviceStatusManager); same values as above
+        // Names the server's DeviceStatusManager maps its own method states to; same values as above
         [Description("Idle")]
         IDLE = Idle,
         [Description("Idle")]

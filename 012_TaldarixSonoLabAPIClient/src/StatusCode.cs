@@ -163,7 +163,7 @@ namespace Taldarix.SonoLab.APIClient.Interfaces
         [Description("Success, but some data is corrupt")]
         APIWarning_OkayButDataCorrupt = 1,
 
-        // Names the server (008 APIServer) uses for the codes above; same values, so the client reads them
+        // Names the server's APIServer uses for the codes above; same values, so the client reads them
         [Description("Success")]
         Ok = Success,
         [Description("Incorrect command arguments: expected boolean")]

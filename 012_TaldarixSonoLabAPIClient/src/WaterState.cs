@@ -8,7 +8,7 @@ namespace Taldarix.SonoLab.APIClient.Interfaces
         Draining,
         Error,
         WaitingForManualFill,
-        // Names the server (008 DeviceStatusManager) reports the water flow state with
+        // Names the server's DeviceStatusManager reports the water flow state with
         UNAVAILABLE,
         UNKNOWN,
         ADJUSTING = AdjustingWaterLevel,

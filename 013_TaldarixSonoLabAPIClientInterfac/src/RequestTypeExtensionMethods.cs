@@ -1,7 +1,7 @@
 namespace Taldarix.SonoLab.APIClient.Interfaces
 {
     /// <summary>
-    /// Groups of requests the server treats alike (008 APIServer RequestHandler).
+    /// Groups of requests the server treats alike (the server's APIServer RequestHandler).
     /// </summary>
     public static class RequestTypeExtensionMethods
     {
