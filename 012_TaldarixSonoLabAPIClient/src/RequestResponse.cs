@@ -8,7 +8,7 @@ using System.Threading;
 namespace Taldarix.SonoLab.APIClient {
     public class RequestResponse
     {
-        private static readonly byte[] _endOfMessageBytes = new byte[] { 0x04, 0x04 }; 
+        private static readonly byte[] _endOfMessageBytes = new byte[] { END_OF_TRANSMISSION, END_OF_TRANSMISSION }; 
 
         private static readonly string _endOfMessageString = Encoding.UTF8.GetString(_endOfMessageBytes);
 
