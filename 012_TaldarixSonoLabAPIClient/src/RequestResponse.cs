@@ -65,25 +65,25 @@ namespace Taldarix.SonoLab.APIClient {
             }
         }
 
-        private string HandleMultipleMessages(string tempString)
+        private string HandleMultipleMessages(string receivedString)
         {   
             // Handle getting multiple requests in the same read operation
             // If our message contains multiple messages then split it up and return the 
             // first message and save the rest for the next read
             string messageString;
-            int endIdx = tempString.IndexOf(_endOfMessageString, StringComparison.Ordinal);
+            int endIdx = receivedString.IndexOf(_endOfMessageString, StringComparison.Ordinal);
             if (endIdx == -1)
             {
                 // none or 1 messages read
-                messageString = tempString;
+                messageString = receivedString;
                 _leftOverMessage = null;
             }
             else
             {
                 // here we got multiple _endOfMessageBytes so some of the buffer is remaining; we need
                 // to stash it and grab it next time instead of calling Read() again
-                messageString = tempString.Substring(0, endIdx);
-                _leftOverMessage = tempString.Substring(endIdx + _endOfMessageString.Length);
+                messageString = receivedString.Substring(0, endIdx);
+                _leftOverMessage = receivedString.Substring(endIdx + _endOfMessageString.Length);
                 Logger.Warn($"RequestResponse.HandleMultipleMessages received multiple messages messageString={messageString}, \n_leftOverMessage={_leftOverMessage}");
             }
 
