@@ -18,7 +18,7 @@ using File = System.IO.File;
 namespace Taldarix.Tests
 {
     /// <summary>
-    /// The Cluster Manager's logic (008 ClusterRepository, ClusterManagement) as the 008 ContainerRegistrationManager wires it
+    /// The Cluster Manager's logic (the core's ClusterRepository and ClusterManagement) as its ContainerRegistrationManager wires it
     /// into the shared container, in a temp folder with its own SQLite file, with the R230's acoustic controller and HTTP RFID reader it reaches the boards through (not reached here).
     /// </summary>
     public class ClusterTests : IDisposable

@@ -368,7 +368,7 @@ namespace Taldarix.Tests
         [Fact]
         public void NoLastInstrumentTypeRecordedConfiguresWithoutOverrides()
         {
-            // Backup and Restore's start (007 App.OnStartup) on a database where SonoLab never recorded a type
+            // Backup and Restore's start (its App.OnStartup) on a database where SonoLab never recorded a type
             SonoLabDatabase.SQLiteFilePath = Path.Combine(_folder, "SonoLab.sqlite");
             var container = new UnityContainer();
             container.RegisterType<IKeyValueRepository, KeyValueRepository>();

@@ -24,7 +24,7 @@ using File = System.IO.File;
 namespace Taldarix.Tests
 {
     /// <summary>
-    /// The 008 core (Taldarix.SonoLabCore) as its ContainerRegistrationManager wires it, in a temp folder with its own SQLite file;
+    /// The core (Taldarix.SonoLabCore) as its ContainerRegistrationManager wires it, in a temp folder with its own SQLite file;
     /// the instrument and what lies behind it are recording fakes.
     /// </summary>
     public class CoreTests : IDisposable

@@ -20,8 +20,8 @@ using Xunit;
 namespace Taldarix.Tests
 {
     /// <summary>
-    /// Instrument230 (004) as the program resolves it for an R230 in emulation: 008's composition root
-    /// (motion emulator, WaterFlowManager230, RFID emulator) and 001's acoustic controller emulator.
+    /// Instrument230 (Taldarix.InstrumentManager) as the program resolves it for an R230 in emulation: the core's composition root
+    /// (motion emulator, WaterFlowManager230, RFID emulator) and the AcousticManager's acoustic controller emulator.
     /// </summary>
     public class InstrumentTests : IDisposable
     {
@@ -132,7 +132,7 @@ namespace Taldarix.Tests
         }
 
         /// <summary>
-        /// 001's emulator with its treatment task run here (its own runs through ExceptionHandler, which loads WPF);
+        /// The AcousticManager's emulator with its treatment task run here (its own runs through ExceptionHandler, which loads WPF);
         /// a door may open during the next treatment: the task then ends in error with acoustics inhibited.
         /// </summary>
         public class Board : Acoustic230ControllerEmulator

@@ -17,7 +17,7 @@ using Xunit;
 namespace Taldarix.Tests
 {
     /// <summary>
-    /// The Method/Plate Editor (009) over the core's repositories as the editor program wires them, in a temp folder.
+    /// The Method/Plate Editor (MethodEditorGUI) over the core's repositories as the editor program wires them, in a temp folder.
     /// MethodEditorUserControlViewModel and the step view models hold WPF types (SolidColorBrush, Visibility) and
     /// cannot be loaded without WPF: the method's save and reload is tested on the Method that its ConvertToMethod
     /// builds, through the same repository.

@@ -21,7 +21,7 @@ using Xunit;
 namespace Taldarix.Tests
 {
     /// <summary>
-    /// The remote API (008 APIServer's JsonRemoteApi and RequestHandler, 008 HttpApi) as the program's container wires it,
+    /// The remote API (the core's APIServer JsonRemoteApi and RequestHandler, and its HttpApi) as the program's container wires it,
     /// on 127.0.0.1, driven by the client library; the instrument is a fake.
     /// </summary>
     public class RemoteApiTests : IDisposable

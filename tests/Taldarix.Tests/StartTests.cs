@@ -17,7 +17,7 @@ using Xunit;
 namespace Taldarix.Tests
 {
     /// <summary>
-    /// The program's start (011) for EMULATE: the container as SonoLabApplication registers it (Preinitialize's registrations,
+    /// The program's start (Taldarix.SonoLab's App) for EMULATE: the container as SonoLabApplication registers it (Preinitialize's registrations,
     /// the core's composition root, then R230Application.RegisterInstrument, its ContainerRegistrationCompleted handler).
     /// The UI's own registrations (UIContainerRegistrationManager) name WPF windows and are left out here.
     /// </summary>
