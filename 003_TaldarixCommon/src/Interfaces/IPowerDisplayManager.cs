@@ -1,7 +1,7 @@
 namespace Taldarix.Common.Interfaces
 {
     // We get the measured power from the instrument object which comes through MeanCheetah via the translator.  Then we
-    // apply human legacies if the toggle is enabled.
+    // apply the acoustic efficiency if the toggle is enabled.
 
     public interface IPowerDisplayManager
     {
