@@ -22,7 +22,7 @@ namespace Taldarix.SonoLab.APIClient {
         }
 
         /// <summary>
-        /// RetryLevel of Commands. Determines whether they will be resent if the initial attempt fails. The RetryLevels are None, Read, and Write
+        /// RetryLevel of Commands. Determines whether they will be resent if the initial attempt fails. The RetryLevels are None, Low, and High
         /// </summary>
         public static RetryLevel RetryLevel {
             get { return Command.RetryLevel; }
@@ -325,10 +325,10 @@ namespace Taldarix.SonoLab.APIClient {
         }
 
         /// <summary>
-        /// Convenience function to periodically (every 750ms) check if the SonoLab is done running its currently loaded method.
+        /// Convenience function to periodically (every 5 s) check if the SonoLab is done running its currently loaded method.
         /// The call will block until the method is completed or one of the error conditions are true.
         /// </summary>
-        /// <param name="waitFunction"> [Optional] Used for GUI applications. This function will be called every time it has waited 750ms. If not specified Thread.Sleep(750) is called.</param>
+        /// <param name="waitFunction"> [Optional] Used for GUI applications. This function will be called every time it has waited 1 s. If not specified Thread.Sleep(1000) is called.</param>
         /// <param name="returnIfPaused">If true then if the method is paused then the function will exit. If false the function will continue till the method completes or is aborted.</param>
         /// <returns>Last Device status message</returns>
         public static Reply WaitUntilMethodIsDone(System.Action waitFunction = null, bool returnIfPaused = false) {
@@ -337,20 +337,20 @@ namespace Taldarix.SonoLab.APIClient {
         }
 
         /// <summary>
-        /// Convenience function to periodically (every 750ms) check if the SonoLab is done adjusting the water level.
+        /// Convenience function to periodically (every 5 s) check if the SonoLab is done adjusting the water level.
         /// The call will block until the water level is done being adjusted.
         /// </summary>
-        /// <param name="waitFunction"> [Optional] Used for GUI applications. This function will be called every time it has waited 750ms. If not specified Thread.Sleep(750) is called.</param>
+        /// <param name="waitFunction"> [Optional] Used for GUI applications. This function will be called every time it has waited 1 s. If not specified Thread.Sleep(1000) is called.</param>
         /// <returns>Last Device status message</returns>
         public static Reply WaitUntilWaterAdjustIsDone(System.Action waitFunction = null) {
             return Command.WaitUntilWaterAdjustIsDone(waitFunction);
         }
 
         /// <summary>
-        /// Convenience function to periodically (every 750ms) check if the SonoLab is done somewhere the plate loader is moving to via the Move... commands.
+        /// Convenience function to periodically (every 5 s) check if the SonoLab is done somewhere the plate loader is moving to via the Move... commands.
         /// This function should not be called after a method has been executed.
         /// </summary>
-        /// <param name="waitFunction"> [Optional] Used for GUI applications. This function will be called every time it has waited 750ms. If not specified Thread.Sleep(750) is called.</param>
+        /// <param name="waitFunction"> [Optional] Used for GUI applications. This function will be called every time it has waited 1 s. If not specified Thread.Sleep(1000) is called.</param>
         /// <returns>Last Device status message</returns>
         public static Reply WaitUntilMoveIsDone(System.Action waitFunction = null) {
             return Command.WaitUntilMoveIsDone(waitFunction);
