@@ -601,7 +601,7 @@ namespace Taldarix.Common
                 if (CancelCollection)
                     return;
                 aboutTileNode.AppendChild(CreateNodeWithAttribute(xmlDoc, "TransducerSerialNumber", "Value", _instrument.TransducerSerialNumber));
-                aboutTileNode.AppendChild(CreateNodeWithAttribute(xmlDoc, "TransducerCenterFrequency", "Value", ((float)_instrument.TransducerCenterFrequency / 1000).ToString()));
+                aboutTileNode.AppendChild(CreateNodeWithAttribute(xmlDoc, "TransducerCenterFrequency", "Value", (_instrument.TransducerCenterFrequency / 1000).ToString()));
                 aboutTileNode.AppendChild(CreateNodeWithAttribute(xmlDoc, "TransducerImpedance", "Value", _instrument.TransducerImpedance.ToString()));
                 aboutTileNode.AppendChild(CreateNodeWithAttribute(xmlDoc, "AcousticEfficiency", "Value", _instrumentStatus.AcousticEfficiency.ToString()));
                 aboutTileNode.AppendChild(CreateNodeWithAttribute(xmlDoc, "MotionFirmwareVersion", "Value", _instrument.GetMotionFirmwareVersion()));

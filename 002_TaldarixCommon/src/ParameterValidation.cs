@@ -87,7 +87,7 @@ namespace Taldarix.Common
             switch (tag.Type)
             {
                 case ParameterType.Integer:
-                    int? intMax = customMax.HasValue ? (int?)tag.GetLowestIntMaxLimit((int)customMax.Value) : tag.GetIntMaxLimit();
+                    int? intMax = customMax.HasValue ? tag.GetLowestIntMaxLimit((int)customMax.Value) : tag.GetIntMaxLimit();
                     valid = int.TryParse(text, out int intValue)
                             && (!tag.GetIntMinLimit().HasValue || intValue >= tag.GetIntMinLimit().Value)
                             && (!intMax.HasValue || intValue <= intMax.Value);

@@ -11,7 +11,7 @@ namespace Taldarix.Common
 	{
 		public static readonly DependencyProperty PreventToggleProperty =
 			DependencyProperty.Register("PreventToggle", typeof(bool), typeof(ReactiveToggleButton),
-				new PropertyMetadata((bool)false));
+				new PropertyMetadata(false));
 
 		public static readonly DependencyProperty OnTextProperty =
 			DependencyProperty.Register("OnText", typeof(string), typeof(ReactiveToggleButton),

@@ -212,12 +212,12 @@ namespace Taldarix.Common
         /// </summary>
         public static float RoundFloat(float input, int numberOfDecimalPlaces)
         {
-            return (float)(float)Math.Round(Convert.ToDecimal(input), numberOfDecimalPlaces, MidpointRounding.AwayFromZero);
+            return (float)Math.Round(Convert.ToDecimal(input), numberOfDecimalPlaces, MidpointRounding.AwayFromZero);
         }
 
         public static double RoundDouble(double input, int numberOfDecimalPlaces)
         {
-            return (double)(double)Math.Round(Convert.ToDecimal(input), numberOfDecimalPlaces, MidpointRounding.AwayFromZero);
+            return (double)Math.Round(Convert.ToDecimal(input), numberOfDecimalPlaces, MidpointRounding.AwayFromZero);
         }
 
         /// <summary>
