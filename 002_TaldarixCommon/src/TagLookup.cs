@@ -245,8 +245,8 @@ namespace Taldarix.Common
         public object GetMax(object obj, string propName)
         {
             string tagName = GetTagName(obj, propName);
-            var minValue = GetTag(tagName)?.Max;
-            return minValue;
+            var maxValue = GetTag(tagName)?.Max;
+            return maxValue;
         }
 
         //-----------------------------------------------------------------------
