@@ -69,13 +69,13 @@ namespace Taldarix.Scripting.UI
         {
             // Builds two import lines and a blank line, so typed code starts on a fresh line below
             // them.
-            var aminoListBuilder   = new StringBuilder();
+            var sourceBuilder   = new StringBuilder();
 
-            aminoListBuilder.AppendLine("from System import *;");
-            aminoListBuilder.AppendLine("from System.IO import *;");
-            aminoListBuilder.AppendLine();
+            sourceBuilder.AppendLine("from System import *;");
+            sourceBuilder.AppendLine("from System.IO import *;");
+            sourceBuilder.AppendLine();
                  
-           Script = aminoListBuilder.ToString();
+           Script = sourceBuilder.ToString();
         }
 
         private string EnsureScriptNameIsNew()
