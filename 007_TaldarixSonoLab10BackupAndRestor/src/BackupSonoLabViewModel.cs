@@ -61,9 +61,9 @@ namespace Taldarix.SonoLab10BackupAndRestore
         public DelegateCommand BackupCommand { get; set; }
         public DelegateCommand CloseCommand { get; set; }
 
-        public BackupSonoLabViewModel(BackupSonoLabCommand backupAndRestoreCommand, Common.Interfaces.IDialogBoxManager dialogBoxManager)
+        public BackupSonoLabViewModel(BackupSonoLabCommand backupSonoLabCommand, Common.Interfaces.IDialogBoxManager dialogBoxManager)
         {
-            _backupSonoLabCommand = backupAndRestoreCommand;
+            _backupSonoLabCommand = backupSonoLabCommand;
             _dialogBoxManager = dialogBoxManager;
 
             SelectFolderCommand = DelegateCommandHelper.CreateWithLogAndDisplayException(SelectFolder, () => !IsBusy, _logger);
