@@ -77,11 +77,11 @@ namespace Taldarix.Scripting.UI
 
         private void EditorAugment_TextChanged(object sender, System.EventArgs e)
         {
-            var editor = Document;
+            var document = Document;
             // The flag is raised and lowered around this one SetCurrentValue call, so OnSource
             // skips only that call's change notification.
             _applying = true;
-            SetCurrentValue(SourceProperty, editor.Text);
+            SetCurrentValue(SourceProperty, document.Text);
             _applying = false;
         }
 
