@@ -66,13 +66,13 @@ namespace Taldarix.Scripting.Core
 		public int GetMM(string str)
 		{
 			ScriptExecutor.ThrowIfAborted();
-			int num = str.LastIndexOf("mm");
-			int num2 = 0;
-			if (num >= 2 && (str[num - 2] >= '0') && (str[num - 2] <= '9'))
+			int mmIndex = str.LastIndexOf("mm");
+			int tens = 0;
+			if (mmIndex >= 2 && (str[mmIndex - 2] >= '0') && (str[mmIndex - 2] <= '9'))
 			{
-				num2 = (str[num - 2] - 48) * 10;
+				tens = (str[mmIndex - 2] - 48) * 10;
 			}
-			return (num >= 1) ? num2 + (str[num - 1] - 48) : num2;
+			return (mmIndex >= 1) ? tens + (str[mmIndex - 1] - 48) : tens;
 		}
 
 		public MessageBoxResult ShowMessageBox(string text, string caption = "", bool YesNo = false)
