@@ -912,8 +912,8 @@ namespace Taldarix.RFIDManager
 
             try
             {
-                GetUidDirectCommand guid = new GetUidDirectCommand();
-                HandheldSendOutcome outcome = await guid.SendCommand(token);
+                GetUidDirectCommand uidCommand = new GetUidDirectCommand();
+                HandheldSendOutcome outcome = await uidCommand.SendCommand(token);
 
                 if (token.IsCancellationRequested)
                 {
@@ -925,7 +925,7 @@ namespace Taldarix.RFIDManager
                 {
                     case HandheldSendOutcome.Success:
                     {
-                        CurrentTagID = guid.UID;
+                        CurrentTagID = uidCommand.UID;
 
                         _logger.Info($"Handheld read UID: {CurrentTagID}\tresult = {outcome}");
                         break;
