@@ -21,7 +21,7 @@ namespace Taldarix.RFIDManager.Handheld
     protected override byte[] CreateCommandBytes()
     {
       byte[] buffer = new byte[6];
-      buffer[0] = (byte)START_OF_FRAME;
+      buffer[0] = START_OF_FRAME;
       return buffer;
     }
 

@@ -22,7 +22,7 @@ namespace Taldarix.RFIDManager.Handheld
     {
       byte[] buffer = new byte[NUMBER_OF_BYTES_TO_SEND];
 
-      buffer[0] = (byte)START_OF_FRAME;
+      buffer[0] = START_OF_FRAME;
       buffer[1] = 0x00;
       buffer[2] = LENGTH_OF_PAYLOAD;
       buffer[3] = 0x00;
