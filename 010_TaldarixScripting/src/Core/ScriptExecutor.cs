@@ -105,9 +105,7 @@ namespace Taldarix.Scripting.Core
             SetStaticVariables();
             SetCustomVariables();
  
-            var source2 = DemandLoadIronPythonModulesLibrary(source);
-
-            _scriptSource = _scriptEngine.CreateScriptSourceFromString(source2);
+            _scriptSource = _scriptEngine.CreateScriptSourceFromString(DemandLoadIronPythonModulesLibrary(source));
 
             // In case the program crashes
             _commandsObject.AfterReply += CommandsObject_AfterReply;

@@ -106,8 +106,7 @@ namespace Taldarix.Scripting.UI
 
 		string ArgsToString(string[] args)
 		{
-			var argsMessage = string.Join("", args);
-			return argsMessage;
+			return string.Join("", args);
 		}
 
 		private void ReplyEventHandler(object sender, ReplyEventArgs e)
