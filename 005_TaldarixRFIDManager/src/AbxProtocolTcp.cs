@@ -60,8 +60,7 @@ namespace Taldarix.RFIDManager
 
         private async Task<bool> ConnectWithoutReadback()
         {
-            bool connected = await TryConnect().TimeoutAfter( WAIT_FOR_CONNECTION);
-            return connected;
+            return await TryConnect().TimeoutAfter( WAIT_FOR_CONNECTION);
         }
 
         /// <summary>
@@ -352,13 +351,11 @@ namespace Taldarix.RFIDManager
             byte[] writeResponse = await _tcpComm.ReadAsync(0, IsCompleteResponseForTagDataWrite);
             if (writeResponse.Length == AbxProtocolUtils.ERROR_RESPONSE_SIZE)
             {
-                SonoLabRFIDException rfidException = new SonoLabRFIDException("Failed to write tag Info")
+                throw new SonoLabRFIDException("Failed to write tag Info")
                 {
                     RFIDCommError = CommError.ReceiveError,
                     RFIDError = SonoLabRFIDException.RFIDErrorType.WriteFailure
                 };
-
-                throw rfidException; 
             }
         }
     }

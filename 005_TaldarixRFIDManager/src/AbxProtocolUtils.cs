@@ -209,9 +209,7 @@ namespace Taldarix.RFIDManager
         /// </summary>
         public static RFIDTagData ConvertByteArrayToTag(byte[] array)
         {
-            RFIDTagData data = new RFIDTagData();
-            data = (RFIDTagData)PACKET_FUNCTIONS.ByteArrayToStructure(array, typeof(RFIDTagData));
-            return data;
+            return (RFIDTagData)PACKET_FUNCTIONS.ByteArrayToStructure(array, typeof(RFIDTagData));
         }
 
         /// <summary>
@@ -219,9 +217,7 @@ namespace Taldarix.RFIDManager
         /// </summary>
         public static byte[] ConvertTagToByteArray(RFIDTagData tag)
         {
-            byte[] bytes = new byte[TAG_DATA_SIZE];
-            bytes = PACKET_FUNCTIONS.StructureToByteArray(tag);
-            return bytes;
+            return PACKET_FUNCTIONS.StructureToByteArray(tag);
         }
 
         /// <summary>

@@ -355,8 +355,7 @@ namespace Taldarix.RFIDManager
      if(value == true && IsSupported == false)
       throw new SonoLabException("Attempt to set UsingHandheld to true while IsSupported is false");
 
-     bool temp = UsingHandheld;
-     if (temp != value)
+     if (UsingHandheld != value)
      {
       _useHandheldCache.Value = value;
 
@@ -412,8 +411,7 @@ namespace Taldarix.RFIDManager
    }
    private set
    {
-    bool temp = _handheldRFID_Detected != value;
-    if(temp)
+    if(_handheldRFID_Detected != value)
     {
      _logger.Info($"HandheldRFID_Detected changing from {_handheldRFID_Detected} to {value}");
     }

@@ -164,7 +164,7 @@ namespace Taldarix.RFIDManager
 
         public Task<HandheldSendOutcome> TryReadTagData(CancellationToken _1, bool _2)
         {
-            RFIDTag emulatedTag = new RFIDTag
+            CurrentTag = new RFIDTag
             {
                 TagID = CurrentTagID,
                 SerialNumber = GenerateEmulatedSerialNumber(),
@@ -174,8 +174,6 @@ namespace Taldarix.RFIDManager
                 Company = "Taldarix Inc.    ",
                 CryptoHash = "PMnEfqFHU3pfeBv04NRlB/V3BpqnHvAjfPCksL9hqMY="
             };
-
-            CurrentTag = emulatedTag;
 
             return Task.FromResult(HandheldSendOutcome.Success);
         }

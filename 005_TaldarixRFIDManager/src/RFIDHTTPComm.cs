@@ -84,8 +84,7 @@ namespace Taldarix.RFIDManager
         {
             try
             {
-                string temp = USERNAME + ":" + PASSWORD;
-                var header = Convert.ToBase64String(Encoding.ASCII.GetBytes(temp));
+                var header = Convert.ToBase64String(Encoding.ASCII.GetBytes(USERNAME + ":" + PASSWORD));
                 HttpRequestMessage httpRequest = new HttpRequestMessage(HttpMethod.Get, url);
                 httpRequest.Headers.Authorization = new AuthenticationHeaderValue("Basic", header);
 

@@ -210,12 +210,11 @@ namespace Taldarix.RFIDManager
             if (!ScannerConnected)
             {
                 _logger.Error("ProgramTag: No RFID Processor was found");
-                SonoLabRFIDException ex = new SonoLabRFIDException("Not connected to RFID Scanner")
+                throw new SonoLabRFIDException("Not connected to RFID Scanner")
                 {
                     RFIDCommError = CommError.ConnectionError,
                     RFIDError = RFIDErrorType.NotConnected
                 };
-                throw ex;
             }
 
             // Empty tag data requires special handling in the protocol layer.
@@ -270,8 +269,7 @@ namespace Taldarix.RFIDManager
             catch (Exception ex)
             {
                 info = null;
-                string exceptionText = ex.ToString();
-                _logger.Warn(exceptionText);
+                _logger.Warn(ex.ToString());
                 return false;
             }
         }
@@ -308,8 +306,7 @@ namespace Taldarix.RFIDManager
             }
             catch (Exception ex)
             {
-                string exceptionText = ex.ToString();
-                _logger.Warn(exceptionText);
+                _logger.Warn(ex.ToString());
                 return false;
             }
         }

@@ -43,8 +43,7 @@ namespace Taldarix.RFIDManager.ABx_Protocol
 
         public override string ReplyPayloadToStr()
         {
-            string tagId = Convert.ToBase64String(_replyPayload);
-            return tagId;
+            return Convert.ToBase64String(_replyPayload);
         }
 
         /// <summary>

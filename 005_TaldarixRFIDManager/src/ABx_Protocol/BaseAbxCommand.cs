@@ -181,9 +181,7 @@ namespace Taldarix.RFIDManager.ABx_Protocol
 
         protected static RFIDTagData ConvertByteArrayToTag(byte[] array)
         {
-            RFIDTagData structure =
-                (RFIDTagData)PACKET_FUNCTIONS.ByteArrayToStructure(array, typeof(RFIDTagData));
-            return structure;
+            return (RFIDTagData)PACKET_FUNCTIONS.ByteArrayToStructure(array, typeof(RFIDTagData));
         }
 
         protected static byte[] ConvertTagToByteArray(RFIDTagData tag)

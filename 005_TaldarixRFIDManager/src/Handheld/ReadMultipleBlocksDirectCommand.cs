@@ -51,8 +51,7 @@ namespace Taldarix.RFIDManager.Handheld
             tagDataBytes[index] = _rxBuffer[6 + index];
           }
 
-          var tag = (RFIDTagData)PACKET_FUNCTIONS.ByteArrayToStructure(tagDataBytes, typeof(RFIDTagData)); 
-          TagData = tag;
+          TagData = (RFIDTagData)PACKET_FUNCTIONS.ByteArrayToStructure(tagDataBytes, typeof(RFIDTagData)); 
         }
         else
         {
