@@ -324,10 +324,10 @@ namespace Taldarix.RFIDManager
             // Error checks are done in the tag conversion (to catch bad checksums as well)
 
             // Format the bytes according to the protocol requirements.
-            byte[] tagData = new byte[80];
-            if (readResponse.Length >= (AbxProtocolUtils.HEADER_SIZE + 80))
+            byte[] tagData = new byte[AbxProtocolUtils.TAG_DATA_SIZE];
+            if (readResponse.Length >= (AbxProtocolUtils.HEADER_SIZE + AbxProtocolUtils.TAG_DATA_SIZE))
             {
-                Array.Copy(readResponse, AbxProtocolUtils.HEADER_SIZE, tagData, 0, 80);
+                Array.Copy(readResponse, AbxProtocolUtils.HEADER_SIZE, tagData, 0, AbxProtocolUtils.TAG_DATA_SIZE);
             }
             else
             {
@@ -397,7 +397,7 @@ namespace Taldarix.RFIDManager
             // Check for a scanner error response
             if (!exceptionWhileReading && AbxProtocolUtils.IsResponseScannerError(readResponse))
             {
-                throw new SonoLabRFIDException("Failed to read tag ID: " + AbxProtocolUtils.AbxError(readResponse[5]))
+                throw new SonoLabRFIDException("Failed to read tag ID: " + AbxProtocolUtils.AbxError(readResponse[AbxProtocolUtils.ERROR_CODE_BYTE]))
                 {
                     RFIDCommError = CommError.ReplyError,
                     RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure

@@ -250,7 +250,7 @@ namespace Taldarix.RFIDManager
 
             if (readResponse.Length == AbxProtocolUtils.ERROR_RESPONSE_SIZE)
             {
-                throw new SonoLabRFIDException("Abx protocol error while reading tag ID: " + AbxProtocolUtils.AbxError(readResponse[5]))
+                throw new SonoLabRFIDException("Abx protocol error while reading tag ID: " + AbxProtocolUtils.AbxError(readResponse[AbxProtocolUtils.ERROR_CODE_BYTE]))
                 {
                     RFIDCommError = CommError.ReceiveError,
                     RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure
@@ -259,7 +259,7 @@ namespace Taldarix.RFIDManager
 
             RFIDTagData tag = new RFIDTagData();
 
-            byte[] result = new byte[80];
+            byte[] result = new byte[AbxProtocolUtils.TAG_DATA_SIZE];
 
             if (readResponse.Length == 0)
             {
@@ -271,9 +271,9 @@ namespace Taldarix.RFIDManager
                     RFIDError = SonoLabRFIDException.RFIDErrorType.ReadFailure
                 };
             }
-            else if (readResponse.Length > AbxProtocolUtils.HEADER_SIZE + 80)
+            else if (readResponse.Length > AbxProtocolUtils.HEADER_SIZE + AbxProtocolUtils.TAG_DATA_SIZE)
             {
-                Array.Copy(readResponse, AbxProtocolUtils.HEADER_SIZE, result, 0, 80);
+                Array.Copy(readResponse, AbxProtocolUtils.HEADER_SIZE, result, 0, AbxProtocolUtils.TAG_DATA_SIZE);
 
                 tag = AbxProtocolUtils.ConvertByteArrayToTag(result);
 
@@ -292,7 +292,7 @@ namespace Taldarix.RFIDManager
             else // not enough bytes at all for tag, so bail out
             {
                 string msg =
-                    $"Insufficient bytes returned for tag data: expected {AbxProtocolUtils.HEADER_SIZE + 80 + 1}, received {readResponse.Length}";
+                    $"Insufficient bytes returned for tag data: expected {AbxProtocolUtils.HEADER_SIZE + AbxProtocolUtils.TAG_DATA_SIZE + 1}, received {readResponse.Length}";
                 _logger.Warn(msg);
                 throw new SonoLabRFIDException($"Failed to read tag ID:{Environment.NewLine}{msg}")
                 {

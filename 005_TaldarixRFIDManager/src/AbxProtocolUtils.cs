@@ -305,7 +305,7 @@ namespace Taldarix.RFIDManager
             {
                 if (response.Length == AbxProtocolUtils.ERROR_RESPONSE_SIZE)
                 {
-                    if ((response[4] & AbxProtocolUtils.ERROR_FLAG) == AbxProtocolUtils.ERROR_FLAG)
+                    if ((response[AbxProtocolUtils.ERROR_FLAG_BYTE] & AbxProtocolUtils.ERROR_FLAG) == AbxProtocolUtils.ERROR_FLAG)
                         return true;
                 }
             }

@@ -34,7 +34,7 @@ namespace Taldarix.RFIDManager.ABx_Protocol
 
         public AbxGetControllerInfoCommand()
         { 
-            SizeOfPayload = 26; 
+            SizeOfPayload = AbxProtocolUtils.CONTROLLER_INFO_DATA_SIZE; 
         }
 
         protected override IEnumerable<byte> ConstructMessagePacket()
@@ -66,8 +66,8 @@ namespace Taldarix.RFIDManager.ABx_Protocol
             {
                 Array.Copy(messageReply, HEADER_SIZE, _replyPayload, 0, SizeOfPayload);
                 ControllerType = _replyPayload[CONTROLLER_TYPE];
-                var serialNumBuffer = new byte[4];
-                Array.Copy(_replyPayload, PROCESSOR_SERIAL_NUMBER, serialNumBuffer, 0, 4);
+                var serialNumBuffer = new byte[AbxProtocolUtils.CONTROLLER_PROCESSOR_SERIAL_NUMBER_SIZE];
+                Array.Copy(_replyPayload, PROCESSOR_SERIAL_NUMBER, serialNumBuffer, 0, AbxProtocolUtils.CONTROLLER_PROCESSOR_SERIAL_NUMBER_SIZE);
                 SerialNumber = serialNumBuffer;
 
                 ControllerInfo = new AbxControllerInfo(_replyPayload);

@@ -22,7 +22,7 @@ namespace Taldarix.RFIDManager.ABx_Protocol
         /// </summary>
         public AbxReadTagDataCommand()
         {
-            SizeOfPayload = 80;
+            SizeOfPayload = AbxProtocolUtils.TAG_DATA_SIZE;
         }
 
         protected override IEnumerable<byte> ConstructMessagePacket()
@@ -54,10 +54,10 @@ namespace Taldarix.RFIDManager.ABx_Protocol
 
         protected override void ExtractPayloadFromReply(byte[] messageReply)
         {
-            _replyPayload = new byte[80];
+            _replyPayload = new byte[AbxProtocolUtils.TAG_DATA_SIZE];
             int available = messageReply.Length - HEADER_SIZE;
             if (available > 0)
-                System.Array.Copy(messageReply, HEADER_SIZE, _replyPayload, 0, System.Math.Min(available, 80));
+                System.Array.Copy(messageReply, HEADER_SIZE, _replyPayload, 0, System.Math.Min(available, AbxProtocolUtils.TAG_DATA_SIZE));
         }
 
         /// <summary>

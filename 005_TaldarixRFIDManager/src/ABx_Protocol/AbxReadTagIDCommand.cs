@@ -18,7 +18,7 @@ namespace Taldarix.RFIDManager.ABx_Protocol
         /// </summary>
         public AbxReadTagIDCommand()
         {
-            SizeOfPayload = 8;
+            SizeOfPayload = AbxProtocolUtils.TAG_ID_DATA_SIZE;
         }
 
         protected override IEnumerable<byte> ConstructMessagePacket()
