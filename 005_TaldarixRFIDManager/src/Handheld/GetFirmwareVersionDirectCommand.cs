@@ -43,7 +43,7 @@ namespace Taldarix.RFIDManager.Handheld
         if (_sendResult == HandheldSendOutcome.Success)
         {
           // extract the version from PayloadLength bytes starting at element 6
-          Version = Encoding.UTF8.GetString(_rxBuffer, 6, PayloadLength);
+          Version = Encoding.UTF8.GetString(_rxBuffer, START_OF_RX_DATA, PayloadLength);
         }
 
         return _sendResult;

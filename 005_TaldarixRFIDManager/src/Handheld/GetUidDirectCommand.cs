@@ -46,7 +46,7 @@ namespace Taldarix.RFIDManager.Handheld
           var unprefixed = new byte[PayloadLength];
           for (var index = 0; index < PayloadLength; index++)
           {
-            unprefixed[index] = _rxBuffer[6 + PayloadLength - index - 1];
+            unprefixed[index] = _rxBuffer[START_OF_RX_DATA + PayloadLength - index - 1];
           }
 
           // add a little more info to log

@@ -48,7 +48,7 @@ namespace Taldarix.RFIDManager.Handheld
           var tagDataBytes = new byte[PayloadLength];
           for(var index = 0; index < PayloadLength; index++)
           {
-            tagDataBytes[index] = _rxBuffer[6 + index];
+            tagDataBytes[index] = _rxBuffer[START_OF_RX_DATA + index];
           }
 
           TagData = (RFIDTagData)PACKET_FUNCTIONS.ByteArrayToStructure(tagDataBytes, typeof(RFIDTagData)); 
