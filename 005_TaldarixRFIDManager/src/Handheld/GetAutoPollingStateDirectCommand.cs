@@ -14,8 +14,8 @@ namespace Taldarix.RFIDManager.Handheld
       base()
     {
       _commandName = "GetAutoPollingStateDirectCommand";
-      _commandCategory = 0;
-      _commandID = 6;
+      _commandCategory = CMD_CATEGORY_GENERAL;
+      _commandID = GENERAL_CMD_GET_AUTO_POLLING_STATE;
     }
 
     protected override byte[] CreateCommandBytes()

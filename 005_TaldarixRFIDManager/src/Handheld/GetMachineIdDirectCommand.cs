@@ -14,8 +14,8 @@ namespace Taldarix.RFIDManager.Handheld
       base()
     {
       _commandName = "GetMachineIdDirectCommand";
-      _commandCategory = 0;
-      _commandID = 9;
+      _commandCategory = CMD_CATEGORY_GENERAL;
+      _commandID = GENERAL_CMD_GET_MACHINE_ID;
     }
 
     protected override byte[] CreateCommandBytes()
@@ -25,8 +25,8 @@ namespace Taldarix.RFIDManager.Handheld
       buffer[0] = START_OF_FRAME;
       buffer[1] = 0x00;
       buffer[2] = LENGTH_OF_PAYLOAD;
-      buffer[3] = 0x00;
-      buffer[4] = 0x09;
+      buffer[3] = CMD_CATEGORY_GENERAL;
+      buffer[4] = GENERAL_CMD_GET_MACHINE_ID;
       buffer[5] = CalculateChecksum(buffer);
       return buffer;
     }

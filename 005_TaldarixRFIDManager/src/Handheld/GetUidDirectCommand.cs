@@ -13,8 +13,8 @@ namespace Taldarix.RFIDManager.Handheld
       base()
     {
       _commandName = "GetUidDirectCommand";
-      _commandCategory = 3; // ISO-15693 category
-      _commandID = 0;
+      _commandCategory = CMD_CATEGORY_ISO15693; // ISO-15693 category
+      _commandID = ISO15693_CMD_GET_UID;
       LogAtInfoLevel = false;
     }
 
@@ -25,8 +25,8 @@ namespace Taldarix.RFIDManager.Handheld
       buffer[0] = START_OF_FRAME;
       buffer[1] = 0x00;
       buffer[2] = LENGTH_OF_PAYLOAD;
-      buffer[3] = 0x03;
-      buffer[4] = 0x00;
+      buffer[3] = CMD_CATEGORY_ISO15693;
+      buffer[4] = ISO15693_CMD_GET_UID;
       buffer[5] = CalculateChecksum(buffer);
       return buffer;
     }

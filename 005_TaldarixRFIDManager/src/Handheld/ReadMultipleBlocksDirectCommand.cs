@@ -14,8 +14,8 @@ namespace Taldarix.RFIDManager.Handheld
     {
       _numBlocksToRead = numBlocksToRead;
       _commandName = "ReadMultipleBlocksDirectCommand";
-      _commandCategory = 3; // ISO-15693 category
-      _commandID = 3;
+      _commandCategory = CMD_CATEGORY_ISO15693; // ISO-15693 category
+      _commandID = ISO15693_CMD_READ_MULTIPLE_BLOCKS;
       LogAtInfoLevel = false;
     }
 
@@ -26,8 +26,8 @@ namespace Taldarix.RFIDManager.Handheld
       buffer[0] = START_OF_FRAME;
       buffer[1] = 0x00;
       buffer[2] = LENGTH_OF_PAYLOAD;
-      buffer[3] = 0x03;
-      buffer[4] = 0x03;
+      buffer[3] = CMD_CATEGORY_ISO15693;
+      buffer[4] = ISO15693_CMD_READ_MULTIPLE_BLOCKS;
       buffer[5] = START_AT_BLOCK_ZERO;
       buffer[6] = (byte)_numBlocksToRead;
       buffer[7] = CalculateChecksum(buffer);

@@ -13,8 +13,8 @@ namespace Taldarix.RFIDManager.Handheld
       base()
     {
       _commandName = "SelectProtocolDirectCommand";
-      _commandCategory = 0;
-      _commandID = 0;
+      _commandCategory = CMD_CATEGORY_GENERAL;
+      _commandID = GENERAL_CMD_SELECT_PROTOCOL;
       LogIfReplyToDifferentCommand = false;
     }
 
@@ -25,8 +25,8 @@ namespace Taldarix.RFIDManager.Handheld
       buffer[0] = START_OF_FRAME;
       buffer[1] = 0x00;
       buffer[2] = LENGTH_OF_PAYLOAD;
-      buffer[3] = 0x00;
-      buffer[4] = 0x00;
+      buffer[3] = CMD_CATEGORY_GENERAL;
+      buffer[4] = GENERAL_CMD_SELECT_PROTOCOL;
       buffer[5] = USE_ISO15693_PROTOCOL;
       buffer[6] = CalculateChecksum(buffer);
       return buffer;

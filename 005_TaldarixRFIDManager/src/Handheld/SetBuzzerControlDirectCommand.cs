@@ -15,8 +15,8 @@ namespace Taldarix.RFIDManager.Handheld
       base()
     {
       _commandName = "SetBuzzerControlDirectCommand";
-      _commandCategory = 0;
-      _commandID = 20;
+      _commandCategory = CMD_CATEGORY_GENERAL;
+      _commandID = GENERAL_CMD_SET_BEEP_TIMES;
       _numBeeps = Convert.ToByte(numBeeps);
     }
 
@@ -27,8 +27,8 @@ namespace Taldarix.RFIDManager.Handheld
       buffer[0] = START_OF_FRAME;
       buffer[1] = 0x00;
       buffer[2] = LENGTH_OF_PAYLOAD;
-      buffer[3] = 0x00;
-      buffer[4] = 0x14;
+      buffer[3] = CMD_CATEGORY_GENERAL;
+      buffer[4] = GENERAL_CMD_SET_BEEP_TIMES;
       buffer[5] = _numBeeps;
       buffer[6] = CalculateChecksum(buffer);
       return buffer;
