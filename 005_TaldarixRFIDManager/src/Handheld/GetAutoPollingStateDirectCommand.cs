@@ -14,14 +14,14 @@ namespace Taldarix.RFIDManager.Handheld
       base()
     {
       _commandName = "GetAutoPollingStateDirectCommand";
-      _commandCategory = 0;
-      _commandID = 6;
+      _commandCategory = CMD_CATEGORY_GENERAL;
+      _commandID = GENERAL_CMD_GET_AUTO_POLLING_STATE;
     }
 
     protected override byte[] CreateCommandBytes()
     {
       byte[] buffer = new byte[6];
-      buffer[0] = (byte)START_OF_FRAME;
+      buffer[0] = START_OF_FRAME;
       return buffer;
     }
 

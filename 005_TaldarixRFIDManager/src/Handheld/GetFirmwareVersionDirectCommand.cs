@@ -14,19 +14,19 @@ namespace Taldarix.RFIDManager.Handheld
       base()
     {
       _commandName = "GetFirmwareVersionDirectCommand";
-      _commandCategory = 0;
-      _commandID = 1;
+      _commandCategory = CMD_CATEGORY_GENERAL;
+      _commandID = GENERAL_CMD_GET_FIRMWARE_VERSION;
     }
 
     protected override byte[] CreateCommandBytes()
     {
       byte[] buffer = new byte[NUMBER_OF_BYTES_TO_SEND];
 
-      buffer[0] = (byte)START_OF_FRAME;
+      buffer[0] = START_OF_FRAME;
       buffer[1] = 0x00;
       buffer[2] = LENGTH_OF_PAYLOAD;
-      buffer[3] = 0x00;
-      buffer[4] = 0x01;
+      buffer[3] = CMD_CATEGORY_GENERAL;
+      buffer[4] = GENERAL_CMD_GET_FIRMWARE_VERSION;
       buffer[5] = CalculateChecksum(buffer);
       return buffer;
     }
@@ -43,7 +43,7 @@ namespace Taldarix.RFIDManager.Handheld
         if (_sendResult == HandheldSendOutcome.Success)
         {
           // extract the version from PayloadLength bytes starting at element 6
-          Version = Encoding.UTF8.GetString(_rxBuffer, 6, PayloadLength);
+          Version = Encoding.UTF8.GetString(_rxBuffer, START_OF_RX_DATA, PayloadLength);
         }
 
         return _sendResult;

@@ -13,8 +13,8 @@ namespace Taldarix.RFIDManager.Handheld
       base()
     {
       _commandName = "GetUidDirectCommand";
-      _commandCategory = 3; // ISO-15693 category
-      _commandID = 0;
+      _commandCategory = CMD_CATEGORY_ISO15693; // ISO-15693 category
+      _commandID = ISO15693_CMD_GET_UID;
       LogAtInfoLevel = false;
     }
 
@@ -22,11 +22,11 @@ namespace Taldarix.RFIDManager.Handheld
     {
       byte[] buffer = new byte[NUMBER_OF_BYTES_TO_SEND];
 
-      buffer[0] = (byte)START_OF_FRAME;
+      buffer[0] = START_OF_FRAME;
       buffer[1] = 0x00;
       buffer[2] = LENGTH_OF_PAYLOAD;
-      buffer[3] = 0x03;
-      buffer[4] = 0x00;
+      buffer[3] = CMD_CATEGORY_ISO15693;
+      buffer[4] = ISO15693_CMD_GET_UID;
       buffer[5] = CalculateChecksum(buffer);
       return buffer;
     }
@@ -46,7 +46,7 @@ namespace Taldarix.RFIDManager.Handheld
           var unprefixed = new byte[PayloadLength];
           for (var index = 0; index < PayloadLength; index++)
           {
-            unprefixed[index] = _rxBuffer[6 + PayloadLength - index - 1];
+            unprefixed[index] = _rxBuffer[START_OF_RX_DATA + PayloadLength - index - 1];
           }
 
           // add a little more info to log
