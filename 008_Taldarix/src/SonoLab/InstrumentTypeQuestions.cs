@@ -3,7 +3,7 @@ using Taldarix.Common.Interfaces;
 namespace Taldarix.SonoLab
 {
     /// <summary>
-    /// Questions 008 asks of an instrument type, answered from what Common's InstrumentTypeExtensionMethods reads off the type.
+    /// Questions SonoLabCore asks of an instrument type, answered from what Common's InstrumentTypeExtensionMethods reads off the type.
     /// </summary>
     public static class InstrumentTypeQuestions
     {
