@@ -133,7 +133,7 @@ namespace Taldarix.SonoLab.MethodManager
             {
                 return false;
             }
-            return !CoordinateHelper.IsTransducerMoveRequired(currPosition.Round(), ((ICoordinate)InstrumentConfiguration.Motion_ServicePosition).Round());
+            return !CoordinateHelper.IsTransducerMoveRequired(currPosition.Round(), InstrumentConfiguration.Motion_ServicePosition.Round());
         }
     }
 }
