@@ -280,7 +280,7 @@ namespace Taldarix.SonoLab.MethodManager
                           {
                             // Need to round to avoid issues with converting from ms to seconds producing lots of 
                             // decimal digits which starts causing failures in the signatures
-                            treatmentStep.Duration = (float) Math.Round(treatmentStep.Duration / 1000F, 1);
+                            treatmentStep.Duration = (float) Math.Round(treatmentStep.Duration / MILLISECONDS_TO_SECONDS, 1);
                             return false;
                           }
 
@@ -289,7 +289,7 @@ namespace Taldarix.SonoLab.MethodManager
                           {
                             // Need to round to avoid issues with converting from ms to seconds producing lots of 
                             // decimal digits which starts causing failures in the signatures
-                            delayStep.Duration = (float) Math.Round(delayStep.Duration / 1000F, 1);
+                            delayStep.Duration = (float) Math.Round(delayStep.Duration / MILLISECONDS_TO_SECONDS, 1);
                           }
                           return false;
                         });
