@@ -163,7 +163,7 @@ namespace Taldarix.SonoLab.MethodManager
                     axis = i;
                 }
             }
-            long movementTime = (long)((longestDistance / InstrumentConfiguration.Motion_MovementSpeeds[axis] + InstrumentConfiguration.Taldarix_MotionOverhead) * 1000);
+            long movementTime = (long)((longestDistance / InstrumentConfiguration.Motion_MovementSpeeds[axis] + InstrumentConfiguration.Taldarix_MotionOverhead) * SECONDS_TO_MILLISECONDS);
             return movementTime;
         }
 
@@ -236,7 +236,7 @@ namespace Taldarix.SonoLab.MethodManager
 
             long moveToStartTime = GetLongestAxisMoveTime(start, previous ?? _previousCoord);
 
-            long runTime = (long)((distance / step.Speed + InstrumentConfiguration.Taldarix_ScanOverhead) * 1000 +
+            long runTime = (long)((distance / step.Speed + InstrumentConfiguration.Taldarix_ScanOverhead) * SECONDS_TO_MILLISECONDS +
                 moveToStartTime);
             _previousCoord = end;
             if (step.ScanDirection == ScanDirection.Alternate)
