@@ -136,8 +136,7 @@ namespace Taldarix.SonoLab.MethodManager
         private MethodValidationResult GetPlate(string plateName, out Plate plate, bool revalidateIfCached)
         {
             string platePath = GetPlatePath(plateName);
-            MethodValidationResult result = LoadPlate(platePath, out plate, revalidateIfCached);
-            return result;
+            return LoadPlate(platePath, out plate, revalidateIfCached);
 
         }
 

@@ -25,8 +25,7 @@ namespace Taldarix.SonoLab.MethodManager
         {
             get
             {
-                string result = $@"{Common.Standards.Instance.SonoLab10MethodTemplatesDirectory}\{Common.InstrumentConfiguration.Instrument.GetInstrumentFamily()}";
-                return result;
+                return $@"{Common.Standards.Instance.SonoLab10MethodTemplatesDirectory}\{Common.InstrumentConfiguration.Instrument.GetInstrumentFamily()}";
             }
         }
     }
