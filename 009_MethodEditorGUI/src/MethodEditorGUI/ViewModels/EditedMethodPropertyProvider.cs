@@ -5,7 +5,7 @@ using Taldarix.Common.Interfaces;
 namespace MethodEditorGUI.ViewModels
 {
     /// <summary>
-    /// Method properties of the method being edited (the pattern of 008's CurrentMethodPropertyProvider),
+    /// Method properties of the method being edited (the pattern of Taldarix.SonoLab.MethodManager.CurrentMethodPropertyProvider),
     /// so parameter limits that depend on the temperature setpoint follow the editor's setpoint.
     /// </summary>
     public class EditedMethodPropertyProvider : IMethodPropertyProvider
