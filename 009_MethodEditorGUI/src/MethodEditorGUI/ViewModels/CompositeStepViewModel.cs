@@ -58,8 +58,7 @@ namespace MethodEditorGUI.ViewModels
             // Select is deferred, so each child is converted only when CreateStep enumerates the
             // sequence, and again on every later enumeration.
             var children = StepViewModels.Select(stepViewModel => stepViewModel.ConvertToStep());
-            var step = CreateStep(children);
-            return step;
+            return CreateStep(children);
         }
         protected abstract Step CreateStep(System.Collections.Generic.IEnumerable<Step> children);
 

@@ -306,8 +306,7 @@ namespace MethodEditorGUI.ViewModels
             {
                 // Both values must be positive. For example, a radius of 0.5 with a speed of 0
                 // gives false.
-                bool result = BDitherRadius > 0 && DitherSpeed > 0;
-                return result;
+                return BDitherRadius > 0 && DitherSpeed > 0;
             }
         }
 
@@ -346,8 +345,7 @@ namespace MethodEditorGUI.ViewModels
         {
             get
             {
-                bool result = true;
-                return result;
+                return true;
             }
         }
         #endregion

@@ -223,8 +223,7 @@ namespace MethodEditorGUI.ViewModels
         public bool CanDragLeft()
         {
             var parentsParent = Parent.Parent;
-            var result = parentsParent != null && parentsParent.CanHaveChild(this);
-            return result;
+            return parentsParent != null && parentsParent.CanHaveChild(this);
         }
 
         public virtual bool CanHaveChild(StepViewModel possibleChild)

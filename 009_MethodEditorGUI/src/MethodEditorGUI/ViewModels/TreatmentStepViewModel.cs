@@ -102,8 +102,7 @@ namespace MethodEditorGUI.ViewModels
         {
             // Steps are required to sit inside a process only on instruments that support process
             // steps.
-            var result = InstrumentConfiguration.Instrument.CanHaveProcessSteps();
-            return result;
+            return InstrumentConfiguration.Instrument.CanHaveProcessSteps();
         }
 
         #region PRIVATE HELPER METHODS
