@@ -464,8 +464,8 @@ namespace MethodEditorGUI.ViewModels
 
 		/// <summary>
 		/// The diagram is rebuilt only if the column count, row count or a render flag differs from
-		/// what it already shows. Samples are redrawn in every case. The selection mode is cast
-		/// from 1 when the transducer shape is Plate and from 0 otherwise.
+		/// what it already shows. Samples are redrawn in every case. The selection mode is Columns
+		/// when the transducer shape is Line and None otherwise.
 		/// </summary>
 		private void InitializePlateDiagram(int numberOfColumns, int numberOfRows, bool renderFourWells, bool renderSixteenWells)
 		{
@@ -474,7 +474,7 @@ namespace MethodEditorGUI.ViewModels
 			{
 				NumberOfColumns = numberOfColumns;
 				NumberOfRows = numberOfRows;
-				var plateDiagramSelectionMode = (PlateDiagramSelectionMode)(InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line ? 1 : 0);
+				var plateDiagramSelectionMode = InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line ? PlateDiagramSelectionMode.Columns : PlateDiagramSelectionMode.None;
 				PlateDiagramViewModel.Initialize(NumberOfColumns, NumberOfRows, UIOrientation.Landscape, plateDiagramSelectionMode, allowUISelection: true, renderFourWells, renderSixteenWells);
 				PlateDiagramViewModel.DisplaySequenceNumbers = false;
 			}
@@ -965,7 +965,7 @@ namespace MethodEditorGUI.ViewModels
 		}
 		/// <summary>
 		/// Scan steps allow a column-range selection. Process steps allow UI selection only with a
-		/// Plate transducer shape, where the mode is cast from 1, and with mode 0 otherwise. Any
+		/// Line transducer shape, where the mode is Columns, and with mode None otherwise. Any
 		/// other step disables selection on the diagram.
 		/// </summary>
 		private void SelectStep()
@@ -979,7 +979,7 @@ namespace MethodEditorGUI.ViewModels
 			else if (SelectedStepViewModel is ProcessStepViewModel)
 			{
 				PlateDiagramViewModel.AllowUISelection = InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line;
-				PlateDiagramViewModel.SelectionMode = (PlateDiagramSelectionMode)(InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line ? 1 : 0);
+				PlateDiagramViewModel.SelectionMode = InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line ? PlateDiagramSelectionMode.Columns : PlateDiagramSelectionMode.None;
 				SelectedStepViewModel.IsSelected = true;
 			}
 			else

@@ -1,7 +1,7 @@
 namespace Taldarix.SonoLab.PlateDiagram
 {
 	/// <summary>
-	/// How the plate diagram selects: the editor casts 1 (Columns) for a line transducer and 0 (None) otherwise.
+	/// How the plate diagram selects: the editor chooses Columns for a line transducer and None otherwise.
 	/// </summary>
 	public enum PlateDiagramSelectionMode
 	{
