@@ -996,7 +996,7 @@ namespace MethodEditorGUI.ViewModels
 		}
 
 		/// <summary>
-		/// With a Plate transducer shape, a scan step takes the first and last selected columns as
+		/// With a Line transducer shape, a scan step takes the first and last selected columns as
 		/// its range. For example, a selection of columns 3, 4 and 5 gives start 3 and end 5, and
 		/// no selection gives NotAssigned for both. A process step replaces its samples with the
 		/// selection. Other shapes only recompute the run time.
@@ -1068,7 +1068,7 @@ namespace MethodEditorGUI.ViewModels
 		}
 
 		/// <summary>
-		/// Plate shapes select whole columns and Well shapes select single wells. Any other shape
+		/// Line shapes select whole columns and Point shapes select single wells. Any other shape
 		/// leaves the diagram empty.
 		/// </summary>
 		internal void SetPlateDiagramPositions(List<HolderPosition> positions)
