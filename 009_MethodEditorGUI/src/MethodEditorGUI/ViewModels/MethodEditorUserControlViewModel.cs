@@ -1943,9 +1943,9 @@ namespace MethodEditorGUI.ViewModels
 				_loading = true;
 				_loadedMethod = method;
 
-				var isLoadableMethod = method.HolderValidationResult;
+				var holderValidationResult = method.HolderValidationResult;
 				// Method could successfully be loaded
-				if (isLoadableMethod.IsEditable())
+				if (holderValidationResult.IsEditable())
 				{
 					// Load the method's plate iff it is loadable and editable
 					// If the plate in the method is bad then do not load the Holder
@@ -1960,7 +1960,7 @@ namespace MethodEditorGUI.ViewModels
 					SelectedPlate = null;
 					if (warnAboutInvalidPlate)
 					{
-						WarnAboutInvalidPlate(isLoadableMethod);
+						WarnAboutInvalidPlate(holderValidationResult);
 					}
 				}
 				CreationNotes = _loadedMethod.CreationNotes;
