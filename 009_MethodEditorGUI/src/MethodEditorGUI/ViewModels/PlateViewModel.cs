@@ -1371,7 +1371,7 @@ namespace MethodEditorGUI.ViewModels
         /// <summary>
         /// Only the column and position flags are read, and column wins if both are true. When both
         /// are false, including when RFIDScanLevelIsSingle is the selected choice, the result is
-        /// proteinID.
+        /// Single.
         /// </summary>
         public RFIDScanLevel ComputeRFIDScanLevel()
         {
