@@ -568,8 +568,7 @@ namespace MethodEditorGUI.ViewModels
                 Name = this.PlateVM.Name
             };
 
-            bool? showDialog = StaticDialogBoxManager.ShowDialog(viewModel);
-            if (showDialog.GetValueOrDefault())
+            if (StaticDialogBoxManager.ShowDialog(viewModel).GetValueOrDefault())
             {
                 var versionChanged = false;
                 this._newPlateName = FileSystemHelpers.SanitizeFileName(viewModel.Name);
