@@ -587,9 +587,9 @@ namespace Taldarix.SonoLab.PlateDiagram
 			// The set has no order, so the points are sorted by row and then by column before
 			// numbering. Wells that already have a number stay where they are, and new ones are
 			// appended after the tail.
-			var wellPoints2 = new List<WellPoint>(wellPoints);
-			wellPoints2.Sort(RowColumnSort);
-			foreach (var wellPoint in wellPoints2)
+			var sortedWellPoints = new List<WellPoint>(wellPoints);
+			sortedWellPoints.Sort(RowColumnSort);
+			foreach (var wellPoint in sortedWellPoints)
 			{
 				var wellViewModel = GetWellViewModel(wellPoint.GetHolderPosition());
 				if (wellViewModel != null && wellViewModel.SequenceNumber == 0)
