@@ -2,7 +2,7 @@
  * Fits the shared R230 plate editing to the LE220P family, which loads plates from the holder
  * repository. After the base load and save steps it hides the load and run water levels and keeps
  * them at zero. Only the minimum water level is read and written, and saved plates are tagged with
- * the CoverslipChip family.
+ * the LE_E220P family.
  */
 using Taldarix.Common;
 using MethodEditorGUI.ViewModels;

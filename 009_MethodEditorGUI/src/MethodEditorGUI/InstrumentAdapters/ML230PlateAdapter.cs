@@ -1,7 +1,7 @@
 /*
  * Fits the shared R230 plate editing to the ML230 family. Only the first dither axis is shown,
  * RFID is always a chip, frequency hopping uses the 230 mode, and the RFID scan level is always
- * editable. When saving, it tags the plate as CoverslipTube and forces a single column, whatever
+ * editable. When saving, it tags the plate as ML230 and forces a single column, whatever
  * the view model holds.
  */
 using Taldarix.Common;

@@ -650,7 +650,7 @@ namespace MethodEditorGUI.ViewModels
 		}
 
 		/// <summary>
-		/// Editing is disabled for Unknown, SonoLab8x and SonoPrep instruments.
+		/// Editing is disabled for INVALID, LE220PforSL8x and None instruments.
 		/// </summary>
 		public bool IsEnabled => InstrumentType != InstrumentType.INVALID &&
 		                         InstrumentType != InstrumentType.LE220PforSL8x &&
@@ -773,7 +773,7 @@ namespace MethodEditorGUI.ViewModels
 					if (!InstrumentConfiguration.HasMultipleColumns)
 					{
 						// On an instrument with a single column, a new process step starts with
-						// Column1 as its only sample, so it is not left without samples.
+						// A1 as its only sample, so it is not left without samples.
 						processStepVM.SampleLocations.Add(new HolderInfo(HolderPosition.A1, null));
 					}
 					ParentStepVM.StepViewModels.Add(processStepVM);
@@ -998,7 +998,7 @@ namespace MethodEditorGUI.ViewModels
 		/// <summary>
 		/// With a Line transducer shape, a scan step takes the first and last selected columns as
 		/// its range. For example, a selection of columns 3, 4 and 5 gives start 3 and end 5, and
-		/// no selection gives NotAssigned for both. A process step replaces its samples with the
+		/// no selection gives None for both. A process step replaces its samples with the
 		/// selection. Other shapes only recompute the run time.
 		/// </summary>
 		public void UpdateSelectedStepViewModelFromPlateDiagram()
@@ -2000,7 +2000,7 @@ namespace MethodEditorGUI.ViewModels
 
 		/// <summary>
 		/// Lists each bad parameter with its keyboard prompt and current value. This is done only
-		/// when the result is IsNotEditable and the method's plate holds a List&lt;BadParameter&gt;
+		/// when the result is BadPlateParameters and the method's plate holds a List&lt;BadParameter&gt;
 		/// of errors.
 		/// </summary>
 		private void WarnAboutInvalidPlate(MethodValidationResult validationResult)

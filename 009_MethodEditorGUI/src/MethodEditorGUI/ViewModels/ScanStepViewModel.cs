@@ -33,7 +33,7 @@ namespace MethodEditorGUI.ViewModels
 
         /// <summary>
         /// Builds a new step from the tag defaults. The base constructor has already run the Parent
-        /// override, so ScanDirection is set once more here to Unidirectional.
+        /// override, so ScanDirection is set once more here to Forward.
         /// </summary>
         public ScanStepViewModel(CompositeStepViewModel parent)
             : base(parent)
@@ -330,7 +330,7 @@ namespace MethodEditorGUI.ViewModels
             set
             {
                 base.Parent = value;
-                // Outside a repeat step the direction is always forced back to Unidirectional.
+                // Outside a repeat step the direction is always forced back to Forward.
                 // Inside a repeat step the current direction is kept.
                 ScanDirection = Parent is RepeatStepViewModel ? ScanDirection : ScanDirection.Forward;
             }

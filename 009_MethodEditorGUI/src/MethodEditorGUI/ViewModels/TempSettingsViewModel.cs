@@ -2,7 +2,7 @@
  * Holds the temperature part of a method as text: a setpoint plus lower and upper limit values,
  * all checked against tag limits from TagLookup. Setting the setpoint validates it, reports it to
  * the parent editor view model, then rewrites both limits to defaults set an offset away from it,
- * or blanks them when the setpoint is not Ok. The limit checks and prompt texts are computed from
+ * or blanks them when the setpoint is not Success. The limit checks and prompt texts are computed from
  * the current setpoint, so the allowed limit ranges move whenever the setpoint does. Every edit
  * marks the parent's ChangesMade.
  */
@@ -89,7 +89,7 @@ namespace MethodEditorGUI.ViewModels
                         this.MethodEditorUserControlViewModel.TempSetpointChanged(this._tempSetpoint);
                     }
 
-                    // Limits are regenerated on every assignment that validates Ok, even when the
+                    // Limits are regenerated on every assignment that validates Success, even when the
                     // setpoint text is unchanged, so limits typed in by hand are replaced.
                     if (result == ParameterValidationResult.Success)
                     {
@@ -103,7 +103,7 @@ namespace MethodEditorGUI.ViewModels
                         this.TempMin = this.TempMax = "";
                     }
 
-                    // Only a Marginal setpoint raises the parent's ValidationError, and the flag
+                    // Only a Failure setpoint raises the parent's ValidationError, and the flag
                     // is rewritten on every assignment.
                     this.MethodEditorUserControlViewModel.ValidationError = result == ParameterValidationResult.Failure;
                 };
@@ -171,10 +171,10 @@ namespace MethodEditorGUI.ViewModels
             {
                 case "Method.TempMin":
                     // float.MaxValue is passed to ToSingle here. A value that comes back as
-                    // float.MaxValue lies above MaxTempMin and so is Marginal.
+                    // float.MaxValue lies above MaxTempMin and so is Failure.
                     var valueFloat = valueString.ToSingle(float.MaxValue);
-                    // The range is inclusive at both ends. With the numbers above, 32 is Ok and
-                    // 32.1 is Marginal.
+                    // The range is inclusive at both ends. With the numbers above, 32 is Success and
+                    // 32.1 is Failure.
                     return valueFloat >= this.MinTempMin && valueFloat <= this.MaxTempMin ? ParameterValidationResult.Success : ParameterValidationResult.Failure;
 
                 case "Method.TempMax":
