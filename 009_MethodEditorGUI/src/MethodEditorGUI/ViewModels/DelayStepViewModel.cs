@@ -56,7 +56,7 @@ namespace MethodEditorGUI.ViewModels
 
         public override Step ConvertToStep()
         {
-            // The Duration text is parsed here, and no fallback value is passed to ToSingle.
+            // The Duration text is parsed here; text that does not parse gives 0.
             return new DelayStep(Duration.ToSingle(0f));
         }
 
