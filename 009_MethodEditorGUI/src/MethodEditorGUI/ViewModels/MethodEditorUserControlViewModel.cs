@@ -464,8 +464,8 @@ namespace MethodEditorGUI.ViewModels
 
 		/// <summary>
 		/// The diagram is rebuilt only if the column count, row count or a render flag differs from
-		/// what it already shows. Samples are redrawn in every case. The selection mode is cast
-		/// from 1 when the transducer shape is Plate and from 0 otherwise.
+		/// what it already shows. Samples are redrawn in every case. The selection mode is Columns
+		/// when the transducer shape is Line and None otherwise.
 		/// </summary>
 		private void InitializePlateDiagram(int numberOfColumns, int numberOfRows, bool renderFourWells, bool renderSixteenWells)
 		{
@@ -474,7 +474,7 @@ namespace MethodEditorGUI.ViewModels
 			{
 				NumberOfColumns = numberOfColumns;
 				NumberOfRows = numberOfRows;
-				var plateDiagramSelectionMode = (PlateDiagramSelectionMode)(InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line ? 1 : 0);
+				var plateDiagramSelectionMode = InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line ? PlateDiagramSelectionMode.Columns : PlateDiagramSelectionMode.None;
 				PlateDiagramViewModel.Initialize(NumberOfColumns, NumberOfRows, UIOrientation.Landscape, plateDiagramSelectionMode, allowUISelection: true, renderFourWells, renderSixteenWells);
 				PlateDiagramViewModel.DisplaySequenceNumbers = false;
 			}
@@ -650,7 +650,7 @@ namespace MethodEditorGUI.ViewModels
 		}
 
 		/// <summary>
-		/// Editing is disabled for Unknown, SonoLab8x and SonoPrep instruments.
+		/// Editing is disabled for INVALID, LE220PforSL8x and None instruments.
 		/// </summary>
 		public bool IsEnabled => InstrumentType != InstrumentType.INVALID &&
 		                         InstrumentType != InstrumentType.LE220PforSL8x &&
@@ -773,7 +773,7 @@ namespace MethodEditorGUI.ViewModels
 					if (!InstrumentConfiguration.HasMultipleColumns)
 					{
 						// On an instrument with a single column, a new process step starts with
-						// Column1 as its only sample, so it is not left without samples.
+						// A1 as its only sample, so it is not left without samples.
 						processStepVM.SampleLocations.Add(new HolderInfo(HolderPosition.A1, null));
 					}
 					ParentStepVM.StepViewModels.Add(processStepVM);
@@ -965,7 +965,7 @@ namespace MethodEditorGUI.ViewModels
 		}
 		/// <summary>
 		/// Scan steps allow a column-range selection. Process steps allow UI selection only with a
-		/// Plate transducer shape, where the mode is cast from 1, and with mode 0 otherwise. Any
+		/// Line transducer shape, where the mode is Columns, and with mode None otherwise. Any
 		/// other step disables selection on the diagram.
 		/// </summary>
 		private void SelectStep()
@@ -979,7 +979,7 @@ namespace MethodEditorGUI.ViewModels
 			else if (SelectedStepViewModel is ProcessStepViewModel)
 			{
 				PlateDiagramViewModel.AllowUISelection = InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line;
-				PlateDiagramViewModel.SelectionMode = (PlateDiagramSelectionMode)(InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line ? 1 : 0);
+				PlateDiagramViewModel.SelectionMode = InstrumentConfiguration.Instrument_TransducerShape == TransducerShape.Line ? PlateDiagramSelectionMode.Columns : PlateDiagramSelectionMode.None;
 				SelectedStepViewModel.IsSelected = true;
 			}
 			else
@@ -996,9 +996,9 @@ namespace MethodEditorGUI.ViewModels
 		}
 
 		/// <summary>
-		/// With a Plate transducer shape, a scan step takes the first and last selected columns as
+		/// With a Line transducer shape, a scan step takes the first and last selected columns as
 		/// its range. For example, a selection of columns 3, 4 and 5 gives start 3 and end 5, and
-		/// no selection gives NotAssigned for both. A process step replaces its samples with the
+		/// no selection gives None for both. A process step replaces its samples with the
 		/// selection. Other shapes only recompute the run time.
 		/// </summary>
 		public void UpdateSelectedStepViewModelFromPlateDiagram()
@@ -1068,7 +1068,7 @@ namespace MethodEditorGUI.ViewModels
 		}
 
 		/// <summary>
-		/// Plate shapes select whole columns and Well shapes select single wells. Any other shape
+		/// Line shapes select whole columns and Point shapes select single wells. Any other shape
 		/// leaves the diagram empty.
 		/// </summary>
 		internal void SetPlateDiagramPositions(List<HolderPosition> positions)
@@ -1943,9 +1943,9 @@ namespace MethodEditorGUI.ViewModels
 				_loading = true;
 				_loadedMethod = method;
 
-				var isLoadableMethod = method.HolderValidationResult;
+				var holderValidationResult = method.HolderValidationResult;
 				// Method could successfully be loaded
-				if (isLoadableMethod.IsEditable())
+				if (holderValidationResult.IsEditable())
 				{
 					// Load the method's plate iff it is loadable and editable
 					// If the plate in the method is bad then do not load the Holder
@@ -1960,7 +1960,7 @@ namespace MethodEditorGUI.ViewModels
 					SelectedPlate = null;
 					if (warnAboutInvalidPlate)
 					{
-						WarnAboutInvalidPlate(isLoadableMethod);
+						WarnAboutInvalidPlate(holderValidationResult);
 					}
 				}
 				CreationNotes = _loadedMethod.CreationNotes;
@@ -2000,7 +2000,7 @@ namespace MethodEditorGUI.ViewModels
 
 		/// <summary>
 		/// Lists each bad parameter with its keyboard prompt and current value. This is done only
-		/// when the result is IsNotEditable and the method's plate holds a List&lt;BadParameter&gt;
+		/// when the result is BadPlateParameters and the method's plate holds a List&lt;BadParameter&gt;
 		/// of errors.
 		/// </summary>
 		private void WarnAboutInvalidPlate(MethodValidationResult validationResult)
