@@ -1970,12 +1970,12 @@ namespace MethodEditorGUI.ViewModels
 
 				// When ValidationError is set, the minimum and maximum temperature fields are left
 				// blank instead of taking the method's values.
-				var autoPlate = this.ValidationError;
-				TempSettingsViewModel.TempMax = autoPlate
+				var validationError = this.ValidationError;
+				TempSettingsViewModel.TempMax = validationError
 					? ""
 					: TagLookup.Singleton.GetTag(TempSettingsViewModel, "TempMax")
 						.FormatDecimal(_loadedMethod.MaxRunningTemp);
-				TempSettingsViewModel.TempMin = autoPlate
+				TempSettingsViewModel.TempMin = validationError
 					? ""
 					: TagLookup.Singleton.GetTag(TempSettingsViewModel, "TempMin")
 						.FormatDecimal(_loadedMethod.MinRunningTemp);
