@@ -391,7 +391,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 var stattype = (UInt64)stat;
                 var bitSet = StatusBits.Where(statBits => statBits.ID == stattype).SingleOrDefault();
-                bitSet.Value = ((Acoustic230Status)status).HasFlag((Acoustic230Status)stat);
+                bitSet.Value = status.HasFlag(stat);
             }
          }
 
@@ -411,7 +411,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             {
                 var errorType = (UInt64)error;
                 var bitSet = ErrorBits.Where(errBits => errBits.ID == errorType).SingleOrDefault();
-                bitSet.Value = ((Acoustic230Errors)errors).HasFlag((Acoustic230Errors)error);
+                bitSet.Value = errors.HasFlag(error);
             }
         }
 
