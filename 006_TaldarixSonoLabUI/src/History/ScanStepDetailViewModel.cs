@@ -25,12 +25,12 @@ namespace Taldarix.SonoLab.UI.History
             {
                 if (StepDetails.Measurements.Count == 0) return "N/A";
                     
-                var lvtds = StepDetails.Measurements[0].PlateLocations.Split(' ');
+                var positions = StepDetails.Measurements[0].PlateLocations.Split(' ');
                 int hPosS = 1;
                 int hPosE = 1;
 
-                int.TryParse(lvtds.First().Substring(1), out hPosS);
-                int.TryParse(lvtds.Last().Substring(1), out hPosE);
+                int.TryParse(positions.First().Substring(1), out hPosS);
+                int.TryParse(positions.Last().Substring(1), out hPosE);
 
                 if (hPosS == hPosE) return hPosS.ToString();
                 return hPosS.ToString() + "-" + hPosE.ToString();
