@@ -314,19 +314,19 @@ namespace Taldarix.SonoLab.UI.ViewModels
 
         private void EnableControls()
         {
-            bool tmp = _permissionsManager.CanEditSchedule();
+            bool canEditSchedule = _permissionsManager.CanEditSchedule();
 
             #region Schedule Settings           
 
-            CanUseCommonSchedule = tmp;
+            CanUseCommonSchedule = canEditSchedule;
 
-            ScheduleIsOnEnabled = tmp;
+            ScheduleIsOnEnabled = canEditSchedule;
 
-            PeriodicFillIsOnEnabled = tmp && InstrumentConfiguration.Water_AutoFillIsSupported;
+            PeriodicFillIsOnEnabled = canEditSchedule && InstrumentConfiguration.Water_AutoFillIsSupported;
 
             bool commonScheduleIsAllowed = !_sonoLabRunningInClusterMode || !UseCommonSchedule || _applicationType.IsClusterManager();            
-            CanEditScheduleSettings = tmp && ScheduleIsOn && commonScheduleIsAllowed;
-            CanEditFillSettings = tmp && ((PeriodicFillIsOn && commonScheduleIsAllowed) || _applicationType.IsClusterManager());
+            CanEditScheduleSettings = canEditSchedule && ScheduleIsOn && commonScheduleIsAllowed;
+            CanEditFillSettings = canEditSchedule && ((PeriodicFillIsOn && commonScheduleIsAllowed) || _applicationType.IsClusterManager());
           
             #endregion Schedule Settings
 
