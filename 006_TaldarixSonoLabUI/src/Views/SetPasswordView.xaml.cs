@@ -20,11 +20,11 @@ namespace Taldarix.SonoLab.UI.Views
         {
             InitializeComponent();
 
-            this.Loaded += new RoutedEventHandler(LoginView_Loaded);
-            this.DataContextChanged += new DependencyPropertyChangedEventHandler(LoginView_DataContextChanged);
+            this.Loaded += new RoutedEventHandler(SetPasswordView_Loaded);
+            this.DataContextChanged += new DependencyPropertyChangedEventHandler(SetPasswordView_DataContextChanged);
         }
 
-        void LoginView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e0)
+        void SetPasswordView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e0)
         {
             _viewModel = this.DataContext as SetPasswordViewModel;
 
@@ -49,7 +49,7 @@ namespace Taldarix.SonoLab.UI.Views
 
         }
 
-        void LoginView_Loaded(object sender, RoutedEventArgs e)
+        void SetPasswordView_Loaded(object sender, RoutedEventArgs e)
         {
             // On non-touch screens, focus goes to the new password box in admin mode, otherwise to
             // the username box.
