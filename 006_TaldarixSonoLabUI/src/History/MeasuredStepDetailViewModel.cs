@@ -355,8 +355,7 @@ namespace Taldarix.SonoLab.UI.History
         {
             get
             {
-                var plotModel = CreatePowerPlotModelFromData();
-                return plotModel;
+                return CreatePowerPlotModelFromData();
             }
         }
 
@@ -470,8 +469,7 @@ namespace Taldarix.SonoLab.UI.History
         {
             get
             {
-                var plotModel = CreateTemperaturePlotModelFromData();
-                return plotModel;
+                return CreateTemperaturePlotModelFromData();
             }
         }
 

@@ -88,8 +88,7 @@ namespace Taldarix.SonoLab.UI.History
         {
             get
             {
-                var averagePower = CalculateAvgPower();
-                return averagePower;
+                return CalculateAvgPower();
             }
         }
 
@@ -98,8 +97,7 @@ namespace Taldarix.SonoLab.UI.History
             get
             {
                 if (Temperatures.Count == 0) return 0.0f;
-                var averageTemperature = Temperatures.Average();
-                return averageTemperature;
+                return Temperatures.Average();
             }
         }
    }

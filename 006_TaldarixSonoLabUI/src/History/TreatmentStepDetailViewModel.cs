@@ -71,8 +71,7 @@ namespace Taldarix.SonoLab.UI.History
         {
             get
             {
-                var averagePower = CalculateAvgPower();
-                return averagePower;
+                return CalculateAvgPower();
             }
         }
 
@@ -81,8 +80,7 @@ namespace Taldarix.SonoLab.UI.History
             get
             {
                 if (Temperatures.Count == 0) return 0.0f;
-                var averageTemperature = Temperatures.Average();
-                return averageTemperature;
+                return Temperatures.Average();
             }
         }
 

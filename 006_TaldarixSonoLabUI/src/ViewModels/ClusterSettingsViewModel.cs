@@ -176,8 +176,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         {
             // Returns the repository's sequence as is; ordering and contents are whatever the
             // repository exposes.
-            var instruments = _clusterRepository.ClusterInstruments;
-            return instruments;
+            return _clusterRepository.ClusterInstruments;
         }
 
         /// <summary>

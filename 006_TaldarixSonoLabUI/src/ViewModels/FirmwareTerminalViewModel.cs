@@ -172,8 +172,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private bool Can_SendMessageCommand()
         {
             var hasMessage = MessageText.Trim().Length > 0;
-			var can = _instrumentStatus.AcousticsConnected && hasMessage;
-            return can;
+            return _instrumentStatus.AcousticsConnected && hasMessage;
         }
 
         private void Exec_FillInMessageCommand(MenuItem m)

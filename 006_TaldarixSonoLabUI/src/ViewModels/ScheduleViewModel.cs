@@ -541,8 +541,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 return MethodValidationResult.NoMethod;
             }
 
-            MethodValidationResult result = _methodRepository.GetMethod(methodName, out _, false);
-            return result;
+            return _methodRepository.GetMethod(methodName, out _, false);
         }
 
         private bool IsMethodUsedInSchedule(string methodName)
