@@ -176,7 +176,7 @@ namespace Taldarix.Tests
                 ScriptLogger.Instance.CreateFile(Path.Combine(_folder, "second.py"));
             }
             string secondLog = ScriptLogger.Instance.LogFilePath;
-            Assert.True(SpinWait.SpinUntil(() => File.Exists(secondLog), 10000));
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(secondLog) && File.ReadAllText(firstLog).EndsWith("."), 10000));
 
             Assert.StartsWith("first line", File.ReadAllText(firstLog));
             Assert.EndsWith(Environment.NewLine + ".", File.ReadAllText(firstLog));
