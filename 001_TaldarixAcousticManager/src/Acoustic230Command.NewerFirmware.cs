@@ -9,7 +9,7 @@ namespace Taldarix.AcousticManager
     public partial class Acoustic230Command : IAcoustic230Command
     {
         /*
-         * Parameters of the newer firmware (003/Interfaces/Acoustic230Commands)
+         * Parameters of the newer firmware (see the Acoustic230Commands enum in Taldarix.Common)
          */
         public virtual uint GetLowSpeedOscillatorConfig()
         {
