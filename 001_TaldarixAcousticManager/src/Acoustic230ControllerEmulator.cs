@@ -53,15 +53,15 @@ namespace Taldarix.AcousticManager
         private float _df;
         private int _cpb;
         private float _methodTemperatureSetpoint = EMULATED_MTHD_TEMP_SETPOINT;
-        private uint _chillerPumpPwnSetpoint = 100;
+        private uint _chillerPumpPwmSetpoint = 100;
         private float transducerImpedance = 39.6f;
         private float calibrationImpedance = 39.6f;
-        private string _getRunTreatment = string.Empty;
+        private string _runTreatment = string.Empty;
         private ulong _statusWord = 0;
         private ulong _errorsWord = 0;
         private string _transducerSerialNumber = "2468";
         private string _transducerModel = "8642";
-        private string _controllerBoardSerialNumber = "13579";
+        private string _controllerBoardVersion = "13579";
         private string _boardSerialNumber = EMULATED_BOARD_SN;
         private string _instrumentSerialNumber;
         private string _pump1SerialNumber = EMULATED_PUMP1_SN;
@@ -70,7 +70,7 @@ namespace Taldarix.AcousticManager
         private bool _chillerTemperatureControlOn = true;
         private bool _turnOnPump1 = false;
         private bool _turnOnPump2 = false;
-        private bool _supplyValue = false;
+        private bool _supplyValve = false;
         private bool _wasteValve = false;
         private bool _bypassValve = false;
         private bool _chillerPumpOn = InstrumentConfiguration.Water_ControlScheme.IsChillerSupported();
@@ -102,9 +102,9 @@ namespace Taldarix.AcousticManager
         private uint _rfWatchdogTripsDuringTreatmentFast = 0;
         private uint _rfWatchdogTripsDuringTreatmentNone = 0;
         private string _rfWatchdogTripsDuringTreatmentList = "";
-        private float _getStartRampupTimePIP = 11f;
-        private float _getStartRampupTimeDF = 11f;
-        private uint _getBathTemperatureSensor = 1;
+        private float _startRampupTimePIP = 11f;
+        private float _startRampupTimeDF = 11f;
+        private uint _bathTemperatureSensor = 1;
 
         private uint _waterLevelControlMode;
         private string _controlWaterLevel;
@@ -209,14 +209,14 @@ namespace Taldarix.AcousticManager
         {
             Acoustic230Commands command = (Acoustic230Commands)Convert.ToInt32(parmGuix);
 
-            string myval = value;
+            string requestValue = value;
             if (command.ToCategory().ToLower() == "bool")
             {
-                myval = (value == "1") ? "true" : "false";
+                requestValue = (value == "1") ? "true" : "false";
             }
 
-            string cmd = "SET" + "\t" + "0" + "\t" + parmGuix + "\t" + myval.ToString().ToLower();
-            Debug.Print("Send: SET " + command.ToDescription() + " = " + myval + "\t[cmd=" + cmd + "]");
+            string cmd = "SET" + "\t" + "0" + "\t" + parmGuix + "\t" + requestValue.ToString().ToLower();
+            Debug.Print("Send: SET " + command.ToDescription() + " = " + requestValue + "\t[cmd=" + cmd + "]");
         }
 
         // GET\t<rxFlag>\t<guix>\t acoustic firmware command - not used in the Emulator
@@ -393,11 +393,11 @@ namespace Taldarix.AcousticManager
         }
         public override uint GetChillerPumpPwmSetpoint()
         {
-            return _chillerPumpPwnSetpoint;
+            return _chillerPumpPwmSetpoint;
         }
         public override void SetChillerPumpPwmSetpoint(uint value)
         {
-            _chillerPumpPwnSetpoint = value;
+            _chillerPumpPwmSetpoint = value;
         }
         
         public override void SetInstrumentModel(string model)
@@ -563,7 +563,7 @@ namespace Taldarix.AcousticManager
 
         public override string GetRunTreatment()
         {
-            return _getRunTreatment;
+            return _runTreatment;
         }
 
         public override uint GetTreatmentProgressPct()
@@ -741,12 +741,12 @@ namespace Taldarix.AcousticManager
 
         public override void SetControllerBoardVersion(string value)
         {
-            _controllerBoardSerialNumber = value;
+            _controllerBoardVersion = value;
         }
 
         public override string GetControllerBoardVersion()
         {
-            return _controllerBoardSerialNumber;
+            return _controllerBoardVersion;
         }
 
         public override void SetBoardSerialNumber(string value)
@@ -1016,12 +1016,12 @@ namespace Taldarix.AcousticManager
 
         public override void SetSupplyValve(bool value)
         {
-            _supplyValue = value;
+            _supplyValve = value;
         }
 
         public override bool GetSupplyValve()
         {
-            return _supplyValue;
+            return _supplyValve;
         }
 
         public override void SetWasteValve(bool value)
@@ -1240,9 +1240,9 @@ namespace Taldarix.AcousticManager
             {
                 if (_instrumentStatus.WaterLevelTask.Result.IsActive())
                 {
-                    string s = string.Empty;
-                    Stopwatch up = new Stopwatch();
-                    up.Reset();
+                    string taskName = string.Empty;
+                    Stopwatch taskWatch = new Stopwatch();
+                    taskWatch.Reset();
 
                     bool priorPumpState = GetChillerPumpOn();
                     bool priorPump1State = GetTurnOnPump1();
@@ -1252,26 +1252,26 @@ namespace Taldarix.AcousticManager
 
                     if (_waterLevelControlMode == 2)
                     {
-                        s = "Draining";
+                        taskName = "Draining";
                         SetChillerPumpOn(true);
                         SetWasteValve(true);
                         SetSupplyValve(false);
                     }
                     else
                     {
-                        s = "Leveling";
+                        taskName = "Leveling";
                         SetChillerPumpOn(true);
                         SetWasteValve(false);
                         SetSupplyValve(true);
                     }
-                    _logger.Info($"Acoustic Controller Emulator: Started task:{s}");
+                    _logger.Info($"Acoustic Controller Emulator: Started task:{taskName}");
 
-                    up.Start();
-                    while ((up.ElapsedMilliseconds < 2 * 1000) && !_abortWaterTask)
+                    taskWatch.Start();
+                    while ((taskWatch.ElapsedMilliseconds < 2 * 1000) && !_abortWaterTask)
                     {
                         Thread.Sleep(500);
                     }
-                    up.Stop();
+                    taskWatch.Stop();
 
                     if (_waterLevelControlMode == 2) 
                     {
@@ -1292,17 +1292,17 @@ namespace Taldarix.AcousticManager
 
                     if (_abortWaterTask)
                     {
-                        _logger.Info($"Acoustic Controller Emulator Water control: {s} was aborted");
+                        _logger.Info($"Acoustic Controller Emulator Water control: {taskName} was aborted");
                         _instrumentStatus.WaterLevelTask = new WaterTask(InstrumentTaskResult.Abort,
                             InstrumentTaskStatus.Idle);
                     }
                     else
                     {
-                        _logger.Info($"Acoustic Controller Emulator Water control: {s} completed");
+                        _logger.Info($"Acoustic Controller Emulator Water control: {taskName} completed");
                         _instrumentStatus.WaterLevelTask = new WaterTask(InstrumentTaskResult.Success, 
                             InstrumentTaskStatus.Idle);
                     }
-                    _logger.Info($"Acoustic Controller Emulator Water control: Done with {s}");
+                    _logger.Info($"Acoustic Controller Emulator Water control: Done with {taskName}");
                 }
                 else
                 {
@@ -1499,22 +1499,22 @@ namespace Taldarix.AcousticManager
 
         public override float GetStartRampupTimePIP()
         {
-            return _getStartRampupTimePIP;
+            return _startRampupTimePIP;
         }
 
         public override void SetStartRampupTimePIP(float ramptime)
         {
-            _getStartRampupTimePIP = ramptime;
+            _startRampupTimePIP = ramptime;
         }
 
         public override float GetStartRampupTimeDF()
         {
-            return _getStartRampupTimeDF;
+            return _startRampupTimeDF;
         }
 
         public override void SetStartRampupTimeDF(float ramptime)
         {
-            _getStartRampupTimeDF = ramptime;
+            _startRampupTimeDF = ramptime;
         }
 
         public override uint GetWaterSystemPumpCirc()
@@ -1536,7 +1536,7 @@ namespace Taldarix.AcousticManager
 
         public override uint GetBathTemperatureSensor()
         {
-            return _getBathTemperatureSensor;
+            return _bathTemperatureSensor;
         }
     }
 }
