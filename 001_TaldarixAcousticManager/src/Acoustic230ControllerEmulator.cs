@@ -1250,7 +1250,7 @@ namespace Taldarix.AcousticManager
                     bool priorSupplyValveState = GetSupplyValve();
                     bool priorwasteValveState = GetWasteValve();
 
-                    if (_waterLevelControlMode == 2)
+                    if (_waterLevelControlMode == (uint)WaterLevelControlMode.Drain)
                     {
                         taskName = "Draining";
                         SetChillerPumpOn(true);
@@ -1273,7 +1273,7 @@ namespace Taldarix.AcousticManager
                     }
                     taskWatch.Stop();
 
-                    if (_waterLevelControlMode == 2) 
+                    if (_waterLevelControlMode == (uint)WaterLevelControlMode.Drain) 
                     {
                         SetChillerPumpOn(false);
                         SetTurnOnPump2(false);
@@ -1315,7 +1315,7 @@ namespace Taldarix.AcousticManager
 
         public override void SetWaterLevelControlMode(uint value)
         {
-            if (value == 2)
+            if (value == (uint)WaterLevelControlMode.Drain)
             {
                 _waterLevelSetpoint = 0;
             }

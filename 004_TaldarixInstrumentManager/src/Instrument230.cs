@@ -1184,14 +1184,14 @@ namespace Taldarix.InstrumentManager
                 uint pump = _acoustic230Controller.GetWaterSystemPumpCirc();
                 switch (pump)
                 {
-                    case 1:
+                    case (uint)Acoustic230Pumps.Pump1:
                         var sensor = _acoustic230Controller.GetBathTemperatureSensor();
                         InstrumentConfiguration.Water_ControlScheme = (sensor == 1) ? WaterControlScheme.WCS3_05 : WaterControlScheme.WCS3_1;
                         break;
-                    case 2:
+                    case (uint)Acoustic230Pumps.Pump2:
                         InstrumentConfiguration.Water_ControlScheme = WaterControlScheme.INTERNAL1_0;
                         break;
-                    case 3:
+                    case (uint)Acoustic230Pumps.Pump3:
                         InstrumentConfiguration.Water_ControlScheme = WaterControlScheme.WCS3_0;
                         break;
                     default:
