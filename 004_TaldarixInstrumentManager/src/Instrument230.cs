@@ -2356,7 +2356,7 @@ namespace Taldarix.InstrumentManager
             {
                 try
                 {
-                    uint chiller_status_word = (uint)(_acoustic230Controller?.GetChillerStatusWord() ?? 0);
+                    uint chiller_status_word = _acoustic230Controller?.GetChillerStatusWord() ?? 0;
                     _logger.Info(String.Format("Chiller status returned = 0x{0:X}", chiller_status_word));
                     return chiller_status_word;
                 }
@@ -2378,7 +2378,7 @@ namespace Taldarix.InstrumentManager
             {
                 try
                 {
-                    uint chiller_faults_word = (uint)(_acoustic230Controller?.GetChillerFaultsWord() ?? 0);
+                    uint chiller_faults_word = _acoustic230Controller?.GetChillerFaultsWord() ?? 0;
                     _logger.Info(String.Format("Chiller faults returned = 0x{0:X}", chiller_faults_word));
                     return chiller_faults_word;
                 }
