@@ -68,7 +68,7 @@ namespace Taldarix.InstrumentManager
             _eventAggregator.GetEvent<MethodCurrentMethodChanged>().Subscribe(HandleMethodChanged);
         }
 
-        private void HandleMethodChanged(IMethod l)
+        private void HandleMethodChanged(IMethod method)
         {
             if (_instrumentStatus.AcousticsConnected)
             {
@@ -885,10 +885,10 @@ namespace Taldarix.InstrumentManager
                                     // raise holder above plate carrier if necessary
                                     if (_instrumentStatus.Position[InstrumentConfiguration.Motion_ZAxis] > InstrumentConfiguration.Motion_HolderClearOfCoverHeight)
                                     {
-                                        var cc = _instrumentStatus.Position.Copy();
-                                        cc[InstrumentConfiguration.Motion_ZAxis] = InstrumentConfiguration.Motion_HolderClearOfCoverHeight;
+                                        var clearOfCoverTarget = _instrumentStatus.Position.Copy();
+                                        clearOfCoverTarget[InstrumentConfiguration.Motion_ZAxis] = InstrumentConfiguration.Motion_HolderClearOfCoverHeight;
                                         SetMotionSpeed(MotionSpeed.Slow);
-                                        MoveAbsoluteWithRetries(cc, true, false, true, LOG_PAUSING_NO_HANDLER, null);
+                                        MoveAbsoluteWithRetries(clearOfCoverTarget, true, false, true, LOG_PAUSING_NO_HANDLER, null);
                                         WaitTillNotMoving(LOG_PAUSING_NO_HANDLER, null, false);
                                     }
                                     // move to close position
@@ -1692,9 +1692,9 @@ namespace Taldarix.InstrumentManager
             // Set the speed for the scan, start the treatment and wait for it to start
             try
             {
-                var temp = new List<double>(InstrumentConfiguration.Motion_MovementSpeeds);
-                temp[(int)Axis.A] = speed;
-                _motion.SetSpeeds(temp);
+                var scanSpeeds = new List<double>(InstrumentConfiguration.Motion_MovementSpeeds);
+                scanSpeeds[(int)Axis.A] = speed;
+                _motion.SetSpeeds(scanSpeeds);
 
                 var plate = (Plate)holder;
                 float columnPitch = plate.EffectiveColumnPitch.Value;
@@ -2282,11 +2282,11 @@ namespace Taldarix.InstrumentManager
                 return;
             }
             _logger.Info("Waiting for Water Adjustment to Complete");
-            Stopwatch t = new Stopwatch();
-            t.Start();
+            Stopwatch waitTimer = new Stopwatch();
+            waitTimer.Start();
             int totalwaittime = InstrumentConfiguration.Water_WaitForLevelTimeout + InstrumentConfiguration.Water_WaitAfterFillFromEmpty;
             int maxWatiForWaterAdjustTimeInMs = totalwaittime * SECONDS_TO_MILLISECONDS;
-            while (t.ElapsedMilliseconds < maxWatiForWaterAdjustTimeInMs && _waterFlowManager.IsBusy)
+            while (waitTimer.ElapsedMilliseconds < maxWatiForWaterAdjustTimeInMs && _waterFlowManager.IsBusy)
             {
                 if (pauseHandler != null) pauseHandler();
                 if(exitWhenMethodStarts && _instrumentStatus.CurrentMethodState.IsExecuting())
@@ -2296,9 +2296,9 @@ namespace Taldarix.InstrumentManager
                 }
                 Thread.Sleep(100);
             }
-            t.Stop();
+            waitTimer.Stop();
 
-            _logger.Info(string.Format("Waited {0} ms for water adjustment to complete", t.ElapsedMilliseconds));
+            _logger.Info(string.Format("Waited {0} ms for water adjustment to complete", waitTimer.ElapsedMilliseconds));
             if (_waterFlowManager.IsBusy)
             {
                 _waterFlowManager.ShutOff();
