@@ -173,35 +173,35 @@ namespace Taldarix.AcousticManager
         }
 
         /// <summary>
-        /// A pending read is kept across passes: Task is nulled only after a chunk is delivered, so
+        /// A pending read is kept across passes: readTask is nulled only after a chunk is delivered, so
         /// a pass that gets no data re-awaits the same read instead of starting a second one.
         /// </summary>
         private async void ServerEventListenerAsync()
         {
             int bytesRead = 0;
             _logger.Info(_callerName + " event listener thread started");            
-            Task<int> Task = null;
+            Task<int> readTask = null;
             byte[] Buffer = null;
 
             while (IsConnected && _runEventListener)
             {
                 try
                 {
-                    if (Task == null)
+                    if (readTask == null)
                     {
                         Buffer = new byte[BufferSize];
-                        Task = _stream.ReadAsync(Buffer, 0, Buffer.Length);
+                        readTask = _stream.ReadAsync(Buffer, 0, Buffer.Length);
                     }
 
                     if (ReadTimeout == 0)
                     {
-                        bytesRead = await Task;
+                        bytesRead = await readTask;
                     }
                     else
                     {
                         // With a nonzero ReadTimeout the wait is bounded at twice that value, e.g.
                         // 500 ms gives 1000 ms.
-                        bytesRead = await Task.WaitForIntTask<int>(ReadTimeout * 2);
+                        bytesRead = await readTask.WaitForIntTask<int>(ReadTimeout * 2);
                     }
 
                     // A zero-byte read means the peer closed the stream; throwing routes it to the
@@ -211,7 +211,7 @@ namespace Taldarix.AcousticManager
                         throw new InvalidOperationException("Connection was disconnect by other size");
                     }
                     // int.MinValue is treated as no data: the loop continues without resetting
-                    // Task, rechecking IsConnected and the run flag first.
+                    // readTask, rechecking IsConnected and the run flag first.
                     if (bytesRead == int.MinValue)
                     {
                         continue;
@@ -220,7 +220,7 @@ namespace Taldarix.AcousticManager
                     // gives listeners a 300-byte array.
                     Array.Resize(ref Buffer, bytesRead);
                     EventReceived(this, Buffer);
-                    Task = null;
+                    readTask = null;
                 }
                 catch (Exception ex)
                 {
