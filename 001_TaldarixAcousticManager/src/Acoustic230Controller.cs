@@ -587,7 +587,7 @@ namespace Taldarix.AcousticManager
         }
         private void ParseChillerFaultsWord(ulong faults)
         {
-            if (faults != 0x10 )
+            if (faults != (ulong)Acoustics230ChillerError.TempAlarm )
             {
                 _instrumentStatus.Chiller230Faults = faults;
             }
