@@ -68,7 +68,7 @@ namespace Taldarix.InstrumentManager
             _eventAggregator.GetEvent<MethodCurrentMethodChanged>().Subscribe(HandleMethodChanged);
         }
 
-        private void HandleMethodChanged(IMethod l)
+        private void HandleMethodChanged(IMethod method)
         {
             if (_instrumentStatus.AcousticsConnected)
             {
@@ -885,10 +885,10 @@ namespace Taldarix.InstrumentManager
                                     // raise holder above plate carrier if necessary
                                     if (_instrumentStatus.Position[InstrumentConfiguration.Motion_ZAxis] > InstrumentConfiguration.Motion_HolderClearOfCoverHeight)
                                     {
-                                        var cc = _instrumentStatus.Position.Copy();
-                                        cc[InstrumentConfiguration.Motion_ZAxis] = InstrumentConfiguration.Motion_HolderClearOfCoverHeight;
+                                        var clearOfCoverTarget = _instrumentStatus.Position.Copy();
+                                        clearOfCoverTarget[InstrumentConfiguration.Motion_ZAxis] = InstrumentConfiguration.Motion_HolderClearOfCoverHeight;
                                         SetMotionSpeed(MotionSpeed.Slow);
-                                        MoveAbsoluteWithRetries(cc, true, false, true, LOG_PAUSING_NO_HANDLER, null);
+                                        MoveAbsoluteWithRetries(clearOfCoverTarget, true, false, true, LOG_PAUSING_NO_HANDLER, null);
                                         WaitTillNotMoving(LOG_PAUSING_NO_HANDLER, null, false);
                                     }
                                     // move to close position
@@ -1184,14 +1184,14 @@ namespace Taldarix.InstrumentManager
                 uint pump = _acoustic230Controller.GetWaterSystemPumpCirc();
                 switch (pump)
                 {
-                    case 1:
+                    case (uint)Acoustic230Pumps.Pump1:
                         var sensor = _acoustic230Controller.GetBathTemperatureSensor();
                         InstrumentConfiguration.Water_ControlScheme = (sensor == 1) ? WaterControlScheme.WCS3_05 : WaterControlScheme.WCS3_1;
                         break;
-                    case 2:
+                    case (uint)Acoustic230Pumps.Pump2:
                         InstrumentConfiguration.Water_ControlScheme = WaterControlScheme.INTERNAL1_0;
                         break;
-                    case 3:
+                    case (uint)Acoustic230Pumps.Pump3:
                         InstrumentConfiguration.Water_ControlScheme = WaterControlScheme.WCS3_0;
                         break;
                     default:
@@ -1692,9 +1692,9 @@ namespace Taldarix.InstrumentManager
             // Set the speed for the scan, start the treatment and wait for it to start
             try
             {
-                var temp = new List<double>(InstrumentConfiguration.Motion_MovementSpeeds);
-                temp[(int)Axis.A] = speed;
-                _motion.SetSpeeds(temp);
+                var scanSpeeds = new List<double>(InstrumentConfiguration.Motion_MovementSpeeds);
+                scanSpeeds[(int)Axis.A] = speed;
+                _motion.SetSpeeds(scanSpeeds);
 
                 var plate = (Plate)holder;
                 float columnPitch = plate.EffectiveColumnPitch.Value;
@@ -2282,11 +2282,11 @@ namespace Taldarix.InstrumentManager
                 return;
             }
             _logger.Info("Waiting for Water Adjustment to Complete");
-            Stopwatch t = new Stopwatch();
-            t.Start();
+            Stopwatch waitTimer = new Stopwatch();
+            waitTimer.Start();
             int totalwaittime = InstrumentConfiguration.Water_WaitForLevelTimeout + InstrumentConfiguration.Water_WaitAfterFillFromEmpty;
             int maxWatiForWaterAdjustTimeInMs = totalwaittime * SECONDS_TO_MILLISECONDS;
-            while (t.ElapsedMilliseconds < maxWatiForWaterAdjustTimeInMs && _waterFlowManager.IsBusy)
+            while (waitTimer.ElapsedMilliseconds < maxWatiForWaterAdjustTimeInMs && _waterFlowManager.IsBusy)
             {
                 if (pauseHandler != null) pauseHandler();
                 if(exitWhenMethodStarts && _instrumentStatus.CurrentMethodState.IsExecuting())
@@ -2296,9 +2296,9 @@ namespace Taldarix.InstrumentManager
                 }
                 Thread.Sleep(100);
             }
-            t.Stop();
+            waitTimer.Stop();
 
-            _logger.Info(string.Format("Waited {0} ms for water adjustment to complete", t.ElapsedMilliseconds));
+            _logger.Info(string.Format("Waited {0} ms for water adjustment to complete", waitTimer.ElapsedMilliseconds));
             if (_waterFlowManager.IsBusy)
             {
                 _waterFlowManager.ShutOff();
@@ -2356,7 +2356,7 @@ namespace Taldarix.InstrumentManager
             {
                 try
                 {
-                    uint chiller_status_word = (uint)(_acoustic230Controller?.GetChillerStatusWord() ?? 0);
+                    uint chiller_status_word = _acoustic230Controller?.GetChillerStatusWord() ?? 0;
                     _logger.Info(String.Format("Chiller status returned = 0x{0:X}", chiller_status_word));
                     return chiller_status_word;
                 }
@@ -2378,7 +2378,7 @@ namespace Taldarix.InstrumentManager
             {
                 try
                 {
-                    uint chiller_faults_word = (uint)(_acoustic230Controller?.GetChillerFaultsWord() ?? 0);
+                    uint chiller_faults_word = _acoustic230Controller?.GetChillerFaultsWord() ?? 0;
                     _logger.Info(String.Format("Chiller faults returned = 0x{0:X}", chiller_faults_word));
                     return chiller_faults_word;
                 }
