@@ -18,7 +18,7 @@ namespace Taldarix.Common
 
         public static string ConvertToBinaryString(UInt32 value, bool prepend0b = false, string separator = "", int minBits = 32)
         {
-            string formatted = Convert.ToString((Int64)value, 2).PadLeft(minBits, '0');
+            string formatted = Convert.ToString(value, 2).PadLeft(minBits, '0');
             if (!string.IsNullOrEmpty(separator))
             {
                 formatted = separator + Regex.Replace(formatted, ".{4}", "$0" + separator);  // add a separator after every 4 bits, add a separator before the first 4 bits

@@ -740,7 +740,7 @@ namespace Taldarix.Common
                         attribute = xmlDoc.CreateAttribute("TotalSize");
                         attribute.Value = drive.TotalSize.FormatBytes();
                         driveNode.Attributes.Append(attribute);
-                        double percentFull = ((double)drive.TotalSize - (double)freeSpaceInBytes) / drive.TotalSize * 100.0;
+                        double percentFull = (drive.TotalSize - (double)freeSpaceInBytes) / drive.TotalSize * 100.0;
                         attribute = xmlDoc.CreateAttribute("PercentDiskInUse");
                         attribute.Value = $"{percentFull:F2}";
                         driveNode.Attributes.Append(attribute);

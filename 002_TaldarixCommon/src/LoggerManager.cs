@@ -157,7 +157,7 @@ namespace Taldarix.Common
             foreach (var log in loggers)
             {
                 count++;
-                var logger = hier.GetLogger(log.Name, hier.LoggerFactory) as log4net.Repository.Hierarchy.Logger;
+                var logger = hier.GetLogger(log.Name, hier.LoggerFactory);
 
                 var appenders = logger.Appenders.ToArray().ToList();
 
@@ -171,7 +171,7 @@ namespace Taldarix.Common
                 foreach (var appender in appenders.OfType<FileAppender>())
                 {
                     Debug.WriteLine($"[{count}] appender = {appender.Name}\tlogger = {log.Name}");
-                    LoggerList.Add(new LoggerInfo(appender as FileAppender, logger, null));                    
+                    LoggerList.Add(new LoggerInfo(appender, logger, null));                    
                 }                
             }
         }

@@ -90,12 +90,12 @@ namespace Taldarix.Common
 
         public float? EffectiveColumnPitch
         {
-            get => Is384 || Is1536 ? (float?)9 : ColumnPitch;
+            get => Is384 || Is1536 ? 9 : ColumnPitch;
         }
 
         public float? EffectiveRowPitch
         {
-            get => Is384 || Is1536 ? (float?)9 : RowPitch;
+            get => Is384 || Is1536 ? 9 : RowPitch;
         }
 
         public bool EnforceMax_A_DitherDistance { get; set; }

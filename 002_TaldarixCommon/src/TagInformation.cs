@@ -250,22 +250,22 @@ namespace Taldarix.Common
 
 		public int? GetIntMinLimit()
 		{
-			return Conversions.TryToInt32(Min, out var value) ? (int?)value : null;
+			return Conversions.TryToInt32(Min, out var value) ? value : null;
 		}
 
 		public int? GetIntMaxLimit()
 		{
-			return Conversions.TryToInt32(Max, out var value) ? (int?)value : null;
+			return Conversions.TryToInt32(Max, out var value) ? value : null;
 		}
 
 		public float? GetFloatMinLimit()
 		{
-			return Conversions.TryToSingle(Min, out var value) ? (float?)value : null;
+			return Conversions.TryToSingle(Min, out var value) ? value : null;
 		}
 
 		public float? GetFloatMaxLimit()
 		{
-			return Conversions.TryToSingle(Max, out var value) ? (float?)value : null;
+			return Conversions.TryToSingle(Max, out var value) ? value : null;
 		}
 
 		public override string ToString() => Name;

@@ -141,27 +141,27 @@ namespace Taldarix.Common.Database
 
         public bool? GetBoolValue(DatabaseKey key)
         {
-            return bool.TryParse(GetValue(key), out bool value) ? value : (bool?)null;
+            return bool.TryParse(GetValue(key), out bool value) ? value : null;
         }
 
         public DateTime? GetDateTimeValue(DatabaseKey key)
         {
-            return DateTime.TryParseExact(GetValue(key), DATETIME_FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTime value) ? value : (DateTime?)null;
+            return DateTime.TryParseExact(GetValue(key), DATETIME_FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTime value) ? value : null;
         }
 
         public TimeSpan? GetTimeSpanValue(DatabaseKey key)
         {
-            return TimeSpan.TryParse(GetValue(key), CultureInfo.InvariantCulture, out TimeSpan value) ? value : (TimeSpan?)null;
+            return TimeSpan.TryParse(GetValue(key), CultureInfo.InvariantCulture, out TimeSpan value) ? value : null;
         }
 
         public double? GetDoubleValue(DatabaseKey key)
         {
-            return double.TryParse(GetValue(key), NumberStyles.Float, CultureInfo.InvariantCulture, out double value) ? value : (double?)null;
+            return double.TryParse(GetValue(key), NumberStyles.Float, CultureInfo.InvariantCulture, out double value) ? value : null;
         }
 
         public int? GetIntValue(DatabaseKey key)
         {
-            return int.TryParse(GetValue(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out int value) ? value : (int?)null;
+            return int.TryParse(GetValue(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out int value) ? value : null;
         }
 
         public T GetObjectValue<T>(DatabaseKey key, out bool objectExists)

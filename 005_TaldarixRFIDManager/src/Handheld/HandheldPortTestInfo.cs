@@ -22,8 +22,7 @@ namespace Taldarix.RFIDManager.Handheld
       if (otherPort == null)
         return false;
 
-      var other = otherPort as HandheldPortTestInfo;
-      return other != null && String.Compare(PortName, other.PortName, true) == 0;
+      return otherPort != null && String.Compare(PortName, otherPort.PortName, true) == 0;
     }
 
     public string PortName { get; private set; }

@@ -67,7 +67,7 @@ namespace Taldarix.SonoLab.UI.History
                 if (StepDetails.MethodStep is ScanStep)
                 {
                     ScanStep ss = (ScanStep)StepDetails.MethodStep;
-                    return (float)ss.DF;
+                    return ss.DF;
                 }
                 return 0.0f;
             }
@@ -79,7 +79,7 @@ namespace Taldarix.SonoLab.UI.History
                 if (StepDetails.MethodStep is ScanStep)
                 {
                     ScanStep ss = (ScanStep)StepDetails.MethodStep;
-                    return (float)ss.CPB;
+                    return ss.CPB;
                 }
                 return 0.0f;
             }

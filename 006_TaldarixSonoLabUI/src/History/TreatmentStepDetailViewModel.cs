@@ -50,7 +50,7 @@ namespace Taldarix.SonoLab.UI.History
                 if (StepDetails.MethodStep is TreatmentStep)
                 {
                     TreatmentStep ts = (TreatmentStep)StepDetails.MethodStep;
-                    return (float)ts.DF;
+                    return ts.DF;
                 }
                 return 0.0f;
             }
@@ -62,7 +62,7 @@ namespace Taldarix.SonoLab.UI.History
                 if (StepDetails.MethodStep is TreatmentStep)
                 {
                     TreatmentStep ts = (TreatmentStep)StepDetails.MethodStep;
-                    return (float)ts.CPB;
+                    return ts.CPB;
                 }
                 return 0.0f;
             }

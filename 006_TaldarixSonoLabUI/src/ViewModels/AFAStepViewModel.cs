@@ -9,8 +9,8 @@ namespace Taldarix.SonoLab.UI.ViewModels
         #region Properties
 
         public float PIP { get { return _afaStep.PIP; } }
-        public float DF { get { return (float)_afaStep.DF; } }
-        public float CPB { get { return (float)_afaStep.CPB; } }
+        public float DF { get { return _afaStep.DF; } }
+        public float CPB { get { return _afaStep.CPB; } }
         public float AIP { get { return _afaStep.AIP; } }
 
         #endregion

@@ -36,7 +36,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         const string ACOUSTIC_DEFAULT_IP = "192.168.0.22";
         const string MOTION_DEFAULT_IP = "192.168.0.5";
         const string RFID_DEFAULT_IP = "192.168.0.7";
-        const UInt64 DEFAULT_MAC_ADDRESS = (UInt64)0x020A0B0C0D0E;
+        const UInt64 DEFAULT_MAC_ADDRESS = 0x020A0B0C0D0E;
         private bool _errorChangingAcousticIP = false;
         #endregion
 

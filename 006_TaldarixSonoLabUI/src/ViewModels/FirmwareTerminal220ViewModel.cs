@@ -192,7 +192,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             AddMessageToTerminal (MessageText);
             try
             {
-                IInstrument generic220 = _instrument as IInstrument;
+                IInstrument generic220 = _instrument;
                 String result = generic220.SendDirectMessage (MessageText, String.Empty);
                 MessageText = string.Empty;
                 AddMessageToTerminal (" => " + result);

@@ -31,7 +31,7 @@ namespace Taldarix.SonoLab.UI.Views
       /// </summary>
       private void DataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
       {
-        ((DelegateCommandBase)ScheduleViewModel.EditCommand).RaiseCanExecuteChanged();
+        ScheduleViewModel.EditCommand.RaiseCanExecuteChanged();
       }
 
     }

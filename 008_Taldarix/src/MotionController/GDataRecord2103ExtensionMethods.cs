@@ -13,10 +13,10 @@ namespace Taldarix.MotionController
 
         public static List<double> GetVelocities(this ref MotionCommunicator.GDataRecord2103 record)
         {
-            List<double> velocities = new() { (double)(record.axis_a_velocity / conversion), (double)(record.axis_b_velocity / conversion),
-                                              (double)(record.axis_c_velocity / conversion), (double)(record.axis_d_velocity / conversion),
-                                              (double)(record.axis_e_velocity / conversion), (double)(record.axis_f_velocity / conversion),
-                                              (double)(record.axis_g_velocity / conversion), (double)(record.axis_h_velocity / conversion) };
+            List<double> velocities = new() { record.axis_a_velocity / conversion, record.axis_b_velocity / conversion,
+                                              record.axis_c_velocity / conversion, record.axis_d_velocity / conversion,
+                                              record.axis_e_velocity / conversion, record.axis_f_velocity / conversion,
+                                              record.axis_g_velocity / conversion, record.axis_h_velocity / conversion };
             return velocities.GetRange(0, InstrumentConfiguration.Motion_NumberOfAxes);
         }
 

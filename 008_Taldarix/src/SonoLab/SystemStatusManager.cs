@@ -88,33 +88,33 @@ namespace Taldarix.SonoLab
         private static bool HasMotion => InstrumentConfiguration.Motion_System != MotionSystem.None;
 
         public bool? AcousticsConnectedStatus => _instrumentStatus.AcousticsConnected;
-        public bool? MotionConnectedStatus => HasMotion ? _instrumentStatus.MotionConnected == MotionConnectionState.Connected : (bool?)null;
-        public bool? HomedStatus => HasMotion ? _instrumentStatus.IsHomeEstablished : (bool?)null;
+        public bool? MotionConnectedStatus => HasMotion ? _instrumentStatus.MotionConnected == MotionConnectionState.Connected : null;
+        public bool? HomedStatus => HasMotion ? _instrumentStatus.IsHomeEstablished : null;
 
         public bool HasWCS => Scheme.IsChillerSupported();
-        public bool? WCSConnectedStatus => HasWCS ? _instrumentStatus.ConnectedToChiller : (bool?)null;
-        public bool? WCSOkStatus => HasWCS && Scheme.IsChillerErrorsSupported() ? !(_instrumentStatus.ExtChillerError || _instrumentStatus.CriticalChillerError) : (bool?)null;
+        public bool? WCSConnectedStatus => HasWCS ? _instrumentStatus.ConnectedToChiller : null;
+        public bool? WCSOkStatus => HasWCS && Scheme.IsChillerErrorsSupported() ? !(_instrumentStatus.ExtChillerError || _instrumentStatus.CriticalChillerError) : null;
 
         public bool HasWaterTankStatus => !Scheme.IsChillerSupported();
-        public bool? WaterTankStatus => HasWaterTankStatus ? !_instrumentStatus.WaterTank1Fault : (bool?)null;
+        public bool? WaterTankStatus => HasWaterTankStatus ? !_instrumentStatus.WaterTank1Fault : null;
 
         public bool IsLightCurtainSupported => InstrumentConfiguration.Instrument_LightCurtainSupported;
-        public bool? LightCurtainStatus => IsLightCurtainSupported ? !_instrumentStatus.LightCurtainCrossed : (bool?)null;
+        public bool? LightCurtainStatus => IsLightCurtainSupported ? !_instrumentStatus.LightCurtainCrossed : null;
 
         public bool ShowDoorOrCoverClosedStatus => InstrumentConfiguration.Instrument_Cover != CoverType.None && InstrumentConfiguration.Instrument_Cover != CoverType.Unknown;
-        public bool? DoorOrCoverClosedStatus => ShowDoorOrCoverClosedStatus ? !_instrumentStatus.DoorOrCoverOpen : (bool?)null;
+        public bool? DoorOrCoverClosedStatus => ShowDoorOrCoverClosedStatus ? !_instrumentStatus.DoorOrCoverOpen : null;
 
         public bool AreWaterReservoirsSupported => Scheme.AreSupplyAndWasteReservoirsSupported();
-        public bool? SupplyReservoirLowStatus => AreWaterReservoirsSupported ? !_instrumentStatus.SupplyReservoirEmpty : (bool?)null;
-        public bool? WasteReservoirFullStatus => AreWaterReservoirsSupported ? !_instrumentStatus.WasteReservoirFull : (bool?)null;
+        public bool? SupplyReservoirLowStatus => AreWaterReservoirsSupported ? !_instrumentStatus.SupplyReservoirEmpty : null;
+        public bool? WasteReservoirFullStatus => AreWaterReservoirsSupported ? !_instrumentStatus.WasteReservoirFull : null;
 
-        public bool? DegasStatus => InstrumentConfiguration.Instrument.SupportsDegas() ? _instrumentStatus.WaterIsDegassed || _instrumentStatus.OverrideDegas : (bool?)null;
+        public bool? DegasStatus => InstrumentConfiguration.Instrument.SupportsDegas() ? _instrumentStatus.WaterIsDegassed || _instrumentStatus.OverrideDegas : null;
         public bool? TempStatus => !_instrumentStatus.MethodWaterTempOutOfRange || _instrumentStatus.OverrideTemp;
 
         public bool? MethodValidStatus => _methodValidationResult.IsValid();
 
         public bool IsUVLightSupported => InstrumentConfiguration.Instrument_UVLightSupported;
-        public bool? UVLightStatus => IsUVLightSupported ? !_instrumentStatus.UvDetectFault : (bool?)null;
+        public bool? UVLightStatus => IsUVLightSupported ? !_instrumentStatus.UvDetectFault : null;
 
         public bool CriticalError => _instrumentStatus.CriticalError;
         public bool CanResetCriticalError => _instrumentStatus.CriticalError && _instrumentStatus.CurrentMethodState.IsntExecuting();

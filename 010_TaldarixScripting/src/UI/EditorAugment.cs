@@ -28,7 +28,7 @@ namespace Taldarix.Scripting.UI
         /// </summary>
         public static readonly DependencyProperty SourceProperty =
             DependencyProperty.Register("Source", typeof(string), typeof(EditorAugment),
-                                        new FrameworkPropertyMetadata((string)null,
+                                        new FrameworkPropertyMetadata(null,
                                             FrameworkPropertyMetadataOptions.AffectsRender |
                                             FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
                                             OnSourceChanged));

@@ -180,7 +180,7 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
 
             // No plate definitions present, so skip to next step, based on export type
             else if (((CurrentStepViewModel == SelectMethodsVM) && !SelectPlateDefsVM.SelectedFiles.Any()) || (CurrentStepViewModel == SelectPlateDefsVM))
-                return SelectFileTypeVM.ExportHistory ? (WizardStepViewModelBase) SelectHistoryDateRangeVM
+                return SelectFileTypeVM.ExportHistory ? SelectHistoryDateRangeVM
                                                       : GetSelectExportOptionsVMAndEnsureFilename();
             else if (CurrentStepViewModel == SelectHistoryDateRangeVM)
             {
@@ -218,9 +218,9 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
             else if (CurrentStepViewModel == SelectPlateDefsVM)
                 return SelectMethodsVM;                 // SelectMethodsVM/DefsVM is always the previous view model to SelectPlateDefsVM
             else if (CurrentStepViewModel == SelectHistoryDateRangeVM)
-                return selectPlateDefs ? (WizardStepViewModelBase) SelectPlateDefsVM // SelectMethodsVM must have been shown to get to SelectPlateDefsVM
-                     : selectMethods   ? (WizardStepViewModelBase) SelectMethodsVM
-                     : (WizardStepViewModelBase)SelectFileTypeVM;
+                return selectPlateDefs ? SelectPlateDefsVM // SelectMethodsVM must have been shown to get to SelectPlateDefsVM
+                     : selectMethods   ? SelectMethodsVM
+                     : SelectFileTypeVM;
             else if (CurrentStepViewModel == SelectExportOptionsVM)
             {
                 if (selectHistory)

@@ -209,7 +209,7 @@ namespace Taldarix.SonoLab.APIServer
 			catch (Exception ex)
 			{
                 ExceptionHandler.LogException(ex, _logger);
-				var exceptionMessage = string.IsNullOrEmpty(ex.Message) ? (string) null : ex.Message;
+				var exceptionMessage = string.IsNullOrEmpty(ex.Message) ? null : ex.Message;
 				return _replyHandler.CreateErrorReply(StatusCode.ReplyError_ScheduleUpdateError, exceptionMessage);
 			}
 		}

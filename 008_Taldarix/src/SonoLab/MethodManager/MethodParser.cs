@@ -339,7 +339,7 @@ namespace Taldarix.SonoLab.MethodManager
 
         private void ParseTreatmentStep(TreatmentStep step)
         {
-            var niblet = new TreatmentNiblet(step.PIP, (float)step.DF, step.CPB, step.Duration, step);
+            var niblet = new TreatmentNiblet(step.PIP, step.DF, step.CPB, step.Duration, step);
             SetStepInstanceNumber(niblet);
             _niblets.Add(niblet);
         }
@@ -403,7 +403,7 @@ namespace Taldarix.SonoLab.MethodManager
 
         private void AddScanNiblet(ScanStep step, HolderPosition startPosition, HolderPosition endPosition, ScanDirection scanDirection)
         {
-            var niblet = new ScanNiblet(step.PIP, (float)step.DF, step.CPB, step.Speed, step.BDitherRadius, step.DitherSpeed, startPosition, endPosition, scanDirection, step);
+            var niblet = new ScanNiblet(step.PIP, step.DF, step.CPB, step.Speed, step.BDitherRadius, step.DitherSpeed, startPosition, endPosition, scanDirection, step);
             SetStepInstanceNumber(niblet);
             _niblets.Add(niblet);
         }

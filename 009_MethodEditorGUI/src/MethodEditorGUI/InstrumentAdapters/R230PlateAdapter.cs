@@ -170,14 +170,14 @@ namespace MethodEditorGUI.InstrumentAdapters
             plate.RFIDType = _plateViewModel.RFIDTypeIsLabel ? RFIDType.Label : RFIDType.Chip;
             plate.Source = _plateViewModel.SourceIsTaldarix ? PlateSource.Taldarix : PlateSource.Other;
             plate.UseFrequencyHopping = _plateViewModel.UseFreqHopping;
-            plate.FreqHoppingExcursion = _plateViewModel.UseFreqHopping ? RoundFloat(_plateViewModel, "FreqHoppingExcursion") : (float?)null;
-            plate.FreqHoppingPeriod = _plateViewModel.UseFreqHopping ? RoundFloat(_plateViewModel, "FreqHoppingPeriod") : (float?)null;
+            plate.FreqHoppingExcursion = _plateViewModel.UseFreqHopping ? RoundFloat(_plateViewModel, "FreqHoppingExcursion") : null;
+            plate.FreqHoppingPeriod = _plateViewModel.UseFreqHopping ? RoundFloat(_plateViewModel, "FreqHoppingPeriod") : null;
             plate.FreqHoppingMultiStepped = _plateViewModel.FreqHoppingMultiStepped;
             plate.BarcodeScanLevel = _plateViewModel.ComputeBarcodeScanLevel();
             plate.RFIDScanLevel = _plateViewModel.ComputeRFIDScanLevel();
             plate.MaxUsages = _plateViewModel.MaxUsages.ToInt32(-1);
             plate.MaxUsagesPerPosition = _plateViewModel.MaxUsagesPerPosition.ToInt32(-1);
-            plate.ExpirationDate = DateTime.TryParse(_plateViewModel.ExpirationDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out var expirationDate) ? expirationDate : (DateTime?)null;
+            plate.ExpirationDate = DateTime.TryParse(_plateViewModel.ExpirationDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out var expirationDate) ? expirationDate : null;
             plate.EnforceMaxPIP = _plateViewModel.EnforceMaxPIP;
             plate.EnforceMaxAIP = _plateViewModel.EnforceMaxAIP;
             plate.EnforceMax_A_DitherDistance = _plateViewModel.EnforceMax_A_DitherDistance;

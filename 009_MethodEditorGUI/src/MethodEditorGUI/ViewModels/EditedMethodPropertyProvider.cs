@@ -25,7 +25,7 @@ namespace MethodEditorGUI.ViewModels
             switch (propertyName)
             {
                 case "Method.TempSetpoint":
-                    return Conversions.TryToSingle(tempSettingsViewModel.TempSetpoint, out var value) ? value : (float?)null;
+                    return Conversions.TryToSingle(tempSettingsViewModel.TempSetpoint, out var value) ? value : null;
                 default:
                     throw new SonoLabException("Unsupported property: " + propertyName);
             }

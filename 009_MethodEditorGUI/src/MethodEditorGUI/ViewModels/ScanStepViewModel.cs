@@ -54,10 +54,10 @@ namespace MethodEditorGUI.ViewModels
             EditCommand = new DelegateCommand(Edit);
 
             Speed = TagLookup.Singleton.GetTag(this, "Speed").FormatDecimal(step.Speed);
-            CPB = ((AFAStep)step).CPB.ToString();
-            DF = ((AFAStep)step).DF.ToString();
-            PIP = TagLookup.Singleton.GetTag(this, "PIP").FormatDecimal(((AFAStep)step).PIP);
-            AIP = TagLookup.Singleton.GetTag(this, "AIP").FormatDecimal(((AFAStep)step).AIP);
+            CPB = step.CPB.ToString();
+            DF = step.DF.ToString();
+            PIP = TagLookup.Singleton.GetTag(this, "PIP").FormatDecimal(step.PIP);
+            AIP = TagLookup.Singleton.GetTag(this, "AIP").FormatDecimal(step.AIP);
 
             StartLocation = step.StartPosition;
             EndLocation = step.EndPosition;

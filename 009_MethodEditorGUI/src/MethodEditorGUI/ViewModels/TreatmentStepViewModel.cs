@@ -45,10 +45,10 @@ namespace MethodEditorGUI.ViewModels
             : base(parent)
         {
             Duration = TagLookup.Singleton.GetTag(this, "Duration").FormatDecimal(step.Duration);
-            CPB = ((AFAStep)step).CPB.ToString();
-            DF = ((AFAStep)step).DF.ToString();
-            PIP = TagLookup.Singleton.GetTag(this, "PIP").FormatDecimal(((AFAStep)step).PIP);
-            AIP = TagLookup.Singleton.GetTag(this, "AIP").FormatDecimal(((AFAStep)step).AIP);
+            CPB = step.CPB.ToString();
+            DF = step.DF.ToString();
+            PIP = TagLookup.Singleton.GetTag(this, "PIP").FormatDecimal(step.PIP);
+            AIP = TagLookup.Singleton.GetTag(this, "AIP").FormatDecimal(step.AIP);
 
             this.PropertyChanged += TreatmentStepViewModel_PropertyChanged;
             // Listens to the parent too, so edits on the enclosing composite also mark the method

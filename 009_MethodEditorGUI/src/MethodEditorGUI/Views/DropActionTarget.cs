@@ -20,7 +20,7 @@ namespace MethodEditorGUI.Views
             if (other == null) return false;
             // The view is ignored and the view model is compared by reference, so two targets with
             // the same action on the same step model are equal.
-            return DropAction == other.DropAction && (object)TargetViewModel == (object)other.TargetViewModel;
+            return DropAction == other.DropAction && TargetViewModel == other.TargetViewModel;
         }
 
         public override int GetHashCode()
