@@ -82,7 +82,7 @@ namespace Taldarix.AcousticManager
                         $"GET ActualAcousticFrequency: [227] cmd={cmd}, result={stringResult}");
                 }
 
-                // MACRO-3512: Handle "+inf" coming back from controller.
+                // Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
                     stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
@@ -125,7 +125,7 @@ namespace Taldarix.AcousticManager
                         $"GET ActualDutyFactor: [273] cmd={cmd}, result={stringResult}");
                 }
 
-                // MACRO-3512: Handle "+inf" coming back from controller.
+                // Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
                     stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
@@ -316,7 +316,7 @@ namespace Taldarix.AcousticManager
                         $"GET TmtVadjInitExpectedVadj: [312] cmd={cmd}, result={stringResult}");
                 }
 
-                // MACRO-3512: Handle "+inf" coming back from controller.
+                // Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
                     stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
@@ -359,7 +359,7 @@ namespace Taldarix.AcousticManager
                         $"GET TmtVadjInitMeasuredVadj: [313] cmd={cmd}, result={stringResult}");
                 }
 
-                // MACRO-3512: Handle "+inf" coming back from controller.
+                // Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
                     stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
@@ -655,7 +655,7 @@ namespace Taldarix.AcousticManager
         {
             var cmd = "SET\t0\t133\t" + value.ToString().ToLower();
 
-            // MACRO-3133: This command doesn't return a value, thus it doesn't make sense to check it (i.e. we don't check it)
+            // This command doesn't return a value, thus it doesn't make sense to check it (i.e. we don't check it)
             var result = _acoustic230Comm.SendReceiveCommandWithRetry(cmd);
 
             if (InstrumentConfiguration.Taldarix_DebugInstrumentSetCommands)
@@ -876,7 +876,7 @@ namespace Taldarix.AcousticManager
                     _logger.Info($"GET WaterLevelSetpoint: [96] cmd={cmd}, result={stringResult}");
                 }
 
-                // MACRO-3512: Handle "+inf" coming back from controller.
+                // Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
                     stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
@@ -932,7 +932,7 @@ namespace Taldarix.AcousticManager
         /// </summary>
         public virtual float GetWaterLevelDeviationMax()
         {
-            // MACRO-3571: Set default to 0.5 in the event of a parsing error. This should make the upper chiller level
+            // Set default to 0.5 in the event of a parsing error. This should make the upper chiller level
             // always report a limit warning.
             var result = 0.5f;
 
@@ -947,7 +947,7 @@ namespace Taldarix.AcousticManager
                     _logger.Info($"GET WaterLevelDeviationMax: [121] cmd={cmd}, result={stringResult}");
                 }
 
-                // MACRO-3512: Handle "+inf" coming back from controller.
+                // Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
                     stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
@@ -1005,7 +1005,7 @@ namespace Taldarix.AcousticManager
         /// </summary>
         public virtual float GetWaterLevelTargetOffsetFilling()
         {
-            // MACRO-3571: set default water level lower limit to make sure it will be the one that reports error in case of
+            // set default water level lower limit to make sure it will be the one that reports error in case of
             // parsing error.
             var result = -0.2f;
 
@@ -1020,7 +1020,7 @@ namespace Taldarix.AcousticManager
                     _logger.Info($"GET WaterLevelTargetOffsetFilling: [156] cmd={cmd}, result={stringResult}");
                 }
 
-                // MACRO-3512: Handle "+inf" coming back from controller.
+                // Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
                     stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
@@ -1078,7 +1078,7 @@ namespace Taldarix.AcousticManager
         /// </summary>
         public virtual float GetWaterLevelTargetOffsetEmptying()
         {
-            // MACRO-3571: set default water level upper limit to make sure it will be the one that reports error in case of
+            // set default water level upper limit to make sure it will be the one that reports error in case of
             // parsing error.
             var result = 0.2f;
 
@@ -1093,7 +1093,7 @@ namespace Taldarix.AcousticManager
                     _logger.Info($"GET WaterLevelTargetOffsetEmptying: [157] cmd={cmd}, result={stringResult}");
                 }
 
-                // MACRO-3512: Handle "+inf" coming back from controller.
+                // Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
                     stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
@@ -1162,7 +1162,7 @@ namespace Taldarix.AcousticManager
                     _logger.Info($"GET WaterLevelDrainEvacLevelThreshold: [224] cmd={cmd}, result={stringResult}");
                 }
 
-                // MACRO-3512: Handle "+inf" coming back from controller.
+                // Handle "+inf" coming back from controller.
                 if (stringResult.Contains("inf"))
                 {
                     stringResult = Single.PositiveInfinity.ToString(CultureInfo.InvariantCulture);

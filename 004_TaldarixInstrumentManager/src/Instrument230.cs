@@ -2054,7 +2054,7 @@ namespace Taldarix.InstrumentManager
                     }
                     if (_instrumentStatus.WaterFlowStatus == WaterFlowState.Error)
                     {
-                        _waterFlowManager.ShutOff(); // EASY-196: reset water flow state if stuck in error state
+                        _waterFlowManager.ShutOff(); // reset water flow state if stuck in error state
                         TryCirculateWater();
                     }
                     _logger.Info("Moving to WaterAdjust Position");
@@ -2142,7 +2142,7 @@ namespace Taldarix.InstrumentManager
 
                     if (_instrumentStatus.WaterFlowStatus == WaterFlowState.Error)
                     {
-                        _waterFlowManager.ShutOff(); // EASY-196: reset water flow state if stuck in error state
+                        _waterFlowManager.ShutOff(); // reset water flow state if stuck in error state
                         this.CirculateWater();
                     }
                     int delay = InstrumentConfiguration.Taldarix_EmulateAcousticController ? 0 : InstrumentConfiguration.Water_SetRunWaterLevel_Delay;

@@ -709,7 +709,7 @@ namespace Taldarix.SonoLab.UI.History
                 {
                     UIHelpers.UseWaitCursor(() =>
                     {
-                        //Fix SONO-2272 (So the list view is updated when the user deletes a slurry run).
+                        //So the list view is updated when the user deletes a slurry run.
                         _historyRepository.NeedToRefreshSummaries = true;
                         Execute_LoadHistory();
 

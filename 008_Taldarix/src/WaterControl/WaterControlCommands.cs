@@ -408,7 +408,7 @@ namespace Taldarix.WaterControl
             {
                 return;
             }
-            // Call to FillBath was aborted, so water to stay on. See PBI 27258
+            // Call to FillBath was aborted, so water to stay on.
             if (CurrentActivityManager.CurrentActivity.Type.IsWaterLevelDrainActivity() == false && state == ActivityState.Aborted)
             {
                 _logger.Info("Aborting water leveling activity: trying to circulate");

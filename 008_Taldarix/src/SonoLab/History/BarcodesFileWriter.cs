@@ -49,7 +49,7 @@ namespace Taldarix.SonoLab.History
           stream.WriteLine(COLUMN_HEADERS);
           foreach (ScannedBarcode scannedBarcode in scannedBarcodes)
           {
-            string positionAsStr = Plate.BarcodeScanLevel == BarcodeScanLevel.Column ? scannedBarcode.Position.GetColumnNumber().ToString() : scannedBarcode.Position.ToString(); // ticket#3253
+            string positionAsStr = Plate.BarcodeScanLevel == BarcodeScanLevel.Column ? scannedBarcode.Position.GetColumnNumber().ToString() : scannedBarcode.Position.ToString();
             stream.WriteLine(positionAsStr + ", " + scannedBarcode.Barcode);
           }
         }

@@ -11,7 +11,6 @@ namespace Taldarix.SonoLab.History
 {
   public abstract class BaseFileWriter
   {
-    // ticket#3253
     protected static bool LOG_ALL_HOLDER_POSITIONS = true;
 
     private static readonly ILogger _logger = LoggerManager.GetLogger();

@@ -95,7 +95,7 @@ namespace Taldarix.SonoLab.History
         }
         public List<HistoryFolder> LoadSortedHistoryFolders(bool loadAllHistoryFolders)
         {
-            lock (_loadSortedHistoryFoldersLock) // Bug 33247 complicated by race condition. Need to consistently refer to value of SourceOfData here.
+            lock (_loadSortedHistoryFoldersLock) // Complicated by race condition. Need to consistently refer to value of SourceOfData here.
             {
                 var unexpectedFolders = new List<DirectoryInfo>();
                 List<HistoryFolder> tempSortedHistoryFolders = new List<HistoryFolder>();

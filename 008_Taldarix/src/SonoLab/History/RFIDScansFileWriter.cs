@@ -31,7 +31,7 @@ namespace Taldarix.SonoLab.History
         {
           Plate = (Plate)_currentMethodManager?.CurrentMethod?.Holder;
           if (Plate == null) return;
-          WriteRFIDTagFile(); // ticket#3238
+          WriteRFIDTagFile();
         }
       }, _logger);
     }
@@ -42,7 +42,6 @@ namespace Taldarix.SonoLab.History
       {
         if (_handheldRFIDManager.UsingHandheld )
         {
-          // ticket#1578
           WriteRFIDTagFile();
         }
       }, _logger);
@@ -88,7 +87,7 @@ namespace Taldarix.SonoLab.History
           stream.WriteLine(COLUMN_HEADERS);
           foreach (IScannedTag scannedTag in scannedTags)
           {
-            string positionAsStr = Plate.RFIDScanLevel == RFIDScanLevel.Column ? scannedTag.Position.GetColumnNumber().ToString() : scannedTag.Position.ToString(); // ticket#3253
+            string positionAsStr = Plate.RFIDScanLevel == RFIDScanLevel.Column ? scannedTag.Position.GetColumnNumber().ToString() : scannedTag.Position.ToString();
             if (scannedTag.Tag != null)
             {
               stream.WriteLine(string.Format("{0}, {1}, {2}, {3}", positionAsStr, scannedTag.Tag.SerialNumber, scannedTag.Tag.LotNumber, scannedTag.Tag.BuildDate));
