@@ -638,50 +638,42 @@ namespace Taldarix.AcousticManager
 
         public override float GetBatteryVoltage()
         {
-            float value = 0;
-            return value;
+            return 0;
         }
 
         public override float GetMcuTemperature()
         {
-            float value = 0;
-            return value;
+            return 0;
         }
 
         public override float GetMeasuredVadj()
         {
-            float value = 0;
-            return value;
+            return 0;
         }
 
         public override float GetISquared()
         {
-            float value = 0;
-            return value;
+            return 0;
         }
 
         public override float GetHumidity()
         {
-            float value = 0;
-            return value;
+            return 0;
         }
 
         public override float GetChillerTemperatureMeasured()
         {
-            float value = 0;
-            return value;
+            return 0;
         }
       
         public override float GetTemperatureMeasuredHBridge()
         {
-            float value = 0;
-            return value;
+            return 0;
         }
 
         public override float GetTemperatureMeasuredVadjReg()
         {
-            float value = 0;
-            return value;
+            return 0;
         }
 
         public override ulong GetStatusWord()
@@ -796,8 +788,7 @@ namespace Taldarix.AcousticManager
 
         public override ulong GetEnetMacAddr()
         {
-            ulong value = 0x020A0BC00D0E;
-            return value;
+            return 0x020A0BC00D0E;
         }
 
         public override void SetIpUseDhcp(bool value)
@@ -1070,8 +1061,7 @@ namespace Taldarix.AcousticManager
 
         public override uint GetBoardFanMode()
         {
-            uint value = 0;
-            return value;
+            return 0;
         }
         
         public override void SetUvControlOn(bool value)
@@ -1107,8 +1097,7 @@ namespace Taldarix.AcousticManager
         public override float GetUvLampCurrent()
         {
             var rnd = new Random();
-            float value = (float)Math.Round(1 * rnd.NextDouble(), 4);
-            return value;
+            return (float)Math.Round(1 * rnd.NextDouble(), 4);
         }
 
         public override void SetIntensityScalingGain(float value)

@@ -73,8 +73,7 @@ namespace Taldarix.Common
                             && ((string)e.Attribute(BOARDSETTING_FACTORY_ATTRIBUTE)).Equals(isFactorySetting.ToString(), StringComparison.OrdinalIgnoreCase))
                 .FirstOrDefault();
 
-            string settingValue = XDocSupport.GetAttributeLocalValue(boardSettingInFile, BOARDSETTING_VALUE_ATTRIBUTE, true);
-            return settingValue;
+            return XDocSupport.GetAttributeLocalValue(boardSettingInFile, BOARDSETTING_VALUE_ATTRIBUTE, true);
         }
 
         private XElement AddBoardSetting(BoardSettingEnum setting, string value, bool isFactorySetting = false)
@@ -325,8 +324,7 @@ namespace Taldarix.Common
                 throw new SonoLabException($"Error getting board setting {setting} from backup file for Model=[{_instrument.InstrumentModel}] SN=[{_instrument.InstrumentSerialNumber}]");
             }
 
-            var value = GetSettingValue(instrument, setting, isFactorySetting);
-            return value;
+            return GetSettingValue(instrument, setting, isFactorySetting);
         }
 
         public string GetFactoryTransducerSN()
@@ -350,8 +348,7 @@ namespace Taldarix.Common
                             && ((string)e.Attribute(BOARDSETTING_FACTORY_ATTRIBUTE)).Equals("true", StringComparison.OrdinalIgnoreCase))
                 .FirstOrDefault();
 
-            string settingValue = XDocSupport.GetAttributeLocalValue(boardSetting, BOARDSETTING_TRANSDUCERSN_ATTRIBUTE, true);
-            return settingValue;
+            return XDocSupport.GetAttributeLocalValue(boardSetting, BOARDSETTING_TRANSDUCERSN_ATTRIBUTE, true);
         }
 
 

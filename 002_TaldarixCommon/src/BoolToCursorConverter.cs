@@ -13,8 +13,7 @@ namespace Taldarix.Common
 		//Convert bool passed from binding to cursor
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
-			var cursor = (bool)value ? Cursors.Arrow : Cursors.Wait;
-			return cursor;
+			return (bool)value ? Cursors.Arrow : Cursors.Wait;
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -72,9 +72,8 @@ namespace Taldarix.Common
 
         public static IEnumerable<MethodInfo> GetMethodInfos(Type type, string methodName)
         {
-            var x = type.GetMethods()
+            return type.GetMethods()
                 .Where(methodInfo => methodInfo.Name.Equals(methodName, StringComparison.OrdinalIgnoreCase));
-            return x;
         }
 
         public static object ExecuteMethod(Object obj, object[] args, MethodInfo methodInfo)

@@ -19,8 +19,7 @@ namespace Taldarix.Common
 		//into a cursor object.
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
-			var cursor = value == null ? Cursors.Arrow : (Cursor)new CursorConverter().ConvertFrom(value);
-			return cursor;
+			return value == null ? Cursors.Arrow : (Cursor)new CursorConverter().ConvertFrom(value);
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

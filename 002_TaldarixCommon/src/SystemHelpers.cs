@@ -256,8 +256,7 @@ namespace Taldarix.Common
                     where prcs.ProcessName.StartsWith("SonoLab_10")
                     select prcs;
 
-                var list = allSonoLabs.ToList();
-                return list;
+                return allSonoLabs.ToList();
             }
         }
     }

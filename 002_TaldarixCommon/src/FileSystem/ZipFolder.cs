@@ -159,8 +159,7 @@ namespace Taldarix.Common.FileSystem
             {
 
                 // Only concerned with files, not folders
-                int result = archive.Entries.Where(e => !e.FullName.EndsWith(FOLDER_SEPARATOR)).Count();
-                return result;
+                return archive.Entries.Where(e => !e.FullName.EndsWith(FOLDER_SEPARATOR)).Count();
             }
         }
 
@@ -172,8 +171,7 @@ namespace Taldarix.Common.FileSystem
         {
             using (ZipArchive archive = System.IO.Compression.ZipFile.OpenRead(_zipFilePath))
             {
-                int result = archive.Entries.Where(e => e.FullName.EndsWith(FOLDER_SEPARATOR)).Count();
-                return result;
+                return archive.Entries.Where(e => e.FullName.EndsWith(FOLDER_SEPARATOR)).Count();
             }
         }
 

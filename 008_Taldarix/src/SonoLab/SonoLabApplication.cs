@@ -1022,9 +1022,8 @@ $@"Zero or more SonoLab clients may be running using a single instrument, and th
         }
         private bool TestForWaterControlOpError_InconsistentValves(Exception ex)
         {
-            bool result = ex != null && ex is SonoLabAcousticException &&
+            return ex != null && ex is SonoLabAcousticException &&
                 ((SonoLabAcousticException)ex).AcousticControllerException == AcousticExceptionType.WaterControlOpError_InconsistentValves;
-            return result;
         }
 
         protected void DoStartupWaterBehavior()

@@ -40,8 +40,7 @@ namespace Taldarix.SonoLab.MethodManager
         {
             Plate plate = (Plate)holder;
             int directionInt = isForwardDirection ? 1 : -1;
-            double x = CalculateXValue(position, plate, centerPosition) + directionInt * InstrumentConfiguration.Method_ScanStartAFAOffset;
-            return x;
+            return CalculateXValue(position, plate, centerPosition) + directionInt * InstrumentConfiguration.Method_ScanStartAFAOffset;
         }
 
         /// <summary>
@@ -51,8 +50,7 @@ namespace Taldarix.SonoLab.MethodManager
         {
             Plate plate = (Plate)holder;
             int directionInt = isForwardDirection ? -1 : 1;
-            double x = CalculateXValue(position, plate, centerPosition) + directionInt * InstrumentConfiguration.Method_ScanEndAFAOffset;
-            return x;
+            return CalculateXValue(position, plate, centerPosition) + directionInt * InstrumentConfiguration.Method_ScanEndAFAOffset;
         }
 
         /// <summary>

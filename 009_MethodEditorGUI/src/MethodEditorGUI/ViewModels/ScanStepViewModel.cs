@@ -361,9 +361,8 @@ namespace MethodEditorGUI.ViewModels
             {
                 case "Scan.BDitherRadius":
                     {
-                        ParameterValidationResult result = ParameterValidation.ValidateDither(
+                        return ParameterValidation.ValidateDither(
                             MethodEditorUserControlViewModel.CurrentHolder, value, tagName);
-                        return result;
                     }
                 default:
                     {
