@@ -123,8 +123,8 @@ namespace Taldarix.Common
 				if (IsWriteLineEnabled)
 				{
 					string dir = Standards.Instance.SonoLab10LogsDirectory;
-					string temp = Path.Combine(dir, $"Automated-Test-Log.txt");
-					using (StreamWriter w = File.AppendText(temp))
+					string logFilePath = Path.Combine(dir, $"Automated-Test-Log.txt");
+					using (StreamWriter w = File.AppendText(logFilePath))
 					{
 						w.WriteLine($"[{DateTime.Now.ToLongDateTimeString()}] {logAction}: {messageString} \n");
 					}
