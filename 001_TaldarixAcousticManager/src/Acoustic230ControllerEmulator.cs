@@ -1256,7 +1256,7 @@ namespace Taldarix.AcousticManager
                     _logger.Info($"Acoustic Controller Emulator: Started task:{taskName}");
 
                     taskWatch.Start();
-                    while ((taskWatch.ElapsedMilliseconds < 2 * 1000) && !_abortWaterTask)
+                    while ((taskWatch.ElapsedMilliseconds < 2 * SECONDS_TO_MILLISECONDS) && !_abortWaterTask)
                     {
                         Thread.Sleep(500);
                     }
