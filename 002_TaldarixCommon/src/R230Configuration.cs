@@ -14,8 +14,8 @@ namespace Taldarix.Common
         {
             PlateConfiguration.SetInstrumentOverrides();
 
-            InstrumentConfiguration.Instrument = InstrumentType.R230; //Specifies which type of shuttle the software should be initialized for
-            InstrumentConfiguration.Instrument_MinFirmwareVersion = "9761"; //Specifies the minimum hardware version required to use this software
+            InstrumentConfiguration.Instrument = InstrumentType.R230; //Specifies which type of instrument the software should be initialized for
+            InstrumentConfiguration.Instrument_MinFirmwareVersion = "9761"; //Specifies the minimum firmware version required to use this software
 
             //Specifies which method the instrument uses to determine version compatibility
             InstrumentConfiguration.IPValidationRequirementApproach = IPValidationRequirementApproach.PartNumberList;
@@ -50,7 +50,7 @@ namespace Taldarix.Common
 
             //Specifies if the instrument gets it wash/water level high enough w/extended inlet hose to touch the low water shut off switch
             InstrumentConfiguration.Instrument_ServicePositionSupported = true;
-            //Specifies what kind of connection is made between the armsler and the PC
+            //Specifies what kind of connection is made between the instrument and the PC
             InstrumentConfiguration.Instrument_ConnectionType = ConnectionType.Ethernet;
             //Specifies whether the instrument is mounted on our custom sample storage or LCT sample handling system
             InstrumentConfiguration.Instrument_IsOnDeckSystem = true;
