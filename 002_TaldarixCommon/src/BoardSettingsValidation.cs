@@ -156,12 +156,12 @@ namespace Taldarix.Common
 
             XNamespace xsi1 = "http://www.w3.org/2001/XMLSchema-instance\\";
             XNamespace xsi2 = "http://www.w3.org/2001/XMLSchema-instance\\";
-            XElement exam =
+            XElement instrumentsElement =
                 new XElement(INSTRUMENTS_ELEMENT_NAME,
                     new XAttribute(XNamespace.Xmlns + "xsi1", xsi1.NamespaceName),
                     new XAttribute(XNamespace.Xmlns + "xsi2", xsi2.NamespaceName));
 
-            _boardSettingsFile.Add(exam);
+            _boardSettingsFile.Add(instrumentsElement);
             SaveFile();
         }
 
