@@ -320,14 +320,12 @@ namespace Taldarix.AcousticManager
 
         public override uint GetChillerStatusWord()
         {
-            uint statusWord = Convert.ToUInt32(Acoustics230ChillerStatus.TemperatureHigh);
-            return statusWord;
+            return Convert.ToUInt32(Acoustics230ChillerStatus.TemperatureHigh);
         }
         
         public override uint GetChillerFaultsWord()
         {
-            uint faultsWord = 0;
-            return faultsWord;
+            return 0;
         }
 
         public override bool IsConnectedToPort()
@@ -590,50 +588,42 @@ namespace Taldarix.AcousticManager
 
         public override float GetSpeedPump1()
         {
-            float speedPump1 = 0;
-            return speedPump1;
+            return 0;
         }
 
         public override float GetSpeedPump2()
         {
-            float speedPump2 = 0;
-            return speedPump2;
+            return 0;
         }
 
         public override float GetVoltageMonitor_p48V()
         {
-            float p48v = 0;
-            return p48v;
+            return 0;
         }
 
         public override float GetVoltageMonitor_p24V()
         {
-            float p24v = 0;
-            return p24v;
+            return 0;
         }
 
         public override float GetVoltageMonitor_p12V()
         {
-            float p12v = 0;
-            return p12v;
+            return 0;
         }
 
         public override float GetVoltageMonitor_p5V()
         {
-            float p5v = 0;
-            return p5v;
+            return 0;
         }
 
         public override float GetVoltageMonitor_n5V()
         {
-            float n5v = 0;
-            return n5v;
+            return 0;
         }
 
         public override float GetVoltageMonitor_n12V()
         {
-            float n12v = 0;
-            return n12v;
+            return 0;
         }
 
         public override float GetBatteryVoltage()

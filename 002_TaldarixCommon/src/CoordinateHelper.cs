@@ -81,8 +81,7 @@ namespace Taldarix.Common
             {
                 case MotionSystem.X_Y_Z_XPrime:
                 {
-                    bool coverMoveRequired = Math.Abs(currentPosition[InstrumentConfiguration.Motion_CoverAxis] - target[InstrumentConfiguration.Motion_CoverAxis]) > PositionEpsilon;
-                    return coverMoveRequired;
+                    return Math.Abs(currentPosition[InstrumentConfiguration.Motion_CoverAxis] - target[InstrumentConfiguration.Motion_CoverAxis]) > PositionEpsilon;
                 }
                 case MotionSystem.YDither_Z:
                 case MotionSystem.X_Y_Z_ZPrime:
@@ -116,8 +115,7 @@ namespace Taldarix.Common
                 }
                 case MotionSystem.X_Y_Z_ZPrime:
                 {
-                    bool transducerMoveRequired = Math.Abs(currentPosition[InstrumentConfiguration.Motion_TransducerAxis] - target[InstrumentConfiguration.Motion_TransducerAxis]) > PositionEpsilon;
-                    return transducerMoveRequired;
+                    return Math.Abs(currentPosition[InstrumentConfiguration.Motion_TransducerAxis] - target[InstrumentConfiguration.Motion_TransducerAxis]) > PositionEpsilon;
                 }
                 default:
                     throw new SonoLabInvalidStateException(

@@ -28,8 +28,7 @@ namespace Taldarix.Common
         /// </returns>
         public static bool FileWriteTimesAreEquivalent(this DateTime thisDateTime, DateTime thatDateTime)
         {
-            bool areEqual = Math.Abs(thisDateTime.Ticks - thatDateTime.Ticks) <= TEN_MILLISECONDS_IN_TICKS;
-            return areEqual;
+            return Math.Abs(thisDateTime.Ticks - thatDateTime.Ticks) <= TEN_MILLISECONDS_IN_TICKS;
         }
     }
 }

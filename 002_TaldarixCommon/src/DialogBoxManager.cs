@@ -361,8 +361,7 @@ namespace Taldarix.Common
             // "App.Views.FooView". Only the view model's own assembly is searched, and a miss
             // returns null.
             var fullViewName = fullVmName.Replace("ViewModel", "View");
-            var viewType = viewModel.GetType().Assembly.GetType(fullViewName);
-            return viewType;
+            return viewModel.GetType().Assembly.GetType(fullViewName);
         }
 
         private DialogViewBase CreateWindow(string title, IDialogViewModel viewModel, UserControl view, bool setOwner = false, bool noFrame = false)

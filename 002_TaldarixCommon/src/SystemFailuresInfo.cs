@@ -25,8 +25,7 @@ namespace Taldarix.Common
         {
             XElement systemFailureErrorCodeElement = _systemErrors.Descendants().
                 Where(e => (string)e.Attribute("ID") == ((int)errorID).ToString()).FirstOrDefault();
-            string description = systemFailureErrorCodeElement.GetAttributeLocalValue("Description", true);
-            return description;
+            return systemFailureErrorCodeElement.GetAttributeLocalValue("Description", true);
         }
 
         private void AddWater230ControlError(ulong waterLevelControl230Flags, SystemFailureType type, string exceptionMessage)
@@ -287,8 +286,7 @@ namespace Taldarix.Common
 
         public ISystemFailureInfo GetLastFailure()
         {
-            var lastFailure = _systemFailures.LastOrDefault();
-            return lastFailure;
+            return _systemFailures.LastOrDefault();
         }
 
         public void ClearSystemFailures()

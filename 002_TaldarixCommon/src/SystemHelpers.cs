@@ -74,8 +74,7 @@ namespace Taldarix.Common
             // Frame 0 is this method and frame 1 is its caller, so a call from Foo.Bar in
             // namespace N returns "N.Foo.Bar".
             StackFrame sf = st.GetFrame(1);
-            string currentMethodName = GetFullyQualifiedMethodName(sf.GetMethod());
-            return currentMethodName;
+            return GetFullyQualifiedMethodName(sf.GetMethod());
         }
 
         public static string GetCallerMethodName()
@@ -83,8 +82,7 @@ namespace Taldarix.Common
             StackTrace st = new StackTrace();
             // Frame 2 is the caller of the method that called this one.
             StackFrame sf = st.GetFrame(2);
-            string callerMethodName = GetFullyQualifiedMethodName(sf.GetMethod());
-            return callerMethodName;
+            return GetFullyQualifiedMethodName(sf.GetMethod());
         }
 
         public static bool IsCalledFromSystem()
@@ -186,8 +184,7 @@ namespace Taldarix.Common
                 }
             }, true);
 
-            string computerName = domainName + Environment.MachineName;
-            return computerName;
+            return domainName + Environment.MachineName;
         }
 
         public static string GetFullyQualifiedUserName()
@@ -200,8 +197,7 @@ namespace Taldarix.Common
                     domainName = Environment.UserDomainName + @"\";
                 }
             }, true);
-            string userName = domainName + Environment.UserName;
-            return userName;
+            return domainName + Environment.UserName;
         }
 
         public static void ShutdownWindows(int waitTimeInSeconds = 2)
@@ -219,8 +215,7 @@ namespace Taldarix.Common
         {
             // Example: at 10:00 local time with a tick count of 3,600,000 ms, the result is 09:00
             // local time.
-            DateTime bootup = DateTime.Now - TimeSpan.FromMilliseconds(GetTickCount64());
-            return bootup;
+            return DateTime.Now - TimeSpan.FromMilliseconds(GetTickCount64());
         }
 
         public static void SwitchToProcess(System.Diagnostics.Process thisProcess)
@@ -240,8 +235,7 @@ namespace Taldarix.Common
         public static bool GetIsDaylightSavingTime()
         {
             TimeZone localZone = TimeZone.CurrentTimeZone;
-            bool isDaylightSavingTime = localZone.IsDaylightSavingTime(System.DateTime.Now);
-            return isDaylightSavingTime;
+            return localZone.IsDaylightSavingTime(System.DateTime.Now);
         }
 
         public static List<Process> FindSonoLabInstances()

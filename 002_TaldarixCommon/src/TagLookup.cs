@@ -219,8 +219,7 @@ namespace Taldarix.Common
         public object GetDefault(object obj, string propName)
         {
             string tagName = GetTagName(obj, propName);
-            var defaultValue = GetTag(tagName)?.Default;
-            return defaultValue;
+            return GetTag(tagName)?.Default;
         }
 
         //-----------------------------------------------------------------------
@@ -232,8 +231,7 @@ namespace Taldarix.Common
         public object GetMin(object obj, string propName)
         {
             string tagName = GetTagName(obj, propName);
-            var minValue = GetTag(tagName)?.Min;
-            return minValue;
+            return GetTag(tagName)?.Min;
         }
 
         //-----------------------------------------------------------------------
@@ -245,8 +243,7 @@ namespace Taldarix.Common
         public object GetMax(object obj, string propName)
         {
             string tagName = GetTagName(obj, propName);
-            var maxValue = GetTag(tagName)?.Max;
-            return maxValue;
+            return GetTag(tagName)?.Max;
         }
 
         //-----------------------------------------------------------------------

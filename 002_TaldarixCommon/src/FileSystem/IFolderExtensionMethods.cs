@@ -11,8 +11,7 @@ namespace Taldarix.Common.FileSystem
     {
         public static IFolder GetChildFolder(this IFolder thisFolder, Func<IFolder, bool> predicate)
         {
-            var childFolder = thisFolder.GetChildFolders().FirstOrDefault(iFolder => predicate(iFolder));
-            return childFolder;
+            return thisFolder.GetChildFolders().FirstOrDefault(iFolder => predicate(iFolder));
         }
 
         public static bool HasFile(this IFolder thisFolder, Func<IFile, bool> predicate)

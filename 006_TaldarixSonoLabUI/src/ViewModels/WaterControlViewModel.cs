@@ -172,8 +172,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 if (!_instrumentStatus.AcousticsConnected)
                     return N_A;
                 
-                String waterState = _waterFlowControlEnabled ? _instrumentStatus.WaterFlowStatus.ToDescription() : Taldarix.Common.WaterFlowState.WaterFlowControlDisabled.ToDescription();
-                return waterState;
+                return _waterFlowControlEnabled ? _instrumentStatus.WaterFlowStatus.ToDescription() : Taldarix.Common.WaterFlowState.WaterFlowControlDisabled.ToDescription();
             }
         }
 

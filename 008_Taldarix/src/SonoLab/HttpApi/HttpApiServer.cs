@@ -188,8 +188,7 @@ namespace Taldarix.SonoLab.HttpApi
 
         private string FormatResponse(Dictionary<string, object> valueDictionary)
         {            
-            string responseString = JsonConvert.SerializeObject(valueDictionary);
-            return responseString;
+            return JsonConvert.SerializeObject(valueDictionary);
         }
 
         private List<Request> GetRequests(System.Collections.Specialized.NameValueCollection queryString)

@@ -292,9 +292,8 @@ namespace Taldarix.SonoLab.MethodManager
 				Directory.CreateDirectory(MethodsFolderPath);
 			}
 
-			IEnumerable<string> methodFiles = Directory.EnumerateFiles(MethodsFolderPath, "*.*", SearchOption.TopDirectoryOnly)
+			return Directory.EnumerateFiles(MethodsFolderPath, "*.*", SearchOption.TopDirectoryOnly)
 				.Where(s => s.EndsWith(METHOD_FILE_EXTENSION, StringComparison.OrdinalIgnoreCase));
-			return methodFiles;
 		}
 
 		/// <summary>

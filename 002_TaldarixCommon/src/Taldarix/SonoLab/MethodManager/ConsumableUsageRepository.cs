@@ -158,8 +158,7 @@ namespace Taldarix.SonoLab.MethodManager
             using (var cmd = cxn.CreateCommand())
             {
                 cmd.CommandText = COUNT_ROWS_SQL;
-                var count = (long)cmd.ExecuteScalar();
-                return count;
+                return (long)cmd.ExecuteScalar();
             }
         }
 
