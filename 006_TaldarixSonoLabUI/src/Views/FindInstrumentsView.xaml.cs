@@ -23,7 +23,7 @@ namespace Taldarix.SonoLab.UI.Views
         {
             if (!System.ComponentModel.DesignerProperties.GetIsInDesignMode(this))
             {
-                this.Dispatcher.BeginInvoke((System.Action)(() => ((FindInstrumentsViewModel)this.DataContext).PopulateDiscoveredInstruments()), System.Windows.Threading.DispatcherPriority.ContextIdle, null);
+                this.Dispatcher.BeginInvoke(() => ((FindInstrumentsViewModel)this.DataContext).PopulateDiscoveredInstruments(), System.Windows.Threading.DispatcherPriority.ContextIdle, null);
             }
         }
 

@@ -23,7 +23,7 @@ namespace Taldarix.SonoLab.UI.Views
         {
             if (((ManFieldMotionViewModel)DataContext).ActiveControl)
             {
-                Dispatcher.BeginInvoke((Action)(() => ((ManFieldMotionViewModel)DataContext).ActivateTab()),
+                Dispatcher.BeginInvoke(() => ((ManFieldMotionViewModel)DataContext).ActivateTab(),
                                         System.Windows.Threading.DispatcherPriority.ContextIdle, null);
             }
         }

@@ -25,7 +25,7 @@ namespace Taldarix.SonoLab.UI.Views
           if (((ManFieldMotorsViewModel)DataContext).ActiveControl)
           {
             // The lambda reads DataContext again when it runs, not when it is queued.
-            Dispatcher.BeginInvoke((Action)(() => ((ManFieldMotorsViewModel)DataContext).ActivateTab()),
+            Dispatcher.BeginInvoke(() => ((ManFieldMotorsViewModel)DataContext).ActivateTab(),
                                     System.Windows.Threading.DispatcherPriority.ContextIdle, null);
           }
         }

@@ -26,7 +26,7 @@ namespace Taldarix.SonoLab.UI.Views
         {
             if (((ManFieldRFIDViewModel)DataContext).ActiveControl)
             {
-                Dispatcher.BeginInvoke((Action)(() => ((ManFieldRFIDViewModel)DataContext).ActivateTab()),
+                Dispatcher.BeginInvoke(() => ((ManFieldRFIDViewModel)DataContext).ActivateTab(),
                                         System.Windows.Threading.DispatcherPriority.ContextIdle, null);
             }
             //hide the first tab stop in the Gen2

@@ -24,7 +24,7 @@ namespace Taldarix.SonoLab.UI.Views
         {
             if (((ManFieldWaterViewModel)DataContext).ActiveControl)
             {
-                Dispatcher.BeginInvoke((Action)(() => ((ManFieldWaterViewModel)DataContext).ActivateTab()),
+                Dispatcher.BeginInvoke(() => ((ManFieldWaterViewModel)DataContext).ActivateTab(),
                                         System.Windows.Threading.DispatcherPriority.ContextIdle, null);
             }
             //hide the first tab stop in the Gen2

@@ -22,7 +22,7 @@ namespace Taldarix.SonoLab.UI.Views
 
 			if (e.NewValue is MethodViewModel)
 			{
-				Dispatcher.BeginInvoke((System.Action)(() => ((MethodViewModel)DataContext).HandheldViewModel.ActivateView()), DispatcherPriority.ContextIdle);
+				Dispatcher.BeginInvoke(() => ((MethodViewModel)DataContext).HandheldViewModel.ActivateView(), DispatcherPriority.ContextIdle);
 				_handheldViewModelInitialized = true;
 			}
 		}
@@ -34,7 +34,7 @@ namespace Taldarix.SonoLab.UI.Views
 
 			if ((bool)e.NewValue && DataContext != null)
 			{
-				Dispatcher.BeginInvoke((System.Action)(() => ((MethodViewModel)DataContext).HandheldViewModel.ActivateView()), DispatcherPriority.ContextIdle);
+				Dispatcher.BeginInvoke(() => ((MethodViewModel)DataContext).HandheldViewModel.ActivateView(), DispatcherPriority.ContextIdle);
 				_handheldViewModelInitialized = true;
 			}
 		}
