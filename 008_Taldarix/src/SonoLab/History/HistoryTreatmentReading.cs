@@ -24,9 +24,9 @@ namespace Taldarix.SonoLab.History
         // For whether treatment succeeded: if it did succeed, need all start and end parameters
         bool wasSuccessfulTreatment = string.Compare(TreatmentStatus, "Treatment Completed") == 0;
         bool wasSuccessfulScan = string.Compare(TreatmentStatus, "Scan Completed") == 0;
-        bool wasSuccessfulisCleanFlush = string.Compare(TreatmentStatus, "Method Completed") == 0;
+        bool wasSuccessfulMethod = string.Compare(TreatmentStatus, "Method Completed") == 0;
 
-        if (wasSuccessfulTreatment || wasSuccessfulScan || wasSuccessfulisCleanFlush)
+        if (wasSuccessfulTreatment || wasSuccessfulScan || wasSuccessfulMethod)
         {
           StartWaterTemperatureInC = GetFloatColumnValue("Start Water Temp", colHeaders, values);
           EndWaterTemperatureInC = GetFloatColumnValue("End Water Temp", colHeaders, values);
