@@ -16,7 +16,7 @@ namespace Taldarix.SonoLab.UI.Views
         {
             InitializeComponent();
 
-            this.DataContextChanged += ClusterSettings_DataContextChanged;
+            this.DataContextChanged += FindInstrumentsView_DataContextChanged;
         }
 
         private void OnControlLoaded(object sender, RoutedEventArgs e)
@@ -27,7 +27,7 @@ namespace Taldarix.SonoLab.UI.Views
             }
         }
 
-        private void ClusterSettings_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        private void FindInstrumentsView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             _viewModel = DataContext as FindInstrumentsViewModel;
         }
