@@ -26,7 +26,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         // public properties
         private string _acousticURL;
         private string _acousticCommandResult;
-        private string _numOfAcousticAddRevertRepeats;
+        private string _numOfAcousticChangeIPRepeats;
         private string _motionURL;
         private string _motionCommandResult;
         private string _numOfMotionAddRevertRepeats;
@@ -110,8 +110,8 @@ namespace Taldarix.SonoLab.UI.ViewModels
         }
         public string NumOfAcousticChangeIPRepeats
         {
-            get {  return _numOfAcousticAddRevertRepeats; }
-            set { SetProperty(ref _numOfAcousticAddRevertRepeats, value); }
+            get {  return _numOfAcousticChangeIPRepeats; }
+            set { SetProperty(ref _numOfAcousticChangeIPRepeats, value); }
         }
 
         public string MotionURL
