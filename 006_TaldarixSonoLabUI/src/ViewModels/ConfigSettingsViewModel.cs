@@ -160,7 +160,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                 return "PlateSize list is not editable";
             }
 
-            // fall through - this leverages many builtin types which supporting releasing via a string, and handles eg. DateTimeOffset
+            // fall through - this leverages many builtin types which supporting parsing via a string, and handles eg. DateTimeOffset
             try
             {
                 object _ = Convert.ChangeType(_value.Trim(), propType);
