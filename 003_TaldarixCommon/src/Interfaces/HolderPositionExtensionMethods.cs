@@ -84,7 +84,7 @@ namespace Taldarix.Common.Interfaces
         /// <param name="holderPosition">Position with column and row</param>
         /// <param name="numberOfColumns">Column size</param>
         /// <param name="numberOfRows">Row size</param>
-        /// <returns>Trimmed holderPosition if in size, otherwise holderPosition</returns>
+        /// <returns>holderPosition if in size, otherwise the trimmed holderPosition</returns>
         public static HolderPosition TrimToPlateSize(this HolderPosition holderPosition, int numberOfColumns, int numberOfRows)
         {
             if (holderPosition == HolderPosition.None)
