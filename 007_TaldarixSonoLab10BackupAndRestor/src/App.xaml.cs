@@ -69,17 +69,17 @@ namespace Taldarix.SonoLab10BackupAndRestore
                 }
 
                 var mainWindowViewModel = container.Resolve<MainWindowViewModel>();
-                var inputWindow = new MainWindow();
-                inputWindow.DataContext = mainWindowViewModel;
+                var mainWindow = new MainWindow();
+                mainWindow.DataContext = mainWindowViewModel;
 
                 //Tag the window created above as the 'Main Window' this is done early so that if a
                 //nested dialog is created in a viewmodel (via ShowDialog()) that the dialog view is parented to the
                 //instance of the main window!
-                Current.MainWindow = inputWindow;
-                StaticDialogBoxManager.MainWindow = inputWindow;
+                Current.MainWindow = mainWindow;
+                StaticDialogBoxManager.MainWindow = mainWindow;
 
                 //show the window
-                inputWindow.Show();
+                mainWindow.Show();
 
                 if (!SingleInstanceManager.TryStart(Standards.Instance.ApplicationVersion))
                 {
