@@ -13,7 +13,7 @@ namespace Taldarix.RFIDManager.ABx_Protocol
         /// <summary>
         /// 007/028 Read Tag ID
         /// 
-        ///medium Typical reply length = 8 bytes
+        /// Typical reply length = 8 bytes
         /// Error reply length = 7 bytes
         /// </summary>
         public AbxReadTagIDCommand()

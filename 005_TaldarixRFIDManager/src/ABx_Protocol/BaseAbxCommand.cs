@@ -19,7 +19,7 @@ namespace Taldarix.RFIDManager.ABx_Protocol
 
         /// <summary>
         /// Used for cmd errors where reply[2] = 0
-        /// These schedule bytes are (usually) the only reply in the case the controller sent a reply 
+        /// These bytes are (usually) the only reply in the case the controller sent a reply 
         /// but there didn't appear to be a processor daughter card attached
         /// </summary>
         public static int ERROR_RESPONSE_SIZE = 7;
