@@ -737,7 +737,7 @@ namespace Taldarix.RFIDManager
         /// <summary>
         /// Performs commands and evaluates response(s) to determine whether the port in use is the handheld device...
         /// </summary>
-        /// <returns>True on requested delay</returns>
+        /// <returns>True when the device at the port selected the ISO-15693 protocol</returns>
         public async Task<bool> TrySelectProtocol()
         {
             // Attempt to select protocol to determine if the response is as expected, indicating the device at the port is indeed
