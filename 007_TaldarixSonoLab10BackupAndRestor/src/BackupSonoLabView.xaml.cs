@@ -1,5 +1,5 @@
 /*
- * Code-behind for the backup screen; the constructor only loads its XAML layout, an empty grid.
+ * Code-behind for the backup screen; the constructor only loads its XAML layout.
  */
 namespace Taldarix.SonoLab10BackupAndRestore
 {

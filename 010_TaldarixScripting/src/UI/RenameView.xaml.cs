@@ -1,5 +1,5 @@
 /*
- * Code-behind for an empty rename view; the constructor only loads the XAML-defined layout.
+ * Code-behind for the rename view; the constructor only loads the XAML-defined layout.
  */
 using System.Windows.Controls;
 
