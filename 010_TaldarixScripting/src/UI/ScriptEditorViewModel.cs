@@ -51,7 +51,6 @@ namespace Taldarix.Scripting.UI
 		public ScriptEditorViewModel()
 		{
 			_iCollectionView = CollectionViewSource.GetDefaultView(_scriptViewModels);
-			var test = _iCollectionView as IEditableCollectionView;
 
 			LoadAllPythonScripts();
 
