@@ -1001,8 +1001,8 @@ namespace Taldarix.AcousticManager
         public virtual float GetSpeedPump2_ErrDeviationMax()
         {
             // read speed pump 2 error threshold value from the instrument (idProp = 123)
-            const float defaultPumpSpeedErrMax1 = 5f;
-            float pumpSpeedErrMax1 = defaultPumpSpeedErrMax1;
+            const float defaultPumpSpeedErrMax2 = 5f;
+            float pumpSpeedErrMax2 = defaultPumpSpeedErrMax2;
             string cmd = "GET\t0\t123";
 
             try
@@ -1020,7 +1020,7 @@ namespace Taldarix.AcousticManager
                     response = float.PositiveInfinity.ToString(CultureInfo.InvariantCulture);
                 }
 
-                pumpSpeedErrMax1 = float.Parse(response, CultureInfo.InvariantCulture);
+                pumpSpeedErrMax2 = float.Parse(response, CultureInfo.InvariantCulture);
             }
             catch (SonoLabAcousticException)
             {
@@ -1033,7 +1033,7 @@ namespace Taldarix.AcousticManager
                 throw new SonoLabAcousticException(errMessage, ex) { AcousticCommError = CommError.ReplyError, AcousticControllerException = AcousticExceptionType.InstrumentReplyFormatError };
             }
 
-            return pumpSpeedErrMax1;
+            return pumpSpeedErrMax2;
         }
 
 
