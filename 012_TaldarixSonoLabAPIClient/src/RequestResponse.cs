@@ -31,7 +31,7 @@ namespace Taldarix.SonoLab.APIClient {
         public string SendRequestAndReceiveResponse(NetworkStream networkStream, string requestString)
         {
             // When we send a Request the Response from the server must be received within RECEIVE_RESPONSE_TIMEOUT
-            // All the teammates should be synced so the Request and Response should match up
+            // All the callers should be synced so the Request and Response should match up
             SendMessage(networkStream, requestString, SEND_REQUEST_TIMEOUT);
             ReceiveMessage(networkStream, RECEIVE_RESPONSE_TIMEOUT, out string responseString);
 
