@@ -1626,7 +1626,7 @@ namespace Taldarix.InstrumentManager
         {
             float estimatedTreatmentRemainingMS = treatmentDuration * SECONDS_TO_MILLISECONDS - _treatmentTimer.ElapsedMilliseconds;
             bool treatmentAlmostDone = !restartTreatment && (estimatedTreatmentRemainingMS < SECONDS_TO_MILLISECONDS);
-            bool treatmentTimedOut = _instrumentStatus.MethodStatusReasonMessage == MethodStatusReason.DoorOpenPause;
+            bool pausedForDoorOpen = _instrumentStatus.MethodStatusReasonMessage == MethodStatusReason.DoorOpenPause;
             // possibly user paused
             if (PausedBy(pauseHandler) && !treatmentAlmostDone)
             {
@@ -1659,7 +1659,7 @@ namespace Taldarix.InstrumentManager
                 }
             }
             // possibly pausing before restart/resume complete
-            else if (treatmentTimedOut)
+            else if (pausedForDoorOpen)
             {
                 _needToRestartTreatment = false;
                 _needToContinueTreatment = false;
