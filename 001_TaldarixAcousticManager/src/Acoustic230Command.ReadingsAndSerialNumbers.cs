@@ -173,7 +173,7 @@ namespace Taldarix.AcousticManager
 		}
 		              
                                    	  
-		/// <summary>Gets the temperature measured by the Rhodium RTD.</summary>
+		/// <summary>Gets the temperature measured by the platinum RTD.</summary>
 		public virtual float GetRdtTemperatureMeasured()
 		{
 			float rtn = 0;
