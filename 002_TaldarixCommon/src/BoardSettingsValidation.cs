@@ -625,12 +625,12 @@ namespace Taldarix.Common
             _boardSettings.VoltageAdjustDacOffset = voltageAdjustDacOffset;
 
             Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.ISquaredADCGain),
-                out float isSquaredAdcGain);
-            _boardSettings.ISquaredADCGain = isSquaredAdcGain;
+                out float iSquaredAdcGain);
+            _boardSettings.ISquaredADCGain = iSquaredAdcGain;
 
             Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.ISquaredADCOffset),
-                out float isSquaredAdcOffset);
-            _boardSettings.ISquaredADCOffset = isSquaredAdcOffset;
+                out float iSquaredAdcOffset);
+            _boardSettings.ISquaredADCOffset = iSquaredAdcOffset;
 
             Conversions.TryToSingle(GetSettingValue(instrumentInFile, BoardSettingEnum.VoltageAdjustAdcGain),
                 out float voltageAdjustAdcGain);
