@@ -13,7 +13,7 @@ namespace Taldarix.Common
 
             Appender = fileAppender;
             Logger = logger;
-            f = fileLogger;
+            FileLogger = fileLogger;
         }
 
         public FileInfo LoggerFileInfo
@@ -26,7 +26,7 @@ namespace Taldarix.Common
         
         public FileAppender Appender { get; private set; }
 
-        public FileLogger f { get; private set; }
+        public FileLogger FileLogger { get; private set; }
 
         public log4net.Core.ILogger Logger { get; private set; }
     }
