@@ -143,10 +143,10 @@ namespace Taldarix.SonoLab.MethodManager
                         cmd.Parameters.AddWithValue(POSITION_COLUMN_NAME, position.ToString());
                         cmd.Parameters.AddWithValue(LAST_USAGE_COLUMN_NAME, DateTime.Now);
 
-                        int deletedRows = cmd.ExecuteNonQuery();
-                        if (deletedRows != 1)
+                        int affectedRows = cmd.ExecuteNonQuery();
+                        if (affectedRows != 1)
                         {
-                            throw new Exception(string.Format("Unexpected number of affected rows: {0}", deletedRows));
+                            throw new Exception(string.Format("Unexpected number of affected rows: {0}", affectedRows));
                         }
                     }
                 });
@@ -243,10 +243,10 @@ namespace Taldarix.SonoLab.MethodManager
                     cmd.Parameters.AddWithValue(LAST_USAGE_COLUMN_NAME, usageCount.LastUsage);
                     cmd.Parameters.AddWithValue(USAGE_COUNT_COLUMN_NAME, usageCount.UsageCount);
 
-                    int deletedRows = cmd.ExecuteNonQuery();
-                    if (deletedRows != 1)
+                    int affectedRows = cmd.ExecuteNonQuery();
+                    if (affectedRows != 1)
                     {
-                        throw new SonoLabInvalidStateException(string.Format("Unexpected number of affected rows: {0}", deletedRows));
+                        throw new SonoLabInvalidStateException(string.Format("Unexpected number of affected rows: {0}", affectedRows));
                     }
                 }
             }, "IncrementUsageCount", _logger);
