@@ -29,7 +29,7 @@ namespace Taldarix.Common
 
             if (InstrumentConfiguration.ApplicationType.IsSonoLab() && InstrumentConfiguration.IsClusterInstrument)
             {
-                string file = ComputerClusterInstrumentConfigFilename();
+                string file = ComputeClusterInstrumentConfigFilename();
 
                 // only SonoLab on cluster instruments can reference their config file
                 // and thus we only log it missing if it's a cluster instrument
@@ -43,7 +43,7 @@ namespace Taldarix.Common
             LoadConfigurationOverrides(USER_CONFIG_FILENAME, false);
         }
 
-        public static string ComputerClusterInstrumentConfigFilename()
+        public static string ComputeClusterInstrumentConfigFilename()
         {
             return Standards.Instance.SonoLab10Directory + @"\" + InstrumentConfiguration.ClusterInstrumentName +
               ".config";

@@ -300,7 +300,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
         private string ComputeBarcodingIsSupportedConfigFilename()
         {
             if (InstrumentConfiguration.IsClusterInstrument)
-                return ConfigurationOverrides.ComputerClusterInstrumentConfigFilename();
+                return ConfigurationOverrides.ComputeClusterInstrumentConfigFilename();
             else
                 return Standards.Instance.SonoLab10ConfigFile;
         }
