@@ -22,7 +22,7 @@ namespace Taldarix.Common
         /// Sets values for current product based on the given instrument type string.
         /// </summary>
         /// <param name="instrumentType">The instrument type to use to set configuration.</param>
-        /// <param name="restoreEmulationMode">Bool value to end explicit Emulation Mode.</param>
+        /// <param name="restoreEmulationMode">Bool value to restore explicit Emulation Mode.</param>
         /// <param name="restoreStandaloneManField">Bool value to preserve standalone ManField hardware simulator.</param>
         public static void SetConfiguration(InstrumentType instrumentType, bool restoreEmulationMode = false, bool restoreStandaloneManField = false)
         {
