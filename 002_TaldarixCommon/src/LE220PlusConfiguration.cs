@@ -187,7 +187,7 @@ namespace Taldarix.Common
 			{
 				203.2,      //X
 				406.4,      //Y
-				406.4,      //Z  Jira 1815, slow drive down.
+				406.4,      //Z  slow drive down.
 				406.4,      //C
 			};
 
