@@ -709,7 +709,7 @@ namespace Taldarix.SonoLab.UI.History
                 {
                     UIHelpers.UseWaitCursor(() =>
                     {
-                        //So the list view is updated when the user deletes a slurry run.
+                        //So the list view is updated when the user deletes a method run.
                         _historyRepository.NeedToRefreshSummaries = true;
                         Execute_LoadHistory();
 
