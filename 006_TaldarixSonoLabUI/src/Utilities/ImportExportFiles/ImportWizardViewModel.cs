@@ -67,10 +67,10 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
             methodFile.OpenRead(stream =>
             {
                 InstrumentType instrumentType;
-                string methodId;
-                if (_methodAndPlateInfoCache.ParseMethod(stream, false, out instrumentType, out methodId,
-                    out var unusedPlateDefinitionNames))
-                    plateDefName = methodId;
+                string holderName;
+                if (_methodAndPlateInfoCache.ParseMethod(stream, false, out instrumentType, out holderName,
+                    out var unusedCreationNotes))
+                    plateDefName = holderName;
             });
             return plateDefName;
         }
