@@ -150,8 +150,8 @@ namespace Taldarix.SonoLab.UI.Utilities.ImportExportFiles
 			ExceptionHandler.ExecuteLogAndDisplayException(() =>
 			{
 				var dateString = _methodRunMonths[SelectedMonthIndex];
-				var daysOfMonthList = _methodRunDates[SelectedDateIndex];
-				var isDayValid = int.TryParse(daysOfMonthList, out var day);
+				var dayString = _methodRunDates[SelectedDateIndex];
+				var isDayValid = int.TryParse(dayString, out var day);
 				if (!isDayValid) return;
 
 				var month = MonthIndex(dateString);
