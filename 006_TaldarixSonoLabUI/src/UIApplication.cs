@@ -552,17 +552,17 @@ namespace Taldarix.SonoLab.UI
 				return false;
 
 			bool cancel = false;
-			var drainVM = new Common.UI.BigButtonsViewModel(MessageBoxImage.Question);
-			drainVM.Title = "Power Off Computer?";
-			drainVM.Text1 = "Exit SonoLab &\nPower Off Computer";
-			drainVM.Description1 = "Closes SonoLab then powers off computer\nAfter computer is off, turn off instrument power switch";
-			drainVM.BoldDescription1 = "All computer applications will be forced closed";
-			drainVM.Text2 = "Exit SonoLab";
-			drainVM.Description2 = "Closes SonoLab and leaves computer running";
-			drainVM.Text3 = "Cancel";
-			drainVM.Description3 = "Closes this dialog prompt and returns to SonoLab";
-			StaticDialogBoxManager.ShowDialog(drainVM);
-			if (drainVM.SelectedButton == 1)
+			var powerOffVM = new Common.UI.BigButtonsViewModel(MessageBoxImage.Question);
+			powerOffVM.Title = "Power Off Computer?";
+			powerOffVM.Text1 = "Exit SonoLab &\nPower Off Computer";
+			powerOffVM.Description1 = "Closes SonoLab then powers off computer\nAfter computer is off, turn off instrument power switch";
+			powerOffVM.BoldDescription1 = "All computer applications will be forced closed";
+			powerOffVM.Text2 = "Exit SonoLab";
+			powerOffVM.Description2 = "Closes SonoLab and leaves computer running";
+			powerOffVM.Text3 = "Cancel";
+			powerOffVM.Description3 = "Closes this dialog prompt and returns to SonoLab";
+			StaticDialogBoxManager.ShowDialog(powerOffVM);
+			if (powerOffVM.SelectedButton == 1)
 			{
 				MessageBoxResult result = StaticDialogBoxManager.ShowMessage(
 					"Seconds before SonoLab exits and computer powers off", "Computer Powering Off",
@@ -576,7 +576,7 @@ namespace Taldarix.SonoLab.UI
 					SystemHelpers.ShutdownWindows();
 				}
 			}
-			else if (drainVM.SelectedButton == 3)
+			else if (powerOffVM.SelectedButton == 3)
 			{
 				cancel = true;
 			}
