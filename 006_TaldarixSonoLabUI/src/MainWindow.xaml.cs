@@ -85,8 +85,8 @@ namespace Taldarix.SonoLab.UI
 
         private bool MouseButtonLongPressed()
         {
-            // Returns the seconds since the title bar press. A press held 2.5 seconds gives 2.5,
-            // which counts as long; exactly 2.0 does not.
+            // True when the seconds since the title bar press exceed the minimum. A press held 2.5
+            // seconds gives 2.5, which counts as long; exactly 2.0 does not.
             return (DateTime.Now - this._mouseDownInTitleBarTime).TotalSeconds > TITLE_BAR_LONG_PRESS_MINIMUM_DURATION;
         }
 
