@@ -96,8 +96,7 @@ namespace Taldarix.SonoLab.UI.History
 		{
 			if (SnoozeFor7Days)
 			{
-				DateTime nextDay = DateTime.Now.AddDays(7);
-				_sonoLabSettingsRepository.NextReminderDueDate = nextDay;
+				_sonoLabSettingsRepository.NextReminderDueDate = DateTime.Now.AddDays(7);
 			}
 			DialogResult = true;
 			RequestClose();
