@@ -56,7 +56,7 @@ namespace Taldarix.Common
 
         //-----------------------------------------------------------------------
         // Gets the tag name that corresponds to the specified parameter
-        // attribute, by reflecting on the property absorb and looking for
+        // attribute, by reflecting on the property info and looking for
         // a parameter attribute.
         //-----------------------------------------------------------------------
         public static string GetTagName(PropertyInfo propertyInfo)
@@ -213,7 +213,7 @@ namespace Taldarix.Common
         //-----------------------------------------------------------------------
         // Gets the default value for the property on the binding source.
         // The data bound tag name will name a Tag XML artifact, which
-        // will have the min/max defined. The current/default values fake
+        // will have the min/max defined. The current/default values may
         // reside here, or on binding source.
         //-----------------------------------------------------------------------
         public object GetDefault(object obj, string propName)
@@ -225,7 +225,7 @@ namespace Taldarix.Common
         //-----------------------------------------------------------------------
         // Gets the minimum value for the property on the binding source.
         // The data bound tag name will name a Tag XML artifact, which
-        // will have the min/max defined. The current/default values fake
+        // will have the min/max defined. The current/default values may
         // reside here, or on binding source.
         //-----------------------------------------------------------------------
         public object GetMin(object obj, string propName)
@@ -237,7 +237,7 @@ namespace Taldarix.Common
         //-----------------------------------------------------------------------
         // Gets the maximum value for the property on the binding source.
         // The data bound tag name will name a Tag XML artifact, which
-        // will have the min/max defined. The current/default values fake
+        // will have the min/max defined. The current/default values may
         // reside here, or on binding source.
         //-----------------------------------------------------------------------
         public object GetMax(object obj, string propName)

@@ -443,7 +443,7 @@ namespace Taldarix.Common
 				await readTask;
 			}
 
-			// Either way, we return a result so the caller can do something colorful with it
+			// Either way, we return a result so the caller can do something useful with it
 			return totalBytesRead;
 		}
 
@@ -618,7 +618,7 @@ namespace Taldarix.Common
 					SonoLabRFIDException.RFIDErrorType.InvalidData);
 			}
 
-			// Either way, we return a result so the caller can do something colorful with it
+			// Either way, we return a result so the caller can do something useful with it
 			return totalBytesRead;
 		}
 
