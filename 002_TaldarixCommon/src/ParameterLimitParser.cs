@@ -55,8 +55,8 @@ namespace Taldarix.Common
                     clauses.Add(clause);
                     // Everything after the first ')' is the clause's result. If it is neither a
                     // number nor a lookup, Value stays null and no error is raised here.
-                    var lastParen = token.IndexOf(')');
-                    var subToken = token.Substring(lastParen + 1);
+                    var closeParen = token.IndexOf(')');
+                    var subToken = token.Substring(closeParen + 1);
                     if (float.TryParse(subToken, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var resultConstant))
                     {
                         clause.Value = new ConstantClause
