@@ -75,8 +75,8 @@ namespace Taldarix.Common.Helpers
         public static List<FirewallRuleMessage> CheckForFirewallRules(bool displayInUI=false)
         {
             //To Check If Firewall is Turned on or off
-            Type NotificationMgr = Type.GetTypeFromProgID("HNetCfg.FwMgr");
-            INetFwMgr objNetFwMgr = (INetFwMgr)Activator.CreateInstance(NotificationMgr);
+            Type NetFwMgrType = Type.GetTypeFromProgID("HNetCfg.FwMgr");
+            INetFwMgr objNetFwMgr = (INetFwMgr)Activator.CreateInstance(NetFwMgrType);
             Boolean IsFirewallEnabled = objNetFwMgr.LocalPolicy.CurrentProfile.FirewallEnabled;
 
             //Create a list of messages to return
