@@ -6,7 +6,7 @@ namespace Taldarix.Common.Exceptions
 {
     public static class SonoLabMotionExceptionExtensionMethods
     {
-        public static bool NoRetryDesired(this SonoLabMotionException smEx, ILogger logger)
+        public static bool RetryDesired(this SonoLabMotionException smEx, ILogger logger)
         {
             if (smEx.MotionCommError == CommError.NotConnected)
             {
