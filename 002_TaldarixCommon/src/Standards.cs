@@ -91,8 +91,8 @@ namespace Taldarix.Common
             FirmwareDirectory = Path.Combine(TaldarixDirectory, "Firmware");
             FirmwareBackupDirectory = Path.Combine(FirmwareDirectory, "Backup");
 
-            var ass = Assembly.GetEntryAssembly();
-            if (ass == null)
+            var entryAssembly = Assembly.GetEntryAssembly();
+            if (entryAssembly == null)
             {
                 ApplicationVersion = ApplicationName + " - no entry assembly";
                 ApplicationVersionNumOnly = "no entry assembly";
