@@ -66,9 +66,7 @@ namespace Taldarix.Common
 
             // use the type to look up the property's value. Property is declared static so no instance is needed ~n
             var prop = theType.GetProperty(propertyName);
-            object value = prop.GetValue(null);
-
-            return value;
+            return prop.GetValue(null);
         }
 
         //--------------------------------------------------------------------

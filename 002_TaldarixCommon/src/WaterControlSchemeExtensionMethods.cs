@@ -186,8 +186,7 @@ namespace Taldarix.Common
         /// </summary>
         public static string GetSupplyValveName(this WaterControlScheme wcs)
         {
-            var waterControlScheme = wcs;
-            switch (waterControlScheme)
+            switch (wcs)
             {
                 case WaterControlScheme.WCS2_0:
                     return "Supply 1";
@@ -198,8 +197,7 @@ namespace Taldarix.Common
 
         public static string GetWasteValveName(this WaterControlScheme wcs)
         {
-            var waterControlScheme = wcs;
-            switch (waterControlScheme)
+            switch (wcs)
             {
                 case WaterControlScheme.WCS2_0:
                     return "Supply 2";

@@ -111,7 +111,7 @@ namespace Taldarix.Common.Exceptions
                 throw new ArgumentNullException(nameof(logger));
             }
 
-            Task t = Task.Run(() =>
+            return Task.Run(() =>
             {
                 try
                 {
@@ -155,7 +155,6 @@ namespace Taldarix.Common.Exceptions
                     }
                 }
             });
-            return t;
         }
 
         public string CreateExceptionMessage(Exception ex)

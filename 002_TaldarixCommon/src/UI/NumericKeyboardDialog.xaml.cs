@@ -172,9 +172,7 @@ namespace Taldarix.Common.UI
 
                 // The corners were converted to the owning window's logical units above, so the
                 // position is already logical.
-                var positionOnLogical = positionOnScreen;
-
-                return positionOnLogical;
+                return positionOnScreen;
             }
         }
 
