@@ -1326,13 +1326,13 @@ namespace MethodEditorGUI.ViewModels
                 // Read-only properties, such as the frequency hopping labels, cannot take a value
                 // and are skipped.
                 if (!property.CanWrite) { continue; }
-				// Automatically get sentinel name for this property.
-				var sentinelName = TagLookup.GetTagName(property);
+				// Automatically get tag name for this property.
+				var tagName = TagLookup.GetTagName(property);
 				// Properties for which TagLookup.GetTagName returns null keep their current value.
-				if (sentinelName == null) { continue; }
+				if (tagName == null) { continue; }
                 // The lookup uses the same shared TagLookup instance as SetFreqHoppingDefaults. A
                 // missing tag or a tag without a default leaves the property unchanged.
-                var info = TagLookup.Singleton.GetTag(sentinelName);
+                var info = TagLookup.Singleton.GetTag(tagName);
                 if (info == null || info.Default == null) { continue; }
                 // Set Property with default value (property.SetValue)
                 property.SetValue(this, ConvertParameterValue(property, info.Default));
