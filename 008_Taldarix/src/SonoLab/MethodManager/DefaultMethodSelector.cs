@@ -126,8 +126,8 @@ namespace Taldarix.SonoLab.MethodManager
         // Try loading the method and also check whether the user is allowed to run the method.
         private IMethod TryLoadMethod(string methodName)
         {
-            MethodValidationResult manualVsAcoustic = _methodRepository.GetMethod(methodName, out IMethod method, false); //should never be NOT_FOUND since it should come from the file system
-            if (!manualVsAcoustic.IsLoadableMethod() || !_permissionsManager.CanRunMethod(methodName))
+            MethodValidationResult validationResult = _methodRepository.GetMethod(methodName, out IMethod method, false); //should never be NOT_FOUND since it should come from the file system
+            if (!validationResult.IsLoadableMethod() || !_permissionsManager.CanRunMethod(methodName))
             {
                 return null;
             }
