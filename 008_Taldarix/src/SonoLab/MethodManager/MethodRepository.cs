@@ -149,7 +149,7 @@ namespace Taldarix.SonoLab.MethodManager
             if (method == null) throw new ArgumentNullException("method");
 
             // Remove .plt from holder name, if it has it (user could have copied from an older method).
-            if (InstrumentConfiguration.Instrument.UsesPlates()) // 9601
+            if (InstrumentConfiguration.Instrument.UsesPlates())
             {
                 if (!string.IsNullOrEmpty(method.HolderName) && Path.GetExtension(method.HolderName).Equals(".plt", StringComparison.OrdinalIgnoreCase))
                     method.HolderName = Path.GetFileNameWithoutExtension(method.HolderName);
@@ -280,7 +280,7 @@ namespace Taldarix.SonoLab.MethodManager
             }
             else
             {
-                // 8305 -- Case insensitive file matching on Windows
+                // Case insensitive file matching on Windows
                 methodPath = Directory.GetFiles(Path.GetDirectoryName(methodPath), Path.GetFileName(methodPath)).First();
 
                 // Deserialize method
@@ -300,7 +300,7 @@ namespace Taldarix.SonoLab.MethodManager
                 if (!method.IsInCurrentInstrumentFamily())
                     return MethodValidationResult.IncompatibleInstrumentFamily;
 
-                // 9601 -- For backward compatibility, remove .plt from method's holder name
+                // For backward compatibility, remove .plt from method's holder name
                 if (!string.IsNullOrEmpty(method.HolderName))
                 {
                     if (Path.GetExtension(method.HolderName).Equals(".plt", StringComparison.OrdinalIgnoreCase))

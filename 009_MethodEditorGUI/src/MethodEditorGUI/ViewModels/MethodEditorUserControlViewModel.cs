@@ -864,7 +864,7 @@ namespace MethodEditorGUI.ViewModels
 
 			_methodTemplateRepository = _container.Resolve<IMethodTemplateRepository>();
 
-			_methodTemplateRepository.EnsureTemplateFiles();	//SA-2370: adding .ensureTemplateFiles call here because switching instruments is a adminrole only operation, so no 
+			_methodTemplateRepository.EnsureTemplateFiles();	//adding .ensureTemplateFiles call here because switching instruments is a adminrole only operation, so no 
 																//default can be established due to database constraints in early registration
 
 			//set false because loading methods will cause the UI to be disabled otherwise
