@@ -483,7 +483,7 @@ namespace Taldarix.SonoLab.APIServer
         /// <summary>
         /// Thread-safe update of connection count
         /// </summary>
-        /// <param name="increase">magnitude of the total connection count change</param>
+        /// <param name="increase">direction of the total connection count change</param>
         private void UpdateConnectionCount(bool increase)
         {
             lock (_lockObject)
