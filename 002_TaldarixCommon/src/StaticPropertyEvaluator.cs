@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Taldarix.Common
 {
@@ -61,8 +62,8 @@ namespace Taldarix.Common
             // the property name follows the last dot ~n
             var propertyName = text.Substring(lastDot + 1);
 
-            // Get the type. ~n
-            Type theType = Type.GetType(type);
+            // Get the type; a name that is not assembly-qualified is looked up in every loaded assembly. ~n
+            Type theType = Type.GetType(type) ?? AppDomain.CurrentDomain.GetAssemblies().Select(assembly => assembly.GetType(type)).FirstOrDefault(t => t != null);
 
             // use the type to look up the property's value. Property is declared static so no instance is needed ~n
             var prop = theType.GetProperty(propertyName);

@@ -381,5 +381,13 @@ namespace Taldarix.Tests
 
             Assert.Equal(InstrumentType.None, InstrumentConfiguration.Instrument);
         }
+
+        public static double BathVolume => 2.5;
+
+        [Fact]
+        public void StaticPropertyOfATypeInAnotherAssemblyEvaluates()
+        {
+            Assert.Equal(2.5, StaticPropertyEvaluator.EvaluateDouble("Taldarix.Tests.CommonTests.BathVolume"));
+        }
     }
 }
