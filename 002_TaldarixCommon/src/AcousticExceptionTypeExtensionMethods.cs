@@ -14,7 +14,8 @@ namespace Taldarix.Common
         {
             return acousticExceptionType == AcousticExceptionType.StartTreatmentCommandFailed ||
                    acousticExceptionType == AcousticExceptionType.StartTreatmentCommandFailed_InterlockError ||
-                   acousticExceptionType == AcousticExceptionType.StartTreatmentCommandFailed_ExtensionBoardError;
+                   acousticExceptionType == AcousticExceptionType.StartTreatmentCommandFailed_ExtensionBoardError ||
+                   acousticExceptionType == AcousticExceptionType.StartTreatmentCommandFailed_PowerBoardError;
         }
 
         /// <summary>
@@ -27,6 +28,7 @@ namespace Taldarix.Common
             return acousticExceptionType == AcousticExceptionType.StartTreatmentCommandFailed ||
                    acousticExceptionType == AcousticExceptionType.StartTreatmentCommandFailed_InterlockError ||
                    acousticExceptionType == AcousticExceptionType.StartTreatmentCommandFailed_ExtensionBoardError ||
+                   acousticExceptionType == AcousticExceptionType.StartTreatmentCommandFailed_PowerBoardError ||
                    acousticExceptionType == AcousticExceptionType.TreatmentCouldNotStartPreConditions ||
                    acousticExceptionType == AcousticExceptionType.TreatmentFailedToSetParameters;
         }

@@ -389,5 +389,12 @@ namespace Taldarix.Tests
         {
             Assert.Equal(2.5, StaticPropertyEvaluator.EvaluateDouble("Taldarix.Tests.CommonTests.BathVolume"));
         }
+
+        [Fact]
+        public void PowerBoardErrorIsAStartTreatmentFailure()
+        {
+            Assert.True(AcousticExceptionType.StartTreatmentCommandFailed_PowerBoardError.StartTreatmentCommandFailed());
+            Assert.True(AcousticExceptionType.StartTreatmentCommandFailed_PowerBoardError.TreatmentDidNotStart());
+        }
     }
 }
