@@ -22,6 +22,11 @@ namespace Taldarix.RFIDManager.Handheld
     {
       byte[] buffer = new byte[6];
       buffer[0] = START_OF_FRAME;
+      buffer[1] = 0x00;
+      buffer[2] = LENGTH_OF_PAYLOAD;
+      buffer[3] = CMD_CATEGORY_GENERAL;
+      buffer[4] = GENERAL_CMD_GET_AUTO_POLLING_STATE;
+      buffer[5] = CalculateChecksum(buffer);
       return buffer;
     }
 
@@ -43,5 +48,7 @@ namespace Taldarix.RFIDManager.Handheld
     }
 
     public AutoPollingState State { get; set; } = AutoPollingState.Unknown;
+
+    private const byte LENGTH_OF_PAYLOAD = 2; // from this packet; everything after length byte, including checksum!
   }
 }
