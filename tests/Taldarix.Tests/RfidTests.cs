@@ -158,12 +158,20 @@ namespace Taldarix.Tests
 
         private class PollStateCommand : GetAutoPollingStateDirectCommand { public byte[] Frame() => CreateCommandBytes(); }
 
+        private class PollCommand : ToggleAutoPollingDirectCommand
+        {
+            public PollCommand(bool doPoll) : base(doPoll) { }
+            public byte[] Frame() => CreateCommandBytes();
+        }
+
         [Fact]
         public void ProMagFramesCarryTheirChecksumAndRepliesAreJudged()
         {
             var uid = new UidCommand();
             Assert.Equal(new byte[] { 0xAE, 0x00, 0x02, 0x03, 0x00, 0x01 }, uid.Frame());
             Assert.Equal(new byte[] { 0xAE, 0x00, 0x02, 0x00, 0x06, 0x04 }, new PollStateCommand().Frame());
+            Assert.Equal(new byte[] { 0xAE, 0x00, 0x03, 0x00, 0x02, 0x00, 0x01 }, new PollCommand(true).Frame());
+            Assert.Equal(new byte[] { 0xAE, 0x00, 0x03, 0x00, 0x02, 0x01, 0x00 }, new PollCommand(false).Frame());
 
             byte[] reply = { 0xAE, 0x00, 0x0B, 0x03, 0x00, 0x01, 1, 2, 3, 4, 5, 6, 7, 8, 0x01 };
             Assert.Equal(ParseReplyResult.ReplyPartiallyReceived, UidCommand.Check(reply.Take(5).ToArray()));

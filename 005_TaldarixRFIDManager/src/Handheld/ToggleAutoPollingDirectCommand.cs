@@ -27,7 +27,7 @@ namespace Taldarix.RFIDManager.Handheld
       buffer[2] = LENGTH_OF_PAYLOAD;
       buffer[3] = CMD_CATEGORY_GENERAL;
       buffer[4] = GENERAL_CMD_TOGGLE_AUTO_POLLING;
-      buffer[5] = DISABLE_AUTO_POLLING;
+      buffer[5] = _autoPoll ? ENABLE_AUTO_POLLING : DISABLE_AUTO_POLLING;
       buffer[6] = CalculateChecksum(buffer);
       return buffer;
     }
@@ -52,6 +52,7 @@ namespace Taldarix.RFIDManager.Handheld
     }
 
     private const int NUMBER_OF_BYTES_TO_SEND = 7; // entire packet, including header checksum, etc.
+    private const byte ENABLE_AUTO_POLLING = 0x00;
     private const byte DISABLE_AUTO_POLLING = 0x01;
     private const byte LENGTH_OF_PAYLOAD = 3; // from this packet; everything after length byte, including checksum!
     private bool _autoPoll = false; // default is off
