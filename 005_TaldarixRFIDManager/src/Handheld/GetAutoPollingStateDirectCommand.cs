@@ -38,6 +38,12 @@ namespace Taldarix.RFIDManager.Handheld
       {
         await base.SendCommand(token);
 
+        if (_sendResult == HandheldSendOutcome.Success)
+        {
+          // the state is the first data byte: 0 => auto-polling started, 1 => stopped
+          State = (AutoPollingState)_rxBuffer[START_OF_RX_DATA];
+        }
+
         return _sendResult;
       }
       catch (Exception e)

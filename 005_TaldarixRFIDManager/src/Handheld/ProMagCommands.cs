@@ -206,7 +206,14 @@ namespace Taldarix.RFIDManager.Handheld
                 await base.SendCommand();
                 _sdk.General_PollingState(cls_MP_SDK.AutoPolling.StopAutoPolling, 0);
                 var responseReceived = await WaitForResponse();
-                return CalculateSendResult(responseReceived);
+                var result = CalculateSendResult(responseReceived);
+
+                if (result == SendResult.Success)
+                {
+                    State = (AutoPollingState)_rxBuffer[START_OF_PAYLOAD];
+                }
+
+                return result;
             }
             catch (Exception ex)
             {
