@@ -41,6 +41,9 @@ namespace Taldarix.Tests
             Assert.Equal(AbxProtocolUtils.CreateCmdPacket(AbxProtocolUtils.READ_CONTROLLER_INFO_PACKET_SIZE, AbxProtocolUtils.READ_CONTROLLER_INFO_CMD, false, false), new AbxGetControllerInfoCommand().MessagePacket);
             Assert.Equal(AbxProtocolUtils.CreateCmdPacket(AbxProtocolUtils.RESET_CONTROLLER_SIZE, AbxProtocolUtils.RESET_CONTROLLER_CMD, false, false), new AbxResetControllerCommand().MessagePacket);
             Assert.Equal(AbxProtocolUtils.CreateCmdPacket(AbxProtocolUtils.READ_CONTROLLER_CONFIG_PACKET_SIZE, AbxProtocolUtils.READ_CONTROLLER_CONFIG_CMD, false, false, null, 4), new AbxGetControllerConfigCommand(4).MessagePacket);
+            var tag = new RFIDTagData { SerialNumber = "SN000042" };
+            string tagId = Convert.ToBase64String(new byte[8]);
+            Assert.Equal(AbxProtocolUtils.CreateCmdPacket(AbxProtocolUtils.WRITE_PACKET_SIZE, AbxProtocolUtils.WRITE_CMD, true, true, AbxProtocolUtils.PopulateTagChecksum(tag, tagId)), new AbxWriteDataCommand(tag, tagId).MessagePacket);
 
             // a reply in two pieces after a stray byte
             byte[] id = { 1, 2, 3, 4, 5, 6, 7, 8 };

@@ -41,7 +41,8 @@ namespace Taldarix.RFIDManager.ABx_Protocol
 
         protected override IEnumerable<byte> ConstructMessagePacket()
         {
-            throw new InvalidOperationException("This message requires parameters. Invoke the message-specific version of ConstructMessagePacket.");
+            // the base constructor calls this before the tag is known; the constructor builds the packet from the tag
+            return Enumerable.Empty<byte>();
         }
         protected override void ExtractPayloadFromReply(byte[] messageReply)
         {
