@@ -41,6 +41,9 @@ namespace Taldarix.Tests
             Assert.Equal(AbxProtocolUtils.CreateCmdPacket(AbxProtocolUtils.READ_CONTROLLER_INFO_PACKET_SIZE, AbxProtocolUtils.READ_CONTROLLER_INFO_CMD, false, false), new AbxGetControllerInfoCommand().MessagePacket);
             Assert.Equal(AbxProtocolUtils.CreateCmdPacket(AbxProtocolUtils.RESET_CONTROLLER_SIZE, AbxProtocolUtils.RESET_CONTROLLER_CMD, false, false), new AbxResetControllerCommand().MessagePacket);
             Assert.Equal(AbxProtocolUtils.CreateCmdPacket(AbxProtocolUtils.READ_CONTROLLER_CONFIG_PACKET_SIZE, AbxProtocolUtils.READ_CONTROLLER_CONFIG_CMD, false, false, null, 4), new AbxGetControllerConfigCommand(4).MessagePacket);
+            var tag = new RFIDTagData { SerialNumber = "SN000042" };
+            string tagId = Convert.ToBase64String(new byte[8]);
+            Assert.Equal(AbxProtocolUtils.CreateCmdPacket(AbxProtocolUtils.WRITE_PACKET_SIZE, AbxProtocolUtils.WRITE_CMD, true, true, AbxProtocolUtils.PopulateTagChecksum(tag, tagId)), new AbxWriteDataCommand(tag, tagId).MessagePacket);
 
             // a reply in two pieces after a stray byte
             byte[] id = { 1, 2, 3, 4, 5, 6, 7, 8 };
@@ -156,11 +159,22 @@ namespace Taldarix.Tests
             public HandheldSendOutcome Outcome(byte[] reply) { _rxBuffer = reply; return CalculateSendResult(true); }
         }
 
+        private class PollStateCommand : GetAutoPollingStateDirectCommand { public byte[] Frame() => CreateCommandBytes(); }
+
+        private class PollCommand : ToggleAutoPollingDirectCommand
+        {
+            public PollCommand(bool doPoll) : base(doPoll) { }
+            public byte[] Frame() => CreateCommandBytes();
+        }
+
         [Fact]
         public void ProMagFramesCarryTheirChecksumAndRepliesAreJudged()
         {
             var uid = new UidCommand();
             Assert.Equal(new byte[] { 0xAE, 0x00, 0x02, 0x03, 0x00, 0x01 }, uid.Frame());
+            Assert.Equal(new byte[] { 0xAE, 0x00, 0x02, 0x00, 0x06, 0x04 }, new PollStateCommand().Frame());
+            Assert.Equal(new byte[] { 0xAE, 0x00, 0x03, 0x00, 0x02, 0x00, 0x01 }, new PollCommand(true).Frame());
+            Assert.Equal(new byte[] { 0xAE, 0x00, 0x03, 0x00, 0x02, 0x01, 0x00 }, new PollCommand(false).Frame());
 
             byte[] reply = { 0xAE, 0x00, 0x0B, 0x03, 0x00, 0x01, 1, 2, 3, 4, 5, 6, 7, 8, 0x01 };
             Assert.Equal(ParseReplyResult.ReplyPartiallyReceived, UidCommand.Check(reply.Take(5).ToArray()));

@@ -22,6 +22,11 @@ namespace Taldarix.RFIDManager.Handheld
     {
       byte[] buffer = new byte[6];
       buffer[0] = START_OF_FRAME;
+      buffer[1] = 0x00;
+      buffer[2] = LENGTH_OF_PAYLOAD;
+      buffer[3] = CMD_CATEGORY_GENERAL;
+      buffer[4] = GENERAL_CMD_GET_AUTO_POLLING_STATE;
+      buffer[5] = CalculateChecksum(buffer);
       return buffer;
     }
 
@@ -33,6 +38,12 @@ namespace Taldarix.RFIDManager.Handheld
       {
         await base.SendCommand(token);
 
+        if (_sendResult == HandheldSendOutcome.Success)
+        {
+          // the state is the first data byte: 0 => auto-polling started, 1 => stopped
+          State = (AutoPollingState)_rxBuffer[START_OF_RX_DATA];
+        }
+
         return _sendResult;
       }
       catch (Exception e)
@@ -43,5 +54,7 @@ namespace Taldarix.RFIDManager.Handheld
     }
 
     public AutoPollingState State { get; set; } = AutoPollingState.Unknown;
+
+    private const byte LENGTH_OF_PAYLOAD = 2; // from this packet; everything after length byte, including checksum!
   }
 }
