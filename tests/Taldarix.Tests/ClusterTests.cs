@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Input;
 using Prism.Events;
 using Taldarix.AcousticManager;
 using Taldarix.Common;
@@ -141,6 +143,23 @@ namespace Taldarix.Tests
 
             Assert.Equal(addInstrument.InstrumentTypes.First(), addInstrument.SelectedInstrumentType);
             Assert.True(addInstrument.SelectedInstrumentType.CanBeClustered()); // StartNewInstance's check before it launches SonoLab
+        }
+
+        [Fact]
+        public void TheTestTabsRepeatCommandTakesAMissingRepeatCountAndRunsOffTheCallersThread()
+        {
+            var cluster = (Fake<IClusterManagement>)(object)Fake<IClusterManagement>.Create();
+            var clusterTest = new Taldarix.SonoLab.UI.ViewModels.ClusterTestViewModel(null, null, null, (IClusterManagement)(object)cluster);
+            bool Called(string call) { lock (cluster.Calls) return cluster.Calls.Contains(call); }
+
+            // no repeat count typed: the command does not throw (the error is logged and shown, through WPF)
+            ((ICommand)clusterTest.RepeatAddRevertMotionCommand).Execute(null);
+
+            // one cycle: the command returns while the cycle (add, 10 s, remove, 10 s) goes on
+            clusterTest.NumOfMotionAddRevertRepeats = "1";
+            ((ICommand)clusterTest.RepeatAddRevertMotionCommand).Execute(null);
+            Assert.False(Called("RemoveInstrument(Test1)"));
+            Assert.True(SpinWait.SpinUntil(() => Called("AddInstrument(Test1, R230)"), 5000));
         }
     }
 }

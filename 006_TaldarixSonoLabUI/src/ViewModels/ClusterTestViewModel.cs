@@ -1,5 +1,6 @@
 using Taldarix.Common;
 using Taldarix.Common.Events;
+using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.SonoLab.Cluster;
 using Prism.Commands;
@@ -73,13 +74,13 @@ namespace Taldarix.SonoLab.UI.ViewModels
             DefaultAcousticIPCommand = new DelegateCommand(RevertToDefaultAcousticIP);
             ResetAcousticCommand = new DelegateCommand(ResetAcoustic);
             TestAcousticIPCommand = new DelegateCommand(TestAcousticIP);
-            RepeatChangeAcousticIPCommand = new DelegateCommand(RepeatChangeAcousticIP);
+            RepeatChangeAcousticIPCommand = new DelegateCommand(() => ExceptionHandler.ExecuteLogAndDisplayExceptionAsync(RepeatChangeAcousticIP, _logger));
 
             ChangeMotionIPCommand = new DelegateCommand(ChangeMotionIP);
             DefaultMotionIPCommand = new DelegateCommand(RevertToDefaultMotionIP);
             BurnMotionIPCommand = new DelegateCommand(BurnMotionIP);
             TestMotionIPCommand = new DelegateCommand(TestMotionIP);
-            RepeatAddRevertMotionCommand = new DelegateCommand(RepeatAddRevertMotion);
+            RepeatAddRevertMotionCommand = new DelegateCommand(() => ExceptionHandler.ExecuteLogAndDisplayExceptionAsync(RepeatAddRevertMotion, _logger));
 
             ChangeRFIDIPCommand = new DelegateCommand(ChangeRFIDIP);
             DefaultRFIDIPCommand = new DelegateCommand(DefaultRFIDIP);
