@@ -600,7 +600,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                                                     MessageBoxResult.OK);
                   if (userResponse == MessageBoxResult.OK)
                   {
-                    return new ScanRFIDResult(ResultOfScan.Success, scanResult.Tag); //continue like nothing happened
+                    scanResult = new RFIDScanResult(scanResult.Tag, ScanOutcome.Success); //continue like nothing happened
                   }
                   else
                   {
