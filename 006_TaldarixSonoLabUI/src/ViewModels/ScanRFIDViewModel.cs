@@ -631,6 +631,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             catch (Exception ex)
             {
               _logger.Error("Exception while scanning current position with handheld", ex);
+              return new ScanRFIDResult(token.IsCancellationRequested ? ResultOfScan.Cancelled : ResultOfScan.ScanFailure);
             }
 
            _logger.Info("RFID Tag scanned with handheld");
