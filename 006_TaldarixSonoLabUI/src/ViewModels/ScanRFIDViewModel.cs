@@ -600,7 +600,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
                                                     MessageBoxResult.OK);
                   if (userResponse == MessageBoxResult.OK)
                   {
-                    return new ScanRFIDResult(ResultOfScan.Success, scanResult.Tag); //continue like nothing happened
+                    scanResult = new RFIDScanResult(scanResult.Tag, ScanOutcome.Success); //continue like nothing happened
                   }
                   else
                   {
@@ -631,6 +631,7 @@ namespace Taldarix.SonoLab.UI.ViewModels
             catch (Exception ex)
             {
               _logger.Error("Exception while scanning current position with handheld", ex);
+              return new ScanRFIDResult(token.IsCancellationRequested ? ResultOfScan.Cancelled : ResultOfScan.ScanFailure);
             }
 
            _logger.Info("RFID Tag scanned with handheld");
