@@ -156,6 +156,20 @@ namespace Taldarix.Tests
         }
 
         [Fact]
+        public void AFillFromADrainedBathThatSettlesAtItsLevelIsNotToppedOff()
+        {
+            var instrument = (Fake<IInstrument>)(object)Use(Fake<IInstrument>.Create());
+            instrument.Returns["IsDrained"] = _ => true;
+            Use(Fake<IWaterControlHelper>.Create()); // the level needs no adjusting once settled
+            Use(Fake<ICurrentMethodManager>.Create());
+
+            _container.Resolve<IWaterControlCommands>().AdjustWaterLevel(ActivityOrigin.API, 25f);
+            WaitFor(() => CurrentActivityManager.CurrentActivity.State.HasEnded());
+
+            Assert.Single(instrument.Calls, c => c.StartsWith("FillBath"));
+        }
+
+        [Fact]
         public void HistoryWritersWriteARunsRowsThatTheHistoryReadsBack()
         {
             InstrumentConfiguration.History_SampleInterval = 50;

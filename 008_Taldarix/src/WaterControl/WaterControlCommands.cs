@@ -92,8 +92,8 @@ namespace Taldarix.WaterControl
                     if (refillCount > 1)
                     {
                         _logger.Info($"WaitAndFillIfWaterLevelSettled: readjusted level {refillCount} times, target water level={targetLevel}, AverageWaterLevel={_instrumentStatus.AverageWaterLevel}, CurrentWaterLevel={_instrumentStatus.CurrentWaterLevel}");
-                        return;
                     }
+                    return;
                 }
 
                 if (_lastCommandTime != startTime)
