@@ -169,6 +169,27 @@ namespace Taldarix.Tests
             Assert.Single(instrument.Calls, c => c.StartsWith("FillBath"));
         }
 
+        // WaterFlowManager230 on a recording board whose water task runs until aborted
+        private (IWaterFlowManager, IInstrumentStatus, Fake<IAcoustic230Controller>) UseWaterFlowManagerOnARecordingBoard(InstrumentTaskResult abortResult)
+        {
+            var board = (Fake<IAcoustic230Controller>)(object)Use(Fake<IAcoustic230Controller>.Create());
+            Use(Fake<ISystemFailuresInfo>.Create());
+            var status = _container.Resolve<IInstrumentStatus>();
+            board.Returns["get_WaterTaskIsRunning"] = _ => true;
+            board.Returns["AbortWaterLevelControl"] = _ => status.WaterLevelTask = new WaterTask(abortResult, InstrumentTaskStatus.Idle);
+            return (_container.Resolve<IWaterFlowManager>(), status, board);
+        }
+
+        [Fact]
+        public void AWaterTaskThatFinishesAsItIsAbortedLetsTheWaterCirculate()
+        {
+            var (manager, status, _) = UseWaterFlowManagerOnARecordingBoard(InstrumentTaskResult.Success);
+            status.WaterFlowStatus = WaterFlowState.Leveling;
+
+            manager.Circulate();
+            Assert.Equal(WaterFlowState.Circulating, status.WaterFlowStatus);
+        }
+
         [Fact]
         public void HistoryWritersWriteARunsRowsThatTheHistoryReadsBack()
         {

@@ -106,6 +106,7 @@ namespace Taldarix.WaterControl
 
                               IsBusy = false;
                            });
+               _waterLevelTaskIdle.Set(); // the task may have finished as it was aborted: let the waiting task know too
             }
             else
             {
