@@ -191,6 +191,17 @@ namespace Taldarix.Tests
         }
 
         [Fact]
+        public void ADrainAbortedForALevelAlreadyReachedIsNoLongerShownAsDraining()
+        {
+            var (manager, status, _) = UseWaterFlowManagerOnARecordingBoard(InstrumentTaskResult.Abort);
+            status.CurrentWaterLevel = 20;
+            status.WaterFlowStatus = WaterFlowState.Draining;
+
+            manager.AdjustLevel(TargetWaterLevelType.FillUntil, 20);
+            Assert.Equal(WaterFlowState.Off, status.WaterFlowStatus); // as the board's valves and pumps now stand
+        }
+
+        [Fact]
         public void HistoryWritersWriteARunsRowsThatTheHistoryReadsBack()
         {
             InstrumentConfiguration.History_SampleInterval = 50;

@@ -434,6 +434,7 @@ namespace Taldarix.WaterControl
       public void AdjustLevel(TargetWaterLevelType targetWaterLevelType, double targetLevel)
       {
          AcousticExceptionType acousticExceptionType = AcousticExceptionType.None;
+         bool waterTaskAborted = false;
          _stateLock.ExecuteLocked("R230WaterFlowManager.AdjustLevel.1", () =>
          {
              _previousState = _instrumentStatus.WaterFlowStatus;
@@ -478,6 +479,7 @@ namespace Taldarix.WaterControl
                      LastWaterAdjustResult = WaterAdjustResult.Timeout;
                      throw new SonoLabAcousticException("AdjustLevel: Instrument timed out " + _previousState.ToDescription() + " and could not start to adjust water level");
                   }
+                  waterTaskAborted = true;
                }
             }
 
@@ -489,12 +491,13 @@ namespace Taldarix.WaterControl
             // quick exit if already at the target level - nothing to do
             if (targetWaterLevelType != TargetWaterLevelType.FillUntil_and_MIX_UNTIL_TIME && Math.Abs(_instrumentStatus.AverageWaterLevel - targetLevel) <= InstrumentConfiguration.Water_LevelTolerance)
             {
-               _logger.Info($"R230WaterFlowManager->AdjustLevel() Already at the target level - Not running adjustment.  WaterFlowStatus restored to {_previousState}");
+               WaterFlowState restoredState = waterTaskAborted ? InferStateFromInstrument() : _previousState; // the aborted task drains or levels no more
+               _logger.Info($"R230WaterFlowManager->AdjustLevel() Already at the target level - Not running adjustment.  WaterFlowStatus restored to {restoredState}");
                IsBusy = false;
 
                _stateLock.ExecuteLocked("R230WaterFlowManager.AdjustLevel.4", () =>
                            {
-                     _instrumentStatus.WaterFlowStatus = _previousState;
+                     _instrumentStatus.WaterFlowStatus = restoredState;
                   });
 
                LastWaterAdjustResult = WaterAdjustResult.Success;
