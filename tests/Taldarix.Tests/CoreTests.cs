@@ -10,6 +10,7 @@ using Taldarix.AcousticManager;
 using Taldarix.Common;
 using Taldarix.Common.Database;
 using Taldarix.Common.Events;
+using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.InstrumentManager;
 using Taldarix.SonoLab;
@@ -199,6 +200,18 @@ namespace Taldarix.Tests
 
             manager.AdjustLevel(TargetWaterLevelType.FillUntil, 20);
             Assert.Equal(WaterFlowState.Off, status.WaterFlowStatus); // as the board's valves and pumps now stand
+        }
+
+        [Fact]
+        public void ADrainTheBoardRejectsTellsItsPreconditions()
+        {
+            var (manager, status, board) = UseWaterFlowManagerOnARecordingBoard(InstrumentTaskResult.Abort);
+            board.Returns["StartWaterLevelControl"] = _ => status.WaterLevelTask = new WaterTask(InstrumentTaskResult.PreConditionsError, InstrumentTaskStatus.Idle);
+            status.WaterFlowStatus = WaterFlowState.Circulating;
+
+            var failure = Assert.Throws<SonoLabAcousticException>(() => manager.Drain());
+            Assert.Equal(AcousticExceptionType.WaterControlCouldNotStartPreConditions, failure.AcousticControllerException);
+            Assert.Equal(WaterAdjustResult.Preconditions_Not_Met, manager.LastWaterAdjustResult);
         }
 
         [Fact]

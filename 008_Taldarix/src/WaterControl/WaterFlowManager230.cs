@@ -781,7 +781,7 @@ namespace Taldarix.WaterControl
                   throw acousticException;
                }
             }
-            catch (Exception ex)
+            catch (Exception ex) when (ex is SonoLabAcousticException == false)
             {
                IsBusy = false;
 
