@@ -10,6 +10,7 @@ using Taldarix.AcousticManager;
 using Taldarix.Common;
 using Taldarix.Common.Database;
 using Taldarix.Common.Events;
+using Taldarix.Common.Exceptions;
 using Taldarix.Common.Interfaces;
 using Taldarix.InstrumentManager;
 using Taldarix.SonoLab;
@@ -153,6 +154,64 @@ namespace Taldarix.Tests
             runner.Run(false);
 
             Assert.Equal("PrepareWaterControl(True)", instrument.Calls.First(c => c.StartsWith("PrepareWaterControl")));
+        }
+
+        [Fact]
+        public void AFillFromADrainedBathThatSettlesAtItsLevelIsNotToppedOff()
+        {
+            var instrument = (Fake<IInstrument>)(object)Use(Fake<IInstrument>.Create());
+            instrument.Returns["IsDrained"] = _ => true;
+            Use(Fake<IWaterControlHelper>.Create()); // the level needs no adjusting once settled
+            Use(Fake<ICurrentMethodManager>.Create());
+
+            _container.Resolve<IWaterControlCommands>().AdjustWaterLevel(ActivityOrigin.API, 25f);
+            WaitFor(() => CurrentActivityManager.CurrentActivity.State.HasEnded());
+
+            Assert.Single(instrument.Calls, c => c.StartsWith("FillBath"));
+        }
+
+        // WaterFlowManager230 on a recording board whose water task runs until aborted
+        private (IWaterFlowManager, IInstrumentStatus, Fake<IAcoustic230Controller>) UseWaterFlowManagerOnARecordingBoard(InstrumentTaskResult abortResult)
+        {
+            var board = (Fake<IAcoustic230Controller>)(object)Use(Fake<IAcoustic230Controller>.Create());
+            Use(Fake<ISystemFailuresInfo>.Create());
+            var status = _container.Resolve<IInstrumentStatus>();
+            board.Returns["get_WaterTaskIsRunning"] = _ => true;
+            board.Returns["AbortWaterLevelControl"] = _ => status.WaterLevelTask = new WaterTask(abortResult, InstrumentTaskStatus.Idle);
+            return (_container.Resolve<IWaterFlowManager>(), status, board);
+        }
+
+        [Fact]
+        public void AWaterTaskThatFinishesAsItIsAbortedLetsTheWaterCirculate()
+        {
+            var (manager, status, _) = UseWaterFlowManagerOnARecordingBoard(InstrumentTaskResult.Success);
+            status.WaterFlowStatus = WaterFlowState.Leveling;
+
+            manager.Circulate();
+            Assert.Equal(WaterFlowState.Circulating, status.WaterFlowStatus);
+        }
+
+        [Fact]
+        public void ADrainAbortedForALevelAlreadyReachedIsNoLongerShownAsDraining()
+        {
+            var (manager, status, _) = UseWaterFlowManagerOnARecordingBoard(InstrumentTaskResult.Abort);
+            status.CurrentWaterLevel = 20;
+            status.WaterFlowStatus = WaterFlowState.Draining;
+
+            manager.AdjustLevel(TargetWaterLevelType.FillUntil, 20);
+            Assert.Equal(WaterFlowState.Off, status.WaterFlowStatus); // as the board's valves and pumps now stand
+        }
+
+        [Fact]
+        public void ADrainTheBoardRejectsTellsItsPreconditions()
+        {
+            var (manager, status, board) = UseWaterFlowManagerOnARecordingBoard(InstrumentTaskResult.Abort);
+            board.Returns["StartWaterLevelControl"] = _ => status.WaterLevelTask = new WaterTask(InstrumentTaskResult.PreConditionsError, InstrumentTaskStatus.Idle);
+            status.WaterFlowStatus = WaterFlowState.Circulating;
+
+            var failure = Assert.Throws<SonoLabAcousticException>(() => manager.Drain());
+            Assert.Equal(AcousticExceptionType.WaterControlCouldNotStartPreConditions, failure.AcousticControllerException);
+            Assert.Equal(WaterAdjustResult.Preconditions_Not_Met, manager.LastWaterAdjustResult);
         }
 
         [Fact]
