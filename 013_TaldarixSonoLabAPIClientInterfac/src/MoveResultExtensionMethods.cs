@@ -17,7 +17,6 @@ namespace Taldarix.SonoLab.APIClient.Interfaces
         {
             switch (result)
             {
-                case MoveResult.MoveBlocked:
                 case MoveResult.MoveCompleted:
 
                 case MoveResult.MoveNotRequired:
@@ -37,6 +36,7 @@ namespace Taldarix.SonoLab.APIClient.Interfaces
                 case MoveResult.ActuatorFailure:
                 case MoveResult.DegasRequired:
                 case MoveResult.EmergencyStop:
+                case MoveResult.MoveBlocked:
                 case MoveResult.PartiallyCompleted:
                 case MoveResult.TargetNotReachable:
 

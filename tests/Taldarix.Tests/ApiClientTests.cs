@@ -79,5 +79,13 @@ namespace Taldarix.Tests
 
             Assert.Null(Commands.GetMethodsList());
         }
+
+        [Fact]
+        public void BlockedMoveIsAFailureNotACompletion()
+        {
+            // the server reports a move that could not start (e.g. too little water) as MoveBlocked
+            Assert.False(MoveResult.MoveBlocked.CompletedWithoutFailure());
+            Assert.True(MoveResult.MoveBlocked.Failed());
+        }
     }
 }
