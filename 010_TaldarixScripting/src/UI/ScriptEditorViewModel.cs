@@ -339,9 +339,11 @@ namespace Taldarix.Scripting.UI
 
 				UILogger.LogValue(UICommand.Scripting_RunScript, scriptView.FullPath);
 
+				// Marked as executing here, on the UI thread, so Run is disabled before the background run starts
+				UpdateStatus(ScriptExecutionStatus.Executing);
 				Task.Run(() =>
 				{
-					ExceptionHandler.ExecuteLogAndDisplayException(() =>
+					if (!ExceptionHandler.ExecuteLogAndDisplayException(() =>
 					{
 						if (scriptView.IsDirty)
 						{
@@ -371,7 +373,8 @@ namespace Taldarix.Scripting.UI
 						TailLogFile();
 
 						scriptExecutor.Run(UpdateStatus);
-					}, _logger);
+					}, _logger))
+						UpdateStatus(ScriptExecutionStatus.Failed);
 				});
 			}, _logger);
 		}
