@@ -275,7 +275,7 @@ namespace Taldarix.Scripting.UI
 		private void SaveFile()
 		{
 			var scriptView = GetCurrentScriptViewModel();
-			FileManager.FileSave(scriptView.Name, scriptView.Script);
+			FileManager.FileSave(scriptView.FullPath, scriptView.Script);
 			scriptView.IsDirty = false;
 		}
 
