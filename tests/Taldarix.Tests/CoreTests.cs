@@ -215,6 +215,21 @@ namespace Taldarix.Tests
         }
 
         [Fact]
+        public void AWaterCommandWhoseAbortTheBoardFailsLeavesTheWaterInErrorNotRequested()
+        {
+            var (manager, status, board) = UseWaterFlowManagerOnARecordingBoard(InstrumentTaskResult.Abort);
+            board.Returns["AbortWaterLevelControl"] = _ => throw new SonoLabAcousticException("lost", AcousticExceptionType.NotConnected);
+
+            foreach (Action command in new Action[] { () => manager.AdjustLevel(TargetWaterLevelType.FillUntil, 20), manager.Drain, manager.Circulate, manager.ShutOff })
+            {
+                status.WaterFlowStatus = WaterFlowState.Unknown;
+                Assert.Throws<SonoLabAcousticException>(command);
+                Assert.Equal(WaterFlowState.Error, status.WaterFlowStatus); // so the next water command is not refused
+                Assert.False(manager.IsBusy);
+            }
+        }
+
+        [Fact]
         public void HistoryWritersWriteARunsRowsThatTheHistoryReadsBack()
         {
             InstrumentConfiguration.History_SampleInterval = 50;

@@ -412,6 +412,15 @@ namespace Taldarix.WaterControl
                });
 
             }
+            catch
+            {
+               // a board that fails while the request stands leaves it in error, not requested
+               _stateLock.ExecuteLocked("R230WaterFlowManager.Circulate.6", () =>
+               {
+                  _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
+               });
+               throw;
+            }
             finally
             {
                IsBusy = false;
@@ -461,25 +470,38 @@ namespace Taldarix.WaterControl
                _previousState == WaterFlowState.Leveling ||
                _previousState == WaterFlowState.Unknown)
             {
-               if (_acoustic230Controller.WaterTaskIsRunning) // only need to signal AbortWaterLevelControl if task is running
+               try
                {
-                  _waterLevelTaskIdle.Reset();              // reset the event to detect the next state back to idle.
-                  _acoustic230Controller.AbortWaterLevelControl();
-                  // wait up to 6000 ms for task completion to reset water control valves (0.0 <= liters < 5.0) seconds (1.58.XX has max 5 second fill to initiate completion)
-                  if (_waterLevelTaskIdle.WaitOne(WATER_FLOW_TASK_ABORT_TIMEOUT) == false)
+                  if (_acoustic230Controller.WaterTaskIsRunning) // only need to signal AbortWaterLevelControl if task is running
                   {
-                     // Timed out waiting for Water Task to go back to idle state
-                     IsBusy = false;
+                     _waterLevelTaskIdle.Reset();              // reset the event to detect the next state back to idle.
+                     _acoustic230Controller.AbortWaterLevelControl();
+                     // wait up to 6000 ms for task completion to reset water control valves (0.0 <= liters < 5.0) seconds (1.58.XX has max 5 second fill to initiate completion)
+                     if (_waterLevelTaskIdle.WaitOne(WATER_FLOW_TASK_ABORT_TIMEOUT) == false)
+                     {
+                        // Timed out waiting for Water Task to go back to idle state
+                        IsBusy = false;
 
-                     _stateLock.ExecuteLocked("R230WaterFlowManager.AdjustLevel.3", () =>
-                                 {
-                           _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
-                        });
+                        _stateLock.ExecuteLocked("R230WaterFlowManager.AdjustLevel.3", () =>
+                                    {
+                              _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
+                           });
 
-                     LastWaterAdjustResult = WaterAdjustResult.Timeout;
-                     throw new SonoLabAcousticException("AdjustLevel: Instrument timed out " + _previousState.ToDescription() + " and could not start to adjust water level");
+                        LastWaterAdjustResult = WaterAdjustResult.Timeout;
+                        throw new SonoLabAcousticException("AdjustLevel: Instrument timed out " + _previousState.ToDescription() + " and could not start to adjust water level");
+                     }
+                     waterTaskAborted = true;
                   }
-                  waterTaskAborted = true;
+               }
+               catch
+               {
+                  // a board that fails while the request stands leaves it in error, not requested
+                  IsBusy = false;
+                  _stateLock.ExecuteLocked("R230WaterFlowManager.AdjustLevel.10", () =>
+                  {
+                     _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
+                  });
+                  throw;
                }
             }
 
@@ -655,33 +677,46 @@ namespace Taldarix.WaterControl
             // check to see if need to stop ongoing water-level-control task
             if (_previousState == WaterFlowState.Leveling || _previousState == WaterFlowState.Unknown)
             {
-               if (_acoustic230Controller.WaterTaskIsRunning) // only need to signal AbortWaterLevelControl if task is running
+               try
                {
-                  _waterLevelTaskIdle.Reset();              // reset the event to detect the next state back to idle.
-                  _acoustic230Controller.AbortWaterLevelControl();
-                  // wait up to 6000 ms for task completion to reset water control valves (0.0 <= liters < 5.0) seconds (1.58.XX has max 5 second fill to initiate completion)
-                  if (_waterLevelTaskIdle.WaitOne(WATER_FLOW_TASK_ABORT_TIMEOUT) == false)
+                  if (_acoustic230Controller.WaterTaskIsRunning) // only need to signal AbortWaterLevelControl if task is running
                   {
-                     // Timed out waiting for Water Task to go back to idle state
-                     string msg = "Drain: Instrument timed out " + _previousState.ToDescription() + " and could not start to drain";
-                     IsBusy = false;
+                     _waterLevelTaskIdle.Reset();              // reset the event to detect the next state back to idle.
+                     _acoustic230Controller.AbortWaterLevelControl();
+                     // wait up to 6000 ms for task completion to reset water control valves (0.0 <= liters < 5.0) seconds (1.58.XX has max 5 second fill to initiate completion)
+                     if (_waterLevelTaskIdle.WaitOne(WATER_FLOW_TASK_ABORT_TIMEOUT) == false)
+                     {
+                        // Timed out waiting for Water Task to go back to idle state
+                        string msg = "Drain: Instrument timed out " + _previousState.ToDescription() + " and could not start to drain";
+                        IsBusy = false;
 
-                     _stateLock.ExecuteLocked("R230WaterFlowManager.Drain.2", () =>
-                                 {
-                           _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
-                        });
+                        _stateLock.ExecuteLocked("R230WaterFlowManager.Drain.2", () =>
+                                    {
+                              _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
+                           });
 
-                     acousticExceptionType = AcousticExceptionType.ControlVoltageOutputDisabled;
-                     SonoLabAcousticException acousticException = new SonoLabAcousticException(msg) { AcousticControllerException = acousticExceptionType };
-                     AddWaterFlowControlFailure(acousticException, SystemFailureType.WaterLevelController);
+                        acousticExceptionType = AcousticExceptionType.ControlVoltageOutputDisabled;
+                        SonoLabAcousticException acousticException = new SonoLabAcousticException(msg) { AcousticControllerException = acousticExceptionType };
+                        AddWaterFlowControlFailure(acousticException, SystemFailureType.WaterLevelController);
 
-                     _logger.Error($"{msg}: WaterFlowControlErrors: {GetWaterFlowControlErrors()}\n" +
-                                    $"WaterLevelTask.Result: {_instrumentStatus.WaterLevelTask.Result}, " +
-                                    $"WaterFlowStatus: {_instrumentStatus.WaterFlowStatus}, " +
-                                  $"BoardStatus: {_instrumentStatus.BoardStatusString}, BoardErrors: {_instrumentStatus.BoardErrorsString}");
-                     LastWaterAdjustResult = WaterAdjustResult.Timeout;
-                     throw acousticException;
+                        _logger.Error($"{msg}: WaterFlowControlErrors: {GetWaterFlowControlErrors()}\n" +
+                                       $"WaterLevelTask.Result: {_instrumentStatus.WaterLevelTask.Result}, " +
+                                       $"WaterFlowStatus: {_instrumentStatus.WaterFlowStatus}, " +
+                                     $"BoardStatus: {_instrumentStatus.BoardStatusString}, BoardErrors: {_instrumentStatus.BoardErrorsString}");
+                        LastWaterAdjustResult = WaterAdjustResult.Timeout;
+                        throw acousticException;
+                     }
                   }
+               }
+               catch
+               {
+                  // a board that fails while the request stands leaves it in error, not requested
+                  IsBusy = false;
+                  _stateLock.ExecuteLocked("R230WaterFlowManager.Drain.8", () =>
+                  {
+                     _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
+                  });
+                  throw;
                }
             }
 
@@ -899,6 +934,15 @@ namespace Taldarix.WaterControl
                _logger.Info(string.Format("Cannot stop water flow when another water control state was already requested.{0}", _previousState));
             }
 
+         }
+         catch
+         {
+            // a board that fails while the request stands leaves it in error, not requested
+            _stateLock.ExecuteLocked("R230WaterFlowManager.ShutOff.6", () =>
+            {
+               _instrumentStatus.WaterFlowStatus = WaterFlowState.Error;
+            });
+            throw;
          }
          finally
          {
