@@ -2320,6 +2320,7 @@ namespace Taldarix.InstrumentManager
                         ClearCriticalErrors();
                     }
                     string msg = "Water adjustment did not successfully complete.\nPlease ensure the supply reservoir is filled, the waste reservoir is emptied,\nthe water particle filter is installed, and that connectors are fully seated.";
+                    _instrumentStatus.WaterControlOpError = false;
                     throw new SonoLabAcousticException(msg, AcousticExceptionType.WaterReservoirError);
                 }
                 else

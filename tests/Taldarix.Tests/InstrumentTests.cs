@@ -205,6 +205,22 @@ namespace Taldarix.Tests
         }
 
         [Fact]
+        public void AReservoirErrorIsToldOnceAndTheNextAdjustmentPasses()
+        {
+            RegisterR230();
+            _instrument = (Instrument230)_container.Resolve<IInstrument>();
+            var status = _container.Resolve<IInstrumentStatus>();
+            InstrumentConfiguration.Water_ControlScheme = WaterControlScheme.INTERNAL1_0; // a scheme with supply and waste reservoirs
+            status.WaterControlOpError = true; // as the water flow manager sets it when the board's water task fails
+            status.SupplyReservoirEmpty = true;
+            var failure = Assert.Throws<SonoLabAcousticException>(() => _instrument.WaitForWaterAdjustmentToComplete());
+            Assert.Equal(AcousticExceptionType.WaterReservoirError, failure.AcousticControllerException);
+
+            status.SupplyReservoirEmpty = false; // the user refills it and adjusts again, with success
+            _instrument.WaitForWaterAdjustmentToComplete();
+        }
+
+        [Fact]
         public async Task WaterFlowControlTurnsOnWhenTheR230sWaterControlStarts()
         {
             RegisterR230();
