@@ -1759,8 +1759,8 @@ namespace Taldarix.InstrumentManager
             }
             ExecuteMotion(() => MoveToScanEnd(stopPosition, holder, scanDirection.IsForwardDirection(), pauseHandlerName, pauseHandler), "Instrument230.DoScan:MoveToScanEnd");
 
-            // If the treatment failed during the scan we have to force the motion that's already running to stop.
-            if (_instrumentStatus.TreatmentTaskResult.IsOpError())
+            // If the treatment failed or was rejected during the scan we have to force the motion that's already running to stop.
+            if (_instrumentStatus.TreatmentTaskResult.IsOpError() || _instrumentStatus.TreatmentTaskResult.IsPreConditionsErr())
             {
                 _motion.RestoreDefaultSpeeds();
                 _treatmentTimer.Stop();

@@ -133,7 +133,7 @@ namespace Taldarix.Tests
 
         /// <summary>
         /// The AcousticManager's emulator with its treatment task run here (its own runs through ExceptionHandler, which loads WPF);
-        /// a door may open during the next treatment: the task then ends in error with acoustics inhibited.
+        /// a door may open during the next treatment: the task then ends in error with acoustics inhibited; or the board may reject it.
         /// </summary>
         public class Board : Acoustic230ControllerEmulator
         {
@@ -141,6 +141,8 @@ namespace Taldarix.Tests
             private bool _inhibited;
 
             public bool OpenDoorDuringNextTreatment { get; set; }
+
+            public bool RejectNextTreatment { get; set; }
 
             public Board(IInstrumentStatus instrumentStatus, IEventAggregator eventAggregator, ICurrentMethodManager currentMethodManager)
                 : base(instrumentStatus, eventAggregator, currentMethodManager)
@@ -152,16 +154,30 @@ namespace Taldarix.Tests
             {
                 _inhibited = OpenDoorDuringNextTreatment;
                 OpenDoorDuringNextTreatment = false;
+                bool rejected = RejectNextTreatment;
+                RejectNextTreatment = false;
                 Task.Run(() =>
                 {
                     _status.TreatmentTaskResult = InstrumentTaskResult.Active;
-                    Thread.Sleep(_inhibited ? 500 : (int)(treatmentDuration * 1000));
+                    Thread.Sleep(rejected ? 100 : _inhibited ? 500 : (int)(treatmentDuration * 1000));
                     _status.DoorOrCoverOpen = _inhibited;
-                    _status.TreatmentTaskResult = _inhibited ? InstrumentTaskResult.OpError : InstrumentTaskResult.Success;
+                    _status.TreatmentTaskResult = rejected ? InstrumentTaskResult.PreConditionsError : _inhibited ? InstrumentTaskResult.OpError : InstrumentTaskResult.Success;
                 });
             }
 
             public override uint GetRunTreatmentFlags() => _inhibited ? (uint)RunTreatmentFlags.AcousticsInhibited : base.GetRunTreatmentFlags();
+        }
+
+        [Fact]
+        public async Task AScanWhoseTreatmentTheBoardRejectsFails()
+        {
+            var instrument = await InitializedInstrument();
+            ((Board)_container.Resolve<IAcoustic230Controller>()).RejectNextTreatment = true;
+            var plate = new Plate { NumberOfRows = 8, NumberOfColumns = 12, ColumnPitch = 9, RowPitch = 9 };
+
+            var failure = Assert.Throws<SonoLabAcousticException>(() => instrument.DoScan(20f, 75f, 200, 10f, 0, 0, HolderPosition.A1, HolderPosition.A3, ScanDirection.Forward, plate));
+            Assert.Equal(AcousticExceptionType.RunTreatmentError, failure.AcousticControllerException);
+            Assert.Equal(TimeSpan.Zero, instrument.TotalTreatmentTime); // no dose is counted for it
         }
 
         [Fact]
