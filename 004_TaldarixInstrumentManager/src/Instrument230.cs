@@ -1759,8 +1759,8 @@ namespace Taldarix.InstrumentManager
             }
             ExecuteMotion(() => MoveToScanEnd(stopPosition, holder, scanDirection.IsForwardDirection(), pauseHandlerName, pauseHandler), "Instrument230.DoScan:MoveToScanEnd");
 
-            // If the treatment failed during the scan we have to force the motion that's already running to stop.
-            if (_instrumentStatus.TreatmentTaskResult.IsOpError())
+            // If the treatment failed or was rejected during the scan we have to force the motion that's already running to stop.
+            if (_instrumentStatus.TreatmentTaskResult.IsOpError() || _instrumentStatus.TreatmentTaskResult.IsPreConditionsErr())
             {
                 _motion.RestoreDefaultSpeeds();
                 _treatmentTimer.Stop();
@@ -2320,6 +2320,7 @@ namespace Taldarix.InstrumentManager
                         ClearCriticalErrors();
                     }
                     string msg = "Water adjustment did not successfully complete.\nPlease ensure the supply reservoir is filled, the waste reservoir is emptied,\nthe water particle filter is installed, and that connectors are fully seated.";
+                    _instrumentStatus.WaterControlOpError = false;
                     throw new SonoLabAcousticException(msg, AcousticExceptionType.WaterReservoirError);
                 }
                 else
